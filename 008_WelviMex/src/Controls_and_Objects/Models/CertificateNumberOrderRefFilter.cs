@@ -1,0 +1,44 @@
+using Garrora.Search;
+using WelviMex.Context;
+using System.ComponentModel;
+
+namespace WelviMex.Controls_and_Objects.Models
+{
+    public class CertificateNumberOrderRefFilter : FilterBaseModel, INotifyPropertyChanged
+    {
+        private string _OrderRef = string.Empty;
+
+        public string OrderRef { get { return _OrderRef; } set { _OrderRef = value; RaisePropertyChanged("OrderRef"); } }
+
+        public override string FilterDescription
+        {
+            get
+            {
+                // Contains does a substring match, so the description says "like" rather than
+                // "is".
+                if (string.IsNullOrEmpty(OrderRef) == false)
+                {
+                    return "Order Ref is like " + OrderRef;
+                }
+                return string.Empty;
+            }
+        }
+
+        public override TSearchCriteriaGroup GetGarroraSearchGroup()
+        {
+            TSearchCriteriaGroup Slist = new TSearchCriteriaGroup(eSearchLogicOperator.And);
+            if (string.IsNullOrEmpty(OrderRef) == false)
+            {
+                Slist.Items.Add(new TSearchCriteriaItem("CreatedFromOrderNumber|(string)|CertificateNumber|CreatedFromOrderNumber", eSearchOperator.Contains, OrderRef));
+            }
+            return Slist;
+
+        }
+
+        public override void Reset()
+        {
+            OrderRef = string.Empty;
+        }
+
+    }
+}

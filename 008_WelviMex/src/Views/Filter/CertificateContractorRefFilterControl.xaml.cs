@@ -1,0 +1,33 @@
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Xpf.LayoutControl;
+using WelviMex.Controls_and_Objects.Models;
+namespace WelviMex.Views.Filter
+{
+    /// <summary>
+    /// Interaction logic for CertificateContractorRefFilterControl.xaml
+    /// </summary>
+    public partial class CertificateContractorRefFilterControl : UserControl
+    {
+        public CertificateContractorRefFilter Model { get; set; }
+
+        /// <summary>
+        /// This parameterless constructor skips InitializeComponent and leaves Model null.
+        /// </summary>
+        public CertificateContractorRefFilterControl()
+        {
+           
+        }
+
+        public CertificateContractorRefFilterControl(CertificateContractorRefFilter model)
+        {
+            InitializeComponent();
+
+            Model = model;
+
+            // The model is bound only at run time; the designer keeps the XAML context.
+            if (!App.IsDesignMode)
+                this.DataContext = Model;
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using Garrora.ControlLibrary.Window;
+using Garrora.Data;
+using Garrora.Data.X;
+using Garrora.Search;
+using DevExpress.Xpf.Grid;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+
+namespace WelviMex.Views.Reminders
+{
+	public partial class SelectCertificatesWindow : GarroraBaseWindow, INotifyPropertyChanged
+	{
+		private int[] _ExisitingCertIDs;
+		private TCertificateReminder _Reminder;
+
+		private ObservableCollection<XCertificateData> _CertificateList;
+
+		public ObservableCollection<XCertificateData> CertificateList
+		{
+			get { return _CertificateList; }
+			set
+			{
+				_CertificateList = value;
+				OnPropertyChanged();
+			}
+		}
+
+		public ObservableCollection<XCertificateData> SelectedCerts
+		{
+			get { return _SelectedCerts; }
+		}
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+		{
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+		}
+
+		private ObservableCollection<XCertificateData> _SelectedCerts = new ObservableCollection<XCertificateData>();
+
+		public SelectCertificatesWindow(int[] exisitingCertIDs, TCertificateReminder reminder)
+		{
+			_ExisitingCertIDs = exisitingCertIDs;
+			_Reminder = reminder;
+
+			// Set before InitializeComponent so the XAML bindings find this window as their source
+			// when the grid is created.
+			DataContext = this;
+			InitializeComponent();
+
+			// Must run after InitializeComponent, because it reads the grid's columns to choose
+			// which fields to load.
+			GetAndRemoveExsistingCerts();
+		}
+
+		private void GetAndRemoveExsistingCerts()
+		{
+			XCertificateData xCert = new XCertificateData();
+
+			// Only the fields of visible grid columns are fetched, plus BaseColourHex.
+			List<string> fields = GC_CertificateList.Columns.ToList().FindAll(col => col.Visible).Select(col => col.FieldName).ToList();
+			fields.Add("BaseColourHex");
+
+			TSearchCriteriaGroup searchGroup = new TSearchCriteriaGroup(eSearchLogicOperator.or);
+			TSearchCriteriaGroup sub_SerachGroup = new TSearchCriteriaGroup(eSearchLogicOperator.and);
+
+			sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.equal, false));
+			sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.equal, null));
+			searchGroup.Items.Add(sub_SerachGroup);
+
+			Dictionary<int, XCertificateData> certs = xCert.GetDictionary<XCertificateData>(fields, searchGroup);
+
+			// A null array removes nothing, and IDs missing from the result are ignored by
+			// Dictionary.Remove.
+			if (_ExisitingCertIDs != null)
+				foreach (int certId in _ExisitingCertIDs)
+				{
+					certs.Remove(certId);
+				}
+
+			CertificateList = new ObservableCollection<XCertificateData>(certs.Values.ToList());
+		}
+
+		private void btnOK_Click(object sender, RoutedEventArgs e)
+		{
+			// Each selected row is reloaded by its ID with basic read options and appended.
+			// Nothing here checks the reminder for duplicates.
+			foreach (XCertificateData cert in GC_CertificateList.SelectedItems)
+			{
+				TCertificateData certData = new TCertificateData(cert.ID, TBase.eReadOptions.basic);
+
+				_Reminder.LinkedCertificates.Add(certData);
+			}
+
+			Close();
+		}
+
+		private void btnCancel_Click(object sender, RoutedEventArgs e)
+		{
+			Close();
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Garrora.Accounting.Providers.Sage200;
+using System.Collections.Generic;
+
+namespace Garrora.Accounting.Providers.Sage200.Test
+{
+    public class Sage200Test
+    {
+        /// <summary>
+        /// Always returns an empty list.
+        /// </summary>
+        public static List<string> GetStockItems()
+        {
+            List<string> items = new List<string>();
+            return items;
+
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Garrora.Accounting
+{
+    /// <summary>
+    /// Implicit values. Draft is 0 and so is the default.
+    /// </summary>
+    public enum XeroInvoiceStatus
+    {
+        Draft,
+        Submitted,
+        Authorised,
+    }
+}

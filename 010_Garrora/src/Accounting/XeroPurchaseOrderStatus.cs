@@ -1,0 +1,13 @@
+namespace Garrora.Accounting
+{
+    /// <summary>
+    /// Implicit values. Draft is 0 and so is the default.
+    /// </summary>
+    public enum XeroPurchaseOrderStatus
+    {
+        Draft,
+        Submitted,
+        Authorised,
+        Billed,
+    }
+}

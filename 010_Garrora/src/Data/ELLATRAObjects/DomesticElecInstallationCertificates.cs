@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using Core;
+using Core.Db;
+using Garrora.Printing.Core;
+using Garrora.Printing.Core.PropertyInheritance;
+using Garrora.Printing.Core.Enums;
+using Garrora.Printing;
+using System.Linq;
+
+namespace Garrora.Data.ELLATRAObjects
+{
+	/// <summary>
+	/// Certificates whose CertType is 107, 108, 112 or 115, with the prefix taken from the matching
+	/// CertificateTypes row.
+	/// </summary>
+	public class DomesticElecInstallationCertificates : ELLATRAConversionPropertyBase
+	{
+
+		public int ID { get; set; }
+		public string Title { get; set; }
+		public string CertNo { get; set; }
+        public string CertPrefix { get; set; }
+		public DateTime? CertDate { get; set; }
+		public string LocationOfWorkDone { get; set; }
+		public string PostCodeOfworkDone { get; set; }
+		/// <summary>
+		/// Prefix "P" with number "42" gives "P/42"; an empty prefix gives "/42".
+		/// </summary>
+		public string CertificateReference
+		{
+			get
+			{
+				return CertPrefix + "/" + CertNo;
+			}
+		}
+
+		public override string GetDataQuery
+		{
+			get
+			{
+				return "SELECT CertificateMain.[ID], [CertNo], [Title], [CertDate], [LocationOfWorkDone], [PostCodeOfWorkDone], [Prefix] From CertificateMain, CertificateTypes Where CertificateMain.CertType = CertificateTypes.ID and CertType in (107, 112, 108, 115)";
+			}
+		}
+
+		public override string GetCountQuery
+		{
+			get
+			{
+				return "select count(id) from CertificateMain Where CertType in (107, 112, 108, 115)";
+			}
+		}
+
+        public override void LoadSpecificData<T>(System.Data.Common.DbDataReader reader, List<T> list)
+		{
+			
+
+			 // Ordinals follow GetDataQuery. Prefix is index 6, after the postcode.
+			 var a = new DomesticElecInstallationCertificates
+            {
+                ID = reader[0] as int? ?? default(int),
+                CertNo = reader[1].ToString(),
+                Title = reader[2].ToString(),
+                CertDate = reader[3] as DateTime?,
+                LocationOfWorkDone = reader[4].ToString(),
+                PostCodeOfworkDone = reader[5].ToString(),
+                CertPrefix = reader[6].ToString()
+            };  
+
+			list.Add(a as T);
+            
+
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.ViewInfo;
+
+namespace Garrora.Data
+{
+    public class HighlightedPaintEventArgs : EventArgs
+    {
+        public bool Invert { get; set; }
+        public List<string> Names { get; set; }
+
+        public HighlightedPaintEventArgs()
+        {
+            Invert = false;
+            Names = null;
+        }
+    }
+}

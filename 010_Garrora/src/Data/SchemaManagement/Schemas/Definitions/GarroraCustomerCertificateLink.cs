@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using Core;
+using Sql;
+
+namespace Garrora.Data.SchemaManagement.Schemas.Definitions
+{
+    /// <summary>
+    /// Schema definition for the customer certificate link table, bound to
+    /// Core.GalbeZoCustomerCertificateLink through the base constructor.
+    /// </summary>
+    public class GarroraCustomerCertificateLink : TableSchemaBase
+    {
+        /// <summary>
+        /// An empty list is returned here, so this table names no application database types of its
+        /// own.
+        /// </summary>
+        public override List<eDatabaseTypeRequired> ApplicationTypes => new List<eDatabaseTypeRequired>();
+
+        public GarroraCustomerCertificateLink()
+            : base(typeof(Core.GalbeZoCustomerCertificateLink))
+        {
+        }
+
+        public override string[,] Columns => new string[,]
+                {
+					{ "[GarroraCustomerID]" ,"[int] NULL"},
+					{ "[SchemaGuid]" ,"[nvarchar](100) NULL"},
+					{ "[GroupID]" ,"[int] NULL"},
+					{ "[LinkType]" ,"[nvarchar](50) NULL"},
+					{ "[ApplicationFlavour]" ,"[nvarchar](100) NULL"},
+                };
+    }
+}

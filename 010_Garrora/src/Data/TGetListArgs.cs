@@ -1,0 +1,11 @@
+using System;
+
+namespace Garrora.Data
+{
+    public class TGetListArgs : EventArgs
+    {
+        public TGetListArgs()
+        {
+        }
+    }
+}

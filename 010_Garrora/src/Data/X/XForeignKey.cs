@@ -1,0 +1,17 @@
+using System;
+using System.Data.Common;
+using Newtonsoft.Json;
+
+namespace Garrora.Data.X {
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
+    public class XForeignKey : XAttribute {
+        /// <summary>
+        /// Describes the join to foreignTable on keyFieldForeignTable = keyFieldThisTable. The join
+        /// is LEFT by default, so a missing foreign row leaves the navigation property null.
+        /// </summary>
+        public XForeignKey(string foreignTable, string keyFieldForeignTable, string keyFieldThisTable, eXReadOption readOption, eXJoinType joinType = eXJoinType.LEFT, string extraSelectForSubSelect = "") : base("",
+                                                                    new XForeignKeySpec(foreignTable, keyFieldForeignTable, keyFieldThisTable, readOption, joinType, extraSelectForSubSelect), eXAttributeType.ForeignKey,null,null,"",null,eXPrecachedSpecialType.NONE)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Garrora.Data_Classes
+{
+	public class NonDBProperty : Attribute
+	{
+		public NonDBProperty()
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Garrora.Interfaces
+{
+    /// <summary>
+    /// Free up any file hooks.
+    /// </summary>
+    public interface IGarroraDisposal
+    {
+        void GarroraDispose();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Garrora.ReportClasses
+{
+    /// <summary>
+    /// Qualitative is 0 and is the default.
+    /// </summary>
+    public enum eSeriesArgumentType
+    {
+        Qualitative,
+        Value     
+    }
+}

@@ -1,0 +1,7 @@
+namespace Garrora.Soap.Audit
+{
+    using System.CodeDom.Compiler;
+
+    [GeneratedCode("wsdl", "4.8.3928.0")]
+    public delegate void RemoteAuditCatDetails2CompletedEventHandler(object sender, RemoteAuditCatDetails2CompletedEventArgs e);
+}

@@ -1,0 +1,15 @@
+namespace Garrora.Soap.Google
+{
+    using System.Web.Services;
+    using System.Web.Services.Protocols;
+    using System.Xml.Serialization;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.6.1055.0")]
+    public delegate void DirectionsRequestUrlCompletedEventHandler(object sender, DirectionsRequestUrlCompletedEventArgs e);
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.6.1055.0")]
+    public delegate void GetApiInitialiseScriptCompletedEventHandler(object sender, GetApiInitialiseScriptCompletedEventArgs e);
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.6.1055.0")]
+    public delegate void GetStaticMapBytesCompletedEventHandler(object sender, GetStaticMapBytesCompletedEventArgs e);
+}

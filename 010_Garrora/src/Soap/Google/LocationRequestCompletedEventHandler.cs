@@ -1,0 +1,7 @@
+namespace Garrora.Soap.Google
+{
+    using System.CodeDom.Compiler;
+
+    [GeneratedCode("wsdl", "4.8.3928.0")]
+    public delegate void LocationRequestCompletedEventHandler(object sender, LocationRequestCompletedEventArgs e);
+}
