@@ -1,4 +1,3 @@
-using Garrora.ControlLibrary.Base;
 using System.Windows;
 using System.Windows.Controls;
 
