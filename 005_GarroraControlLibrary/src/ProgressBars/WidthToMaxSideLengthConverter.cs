@@ -4,7 +4,7 @@ using System.Windows.Data;
 
 namespace Garrora.ControlLibrary.ProgressBars
 {
-    class WidthToMaxSideLengthConverter : IValueConverter
+    public class WidthToMaxSideLengthConverter : IValueConverter
     {
         /// <summary>
         /// Clamps widths to at least 20: 12 gives 20, 35 stays 35. Non-double input yields null.
