@@ -26,6 +26,7 @@ namespace SqlServerStandIn
 
         public static string PathOf(string name)
         {
+            Directory.CreateDirectory(Folder);
             return Path.Combine(Folder, Clean(name).ToLowerInvariant() + Suffix);
         }
 

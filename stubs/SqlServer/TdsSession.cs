@@ -195,8 +195,9 @@ namespace SqlServerStandIn
             {
                 engine = new Engine(database, spid);
             }
-            catch (SqlError error)
+            catch (Exception ex)
             {
+                SqlError error = ex as SqlError ?? new SqlError(4060, "Cannot open database \"" + database + "\" requested by the login. " + ex.Message);
                 w.Error(error.Number, error.Class, error.Message);
                 w.Done(0xFD, DoneError, 0, 0);
                 Send(w);
