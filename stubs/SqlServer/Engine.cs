@@ -267,18 +267,28 @@ namespace SqlServerStandIn
             results.Add(result ?? new StatementResult());
         }
 
+        static readonly bool Trace = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_TRACE") == "1";
+
         StatementResult RunSql(string sql, bool countsRows)
         {
+            if (Trace)
+                Console.WriteLine("spid {0}: {1}", spid, sql);
             using (SqliteCommand cmd = conn.CreateCommand())
             {
                 cmd.CommandText = sql;
                 Bind(cmd, sql);
-                List<string> declared = DeclaredTypes(sql);
+                List<bool> unnamed;
+                List<string> declared = DeclaredTypes(sql, out unnamed);
                 using (SqliteDataReader reader = cmd.ExecuteReader())
                 {
                     if (reader.FieldCount == 0)
                         return new StatementResult { HasCount = countsRows, RowCount = Math.Max(0, reader.RecordsAffected) };
-                    return new StatementResult { Set = Values.Read(reader, declared) };
+                    ResultSet set = Values.Read(reader, declared);
+                    // An expression without AS has no column name in SQL Server.
+                    for (int i = 0; i < set.Columns.Count && i < unnamed.Count; i++)
+                        if (unnamed[i])
+                            set.Columns[i].Name = "";
+                    return new StatementResult { Set = set };
                 }
             }
         }
@@ -306,9 +316,10 @@ namespace SqlServerStandIn
 
         /// <summary>The declared type of each result column, as the CREATE TABLE wrote it (with
         /// its size), or null for an expression.</summary>
-        List<string> DeclaredTypes(string sql)
+        List<string> DeclaredTypes(string sql, out List<bool> unnamed)
         {
             List<string> types = new List<string>();
+            unnamed = new List<bool>();
             SQLitePCL.sqlite3_stmt stmt;
             if (SQLitePCL.raw.sqlite3_prepare_v2(conn.Handle, sql, out stmt) != 0 || stmt == null)
                 return types;
@@ -316,7 +327,12 @@ namespace SqlServerStandIn
             {
                 int n = SQLitePCL.raw.sqlite3_column_count(stmt);
                 for (int i = 0; i < n; i++)
+                {
                     types.Add(SQLitePCL.raw.sqlite3_column_decltype(stmt, i).utf8_to_string());
+                    string origin = SQLitePCL.raw.sqlite3_column_origin_name(stmt, i).utf8_to_string();
+                    string name = SQLitePCL.raw.sqlite3_column_name(stmt, i).utf8_to_string() ?? "";
+                    unnamed.Add(origin == null && name.IndexOfAny(new[] { '(', ' ', '\'', '|', '+', '*', '-', '/' }) >= 0);
+                }
             }
             return types;
         }

@@ -315,18 +315,18 @@ namespace SqlServerStandIn
         {
             string[] ddl =
             {
-                "CREATE TEMP TABLE mssql_sysobjects (name nvarchar(128), id int, object_id int, type char(2), xtype char(2), schema_id int, uid int, parent_obj int, parent_object_id int, is_ms_shipped bit, type_desc nvarchar(60), crdate datetime, create_date datetime, modify_date datetime)",
+                "CREATE TEMP TABLE mssql_sysobjects (name nvarchar(128) COLLATE NOCASE, id int, object_id int, type char(2) COLLATE NOCASE, xtype char(2) COLLATE NOCASE, schema_id int, uid int, parent_obj int, parent_object_id int, is_ms_shipped bit, type_desc nvarchar(60) COLLATE NOCASE, crdate datetime, create_date datetime, modify_date datetime)",
                 "CREATE TEMP VIEW mssql_tables AS SELECT * FROM mssql_sysobjects WHERE type = 'U'",
                 "CREATE TEMP VIEW mssql_views AS SELECT * FROM mssql_sysobjects WHERE type = 'V'",
                 "CREATE TEMP VIEW mssql_procedures AS SELECT * FROM mssql_sysobjects WHERE type = 'P'",
                 "CREATE TEMP VIEW mssql_triggers AS SELECT * FROM mssql_sysobjects WHERE type = 'TR'",
-                "CREATE TEMP TABLE mssql_columns (object_id int, id int, name nvarchar(128), column_id int, colid smallint, system_type_id tinyint, xtype tinyint, max_length smallint, length smallint, precision tinyint, scale tinyint, is_nullable bit, isnullable int, is_identity bit)",
-                "CREATE TEMP TABLE mssql_indexes (object_id int, id int, name nvarchar(128), index_id int, indid smallint, type tinyint, type_desc nvarchar(60), is_unique bit, is_primary_key bit, is_unique_constraint bit)",
+                "CREATE TEMP TABLE mssql_columns (object_id int, id int, name nvarchar(128) COLLATE NOCASE, column_id int, colid smallint, system_type_id tinyint, xtype tinyint, max_length smallint, length smallint, precision tinyint, scale tinyint, is_nullable bit, isnullable int, is_identity bit)",
+                "CREATE TEMP TABLE mssql_indexes (object_id int, id int, name nvarchar(128) COLLATE NOCASE, index_id int, indid smallint, type tinyint, type_desc nvarchar(60) COLLATE NOCASE, is_unique bit, is_primary_key bit, is_unique_constraint bit)",
                 "CREATE TEMP TABLE mssql_index_columns (object_id int, index_id int, index_column_id int, column_id int, key_ordinal tinyint, is_included_column bit, is_descending_key bit)",
-                "CREATE TEMP TABLE mssql_databases (name nvarchar(128), database_id int, dbid smallint, create_date datetime, crdate datetime, is_read_committed_snapshot_on bit, state tinyint, state_desc nvarchar(60), compatibility_level tinyint, service_broker_guid uniqueidentifier)",
-                "CREATE TEMP TABLE mssql_schemas (name nvarchar(128), schema_id int, principal_id int)",
-                "CREATE TEMP TABLE mssql_information_schema_tables (TABLE_CATALOG nvarchar(128), TABLE_SCHEMA nvarchar(128), TABLE_NAME nvarchar(128), TABLE_TYPE varchar(10))",
-                "CREATE TEMP TABLE mssql_information_schema_columns (TABLE_CATALOG nvarchar(128), TABLE_SCHEMA nvarchar(128), TABLE_NAME nvarchar(128), COLUMN_NAME nvarchar(128), ORDINAL_POSITION int, COLUMN_DEFAULT nvarchar(4000), IS_NULLABLE varchar(3), DATA_TYPE nvarchar(128), CHARACTER_MAXIMUM_LENGTH int, CHARACTER_OCTET_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int, DATETIME_PRECISION smallint)",
+                "CREATE TEMP TABLE mssql_databases (name nvarchar(128) COLLATE NOCASE, database_id int, dbid smallint, create_date datetime, crdate datetime, is_read_committed_snapshot_on bit, state tinyint, state_desc nvarchar(60) COLLATE NOCASE, compatibility_level tinyint, service_broker_guid uniqueidentifier)",
+                "CREATE TEMP TABLE mssql_schemas (name nvarchar(128) COLLATE NOCASE, schema_id int, principal_id int)",
+                "CREATE TEMP TABLE mssql_information_schema_tables (TABLE_CATALOG nvarchar(128) COLLATE NOCASE, TABLE_SCHEMA nvarchar(128) COLLATE NOCASE, TABLE_NAME nvarchar(128) COLLATE NOCASE, TABLE_TYPE varchar(10) COLLATE NOCASE)",
+                "CREATE TEMP TABLE mssql_information_schema_columns (TABLE_CATALOG nvarchar(128) COLLATE NOCASE, TABLE_SCHEMA nvarchar(128) COLLATE NOCASE, TABLE_NAME nvarchar(128) COLLATE NOCASE, COLUMN_NAME nvarchar(128) COLLATE NOCASE, ORDINAL_POSITION int, COLUMN_DEFAULT nvarchar(4000) COLLATE NOCASE, IS_NULLABLE varchar(3) COLLATE NOCASE, DATA_TYPE nvarchar(128) COLLATE NOCASE, CHARACTER_MAXIMUM_LENGTH int, CHARACTER_OCTET_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int, DATETIME_PRECISION smallint)",
             };
             foreach (string sql in ddl)
                 Run(c, sql);
