@@ -150,6 +150,13 @@ namespace SqlServerStandIn
             inTransaction = false;
         }
 
+        /// <summary>sp_reset_connection: an open transaction is rolled back.</summary>
+        public void Reset()
+        {
+            if (inTransaction)
+                Rollback();
+        }
+
         #endregion
 
         /// <summary>Runs a batch: the results of the statements that ran, and the error that
@@ -403,6 +410,12 @@ namespace SqlServerStandIn
                 string inner = Convert.ToString(Query("SELECT " + args[0]).Rows[0][0]);
                 foreach (List<Tok> statement in Translator.Split(inner))
                     Run(statement, results);
+                return;
+            }
+            if (s.Name.Equals("sp_updatestats", StringComparison.OrdinalIgnoreCase))
+            {
+                RunSql("ANALYZE", false);
+                results.Add(new StatementResult());
                 return;
             }
             if (s.Name.Equals("sp_rename", StringComparison.OrdinalIgnoreCase) && args.Count >= 2)

@@ -270,7 +270,7 @@ namespace SqlServerStandIn
                     {
                         DateTime d;
                         string s = Str(v);
-                        if (!(Values.TryParseDate(v, out d) || (Styles.TryGetValue(style, out fmt) && DateTime.TryParseExact(s, fmt, CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
+                        if (!(Values.TryParseDate(v, out d) || (Styles.TryGetValue(style, out fmt) && DateTime.TryParseExact(s, new[] { fmt, fmt + " HH:mm:ss", fmt + " HH:mm", fmt + " HH:mm:ss.fff" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
                             || DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d)))
                             throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
                         return Values.FormatDate(t == "date" ? d.Date : d);

@@ -37,10 +37,13 @@ namespace SqlServerStandIn
             {
                 while (true)
                 {
-                    byte type;
-                    byte[] message = ReadMessage(out type);
+                    byte type, status;
+                    byte[] message = ReadMessage(out type, out status);
                     if (message == null)
                         break;
+                    // A pooled connection taken again: its session starts afresh.
+                    if ((status & 0x08) != 0 && engine != null)
+                        engine.Reset();
 
                     switch (type)
                     {
@@ -87,16 +90,21 @@ namespace SqlServerStandIn
 
         #region packets
 
-        byte[] ReadMessage(out byte type)
+        byte[] ReadMessage(out byte type, out byte status)
         {
             MemoryStream message = new MemoryStream();
             byte[] header = new byte[8];
             type = 0;
+            status = 0;
+            bool first = true;
             while (true)
             {
                 if (!ReadExactly(header, 8))
                     return null;
                 type = header[0];
+                if (first)
+                    status = header[1];
+                first = false;
                 int length = (header[2] << 8) | header[3];
                 byte[] body = new byte[length - 8];
                 if (!ReadExactly(body, body.Length))
