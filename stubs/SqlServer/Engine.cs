@@ -389,6 +389,12 @@ namespace SqlServerStandIn
                 cmd.Parameters.AddWithValue("@c", Values.FormatDate(DateTime.Now));
                 cmd.ExecuteNonQuery();
             }
+            if (s.ModuleType == "TR")
+            {
+                RunSql("DROP TRIGGER IF EXISTS " + Translator.Quote(s.Name), false);
+                foreach (string sql in Translator.Trigger(Translator.Tokenize(s.Definition)))
+                    RunSql(sql, false);
+            }
         }
 
         void DropModule(Statement s)
@@ -397,7 +403,10 @@ namespace SqlServerStandIn
             {
                 cmd.CommandText = "DELETE FROM __mssql_modules WHERE name = @n";
                 cmd.Parameters.AddWithValue("@n", s.Name);
-                if (cmd.ExecuteNonQuery() == 0 && !s.IfExists)
+                int dropped = cmd.ExecuteNonQuery();
+                if (s.ModuleType == "TR")
+                    RunSql("DROP TRIGGER IF EXISTS " + Translator.Quote(s.Name), false);
+                if (dropped == 0 && !s.IfExists)
                     throw new SqlError(3701, "Cannot drop the " + (s.ModuleType == "TR" ? "trigger" : s.ModuleType == "FN" ? "function" : "procedure") + " '" + s.Name + "', because it does not exist or you do not have permission.");
             }
         }
