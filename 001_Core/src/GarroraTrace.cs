@@ -44,7 +44,22 @@ namespace Core
             AccountsPassword,
             Xero,
             QBO,
-			OneWayPassword	
+			OneWayPassword,
+			Accounts_Xero,
+			DbPassword,
+			ePasswordTest,
+			ePro_ProWaterPassword,
+			GlobalSetting_QBO,
+			IntraGlobal,
+			OFFLINE,
+			OnlyChangeWhenCRYPTOAreYouSure,
+			passw,
+			Sage200,
+			Sage50Password,
+			SQL,
+			Stable,
+			SystemEncryptionKeyPhrase,
+			user
 		}
 
 		public static string EncryptText(string text, ePurpose purpose, bool oneWay = false)
