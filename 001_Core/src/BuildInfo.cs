@@ -148,6 +148,7 @@ namespace Core
                         "Xero.Api.dll"
                     };
                 case eMajorFlavour.Certification:
+                case eMajorFlavour.CertificationSoftware:
                     return new List<string>(){
                         "WelviMex.exe", "BaseCore.dll", "Garrora.CertificateBuilder.Shared.dll", "NorvaRo.Controls.dll", 
                         "Garrora.Printing.dll", "Core.dll", "Garrora.Controls.Schedule.Core.dll", "Licensing.dll", "SkynetFCMNotifications.dll",

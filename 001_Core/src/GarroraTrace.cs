@@ -391,7 +391,7 @@ namespace Core
                 if (key == null)
                     return false;
                 else
-                    return (key.GetValue(name, string.Empty) as string).ToLower() == "true";
+                    return Convert.ToString(key.GetValue(name, string.Empty)).ToLower() == "true";
             }
             finally
             {
@@ -447,7 +447,7 @@ namespace Core
                 Key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(RegPath);
                 doit = true;
             }
-            else if ((int)Key.GetValue(ExeName, -1) == -1)
+            else if (!(Key.GetValue(ExeName) is int))
             {
                 doit = true;
             }
