@@ -13,11 +13,8 @@ namespace Core.Licensing
     /// Members of Errors take implicit values from 0 in declaration order, so inserting or
     /// reordering one changes their numbers.
     /// </summary>
-    public class Activation
+    public partial class Activation
     {
-        public Activation()
-        {
-        }
 
         /// <summary>
         /// Errors
@@ -59,7 +56,51 @@ namespace Core.Licensing
             /// <summary>
             /// The license has expired
             /// </summary>
-            Expired
+            Expired,
+            /// <summary>
+            /// No error
+            /// </summary>
+            eNone,
+            /// <summary>
+            /// No product code is stored in the config file
+            /// </summary>
+            eNoActivationKey,
+            /// <summary>
+            /// The config file that holds the product code is missing
+            /// </summary>
+            eMissingConfigFile,
+            /// <summary>
+            /// The config file that holds the product code cannot be read
+            /// </summary>
+            eInvalidConfigFile,
+            /// <summary>
+            /// The config file is missing
+            /// </summary>
+            NoConfigFile,
+            /// <summary>
+            /// The config file is not valid
+            /// </summary>
+            InvalidConfigFile,
+            /// <summary>
+            /// The stored activation data is corrupt
+            /// </summary>
+            Corrupt,
+            /// <summary>
+            /// The caller's own reason, given in the message
+            /// </summary>
+            CustomError,
+            /// <summary>
+            /// The product code was not issued to this company name
+            /// </summary>
+            activationText,
+            /// <summary>
+            /// The product code cannot be read
+            /// </summary>
+            productCode,
+            /// <summary>
+            /// The serial number was not found
+            /// </summary>
+            serialNumberNotFound
         }
     }
 
@@ -97,6 +138,12 @@ namespace Core.Licensing
             /// Leaves Error at InvalidProductCode, the zero value, and ExpiryDate null.
             /// </summary>
             public ActivationException() : base()
+            {
+            }
+            /// <summary>
+            /// Leaves Error at InvalidProductCode, the zero value, and ExpiryDate null.
+            /// </summary>
+            public ActivationException(string message) : base(message)
             {
             }
             /// <summary>
