@@ -1,5 +1,4 @@
 using Core;
-using DevExpress.XtraEditors;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

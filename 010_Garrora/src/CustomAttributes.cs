@@ -801,8 +801,6 @@ namespace Garrora
 		/// </summary>
 	    public GarroraCanFilterAttribute()
 		{
-			// Every constructor sets _canFilter to true and no setter exists, so CanFilter is
-			// always true on this attribute.
 			this._canFilter = true;
             this._internal = false;
 		    _isClassification = false;
@@ -814,14 +812,14 @@ namespace Garrora
 		/// <summary>
 		/// Initializes a new instance of the <see cref="GarroraCanFilterAttribute"/> class.
 		/// </summary>
-		/// <param name="isClassification">if set to <c>true</c> [is classification].</param>
-		public GarroraCanFilterAttribute(bool isClassification)
+		/// <param name="isClassificationField">if set to <c>true</c> [is classification].</param>
+		public GarroraCanFilterAttribute(bool isClassificationField)
 		{
             // The classification flag comes from the caller, but the attribute is never internal
             // and never a free classification.
             _internal = false;
             this._canFilter = true;
-            this._isClassification = isClassification;
+            this._isClassification = isClassificationField;
             _isFreeClassification = false;
             _classificationFreeType = eClassificationFreeType.Text;
 		}
@@ -872,10 +870,34 @@ namespace Garrora
         /// <param name="isClassification">if set to <c>true</c> [is classification].</param>
         /// <param name="isInternal">if set to <c>true</c> [is internal].</param>
         /// <param name="dbTypes">Database types which are supported or null for all/default</param>
-        public GarroraCanFilterAttribute(bool isClassification, bool isInternal, eDatabaseType[] dbTypes)
+        public GarroraCanFilterAttribute(bool isClassification, bool isInternal, params eDatabaseType[] dbTypes)
             : this(isClassification, isInternal, false, eClassificationFreeType.Text, false, dbTypes)
         {
             
+        }
+
+        /// <summary>
+        /// Named form of the field classes that say whether a field can be filtered and shown:
+        /// canFilter false keeps the field off the filter lists; canDisplay is not consulted.
+        /// </summary>
+        public GarroraCanFilterAttribute(bool canFilter, bool canDisplay, bool isClassificationField)
+            : this(isClassificationField, false, false, eClassificationFreeType.Text, false, null)
+        {
+            _canFilter = canFilter;
+        }
+
+        /// <summary>
+        /// Named form of the newer field classes. hidden (or isHidden) marks the field internal; a
+        /// classification field named here holds the free value of the given classificationFreeType
+        /// (the plain classification fields use the one- and three-argument forms). required,
+        /// readOnly, canDisplay and canBeSelected are not consulted by the filter lists.
+        /// </summary>
+        public GarroraCanFilterAttribute(bool hidden = false, bool required = false, bool isClassificationField = false,
+            eClassificationFreeType classificationFreeType = eClassificationFreeType.Text, bool canFilter = true,
+            bool canDisplay = true, bool canBeSelected = true, bool isHidden = false, bool readOnly = false)
+            : this(isClassificationField, hidden || isHidden, isClassificationField, classificationFreeType, false, null)
+        {
+            _canFilter = canFilter;
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using DevExpress.XtraEditors;
 
 namespace Garrora
 {

@@ -2,7 +2,6 @@ using Core;
 using Core.Expressions;
 using Garrora.Data;
 using System.Windows.Forms;
-using DevExpress.XtraScheduler;
 using Status = Garrora.Data.Status;
 
 namespace Garrora

@@ -1,7 +1,6 @@
 namespace Garrora
 {
     using Garrora.Data;
-    using DevExpress.XtraEditors;
 
     public partial class Settings
     {

@@ -2,7 +2,6 @@ namespace Garrora
 {
     using System;
     using Garrora.Data;
-    using DevExpress.XtraEditors;
 
     using BusinessObjects;
 

@@ -6,7 +6,6 @@ using Garrora.Data;
 using Garrora.Data.Global;
 using Garrora.MSGraph;
 using Garrora.Utilities;
-using DevExpress.XtraEditors;
 
 namespace Garrora
 {

@@ -4,7 +4,6 @@ using Core.SQL;
 using System.Windows.Forms;
 using System.Drawing.Design;
 using Core;
-using DevExpress.XtraScheduler;
 using Core.Files;
 using Core.Enums;
 using Core.Exceptions;

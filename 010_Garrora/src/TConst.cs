@@ -17,7 +17,7 @@ namespace Garrora
 			// This overload takes a list of editions. Entries built without one take whatever
 			// default BuildPriv applies, so only the rows with an explicit list are tied to
 			// particular editions.
-			Result.Add(TPrivilege.BuildPriv(ePriv.CanModifyPrivilege, PrivClassAdmin, "", "May manage Logins, Groups and Privileges", new System.Collections.Generic.List<Core.eMinorFlavour> { Core.eMinorFlavour.Licensed_Desktop, Core.eMinorFlavour.Certification_Office, Core.eMinorFlavour.Certification_Field, Core.eMinorFlavour.Licensed_MobileApps }));
+			Result.Add(TPrivilege.BuildPriv(ePriv.ManagePrivileges, PrivClassAdmin, "", "May manage Logins, Groups and Privileges", new System.Collections.Generic.List<Core.eMinorFlavour> { Core.eMinorFlavour.Licensed_Desktop, Core.eMinorFlavour.Certification_Office, Core.eMinorFlavour.Certification_Field, Core.eMinorFlavour.Licensed_MobileApps }));
 			
 			// The second argument is the privilege class that groups the entry. The third is a
 			// sub-group string, left empty everywhere outside the internal tool section below.
@@ -25,7 +25,7 @@ namespace Garrora
 			Result.Add(TPrivilege.BuildPriv(ePriv.CanCheckForUpdates, PrivClassAdmin, "", "Can check for updates"));
 
 			Result.Add(TPrivilege.BuildPriv(ePriv.CanChangeSystemSettings, PrivClassAdmin, "", "Can change system settings"));
-			Result.Add(TPrivilege.BuildPriv(ePriv.CanViewLoginLogout, PrivClassAdmin, "", "Can access the staff database", new System.Collections.Generic.List<Core.eMinorFlavour> { Core.eMinorFlavour.Licensed_Desktop, Core.eMinorFlavour.Certification_Office, Core.eMinorFlavour.Certification_Field, Core.eMinorFlavour.Licensed_MobileApps }));
+			Result.Add(TPrivilege.BuildPriv(ePriv.ManageStaff, PrivClassAdmin, "", "Can access the staff database", new System.Collections.Generic.List<Core.eMinorFlavour> { Core.eMinorFlavour.Licensed_Desktop, Core.eMinorFlavour.Certification_Office, Core.eMinorFlavour.Certification_Field, Core.eMinorFlavour.Licensed_MobileApps }));
 			Result.Add(TPrivilege.BuildPriv(ePriv.CanViewOnlineUsers, PrivClassAdmin, "", "Can view online users", new System.Collections.Generic.List<Core.eMinorFlavour> { Core.eMinorFlavour.Licensed_Desktop, Core.eMinorFlavour.Certification_Office, Core.eMinorFlavour.Certification_Field }));
 			Result.Add(TPrivilege.BuildPriv(ePriv.CanForceShutdown, PrivClassAdmin, "", "Can kick other users out of Garrora"));
 			Result.Add(TPrivilege.BuildPriv(ePriv.Office365Settings, PrivClassAdmin, "", "Can access Office 365 settings"));
@@ -125,7 +125,7 @@ namespace Garrora
 
 			// This list names eMinorFlavour without the Core prefix, relying on the using
 			// directive. It resolves to the same enum as the prefixed lists elsewhere.
-			Result.Add(TPrivilege.BuildPriv(ePriv.CanResurrectDeleted, PrivClassAdmin, "", "Can resurrect deleted records", new System.Collections.Generic.List<eMinorFlavour> { eMinorFlavour.Licensed_Desktop, eMinorFlavour.Certification_Office, eMinorFlavour.Certification_Field, eMinorFlavour.Licensed_MobileApps }));
+			Result.Add(TPrivilege.BuildPriv(ePriv.CanResurrectDeletedRecords, PrivClassAdmin, "", "Can resurrect deleted records", new System.Collections.Generic.List<eMinorFlavour> { eMinorFlavour.Licensed_Desktop, eMinorFlavour.Certification_Office, eMinorFlavour.Certification_Field, eMinorFlavour.Licensed_MobileApps }));
 			Result.Add(TPrivilege.BuildPriv(ePriv.StockTake, PrivClassProducts, "", "Can perform stock takes"));
 			Result.Add(TPrivilege.BuildPriv(ePriv.CanBatchDeleteProducts, PrivClassProducts, "", "Can batch delete products from settings menu."));
 			Result.Add(TPrivilege.BuildPriv(ePriv.CanEditOwnTimesheets, PrivClassTimesheets, "", "Can edit own timesheets"));
@@ -140,7 +140,7 @@ namespace Garrora
 			Result.Add(TPrivilege.BuildPriv(ePriv.FGasCanEditSystems, PrivClassFGas, "", "Can edit refrigerant systems"));
 			Result.Add(TPrivilege.BuildPriv(ePriv.FGasCanCreateCylinders, PrivClassFGas, "", "Can create cylinders"));
 			Result.Add(TPrivilege.BuildPriv(ePriv.FGasCanEditCylinders, PrivClassFGas, "", "Can edit cylinders"));
-			Result.Add(TPrivilege.BuildPriv(ePriv.CanViewPrivateStaffData, PrivClassCRM, "", "Can view private staff data", new System.Collections.Generic.List<Core.eMinorFlavour> { Core.eMinorFlavour.Licensed_Desktop, Core.eMinorFlavour.Certification_Office, Core.eMinorFlavour.Certification_Field, Core.eMinorFlavour.Licensed_MobileApps }));
+			Result.Add(TPrivilege.BuildPriv(ePriv.ViewPrivateStaffData, PrivClassCRM, "", "Can view private staff data", new System.Collections.Generic.List<Core.eMinorFlavour> { Core.eMinorFlavour.Licensed_Desktop, Core.eMinorFlavour.Certification_Office, Core.eMinorFlavour.Certification_Field, Core.eMinorFlavour.Licensed_MobileApps }));
 			Result.Add(TPrivilege.BuildPriv(ePriv.CanAccessPrintTemplateEditor, PrivClassPrinting, "", "Can access the print template editor"));
 			Result.Add(TPrivilege.BuildPriv(ePriv.CanExportData, PrivClassExport, "", "Can Export Data to Excel/CSV/HTML/etc"));
 			Result.Add(TPrivilege.BuildPriv(ePriv.CanOpenDocuments, PrivClassDocuments, "", "Can Open Documents"));

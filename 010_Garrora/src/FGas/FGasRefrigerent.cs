@@ -1,4 +1,3 @@
-using DevExpress.XtraGrid;
 using System.ComponentModel;
 using System.Drawing;
 

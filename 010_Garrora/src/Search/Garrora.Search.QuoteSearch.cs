@@ -4,7 +4,6 @@ using System.Data;
 using Garrora.Data;
 using Garrora.DevExpress;
 using System.Linq;
-using DevExpress.XtraEditors;
 using System.Data.SqlClient;
 using Core.Misc;
 using Core.Extensions;

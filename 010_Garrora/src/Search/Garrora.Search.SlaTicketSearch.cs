@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.DevExpress;
-using DevExpress.XtraEditors;
 using System.Data.SqlClient;
 using Core.Misc;
 using Core.Extensions;

@@ -6,11 +6,8 @@ using Garrora.Data;
 using Garrora.Util.DatabaseConnection;
 using Garrora.Data.DataConvert;
 using Garrora.Email;
-using DevExpress.XtraRichEdit;
 
 
-using DevExpress.XtraRichEdit.Model;
-using DevExpress.XtraRichEdit.Export.Rtf;
 using QueryTools;
 
 namespace Garrora.Search

@@ -7,8 +7,6 @@ using Garrora.Data;
 using System.Data.SqlClient;
 using System.Data;
 using System.Reflection;
-using Garrora.Data.TBCMemSync;
-using Garrora.Data.TSageMapping;
 using Garrora.Controls;
 using GarroraLib = global::Garrora.Data.Sql.SqlServer;
 using System.ComponentModel;
@@ -1210,7 +1208,7 @@ namespace Garrora.Search
 
         }
 
-        internal string _BuildSQL(TSearch.TSearchCriteriaGroup searchCriteriaGroup, eSearchResultUniquenessMode uniquenessMode, out bool removeDupesManually, List<string> explicitFieldList)
+        internal string _BuildSQL(TSearchCriteriaGroup searchCriteriaGroup, eSearchResultUniquenessMode uniquenessMode, out bool removeDupesManually, List<string> explicitFieldList)
         {
             //Pre-empty check!
             var list = new List<TSearchItem>();
@@ -1354,7 +1352,7 @@ namespace Garrora.Search
                 }
             }
 
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.MSACCESS)
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 primaryTableAlias = primaryTableAlias.Replace("[", "").Replace("]", "");
                 primaryTableAlias = "[" + XBase.GetAccessTruncatedFieldName(primaryTableAlias) + "]";
@@ -1366,7 +1364,7 @@ namespace Garrora.Search
                         ((searchCriteriaGroup == null) ? altInnerSql : _BuildSQL(searchCriteriaGroup, uniquenessMode, out bool removeDupes, new List<string>() {"ID"})) +
                         ")\r\n ORDER BY " + primaryTableAlias + ".[ID]";
 
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.MSSQLSERVER)
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
             {
                 query = GarroraLib.AddIsolationLevel(query);
             }

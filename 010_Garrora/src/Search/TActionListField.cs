@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.DataReceivers;
 
 namespace Garrora.Search
 {

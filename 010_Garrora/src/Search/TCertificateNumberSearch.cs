@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Web;
-using DevExpress.Data.Filtering;
 using Garrora.DVelop.Logging;
 using Garrora.Util;
 using Garrora.Data;

@@ -279,7 +279,7 @@ namespace Garrora.Search
             List<DatabaseSearchResult> searchResults = new List<DatabaseSearchResult>();
 
             // The choice of search engine depends on the configured database type.
-            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLSERVER)
+            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer)
                 searchResults = new SQLServerSearch(searchFor).Results;
             else
                 searchResults = new GenericSQLSearch(searchFor).Results;

@@ -68,7 +68,7 @@ namespace Garrora.Search
                 {
                     if (attr is GarroraCanFilterAttribute)
                     {
-                        canFilter = true;
+                        canFilter = ((GarroraCanFilterAttribute)attr).CanFilter;
                         framework = ((GarroraCanFilterAttribute)attr).Internal;
 
                         isClassification = ((GarroraCanFilterAttribute)attr).IsClassification;

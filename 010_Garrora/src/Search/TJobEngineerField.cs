@@ -24,7 +24,7 @@ namespace Garrora.Search
         /// dropdown. Contact.ID reads the same column without the dropdown.
         /// </summary>
         [GarroraCanFilter(false, false)]
-        public const string ID = "Engineer|(int)|" + jobEngineerTable + "|ContactID|"+TNameForDropdown.ENGINEER_DROPDOWN;
+        public const string ID = "Engineer|(int)|" + jobEngineerTable + "|ContactID|"+TSearchableFieldClass.ENGINEER_DROPDOWN;
         #endregion
 
         public class Contact
@@ -64,13 +64,13 @@ namespace Garrora.Search
             [GarroraCanFilter]
             public const string Title = "Job Title|(string)|" + jobTable + "|Title";
             [GarroraCanFilter]
-            public const string Complete = "Job Complete|(bool)|" + jobTable + "|Complete|"+TNameForDropdown.BOOLEAN_YESNO_DROPDOWN;
+            public const string Complete = "Job Complete|(bool)|" + jobTable + "|Complete|"+TSearchableFieldClass.BOOLEAN_YESNO_DROPDOWN;
             [GarroraCanFilter(false, false)]
-            public const string StatusID = "Job Status|(int)|" + jobTable + "|StatusClassificationID|" + TNameForDropdown.JOBSHEET_STATUS_DROPDOWN;
+            public const string StatusID = "Job Status|(int)|" + jobTable + "|StatusClassificationID|" + TSearchableFieldClass.JOBSHEET_STATUS_DROPDOWN;
             [GarroraCanFilter(false, false)]
-            public const string CategoryID = "Job Category|(int)|" + jobTable + "|CategoryClassificationID|" + TNameForDropdown.JOBSHEET_CATEGORY_DROPDOWN;
+            public const string CategoryID = "Job Category|(int)|" + jobTable + "|CategoryClassificationID|" + TSearchableFieldClass.JOBSHEET_CATEGORY_DROPDOWN;
             [GarroraCanFilter(false, false)]
-            public const string FaultCodeID = "Job Fault Code|(int)|" + jobTable + "|FaultCodeClassificationID|" + TNameForDropdown.JOBSHEET_FAULTCODE_DROPDOWN;
+            public const string FaultCodeID = "Job Fault Code|(int)|" + jobTable + "|FaultCodeClassificationID|" + TSearchableFieldClass.JOBSHEET_FAULTCODE_DROPDOWN;
             [GarroraCanFilter]
             public const string StartDate = "Job Start Date|(datetime)|" + jobTable + "|StartDate";
             [GarroraCanFilter]
@@ -84,11 +84,11 @@ namespace Garrora.Search
             [GarroraCanFilter(false, true)]
             public const string LocationAddressID = "LocationAddressID|(int)|" + jobTable + "|LocationAddressID";
             [GarroraCanFilter]
-            public const string CompanyID = "Customer|(int)|" + jobTable + "|CompanyID|" + TNameForDropdown.CUSTOMER_SELECT_BUTTON;
+            public const string CompanyID = "Customer|(int)|" + jobTable + "|CompanyID|" + TSearchableFieldClass.CUSTOMER_SELECT_BUTTON;
             [GarroraCanFilter]
-            public const string LocationCompanyID = "Location Customer|(int)|" + jobTable + "|LocationCompanyID|" + TNameForDropdown.CUSTOMER_SELECT_BUTTON;
+            public const string LocationCompanyID = "Location Customer|(int)|" + jobTable + "|LocationCompanyID|" + TSearchableFieldClass.CUSTOMER_SELECT_BUTTON;
             [GarroraCanFilter]
-            public const string InvoiceCompanyID = "Invoice Customer|(int)|" + jobTable + "|InvoiceCompanyID|" + TNameForDropdown.CUSTOMER_SELECT_BUTTON;
+            public const string InvoiceCompanyID = "Invoice Customer|(int)|" + jobTable + "|InvoiceCompanyID|" + TSearchableFieldClass.CUSTOMER_SELECT_BUTTON;
 
             #region EquipmentLink
             /// <summary>

@@ -14,31 +14,31 @@ namespace Garrora.Search
     public class TJobField : TSearchableFieldClass
     {
         /* Tables used by this class*/
-        public const string jobTable = Garrora.Data.TJob.DatabaseTableName;
+        public const string jobTable = "Job";
 
         /// <summary>
         /// Private aliases are used only within this class to build field strings.
         /// </summary>
-        private const string jobContactTable = "_STAFF_" + Garrora.Data.TContact.DatabaseTableName;
-        private const string SLATable = "_ServiceLevelAgreement_" + Garrora.Data.TServiceLevelAgreementInstance.DatabaseTableName;
-        private const string jobCompanyTable = COMPANY + Garrora.Data.TCompany.DatabaseTableName;
-        private const string jobEquipmentTable = JOBEQUIPMENT + Garrora.Data.TJobEquipment.DatabaseTableName;
-        private const string equipmentTable = EQUIPMENT + Garrora.Data.TEquipment.DatabaseTableName;
-        private const string jobEngineerTable = ENGINEERPLANNING + Garrora.Data.TEngineerPlanning.DatabaseTableName;
-        private const string companyAddressTable = COMPANYADDRESS + Garrora.Data.TAddress.DatabaseTableName;
-        private const string jobItemsTable = JOBITEM + Garrora.Data.TJobItem.DatabaseTableName;
-        private const string locationAddressTable = LOCATIONADDRESS + Garrora.Data.TAddress.DatabaseTableName;
+        private const string jobContactTable = "_STAFF_" + "Contact";
+        private const string SLATable = "_ServiceLevelAgreement_" + "ServiceLevelAgreementInstance";
+        private const string jobCompanyTable = COMPANY + "Company";
+        private const string jobEquipmentTable = JOBEQUIPMENT + "EquipmentLink";
+        private const string equipmentTable = EQUIPMENT + "Equipment";
+        private const string jobEngineerTable = ENGINEERPLANNING + "EngineerPlanning";
+        private const string companyAddressTable = COMPANYADDRESS + "Address";
+        private const string jobItemsTable = JOBITEM + "JobItem";
+        private const string locationAddressTable = LOCATIONADDRESS + "Address";
         /// <summary>
         /// Public aliases can be referred to from outside this class.
         /// </summary>
-        public const string jobClassificationTable = JOB_CLASSIFICATION_SHORTNAME + Garrora.Data.TClassification.DatabaseTableName;
-        public const string jobClassificationLinkTable = JOBCLASSIFICATIONLINK + TClassificationLink.DatabaseTableName;
-        private const string NoteTable = NOTE_SHORTNAME + TNote.DatabaseTableName;
-        public const string statusClassificationTable = STATUS_SHORTNAME + Garrora.Data.TClassification.DatabaseTableName;
-        public const string customerClassificationTable = COMPANY_CLASSIFICATION_SHORTNAME + Garrora.Data.TClassification.DatabaseTableName;
-        public const string customerClassificationLinkTable = COMPANY_CLASSIFICATIONLINK_SHORTNAME + TClassificationLink.DatabaseTableName;
+        public const string jobClassificationTable = JOB_CLASSIFICATION_SHORTNAME + "Classification";
+        public const string jobClassificationLinkTable = JOBCLASSIFICATIONLINK + "ClassificationLink";
+        private const string NoteTable = NOTE_SHORTNAME + "Note";
+        public const string statusClassificationTable = STATUS_SHORTNAME + "Classification";
+        public const string customerClassificationTable = COMPANY_CLASSIFICATION_SHORTNAME + "Classification";
+        public const string customerClassificationLinkTable = COMPANY_CLASSIFICATIONLINK_SHORTNAME + "ClassificationLink";
 
-        public const string invoiceTable = INVOICE + Garrora.Data.TInvoice.DatabaseTableName;
+        public const string invoiceTable = INVOICE + "Invoice";
 
         /* VIRTUALS - Allow for read only field placed on search grids */
         public const string VIRTUAL_INVOICED = "***VIRTUAL_INVOICED";
@@ -485,9 +485,9 @@ namespace Garrora.Search
         public class Invoice
         {
             /// <summary>
-            /// The Sage200 argument ties these invoice filters to that database type.
+            /// These invoice filters join the VInvoiceLinker view, so they are limited to SQL Server.
             /// </summary>
-            [GarroraCanFilter(false, false, eDatabaseType.Sage200)]
+            [GarroraCanFilter(false, false, eDatabaseType.SQLServer)]
             public const string InvoiceNumber = Description_INVOICENO
                + Seperators.PRIMARYTABLE + invoiceTable
                + Seperators.PRIMARYTABLEFIELDNAME + Garrora.Data.TInvoice.TableColumns.InvoiceNumber;
@@ -496,7 +496,7 @@ namespace Garrora.Search
             /// Invoiced filters on the virtual column, not a stored one, and is answered with a yes
             /// or no dropdown.
             /// </summary>
-            [GarroraCanFilter(false, false, eDatabaseType.Sage200)]
+            [GarroraCanFilter(false, false, eDatabaseType.SQLServer)]
             public const string Invoiced = Description_INVOICED
                + Seperators.PRIMARYTABLE + invoiceTable
                + Seperators.PRIMARYTABLEFIELDNAME + VIRTUAL_INVOICED

@@ -13,24 +13,24 @@ namespace Garrora.Search
     public class TJobItemField : TSearchableFieldClass
     {
         /* Tables used by this class*/
-        public const string jobItemTable = Garrora.Data.TJobItem.DatabaseTableName;
+        public const string jobItemTable = "JobItem";
         /// <summary>
         /// The table alias prefixes here have to match the ones TJobItemSearch uses when it builds
         /// its joins, or the filter refers to a table that is never joined.
         /// </summary>
-        public const string jobTable = JOB + Garrora.Data.TJob.DatabaseTableName;
+        public const string jobTable = JOB + "Job";
         /// <summary>
         /// The ParentClassifications column of this alias is filtered in JobClassificationID below.
         /// </summary>
-        public const string jobClassificationTable = JOB_CLASSIFICATION_SHORTNAME + Garrora.Data.TClassification.DatabaseTableName;
+        public const string jobClassificationTable = JOB_CLASSIFICATION_SHORTNAME + "Classification";
         /// <summary>
         /// The ClassificationLink alias name is what TJobItemSearch looks for to join the job's
         /// free-value classification links.
         /// </summary>
-        public const string jobClassificationLinkTable = JOBCLASSIFICATIONLINK + Garrora.Data.TClassificationLink.DatabaseTableName;
+        public const string jobClassificationLinkTable = JOBCLASSIFICATIONLINK + "ClassificationLink";
 
         /* TProductAllocation properties */
-        public const string productAllocationTable = "_PRODUCTALLOCATION_" + Garrora.Data.TProductAllocation.DatabaseTableName;
+        public const string productAllocationTable = "_PRODUCTALLOCATION_" + "ProductAllocation";
 
         /// <summary>
         /// Arguments follow the attribute's own constructor; here ID differs from the ordinary

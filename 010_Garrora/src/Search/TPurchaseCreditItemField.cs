@@ -35,7 +35,7 @@ namespace Garrora.Search
         [GarroraCanFilter]
         public const string ProductID = "Product" +
           "|(" + TSearchableFieldClass.intType + ")" +
-          "|" + pcItemTable + "|" + TSearchableFieldClass.productIDField + "|" + TSearchFilterButton.TSearchFilterButtonType.PRODUCT_SELECT_BUTTON;
+          "|" + pcItemTable + "|" + TSearchableFieldClass.productIDField + "|" + TSearchableFieldClass.PRODUCT_SELECT_BUTTON;
 
         [GarroraCanFilter]
         public const string PartReference = "Part Ref" +
@@ -58,7 +58,7 @@ namespace Garrora.Search
             [GarroraCanFilter]
             public const string CompanyID = "Supplier" +
               "|(" + TSearchableFieldClass.intType + ")" +
-              "|" + pcTable + "|" + TSearchableFieldClass.companyIDField + "|" + TSearchFilterButton.TSearchFilterButtonType.SUPPLIER_SELECT_BUTTON;
+              "|" + pcTable + "|" + TSearchableFieldClass.companyIDField + "|" + TSearchableFieldClass.SUPPLIER_SELECT_BUTTON;
             [GarroraCanFilter]
             public const string CreditRef = "Credit Ref" +
               "|(" + TSearchableFieldClass.stringType + ")" +
@@ -69,7 +69,7 @@ namespace Garrora.Search
             [GarroraCanFilter]
             public const string CategoryClassificationID = "Category" +
               "|(" + TSearchableFieldClass.intType + ")" +
-              "|" + pcTable + "|" + TPurchaseCreditField.categoryClassificationIDField + "|" + TSearchFilterDropDown.TSearchFilterDropDownType.PURCHASEINVOICE_CATEGORY_DROPDOWN;
+              "|" + pcTable + "|" + TPurchaseCreditField.categoryClassificationIDField + "|" + TSearchableFieldClass.PURCHASEINVOICE_CATEGORY_DROPDOWN;
 
             [GarroraCanFilter]
             public const string Date = "Date" +

@@ -48,12 +48,12 @@ namespace Garrora.Search
         [GarroraCanFilter]
         public const string ContactID = "Engineer" +
           "|(" + TSearchableFieldClass.intType + ")" +
-          "|" + quoteItemTable + "|" + TSearchableFieldClass.contactIDField + "|" + TSearchFilterDropDown.TSearchFilterDropDownType.ENGINEER_DROPDOWN;
+          "|" + quoteItemTable + "|" + TSearchableFieldClass.contactIDField + "|" + TSearchableFieldClass.ENGINEER_DROPDOWN;
 
         [GarroraCanFilter]
         public const string ItemType = "Item Type" +
           "|(" + TSearchableFieldClass.stringType + ")" +
-          "|" + quoteItemTable + "|" + TSearchableFieldClass.itemTypeField + "|" + TSearchFilterDropDown.TSearchFilterDropDownType.ITEM_TYPE_DROPDOWN;
+          "|" + quoteItemTable + "|" + TSearchableFieldClass.itemTypeField + "|" + TSearchableFieldClass.ITEM_TYPE_DROPDOWN;
 
         /// <summary>
         /// Fields read from the parent Quote through the "_QUOTE_" alias. That join is always added
@@ -65,7 +65,7 @@ namespace Garrora.Search
             [GarroraCanFilter]
             public const string CompanyID = "Customer" +
               "|(" + TSearchableFieldClass.intType + ")" +
-              "|" + quoteTable + "|" + TSearchableFieldClass.companyIDField + "|" + TSearchFilterButton.TSearchFilterButtonType.CUSTOMER_SELECT_BUTTON;
+              "|" + quoteTable + "|" + TSearchableFieldClass.companyIDField + "|" + TSearchableFieldClass.CUSTOMER_SELECT_BUTTON;
 
             [GarroraCanFilter]
             public const string QuoteNo = "Quote No" +
@@ -85,7 +85,7 @@ namespace Garrora.Search
             [GarroraCanFilter]
             public const string Active = "Active" +
                 "|(" + TSearchableFieldClass.boolType + ")" +
-                "|" + quoteTable + "|" + TQuoteField.activeField + "|" + TSearchFilterDropDown.TSearchFilterDropDownType.BOOLEAN_YESNO_DROPDOWN;
+                "|" + quoteTable + "|" + TQuoteField.activeField + "|" + TSearchableFieldClass.BOOLEAN_YESNO_DROPDOWN;
 
             [GarroraCanFilter]
             public const string QuoteDate = "Quote Date" +
@@ -95,7 +95,7 @@ namespace Garrora.Search
             [GarroraCanFilter]
             public const string StatusID = "Quote Status" +
               "|(" + TSearchableFieldClass.intType + ")" +
-              "|" + quoteTable + "|" + TQuoteField.statusClassificationIDField + "|" + TSearchFilterDropDown.TSearchFilterDropDownType.QUOTE_STATUS_DROPDOWN;
+              "|" + quoteTable + "|" + TQuoteField.statusClassificationIDField + "|" + TSearchableFieldClass.QUOTE_STATUS_DROPDOWN;
 
             /// <summary>
             /// The column name is written literally here, not taken from a TQuoteField constant.
@@ -103,7 +103,7 @@ namespace Garrora.Search
             [GarroraCanFilter]
             public const string CategoryID = "Quote Category" +
               "|(" + TSearchableFieldClass.intType + ")" +
-              "|" + quoteTable + "|QuoteCategoryClassificationID" + "|" + TSearchFilterDropDown.TSearchFilterDropDownType.QUOTE_CATEGORY_DROPDOWN;
+              "|" + quoteTable + "|QuoteCategoryClassificationID" + "|" + TSearchableFieldClass.QUOTE_CATEGORY_DROPDOWN;
             #endregion
 
             #region fields from classification tables

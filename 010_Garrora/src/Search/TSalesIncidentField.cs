@@ -54,11 +54,11 @@ namespace Garrora.Search
         /// SalesArchived carries the yes/no dropdown and drives the default search.
         /// </summary>
         [GarroraCanFilter]
-        public const string SalesArchived = "Archived|(bool)|" + incidentItemTable + "|SalesArchived|" + TNameForDropdown.BOOLEAN_YESNO_DROPDOWN;
+        public const string SalesArchived = "Archived|(bool)|" + incidentItemTable + "|SalesArchived|" + TSearchableFieldClass.BOOLEAN_YESNO_DROPDOWN;
         [GarroraCanFilter(false, true)]
         public const string Archived = "Archived|(bool)|" + incidentItemTable + "|Archived";
         [GarroraCanFilter]
-        public const string OnHold = "On Hold|(bool)|" + incidentItemTable + "|OnHold|" + TNameForDropdown.BOOLEAN_YESNO_DROPDOWN;
+        public const string OnHold = "On Hold|(bool)|" + incidentItemTable + "|OnHold|" + TSearchableFieldClass.BOOLEAN_YESNO_DROPDOWN;
         [GarroraCanFilter]
         public const string EnquiryNo = "Enquiry No|(int)|" + incidentItemTable + "|IncidentItemNumber";
         [GarroraCanFilter]
@@ -70,17 +70,17 @@ namespace Garrora.Search
         [GarroraCanFilter]
         public const string SalesProcessCompletePersent = "Sales Process Complete %|(int)|" + incidentItemTable + "|SalesProcessCompleteStored";
         [GarroraCanFilter]
-        public const string Priority = "Priority|(string)|" + incidentItemTable + "|Priority|" + TNameForDropdown.INCIDENT_PRIORITY_DROPDOWN;
+        public const string Priority = "Priority|(string)|" + incidentItemTable + "|Priority|" + TSearchableFieldClass.INCIDENT_PRIORITY_DROPDOWN;
         [GarroraCanFilter]
-        public const string StatusClassificationID = "Status|(int)|" + incidentItemTable + "|StatusClassificationID|" + TNameForDropdown.INCIDENT_STATUS_DROPDOWN;
+        public const string StatusClassificationID = "Status|(int)|" + incidentItemTable + "|StatusClassificationID|" + TSearchableFieldClass.SALES_INCIDENT_STATUS_DROPDOWN;
         [GarroraCanFilter]
-        public const string CallTypeClassificationID = "Call Type|(int)|" + incidentItemTable + "|TypeClassificationID|" + TNameForDropdown.SALES_INCIDENT_TYPE_DROPDOWN;
+        public const string CallTypeClassificationID = "Call Type|(int)|" + incidentItemTable + "|TypeClassificationID|" + TSearchableFieldClass.SALES_INCIDENT_TYPE_DROPDOWN;
         [GarroraCanFilter]
-        public const string CampaignClassificationID = "Campaign|(int)|" + incidentItemTable + "|CampaignClassificationID|" + TNameForDropdown.SALES_INCIDENT_CAMPAIGN_DROPDOWN;
+        public const string CampaignClassificationID = "Campaign|(int)|" + incidentItemTable + "|CampaignClassificationID|" + TSearchableFieldClass.SALES_INCIDENT_CAMPAIGN_DROPDOWN;
         [GarroraCanFilter]
-        public const string SourceClassificationID = "Source|(int)|" + incidentItemTable + "|SourceClassificationID|" + TNameForDropdown.SALES_INCIDENT_SOURCE_DROPDOWN;
+        public const string SourceClassificationID = "Source|(int)|" + incidentItemTable + "|SourceClassificationID|" + TSearchableFieldClass.SALES_INCIDENT_SOURCE_DROPDOWN;
         [GarroraCanFilter]
-        public const string ResponsibleContactID = "Sales Person|(int)|" + incidentItemTable + "|ResponsibleContactID|" + TNameForDropdown.ACCOUNT_MANAGER_DROPDOWN;
+        public const string ResponsibleContactID = "Sales Person|(int)|" + incidentItemTable + "|ResponsibleContactID|" + TSearchableFieldClass.ACCOUNT_MANAGER_DROPDOWN;
 
         /// <summary>
         /// The default search shows enquiries that are neither sales-archived nor on hold. The two
@@ -127,7 +127,7 @@ namespace Garrora.Search
         public class SalesProcess
         {
             [GarroraCanFilter]
-            public const string SalesProcessTemplateID = "Sales Process|(int)|" + incidentActionListTable + "|TemplateID|" + TNameForDropdown.SALES_PROCESS_DROPDOWN;
+            public const string SalesProcessTemplateID = "Sales Process|(int)|" + incidentActionListTable + "|TemplateID|" + TSearchableFieldClass.SALES_PROCESS_DROPDOWN;
         }
         #endregion
 
@@ -139,7 +139,7 @@ namespace Garrora.Search
         public class LocationAddress
         {
             [GarroraCanFilter]
-            public const string Grouping = "Location Address <use existing>|(int)|" + locationAddressTable + "|Grouping|" + TNameForDropdown.COMPANY_ADDRESS_SELECT_BUTTON;
+            public const string Grouping = "Location Address <use existing>|(int)|" + locationAddressTable + "|Grouping|" + TSearchableFieldClass.COMPANY_ADDRESS_SELECT_BUTTON;
             [GarroraCanFilter]
             public const string Line1 = "Location Address Line 1|(string)|" + locationAddressTable + "|Line1";
             [GarroraCanFilter]
@@ -157,7 +157,7 @@ namespace Garrora.Search
         public class Address
         {
             [GarroraCanFilter]
-            public const string Grouping = "Site Address <use existing>|(int)|" + siteAddressTable + "|Grouping|" + TNameForDropdown.COMPANY_ADDRESS_SELECT_BUTTON;
+            public const string Grouping = "Site Address <use existing>|(int)|" + siteAddressTable + "|Grouping|" + TSearchableFieldClass.COMPANY_ADDRESS_SELECT_BUTTON;
             [GarroraCanFilter]
             public const string Line1 = "Site Address Line 1|(string)|" + siteAddressTable + "|Line1";
             [GarroraCanFilter]
@@ -174,7 +174,7 @@ namespace Garrora.Search
         public class Incident
         {
             [GarroraCanFilter]
-            public const string CompanyID = "Company|(int)|" + incidentTable + "|CompanyID|" + TNameForDropdown.CUSTOMER_SELECT_BUTTON;            
+            public const string CompanyID = "Company|(int)|" + incidentTable + "|CompanyID|" + TSearchableFieldClass.CUSTOMER_SELECT_BUTTON;            
         }
         #endregion
 
@@ -186,7 +186,7 @@ namespace Garrora.Search
         public class Company
         {
             [GarroraCanFilter]
-            public const string AccountManagerID = "Account Manager|(int)|" + incidentCompanyTable + "|AccountManagerID|" + TNameForDropdown.ACCOUNT_MANAGER_DROPDOWN;
+            public const string AccountManagerID = "Account Manager|(int)|" + incidentCompanyTable + "|AccountManagerID|" + TSearchableFieldClass.ACCOUNT_MANAGER_DROPDOWN;
             [GarroraCanFilter]
             public const string Name = "Customer Name|(string)|" + incidentCompanyTable + "|" + TSalesIncidentField.VIRTUAL_SALESINCIDENT_CUSTOMER_NAME;
             /// <summary>

@@ -85,6 +85,129 @@ namespace Garrora.Search
             }
         }
 
+        #region Field string parts
+        /// <summary>
+        /// Type tokens that go between the brackets of a field string's second cell.
+        /// </summary>
+        public const string intType = "int";
+        public const string stringType = "string";
+        public const string textType = "text";
+        public const string boolType = "bool";
+        public const string decimalType = "decimal";
+        public const string dateTimeType = "datetime";
+
+        /// <summary>
+        /// Column names shared by many tables, for a field string's fourth cell.
+        /// </summary>
+        public const string idField = "ID";
+        public const string foreignIDField = "ForeignID";
+        public const string foreignTableField = "ForeignTable";
+        public const string companyIDField = "CompanyID";
+        public const string contactIDField = "ContactID";
+        public const string productIDField = "ProductID";
+        public const string classificationIDField = "ClassificationID";
+        public const string schemaGUIDField = "SchemaGUID";
+        public const string itemDateField = "ItemDate";
+        public const string itemTypeField = "ItemType";
+        public const string descriptionFieldPlainText = "Description_PlainText";
+        public const string vParentClassifications = "ParentClassifications";
+        public const string UserValueNumber = "UserValueNumber";
+        public const string UserValueText = "UserValueText";
+        public const string UserValueDateTime = "UserValueDateTime";
+        public const string UserValueYesNo = "UserValueYesNo";
+
+        /// <summary>
+        /// Table names (as TConst.ObjectMetadata gives them, without brackets) for a field
+        /// string's third cell.
+        /// </summary>
+        public const string TActionListTableName = "ActionList";
+        public const string TClassificationLinkTableName = "ClassificationLink";
+        public const string TPurchaseCreditItemTableName = "PurchaseCreditItem";
+        public const string TQuoteItemTableName = "QuoteItem";
+
+        /// <summary>
+        /// Prefixes that make a table alias for a joined table; the job searches join on these
+        /// aliases (TJobSearch.GetJoins).
+        /// </summary>
+        public const string JOB = "_JOB_";
+        public const string JOBITEM = "_JOBITEM_";
+        public const string COMPANY = "_COMPANY_";
+        public const string COMPANYADDRESS = "_COMPANYADDRESS_";
+        public const string LOCATIONADDRESS = "_LOCATIONADDRESS_";
+        public const string JOBEQUIPMENT = "_JOBEQUIPMENT_";
+        public const string EQUIPMENT = "_EQUIPMENT_";
+        public const string ENGINEERPLANNING = "_ENGINEERPLANNING_";
+        public const string INVOICE = "_INVOICE_";
+        public const string NOTE_SHORTNAME = "_NOTE_";
+        public const string STATUS_SHORTNAME = "_STATUS_";
+        public const string JOB_CLASSIFICATION_SHORTNAME = "_JOB_CLASSIFICATION_";
+        public const string JOBCLASSIFICATIONLINK = "_JOB_CLASSIFICATIONLINK_";
+        public const string COMPANY_CLASSIFICATION_SHORTNAME = "_COMPANY_CLASSIFICATION_";
+        public const string COMPANY_CLASSIFICATIONLINK_SHORTNAME = "_COMPANY_CLASSIFICATIONLINK_";
+
+        /// <summary>
+        /// The display name and type cells ("Display|(type)") of the job and job item fields.
+        /// </summary>
+        public const string Description_ID = "ID|(int)";
+        public const string Description_RESPONSIBLE_CONTACT = "Responsible Staff|(int)";
+        public const string Description_JOB_NUMBER = "Job No|(int)";
+        public const string Description_PREFIX = "Prefix|(string)";
+        public const string Description_CUSTOMER_REF = "Customer Ref|(string)";
+        public const string Description_ORDER_REF = "Job Order Ref|(string)";
+        public const string Description_OUR_REF = "Our Ref|(string)";
+        public const string Description_TITLE = "Title|(string)";
+        public const string Description_COMPLETE = "Complete|(bool)";
+        public const string Description_completedate = "Complete Date|(datetime)";
+        public const string Description_STARTDATE = "Start Date|(datetime)";
+        public const string Description_ENDDATE = "End Date|(datetime)";
+        public const string Description_JOB_START_DATE_TEMPLATE = "Job Start Date|(datetime)";
+        public const string Description_JOB_END_DATE_TEMPLATE = "Job End Date|(datetime)";
+        public const string Description_CALLDATE = "Call Date|(datetime)";
+        public const string Description_ISTEMPLATE = "IsTemplate|(bool)";
+        public const string Description_CHARGEABLE = "Chargeable|(bool)";
+        public const string Description_EngineerSiteCategory = "Category|(int)";
+        public const string Description_EngineerSiteStatus = "Status|(int)";
+        public const string Description_EngineerSiteSupplier = "Supplier|(int)";
+        public const string Description_FAULT_CODE = "Fault Code|(int)";
+        public const string Description_CustomerIDText = "Customer|(int)";
+        public const string Description_CustomerInvoiceID = "Invoice Customer|(int)";
+        public const string Description_CustomerLocationID = "Location Customer|(int)";
+        public const string Description_LocAdd = "Location Address|(int)";
+        public const string Description_LocAddL1 = "Location Address Line 1|(string)";
+        public const string Description_LocAddL2 = "Location Address Line 2|(string)";
+        public const string Description_STATUS_ID = "Status ID|(int)";
+        public const string Description_STATUS_RemoteHideForEngineer = "RemoteHideForEngineer|(bool)";
+        public const string Description_STATUS_RemoteHideForCustomer = "RemoteHideForCustomer|(bool)";
+        public const string Description_STAFF_ID = "Staff|(int)";
+        public const string Description_ACCOUNT_MANAGER = "Account Manager|(int)";
+        public const string Description_CUST_CompanyName = "Company Name|(string)";
+        public const string Description_FIRST_NAME = "Company First Name|(string)";
+        public const string Description_SURNAME = "Company Surname|(string)";
+        public const string Description_ENGINEER = "Engineer|(int)";
+        public const string Description_en_StartDate = "Engineer Start Date|(datetime)";
+        public const string Description_en_EndDate = "Engineer End Date|(datetime)";
+        public const string Description_en_Allday = "Engineer All Day|(bool)";
+        public const string Description_EQUIPMENT_SELECT_BUTTON = "Equipment|(int)";
+        public const string Description_EQUIPMENT_DESC = "Equipment Desc|(string)";
+        public const string Description_EQUIPMENT_MAKE = "Equipment Make|(string)";
+        public const string Description_EQUIPMENT_MODEL = "Equipment Model|(string)";
+        public const string Description_EQUIPMENT_SERIAL = "Equipment Serial No|(string)";
+        public const string Description_EQUIPMENT_REF = "Equipment Ref|(string)";
+        public const string Description_ITEM_ID_CONTROL = "Item ID|(int)";
+        public const string Description_ITEM_Desc = "Item Description|(text)";
+        public const string Description_DESCRIPTION_CONTROL = "Description|(text)";
+        public const string Description_ITEM_DATE_CONTROL = "Item Date|(datetime)";
+        public const string Description_ITEM_PART_REF = "Item Part Ref|(string)";
+        public const string Description_PART_REF_CONTROL = "Part Ref|(string)";
+        public const string Description_ENGINEER_CONTROL = "Engineer|(int)";
+        public const string Description_ITEM_TYPE_CONTROL = "Item Type|(int)";
+        public const string Description_PRODUCT_SELECT_BUTTON = "Product|(int)";
+        public const string Description_CONTROLS_STOCK_YESNO = "Controls Stock|(bool)";
+        public const string Description_Notes = "Notes|(text)";
+        public const string Description_INVOICENO = "Invoice No|(int)";
+        public const string Description_INVOICED = "Invoiced|(bool)";
+        #endregion
+
         #region Dropdowns
         public const string CERTIFICATE_USED_DROPDOWN = "CERTIFICATE_USED_DROPDOWN";
         public const string BOOLEAN_YESNO_DROPDOWN = "BOOLEAN_YESNO_DROPDOWN";

@@ -44,9 +44,9 @@ namespace Garrora.Search {
 		public const string ForeignTable = "Foreign Table|(string)|ServiceLevelAgreementInstance|ForeignTable";
 
 		/// <summary>
-		/// This field's filter attribute names SQLite as its database type.
+		/// This filter is limited to SQL Server by the eDatabaseType argument.
 		/// </summary>
-		[GarroraCanFilter(false, false, Core.eDatabaseType.SQLite)]
+		[GarroraCanFilter(false, false, Core.eDatabaseType.SQLServer)]
 		public const string Triggered = "Triggered|(string)|ServiceLevelAgreementInstance|***VIRTUAL_SLAINSTANCE_TRIGGERED|BOOLEAN_YESNO_DROPDOWN";
 
 		[GarroraCanFilter(false, true)]

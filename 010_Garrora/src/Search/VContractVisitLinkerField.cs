@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.DataReceivers;
 
 namespace Garrora.Search
 {
@@ -10,17 +9,17 @@ namespace Garrora.Search
   /// </summary>
   public class VContractVisitLinkerField
   {
-    private const string VContractVisitLinkerTable = XVContractVisitLinker.DatabaseTableName;
+    private const string VContractVisitLinkerTable = "VContractVisitLinker";
 
     [GarroraCanFilter(false, true)]
     public const string ForeignID = "ForeignID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VContractVisitLinkerTable + "|" + TVForeignIDField.ColumnName;
+      "|" + VContractVisitLinkerTable + "|" + TSearchableFieldClass.foreignIDField;
 
     [GarroraCanFilter(false, true)]
     public const string ForeignTable = "ForeignTable" +
       "|(" + TSearchableFieldClass.stringType + ")" +
-      "|" + VContractVisitLinkerTable + "|" + TVForeignTableField.ColumnName;
+      "|" + VContractVisitLinkerTable + "|" + TSearchableFieldClass.foreignTableField;
 
     /// <summary>
     /// The constant is named VisitID, but its label is "ContractItemID".
@@ -28,6 +27,6 @@ namespace Garrora.Search
     [GarroraCanFilter(false, true)]
     public const string VisitID = "ContractItemID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VContractVisitLinkerTable + "|" + TVContractVisitLinkerField.ColumnName;
+      "|" + VContractVisitLinkerTable + "|" + "ContractItemID";
   }
 }

@@ -7,7 +7,6 @@ using Garrora.Util;
 using Garrora.Data;
 using Garrora.Util.DatabaseConnection;
 using Garrora.Email;
-using DevExpress.XtraRichEdit;
 
 namespace Garrora.Search
 {

@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.DataReceivers;
 
 namespace Garrora.Search
 {
@@ -9,21 +8,21 @@ namespace Garrora.Search
   /// </summary>
   public class VCreditLinkerField
   {
-    private const string VCreditLinkerTable = XVCreditLinker.DatabaseTableName;
+    private const string VCreditLinkerTable = "VCreditLinker";
 
     [GarroraCanFilter(false, true)]
     public const string ForeignID = "ForeignID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VCreditLinkerTable + "|" + TVForeignIDField.ColumnName;
+      "|" + VCreditLinkerTable + "|" + TSearchableFieldClass.foreignIDField;
 
     [GarroraCanFilter(false, true)]
     public const string ForeignTable = "ForeignTable" +
       "|(" + TSearchableFieldClass.stringType + ")" +
-      "|" + VCreditLinkerTable + "|" + TVForeignTableField.ColumnName;
+      "|" + VCreditLinkerTable + "|" + TSearchableFieldClass.foreignTableField;
 
     [GarroraCanFilter(false, true)]
     public const string CreditID = "CreditID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VCreditLinkerTable + "|" + TVCreditLinkerField.ColumnName;
+      "|" + VCreditLinkerTable + "|" + "CreditID";
   }
 }

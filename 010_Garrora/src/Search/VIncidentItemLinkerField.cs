@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.DataReceivers;
 
 namespace Garrora.Search
 {
@@ -10,21 +9,21 @@ namespace Garrora.Search
   /// </summary>
   public class VIncidentItemLinkerField
   {
-    private const string VIncidentItemLinkerTable = XVIncidentItemLinker.DatabaseTableName;
+    private const string VIncidentItemLinkerTable = "VIncidentItemLinker";
 
     [GarroraCanFilter(false, true)]
     public const string ForeignID = "ForeignID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VIncidentItemLinkerTable + "|" + TVForeignIDField.ColumnName;
+      "|" + VIncidentItemLinkerTable + "|" + TSearchableFieldClass.foreignIDField;
 
     [GarroraCanFilter(false, true)]
     public const string ForeignTable = "ForeignTable" +
       "|(" + TSearchableFieldClass.stringType + ")" +
-      "|" + VIncidentItemLinkerTable + "|" + TVForeignTableField.ColumnName;
+      "|" + VIncidentItemLinkerTable + "|" + TSearchableFieldClass.foreignTableField;
 
     [GarroraCanFilter(false, true)]
     public const string IncidentItemID = "IncidentItemID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VIncidentItemLinkerTable + "|" + TVIncidentItemLinkerField.ColumnName;
+      "|" + VIncidentItemLinkerTable + "|" + "IncidentItemID";
   }
 }

@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.DataReceivers;
 
 namespace Garrora.Search
 {
@@ -9,21 +8,21 @@ namespace Garrora.Search
   /// </summary>
   public class VInvoiceLinkerField
   {
-    private const string VInvoiceLinkerTable = XVInvoiceLinker.DatabaseTableName;
+    private const string VInvoiceLinkerTable = "VInvoiceLinker";
 
     [GarroraCanFilter(false, true)]
     public const string ForeignID = "ForeignID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VInvoiceLinkerTable + "|" + TVForeignIDField.ColumnName;
+      "|" + VInvoiceLinkerTable + "|" + TSearchableFieldClass.foreignIDField;
 
     [GarroraCanFilter(false, true)]
     public const string ForeignTable = "ForeignTable" +
       "|(" + TSearchableFieldClass.stringType + ")" +
-      "|" + VInvoiceLinkerTable + "|" + TVForeignTableField.ColumnName;
+      "|" + VInvoiceLinkerTable + "|" + TSearchableFieldClass.foreignTableField;
 
     [GarroraCanFilter(false, true)]
     public const string InvoiceID = "InvoiceID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VInvoiceLinkerTable + "|" + TVInvoiceLinkerField.ColumnName;
+      "|" + VInvoiceLinkerTable + "|" + "InvoiceID";
   }
 }

@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.DataReceivers;
 
 namespace Garrora.Search
 {
@@ -9,21 +8,21 @@ namespace Garrora.Search
   /// </summary>
   public class VSILinkerField
   {
-    private const string VSILinkerTable = XVSILinker.DatabaseTableName;
+    private const string VSILinkerTable = "VSILinker";
 
     [GarroraCanFilter(false, true)]
     public const string ForeignID = "ForeignID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VSILinkerTable + "|" + TVForeignIDField.ColumnName;
+      "|" + VSILinkerTable + "|" + TSearchableFieldClass.foreignIDField;
 
     [GarroraCanFilter(false, true)]
     public const string ForeignTable = "ForeignTable" +
       "|(" + TSearchableFieldClass.stringType + ")" +
-      "|" + VSILinkerTable + "|" + TVForeignTableField.ColumnName;
+      "|" + VSILinkerTable + "|" + TSearchableFieldClass.foreignTableField;
 
     [GarroraCanFilter(false, true)]
     public const string SIID = "SIID" +
       "|(" + TSearchableFieldClass.intType + ")" +
-      "|" + VSILinkerTable + "|" + TVSILinkerField.ColumnName;
+      "|" + VSILinkerTable + "|" + "SIID";
   }
 }

@@ -10,14 +10,10 @@ using Garrora.Data;
 using Garrora.Util.DatabaseConnection;
 using Garrora.Data.DataConvert;
 using Garrora.Email;
-using DevExpress.XtraRichEdit;
 
 
-using DevExpress.XtraRichEdit.Model;
-using DevExpress.XtraRichEdit.Export.Rtf;
 using QueryTools;
 using Garrora.Search.DataFormats;
-using DevExpress.Data.Filtering;
 
 namespace Garrora.Search
 {

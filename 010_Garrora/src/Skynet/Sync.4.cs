@@ -3,7 +3,6 @@ using Garrora.Controls.Web;
 using Garrora.Data;
 using Garrora.Data_Classes.Skynet;
 using Garrora.Data.ClientDummy;
-using DevExpress.XtraEditors;
 using System;
 using System.Collections;
 using System.IO;

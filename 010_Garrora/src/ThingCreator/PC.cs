@@ -2,11 +2,6 @@ using Garrora.Data;
 using Garrora.Printing.CustomScheme;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
-using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Views.Base;
-using DevExpress.XtraGrid.Views.Grid;
 using Log;
 
 namespace Garrora.ThingCreator {

@@ -1,6 +1,5 @@
 using System;
 using Garrora.Data;
-using DevExpress.XtraEditors;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 

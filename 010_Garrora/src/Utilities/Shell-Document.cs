@@ -5,7 +5,6 @@ using System.IO;
 using Newtonsoft.Json;
 using Garrora.Helpers;
 using System.Data.SqlClient;
-using DevExpress.Data.Filtering;
 using System.Security.Principal;
 using Garrora.Skynet;
 using System.Windows.Forms;
