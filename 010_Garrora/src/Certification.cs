@@ -281,7 +281,7 @@ namespace Garrora {
 				/// Kept only so older callers still compile. New code reads reminder settings from
 				/// TAuxiliaryData.
 				/// </summary>
-				[System.Obsolete("Please use the reminder settings within TAuxiliaryData")]
+				[global::System.Obsolete("Please use the reminder settings within TAuxiliaryData")]
 				public static bool AutoCreateReminderOnCertCompletion {
 					get {
 						return Data.TUserSetting.Read(SECTION_ELLATRA, "AUTO_CREATE_REMINDER_ON_COMPLETE", false);

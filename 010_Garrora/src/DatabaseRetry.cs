@@ -46,7 +46,7 @@ namespace Garrora
                     if (retry == eDatabaseRetryOptions.Exit)
                     {
                         TDbConfig.AssumeNoConfigFile = true;
-                        TContext.Current.DbConfig.DatabaseType = Core.eDatabaseType.Undefined;
+                        TContext.Current.DbConfig.DatabaseType = Core.eDatabaseType.None;
                     }
                 }
             }

@@ -139,7 +139,7 @@ namespace Garrora
 
       string conn = con.DbConfig.ConnectionString;
       DbConnection _connection = null;
-      if (con.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Sql)
+      if (con.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
         _connection = new SqlConnection(conn);
       else
         _connection = new OleDbConnection(conn);
@@ -227,7 +227,7 @@ namespace Garrora
 
       string conn = con.DbConfig.ConnectionString;
       DbConnection _connection = null;
-      if (con.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Sql)
+      if (con.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
         _connection = new SqlConnection(conn);
       else
         _connection = new OleDbConnection(conn);
@@ -367,7 +367,7 @@ namespace Garrora
       TContext.TContextInfo con = TContext.FindByConnectionSpecName(connection);
       switch (con.DbConfig.DatabaseType)
       {
-        case Core.eDatabaseType.Sql:
+        case Core.eDatabaseType.SQLServer:
           if (callBack != null)
             callBack("Creating SQL database");
           res = SqlServer.CreateSqlDb(connection, saUser, saPassword, deleteExisting);
@@ -385,7 +385,7 @@ namespace Garrora
       {
         // The context is fetched again after creation so that it picks up the new database.
         con = TContext.FindByConnectionSpecName(connection);
-        if (con.DbConfig.DatabaseType == Core.eDatabaseType.Sql)
+        if (con.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
         {
           if (callBack != null)
             callBack("Waiting for database");

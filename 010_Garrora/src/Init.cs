@@ -133,7 +133,7 @@ namespace Garrora
         TLock.ClearDeadLocks();
         // A new login can only be created by a sysadmin on SQL Server. Nothing is created when the
         // user already exists or when creation returns an error.
-        if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Sql && Sql.SqlServer.AmIsysadmin())
+        if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer && Sql.SqlServer.AmIsysadmin())
         {
           // Check to see if the Garrora user exists...
           string newUser = "GarroraUser";

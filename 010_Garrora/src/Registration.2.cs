@@ -44,13 +44,9 @@ namespace Garrora
                 get { return TGlobalSetting.Read("REGISTRATION", "Batch Code", ""); }
                 set { TGlobalSetting.Write("REGISTRATION", "Batch Code", value); }
             }
-            /// <summary>
-            /// The getter reads the key "EMail" and the setter writes "Email". Both key strings are
-            /// used exactly as they stand.
-            /// </summary>
             public static string Email
             {
-                get { return TGlobalSetting.Read("REGISTRATION", "EMail", ""); }
+                get { return TGlobalSetting.Read("REGISTRATION", "Email", ""); }
                 set { TGlobalSetting.Write("REGISTRATION", "Email", value); }
             }
             /// <summary>

@@ -746,7 +746,7 @@ namespace Garrora
         /// </summary>
         public void ChkSkynetStatusCertification()
         {
-            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.SQLServer && TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.SQL_Postgres)
+            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.SQLServer)
                 return;
             if (Settings.Skynet.SkynetSyncInProgress)
             {
@@ -1425,6 +1425,10 @@ namespace Garrora
                             };
 
                             backgroundThread.Start();
+                        }
+                        else
+                        {
+                            RunSQLSeverMaintenanceTasks();
                         }
 
                         Settings.System.LastTimeSQLMaintRan = DateTime.Now;

@@ -38,11 +38,11 @@ namespace Garrora
                 get => TUserSetting.Read(SECTION, "PurchaseOrdersDatesFilter", "ThisMonth");
                 set => TUserSetting.Write(SECTION, "PurchaseOrdersDatesFilter", value);
             }
-            public static System.DateTime DiaryDatesFilterStart
+            public static global::System.DateTime DiaryDatesFilterStart
             {
                 // The default range is the whole current calendar year, computed on every read, so
                 // an unsaved start moves forward when the year changes.
-                get => TUserSetting.Read(SECTION, "DiaryDatesFilterStart", new System.DateTime(DateTime.Now.Year, 1, 1));
+                get => TUserSetting.Read(SECTION, "DiaryDatesFilterStart", new global::System.DateTime(DateTime.Now.Year, 1, 1));
                 set => TUserSetting.Write(SECTION, "DiaryDatesFilterStart", value);
             }
             public static string DefaultDiaryView {
@@ -51,11 +51,11 @@ namespace Garrora
                 get => TUserSetting.Read(SECTION, "DEFAULT_DIARY_VIEW", "month");
                 set => TUserSetting.Write(SECTION, "DEFAULT_DIARY_VIEW", value);
             }
-            public static System.DateTime DiaryDatesFilterEnd
+            public static global::System.DateTime DiaryDatesFilterEnd
             {
                 // Pairs with DiaryDatesFilterStart; if only one end was saved, the other still
                 // follows the current year and the range can end before it starts.
-                get => TUserSetting.Read(SECTION, "DiaryDatesFilterEnd", new System.DateTime(DateTime.Now.Year, 12, 31));
+                get => TUserSetting.Read(SECTION, "DiaryDatesFilterEnd", new global::System.DateTime(DateTime.Now.Year, 12, 31));
                 set => TUserSetting.Write(SECTION, "DiaryDatesFilterEnd", value);
             }
             public static string CRMDatesFilter {

@@ -75,11 +75,11 @@ namespace Garrora
                 {
                     // Compared by exact string against the member name. The global value is read
                     // again for the second test rather than kept in a variable.
-                    if (Garrora.Data.TGlobalSetting.Read("ACCOUNTS", "Provider", "") == Garrora.Accounting.AccountsProvider.Xero.ToString())
+                    if (Garrora.Data.TGlobalSetting.Read("ACCOUNTS", "PROVIDER", "") == Garrora.Accounting.AccountsProvider.Xero.ToString())
                     {
                         return Garrora.Accounting.AccountsProvider.Xero;
                     }
-                    else if (Garrora.Data.TGlobalSetting.Read("ACCOUNTS", "Provider", "") == Garrora.Accounting.AccountsProvider.QBO.ToString())
+                    else if (Garrora.Data.TGlobalSetting.Read("ACCOUNTS", "PROVIDER", "") == Garrora.Accounting.AccountsProvider.QBO.ToString())
                     {
                         return Garrora.Accounting.AccountsProvider.QBO;
                     }
@@ -92,7 +92,7 @@ namespace Garrora
                     try
                     {
                         // A parse failure is swallowed by the empty catch, leaving SageL50.
-                        toReturn = (Garrora.Accounting.AccountsProvider)System.Enum.Parse(typeof(Garrora.Accounting.AccountsProvider), valueFromDb);
+                        toReturn = (Garrora.Accounting.AccountsProvider)global::System.Enum.Parse(typeof(Garrora.Accounting.AccountsProvider), valueFromDb);
                     }
                     catch
                     { }
@@ -531,7 +531,7 @@ namespace Garrora
                         {
                             // Case-sensitive parse. Any failure is discarded and the default is
                             // kept.
-                            toReturn = (eUnitOfSalePurchaseMode)System.Enum.Parse(typeof(eUnitOfSalePurchaseMode), valueFromDb);
+                            toReturn = (eUnitOfSalePurchaseMode)global::System.Enum.Parse(typeof(eUnitOfSalePurchaseMode), valueFromDb);
                         }
                         catch
                         { }
@@ -557,7 +557,7 @@ namespace Garrora
 
                         try
                         {
-                            toReturn = (eUnitOfSalePurchaseMode)System.Enum.Parse(typeof(eUnitOfSalePurchaseMode), valueFromDb);
+                            toReturn = (eUnitOfSalePurchaseMode)global::System.Enum.Parse(typeof(eUnitOfSalePurchaseMode), valueFromDb);
                         }
                         catch
                         { }
@@ -583,7 +583,7 @@ namespace Garrora
 
                         try
                         {
-                            toReturn = (eQBOSalesCustomFieldMapping)System.Enum.Parse(typeof(eQBOSalesCustomFieldMapping), valueFromDb);
+                            toReturn = (eQBOSalesCustomFieldMapping)global::System.Enum.Parse(typeof(eQBOSalesCustomFieldMapping), valueFromDb);
                         }
                         catch
                         { }
@@ -605,7 +605,7 @@ namespace Garrora
 
                         try
                         {
-                            toReturn = (eQBOSalesCustomFieldMapping)System.Enum.Parse(typeof(eQBOSalesCustomFieldMapping), valueFromDb);
+                            toReturn = (eQBOSalesCustomFieldMapping)global::System.Enum.Parse(typeof(eQBOSalesCustomFieldMapping), valueFromDb);
                         }
                         catch
                         { }
@@ -627,7 +627,7 @@ namespace Garrora
 
                         try
                         {
-                            toReturn = (eQBOSalesCustomFieldMapping)System.Enum.Parse(typeof(eQBOSalesCustomFieldMapping), valueFromDb);
+                            toReturn = (eQBOSalesCustomFieldMapping)global::System.Enum.Parse(typeof(eQBOSalesCustomFieldMapping), valueFromDb);
                         }
                         catch
                         { }
@@ -652,7 +652,7 @@ namespace Garrora
 
                         try
                         {
-                            toReturn = (eQBOPurchaseCustomFieldMapping)System.Enum.Parse(typeof(eQBOPurchaseCustomFieldMapping), valueFromDb);
+                            toReturn = (eQBOPurchaseCustomFieldMapping)global::System.Enum.Parse(typeof(eQBOPurchaseCustomFieldMapping), valueFromDb);
                         }
                         catch
                         { }
@@ -674,7 +674,7 @@ namespace Garrora
 
                         try
                         {
-                            toReturn = (eQBOPurchaseCustomFieldMapping)System.Enum.Parse(typeof(eQBOPurchaseCustomFieldMapping), valueFromDb);
+                            toReturn = (eQBOPurchaseCustomFieldMapping)global::System.Enum.Parse(typeof(eQBOPurchaseCustomFieldMapping), valueFromDb);
                         }
                         catch
                         { }

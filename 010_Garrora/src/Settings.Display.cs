@@ -60,13 +60,13 @@ namespace Garrora
             /// MinValue means no update has ever been recorded, so any elapsed-time check against
             /// it reads as overdue.
             /// </summary>
-            public static System.DateTime LastucrrencyUpdateDatetime
+            public static global::System.DateTime LastucrrencyUpdateDatetime
             {
                 get
                 {
                     // The key text, including its spelling, must stay exactly as stored, or
                     // earlier saved dates stop being found.
-                    return Garrora.Data.TGlobalSetting.Read("CURRENCY", "DATE_TIME_LAST_EXCAHNGE_RATES_WITH_ECB", System.DateTime.MinValue);
+                    return Garrora.Data.TGlobalSetting.Read("CURRENCY", "DATE_TIME_LAST_EXCAHNGE_RATES_WITH_ECB", global::System.DateTime.MinValue);
                 }
                 set
                 {

@@ -93,7 +93,7 @@ namespace Garrora
                         // value.
                         try
                         {
-                            toReturn = (Garrora.Data.TProduct.eProductType)System.Enum.Parse(typeof(Garrora.Data.TProduct.eProductType), valueFromDb);
+                            toReturn = (Garrora.Data.TProduct.eProductType)global::System.Enum.Parse(typeof(Garrora.Data.TProduct.eProductType), valueFromDb);
                         }
                         catch
                         { }

@@ -23,7 +23,7 @@ namespace Garrora
         #endregion
         #region **** I N T E R N A L   P R O P E R T I E S ********
 
-        private static System.Random rnd = new Random();
+        private static global::System.Random rnd = new Random();
 
         /// <summary>
         /// These are company-wide switches. They all default to true, so a database with no rows

@@ -85,7 +85,7 @@ namespace Garrora
             {
                 get
                 {
-                    return TGlobalSetting.Read("SYSTEM", "ShowTransportOptionsInDBSettings ", false);
+                    return TGlobalSetting.Read("SYSTEM", "ShowTransportOptionsInDBSettings", false);
                 }
 
                 set

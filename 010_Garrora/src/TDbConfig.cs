@@ -207,7 +207,7 @@ namespace Garrora
                 if (_currDbSpec != null)
                     return _currDbSpec.DatabaseType;
 
-                return eDatabaseType.Unknown;
+                return eDatabaseType.None;
             }
             set
             {

@@ -337,7 +337,7 @@ namespace Garrora
 
             try
             {
-                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SqlServer)
+                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                 {
                     // mac address only really appears to be stored in the newsequentialid of sql server's guids...so this is a pretty accurate method of getting it
                     Statement = @"
@@ -393,7 +393,7 @@ select
 
         public static string DatabaseTempDBGUID()
         {
-            if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SqlServer)
+            if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
             {
                 return Garrora.Data.Sql.ExecuteSQLGetFirstValueS("select service_broker_guid from sys.databases where name = 'tempdb'");
             }
@@ -407,12 +407,12 @@ select
         #region Method - DatabaseCreationDate
         public static DateTime DatabaseCreationDate()
         {
-            if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SqlServer)
+            if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
             {
                 string cmd = string.Format("select create_date from sys.databases where name = '{0}'", (TContext.Current.DbConfig.DbNameSimple ?? "").Replace("'", "''"));
                 return Garrora.Data.Sql.ExecuteSQLGetFirstValueDateTime( cmd);
             }
-            else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.Sqlite)
+            else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
             {
                 return System.IO.File.GetCreationTime(TContext.Current.DbConfig.FileLoc);
             }
@@ -430,7 +430,7 @@ select
 
             try
             {
-                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SqlServer)
+                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                 {
                     name = Garrora.Data.Sql.ExecuteSQLGetFirstValueS("select SERVERPROPERTY('ServerName')");
                 }
@@ -454,11 +454,11 @@ select
         {
             int ID = new TGlobalSetting("SYSTEM", "TIMECHECK", true, "I like cheese", "Used for getting the DB server time").ID;
 
-            if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SqlServer)
+            if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
             {
                 Sql.Execute( string.Format("update [GlobalSetting] set [DateModified] = GetDate(), VersionNumber = VersionNumber + 1 where id = {0}", ID));
             }
-            else if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.Sqlite)
+            else if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.Access)
             {
                 Sql.Execute( string.Format("update [GlobalSetting] set [DateModified] = Now(), VersionNumber = VersionNumber + 1 where id = {0}", ID));
             }
@@ -583,7 +583,7 @@ select
         #region Method - BiggestTableInfo
         public static string BiggestTableInfo(int numberOfTables, bool HTML)
         {
-            if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.SqlServer)
+            if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.SQLServer)
             {
                 return "Table size only calculated in SQL Server";
             }
@@ -707,7 +707,7 @@ select
         {
             List<TableInfo> retVal = new List<TableInfo>();
 
-            if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.SqlServer)
+            if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.SQLServer)
             {
                 return retVal;
             }

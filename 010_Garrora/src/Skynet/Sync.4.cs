@@ -553,7 +553,7 @@ namespace Garrora.Skynet
         private Boolean DatabaseSeverChanged()
         {
             // Only SQL Server and Access are handled; any other database type throws.
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQL)
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
             {
                 return SQL_DatabaseSeverChanged();
             }

@@ -617,7 +617,7 @@ namespace Garrora.Skynet
             {
                 // Jobs sync runs only against a server database; any other database type stops the
                 // sync before any state is changed.
-                if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.SERVER)
+                if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.SQLServer)
                 {
                     return false;
                 }

@@ -829,7 +829,7 @@ namespace Garrora.Skynet
                     TAudit.Write(TConst.AuditType.Skynet, string.Format("Found {0} {1} with null SyncGUID. Updating", thereAreAny_syncguid.Value, t.ToString()));
                     // Access has no newid(), so each row gets its own client-generated GUID with a
                     // separate update. Other databases fill every null row in a single statement.
-                    if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.MSAccess)
+                    if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
                     {
                         //goes through one by one to add unique syncGUIDs
                         System.Collections.Generic.List<int> ids = Garrora.Data.Sql.ExecuteSQLGetIntList("Select ID From " + table + " where [SyncGUID] is null", false);
@@ -850,7 +850,7 @@ namespace Garrora.Skynet
                 if (thereAreAny_syncguid.Value > 0)
                 {
                     TAudit.Write(TConst.AuditType.Skynet, string.Format("Found {0} {1} with null SyncVersionGUID. Updating", thereAreAny_syncguid.Value, t.ToString()));
-                    if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.MSAccess)
+                    if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
                     {
                         //goes through one by one to add unique syncGUIDs
                         System.Collections.Generic.List<int> ids = Garrora.Data.Sql.ExecuteSQLGetIntList("Select ID From " + table + " where [SyncVersionGUID] is null", false);

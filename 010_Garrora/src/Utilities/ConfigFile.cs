@@ -146,7 +146,7 @@ namespace Garrora.Utilities
             {
                 List<ConnectionSectionElement> retVal2 = new List<ConnectionSectionElement>();
                 ConnectionSectionElement cse = new ConnectionSectionElement("Demo Access Database");
-                cse.DatabaseType = eDatabaseType.ACCESS;
+                cse.DatabaseType = eDatabaseType.Access;
                 cse.FileLoc = CoreSettings.System.DemoAccessDatabase;
                 retVal2.Add(cse);
                 try
@@ -232,7 +232,7 @@ namespace Garrora.Utilities
                 List<ConnectionSectionElement> retVal2 = new List<ConnectionSectionElement>();
 
                 ConnectionSectionElement cse = new ConnectionSectionElement("Demo Access Database");
-                cse.DatabaseType = eDatabaseType.ACCESS;
+                cse.DatabaseType = eDatabaseType.Access;
                 cse.FileLoc = CoreSettings.System.DemoAccessDatabase;
                 retVal2.Add(cse);
                 try
@@ -375,7 +375,7 @@ namespace Garrora.Utilities
                     tw.WriteElementString("Other", cse.Other);
                 }
             }
-            else if (cse.DatabaseType == eDatabaseType.ACCESS)
+            else if (cse.DatabaseType == eDatabaseType.Access)
             {
                 tw.WriteElementString("Database", cse.FileLoc);
             }
@@ -564,7 +564,7 @@ namespace Garrora.Utilities
                 // database type are cleared before writing.
                 foreach (ConnectionSectionElement cse in connections)
                 {
-                    if (cse.DatabaseType == eDatabaseType.ACCESS)
+                    if (cse.DatabaseType == eDatabaseType.Access)
                     {
                         cse.User = "";
                         cse.Password = "";
@@ -626,7 +626,7 @@ namespace Garrora.Utilities
                 if (addNoneConnection)
                 {
                     ConnectionSectionElement cse = new ConnectionSectionElement("NONE");
-                    cse.DatabaseType = eDatabaseType.NONE;
+                    cse.DatabaseType = eDatabaseType.None;
                     retVal.Add(cse);
                     return retVal;
                 }
@@ -822,7 +822,7 @@ namespace Garrora.Utilities
             if (retVal.Count == 0 & addNoneConnection)
             {
                 ConnectionSectionElement cse = new ConnectionSectionElement("NONE");
-                cse.DatabaseType = eDatabaseType.NONE;
+                cse.DatabaseType = eDatabaseType.None;
                 retVal.Add(cse);
             }
             return retVal;

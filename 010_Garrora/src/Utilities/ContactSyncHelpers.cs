@@ -542,7 +542,7 @@ namespace Garrora.Utilities
 
 
 
-            if (foreignTable == TJob.DatabaseTableName && TContext.Current.DbConfig.DatabaseType == eDatabaseType.eMSSql)
+            if (foreignTable == TJob.DatabaseTableName && TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer)
             {
                 sql = Sql.Format("Select Count(CS.ID) From Job As J Inner Join(Select * From ContactSync Where ForeignTable = '[Job]') As CS On CS.ForeignID = J.ID Where J.LocationAddressID In(Select ID From Address Where Grouping = (Select Top 1 Grouping From Address Where ID = (Select LocationAddressID From Job Where ID = {0}))) And CS.Archived = 0 And CS.Deleted = 0 And CS.__Draft = 0 And CS.ContactID = {1}", foreignId, contactID);
 

@@ -48,7 +48,7 @@ namespace Garrora.Utilities
             string result = null;
             if (c.TransportProtocol == eTransportProtocol.SQLTransport)
             {
-				if (c.DatabaseType == eDatabaseType.ACCESS)
+				if (c.DatabaseType == eDatabaseType.Access)
 				{
 					if (File.Exists(c.FileLoc))
 					{
@@ -80,7 +80,7 @@ namespace Garrora.Utilities
 						c.Valid = false;
 					}
 				}
-				else if (c.DatabaseType == eDatabaseType.MSSQLSERVER)
+				else if (c.DatabaseType == eDatabaseType.SQLServer)
 				{
 					SqlConnection oConn = new SqlConnection(c.ConnectionString);
 					SqlCommand oComm = new SqlCommand(sql);

@@ -112,12 +112,12 @@ namespace Garrora.Utilities
                 {
                     // Database types other than SQL Server and Access change nothing, but the step
                     // still counts as processed.
-                    if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.eSQLServer)
+                    if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer)
                     {
                         Settings.System.SQLServerDBCreation = Utils.DatabaseCreationDate();
                         OutputMessage += "Database creation date set to " + Settings.System.SQLServerDBCreation.ToString() + System.Environment.NewLine;
                     }
-                    else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.eAccess)
+                    else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
                     {
                         Settings.System.AccessCreationDate = Utils.DatabaseCreationDate();
                         OutputMessage += "Database creation date set to " + Settings.System.AccessCreationDate.ToString() + System.Environment.NewLine;
@@ -137,12 +137,12 @@ namespace Garrora.Utilities
 
                 if ((commands.Length == 2 && commands[1] == "db") || all || justUpdateIndexes)
                 {
-                    if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.eSQLServer)
+                    if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer)
                     {
                         Settings.System.SQLDatabaseName = TContext.Current.DbConfig.DbName;
                         OutputMessage += "Database Name set to " + Settings.System.SQLDatabaseName + System.Environment.NewLine;
                     }
-                    else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.eAccess)
+                    else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
                     {
                         Settings.System.AccessFilename = TContext.Current.DbConfig.DbName;
                         OutputMessage += "Database Path set to " + Settings.System.AccessFilename + System.Environment.NewLine;
@@ -153,9 +153,9 @@ namespace Garrora.Utilities
                 // && binds tighter than ||, so MOVE only reaches this step on Access. ALL reaches
                 // it on any type, but the inner check then does something on Access only. The step
                 // never sets processed, so SYSTEMGUID alone still shows help after running.
-                if ((commands.Length == 2 && commands[1] == "systemguid") || all || justUpdateIndexes && TContext.Current.DbConfig.DatabaseType == eDatabaseType.eAccess)
+                if ((commands.Length == 2 && commands[1] == "systemguid") || all || justUpdateIndexes && TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
                 {
-                    if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.eAccess)
+                    if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
                     {
                         CertificationRegistryLocalMachine cert = new CertificationRegistryLocalMachine();
                         Settings.System.GarroraSystemGUID = cert.SystemGUID;

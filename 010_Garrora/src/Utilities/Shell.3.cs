@@ -1082,7 +1082,7 @@ namespace Garrora.Utilities
                         {
                             // MSSQL uses newid() in one statement. Other databases get one update
                             // per row, each with a GUID made on the client.
-                            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.MSSQL) // GARRORA-4352: SQLite does not having UUID() function
+                            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer) // GARRORA-4352: SQLite does not having UUID() function
                             {
                                 Sql.Execute(Sql.Format("Update {0} set [SentToCloud] = null, SentToCloudEngineers = null, SyncVersionGUID = newid() where ID In ({1})", TAddress.DatabaseTableName, string.Join(",", fixAddresses)));
                             }

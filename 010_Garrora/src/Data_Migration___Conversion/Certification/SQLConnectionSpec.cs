@@ -416,7 +416,7 @@ namespace Garrora.Data_Migration___Conversion.Certification
     TDbConfig.AssumeNoConfigFile = true;
     return new TDbConfig()
     {
-     DatabaseType = eDatabaseType.SqlServer,
+     DatabaseType = eDatabaseType.SQLServer,
      DbName = Database,
      Server = FilePathOrServer,
      User = UserName,
