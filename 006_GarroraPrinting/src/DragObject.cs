@@ -1,6 +1,5 @@
 using Garrora.Printing.Shared.Document;
 using Garrora.Printing.Renderers;
-using Garrora.Printing.Shared.Parsing;
 using Garrora.Printing.Shared;
 
 namespace Garrora.Printing {

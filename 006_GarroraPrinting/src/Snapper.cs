@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Garrora.Printing.Renderers;
 using Garrora.Printing.Shared;
-using Garrora.Printing.Shared.Utils;
 
 namespace Garrora.Printing {
     internal class Snapper {

@@ -360,7 +360,7 @@ namespace Garrora.Printing.PrintPreview
                     OptionsPanelHeight = 0;
                     foreach (PageEntity page in Package.Document.Pages)
                     {
-                        if(page.RequiredmentType != PageEntity.RequirmentEnum.MinimumRequired)
+                        if(page.RequiredmentType != PageEntity.ePageRequirmentType.Required)
                         {
                             CheckBox cb = new CheckBox();
                             cb.Text = page.Title;

@@ -6,8 +6,6 @@ using Garrora.Printing.Shared;
 using Garrora.Printing.Shared.Document;
 using Garrora.Printing.Shared.Components;
 using Garrora.Printing.Shared.Entities;
-using Garrora.Printing.Shared.Primatives;
-using Garrora.Printing.Shared.Units;
 using Newtonsoft.Json;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.BarCodes;

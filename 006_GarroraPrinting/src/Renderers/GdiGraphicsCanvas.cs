@@ -1,6 +1,5 @@
 using Garrora.Printing.Core;
 using Garrora.Printing.Shared.Components;
-using Garrora.Printing.Shared.Primatives;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1626,7 +1626,7 @@ namespace Garrora.Printing.Renderers
             {
 
 
-                if (col.SummaryType != eSummaryType.None)
+                if (col.SummaryType != TableColumnDefinition.eSummaryType.None)
                 {
                     var cSummItem = table.CalculatedSummaryItems.Find(o => o.PropertyName == col.PropertyName && o.Group == group);
 
@@ -2343,7 +2343,7 @@ namespace Garrora.Printing.Renderers
 
                     table.RenderedSize = new SizeComponent();
 
-                    if (this.RenderOptions.PrintMode == ePrintMode.FinalOutput)
+                    if (this.RenderOptions.PrintMode == ePrintMode.Print)
                     {
                         if (table.HideWhenNotDataPresent == true)
                         {
@@ -2423,7 +2423,7 @@ namespace Garrora.Printing.Renderers
                     var CurrentFont = ResolveStyle(table.RowClass);
                     var actualFont = ResolveFont(CurrentFont);
 
-                    if (RenderOptions.PrintMode == ePrintMode.FinalOutput && table.TableBinder != null)
+                    if (RenderOptions.PrintMode == ePrintMode.Print && table.TableBinder != null)
                     {
                         var cachedRowIndex2 = table.CurrentRenderRowIndex;
                         var rPage = (PageEntity)table.Root;
@@ -2518,7 +2518,7 @@ namespace Garrora.Printing.Renderers
                         if (flowParent != null)
                         {
 
-                            if (RenderOptions.PrintMode == ePrintMode.FinalOutput)
+                            if (RenderOptions.PrintMode == ePrintMode.Print)
                             {
                                 table.RenderedSize = new SizeComponent();
 
@@ -2536,7 +2536,7 @@ namespace Garrora.Printing.Renderers
 
                         foreach (var process in table.PostRenderProcess)
                         {
-                            process(table, rPage, table.TableBinder, startLogicalRow, cachedRowIndex2 - startLogicalRow);
+                            process.Invoke(table, rPage, table.TableBinder, startLogicalRow, cachedRowIndex2 - startLogicalRow);
                         }
 
                         if (cachedRowIndex2 < table.TableBinder.TotalRows && RenderMode == eRenderMode.FinalOutput)

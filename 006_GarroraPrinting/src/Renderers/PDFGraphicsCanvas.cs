@@ -214,17 +214,17 @@ namespace Garrora.Printing.Renderers
             g.DrawRectangle(p, x, y, width, height);
         }
 
-        private XFontStyle XStyleFromGDI(System.Drawing.FontStyle fs)
+        private XFontStyleEx XStyleFromGDI(System.Drawing.FontStyle fs)
         {
-            XFontStyle xfs = XFontStyle.Regular;
+            XFontStyleEx xfs = XFontStyleEx.Regular;
             if (fs.HasFlag(System.Drawing.FontStyle.Bold))
-                xfs |= XFontStyle.Bold;
+                xfs |= XFontStyleEx.Bold;
             if (fs.HasFlag(System.Drawing.FontStyle.Italic))
-                xfs |= XFontStyle.Italic;
+                xfs |= XFontStyleEx.Italic;
             if (fs.HasFlag(System.Drawing.FontStyle.Strikeout))
-                xfs |= XFontStyle.Strikeout;
+                xfs |= XFontStyleEx.Strikeout;
             if (fs.HasFlag(System.Drawing.FontStyle.Underline))
-                xfs |= XFontStyle.Underline;
+                xfs |= XFontStyleEx.Underline;
             return xfs;
         }
 

@@ -1,9 +1,6 @@
 using Garrora.Printing.Shared.Components;
 using Garrora.Printing.Shared.Document;
 using Garrora.Printing.Shared.Entities;
-using Microsoft.CodeAnalysis;
-using Microsoft.CodeAnalysis.Scripting.CSharp;
-using Microsoft.CodeAnalysis.Scripting;
 namespace Garrora.Printing.Scripting
 {
     public class DocumentScript

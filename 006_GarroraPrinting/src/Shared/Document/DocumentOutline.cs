@@ -1,5 +1,4 @@
 using Garrora.Printing.Scripting;
-using Garrora.Printing.Shared.Common;
 using Garrora.Printing.Shared.Components;
 using Garrora.Printing.Shared.Converters;
 using Garrora.Printing.Shared.Entities;

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Garrora.Printing.Shared.Document;
-using static Garrora.Printing.Shared.Entities.EquipmentColumnsProperty;
 
 namespace Garrora.Printing.Shared.Entities
 {

@@ -6,8 +6,6 @@ using System.Xml.Serialization;
 using Garrora.Printing.Parse;
 using System.Linq;
 using Garrora.Printing.Binding;
-using Garrora.Printing.Model;
-using Garrora.Printing.Exceptions;
 using System.Windows.Forms;
 
 namespace Garrora.Printing.Shared.Entities

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Garrora.Printing.Serial;
 
 namespace Garrora.Printing.Shared.Entities
 {

@@ -4,8 +4,6 @@ using Garrora.Printing.Interfaces;
 using Garrora.Printing.Shared.Components;
 using Garrora.Printing.Shared.Converters;
 using Garrora.Printing.Shared.Document;
-using Garrora.Printing.Shared.Renderers;
-using Garrora.Printing.Shared.Shapes;
 using Garrora.Printing.Shared.Tag;
 using System;
 using System.Collections.Generic;

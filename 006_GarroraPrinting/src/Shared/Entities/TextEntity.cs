@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Xml.Serialization;
 using Garrora.Printing.Core;
-using Garrora.Printing.Drawing;
 using Garrora.Printing.Interfaces;
 using Garrora.Printing.Shared.Components;
 using Newtonsoft.Json;
