@@ -88,7 +88,7 @@ namespace Garrora.Printing
                 float height = page.Landscape ? PrintEngine.A4Width : PrintEngine.A4Height;
 
                 var viewBounds = BaseRenderer.FitToBounds(new SizeF(width, height), new SizeF(width * scale, height * scale));
-                var bmp = new Bitmap((int)viewBounds.Width, (int)viewBounds.Height, PixelFormat.Format16bppRgb555);
+                var bmp = new Bitmap((int)viewBounds.Width, (int)viewBounds.Height, PixelFormat.Format24bppRgb);
 
                 using (Graphics gfx = Graphics.FromImage(bmp))
                 {

@@ -287,11 +287,11 @@ namespace Garrora.Printing.Shared.Document
         {
             // Packs are looked up under a FontPacks folder beside the executable, or under the
             // server working directory when running in a web context.
-            string startupPath = System.Windows.Forms.Application.StartupPath + "\\FontPacks\\";
+            string startupPath = Path.Combine(System.Windows.Forms.Application.StartupPath, "FontPacks");
 
             if (PrintEngine.IsWebContext)
             {
-                startupPath = PrintEngine.ServerWorkingDirectory + "\\FontPacks\\";
+                startupPath = Path.Combine(PrintEngine.ServerWorkingDirectory, "FontPacks");
             }
 
 
