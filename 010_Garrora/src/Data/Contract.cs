@@ -1,4 +1,3 @@
-using Garrora.Helpers;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -317,13 +316,13 @@ namespace Garrora.Data
                 // when the product has none), base price, or otherwise last cost.
                 if (Product != null)
                 {
-                    if (Settings.Products.CostPriceMode == Garrora.Data.Settings.Products.eProductCostMode.AverageCost)
+                    if (Settings.Products.CostPriceMode == Settings.Products.eProductCostMode.AverageCost)
                     {
                         if (Product.AverageCost.HasValue)
                             return Product.AverageCost.Value;
                         return 0;
                     }
-                    else if (Settings.Products.CostPriceMode == Garrora.Data.Settings.Products.eProductCostMode.BasePrice)
+                    else if (Settings.Products.CostPriceMode == Settings.Products.eProductCostMode.BasePrice)
                     {
                         return Product.BasePrice;
                     }
@@ -391,9 +390,9 @@ namespace Garrora.Data
                     return _PriceEach;
                 if (Product != null)
                 {
-                    if (Settings.Products.SellPriceMode == Garrora.Data.Settings.Products.eProductSellMode.BasePrice)
+                    if (Settings.Products.SellPriceMode == Settings.Products.eProductSellMode.BasePrice)
                         return Product.BasePrice;
-                    else if (Settings.Products.SellPriceMode == Garrora.Data.Settings.Products.eProductSellMode.CopyBaseAndMarkup)
+                    else if (Settings.Products.SellPriceMode == Settings.Products.eProductSellMode.CopyBaseAndMarkup)
                         return Product.SellPrice;
                     else
                     {

@@ -5,10 +5,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using System.Data.SqlClient;
 using Garrora.Utilities;
-using Postcode;
 using System.Text.RegularExpressions;
-using Garrora.Utility;
-using Garrora.Platform;
 using System.Web.Services.Description;
 
 namespace Garrora.Data
@@ -427,9 +424,9 @@ namespace Garrora.Data
 					{
 						string n = notes;
 
-						if (Garrora.Utilities.Utils.IsTextRTF(notes))
+						if (Utils.IsTextRTF(notes))
 						{
-							n = Garrora.Utilities.Utils.HTMLToPlain(Garrora.Utilities.Utils.RTFtoHTML(notes));
+							n = Utils.HTMLToPlain(Utils.RTFtoHTML(notes));
 						}
 
 						fullDescription = description + ": " + n;

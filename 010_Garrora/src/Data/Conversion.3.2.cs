@@ -1,4 +1,3 @@
-using Garrora.Printing.PrintEngine;
 
 using System;
 using System.Data.Common;

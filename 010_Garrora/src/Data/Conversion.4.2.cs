@@ -1,20 +1,7 @@
-using Garrora.Crm;
-using Garrora.Extensions;
-using Garrora.Filter.FilterEngine;
-using Garrora.Printing.PrintEngine;
-using Garrora.Reporting.Converter;
-using Garrora.Reporting.SmartReportEngine;
-using Garrora.Sage200;
-using Garrora.Utilities.ReportEngine;
 
-using DocumentFormat.OpenXml.Drawing.Diagrams;
-using DocumentFormat.OpenXml.Drawing.Extensions;
 
-using Intuit.Ipp.Openidconnect;
 
-using Microsoft.Graph;
 
-using Newtonsoft.Json;
 
 using System;
 using System.Collections.Generic;

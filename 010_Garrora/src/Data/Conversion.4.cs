@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using IO=System.IO;
-using ScheduleClasses;
 using Garrora.Scheduler;
 
 using System.Linq.Expressions;
@@ -9,8 +8,6 @@ using System.Linq;
 
 using Microsoft.Win32;
 using System.Diagnostics.CodeAnalysis;
-using Garrora.Math;
-using Garrora.Reporting;
 using Garrora.Printing;
 using System.Windows.Forms;
 using System.Drawing.Text;

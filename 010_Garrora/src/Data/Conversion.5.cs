@@ -1,6 +1,4 @@
-using Garrora.Printing.PrintEngine;
 
-using Newtonsoft.Json.Bson;
 
 using System;
 using System.Collections.Generic;
@@ -13,21 +11,10 @@ using System.Web;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
-using Garrora.Extensions;
-using Garrora.Filter.FilterEngine;
-using Garrora.Reporting.Converter;
-using Garrora.Reporting.SmartReportEngine;
-using Garrora.Sage200;
-using Garrora.Utilities.ReportEngine;
 
-using DocumentFormat.OpenXml.Drawing.Diagrams;
-using DocumentFormat.OpenXml.Drawing.Extensions;
 
-using Intuit.Ipp.Openidconnect;
 
-using Microsoft.Graph;
 
-using Newtonsoft.Json;
 
 using File = System.IO.File;
 

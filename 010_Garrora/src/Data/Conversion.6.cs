@@ -1,4 +1,3 @@
-using DevExpress.XtraRichEdit.API.Word;
 
 using System;
 using System.Collections.Generic;

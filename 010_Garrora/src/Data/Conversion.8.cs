@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using Garrora.Data;
-using Xero.Api.Common;
-using Xero.Api.Core;
-using Xero.Api.Infrastructure.Extensions;
-using Xero.Api.Core.Model;
 
 namespace Garrora.Data
 {
@@ -460,10 +456,10 @@ namespace Garrora.Data
 							{
 								CreateClassificationLine(parentID, descriptionOveride, "NA", tableName, v3id, false);
 							}
-							catch (Garrora.Core.Exceptions.GarroraKeyViolation) { }
+							catch (Core.Exceptions.GarroraKeyViolation) { }
 
 						}
-						catch (Garrora.Core.Exceptions.GarroraKeyViolation)
+						catch (Core.Exceptions.GarroraKeyViolation)
 						{
 							existsCounter++;
 							found = true;

@@ -875,7 +875,7 @@ namespace Garrora.Data
                         {
                             b.RunConversion(vTable, v3ID);
                         }
-                        catch (Garrora.Core.Exceptions.GarroraKeyViolation)
+                        catch (Core.Exceptions.GarroraKeyViolation)
                         { }
                     }
 

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Data.SqlClient;
 using System.Text;
 using System.Windows.Forms;
-using Garrora.Access;
 
 #endregion
 

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 using Core.Exceptions;
 using Core;
-using Core.Db;
+using static Core.Db;
 
 namespace Garrora.Data
 {

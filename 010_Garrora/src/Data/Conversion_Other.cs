@@ -1,5 +1,3 @@
-using Garrora.Data.ORM;
-using Garrora.Data.Permissions.API;
 using Garrora.Utilities;
 using System;
 using System.Collections.Generic;

@@ -4,12 +4,8 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Collections;
 using Garrora;
-using Garrora.Data.Base;
-using Garrora.Base;
 using Garrora.Data;
 using Process = Garrora.Base.Process;
-using Garrora.Control;
-using Garrora.Data64;
 using Garrora.Interfaces;
 
 namespace Garrora.Data

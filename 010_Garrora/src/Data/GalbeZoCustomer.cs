@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Data.Common;
 
 using Garrora.Components;
-using Garrora.Collections;
 using Garrora.Printing;
 using Garrora.Attributes;
 using Core;

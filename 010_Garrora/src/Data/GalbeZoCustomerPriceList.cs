@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
 using System.Reflection.Emit;
-using static Core.eMajorFlavour;
-using static Core.eMinorFlavour;
-using static Core.SharedEnums.Enums;
 
 namespace Garrora.Data
 {

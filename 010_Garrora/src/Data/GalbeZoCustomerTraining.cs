@@ -6,7 +6,6 @@ using System.Reflection;
 
 namespace Garrora.Data
 {
-    using static SharedEnums.Enums;
 
     /// <summary>
     /// One training record per customer and training type. A newer record replaces an older one by

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Garrora.Data;
-using SmartXFER;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Collections;
 using Garrora;
-using Garrora.Data.Base;
 using System.Runtime.Serialization;
 
 namespace Garrora.Data

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Core.Exceptions;
-using GarroraCore;
 using System.Data.Common;
-using Core.Data;
 
 
 namespace Garrora.Data

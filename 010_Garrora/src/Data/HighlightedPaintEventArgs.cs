@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DevExpress.Utils;
-using DevExpress.XtraEditors.ViewInfo;
 
 namespace Garrora.Data
 {

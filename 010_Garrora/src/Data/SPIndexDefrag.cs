@@ -1,4 +1,3 @@
-using Garrora.Core;
 using System;
 
 namespace Garrora.Data

@@ -1,4 +1,3 @@
-using Garrora.Core;
 
 namespace Garrora.Data
 {

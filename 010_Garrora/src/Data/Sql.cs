@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Web.Security;
 using Core.Exceptions;
-using Core.Db;
+using static Core.Db;
 using System.Management; // For UNC Stuff
 using System.Globalization;
 using System.Linq;

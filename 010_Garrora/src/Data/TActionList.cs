@@ -1,9 +1,8 @@
 using Garrora.Attributes;
 using Garrora.Data;
-using Garrora.Exceptions;
 using Garrora.Interfaces;
 using Garrora.Utilities;
-using Garrora.Utilities.PCNTypeWrapper;
+using static Garrora.Utilities.PCNTypeWrapper;
 using Core.Exceptions;
 using System;
 using System.Collections;

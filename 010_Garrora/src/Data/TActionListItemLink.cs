@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Collections;
 using System.Reflection;
-using Garrora.Core.Exceptions;
 
 namespace Garrora.Data
 {

@@ -5,8 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Garrora.Util;
-using static Core.TSuperBase;
 
 namespace Garrora.Data
 {

@@ -7,12 +7,9 @@ using System.Collections;
 using System.Collections.Generic;
 using Garrora.Attributes;
 using Garrora.Components;
-using Garrora.Requests;
 using Garrora.Interfaces;
-using Garrora.Cloud;
 using Garrora.Utilities;
 using MB = Microsoft.Graph;
-using static Garrora.Data.TUserPrivilege;
 using Garrora.SLA;
 using Core.Exceptions;
 

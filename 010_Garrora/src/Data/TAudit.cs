@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Garrora;
 using Garrora.Utilities;
-using Garrora.Settings;
 using Garrora.Soap;
-using Garrora.Site;
 using System.Windows.Forms;
 using System.Security.Cryptography;
 using Garrora.Soap.Audit;
@@ -111,7 +109,7 @@ namespace Garrora.Data
                 {
                     return User == null ? string.Empty : User.DisplayName;
                 }
-                catch (Garrora.Core.Exceptions.RecordNotFoundException)
+                catch (Core.Exceptions.RecordNotFoundException)
                 {
                     return string.Empty;
                 }
@@ -207,7 +205,7 @@ namespace Garrora.Data
                     {
                         if (TContext.Current.DbConfig.CurrentConnectionSpec != conSpec)
                         {
-                            throw new Garrora.Core.Exceptions.DatabaseChanged("Database switched during audit clean");
+                            throw new Core.Exceptions.DatabaseChanged("Database switched during audit clean");
                         }
                         Sql.Execute(ss);
                     }
@@ -250,8 +248,8 @@ namespace Garrora.Data
         private static void RemoteWrite(Exception ex, string messagePrefix, int openWindows = 0)
         {
             RemoteWrite(TConst.eRemoteAuditType.Error, ex, null, messagePrefix, openWindows);
-            if (ex is Garrora.Core.Exceptions.DbException && ((Garrora.Core.Exceptions.DbException)ex).Sql.Length > 0)
-                RemoteWrite(TConst.eRemoteAuditType.SQL, ((Garrora.Core.Exceptions.DbException)ex).Sql, "", "", "", "", "", 0, null, messagePrefix);
+            if (ex is Core.Exceptions.DbException && ((Core.Exceptions.DbException)ex).Sql.Length > 0)
+                RemoteWrite(TConst.eRemoteAuditType.SQL, ((Core.Exceptions.DbException)ex).Sql, "", "", "", "", "", 0, null, messagePrefix);
         }
 
         public static void RemoteWrite(TConst.eRemoteAuditType auditType, Exception ex, TContext.TContextInfo clientContextInfo, string messagePrefix = "", int openWindows = 0)
@@ -275,11 +273,11 @@ namespace Garrora.Data
                     st2 = "Error logging uptime";
                 }
 
-                if (ex.GetType() == typeof(Garrora.Core.Exceptions.DbException))
+                if (ex.GetType() == typeof(Core.Exceptions.DbException))
                 {
                     try
                     {
-                        sql = ((Garrora.Core.Exceptions.DbException)ex).Sql;
+                        sql = ((Core.Exceptions.DbException)ex).Sql;
                     }
                     catch
                     {
@@ -373,7 +371,7 @@ namespace Garrora.Data
                         IP = me.IPAddress;
                         machineName = me.MachineName;
                     }
-                    catch (Garrora.Core.Exceptions.UserInfoNotSet)
+                    catch (Core.Exceptions.UserInfoNotSet)
                     {
                         machineName = System.Environment.MachineName;
                         IP = "";
@@ -476,7 +474,7 @@ namespace Garrora.Data
                         IP = me.IPAddress;
                         machineName = me.MachineName;
                     }
-                    catch (Garrora.Core.Exceptions.UserInfoNotSet)
+                    catch (Core.Exceptions.UserInfoNotSet)
                     {
                         machineName = System.Environment.MachineName;
                         IP = "";

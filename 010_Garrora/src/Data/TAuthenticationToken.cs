@@ -10,12 +10,7 @@ namespace Garrora.Data
     using System.Xml.Serialization;
     using System.Reflection;
 
-    using Garrora.Util;
-    using Garrora.Util.Logging;
     using Garrora.Components;
-    using Garrora.Util.ExtensionMethods;
-    using static Core;
-    using static TBase;
     using System.Security.Cryptography;
     using System.Data.Common;
 

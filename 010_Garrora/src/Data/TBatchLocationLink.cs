@@ -6,11 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
-using Garrora.Util;
-using Garrora.Core.DataHelpers;
-using Garrora.Core.Exceptions;
-using Garrora.Util.Sql;
-using Garrora.Core;
 
 namespace Garrora.Data
 {
@@ -315,7 +310,7 @@ namespace Garrora.Data
                 {
                     // In base-price mode, physical quantity is valued at the product base price
                     // and converted from the product currency into the default currency.
-                    if (Settings.Products.StockValuationMode == Garrora.Data.Settings.Products.eStockValuationMode.BasePrice)
+                    if (Settings.Products.StockValuationMode == Settings.Products.eStockValuationMode.BasePrice)
                     {
                         return Utils.ConvertBetweenExchangeRates(
                                                     Product.BasePrice * this.PhysicalQuantity,
@@ -580,7 +575,7 @@ namespace Garrora.Data
             // This check rejects only a negative target. A target that is lower than the allocated
             // quantity but still zero or above is accepted.
             if (newAvailableQuantity < 0)
-                throw (new Garrora.Core.Exceptions.ProductStockAdjustmentError("Cannot modify available batch quantity to less then currently allocated quantity"));
+                throw (new Core.Exceptions.ProductStockAdjustmentError("Cannot modify available batch quantity to less then currently allocated quantity"));
 
             // The old value is captured before the update so the audit text can show both the old
             // and the new quantity.

@@ -6,7 +6,6 @@ using System.Data.Common;
 using System.Reflection;
 using System.Web.UI.WebControls;
 using System.Xml.Serialization;
-using Garrora.Util;
 
 namespace Garrora.Data
 {

@@ -5,11 +5,8 @@ using System.Linq;
 using System.Data.Common;
 using System.Reflection;
 
-using Garrora.Security;
-using Garrora.Logging;
 using Garrora.Interfaces;
 using Alert = System.Windows.Forms.MessageBox;
-using Garrora.Diagnostics;
 using Garrora.Attributes;
 using Garrora.HTMLParser;
 
@@ -20,8 +17,8 @@ namespace Garrora.Data
     {
         #region CUSTOM INFORMATION FOR THIS DATATYPE
 
-        public static String DatabaseTableName = Garrora.Data.TConst.ObjectMetadata[typeof(TCall)].DatabaseTable;
-        public static String FriendlyName = Garrora.Data.TConst.ObjectMetadata[typeof(TCall)].FriendlyName;
+        public static String DatabaseTableName = TConst.ObjectMetadata[typeof(TCall)].DatabaseTable;
+        public static String FriendlyName = TConst.ObjectMetadata[typeof(TCall)].FriendlyName;
         #endregion
 
         #region OVERRIDES

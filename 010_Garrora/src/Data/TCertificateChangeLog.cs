@@ -8,13 +8,9 @@ namespace Garrora.Data
     using System.Xml.Serialization;
     using System.Reflection;
 
-    using Garrora.Util;
-    using Garrora.Util.Logging;
     using Garrora.Components;
-    using Garrora.Util.ExtensionMethods;
 	using System.Data.Common;
 
-	using static TBase;
 	/// <summary>
 	/// Records changes that were made to a certificate
 	/// </summary>

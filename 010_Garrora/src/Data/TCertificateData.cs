@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
-using SuperBase;
 using System.Runtime.Serialization;
 using Garrora.Interfaces;
 using System.Text;
-using Garrora.Printing.PrintEngine;
-using Garrora.Enums;
 using Garrora.Printing;
 using Garrora.Attributes;
 using System.Collections.Generic;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
-using DevExpress.XtraRichEdit;
 using System.Drawing.Drawing2D;
 using Garrora.Printing;
 using System.Reflection;

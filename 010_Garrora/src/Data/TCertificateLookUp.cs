@@ -5,8 +5,6 @@ namespace Garrora.Data {
   using System.Collections.Generic;
   using System.Data.Common;
 
-  using Garrora.Logging;
-  using Garrora.Util;
 
   using System.Runtime.Serialization;
 

@@ -209,7 +209,7 @@ namespace Garrora.Data
                 return _LinkedCertificates;
             }
         }
-        [GarroraReportOptions(readOnly = true, includeInReport = true, reportViewHeading = "Company Name")]
+        [GarroraReportOptions(true, true, "Company Name")]
         public string CompanyName
         {
             get

@@ -5,7 +5,6 @@ using System.Collections;
 
 using Garrora.Data;
 using Garrora.Utilities;
-using Garrora.Licensing;
 
 namespace Garrora.Data
 {

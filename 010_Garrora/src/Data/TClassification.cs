@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Drawing;
 using System.Runtime.Serialization;
-using Core.Classes;
-using TSuperBase;
 using System.Reflection;
 
 /// <summary>

@@ -30,7 +30,7 @@ namespace Garrora.Data
     public bool IsSendToAll { get; set; }
 
     private TClassificationTable _ClassificationTable;
-    [GarroraCacheFlagAttribute]public bool ClassificationTable_CACHED;
+    [GarroraCacheFlag]public bool ClassificationTable_CACHED;
     public TClassificationTable ClassificationTable // This feels like it was made for the original classification system
     {
       get
@@ -494,7 +494,7 @@ namespace Garrora.Data
     }
 
     private TClassification _ParentClassification;
-    [GarroraCacheFlagAttribute]public bool ParentClassification_CACHED;
+    [GarroraCacheFlag]public bool ParentClassification_CACHED;
     public TClassification ParentClassification
     {
       get
@@ -511,7 +511,7 @@ namespace Garrora.Data
       }
     }
     private TClassification _Classification;
-    [GarroraCacheFlagAttribute]public bool  _Classification_CACHED;
+    [GarroraCacheFlag]public bool  _Classification_CACHED;
     public TClassification Classification
     {
       get

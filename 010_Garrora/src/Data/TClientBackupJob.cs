@@ -2,35 +2,17 @@ using System.Reflection;
 using System.Collections;
 using System;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
 using System.Collections.Generic;
 using Garrora.Utilities;
 using System.Xml.Serialization;
 using System.Linq;
 using System.Data.Common;
-using DevExpress.XtraEditors.Controls;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
-using Microsoft.Graph;
-using Microsoft.Graph.Models;
-using Microsoft.Kiota.Abstractions.Serialization;
-using ICSharpCode.SharpZipLib.Zip;
 using System.ServiceProcess;
 using Microsoft.Win32;
 using System.Drawing.Drawing2D;
 using System.Net.Http;
-using DevExpress.Utils;
-using DevExpress.XtraSpellChecker;
-using DevExpress.XtraGrid.Views.Grid;
 using System.Data.SqlClient;
 using System.Linq.Expressions;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraGrid.Base;
-using DocumentFormat.OpenXml.Spreadsheet;
-using Microsoft.Graph.Users.Item.ItemInsights;
-using Microsoft.Graph.Users.Item.InferenceClassification;
-using Microsoft.Graph.Users.Item.People;
-using Microsoft.Graph.Users.Item.PresenceWithUser;
 
 namespace Garrora.Data
 {

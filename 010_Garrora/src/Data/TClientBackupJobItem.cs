@@ -1,5 +1,3 @@
-using Garrora.Data.Core;
-using Garrora.Data.Core.Exceptions;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,8 +11,8 @@ namespace Garrora.Data
 {
     public class TClientBackupJobItem : TBase
     {
-        public static string DatabaseTableName = Garrora.Data.Core.TConst.ObjectMetadata[typeof(TClientBackupJobItem)].DatabaseTable;
-        public static string FriendlyName = Garrora.Data.Core.TConst.ObjectMetadata[typeof(TClientBackupJobItem)].FriendlyName;
+        public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TClientBackupJobItem)].DatabaseTable;
+        public static string FriendlyName = TConst.ObjectMetadata[typeof(TClientBackupJobItem)].FriendlyName;
 
         #region Enums
         public enum eFileBackupStatus

@@ -10,10 +10,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using Garrora;
 using Garrora.Utilities;
-using Garrora.Logging;
-using Garrora.Data.Objects.ObjectSchemaRevision1;
-using Garrora.Data.Objects.ObjectSchemaRevision2;
-using Garrora.Data.Objects.ObjectSchemaRevision3;
 
 namespace Garrora.Data
 {

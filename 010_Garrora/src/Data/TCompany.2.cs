@@ -6,10 +6,6 @@ using System.Runtime.Serialization;
 
 using Garrora.Attributes;
 using Garrora.Interfaces;
-using Garrora.Payroll;
-using Garrora.Controls.Schedule;
-using Garrora.Data.Localisation;
-using Garrora.Documents.UniversalDocument;
 using Garrora.FGas;
 
 namespace Garrora.Data

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Garrora.Util;
 using Garrora.Accounting;
 using Garrora.Accounting.Interfaces;
-using NullGuard;
 using Core;
 using Garrora.Interfaces;
 using Garrora.Attributes;
-using Garrora.EventArguments;
 
 namespace Garrora.Data
 {

@@ -1,5 +1,4 @@
 using Garrora.Accounting;
-using Garrora.Accounting.Providers.GP;
 using Garrora.Accounting.Providers.QuickBooks;
 using Garrora.Accounting.Providers.Sage200;
 using Garrora.Accounting.Providers.Sage50;
@@ -7,13 +6,6 @@ using Garrora.Accounting.Providers.Xero;
 using Garrora.Accounting.Providers.Xero.Helpers;
 using Garrora.Accounting.Providers.Xero2;
 using Garrora.Accounting.Providers.Xero2.Helpers;
-using Garrora.Lib;
-using Garrora.Data.Interfaces;
-using Garrora.Core.Collections;
-using Garrora.Core;
-using Garrora.Core.Data;
-using Garrora.Data.Interfaces.Repository;
-using Garrora.Controls;
 using System.Linq;
 using System;
 using System.Collections.Generic;
@@ -21,20 +13,10 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using System.Runtime.Serialization;
-using Garrora.Core.Exceptions;
 using Garrora.Interfaces;
-using Garrora.Core.Validation;
 using Garrora.SLA;
-using Garrora.Controls.Schedule.Core.Interfaces;
-using Garrora.Data.Interfaces.Services;
-using Garrora.Data.Services;
 using System.Data.SqlClient;
-using Xero.Api.Infrastructure.RateLimiting;
 using Garrora.Attributes;
-using Garrora.Core.Services;
-using Garrora.ExchangeRates;
-using Garrora.ExchangeRates.ECB;
-using Garrora.ExchangeRates.OpenExchangeRates;
 
 namespace Garrora.Data
 {

@@ -1,11 +1,8 @@
-using Garrora.Data.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Garrora.Components;
-using Postcode;
 using Garrora.Interfaces;
-using Garrora.Utility;
 using Garrora.SLA;
 
 namespace Garrora.Data

@@ -10,9 +10,6 @@ using Garrora.Data.X;
 using Garrora.Interfaces;
 using Garrora.SLA;
 using Garrora.Search;
-using Garrora.Tools;
-using Garrora.Web.Marvin.Model;
-using OftecDataAccess;
 
 namespace Garrora.Data
 {

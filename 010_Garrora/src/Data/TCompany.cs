@@ -1,7 +1,6 @@
 using Garrora.Interfaces;
 using Garrora.Utilities;
 using Core;
-using Core.Attributes;
 using Core.Exceptions;
 using System;
 using System.ComponentModel;

@@ -6,8 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
-using Garrora.Data.Database;
-using Garrora.Data.Shared;
 using Garrora.Interfaces;
 
 namespace Garrora.Data

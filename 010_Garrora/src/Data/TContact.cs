@@ -11,16 +11,9 @@ using System.Windows.Forms;
 using Garrora.Accounting;
 using Garrora.Attributes;
 using Garrora.Components;
-using Garrora.Enums;
 using Garrora.Interfaces;
-using Garrora.SpellCheck;
 using Core;
-using Core.GarroraProModel;
 using Core.Exceptions;
-using Core.ExtensionMethods;
-using Core.Utilities;
-using DevExpress.Utils.Extensions;
-using DevExpress.XtraRichEdit;
 namespace Garrora.Data
 {
 	[DataContract()]
@@ -139,7 +132,7 @@ namespace Garrora.Data
 		}
 		public TCurrency Currency { get; }
 		#region GarroraJobsRequiresSignature
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool JobRequiresSignature_CACHED = false;
 
 		private bool _GarroraJobsRequiresSignature = false;
@@ -169,7 +162,7 @@ namespace Garrora.Data
 		}
 		#endregion
 		#region GarroraJobsRequiresActionList
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool JobRequiresActionList_CACHED = false;
 		private bool _GarroraJobsRequiresActionList = false;
 		public bool GarroraJobsRequiresActionList
@@ -195,7 +188,7 @@ namespace Garrora.Data
 		}
 		#endregion
 		#region GarroraJobsRequiresActualWorkDone
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool JobRequiresActualWorkDone_CACHED = false;
 		private bool _GarroraJobsRequiresActualWorkDone = false;
 		public bool GarroraJobsRequiresActualWorkDone
@@ -221,7 +214,7 @@ namespace Garrora.Data
 		}
 		#endregion
 		#region GarroraJobsEngineerCanOnlyUseVanLocation
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool EngineerCanOnlyUseVanLocation_CACHED = false;
 		private bool _GarroraJobsEngineerCanOnlyUseVanLocation = false;
 		public bool GarroraJobsEngineerCanOnlyUseVanLocation
@@ -247,7 +240,7 @@ namespace Garrora.Data
 		}
 		#endregion
 		#region GarroraJobsRequiresPhoto
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool JobRequiresPhoto_CACHED = false;
 		private bool _GarroraJobsRequiresPhoto = false;
 		public bool GarroraJobsRequiresPhoto
@@ -273,7 +266,7 @@ namespace Garrora.Data
 		}
 		#endregion
 		#region GarroraJobsRequiresTimeItem
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool JobRequiresTimeItem_CACHED = false;
 		private bool _GarroraJobsRequiresTimeItem = false;
 		public bool GarroraJobsRequiresTimeItem
@@ -492,7 +485,7 @@ namespace Garrora.Data
 		#region DocumentsNoData Property
 
 		private List<TDocument> _DocumentsNoDataIncludingDeleted = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool Documents_No_Data_CACHED = false;
 		
 		public List<TDocument> DocumentsNoData
@@ -824,7 +817,7 @@ namespace Garrora.Data
 		#region NonWorkTypeContactLink links
 
 		private List<TNonWorkTypeContactLink> _NonWorkTypeContactLinks_IncludingDeleted = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool NonWorkTypeContactLinks_IncludingDeleted_CACHED = false;
 
 		public List<TNonWorkTypeContactLink> NonWorkTypeContactLinks
@@ -878,7 +871,7 @@ namespace Garrora.Data
 		#region NonWorkItems
 
 		private List<TNonWorkTime> _NonWorkItems_IncludingDeleted = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool NonWorkItems_IncludingDeleted_CACHED = false;
 
 		public List<TNonWorkTime> NonWorkItems_IncludingDeleted
@@ -1658,7 +1651,7 @@ namespace Garrora.Data
 		#region Department Property
 
 		private TClassification _Department;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool Department_CACHED = false;
 
 		[ObjectTree("Department", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
@@ -1908,7 +1901,7 @@ namespace Garrora.Data
 		#endregion
 		#region User Property
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool User_CACHED = false;
 		private TUser _User;
 		public TUser backupUser { get; set; }
@@ -1953,7 +1946,7 @@ namespace Garrora.Data
 		#region Contact Link Property
 
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool ContactLink_CACHED = false;
 		private TContactLink _ContactLink;
 		public TContactLink ContactLink
@@ -2273,7 +2266,7 @@ namespace Garrora.Data
 		#region IsShared Property
 
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool IsShared_CACHED = false;
 		private bool _IsShared;
 		/// <summary>
@@ -2373,7 +2366,7 @@ namespace Garrora.Data
 		}
 
 		private List<TContactSync> _contactSyncsIncludingDeleted = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool ContactSyncs_CACHED = false;
 
 		/// <summary>
@@ -2404,7 +2397,7 @@ namespace Garrora.Data
 		#region Documents Property
 
 		private List<TDocument> _DocumentsIncludingDeleted = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool Documents_CACHED = false;
 
 		[GarroraReportOptions(true, false, "Documents")]
@@ -2440,7 +2433,7 @@ namespace Garrora.Data
 		#region StaffRecord links
 
 		private List<TStaffRecord> _StaffRecordsIncludingDeleted = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool StaffRecordsIncludingDeleted_CACHED = false;
 
 		public List<TStaffRecord> StaffRecordsIncludingDeleted
@@ -2471,7 +2464,7 @@ namespace Garrora.Data
 		#region StaffSalary links
 
 		private List<TStaffSalary> _StaffSalariesIncludingDeleted = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool StaffSalariesIncludingDeleted_CACHED = false;
 
 		public List<TStaffSalary> StaffSalariesIncludingDeleted
@@ -2502,7 +2495,7 @@ namespace Garrora.Data
 		#region StaffVacations
 
 		private List<TStaffVacation> _StaffVacations = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool StaffVacations_CACHED = false;
 
 		public List<TStaffVacation> StaffVacations
@@ -2522,7 +2515,7 @@ namespace Garrora.Data
 		#region Absenteeism
 
 		private List<TStaffAbsent> _StaffAbsenteeism = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool StaffAbsenteeism_CACHED = false;
 
 		public List<TStaffAbsent> StaffAbsenteeism
@@ -2541,7 +2534,7 @@ namespace Garrora.Data
 		#region Furlough
 
 		private List<TStaffFurlough> _StaffFurlough = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool StaffFurlough_CACHED = false;
 
 		public List<TStaffFurlough> StaffFurlough
@@ -2641,7 +2634,7 @@ namespace Garrora.Data
 		}
 
 		private List<TContactItem> _ContactItemsIncludingDeleted = null;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool ContactItemsIncludingDeleted_CACHED = false;
 
 		public List<TContactItem> ContactItemsIncludingDeleted
@@ -2917,7 +2910,7 @@ namespace Garrora.Data
 			RateLinks_CACHED = false;
 		}
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool EngineerLinks_CACHED;
 
 		private List<TEngineerCompanyLink> _engineerLinks;
@@ -2983,7 +2976,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool RateLinks_CACHED = false;
 		private List<TRateLink> _RateLinks;
 		public List<TRateLink> RateLinks
@@ -3090,7 +3083,7 @@ namespace Garrora.Data
 		#endregion
 		#region ClassificationContainer
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool ClassificationContainer_CACHED = false;
 		private TClassificationContainer _ClassificationContainer = null;
 		public void SetClonedClassificationContainer(TClassificationContainer container)
@@ -3127,7 +3120,7 @@ namespace Garrora.Data
 		#endregion
 		#region Address property
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool CompanyTextForArchivedContact_CACHED = false;
 		private string _CompanyTextForArchivedContact = null;
 
@@ -3206,7 +3199,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool Company_CACHED = false;
 		private TCompany _Company = null;
 		public TCompany Company
@@ -3237,7 +3230,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool Address_CACHED = false;
 		public TAddress Address
 		{
@@ -4644,7 +4637,7 @@ namespace Garrora.Data
 		#region IHasQualifications implementation
 
 		private List<TQualificationItem> _QualificationItems;
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool QualificationItems_CACHED;
 
 		public List<TQualificationItem> Qualifications
@@ -4663,7 +4656,7 @@ namespace Garrora.Data
 
 		private TQualificationItem _GasSafeRegisterNumber = null;
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool GasSafeRegisterNumber_CACHED;
 		public TQualificationItem GasSafeRegisterQualificationNumber
 		{
@@ -4684,7 +4677,7 @@ namespace Garrora.Data
 
 		private TQualificationItem _OftecRegisterNumber = null;
 
-		[GarroraCacheFlagAttribute()]
+		[GarroraCacheFlag()]
 		public bool OftecRegisterNumber_CACHED;
 		public TQualificationItem OftecRegisterQualificationNumber
 		{

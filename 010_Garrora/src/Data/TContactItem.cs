@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Garrora.Docs.Types;
 using Garrora.Interfaces;
 using Core;
 using Core.Exceptions;
@@ -14,8 +13,8 @@ namespace Garrora.Data
 	[DataContract]
 	public class TContactItem : TBase, IRecipient, IChksum, IIsSyncable
 	{
-		public static string DatabaseTableName = Garrora.Data.TConst.ObjectMetadata[typeof(TContactItem)].DatabaseTable;
-		public static string FriendlyName = Garrora.Data.TConst.ObjectMetadata[typeof(TContactItem)].FriendlyName;
+		public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TContactItem)].DatabaseTable;
+		public static string FriendlyName = TConst.ObjectMetadata[typeof(TContactItem)].FriendlyName;
 
 		private int _ForeignID;
 		private int _ForeignGrouping;

@@ -6,7 +6,6 @@ using System.Data.Common;
 using Garrora.Containers;
 using System.Reflection;
 using Core.Exceptions;
-using Garrora.Controls.CoreUtilities;
 
 namespace Garrora.Data
 {

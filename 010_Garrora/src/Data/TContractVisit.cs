@@ -6,16 +6,8 @@ using System.Reflection;
 using System.Data;
 using System.Data.Common;
 using Core.Exceptions;
-using Core.Logic;
-using Core.Locking;
-using Core.Security;
-using Core.Mail;
-using Core.Printing;
-using Garrora.Graphing;
 using Garrora.Data;
-using Garrora.Enums;
 using System.Data.SqlClient;
-using DevExpress.XtraRichEdit;
 using Garrora.SLA;
 using Garrora.Interfaces;
 

@@ -14,18 +14,11 @@ using Garrora.Accounting;
 using Garrora.Accounting.Interfaces;
 using Garrora.Search;
 using Garrora.Printing;
-using Garrora.Interfaces.Queues;
 using System.Drawing;
 using Garrora.Interfaces;
 using System.Reflection.Emit;
-using Garrora.Data.CalculatedFields;
-using Garrora.Cloud;
-using Garrora.LicenceEnforcement;
 using Garrora.Accounting.Providers.QuickBooksOnline;
 using Core.Exceptions;
-using static Garrora.Interfaces.IPCNHasAssetTagging;
-using Garrora.Printing.DataUtils;
-using Garrora.Remoting.Data;
 
 namespace Garrora.Data
 {

@@ -11,7 +11,7 @@ using Garrora.Data;
 using Garrora.Interfaces;
 using System.Collections;
 using Garrora.Stock;
-using Garrora.Stock.Items;
+using static Garrora.Stock.Items;
 using Core.Exceptions;
 
 namespace Garrora.Data
@@ -102,8 +102,8 @@ namespace Garrora.Data
         #endregion
 
         #region Constants
-        public static string DatabaseTableName = Garrora.Data.TConst.ObjectMetadata[typeof(TCreditItem)].DatabaseTable;
-        public static string FriendlyName = Garrora.Data.TConst.ObjectMetadata[typeof(TCreditItem)].FriendlyName;
+        public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TCreditItem)].DatabaseTable;
+        public static string FriendlyName = TConst.ObjectMetadata[typeof(TCreditItem)].FriendlyName;
         
         #region Overriden protected properties
         protected override string GetObjectFriendlyName
@@ -1740,7 +1740,7 @@ namespace Garrora.Data
                 if (ParentObject != null && ParentObject.IsDraft == false)
                 {
                     // if it's formal, then it's our responsibility to ensure we've got the correct privileges
-                    if (!ParentObject.HasPrivs(Garrora.Data.TConst.ePriv.CanEditCredits))
+                    if (!ParentObject.HasPrivs(TConst.ePriv.CanEditCredits))
                     {
                         throw new Core.Exceptions.NoRights("Cannot edit Credit, you do not have the correct privileges");
                     }
@@ -1767,7 +1767,7 @@ namespace Garrora.Data
         {
             // Deleting checks edit rights on this item itself, whether or not the parent is a
             // draft.
-            if (!HasPrivs(Garrora.Data.TConst.ePriv.CanEditCredits))
+            if (!HasPrivs(TConst.ePriv.CanEditCredits))
                 throw new Core.Exceptions.NoRights("Cannot edit Credit, you do not have the correct privileges");
             base.Delete();
         }

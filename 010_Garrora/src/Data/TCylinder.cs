@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Collections;
 using System.ComponentModel;
-using Core.Database;
 using Core;
 using System.Security.Cryptography;
 using System.Net.Mail;

@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
 
-using Garrora.Core;
-using Garrora.Core.Exceptions;
-using Garrora.Core.Db;
 
 
 namespace Garrora.Data

@@ -7,15 +7,11 @@ using System.Data.SqlClient;
 using System.Data.Sql;
 using System.Web;
 using System.IO;
-using BaseCore;
 using WF = System.Windows.Forms;
 using System.Diagnostics;
 using Garrora.Data;
 using System.Reflection;
 using ic = System.Collections;
-using DevExpress.Printing;
-using DevExpress.Utils.Drawing;
-using Skynet.Encryption;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Garrora.Data

@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Reflection;
-using Garrora.Data.Migration;
-using Garrora.Data.Server;
 using Garrora.Interfaces;
 using DevExpress.XtraScheduler;
-using DevExpress.XtraScheduler.Compatibility;
 
 namespace Garrora.Data
 {
@@ -1048,7 +1045,7 @@ namespace Garrora.Data
                         {
                             item.Update();
                         }
-                        catch (Garrora.Data.Core.Exceptions.GarroraKeyViolation)
+                        catch (Core.Exceptions.GarroraKeyViolation)
                         {
                             //Diary was added in parallel - ignore this attempt to add a second reference
                         }
@@ -1964,7 +1961,7 @@ namespace Garrora.Data
                         // the user is missing, this gives null, and the lookup is still cached.
                         this._Owner = new TUser(this._AddedUserID, eReadOptions.Any_USE_WITH_CARE);
                     }
-                    catch (Garrora.Data.Core.Exceptions.RecordNotFoundException)
+                    catch (Core.Exceptions.RecordNotFoundException)
                     {
                         this._Owner = null;
                     }

@@ -1,6 +1,5 @@
 #region Imports
 
-using Garrora.Controls;
 using Core;
 using Core.Exceptions;
 using System;
@@ -11,8 +10,6 @@ using System.Runtime.Serialization;
 using Garrora.Remote;
 using Garrora.Documents;
 using System.Threading.Tasks;
-using Garrora.Data.CloudStorage;
-using Garrora.Interfaces.CloudStorage;
 using Garrora.MSGraph;
 using ComponentModel = System.ComponentModel;
 using System.Data.Common;

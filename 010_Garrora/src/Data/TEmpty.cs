@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data.Common;
 using System.Xml.Serialization;
-using Garrora.Util;
 using System.Runtime.Serialization;
 using System.Web;
 

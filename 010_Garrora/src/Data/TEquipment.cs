@@ -288,7 +288,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Equipment ID")]
+        [GarroraReportOptions(true, false, "Equipment ID")]
         public int EquipmentID
         {
             get
@@ -319,7 +319,7 @@ namespace Garrora.Data
         }
 
         [Garrora.Attributes.ObjectTree("Category", "", Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Category")]
+        [GarroraReportOptions(true, false, "Category")]
         public string Category
         {
             get
@@ -431,7 +431,7 @@ namespace Garrora.Data
 
         #region Address
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Company")]
+        [GarroraReportOptions(true, false, "Company")]
         public string CompanyName
         {
             get
@@ -452,7 +452,7 @@ namespace Garrora.Data
         }
 
         [CsvImportField("Site Description")]
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site Description")]
+        [GarroraReportOptions(true, false, "Site Description")]
         public string AddressSiteDescription
         {
             get
@@ -468,7 +468,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site")]
+        [GarroraReportOptions(true, false, "Site")]
         public string AddressDescription
         {
             get
@@ -484,7 +484,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site Address Line 1")]
+        [GarroraReportOptions(true, false, "Site Address Line 1")]
         public string AddressSiteLine1
         {
             get
@@ -500,7 +500,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site Address Line 2")]
+        [GarroraReportOptions(true, false, "Site Address Line 2")]
         public string AddressSiteLine2
         {
             get
@@ -516,7 +516,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site Address Line 3")]
+        [GarroraReportOptions(true, false, "Site Address Line 3")]
         public string AddressSiteLine3
         {
             get
@@ -532,7 +532,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site Address Town")]
+        [GarroraReportOptions(true, false, "Site Address Town")]
         public string AddressSiteTown
         {
             get
@@ -548,7 +548,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site Address Postcode")]
+        [GarroraReportOptions(true, false, "Site Address Postcode")]
         public string AddressSitePostcode
         {
             get
@@ -564,7 +564,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site Address Country")]
+        [GarroraReportOptions(true, false, "Site Address Country")]
         public string AddressSiteCountry
         {
             get
@@ -580,7 +580,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site Address County")]
+        [GarroraReportOptions(true, false, "Site Address County")]
         public string AddressSiteCounty
         {
             get
@@ -597,7 +597,7 @@ namespace Garrora.Data
         }
 
         [CsvImportField("Site Reference")]
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Site Ref")]
+        [GarroraReportOptions(true, false, "Site Ref")]
         public string AddressSiteRef
         {
             get
@@ -666,7 +666,7 @@ namespace Garrora.Data
         #endregion
 
         #region Additional Refrigerent Classification2
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Refrigerant")]
+        [GarroraReportOptions(true, false, "Refrigerant")]
         public TClassification RefrigerantClassification
         {
             get
@@ -812,7 +812,7 @@ namespace Garrora.Data
         #endregion
 
         [DatabaseFieldName("Make")]
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: true, OrderingName: "Make")]
+        [GarroraReportOptions(true, true, "Make")]
         [GarroraMailMerge("Make", "(Equipment) Make")]
         [CsvImportField("Make")]
         [DataMember()]
@@ -835,7 +835,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: true, OrderingName: "Model")]
+        [GarroraReportOptions(true, true, "Model")]
         [DatabaseFieldName("Model")]
         [GarroraMailMerge("Model", "(Equipment) Model")]
         [CsvImportField("Model")]
@@ -859,7 +859,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: true, OrderingName: "Serial")]
+        [GarroraReportOptions(true, true, "Serial")]
         [DatabaseFieldName("Serial")]
         [GarroraMailMerge("Serial", "(Equipment) Serial")]
         [CsvImportField("Serial")]
@@ -883,7 +883,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: true, OrderingName: "Ref No")]
+        [GarroraReportOptions(true, true, "Ref No")]
         [DatabaseFieldName("RefNo")]
         [CsvImportField("Reference")]
         [DataMember()]
@@ -906,7 +906,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Install Date")]
+        [GarroraReportOptions(true, false, "Install Date")]
         [CsvImportField("Install Date")]
         [DataMember()]
         [Garrora.Attributes.ObjectTree("Install Date", "", Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
@@ -927,7 +927,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false)]
+        [GarroraReportOptions(true, false)]
         [CsvImportField("Decommissioned")]
         [DataMember()]
         [Garrora.Remote.RemoteFieldListDefinition("Decommissioned")]
@@ -949,7 +949,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Decommissioned Date", DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
+        [GarroraReportOptions(true, false, "Decommissioned Date", displayFormat: GarroraReportOptions.eDisplayFormat.DateOnly)]
         [CsvImportField("Decommissioned Date")]
         [DataMember()]
         [Garrora.Remote.RemoteFieldListDefinition("Decommissioned Date")]
@@ -971,7 +971,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Warranty Expiry", DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
+        [GarroraReportOptions(true, false, "Warranty Expiry", displayFormat: GarroraReportOptions.eDisplayFormat.DateOnly)]
         [CsvImportField("Warranty Date")]
         [DataMember()]
         [Garrora.Attributes.ObjectTree("Warranty Expiry", "", Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
@@ -993,7 +993,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Next Service Due", DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
+        [GarroraReportOptions(true, false, "Next Service Due", displayFormat: GarroraReportOptions.eDisplayFormat.DateOnly)]
         [CsvImportField("Next Service Due")]
         [Garrora.Attributes.ObjectTree("Next Service Due", "", Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [Garrora.Attributes.PCNProperty(typeof(DateTime), "Next Service Due", nameof(NextServiceDue))]
@@ -1031,7 +1031,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Actual Charge")]
+        [GarroraReportOptions(true, false, "Actual Charge")]
         [DataMember()]
         public decimal ActualCharge
         {
@@ -1049,7 +1049,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Design Charge")]
+        [GarroraReportOptions(true, false, "Design Charge")]
         [DataMember()]
         public decimal DesignCharge
         {
@@ -1067,7 +1067,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Initial System Charge")]
+        [GarroraReportOptions(true, false, "Initial System Charge")]
         [DataMember()]
         public decimal InitialSystemCharge
         {
@@ -1106,7 +1106,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Refrigerant Capacity")]
+        [GarroraReportOptions(true, false, "Refrigerant Capacity")]
         [DataMember()]
         public decimal RefrigerantCapacity
         {
@@ -1125,7 +1125,7 @@ namespace Garrora.Data
         }
 
         [DatabaseFieldName("PlantLocation")]
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Plant Location")]
+        [GarroraReportOptions(true, false, "Plant Location")]
         [CsvImportField("Plant Location")]
         [DataMember()]
         public string PlantLocation
@@ -1145,7 +1145,7 @@ namespace Garrora.Data
         }
 
         [DatabaseFieldName("CoolingLoadsServed")]
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Cooling Loads Served")]
+        [GarroraReportOptions(true, false, "Cooling Loads Served")]
         [DataMember()]
         public string CoolingLoadsServed
         {
@@ -1182,7 +1182,7 @@ namespace Garrora.Data
         }
 
         [DatabaseFieldName("Description")]
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Description")]
+        [GarroraReportOptions(true, false, "Description")]
         [GarroraMailMerge("Description", "(Equipment) Description")]
         [CsvImportField("Description")]
         [DataMember(Name = "EquipmentDescription")]
@@ -1255,7 +1255,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Ref No (as number)")]
+        [GarroraReportOptions(true, false, "Ref No (as number)")]
         public int RefNoInterger
         {
             get
@@ -1267,7 +1267,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Jobsheet Cost")]
+        [GarroraReportOptions(true, false, "Jobsheet Cost")]
         public decimal JobsheetCost
         {
             get
@@ -1280,7 +1280,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Jobsheet Total")]
+        [GarroraReportOptions(true, false, "Jobsheet Total")]
         public decimal JobsheetTotal
         {
             get
@@ -1293,7 +1293,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Jobsheet Count")]
+        [GarroraReportOptions(true, false, "Jobsheet Count")]
         public int JobsheetCount
         {
             get
@@ -1308,7 +1308,7 @@ namespace Garrora.Data
 
         #region Supplier
 
-        [GarroraReportOptions(isSelectable: true, isDefaultSelected: false, OrderingName: "Supplier")]
+        [GarroraReportOptions(true, false, "Supplier")]
         public string SupplierName
         {
             get

@@ -1,8 +1,7 @@
 using Garrora.Attributes;
-using Garrora.Data.PropertyChangeNotifications;
 using Garrora.Interfaces;
 using Garrora.Utilities;
-using Garrora.Utilities.PCNTypeWrapper;
+using static Garrora.Utilities.PCNTypeWrapper;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,8 +18,8 @@ namespace Garrora.Data
     /// </summary>
     public class TEquipmentActionListLink : TBase, IHasActionLists, IIsCustomPCNType, IHasTemplates
     {
-        public static string DatabaseTableName = Garrora.Utilities.TConst.ObjectMetadata[typeof(TEquipmentActionListLink)].DatabaseTable;
-        public static string FriendlyName = Garrora.Utilities.TConst.ObjectMetadata[typeof(TEquipmentActionListLink)].FriendlyName;
+        public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TEquipmentActionListLink)].DatabaseTable;
+        public static string FriendlyName = TConst.ObjectMetadata[typeof(TEquipmentActionListLink)].FriendlyName;
 
         private int _EquipmentID;
         private int _ActionListID;
@@ -411,7 +410,7 @@ namespace Garrora.Data
         {
             return TEquipmentActionListLink.GetList<TEquipmentActionListLink>
                 (
-                    Garrora.Utilities.Sql.Format(
+                    Sql.Format(
                         "Select * From {0} where IsTemplate = {true} and EquipmentID = {1} {!dad}",
                         DatabaseTableName, equipmentID
                     ),
@@ -433,7 +432,7 @@ namespace Garrora.Data
             List<TEquipmentActionListLink> eal =
                 TEquipmentActionListLink.GetList<TEquipmentActionListLink>
                 (
-                    Garrora.Utilities.Sql.Format(
+                    Sql.Format(
                         "Select * From {0} where IsTemplate = {true} and ForeignTable = '{1}' and ForeignID = {2} {!dad}",
                         DatabaseTableName, foreignTable, foreignID
                     ),
@@ -447,7 +446,7 @@ namespace Garrora.Data
         {
             return TEquipmentActionListLink.GetList<TEquipmentActionListLink>
                 (
-                    Garrora.Utilities.Sql.Format(
+                    Sql.Format(
                         "Select * From {0} where IsTemplate = {false} and EquipmentID = {1} {!dad}",
                         DatabaseTableName, equipmentID
                     )
@@ -458,7 +457,7 @@ namespace Garrora.Data
         {
             return TEquipmentActionListLink.GetList<TEquipmentActionListLink>
                 (
-                    Garrora.Utilities.Sql.Format(
+                    Sql.Format(
                         "Select * From {0} where IsTemplate = {false} and ActionListID = {1} {!dad}",
                         DatabaseTableName, actionListID
                     )
@@ -473,7 +472,7 @@ namespace Garrora.Data
         {
             return TEquipmentActionListLink.GetList<TEquipmentActionListLink>
                 (
-                    Garrora.Utilities.Sql.Format(
+                    Sql.Format(
                         "Select * From {0} where IsTemplate = {false} and ForeignTable = '{1}' and ForeignID = {2} {!dad}",
                         DatabaseTableName, foreignTable, foreignID
                     ),

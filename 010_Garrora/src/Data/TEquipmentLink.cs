@@ -133,7 +133,7 @@ namespace Garrora.Data
 		/// <summary>A cached instance of the job object for this resource line.</summary>		
 		[ObjectTree_PCNContexted("Job", ePCNContext.EquipmentLink_Job, "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
 		[PCNProperty(typeof(TJob), "Job", "Job", Context = ePCNContext.EquipmentLink_Job)]
-		[GarroraReportOptions(iAmAChildTable: true, dateIsPerSession: true, "Job")]
+		[GarroraReportOptions(true, true, "Job")]
 		public TJob Job
 		{
 			get

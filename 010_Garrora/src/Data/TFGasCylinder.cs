@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
-using Core.Data;
 using Core.Exceptions;
-using Core.Interfaces;
 using System.Reflection;
 
 

@@ -4,15 +4,11 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
 
-using Garrora.Util;
 using Core;
 using Core.Exceptions;
 
 using Garrora.Data;
-using Garrora.Data.Anchors;
 using Garrora.Interfaces;
-using Core.Templates;
-using Core.Util;
 
 namespace Garrora.Data
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
 
-using Garrora.Util;
 using Core;
 using Core.Exceptions;
 

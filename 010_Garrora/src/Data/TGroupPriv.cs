@@ -5,16 +5,7 @@ namespace Garrora.Data {
     using System.Data.Common;
     using System.Linq;
     using System.Runtime.Serialization;
-    using Garrora.Core;
-    using Garrora.Core.Common;
-    using Garrora.Core.Data;
-    using Garrora.Core.Exceptions;
-    using GarroraCommon;
-    using GarroraChat;
-    using GarroraCommon.Web;
     using Garrora.Printing;
-    using Core.ExceptionsAndErrors;
-    using static Core.ExceptionsAndErrors.DetailedExceptions;
 
     /// <summary>
     /// Class to hold privleges

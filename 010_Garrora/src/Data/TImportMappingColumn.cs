@@ -7,10 +7,8 @@ using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Garrora.Util;
 using Core;
 
-using CQ.Generic;
 using Core.Exceptions;
 
 using System.Xml;

@@ -4,13 +4,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
 using System.Windows.Forms;
-using Core.Brokers;
-using Core.BrowseForObject;
-using Core.Data;
 using Core.Exceptions;
-using Core.Interfaces;
-using Core.Printing;
-using DevExpress.XtraEditors;
 
 
 namespace Garrora.Data

@@ -9,19 +9,13 @@ using System.Reflection;
 using System.Linq;
 
 using Garrora.Attributes;
-using Garrora.Exceptions;
 using Garrora.Interfaces;
 using Garrora.HTMLParser;
 using Garrora.Utilities;
 using Garrora.Printing;
-using Garrora.Tags;
-using Garrora.Emailer;
 using Core;
 using Core.Exceptions;
-using Core.Controls;
-using Garrora.Controls;
 using Garrora.Data;
-using static Garrora.Data.TPermission;
 
 namespace Garrora.Data {
     public class TIncidentItem : TBase, IHasActionLists, Garrora.Interfaces.IBase, Garrora.Interfaces.IHasSalesProcess, IIsLinkable, IHasNotes, IHasDocuments, IHasClassifications, Garrora.Interfaces.IHasSLA, Garrora.Interfaces.IHasEquipmentLinks, Garrora.Interfaces.IHasEquipment, Garrora.Interfaces.IHasCalls, Garrora.Interfaces.IHasMaterialItems, Garrora.Interfaces.IHasContact, Garrora.Interfaces.IObjectLinkDescription, Garrora.Interfaces.IIsGenericSearchable, Garrora.Interfaces.IHasQuotes, Garrora.Interfaces.IHasCompany, Garrora.Interfaces.IPrintable, Garrora.Interfaces.IHasUserLocationAddress, IHasCurrency, Garrora.Interfaces.IHasItemNumber, Garrora.Interfaces.IHasTemplates, Garrora.Interfaces.IHasPCNCalculatedFields, IIsCustomPCNType {

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Linq;
 
-using PostCode;
-using Garrora.Data.Bases;
 using Garrora.Accounting.Interfaces;
 using Garrora.Printing;
-using DevExpress.XtraEditors;
 using Garrora.Interfaces;
 using static Garrora.Accounting.Interfaces.IAccountingObject;
 

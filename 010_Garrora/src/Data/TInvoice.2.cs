@@ -3,16 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Garrora.Accounting;
 using Garrora.Accounting.Providers.QuickBooksOnline;
-using Garrora.Accounting.Providers.QuickBooksOnline.OAuth2Overlay;
-using Garrora.Accounting.CloudConnector;
-using Garrora.AppSpecific;
-using Garrora.Collections;
-using Garrora.Controls.Contacts;
-using Garrora.Setup.Events;
-using Garrora.UI;
 using Garrora.Utilities;
 using Garrora.Interfaces;
-using Garrora.Utilities.SMS;
 
 namespace Garrora.Data
 {
@@ -398,7 +390,7 @@ namespace Garrora.Data
 
                 if (Settings.Accounts.QBO.EnableCache)
                 {
-                    custexists = Garrora.Data.TContext.Current.ConnectionSpecificData.AccountsCache.ContactNameExists(ap, cname);
+                    custexists = TContext.Current.ConnectionSpecificData.AccountsCache.ContactNameExists(ap, cname);
                 }
                 else
                 {
@@ -415,10 +407,10 @@ namespace Garrora.Data
                         {
                             // The contact cache is cleared before checking again, so the customer
                             // just created can be found.
-                            Garrora.Data.TContext.Current.ConnectionSpecificData.AccountsCache.InvalidateContactCache();
+                            TContext.Current.ConnectionSpecificData.AccountsCache.InvalidateContactCache();
                             if (Settings.Accounts.QBO.EnableCache)
                             {
-                                custexists = Garrora.Data.TContext.Current.ConnectionSpecificData.AccountsCache.ContactNameExists(ap, cname);
+                                custexists = TContext.Current.ConnectionSpecificData.AccountsCache.ContactNameExists(ap, cname);
                             }
                             else
                             {

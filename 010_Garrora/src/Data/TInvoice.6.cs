@@ -10,7 +10,6 @@ using Garrora.Accounting.Interfaces;
 using Garrora.Interfaces;
 using System.Reflection;
 using Core.Exceptions;
-using Core.Business;
 
 namespace Garrora.Data
 {

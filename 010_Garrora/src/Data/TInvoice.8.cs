@@ -3,9 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Garrora.Accounting;
-using Garrora.BusinessObjects;
 using Garrora.Data;
-using Garrora.Wizards;
 
 namespace Garrora.Data
 {

@@ -3,15 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
-using Garrora.Utilities.Data;
-using Garrora.Data.Constraints.Interfaces;
-using Garrora.Data.Interfaces;
 using Garrora.Utilities;
-using Garrora.Duplo;
-using Garrora.Utilities.HTML;
-using Garrora.Data.ConstraintProcessors;
-using Garrora.Constraints;
-using Garrora.Scheduling.Availability;
 using System.Windows.Forms;
 
 namespace Garrora.Data
@@ -66,19 +58,19 @@ namespace Garrora.Data
 
 		private List<TDocument> _DocumentsNoDataIncludingDeleted;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Documents_No_Data_CACHED = false;
 		private List<TDocument> _DocumentsIncludingDeleted;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Documents_CACHED = false;
 
 		public List<TItemGroup> _ItemGroups_IncludingDeleted;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool ItemGroups_IncludingDeleted_CACHED = false;
 
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool ItemsGroups_IncludingNONE_CACHED = false;
 
 		private TItemGroup _NoneGroup = null;
@@ -87,15 +79,15 @@ namespace Garrora.Data
 
 		private TClassificationContainer _ClassificationContainer;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool ClassificationContainer_CACHED = false;
 		private TClassification _InvoiceCategoryClassification;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool InvoiceCategoryClassification_CACHED = false;
 		private TUser _CreatedByUser;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool CreatedByUser_CACHED = false;
 		private decimal _TotalNettCalculated;
 		private decimal _TotalNettStored;
@@ -103,69 +95,69 @@ namespace Garrora.Data
 		private decimal _TotalDRCStored;
 		private TTaxCode _CarriageTaxCode;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool CarriageTaxCode_CACHED = false;
 		private List<TPurchaseOrder> _PurchaseOrders;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool PurchaseOrders_CACHED = false;
 		private List<TJob> _Jobs;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Jobs_CACHED = false;
 		private List<TSalesOrder> _SalesOrders;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool SalesOrders_CACHED = false;
 		private List<TQuote> _Quotes;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Quotes_CACHED = false;
 		private List<TProject> _Projects;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Projects_CACHED = false;
 		private List<TCredit> _Credits;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Credits_CACHED = false;
 		private TCompany _Company;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Company_CACHED = false;
 		private TAddress _v3InvoiceAddressObject;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool v3InvoiceAddressObject_CACHED = false;
 		private TAddress _InvoiceAddress;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool InvoiceAddress_CACHED = false;
 		private TAddress _v3DeliveryAddressObject;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool v3DeliveryAddressObject_CACHED = false;
 		private TAddress _DeliveryAddress;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool DeliveryAddress_CACHED = false;
 		private List<TInvoiceItem> _Items_IncludingDeleted;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Items_IncludingDeleted_CACHED = false;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool TaxLabel_CACHED = false;
 		
 		private string _CompanyAccountManager;
 		
 		private System.Collections.Generic.List<Garrora.Stock.StockDifferenceProcessor.DifferenceContainer> _productAllocations;
 
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Contract_CACHED = false;
 		private List<TContract> _Contracts;
 		
-		[Garrora.Data.Attributes.GarroraCacheFlag]
+		[GarroraCacheFlag]
 		public bool Calls_CACHED = false;
 		private List<TCall> _Calls;
 
@@ -276,7 +268,7 @@ namespace Garrora.Data
                                     // The lock age is in whole seconds. For example, a lock added
                                     // 90.7 seconds ago is passed to FriendlyTimePeriod as 90.
                                     var iTimeDifferenceSeconds = DateTime.Now.Subtract(l.DateAdded).TotalSeconds;
-                                    info.AdditionalInfo = username + " " + Garrora.Utilities.Utils.FriendlyTimePeriod((int)iTimeDifferenceSeconds);
+                                    info.AdditionalInfo = username + " " + Utils.FriendlyTimePeriod((int)iTimeDifferenceSeconds);
                                     return;
                                 }
                             }
@@ -627,7 +619,7 @@ namespace Garrora.Data
 				}
 			}
 
-			var currencies = Garrora.Data.TContext.Current.ConnectionSpecificData.AccountsCache.GetCurrencies(ap);
+			var currencies = TContext.Current.ConnectionSpecificData.AccountsCache.GetCurrencies(ap);
 
 			if (Currency == null)
 			{
@@ -711,8 +703,8 @@ namespace Garrora.Data
 			{
 				// With the cache on, existence is read from the cache using the same key as the
 				// live lookup would use.
-				contactExists = ((Settings.Accounts.Xero.MatchContactByAccountNumber) && (Garrora.Data.TContext.Current.ConnectionSpecificData.AccountsCache.ContactExists(ap, accountsInvoice.AccountRef)))
-					|| ((!Settings.Accounts.Xero.MatchContactByAccountNumber) && (Garrora.Data.TContext.Current.ConnectionSpecificData.AccountsCache.ContactNameExists(ap, Company.DisplayName)));
+				contactExists = ((Settings.Accounts.Xero.MatchContactByAccountNumber) && (TContext.Current.ConnectionSpecificData.AccountsCache.ContactExists(ap, accountsInvoice.AccountRef)))
+					|| ((!Settings.Accounts.Xero.MatchContactByAccountNumber) && (TContext.Current.ConnectionSpecificData.AccountsCache.ContactNameExists(ap, Company.DisplayName)));
 			}
 
 			if (info.OK && !contactExists)

@@ -10,9 +10,8 @@ using System.Data.Common;
 using Garrora.Stock;
 using Core;
 using Garrora.Data;
-using Garrora.Data.Stock;
 using Garrora.Interfaces;
-using Garrora.Stock.Items;
+using static Garrora.Stock.Items;
 using Garrora.SpellChecker;
 
 namespace Garrora.Data
@@ -101,7 +100,7 @@ namespace Garrora.Data
 
 		//------------------------------------------------------------------------------------------------------------
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Serial No/s")]
+		[GarroraReportOptions(true, false, "Serial No/s")]
 		public string SerialNos
 		{
 			get
@@ -132,7 +131,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: true, reportDesignerFieldName: "BIN Ref")]
+		[GarroraReportOptions(true, true, "BIN Ref")]
 		public string BINRef
 		{
 			get
@@ -337,7 +336,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Accounts Department")]
+		[GarroraReportOptions(true, false, "Accounts Department")]
 		public int AccountsDepartment
 		{
 			get
@@ -366,7 +365,7 @@ namespace Garrora.Data
 		}
 
 		[DatabaseFieldNameAttribute("SageNominalCode2")]
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Nominal Code")]
+		[GarroraReportOptions(true, false, "Nominal Code")]
 		public string SageNominalCode
 		{
 			get
@@ -383,7 +382,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Commission Rate", displayFormat: GarroraReportOptions.eDisplayFormat.Percent)]
+		[GarroraReportOptions(true, false, "Commission Rate", displayFormat: GarroraReportOptions.eDisplayFormat.Percent)]
 		public decimal CommissionRateForReporting
 		{
 			get { return CommissionRate / 100; }
@@ -458,7 +457,7 @@ namespace Garrora.Data
 		}
 
 		[DatabaseFieldNameAttribute("PartReference")]
-		[GarroraReportOptions(canFilter: true, canGroupBy: true, reportDesignerFieldName: "Part Ref")]
+		[GarroraReportOptions(true, true, "Part Ref")]
 		public string PartRef
 		{
 			get { return _PartReference; }
@@ -511,7 +510,7 @@ namespace Garrora.Data
 		}
 
 		#region Description_PlainText
-		[GarroraReportOptions(canFilter: true, canGroupBy: true, reportDesignerFieldName: "Description")]
+		[GarroraReportOptions(true, true, "Description")]
 		public string Description_PlainText
 		{
 			get
@@ -557,7 +556,7 @@ namespace Garrora.Data
 			set { if (propertyChangeChecks(this, _CostFromPOItem, value)) { _CostFromPOItem = value; afterPropertyChanged(MethodBase.GetCurrentMethod().Name); } }
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Cost Each")]
+		[GarroraReportOptions(true, false, "Cost Each")]
 		public string CostEachFormatted
 		{
 			get { if (Invoice != null && Invoice.Currency != null) { return CostEach.ToString(Invoice.Currency.DisplayFormat); } else { return ""; } }
@@ -579,7 +578,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Item Date", displayFormat: GarroraReportOptions.eDisplayFormat.DateOnly)]
+		[GarroraReportOptions(true, false, "Item Date", displayFormat: GarroraReportOptions.eDisplayFormat.DateOnly)]
 		[GarroraDemoDate]
 		public DateTime ItemDate
 		{
@@ -597,13 +596,13 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true,canGroupBy: false,reportDesignerFieldName: "Prefixed Invoice No" )]
+		[GarroraReportOptions(true,false,"Prefixed Invoice No" )]
 		public string FullInvoiceNumber
 		{
 			get { if (this.Invoice == null) return "<not found>"; else return this.Invoice.FullInvoiceNumber; }
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Account Manager")]
+		[GarroraReportOptions(true, false, "Account Manager")]
 		public string CustomerAccountManager
 		{
 			get
@@ -614,7 +613,7 @@ namespace Garrora.Data
 			}
 		}
 
-        [GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Customer Account Code")]
+        [GarroraReportOptions(true, false, "Customer Account Code")]
         public string CustomerAccountCode
         {
             get
@@ -625,7 +624,7 @@ namespace Garrora.Data
             }
         }
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Customer Main Contact")]
+		[GarroraReportOptions(true, false, "Customer Main Contact")]
 		public string InvoiceCompanyMainContact
 		{
 			get
@@ -641,7 +640,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Customer Main Contact Email")]
+		[GarroraReportOptions(true, false, "Customer Main Contact Email")]
         public string InvoiceCompanyMainContactEmail
         {
             get
@@ -657,7 +656,7 @@ namespace Garrora.Data
             }
         }
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Customer Main Contact Tel No")]
+		[GarroraReportOptions(true, false, "Customer Main Contact Tel No")]
 		public string InvoiceCompanyMainContactTel
 		{
 			get
@@ -673,7 +672,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Customer Invoice Contact")]
+		[GarroraReportOptions(true, false, "Customer Invoice Contact")]
 		public string InvoiceCompanyInvoiceContact
 		{
 			get
@@ -689,7 +688,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Customer Invoice Contact Email")]
+		[GarroraReportOptions(true, false, "Customer Invoice Contact Email")]
         public string InvoiceCompanyInvoiceContactEmail
         {
             get
@@ -705,7 +704,7 @@ namespace Garrora.Data
             }
         }
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Customer Invoice Contact Tel No")]
+		[GarroraReportOptions(true, false, "Customer Invoice Contact Tel No")]
 		public string InvoiceCompanyInvoiceContactTel
 		{
 			get
@@ -721,7 +720,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: true, reportDesignerFieldName: "Customer")]
+		[GarroraReportOptions(true, true, "Customer")]
 		public string InvoiceCompanyName
 		{
 			get
@@ -745,7 +744,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: true, reportDesignerFieldName: "Invoice No")]
+		[GarroraReportOptions(true, true, "Invoice No")]
 		public string InvoiceNumber
 		{
 			get
@@ -759,7 +758,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: true, reportDesignerFieldName: "Invoice Date")]
+		[GarroraReportOptions(true, true, "Invoice Date")]
 		public DateTime? InvoiceDate
 		{
 			get
@@ -771,7 +770,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Invoice Category")]
+		[GarroraReportOptions(true, false, "Invoice Category")]
 		public string InvoiceCategory
 		{
 			get
@@ -901,7 +900,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Cost Total")]
+		[GarroraReportOptions(true, false, "Cost Total")]
 		public string CostTotalFormatted
 		{
 			get { if (Invoice != null && Invoice.Currency != null) { return CostTotal.ToString(Invoice.Currency.DisplayFormat); } else { return ""; } }
@@ -1002,7 +1001,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Tax Code")]
+		[GarroraReportOptions(true, false, "Tax Code")]
 		public int? TaxCodeCode
 		{
 			get
@@ -1100,7 +1099,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Markup", displayFormat: GarroraReportOptions.eDisplayFormat.Percent)]
+		[GarroraReportOptions(true, false, "Markup", displayFormat: GarroraReportOptions.eDisplayFormat.Percent)]
 		public decimal MarkupForReporting
 		{
 			get { return Markup / 100; }
@@ -1124,7 +1123,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Tax Rate", displayFormat: GarroraReportOptions.eDisplayFormat.Percent)]
+		[GarroraReportOptions(true, false, "Tax Rate", displayFormat: GarroraReportOptions.eDisplayFormat.Percent)]
 		public decimal TaxRateForReporting
 		{
 			get { return TaxRate / 100; }
@@ -1409,7 +1408,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: true, reportDesignerFieldName: "Qty", defaultAggregateDisplayType: GarroraReportOptions.eDisplayFormat.None, aggregateFunction: GarroraReportOptions.eSummaryType.Sum, options: GarroraReportOptions.eUsage.ListsAndReports)]
+		[GarroraReportOptions(true, true, "Qty", displayFormat: GarroraReportOptions.eDisplayFormat.None, summaryType: GarroraReportOptions.eSummaryType.Sum, usage: GarroraReportOptions.eUsage.ListsAndReports)]
 		public decimal Quantity
 		{
 			get
@@ -1493,7 +1492,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Total")]
+		[GarroraReportOptions(true, false, "Total")]
 		public string TotalFormatted
 		{
 			get { if (Invoice != null && Invoice.Currency != null) { return Total.ToString(Invoice.Currency.DisplayFormat); } else { return ""; } }
@@ -1528,7 +1527,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: true, reportDesignerFieldName: "Total (Native)", defaultAggregateDisplayType: GarroraReportOptions.eDisplayFormat.Money, aggregateFunction: GarroraReportOptions.eSummaryType.Sum, options: GarroraReportOptions.eUsage.ListsAndReports)]
+		[GarroraReportOptions(true, true, "Total (Native)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum, usage: GarroraReportOptions.eUsage.ListsAndReports)]
 		public decimal TotalNativeCurrency
 		{
 			get
@@ -1544,7 +1543,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: true, reportDesignerFieldName: "Price Each")]
+		[GarroraReportOptions(true, true, "Price Each")]
 		public string SellEachPriceFormatted
 		{
 			get { if (Invoice != null && Invoice.Currency != null) { return SellEachPrice.ToString(Invoice.Currency.DisplayFormat); } else { return ""; } }
@@ -1560,7 +1559,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Price Each (before markup)")]
+		[GarroraReportOptions(true, false, "Price Each (before markup)")]
 		public string PriceFormatted
 		{
 			get
@@ -1618,7 +1617,7 @@ namespace Garrora.Data
 			_ItemOrder = value;
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Group")]
+		[GarroraReportOptions(true, false, "Group")]
 		public string ItemGroupName
 		{
 			get
@@ -1894,7 +1893,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Package Description")]
+		[GarroraReportOptions(true, false, "Package Description")]
 		public string ProductPackageDescription
 		{
 			get
@@ -1940,7 +1939,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(canFilter: true, canGroupBy: false, reportDesignerFieldName: "Product Weight")]
+		[GarroraReportOptions(true, false, "Product Weight")]
 		public decimal ProductWeight
 		{
 			get 

@@ -7,13 +7,8 @@ using System.Diagnostics;
 using System.Data.Common;
 using System.Data.SqlClient;
 using Garrora.SLA;
-using Garrora.PropertyChangeNotificationV2;
 using Garrora.MSGraph;
-using Garrora.Data.Accounting;
 using Settings = Garrora.Data.Configuration.Settings;
-using Garrora.Data.Common;
-using Garrora.Data.Control.Schedule.Core;
-using Garrora.Extensions;
 using System.Security;
 
 namespace Garrora.Data {

@@ -3,21 +3,11 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Garrora.Interfaces;
-using Garrora.Data.Log;
-using Garrora.Data.Security;
 using Garrora.Stock;
-using Garrora.Stock.Items;
-using Garrora.Data.Costing;
+using static Garrora.Stock.Items;
 using Garrora.Printing;
-using Garrora.Data.Schedule;
 using Core.Exceptions;
-using Garrora.Data.DB;
-using Garrora.Stock.Allocation;
-using Garrora.GlobalSettings;
-using Garrora.Misc;
-using Garrora.Exceptions;
 using Garrora.MSGraph;
-using Garrora.Data.SLA;
 
 
 namespace Garrora.Data

@@ -1,19 +1,8 @@
-using Garrora.Core;
-using Garrora.Core.Exceptions;
 using Garrora.Data;
-using Garrora.Extensions;
-using Garrora.Financial;
 using Garrora.Interfaces;
 using Garrora.MSGraph;
-using Garrora.PropertyChangeNotification;
-using Garrora.Repository;
-using Garrora.Repository.Application;
-using Garrora.Repository.Database;
 using Garrora.SLA;
 using Garrora.Utilities;
-using Garrora.ViInkScreen;
-using Garrora.WebServices.RestAPI;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -192,8 +181,8 @@ namespace Garrora.Data
                     if (engPlanEntry.AllDay)
                     {
                         // find working hours 
-                        DateTime startTime = Garrora.Data.Settings.WorkHours.DefaultStartTime;
-                        DateTime endTime = Garrora.Data.Settings.WorkHours.DefaultEndTime;
+                        DateTime startTime = Settings.WorkHours.DefaultStartTime;
+                        DateTime endTime = Settings.WorkHours.DefaultEndTime;
 
                         TimeSpan diff = endTime.Subtract(startTime);
 
@@ -459,7 +448,7 @@ namespace Garrora.Data
                 {
                     // Contract rates for unlinked jobs only apply when the UseContractRates
                     // setting is on and the address grouping has a contract.
-                    if (this.LocationAddress != null && TContractAddressLink.DoesAddressHaveContract(this.LocationAddress.Grouping) && Garrora.Data.Settings.JobSheets.Behaviour.UseContractRates)
+                    if (this.LocationAddress != null && TContractAddressLink.DoesAddressHaveContract(this.LocationAddress.Grouping) && Settings.JobSheets.Behaviour.UseContractRates)
                     {
                         try
                         {
@@ -846,7 +835,7 @@ namespace Garrora.Data
                         tj.Update();
                     }
                 }
-                catch (Garrora.Core.Exceptions.GarroraLockException) { }
+                catch (Core.Exceptions.GarroraLockException) { }
             }
         }
 

@@ -6,26 +6,12 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Garrora.Attributes;
-using Garrora.CloneableObjects;
-using Garrora.CopyThings;
-using Garrora.Data.ADB20;
-using Garrora.Data.Job;
-using Garrora.Exceptions;
-using Garrora.Html;
-using Garrora.IconStuff;
 using Garrora.Interfaces;
 using Garrora.MSGraph;
-using Garrora.NetScreenConnectionWrappers;
-using Garrora.OperatorStuff;
 using Garrora.ReportStuff;
 using Garrora.SLA;
 using Garrora.Utilities;
 using Core.Exceptions;
-using DevExpress.XtraEditors.Mask.Design;
-using DevExpress.XtraEditors.Repository;
-using DevExpress.XtraRichEdit.Fields;
-using DevExpress.XtraSplashScreen;
-using WpfUserControls;
 
 namespace Garrora.Data {
 	public partial class TJob : TBase, IHasNotes, IHasDocuments, IHasClassifications, IIsLinkable, IHasCompulsoryActionLists, IHasActionLists, IBase, IHasItemsWithStockAllocation, IHasRates, IHasCostRates, IHasItems, IHasMaterialItems, IHasTimeItems, IHasMiscItems, IHasCurrency, IHasEngineerPlanning, IHasSignatures, IHasProjects, IHasCompany, IHasInvoices, IPrintable, IHasEquipmentLinks, IHasEquipment, IHasSLA, IHasLocationAddress, IHasUserLocationAddress, IObjectLinkDescription, IHasHistory, IHasSalesOrders, IHasPurchaseOrders, IHasQuotes, INetworkNotifyOnChange, INetworkNotifyOnCreate, INetworkNotifyOnDelete, IHasCalloutCharge, IIsGenericSearchable, IHasOutlookEntries, IHasDefaultDate, IHasServiceIncidents, IHasJobSheets, IHasGroupedItems, ISiteHistoryItem, ISignatureUseItem, IHasPurchaseInvoices, IHasCalls, IGenericReferenceNumber, ILinkedContractVisit, IHasRefrigerantSystems, IRemoteCustomerIsolation, IObjectWithSLA, IObjectWithSLAInstance, IQueuedJobList, IChksum, IHasItemNumber, IIsSyncable, IHasEquipmentActionLists, IHasEquipmentActionListTemplateLinks, IMSGraphExportable, ISupportsPropertyChangeNotificationsV2, IHasPCNCalculatedFields, IAudit, IHasTemplates, IHasCertificates, IHasPrintTemplateFromTemplate, ISupportsOldPCN, IMergeableParentObject {

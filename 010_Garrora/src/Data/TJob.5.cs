@@ -1,33 +1,15 @@
 using Garrora.Attributes;
-using Garrora.Data.FilterManager;
-using Garrora.Data.UI.Renderer;
-using Garrora.ExportObjects;
-using Garrora.Extensions;
 using Garrora.Interfaces;
 using Garrora.MSGraph;
 using Garrora.Utilities;
-using Garrora.Utilities.PropertyPageUtils;
 using Core;
-using Core.Base.ORMapping;
-using Core.Data;
-using Core.Data.Attributes;
 using Core.Exceptions;
-using DevExpress.XtraEditors;
-using Postcode;
-using Sage200Core.BaseObjects;
-using Sage200Core.Data;
-using Sage200Core.ERPObjects.OrderEntry;
-using Sage200Core.ERPObjects.Projects;
-using Sage200Core.Users;
-using Sage50Core.Data;
-using Sage50Core.ERPObjects.AccountsPacket;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
-using XeroAccountingCore.Data;
 
 namespace Garrora.Data
 {
@@ -781,7 +763,7 @@ namespace Garrora.Data
                 {
                     // When OnlyOverrideNonZeroMarkup is set, a company markup of 0 leaves the
                     // existing item markups untouched.
-                    if (!Garrora.Data.Settings.CRM.OnlyOverrideNonZeroMarkup || this.Company.MarkupDiscount != 0)
+                    if (!Settings.CRM.OnlyOverrideNonZeroMarkup || this.Company.MarkupDiscount != 0)
                     {
                         if (JobItem.ItemType == eItemType.Material)
                         {
@@ -826,7 +808,7 @@ namespace Garrora.Data
                     this.Invoices_CACHED = false;
                     this.LocationCompanyID = this._CompanyID;
 
-                    if (Garrora.Data.Settings.CRM.OverrideExistingMarkups)
+                    if (Settings.CRM.OverrideExistingMarkups)
                     {
                         // This runs after the company cache is cleared, so the markups come from
                         // the new company.
@@ -871,7 +853,7 @@ namespace Garrora.Data
         {
             // Only runs when notes are set to copy from the site. ApplyCompanyJobNotes handles the
             // customer option, so at most one of the two ever adds a note.
-            if (Garrora.Data.Settings.JobSheets.CopyJobNotesToNewJobs == Garrora.Data.Settings.JobSheets.eCopyNotesOption.FromSite)
+            if (Settings.JobSheets.CopyJobNotesToNewJobs == Settings.JobSheets.eCopyNotesOption.FromSite)
             {
                 if (this.LocationAddress != null)
                 {
@@ -911,7 +893,7 @@ namespace Garrora.Data
         {
             // Only runs when notes are set to copy from the customer. See
             // ApplyLocationAddressJobNotes for the site option.
-            if (Garrora.Data.Settings.JobSheets.CopyJobNotesToNewJobs == Garrora.Data.Settings.JobSheets.eCopyNotesOption.FromCustomer)
+            if (Settings.JobSheets.CopyJobNotesToNewJobs == Settings.JobSheets.eCopyNotesOption.FromCustomer)
             {
                 if (this.Company != null)
                 {

@@ -1,5 +1,4 @@
 using Garrora.Attributes;
-using Garrora.Core.Exceptions;
 using Garrora.Interfaces;
 using System;
 using System.Collections.Generic;

@@ -5,26 +5,14 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using Garrora.Business;
-using Garrora.Business.Permissions;
-using Garrora.Data.Composition;
 using Garrora.Utilities;
-using Garrora.Printing.Parse;
 
-using Garrora.Data.Resources;
 using Core.Exceptions;
 
 using Garrora.Interfaces;
-using Core.Queueing;
 using Garrora.SLA;
-using Garrora.SignalR;
 using Garrora.MSGraph;
-using Garrora.General.Extensions;
-using Garrora.Language.Helpers;
 
-using Garrora.Core.Extensions;
-using Garrora.Core.Extensions.Core;
-using Garrora.Core.Extensions.LogisticsTrackingNumber;
 
 #endregion
 namespace Garrora.Data

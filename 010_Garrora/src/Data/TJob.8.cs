@@ -6,35 +6,18 @@ using System.Xml.Serialization;
 using System.Linq;
 using System.Data.Common;
 
-using DevExpress.XtraRichEdit;
-using DevExpress.XtraRichEdit.API.Native;
 
 using Garrora;
 using Garrora.Accounting;
 using Garrora.MSGraph;
-using Garrora.Data.MSGraph;
 using Garrora.Interfaces;
 using Garrora.SLA;
-using Garrora.DateTimeHelper;
-using Garrora.HelpHowTo;
 using Garrora.Data;
 using Garrora.Utilities;
-using Garrora.DialogHelper;
-using Garrora.CoreErrorHandling;
-using Garrora.EmailParser;
-using Garrora.Utilities.SQL;
 
-using Core.AccountsProvider.IntrospectiveAccounts;
-using Core.Data.SQL;
-using Core.Data.XML;
-using Core.Data.XML.SP;
 using Core.Exceptions;
-using Garrora.EmailTracking;
-using Garrora.Data.MSGraph.Tracking;
-using Garrora.Data.Email;
 using System.Data;
 
-using LicensingLIB;
 
 namespace Garrora.Data
 {

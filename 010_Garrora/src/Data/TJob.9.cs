@@ -6,12 +6,9 @@ using System.Linq;
 using Garrora.Attributes;
 using Garrora.Interfaces;
 using Garrora.MSGraph;
-using Garrora.Schedule;
 using Garrora.SLA;
 using Garrora.Utilities;
-using Garrora.Workflow;
 
-using Core.Types;
 
 namespace Garrora.Data
 {

@@ -3,27 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.SqlClient;
 using System.Reflection;
-using Garrora.Util.Parsers.Vultus;
-using Garrora.Util;
 using System.Runtime.Serialization;
-using Garrora.Constants;
-using Garrora.Data.Serialisation;
-using Garrora.Data.Security;
-using Garrora.EmailLogging;
 using Garrora.Interfaces;
-using Garrora.PropertyChangeNotificationsV2;
-using Garrora.Reflection;
-using Garrora.Stock.StockDifferenceProcessor;
-using Garrora.Util.ActionLists;
-using Garrora.Util.LinkUpgrading;
-using Garrora.Util.Locking;
-using Garrora.XeroAccounting.Entity_Specific_Functionality;
-using Xeroless.Network.Client.Messages.Model.RequestDataTransferObject;
-using Xeroless.Network.Shared.TBaseWrappers;
-using Garrora.AccountingSoftware.Misc;
-using Garrora.Stock.Util;
-using Garrora.Data.BaseInterfaces;
-using TsoUtilities.Logging;
+using static Garrora.Stock.StockDifferenceProcessor;
 
 namespace Garrora.Data
 {

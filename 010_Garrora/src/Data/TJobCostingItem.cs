@@ -8,23 +8,15 @@ using System.Reflection;
 using System.Text;
 
 using System.Linq;
-using Garrora.Core;
-using Garrora.Core.CachedManagers;
-using Garrora.Core.Data.Queries;
-using Garrora.Core.Exceptions;
-using Garrora.Core.Interfaces;
-using Garrora.Printing.Classes;
 using Garrora.Utilities;
-using Garrora.Core.Settings;
 using Garrora.Interfaces;
-using Garrora.Utilities.Extensions;
 
 namespace Garrora.Data
 {
     public class TJobCostingItem : TBase, ISortableItem, ITimeItem, IItem, IAmAListType, IMaterialItem, IMiscItem, IHasProduct, IIsLinkable, IHasTaxCode, IItemHasSupplier, IHasItemGroup
     {
-        public static string DatabaseTableName = Garrora.Core.TConst.ObjectMetadata[typeof(TJobCostingItem)].DatabaseTable;
-        public static string FriendlyName = Garrora.Core.TConst.ObjectMetadata[typeof(TJobCostingItem)].FriendlyName;
+        public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TJobCostingItem)].DatabaseTable;
+        public static string FriendlyName = TConst.ObjectMetadata[typeof(TJobCostingItem)].FriendlyName;
         protected override string GetObjectFriendlyName { get { return FriendlyName; } }
         protected override string GetDatabaseTableName { get { return DatabaseTableName; } }
 
@@ -1252,7 +1244,7 @@ namespace Garrora.Data
 
                     _ItemDate = value;
 
-                    if (ParentObject != null && ParentObject is TJob && ItemType == Garrora.Core.eItemType.Time &&
+                    if (ParentObject != null && ParentObject is TJob && ItemType == Core.eItemType.Time &&
                         Settings.JobSheets.Behaviour.UpdateJobEndDateWhenAddingLabour)
                     {
                         TJob job = (TJob)ParentObject;

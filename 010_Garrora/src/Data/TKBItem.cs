@@ -5,9 +5,7 @@ using System.Data.Common;
 using System.Reflection;
 using System.Windows.Forms;
 using Garrora.HTMLParser;
-using Core.Data;
 using Core.Exceptions;
-using Core.Interfaces;
 
 namespace Garrora.Data
 {

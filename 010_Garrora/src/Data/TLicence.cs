@@ -4,13 +4,9 @@ namespace Garrora.Data
     using System.Collections.Generic;
     using System.Reflection;
     using Garrora;
-    using Garrora.Common;
-    using Garrora.Core;
     using System.Data.Common;
-    using Garrora.Core.Data;
     using System.Collections;
     using Garrora.Utilities;
-    using Garrora.Core.Exceptions;
 
     public class TLicence : TBase
     {

@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Data.Common;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Garrora.Dispatch;
 using Garrora.Interfaces;
 
 namespace Garrora.Data

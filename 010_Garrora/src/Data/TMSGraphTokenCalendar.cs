@@ -5,14 +5,9 @@ using System.Reflection;
 using System.Data.Common;
 using System.Windows.Forms;
 using System.Globalization;
-using DevExpress.XtraEditors;
-using DevExpress.Utils;
-using BaseCore;
-using BaseCore.General;
 using System.Linq;
 using Microsoft.Graph;
 
-using Licensing;
 
 namespace Garrora.Data {
   public class TMSGraphTokenCalendar : TBase, Interfaces.IMSGraphTokenCalender {
@@ -632,15 +627,15 @@ namespace Garrora.Data {
       }
     }
     #endregion
-    public TMSGraphTokenCalendar(string outlookEntryID, int userID) : this(-1, BaseCore.TBase.eReadOptions.Archived) {
+    public TMSGraphTokenCalendar(string outlookEntryID, int userID) : this(-1, TBase.eReadOptions.Archived) {
       if (this._ID > 0) {
         this.ReadDatabase();
       }
     }
-    public TMSGraphTokenCalendar() : this(-1, BaseCore.TBase.eReadOptions.none) {
+    public TMSGraphTokenCalendar() : this(-1, TBase.eReadOptions.none) {
     }
 
-    public TMSGraphTokenCalendar(int ItemID, BaseCore.TBase.eReadOptions opt) : base(ItemID, opt) {
+    public TMSGraphTokenCalendar(int ItemID, TBase.eReadOptions opt) : base(ItemID, opt) {
       // Objects of this class are saved without locking and without history.
       this.UseLockingForThisObject = false;
       this._keepHistory = false;
@@ -705,7 +700,7 @@ namespace Garrora.Data {
     #region Database methods...
     // override methods within the base class to customise database read/write etc for this class...
 
-    protected override BaseCore.TBase.eDeleteMethod DeleteMethod() {
+    protected override TBase.eDeleteMethod DeleteMethod() {
       // Deleting archives the row instead of removing it.
       return eDeleteMethod.Archive;
     }
@@ -717,59 +712,59 @@ namespace Garrora.Data {
       // Nothing is written unless a property changed or a draft is being saved. When nothing is
       // written, ID and VersionNumber stay as they were.
       if (this.SomethingChanged || isDraft) {
-        items.Add(new BaseCore.TBase.columnInfo("UserID", this.UserID));
-        items.Add(new BaseCore.TBase.columnInfo("View", this.View));
-        items.Add(new BaseCore.TBase.columnInfo("Account", this.Account));
-        items.Add(new BaseCore.TBase.columnInfo("Calendar", this.Calendar));
-        items.Add(new BaseCore.TBase.columnInfo("CalendarID", this.CalendarID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportDiary", this.ExportDiary));
-        items.Add(new BaseCore.TBase.columnInfo("ExportDiaryCategory", this.ExportDiaryCategory));
-        items.Add(new BaseCore.TBase.columnInfo("ExportVacation", this.ExportVacation));
-        items.Add(new BaseCore.TBase.columnInfo("ExportVacationCategory", this.ExportVacationCategory));
-        items.Add(new BaseCore.TBase.columnInfo("ExportAbsent", this.ExportAbsent));
-        items.Add(new BaseCore.TBase.columnInfo("ExportAbsentCategory", this.ExportAbsentCategory));
-        items.Add(new BaseCore.TBase.columnInfo("ExportFurlough", this.ExportFurlough));
-        items.Add(new BaseCore.TBase.columnInfo("ExportFurloughCategory", this.ExportFurloughCategory));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJob", this.ExportJob));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobCategory", this.ExportJobCategory));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobEngineerPlanning", this.ExportJobEngineerPlanning));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobEngineerPlanningCategory", this.ExportJobEngineerPlanningCategory));
-        items.Add(new BaseCore.TBase.columnInfo("ExportDiaryRemind", this.ExportDiaryRemind));
+        items.Add(new TBase.columnInfo("UserID", this.UserID));
+        items.Add(new TBase.columnInfo("View", this.View));
+        items.Add(new TBase.columnInfo("Account", this.Account));
+        items.Add(new TBase.columnInfo("Calendar", this.Calendar));
+        items.Add(new TBase.columnInfo("CalendarID", this.CalendarID));
+        items.Add(new TBase.columnInfo("ExportDiary", this.ExportDiary));
+        items.Add(new TBase.columnInfo("ExportDiaryCategory", this.ExportDiaryCategory));
+        items.Add(new TBase.columnInfo("ExportVacation", this.ExportVacation));
+        items.Add(new TBase.columnInfo("ExportVacationCategory", this.ExportVacationCategory));
+        items.Add(new TBase.columnInfo("ExportAbsent", this.ExportAbsent));
+        items.Add(new TBase.columnInfo("ExportAbsentCategory", this.ExportAbsentCategory));
+        items.Add(new TBase.columnInfo("ExportFurlough", this.ExportFurlough));
+        items.Add(new TBase.columnInfo("ExportFurloughCategory", this.ExportFurloughCategory));
+        items.Add(new TBase.columnInfo("ExportJob", this.ExportJob));
+        items.Add(new TBase.columnInfo("ExportJobCategory", this.ExportJobCategory));
+        items.Add(new TBase.columnInfo("ExportJobEngineerPlanning", this.ExportJobEngineerPlanning));
+        items.Add(new TBase.columnInfo("ExportJobEngineerPlanningCategory", this.ExportJobEngineerPlanningCategory));
+        items.Add(new TBase.columnInfo("ExportDiaryRemind", this.ExportDiaryRemind));
         // Column names here must match the ones read in LoadDataSpecific. A name used on only one
         // side is either never saved or never loaded.
-        items.Add(new BaseCore.TBase.columnInfo("ExportDiaryRemindMins", this.ExportDiaryRemindMins));
-        items.Add(new BaseCore.TBase.columnInfo("ExportDiaryStatusSelf", this.ExportDiaryStatusSelf));
-        items.Add(new BaseCore.TBase.columnInfo("ExportVacationRemind", this.ExportVacationRemind));
-        items.Add(new BaseCore.TBase.columnInfo("ExportVacationRemindMins", this.ExportVacationRemindMins));
-        items.Add(new BaseCore.TBase.columnInfo("ExportVacationStatusSelf", this.ExportVacationStatusSelf));
-        items.Add(new BaseCore.TBase.columnInfo("ExportAbsentRemind", this.ExportAbsentRemind));
-        items.Add(new BaseCore.TBase.columnInfo("ExportAbsentRemindMins", this.ExportAbsentRemindMins));
-        items.Add(new BaseCore.TBase.columnInfo("ExportAbsentStatusSelf", this.ExportAbsentStatusSelf));
-        items.Add(new BaseCore.TBase.columnInfo("ExportFurloughRemind", this.ExportFurloughRemind));
-        items.Add(new BaseCore.TBase.columnInfo("ExportFurloughRemindMins", this.ExportFurloughRemindMins));
-        items.Add(new BaseCore.TBase.columnInfo("ExportFurloughStatusSelf", this.ExportFurloughStatusSelf));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobRemind", this.ExportJobRemind));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobRemindMins", this.ExportJobRemindMins));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobStatusSelf", this.ExportJobStatusSelf));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobEngineerPlanningRemind", this.ExportJobEngineerPlanningRemind));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobEngineerPlanningRemindMins", this.ExportJobEngineerPlanningRemindMins));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobEngineerPlanningStatusSelf", this.ExportJobEngineerPlanningStatusSelf));
-        items.Add(new BaseCore.TBase.columnInfo("ExportVacationDataFilterType", this.ExportVacationDataFilterType));
-        items.Add(new BaseCore.TBase.columnInfo("ExportAbsentDataFilterType", this.ExportAbsentDataFilterType));
-        items.Add(new BaseCore.TBase.columnInfo("ExportFurloughDataFilterType", this.ExportFurloughDataFilterType));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobDataFilterType", this.ExportJobDataFilterType));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobEngineerPlanningDataFilterType", this.ExportJobEngineerPlanningDataFilterType));
-        items.Add(new BaseCore.TBase.columnInfo("ExportVacationDataFilterID", this.ExportVacationDataFilterID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportAbsentDataFilterID", this.ExportAbsentDataFilterID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportFurloughDataFilterID", this.ExportFurloughDataFilterID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobDataFilterID", this.ExportJobDataFilterID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobEngineerPlanningDataFilterID", this.ExportJobEngineerPlanningDataFilterID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportDiaryTemplateID", this.ExportDiaryTemplateID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportAbsentTemplateID", this.ExportAbsentTemplateID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportVacationTemplateID", this.ExportVacationTemplateID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportFurloughTemplateID", this.ExportFurloughTemplateID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobTemplateID", this.ExportJobTemplateID));
-        items.Add(new BaseCore.TBase.columnInfo("ExportJobEngineerPlanningTemplateID", this.ExportJobEngineerPlanningTemplateID));
+        items.Add(new TBase.columnInfo("ExportDiaryRemindMins", this.ExportDiaryRemindMins));
+        items.Add(new TBase.columnInfo("ExportDiaryStatusSelf", this.ExportDiaryStatusSelf));
+        items.Add(new TBase.columnInfo("ExportVacationRemind", this.ExportVacationRemind));
+        items.Add(new TBase.columnInfo("ExportVacationRemindMins", this.ExportVacationRemindMins));
+        items.Add(new TBase.columnInfo("ExportVacationStatusSelf", this.ExportVacationStatusSelf));
+        items.Add(new TBase.columnInfo("ExportAbsentRemind", this.ExportAbsentRemind));
+        items.Add(new TBase.columnInfo("ExportAbsentRemindMins", this.ExportAbsentRemindMins));
+        items.Add(new TBase.columnInfo("ExportAbsentStatusSelf", this.ExportAbsentStatusSelf));
+        items.Add(new TBase.columnInfo("ExportFurloughRemind", this.ExportFurloughRemind));
+        items.Add(new TBase.columnInfo("ExportFurloughRemindMins", this.ExportFurloughRemindMins));
+        items.Add(new TBase.columnInfo("ExportFurloughStatusSelf", this.ExportFurloughStatusSelf));
+        items.Add(new TBase.columnInfo("ExportJobRemind", this.ExportJobRemind));
+        items.Add(new TBase.columnInfo("ExportJobRemindMins", this.ExportJobRemindMins));
+        items.Add(new TBase.columnInfo("ExportJobStatusSelf", this.ExportJobStatusSelf));
+        items.Add(new TBase.columnInfo("ExportJobEngineerPlanningRemind", this.ExportJobEngineerPlanningRemind));
+        items.Add(new TBase.columnInfo("ExportJobEngineerPlanningRemindMins", this.ExportJobEngineerPlanningRemindMins));
+        items.Add(new TBase.columnInfo("ExportJobEngineerPlanningStatusSelf", this.ExportJobEngineerPlanningStatusSelf));
+        items.Add(new TBase.columnInfo("ExportVacationDataFilterType", this.ExportVacationDataFilterType));
+        items.Add(new TBase.columnInfo("ExportAbsentDataFilterType", this.ExportAbsentDataFilterType));
+        items.Add(new TBase.columnInfo("ExportFurloughDataFilterType", this.ExportFurloughDataFilterType));
+        items.Add(new TBase.columnInfo("ExportJobDataFilterType", this.ExportJobDataFilterType));
+        items.Add(new TBase.columnInfo("ExportJobEngineerPlanningDataFilterType", this.ExportJobEngineerPlanningDataFilterType));
+        items.Add(new TBase.columnInfo("ExportVacationDataFilterID", this.ExportVacationDataFilterID));
+        items.Add(new TBase.columnInfo("ExportAbsentDataFilterID", this.ExportAbsentDataFilterID));
+        items.Add(new TBase.columnInfo("ExportFurloughDataFilterID", this.ExportFurloughDataFilterID));
+        items.Add(new TBase.columnInfo("ExportJobDataFilterID", this.ExportJobDataFilterID));
+        items.Add(new TBase.columnInfo("ExportJobEngineerPlanningDataFilterID", this.ExportJobEngineerPlanningDataFilterID));
+        items.Add(new TBase.columnInfo("ExportDiaryTemplateID", this.ExportDiaryTemplateID));
+        items.Add(new TBase.columnInfo("ExportAbsentTemplateID", this.ExportAbsentTemplateID));
+        items.Add(new TBase.columnInfo("ExportVacationTemplateID", this.ExportVacationTemplateID));
+        items.Add(new TBase.columnInfo("ExportFurloughTemplateID", this.ExportFurloughTemplateID));
+        items.Add(new TBase.columnInfo("ExportJobTemplateID", this.ExportJobTemplateID));
+        items.Add(new TBase.columnInfo("ExportJobEngineerPlanningTemplateID", this.ExportJobEngineerPlanningTemplateID));
         // The ID returned by DoUpdate replaces the current one, so a new record picks up its
         // assigned ID here. The version number comes back by reference and is stored on the next
         // line.

@@ -4,10 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Garrora.Data;
-using Garrora.Licensing;
-using Garrora.Core;
-using Garrora.Core.Interfaces;
-using Garrora.Core.Structures;
 using System.Linq;
 using Garrora.Utilities;
 
@@ -15,8 +11,8 @@ namespace Garrora.Data
 {
 	public class TMessageQueue : TBase
 	{
-		public static string DatabaseTableName = Garrora.Data.TConst.ObjectMetadata[typeof(TMessageQueue)].DatabaseTable;
-		public static string FriendlyName = Garrora.Data.TConst.ObjectMetadata[typeof(TMessageQueue)].FriendlyName;
+		public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TMessageQueue)].DatabaseTable;
+		public static string FriendlyName = TConst.ObjectMetadata[typeof(TMessageQueue)].FriendlyName;
 		private eMessageTransport _Transport;
 		private eInternalMessageType _InternalMessageType;
 		private string _To;

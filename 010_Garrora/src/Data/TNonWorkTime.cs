@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using Core;
 using Core.Exceptions;
 using System.Collections.Generic;
-using BaseCore;
 
 namespace Garrora.Data
 {

@@ -9,9 +9,7 @@ using System.Linq;
 using System.Reflection;
 
 using Core;
-using TSuperBase;
 using System.Windows.Forms;
-using static TSuperBase.TBase;
 
 namespace Garrora.Data
 {

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Windows.Forms;
 using System.Data.Common;
 using Garrora.SpellChecker;
-using Garrora.Printing.Parse;
 using Garrora.HTMLParser;
 using Garrora.Notes;
 using System.Text.RegularExpressions;
@@ -364,7 +363,7 @@ namespace Garrora.Data
         {
             string s = "";
                                         //don't want to print the notes from the opportunity onto the quote!
-            TPowerNoteWrapper powerNote = new Garrora.Notes.TPowerNoteWrapper(b, b.GetNotesPropertyValue(), false, Garrora.Data.Settings.General.UseTimestampOnNotesAndDescription);
+            TPowerNoteWrapper powerNote = new Garrora.Notes.TPowerNoteWrapper(b, b.GetNotesPropertyValue(), false, Settings.General.UseTimestampOnNotesAndDescription);
             // Power notes on the record take precedence, except on quotes. A quote always falls
             // back to its own stored note, so text from an opportunity does not print onto it.
             if (!powerNote.HasNotes || b.GetType() == typeof(TQuote))
@@ -467,7 +466,7 @@ namespace Garrora.Data
             string formattedNote = "";
 
             //don't want to print the notes from the opportunity onto the quote!
-            TPowerNoteWrapper powerNote = new Garrora.Notes.TPowerNoteWrapper(baseobject, baseobject.GetNotesPropertyValue(), false, Garrora.Data.Settings.General.UseTimestampOnNotesAndDescription);
+            TPowerNoteWrapper powerNote = new Garrora.Notes.TPowerNoteWrapper(baseobject, baseobject.GetNotesPropertyValue(), false, Settings.General.UseTimestampOnNotesAndDescription);
             
             if (!powerNote.HasNotes || baseobject.GetType() == typeof(TQuote))
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Collections;
-using Garrora.Core;
 
 
 namespace Garrora.Data

@@ -5,9 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Data.Common;
 
-using Garrora.Core;
-using Garrora.Core.Exceptions;
-using Garrora.Data.Search;
 
 namespace Garrora.Data
 {

@@ -7,7 +7,6 @@ using System.Data.Common;
 
 using Garrora.Components;
 using Core.Exceptions;
-using Core.Utilities.Classes;
 using Garrora.Interfaces;
 using System.Linq;
 

@@ -6,7 +6,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
-using TSuperBase;
 
 namespace Garrora.Data
 {
@@ -16,8 +15,8 @@ namespace Garrora.Data
   /// </summary>
   public class TPrintCustomModule : TBase
   {
-    public static string DatabaseTableName = Garrora.Data.TConst.ObjectMetadata[typeof(TPrintCustomModule)].DatabaseTable;
-    public static string FriendlyName = Garrora.Data.TConst.ObjectMetadata[typeof(TPrintCustomModule)].FriendlyName;
+    public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TPrintCustomModule)].DatabaseTable;
+    public static string FriendlyName = TConst.ObjectMetadata[typeof(TPrintCustomModule)].FriendlyName;
 
     private string _ModuleTitle;
     private string _TemplateScript;

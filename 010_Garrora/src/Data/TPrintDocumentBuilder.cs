@@ -1,5 +1,4 @@
 using Garrora.Components;
-using Garrora.Util;
 using System;
 using System.Reflection;
 using System.Data.Common;

@@ -4,9 +4,6 @@ using System.Reflection;
 using System.Collections;
 using System.Linq;
 using System.Data.Common;
-using Garrora.Core;
-using Garrora.Printing.PrintEngine;
-using Garrora.Core.Exceptions;
 using Garrora.Utilities;
 
 

@@ -6,8 +6,6 @@ using System.Data.Common;
 using System.IO;
 using System.IO.Compression;
 using Garrora.Components;
-using Garrora.Core.Resources;
-using static Garrora.Core.TBase;
 
 namespace Garrora.Data {
   public class TPrintTemplate : TBase, IIsLinkable {
@@ -246,8 +244,8 @@ namespace Garrora.Data {
       }
     }
 
-    public static string DatabaseTableName = Garrora.Core.TConst.ObjectMetadata[typeof(TPrintTemplate)].DatabaseTable;
-    public static string FriendlyName = Garrora.Core.TConst.ObjectMetadata[typeof(TPrintTemplate)].FriendlyName;
+    public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TPrintTemplate)].DatabaseTable;
+    public static string FriendlyName = TConst.ObjectMetadata[typeof(TPrintTemplate)].FriendlyName;
 
     /// <summary>
     /// Inflates CompressedScript into TemplateScript as ASCII, so any byte above 127 comes out as

@@ -1,5 +1,3 @@
-using Garrora.Util.Logging;
-using Garrora.Util;
 using System;
 using System.Collections;
 using System.Data.Common;

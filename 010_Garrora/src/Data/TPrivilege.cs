@@ -1,4 +1,3 @@
-using Garrora.Data.Settings;
 using Core;
 using Core.Exceptions;
 using System;
@@ -53,7 +52,7 @@ namespace Garrora.Data
         #region LOADALL
         private static void _loadPrivs()
         {
-            _privslist = Garrora.Data.TConst.GetDefaults();
+            _privslist = TConst.GetDefaults();
             _privsdict.Clear();
             foreach (TPrivilege p in _privslist)
             {
@@ -421,7 +420,7 @@ namespace Garrora.Data
         private static bool CheckPrivilegesExist()
         {
             bool retVal = true;
-            List<TConst.ePriv> allPrivs = cUtils.EnumToList<Garrora.Data.TConst.ePriv>();
+            List<TConst.ePriv> allPrivs = cUtils.EnumToList<TConst.ePriv>();
             // This reads the defaults directly rather than the cache, so it works before any load.
             List<TPrivilege> dbPrivs = TConst.GetDefaults();
 

@@ -4,22 +4,17 @@ using System.ComponentModel;
 using System.Data.Common;
 using System.Reflection;
 using System.Text;
-using Garrora.Helper;
 using Garrora.Utilities;
 using Garrora.Components;
 using System.Collections;
 using Garrora.Search;
 using System.Runtime.Serialization;
 using Core;
-using Core.Components;
 using Garrora.Interfaces;
 using Core.Exceptions;
 using System.Collections.Generic;
-using Garrora.Deployment;
 using System.Linq;
 using Garrora.Attributes;
-using Garrora.PropertyChangeNotification;
-using PropertyChangeNotification.Core;
 
 namespace Garrora.Data
 {

@@ -1,4 +1,3 @@
-using GenDalNS;
 using System;
 using System.Collections.Generic;
 using System.Collections;
@@ -8,7 +7,6 @@ using Core.Exceptions;
 using Garrora.Interfaces;
 using System.Linq;
 using System.Runtime.Serialization;
-using Garrora.Data.WizardMain;
 
 namespace Garrora.Data
 {

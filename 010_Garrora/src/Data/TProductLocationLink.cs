@@ -1,4 +1,3 @@
-using Garrora.Data.SDO.SDOEngine19_1;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,7 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
-using static Garrora.Data.TEntityDiffDiaryEntry;
 
 namespace Garrora.Data
 {

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Collections;
-using Garrora.Core;
 using System.Data.Common;
 using Garrora.Utilities;
-using Garrora.Core.Exceptions;
 
 namespace Garrora.Data
 {

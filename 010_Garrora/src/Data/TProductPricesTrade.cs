@@ -63,7 +63,7 @@ namespace Garrora.Data
 					if(CurrencyID > 0)
 					{
 						try { _Currency = new TCurrency(CurrencyID, eReadOptions.Archived); }
-						catch(Garrora.Core.Exceptions.RecordNotFoundException) { }			
+						catch(Core.Exceptions.RecordNotFoundException) { }			
 					}
 					Currency_CACHED = true;
 				}
@@ -404,7 +404,7 @@ namespace Garrora.Data
 					if(_DescriptionID > 0)
 					{
 						try { _TradePriceDescription = new TProductPricesTradeDescription(_DescriptionID, eReadOptions.Archived); }
-						catch(Garrora.Core.Exceptions.RecordNotFoundException) { }			
+						catch(Core.Exceptions.RecordNotFoundException) { }			
 					}
 					ProductPTD_CACHED = true;
 				}
@@ -431,7 +431,7 @@ namespace Garrora.Data
 					if(_ProductID > 0)
 					{
 						try { _Product = new TProduct(_ProductID, eReadOptions.Archived); }
-						catch(Garrora.Core.Exceptions.RecordNotFoundException) { }			
+						catch(Core.Exceptions.RecordNotFoundException) { }			
 					}
 					Product_CACHED = true;
 				}

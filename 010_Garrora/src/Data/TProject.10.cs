@@ -1,9 +1,6 @@
 using Garrora.Attributes;
-using Garrora.Data.Versioning;
 using Garrora.Interfaces;
 using Garrora.SLA;
-using Garrora.Webservice;
-using GARRORA.Webservice;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

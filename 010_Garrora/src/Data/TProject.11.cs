@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Garrora.Data;
 using Garrora.Interfaces;
-using Garrora.Utilities.DataUtilities;
 using System.Windows.Forms;
 using System.Data.Common;
 using Garrora.Utilities;

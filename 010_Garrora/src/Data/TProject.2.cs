@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using Data;
 using Core.Exceptions;
-using Core.Enumerators;
 using Garrora.Interfaces;
 using Garrora.Utilities;
 

@@ -2,7 +2,6 @@ namespace Garrora.Data {
     using Garrora.Attributes;
     using Garrora.Interfaces;
     using Garrora.SLA;
-    using IndexSearch;
     using System;
     using System.Collections.Generic;
     using System.Linq;

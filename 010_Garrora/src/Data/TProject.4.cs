@@ -2,39 +2,13 @@ namespace Garrora.Data
 {
     using System;
     using System.Collections.Generic;
-    using Garrora.Data.ActionLists;
-    using Garrora.Data.Engineers;
-    using Garrora.Data.Folders;
-    using Garrora.Data.Materials;
-    using Garrora.Data.Misc;
-    using Garrora.Data.Purchasing;
-    using Garrora.Data.Quotes;
-    using Garrora.Data.Time;
-    using Garrora.DB;
-    using Garrora.DB.ObjectManagers;
-    using Garrora.DB.ObjectPersistence;
-    using Garrora.DB.ObjectTracking;
-    using Garrora.Globalisation;
     using Garrora.Interfaces;
-    using Garrora.LinkComposition;
-    using Garrora.MultiCurrency;
-    using Garrora.MultiCurrency.TransactionContainers;
-    using Garrora.Users;
     using Garrora.Utilities;
-    using Garrora.Logging;
-    using Garrora.Diagnostics;
-    using Garrora.Data.Sales;
-    using Garrora.MultiCurrency.Currencies;
     using Garrora.SLA;
-    using Garrora.Utilities.Containers;
-    using Garrora.DB.QBuilder;
     using System.Linq.Expressions;
     using static Garrora.Data.TBase;
-    using Garrora.DB.SearchTypes;
-    using Garrora.Utilities.DataSets.DS_ProjectTableAdapters;
     using static Garrora.Data.TProject;
     using static Garrora.Data.TJob;
-    using Garrora.Settings.Projects;
 
     public partial class TProject : TBase, IHasRates, IHasCostRates, IHasNotes, IIsLinkable, IHasTimeItems, IHasMaterialItems, IHasMiscItems, IHasCurrency, IHasDocuments, IHasEngineerPlanning, IHasUserObjectInterestLinks, IHasCompany, IHasUserLocationAddress, IObjectLinkDescription, IHasHistory, IIsGenericSearchable, IHasActionLists, IBase, IHasJobSheets, IHasInvoices, IHasSalesOrders, IHasPurchaseOrders, IHasGroupedItems, IPrintable, ISiteHistoryItem, IHasClassifications, IHasQuotes, IHasCalls, ICalculateReminders, IObjectWithSLA, IObjectWithSLAInstance, ISupportsPropertyChangeNotificationsV2, ISupportsOldPCN
     {

@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using Core.Exceptions;
-using Garrora.Exceptions;
 using Garrora.Interfaces;
-using Garrora.OMCore;
-using Garrora.Financial;
-using Garrora.CustomSystems;
 using Garrora.SLA;
 
 namespace Garrora.Data

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Garrora.Core;
 
 using Garrora.Accounting;
-using Garrora.Core.Exceptions;
-using FormsEntities;
 
 using Garrora.Documents;
 

@@ -1,23 +1,14 @@
 using System.Collections.Generic;
 #if OP
 using Core.Exceptions;
-using Reporting.OfficePower;
 #elif GARRORA
 using DSLtr = Garrora.Data.DSLtr;
 using eExpenseType = Garrora.Data.TExpense.eExpenseType;
 using eReadOptions = Garrora.Data.TBase.eReadOptions;
 using eReminderType = Garrora.Data.TReminder.eReminderType;
 using LinkReasons = Garrora.Data.TLinker.eLinkReason;
-using Garrora.Core.Exceptions;
-using Garrora.GenericSettings.Interfaces;
-using Garrora.Parsing;
 using Garrora.Interfaces;
-using Garrora.ActionEngine.Engine;
-using Garrora.Core.Helpers;
-using Garrora.ActionEngine.Components;
-using Garrora.ActionEngine.ActionTypes;
 using Garrora.SLA;
-using Garrora.Data.Scheduling;
 #endif
 
 namespace Garrora.Data

@@ -8,11 +8,9 @@ using System.Data.SqlTypes;
 
 using System.ComponentModel;
 using System.Reflection;
-using Garrora.Cryptography;
 
 using Garrora.Attributes;
 using Garrora.Interfaces;
-using Newtonsoft.Json;
 using Garrora.SLA;
 using Core.Exceptions;
 

@@ -8,7 +8,6 @@ using Core;
 using Core.Exceptions;
 using System.Collections.Generic;
 
-using BaseCore;
 
 namespace Garrora.Data
 {

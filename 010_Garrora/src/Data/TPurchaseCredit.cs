@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Garrora.Accounting;
-using Garrora.Accounting.Xero.Posting;
 
 
 namespace Garrora.Data {
@@ -841,17 +840,17 @@ namespace Garrora.Data {
                                 try {
                                     this.Company.SupplierAccountCode = accountCode;
                                     this.Company.Update();
-                                } catch (Garrora.Core.Exceptions.GarroraLockException) {
+                                } catch (Core.Exceptions.GarroraLockException) {
                                     this.Company.Reload();
                                     try {
                                         this.Company.SupplierAccountCode = accountCode;
                                         this.Company.Update();
-                                    } catch (Garrora.Core.Exceptions.GarroraLockException ex2) {
+                                    } catch (Core.Exceptions.GarroraLockException ex2) {
                                         info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.companyLocked;
                                         string lockedBy = "Unknown";
                                         try {
                                             lockedBy = new TUser(ex2.Data1, TBase.eReadOptions.AnyButDraft).ToString();
-                                        } catch (Garrora.Core.Exceptions.RecordNotFoundException) { }
+                                        } catch (Core.Exceptions.RecordNotFoundException) { }
                                         TLock theLock = new TLock(ex2.Data2, TBase.eReadOptions.Active);
                                         // Lock age in whole seconds, formatted for display. For
                                         // example, 125.7 seconds is passed as 125.
@@ -1470,7 +1469,7 @@ namespace Garrora.Data {
                     try {
                         if (_CategoryClassificationID > 0)
                             _CategoryClassification = new TClassification(_CategoryClassificationID, TBase.eReadOptions.Archived);
-                    } catch (Garrora.Core.Exceptions.RecordNotFoundException) {
+                    } catch (Core.Exceptions.RecordNotFoundException) {
                     }
                     CategoryClassification_CACHED = true;
                 }
@@ -1645,7 +1644,7 @@ namespace Garrora.Data {
                     if (this.CarriageTaxCodeID > 0) {
                         try {
                             this._CarriageTaxCode = new TTaxCode(this.CarriageTaxCodeID, eReadOptions.Any_USE_WITH_CARE);
-                        } catch (Garrora.Core.Exceptions.RecordNotFoundException) { }
+                        } catch (Core.Exceptions.RecordNotFoundException) { }
                     }
                     CarriageTaxCode_CACHED = true;
                 }
@@ -2117,7 +2116,7 @@ namespace Garrora.Data {
                         // cached either way.
                         if (_CompanyID > 0)
                             _Company = new TCompany(_CompanyID, TBase.eReadOptions.Any_USE_WITH_CARE); //for invoices, allow editing!
-                    } catch (Garrora.Core.Exceptions.RecordNotFoundException) {
+                    } catch (Core.Exceptions.RecordNotFoundException) {
                     }
                     Company_CACHED = true;
                 }
@@ -2153,7 +2152,7 @@ namespace Garrora.Data {
                     try {
                         if (this._AddressGrouping > 0)
                             _Address = new TAddress(this._AddressGrouping, TBase.eReadOptions.MostRecent);
-                    } catch (Garrora.Core.Exceptions.RecordNotFoundException) {
+                    } catch (Core.Exceptions.RecordNotFoundException) {
                     }
                     this.Address_CACHED = true;
                 }
@@ -2233,7 +2232,7 @@ namespace Garrora.Data {
                         try {
                             _DeliveryAddress = new TAddress(_DeliveryAddressID, eReadOptions.Any_USE_WITH_CARE);
                             _DeliveryAddress.ParentObject = this;
-                        } catch (Garrora.Core.Exceptions.RecordNotFoundException) {
+                        } catch (Core.Exceptions.RecordNotFoundException) {
                         }
                     } else _DeliveryAddress = null;
                     DeliveryAddress_CACHED = true;
@@ -2381,7 +2380,7 @@ namespace Garrora.Data {
 
         public override void Add() {
             if (!HasPrivs(TConst.ePriv.CanCreatePurchaseCredit))
-                throw new Garrora.Core.Exceptions.NoRights("Cannot create Purchase Credit, you do not have the correct privileges");
+                throw new Core.Exceptions.NoRights("Cannot create Purchase Credit, you do not have the correct privileges");
             base.Add();
             SetDefaultValues();
         }
@@ -2392,7 +2391,7 @@ namespace Garrora.Data {
         /// </summary>
         public override void Add(bool CreateDraft) {
             if (!HasPrivs(TConst.ePriv.CanCreatePurchaseCredit))
-                throw new Garrora.Core.Exceptions.NoRights("Cannot create Purchase Credit, you do not have the correct privileges");
+                throw new Core.Exceptions.NoRights("Cannot create Purchase Credit, you do not have the correct privileges");
             base.Add(CreateDraft);
             SetDefaultValues();
         }
@@ -2818,10 +2817,10 @@ namespace Garrora.Data {
             try {
                 // Drafts can be edited without the edit privilege.
                 if (!IsDraft && !this.HasPrivs(TConst.ePriv.CanEditPurchaseCredit)) {
-                    throw new Garrora.Core.Exceptions.NoRights("Cannot edit this Purchase Credit, you do not have the correct privileges");
+                    throw new Core.Exceptions.NoRights("Cannot edit this Purchase Credit, you do not have the correct privileges");
                 }
                 return true;
-            } catch (Garrora.Core.Exceptions.NoRights ex) {
+            } catch (Core.Exceptions.NoRights ex) {
                 this.HandlePrivilgeError(ex);
                 return false;
             }
@@ -2829,7 +2828,7 @@ namespace Garrora.Data {
 
         public override void Delete() {
             if (!HasPrivs(TConst.ePriv.CanDeletePurchaseCredit))
-                throw new Garrora.Core.Exceptions.NoRights("Cannot delete this Purchase Credit, you do not have the correct privileges");
+                throw new Core.Exceptions.NoRights("Cannot delete this Purchase Credit, you do not have the correct privileges");
             base.Delete();
         }
 

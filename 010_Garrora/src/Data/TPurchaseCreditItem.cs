@@ -6,7 +6,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
-using Garrora.Core;
 using Garrora.Interfaces;
 using Garrora.Utilities;
 

@@ -5,11 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Garrora.Interfaces;
-using Garrora.Database;
 using Garrora.Accounting;
-using Garrora.Windows;
-using Garrora.Windows.Forms;
-using Garrora.Exceptions;
 
 namespace Garrora.Data
 {
@@ -119,7 +115,7 @@ namespace Garrora.Data
       }
     }
 
-    [GarroraReportOptions(true, false, ReportTitle = "Accounts Department")]
+    [GarroraReportOptions(true, false, "Accounts Department")]
     public int AccountsDepartment
     {
       get
@@ -148,7 +144,7 @@ namespace Garrora.Data
     }
 
     [DatabaseFieldName("SageNominalCode2")]
-    [GarroraReportOptions(true, false, ReportTitle = "Nominal Code")]
+    [GarroraReportOptions(true, false, "Nominal Code")]
     public string SageNominalCode
     {
       get { return _SageNominalCode; }
@@ -240,7 +236,7 @@ namespace Garrora.Data
     }
 
     [DatabaseFieldName("PartReference")]
-    [GarroraReportOptions(true, true, ReportTitle = "Part Ref")]
+    [GarroraReportOptions(true, true, "Part Ref")]
     public string PartReference
     {
       get { return _PartReference; }
@@ -276,7 +272,7 @@ namespace Garrora.Data
       }
     }
 
-    [GarroraReportOptions(true, true, ReportTitle = "Description (Plain Text)")]
+    [GarroraReportOptions(true, true, "Description (Plain Text)")]
     public string Description_PlainText
     {
       // Built lazily from Description and Description_Formatted and cached until Description
@@ -540,7 +536,7 @@ namespace Garrora.Data
       }
     }
 
-    [GarroraReportOptions(true, true, ReportTitle = "Qty", SummaryType = GarroraReportOptions.eSummaryType.Sum)]
+    [GarroraReportOptions(true, true, "Qty", summaryType: GarroraReportOptions.eSummaryType.Sum)]
     public decimal Quantity
     {
       get { return _Quantity; }
@@ -585,7 +581,7 @@ namespace Garrora.Data
       get { return TotalNett + TaxAmount; }
     }
 
-    [GarroraReportOptions(true, true, ReportTitle = "Total Nett", DisplayFormat = GarroraReportOptions.eDisplayFormat.Money, SummaryType = GarroraReportOptions.eSummaryType.Sum)]
+    [GarroraReportOptions(true, true, "Total Nett", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
     public decimal TotalNettNativeCurrency
     {
       get
@@ -815,7 +811,7 @@ namespace Garrora.Data
       }
     }
 
-    [GarroraReportOptions(true, true, ReportTitle = "Supplier")]
+    [GarroraReportOptions(true, true, "Supplier")]
     public string CompanyName
     {
       get
@@ -836,7 +832,7 @@ namespace Garrora.Data
         return val;
       }
     }
-    [GarroraReportOptions(true, false, ReportTitle = "Supplier")]
+    [GarroraReportOptions(true, false, "Supplier")]
     public string SupplierName
     {
       get
@@ -847,7 +843,7 @@ namespace Garrora.Data
       }
     }
 
-    [GarroraReportOptions(true, false, ReportTitle = "Supplier Account Code")]
+    [GarroraReportOptions(true, false, "Supplier Account Code")]
     public string SupplierAccountCode
     {
       get
@@ -860,7 +856,7 @@ namespace Garrora.Data
       }
     }
 
-    [GarroraReportOptions(true, false, ReportTitle = "PI Invoice Ref")]
+    [GarroraReportOptions(true, false, "PI Invoice Ref")]
     public string FullPIInvoiceRef
     {
       get
@@ -873,7 +869,7 @@ namespace Garrora.Data
       }
     }
 
-    [GarroraReportOptions(true, false, ReportTitle = "PI Date", DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
+    [GarroraReportOptions(true, false, "PI Date", displayFormat: GarroraReportOptions.eDisplayFormat.DateOnly)]
     public DateTime? PIDate
     {
       get

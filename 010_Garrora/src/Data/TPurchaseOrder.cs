@@ -11,14 +11,10 @@ using Garrora.Accounting.Interfaces;
 
 using Garrora.Utilities;
 using Garrora.Printing;
-using Garrora.Core.Exceptions;
 using System.Reflection;
 
-using Garrora.Core;
 using Garrora.Interfaces;
 using Garrora.Accounting;
-using Garrora.Interfaces.Accounting;
-using Garrora.Controls.Filters.Services;
 
 namespace Garrora.Data
 {
@@ -4306,8 +4302,8 @@ namespace Garrora.Data
 
         public static List<TPurchaseOrder> GetList(System.DateTime startDate, System.DateTime endDate)
         {
-            string startsql = Garrora.Data.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate);
-            string endsql = Garrora.Data.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate);
+            string startsql = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate);
+            string endsql = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate);
             return GetListSQL
               (Sql.Format
                 (@"select * FROM {0} WHERE [OrderDate]>=" + startsql + @" AND [OrderDate]<=" + endsql + "{!dad} ",
@@ -4338,8 +4334,8 @@ namespace Garrora.Data
 
         public static List<TPurchaseOrder> GetList(System.DateTime startDate, System.DateTime endDate, bool onlyUnposted)
         {
-            string startsql = Garrora.Data.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate);
-            string endsql = Garrora.Data.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate);
+            string startsql = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate);
+            string endsql = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate);
 
             string sql;
             if (onlyUnposted)

@@ -3,16 +3,9 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Interfaces;
 using Garrora.Attributes;
-using Garrora.Interfaces.Printing;
-using Garrora.Company;
-using Garrora.Data.Finance;
-using Garrora.PurchaseOrder;
 using Garrora.Remote;
 using System.Collections;
-using Garrora.Core.Exceptions;
-using Garrora.Scripting.GarroraScript.Functions;
 using Garrora.Utilities;
-using Garrora.Scripting;
 
 namespace Garrora.Data
 {

@@ -1,7 +1,6 @@
 using Garrora.Data;
 using System;
 using Core.Exceptions;
-using CurrentContext;
 using System.Data.Common;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Xml.Serialization;
 using Garrora.Utilities;
-using Garrora.DB.ComponentModel;
 using System.Linq;
 using Core.Exceptions;
 using Garrora.Attributes;

@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
-using Garrora.Core;
-using Garrora.Core.Exceptions;
-using Garrora.Data.Attributes;
 using Garrora.Interfaces;
 using Garrora.Data;
 using Garrora.Attributes;
-using Garrora.Interfaces.Attributes;
 using System.Collections.Generic;
 using System.Reflection;
 

@@ -1,9 +1,5 @@
 namespace Garrora.Data {
 	using Garrora.Accounting;
-	using Garrora.Accounting.SageL50.API;
-	using Garrora.Accounting.Xero;
-	using Garrora.DatabaseVersionControl;
-	using Garrora.DataHelper.General;
 	using System;
 	using System.Collections.Generic;
 	using System.Data;

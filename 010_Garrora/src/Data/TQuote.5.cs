@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Garrora.Extensions;
 using Garrora.Interfaces;
 using Garrora.Print;
 using Core.Exceptions;

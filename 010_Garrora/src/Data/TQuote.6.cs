@@ -1,12 +1,7 @@
 using System.Windows.Forms;
 using Garrora.Accounting;
-using Garrora.Controls;
-using Garrora.Core;
-using Garrora.Core.Exceptions;
 using Garrora.Email;
 using Garrora.Interfaces;
-using Garrora.Logging;
-using Garrora.Utility;
 
 namespace Garrora.Data
 {

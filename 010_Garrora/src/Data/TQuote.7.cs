@@ -1,11 +1,6 @@
 using Garrora.Interfaces;
-using Garrora.Util;
-using Garrora.Util.Cache;
-using Garrora.Util.Exceptions;
 using Core;
 using Core.Exceptions;
-using Core.Helpers;
-using Core.Security;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;

@@ -6,21 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Garrora.Accounting;
-using Garrora.Core;
-using Garrora.Core.Exceptions;
-using Garrora.DataObjects.Integration;
-using Garrora.DataObjects.Reporting;
-using Garrora.DataObjects.Scheduling;
-using Garrora.DataObjects.Xml;
-using Garrora.Extensions;
 using Garrora.Interfaces;
-using Garrora.Printing.Helpers.ExtensionMethods;
-using Garrora.Scheduling.Common.Structs;
-using DevExpress.XtraRichEdit;
-using DevExpress.XtraRichEdit.API.Native;
-using Newtonsoft.Json.Linq;
-using static Garrora.Accounting.Provider;
-using static Garrora.Accounting.SageL50Extensions;
 
 #endregion
 

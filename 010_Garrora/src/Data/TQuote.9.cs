@@ -3,17 +3,10 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Xml.Serialization;
-using DevExpress.Utils;
 using Garrora.Interfaces;
-using Garrora.Shared;
 using System.Security.Claims;
 using System.Collections;
 using System.Drawing.Design;
-using DevExpress.XtraEditors.Repository;
-using DevExpress.XtraSpellChecker;
-using DevExpress.SpellChecker;
-using Garrora.EventArgument;
-using DevExpress.XtraRichEdit.API.Native;
 
 namespace Garrora.Data
 {

@@ -1,17 +1,9 @@
 using System.Collections.Generic;
 using Garrora.Attributes;
-using Garrora.Collections;
-using Garrora.Controls;
 using Garrora.Data;
-using Garrora.Data.Sql;
-using Garrora.Extensions;
-using Garrora.Functions;
+using static Garrora.Data.Sql;
 using Garrora.Interfaces;
-using Garrora.Log;
-using Garrora.Logging;
-using Garrora.Settings;
 using Garrora.SpellChecker;
-using Garrora.Text;
 using Garrora.Utilities;
 
 using System;

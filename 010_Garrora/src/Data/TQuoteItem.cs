@@ -5,10 +5,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
 using System.Xml.Serialization;
-using Garrora.Cache;
-using Garrora.FilterLinks;
 using Garrora.Interfaces;
-using Garrora.Language;
 using Garrora.SpellChecker;
 using Garrora.Utilities;
 

@@ -5,19 +5,8 @@ using System.Data.SqlClient;
 using System.Drawing;
 using System.Reflection;
 using Garrora.Attributes;
-using Garrora.Data.Derivatives;
 using Garrora.Interfaces;
-using Garrora.Mobile.Sales.Services.Orchestrators;
-using Garrora.Mobile.Timesheet;
-using Garrora.Operating.Classes.Lookups.IDGenerators;
-using Garrora.Operating.Interfaces;
-using Garrora.Operating.StatusProperty;
-using Garrora.Security.Encryptors;
 using Garrora.Utilities;
-using Garrora.Data.StaffOrganisationHierarchyStructures;
-using Garrora.Data.AsyncData.TasksData;
-using Garrora.Data.Derivatives.DocumentStore;
-using Garrora.Serialisation.ClassSerialisers;
 
 namespace Garrora.Data
 {
@@ -720,7 +709,7 @@ namespace Garrora.Data
             {
                 // Converts from the quote's currency and exchange rate into the system default
                 // currency, for example for report totals.
-                return Garrora.Utilities.Utils.ConvertBetweenExchangeRates(CarriageTaxAmount, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
+                return Utils.ConvertBetweenExchangeRates(CarriageTaxAmount, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
             }
         }
 

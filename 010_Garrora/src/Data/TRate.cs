@@ -108,8 +108,8 @@ namespace Garrora.Data
         //===========================================================================================    
         //Overrides
         //===========================================================================================        
-        public static string DatabaseTableName = Garrora.Data.TConst.ObjectMetadata[typeof(TRate)].DatabaseTable;
-        public static string FriendlyName = Garrora.Data.TConst.ObjectMetadata[typeof(TRate)].FriendlyName;
+        public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TRate)].DatabaseTable;
+        public static string FriendlyName = TConst.ObjectMetadata[typeof(TRate)].FriendlyName;
 
         protected override string GetObjectFriendlyName
         {
@@ -626,7 +626,7 @@ namespace Garrora.Data
                             }
                             else
                             {
-                                (targetObject as Garrora.Interfaces.IHasCalloutCharge).Callout = Garrora.Data.Utils.ConvertBetweenCurrencies(CalloutCharges[0].Rate, CalloutCharges[0].Currency, (targetObject as Garrora.Interfaces.IHasCurrency).Currency);
+                                (targetObject as Garrora.Interfaces.IHasCalloutCharge).Callout = Utils.ConvertBetweenCurrencies(CalloutCharges[0].Rate, CalloutCharges[0].Currency, (targetObject as Garrora.Interfaces.IHasCurrency).Currency);
                             }
                         }
                         else
@@ -712,7 +712,7 @@ namespace Garrora.Data
                             }
                             else
                             {
-                                (objectWithRates as Garrora.Interfaces.IHasCalloutCharge).Callout = Garrora.Data.Utils.ConvertBetweenCurrencies(CalloutCharges[0].Rate, CalloutCharges[0].Currency, (objectWithRates as Garrora.Interfaces.IHasCurrency).Currency);
+                                (objectWithRates as Garrora.Interfaces.IHasCalloutCharge).Callout = Utils.ConvertBetweenCurrencies(CalloutCharges[0].Rate, CalloutCharges[0].Currency, (objectWithRates as Garrora.Interfaces.IHasCurrency).Currency);
                             }
                         }
                         else
@@ -803,8 +803,8 @@ namespace Garrora.Data
                         // FirstX is a time or a distance, not money, so it is copied without
                         // conversion.
                         _item.CostRate_FirstX = rate.FirstX;
-                        _item.CostRate_FirstXRate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
-                        _item.CostRate_Rate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.CostRate_FirstXRate = Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.CostRate_Rate = Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
                         // The result reports a first-X rate only when its converted amount is
                         // above zero, however large FirstX is.
                         if (_item.CostRate_FirstXRate > 0)
@@ -830,8 +830,8 @@ namespace Garrora.Data
                             _item.Description_Formatted = _item.ChargeOutRate_Description;
                         }
                         _item.ChargeOutRate_FirstX = rate.FirstX;
-                        _item.ChargeOutRate_FirstXRate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
-                        _item.ChargeOutRate_Rate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.ChargeOutRate_FirstXRate = Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.ChargeOutRate_Rate = Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
                         if (_item.ChargeOutRate_FirstXRate > 0)
                         {
                             firstRatePresent = true;
@@ -851,8 +851,8 @@ namespace Garrora.Data
                             _item.TravelCostRate_Description = rate.Description;
                         }
                         _item.TravelCostRate_FirstX = rate.FirstX;
-                        _item.TravelCostRate_FirstXRate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
-                        _item.TravelCostRate_Rate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.TravelCostRate_FirstXRate = Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.TravelCostRate_Rate = Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
                         if (_item.TravelCostRate_FirstXRate > 0)
                         {
                             firstRatePresent = true;
@@ -869,8 +869,8 @@ namespace Garrora.Data
                             _item.TravelChargeOutRate_Description = rate.Description;
                         }
                         _item.TravelChargeOutRate_FirstX = rate.FirstX;
-                        _item.TravelChargeOutRate_FirstXRate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
-                        _item.TravelChargeOutRate_Rate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.TravelChargeOutRate_FirstXRate = Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.TravelChargeOutRate_Rate = Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
                         if (_item.TravelChargeOutRate_FirstXRate > 0)
                         {
                             firstRatePresent = true;
@@ -891,8 +891,8 @@ namespace Garrora.Data
                             _item.MileageCostRate_Description = rate.Description;
                         }
                         _item.MileageCostRate_FirstX = rate.FirstX;
-                        _item.MileageCostRate_FirstXRate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
-                        _item.MileageCostRate_Rate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.MileageCostRate_FirstXRate = Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.MileageCostRate_Rate = Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
                         if (_item.MileageCostRate_FirstXRate > 0)
                         {
                             firstRatePresent = true;
@@ -910,8 +910,8 @@ namespace Garrora.Data
                             _item.MileageChargeOutRate_Description = rate.Description;
                         }
                         _item.MileageChargeOutRate_FirstX = rate.FirstX;
-                        _item.MileageChargeOutRate_FirstXRate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
-                        _item.MileageChargeOutRate_Rate = Garrora.Data.Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.MileageChargeOutRate_FirstXRate = Utils.ConvertBetweenCurrencies(rate.FirstXRate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
+                        _item.MileageChargeOutRate_Rate = Utils.ConvertBetweenCurrencies(rate.Rate, rate.Currency, (_item.ParentObject as Garrora.Interfaces.IHasCurrency).Currency);
                         if (_item.MileageChargeOutRate_FirstXRate > 0)
                         {
                             firstRatePresent = true;

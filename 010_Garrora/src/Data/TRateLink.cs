@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Garrora.Utilities.DataUtilities;
 using System.Data.Common;
 using Garrora.Data;
 using Garrora.Utilities;

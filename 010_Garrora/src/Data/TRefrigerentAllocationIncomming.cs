@@ -1,6 +1,5 @@
 using System.Data.Common;
 using Garrora;
-using Garrora.Data.Base;
 
 namespace Garrora.Data
 {

@@ -2,19 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using Core.Utils;
-using Garrora.Utils;
 using Core.Exceptions;
 using System.ComponentModel;
 using Garrora;
 using Garrora.Search;
 using System.Runtime.Serialization;
 using Garrora.Data.X;
-using Garrora.Utils.Job;
-using Garrora.Settings;
 using System.Data.Common;
 using Garrora.Interfaces;
-using Garrora.Controls.Schedule.Core;
 
 
 namespace Garrora.Data
@@ -738,11 +733,11 @@ namespace Garrora.Data
             {
                 if (this.HasPrivs(Garrora.TConst.ePriv.FGasCanEditSystems) == false)
                 {
-                    throw new Garrora.Core.Exceptions.NoRights("Cannot edit refrigerant systems, you do not have the correct privileges");
+                    throw new Core.Exceptions.NoRights("Cannot edit refrigerant systems, you do not have the correct privileges");
                 }
                 return true;
             }
-            catch (Garrora.Core.Exceptions.NoRights ex)
+            catch (Core.Exceptions.NoRights ex)
             {
                 HandlePrivilgeError(ex);
                 return false;
@@ -925,7 +920,7 @@ namespace Garrora.Data
                         _LocationAddress.ParentObject = this;
 
                     }
-                    catch (Garrora.Core.Exceptions.RecordNotFoundException)
+                    catch (Core.Exceptions.RecordNotFoundException)
                     {
                     }
                     LocationAddress_CACHED = true;

@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Collections;
 using Garrora;
 using Garrora.Interfaces;
-using Garrora.Data.Base;
 using System.Runtime.Serialization;
 
 namespace Garrora.Data

@@ -8,9 +8,7 @@ using System.Reflection;
 using System.Text;
 using Garrora.Utilities;
 using Garrora.Search;
-using Garrora.OutlookEx.ReccurrenceCalculator;
 using Core.Exceptions;
-using Garrora.Uses.Eval;
 
 namespace Garrora.Data
 {

@@ -2,7 +2,6 @@ using Core;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
-using TSuperBase;
 
 namespace Garrora.Data
 {

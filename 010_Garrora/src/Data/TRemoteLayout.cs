@@ -1,5 +1,3 @@
-using Garrora.DataModel;
-using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;

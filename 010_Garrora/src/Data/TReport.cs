@@ -7,9 +7,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Resources;
 using Resources = Garrora.Resources;
-using Garrora.Exceptions;
-using Garrora.Util;
-using static Core.TSuperBase;
 
 namespace Garrora.Data
 {

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Core.Exceptions;
-using Garrora.Util;
-using Garrora.Util.DateAndTime;
-using Garrora.Util.Currency;
 using Garrora.Accounting;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -14,18 +11,12 @@ using System.Runtime.Serialization;
 using static System.Reflection.MethodBase;
 using Garrora.Utilities;
 using System.Drawing;
-using Garrora.PCN.Data.Interfaces;
-using Garrora.PCN.Data.Attributes;
 using Garrora.Stock;
 using Garrora.Attributes;
-using Garrora.Stock.Items;
+using static Garrora.Stock.Items;
 using Garrora.Interfaces;
-using Garrora.Utilities.Debugging;
-using Garrora.Core;
 using Garrora.SpellChecker;
 using Garrora.Printing;
-using Garrora.Data.Core;
-using Garrora.Services.ItemLink;
 
 namespace Garrora.Data
 {
@@ -352,7 +343,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Responsible Contact")]
+        [GarroraReportOptions(true, false, "Responsible Contact")]
         public string ResponsibleContactName
         {
             get
@@ -573,7 +564,7 @@ namespace Garrora.Data
 
         [ObjectTree("Dispatch Date", DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
         [PCNProperty(typeof(DateTime), "Dispatch Date", nameof(DespatchDate), DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
-        [GarroraReportOptions(true, true, title: "Dispatch Date")]
+        [GarroraReportOptions(true, true, "Dispatch Date")]
         public DateTime? DespatchDate
         {
             get { return _DespatchDate; }
@@ -585,7 +576,7 @@ namespace Garrora.Data
 
         [DatabaseFieldName("OurRef")]
         [ObjectTree("Our Ref")]
-        [GarroraReportOptions(true, false, title: "Our Ref")]
+        [GarroraReportOptions(true, false, "Our Ref")]
         [Spellcheck()]
         [PCNProperty(typeof(string), "Our Ref", nameof(OurRef))]
         public string OurRef
@@ -599,7 +590,7 @@ namespace Garrora.Data
 
         [DatabaseFieldName("CustomerRef")]
         [ObjectTree("Customer Ref")]
-        [GarroraReportOptions(true, false, title: "Customer Ref")]
+        [GarroraReportOptions(true, false, "Customer Ref")]
         [Spellcheck()]
         [PCNProperty(typeof(string), "Customer Ref", nameof(CustomerRef))]
         public string CustomerRef
@@ -632,7 +623,7 @@ namespace Garrora.Data
 
         [DatabaseFieldName("Prefix")]
         [ObjectTree("Prefix")]
-        [GarroraReportOptions(true, false, title: "Prefix")]
+        [GarroraReportOptions(true, false, "Prefix")]
         [PCNProperty(typeof(string), nameof(Prefix), nameof(Prefix))]
         public string Prefix
         {
@@ -713,7 +704,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Category")]
+        [GarroraReportOptions(true, false, "Category")]
         public TClassification CategoryClassification
         {
             get
@@ -745,7 +736,7 @@ namespace Garrora.Data
         }
 
         [ObjectTree("Sales Order No (full)")]
-        [GarroraReportOptions(true, true, title: "SO No (full)")]
+        [GarroraReportOptions(true, true, "SO No (full)")]
         public string FullSONumber
         {
             // For example, prefix "SO-" and number 105 give "SO-105". A null prefix concatenates
@@ -849,7 +840,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, true, title: "Carriage", sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, true, "Carriage", summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal Carriage
         {
             get { return _Carriage; }
@@ -1015,7 +1006,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, true, title: "Company")]
+        [GarroraReportOptions(true, true, "Company")]
         [ActionRecipient("Company (Main Contact)")]
         [ObjectTree("Company")]
         public TCompany Company
@@ -1055,7 +1046,7 @@ namespace Garrora.Data
             Quotes_CACHED = false;
         }
 
-        [GarroraReportOptions(true, false, title: "Days from Quote")]
+        [GarroraReportOptions(true, false, "Days from Quote")]
         [ObjectTree("Days from Quote")]
         public int? DaysFromQuoteToInvoice
         {
@@ -1124,7 +1115,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Unpaid Invoice/s")]
+        [GarroraReportOptions(true, false, "Unpaid Invoice/s")]
         [ObjectTree("Unpaid Invoice/s")]
         public bool UnpaidInvoices
         {
@@ -1144,7 +1135,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Invoice Date")]
+        [GarroraReportOptions(true, false, "Invoice Date")]
         public DateTime? InvoicedDate
         {
             get
@@ -1162,7 +1153,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Invoiced")]
+        [GarroraReportOptions(true, false, "Invoiced")]
         [ObjectTree("Invoiced")]
         public bool Invoiced
         {
@@ -1241,7 +1232,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Total Invoice Value (nett)", df: GarroraReportOptions.eDisplayFormat.Money, sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Invoice Value (nett)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalInvoiceValueNett
         {
             get
@@ -1263,7 +1254,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Total Invoice Value (gross)", df: GarroraReportOptions.eDisplayFormat.Money, sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Invoice Value (gross)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalInvoiceValueGross
         {
             get
@@ -1283,7 +1274,7 @@ namespace Garrora.Data
         }
         #endregion
 
-        [GarroraReportOptions(true, false, title: "Total Purchase Order Value (gross)", df: GarroraReportOptions.eDisplayFormat.Money, sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Purchase Order Value (gross)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalPOValueGross
         {
             get
@@ -1298,7 +1289,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Total Purchase Order Value (nett)", df: GarroraReportOptions.eDisplayFormat.Money, sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Purchase Order Value (nett)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalPOValueNett
         {
             get
@@ -1313,7 +1304,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Total Purchase Invoice Value (gross)", df: GarroraReportOptions.eDisplayFormat.Money, sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Purchase Invoice Value (gross)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalPOPIValueGross
         {
             get
@@ -1331,7 +1322,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Total Jobsheet Value (nett)", df: GarroraReportOptions.eDisplayFormat.Money, sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Jobsheet Value (nett)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalJobsheetNett
         {
             get
@@ -1346,7 +1337,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Total Project Estimate Value (nett)", df: GarroraReportOptions.eDisplayFormat.Money, sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Project Estimate Value (nett)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalProjectEstimate
         {
             get
@@ -1470,7 +1461,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, true, title: "Address")]
+        [GarroraReportOptions(true, true, "Address")]
         public string SalesOrderAddress
         {
             get
@@ -1483,7 +1474,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, true, title: "Delivery Address")]
+        [GarroraReportOptions(true, true, "Delivery Address")]
         public string SalesOrderDeliveryAddress
         {
             get
@@ -1496,7 +1487,7 @@ namespace Garrora.Data
             }
         }
         
-        [GarroraReportOptions(true, true, title: "Address (With Description)")]
+        [GarroraReportOptions(true, true, "Address (With Description)")]
         public string SalesOrderAddressWithDescription
         {
             get
@@ -1509,7 +1500,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, true, title: "Delivery Address (With Description)")]
+        [GarroraReportOptions(true, true, "Delivery Address (With Description)")]
         public string SalesOrderDeliveryAddressWithDescription
         {
             get
@@ -1664,7 +1655,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, true, title: "Delivery Address")]
+        [GarroraReportOptions(true, true, "Delivery Address")]
         public string DeliveryAddress_Text
         {
             get
@@ -1956,7 +1947,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Sales Order Total (gross)", df: GarroraReportOptions.eDisplayFormat.Money, sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Sales Order Total (gross)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalGrossStored
         {
             get
@@ -1967,7 +1958,7 @@ namespace Garrora.Data
             }
         }
 
-        [GarroraReportOptions(true, false, title: "Sales Order Total (nett)", df: GarroraReportOptions.eDisplayFormat.Money, sum: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Sales Order Total (nett)", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalNettStored
         {
             get

@@ -1256,7 +1256,7 @@ namespace Garrora.Data
 			{
 				if (this.SalesOrder != null && this.SalesOrder.Currency != null)
 				{
-					return Garrora.Utilities.Utils.ConvertBetweenExchangeRates(this.Total, this.SalesOrder.CurrencyID, this.SalesOrder.ExchangeRate, Garrora.Data.TCurrency.DefaultCurrency.ID, Garrora.Data.TCurrency.DefaultCurrency.ExchangeRate);
+					return Utils.ConvertBetweenExchangeRates(this.Total, this.SalesOrder.CurrencyID, this.SalesOrder.ExchangeRate, Garrora.Data.TCurrency.DefaultCurrency.ID, Garrora.Data.TCurrency.DefaultCurrency.ExchangeRate);
 				}
 
 				return this.Total;

@@ -6,7 +6,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Windows.Forms;
 using System.Reflection;
-using Garrora.Util;
 using System.Text.RegularExpressions;
 
 namespace Garrora.Data

@@ -1,8 +1,6 @@
 namespace Garrora.Data {
     using Garrora;
-    using Garrora.Actions;
     using Garrora.Attributes;
-    using Garrora.Data.IncidentItem;
     using Garrora.Interfaces;
     using Garrora.SLA;
     using Core;

@@ -1,10 +1,7 @@
 using Garrora;
 using Garrora.Attributes;
-using Garrora.CloudStorage;
 using Garrora.Data;
-using Garrora.DocumentSigning;
 using Garrora.SLA;
-using GlobalToolkit;
 using System;
 using System.Collections;
 using System.Collections.Generic;

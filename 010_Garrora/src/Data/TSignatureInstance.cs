@@ -10,7 +10,6 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
-using static TSuperBase;
 
 namespace Garrora.Data
 {

@@ -16,8 +16,8 @@ namespace Garrora.Data
         /// Table and display names come from the shared metadata registry, so this type must be
         /// registered there before first use or the static initialiser fails.
         /// </summary>
-        public static string DatabaseTableName = Garrora.Utilities.TConst.ObjectMetadata[typeof(TSkynetAverageSyncTime)].DatabaseTable;
-        public static string FriendlyName = Garrora.Utilities.TConst.ObjectMetadata[typeof(TSkynetAverageSyncTime)].FriendlyName;
+        public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TSkynetAverageSyncTime)].DatabaseTable;
+        public static string FriendlyName = TConst.ObjectMetadata[typeof(TSkynetAverageSyncTime)].FriendlyName;
 
         private string _Device;
         private string _Description;
@@ -142,7 +142,7 @@ namespace Garrora.Data
 
         public static List<TSkynetAverageSyncTime> GetList()
         {
-            return TSkynetAverageSyncTime.GetList(Garrora.Utilities.Sql.Format("select * from {0} ", (object)DatabaseTableName));
+            return TSkynetAverageSyncTime.GetList(Sql.Format("select * from {0} ", (object)DatabaseTableName));
         }
 
         /// <summary>

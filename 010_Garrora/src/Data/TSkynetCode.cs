@@ -1,5 +1,3 @@
-using Garrora.Utilities.CustomEventArgs;
-using DevExpress.XtraRichEdit.Commands;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,10 +13,10 @@ namespace Garrora.Data
     public class TSkynetCode : TBase
     {
         public static string DatabaseTableName =
-            Garrora.Utilities.TConst.ObjectMetadata[typeof(TSkynetCode)].DatabaseTable;
+            TConst.ObjectMetadata[typeof(TSkynetCode)].DatabaseTable;
 
         public static string FriendlyName =
-            Garrora.Utilities.TConst.ObjectMetadata[typeof(TSkynetCode)].FriendlyName;
+            TConst.ObjectMetadata[typeof(TSkynetCode)].FriendlyName;
 
         private string _Company;
         private string _Code;
@@ -119,7 +117,7 @@ namespace Garrora.Data
 
         public static List<TSkynetCode> GetList()
         {
-            return TSkynetCode.GetListSQL(Garrora.Utilities.Sql.Format("select * from {0} ", DatabaseTableName));
+            return TSkynetCode.GetListSQL(Sql.Format("select * from {0} ", DatabaseTableName));
         }
 
         /// <summary>
@@ -128,13 +126,13 @@ namespace Garrora.Data
         /// </summary>
         public static string getActivePinCode(string dbGUID)
         {
-            string sql = Garrora.Utilities.Sql.Format(
+            string sql = Sql.Format(
                 "select code "
                 + "from SkynetCode "
                 + "where _SKYNET_DatabaseGUID = '{0}' and Expired = 0 {!dad} "
                 + "order by id desc"
                 , dbGUID);
-            return Garrora.Utilities.Sql.ExecuteSQLGetFirstValueS(sql);
+            return Sql.ExecuteSQLGetFirstValueS(sql);
         }
 
         /// <summary>

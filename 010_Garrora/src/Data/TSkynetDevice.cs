@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Reflection;
 using System.Web;
 using System.Text.RegularExpressions;
-using Garrora.Util;
 using System.Runtime.Serialization;
 
 namespace Garrora.Data {

@@ -1,12 +1,10 @@
 using Core;
 using Core.Exceptions;
-using Microsoft.Graph;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Microsoft.VisualBasic;
 using Garrora.Data;
-using Newtonsoft.Json.Linq;
 
 namespace Garrora.Data
 {

@@ -2,7 +2,6 @@ using Garrora.Attributes;
 using Garrora.Interfaces;
 using Garrora.MSGraph;
 using Core.Exceptions;
-using Server;
 using System;
 using System.Collections;
 using System.Collections.Generic;

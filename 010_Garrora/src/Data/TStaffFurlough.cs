@@ -4,13 +4,10 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Attributes;
 using System.Reflection;
-using Core.Data;
-using Garrora.Core;
 using Garrora.Data.X;
 using Garrora.MSGraph;
 using System.Linq;
 using Core.Exceptions;
-using Microsoft.Graph;
 
 namespace Garrora.Data {
     public class TStaffFurlough : TBase {

@@ -1,5 +1,3 @@
-using Garrora.Core;
-using Core.Data;
 using Core.Exceptions;
 using System;
 using System.Collections;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Reflection;
-using Garrora.Util;
-using static Core.TSuperBase;
 
 namespace Garrora.Data
 {

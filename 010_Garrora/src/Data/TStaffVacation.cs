@@ -1,10 +1,7 @@
 using Garrora.Attributes;
 using Garrora.Interfaces;
 using Garrora.MSGraph;
-using Garrora.Web;
 using Core.Exceptions;
-using Server;
-using Sage200Core_Common;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Data.Common;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
-using static TSuperBase;
 
 namespace Garrora.Data
 {

@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Text;
 using System.Web.Services;
-using Garrora.Util;
 using System.Linq;
 
 namespace Garrora.Data

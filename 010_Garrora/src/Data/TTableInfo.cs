@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
 
-using SqlDAL;
-using Garrora.Util;
 using Core;
 using Core.Exceptions;
 

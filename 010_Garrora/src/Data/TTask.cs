@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
 using Garrora.Data;
-using Garrora.DataAccess;
 using Garrora.HTMLParser;
-using Garrora.Util;
 
 namespace Garrora.Data
 {
@@ -231,7 +229,7 @@ namespace Garrora.Data
 						if (this._ContactID > 0)
 							this._Contact = new TContact(this._ContactID, TBase.eReadOptions.Archived);
 					}
-					catch (Garrora.Core.Exceptions.RecordNotFoundException)
+					catch (Core.Exceptions.RecordNotFoundException)
 					{
 					}
 					// The flag is set even when the lookup found nothing, so a missing contact is
@@ -254,7 +252,7 @@ namespace Garrora.Data
 						if (this._StatusClassificationID > 0)
 							this._StatusClassification = new TClassification(this._StatusClassificationID, TBase.eReadOptions.Archived);
 					}
-					catch (Garrora.Core.Exceptions.RecordNotFoundException)
+					catch (Core.Exceptions.RecordNotFoundException)
 					{
 					}
 					this.StatusClassification_CACHED = true;
@@ -275,7 +273,7 @@ namespace Garrora.Data
 						if (this._PriorityClassificationID > 0)
 							this._PriorityClassification = new TClassification(this._PriorityClassificationID, TBase.eReadOptions.Archived);
 					}
-					catch (Garrora.Core.Exceptions.RecordNotFoundException)
+					catch (Core.Exceptions.RecordNotFoundException)
 					{
 					}
 					this.PriorityClassification_CACHED = true;

@@ -4,16 +4,12 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Reflection;
-using Garrora.DatabaseOrm;
-using Garrora.Parsing;
 using Garrora.Printing;
-using Garrora.Util;
 using System.IO.Compression;
 using static Garrora.Data.TSuperBase;
 using Core.Exceptions;
 using Garrora.Data;
 using Garrora.HTMLParser;
-using Microsoft.Graph;
 
 namespace Garrora.Data
 {

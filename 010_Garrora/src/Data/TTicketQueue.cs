@@ -10,7 +10,6 @@ namespace Garrora.Data
     using System.IO;
     using System.Linq;
     using Garrora.Search;
-    using Garrora.Classification;
     using Garrora.Data.X;
     
     public class TTicketQueue:TBase {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Text;
 using Core.Exceptions;
-using Garrora.Interfaces.Attributes;
 using Garrora.Data;
 using System.Reflection;
 using Garrora.Interfaces;

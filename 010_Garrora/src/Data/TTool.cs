@@ -10,7 +10,6 @@ using Garrora.Interfaces;
 using Garrora.OutlookEx;
 using Core;
 using Core.Exceptions;
-using DevExpress.XtraEditors.DXErrorProvider;
 using TSuperBase = TBaseChild;
 using TSQLBuilderHelper = Core.TSQLBuilderHelper;
 

@@ -3,7 +3,6 @@ using System.Data.Common;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using Garrora.Core.Exceptions;
 
 namespace Garrora.Data
 {

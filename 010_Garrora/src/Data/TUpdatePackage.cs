@@ -10,13 +10,8 @@ namespace Garrora.Data
     using System.Xml.Serialization;
     using System.IO;
 
-    using Garrora.Util;
-    using Garrora.Util.Logging;
     using Garrora.Components;
-    using Garrora.Util.ExtensionMethods;
-    using static Core;
 
-    using static TBase;
 
     /// <summary>
     /// An offered update package, with its version numbers, stored-file GUID, hash, flavour,

@@ -8,14 +8,9 @@ namespace Garrora.Data
     using System.Data.Common;
     using System.Xml.Serialization;
 
-    using Garrora.Util;
-    using Garrora.Util.Logging;
     using Garrora.Components;
-    using Garrora.Util.ExtensionMethods;
     using System.Security.Cryptography;
-    using static Core;
 
-    using static TBase;
 
     /// <summary>
     /// Update permission for one customer or group: whether alpha or beta builds are allowed, a

@@ -3,10 +3,6 @@ namespace Garrora.Data
     using System.Collections;
     using System.Collections.Generic;
     using System.Data.Common;
-    using Garrora.Core;
-    using Garrora.Core.Data;
-    using GarroraCommon;
-    using Exceptions;
     using System;
 
     /// <summary>
@@ -258,7 +254,7 @@ namespace Garrora.Data
                         {
                             _ChildUser = new TUser(ChildUserID, TBase.eReadOptions.AnyButDraft);
                         }
-                        catch (Garrora.Core.Exceptions.RecordNotFoundException)
+                        catch (Core.Exceptions.RecordNotFoundException)
                         {
                             _ChildUser = null;
                         }

@@ -7,22 +7,11 @@ using System.Runtime.Serialization;
 using System.ComponentModel;
 
 using Core.Exceptions;
-using Utility;
-using TSuperObjects;
-using TSuperObjects.Interfaces;
 
-using GarroraEntity.Occupational.Standards.Medicals;
-using GarroraEntity.Occupational.Standards.Medicals.Test;
-using GarroraEntity.Occupational.Standards.Medicals.Requirements;
 
-using Garrora.Data.Interfaces;
 using Garrora.Interfaces;
-using Garrora.Aliases;
 using Garrora.Attributes;
 using Garrora.Utilities;
-using Garrora.Entity.Constants;
-using Core.Client.Classes.Controls._2017.Charts.Helpers;
-using Garrora.Entity.Occupational.ActionManager;
 namespace Garrora.Data
 {
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Data.Common;
 
-using Garrora.Data.BO;
 using Garrora.Data;
 using Core.Exceptions;
 

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.Reflection;
 using Core;
 using Core.Exceptions;
 using System;

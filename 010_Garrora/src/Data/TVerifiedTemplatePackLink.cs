@@ -1,6 +1,5 @@
 using Garrora;
 using Garrora.Data;
-using Garrora.Reflection;
 using Core;
 using Core.Exceptions;
 using System;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using GarroRa.Licensing;
 using Garrora.Remote;
 
 namespace Garrora.Data

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Data.OleDb;
 using System.Reflection;
 using System.Collections.Specialized;	// For StringDictionary and collections
-using Garrora.Util.Logging;
 using Core.Exceptions;
 
 namespace Garrora.Data

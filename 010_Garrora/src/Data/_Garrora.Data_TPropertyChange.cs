@@ -6,13 +6,10 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
-using Garrora.Data.TableStorageProvider;
 using Garrora.Data;
 using Core.Exceptions;
 using Core;
-using Garrora.Property_Change_V2;
 using Garrora.Utilities;
-using Garrora.Extensions;
 using Garrora.Search;
 
 namespace Garrora.Data

@@ -10,7 +10,6 @@ using System.Xml.Serialization;
 using System.Drawing;
 using System.Linq.Expressions;
 using System.Threading;
-using Garrora.Core.Licensing;
 using Garrora.Interfaces;
 using System.Data.Common;
 

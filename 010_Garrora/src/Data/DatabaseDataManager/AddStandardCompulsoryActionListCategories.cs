@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Garrora.Data;
 using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.App;
 
 namespace Garrora.Data.DatabaseDataManager
 {
@@ -47,7 +46,7 @@ namespace Garrora.Data.DatabaseDataManager
                 TClassification.InsertDefaultItem("Risk Assessment", parent);
                 TClassification.InsertDefaultItem("Health and Safety Check", parent);              
             }
-            catch (Garrora.Core.Exceptions.GarroraKeyViolation)
+            catch (Core.Exceptions.GarroraKeyViolation)
             {
             }
             catch

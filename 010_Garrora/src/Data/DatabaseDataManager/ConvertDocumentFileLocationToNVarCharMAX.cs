@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.App;
 
 namespace Garrora.Data.DatabaseDataManager
 {

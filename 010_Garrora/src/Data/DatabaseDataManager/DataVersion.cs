@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Garrora.Data.DatabaseDataManager
 {
 	using Core;
-	using Core.Db;
+	using static Core.Db;
 	using Core.Exceptions;
 
 	/// <summary>

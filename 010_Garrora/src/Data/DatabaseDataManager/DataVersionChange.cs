@@ -1,7 +1,7 @@
 namespace Garrora.Data.DatabaseDataManager
 {
 	using Core;
-	using Core.Db;
+	using static Core.Db;
 	using Core.Exceptions;
 
 	/// <summary>

@@ -5,7 +5,7 @@ namespace Garrora.Data.DatabaseDataManager
 {
 	using Garrora.Data.DatabaseDataManager.VersionInfo;
 	using Core;
-	using Core.Db;
+	using static Core.Db;
 
 	/// <summary>
 	/// Run a data version change, this contains all the version changes for a product.

@@ -1,7 +1,6 @@
 using System;
 using Garrora.Data;
 using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.App;
 
 namespace Garrora.Data.DatabaseDataManager
 {

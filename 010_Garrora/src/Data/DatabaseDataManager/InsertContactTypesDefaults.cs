@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Garrora.Data;
 using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.App;
 
 namespace Garrora.Data.DatabaseDataManager
 {

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
-using Core.Collections;
 using Core;
-using Core.Db;
+using static Core.Db;
 
 namespace Garrora.Data.Dummy
 {

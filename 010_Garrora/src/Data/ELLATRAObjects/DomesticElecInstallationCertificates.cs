@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Core;
-using Core.Db;
-using Garrora.Printing.Core;
-using Garrora.Printing.Core.PropertyInheritance;
-using Garrora.Printing.Core.Enums;
+using static Core.Db;
 using Garrora.Printing;
 using System.Linq;
 

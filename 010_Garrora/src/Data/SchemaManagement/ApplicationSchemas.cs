@@ -8,7 +8,7 @@ using Garrora.Data.X.Interfaces;
 using Garrora.Data.SchemaManagement.Schemas;
 using System.Security.Cryptography;
 using Garrora.Data.X.Attributes;
-using Core.Db;
+using static Core.Db;
 using Core;
 using System.Core.Support;
 

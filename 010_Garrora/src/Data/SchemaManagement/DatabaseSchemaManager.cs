@@ -1,7 +1,6 @@
 using Garrora.Data.SchemaManagement.Schemas;
 using Core;
 using Core.Exceptions;
-using Core.Misc;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,6 +29,7 @@ namespace Garrora.Data.SchemaManagement
         private bool ValidationRun = false;
         public DatabaseSchemaManager(eDatabaseType databaseType, eDatabaseTypeRequired appType)
         {
+            DBType = appType;
             foreach (var schema in ApplicationSchemas.GetAppSchema(databaseType, appType))
             {
                 Add(schema);
@@ -45,8 +45,8 @@ namespace Garrora.Data.SchemaManagement
         }
 
         /// <summary>
-        /// Passed as the application type to index checking; it is not set by either constructor,
-        /// so it keeps its default unless assigned.
+        /// Passed as the application type to index checking; set from the application type by the
+        /// first constructor.
         /// </summary>
         public eDatabaseTypeRequired DBType { get; set; }
 

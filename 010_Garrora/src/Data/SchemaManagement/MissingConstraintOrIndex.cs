@@ -1,8 +1,6 @@
 using Core;
-using Core.Db;
+using static Core.Db;
 using Core.Exceptions;
-using Core.Extensions;
-using SQLBuild;
 using System;
 using System.Linq;
 

@@ -5,9 +5,6 @@ using System.Data.SqlClient;
 using System.Reflection;
 
 using System.Text;
-using Garrora.Data.Core.Exceptions;
-using BaseCore;
-using Garrora.Data.Core;
 
 namespace Garrora.Data.Views
 {

@@ -186,7 +186,7 @@ namespace Garrora.Data.X {
                             var attrsList = new List<Attribute>(attributes);
                             // The category override groups the column under its question text; an
                             // empty text gets a placeholder so the group still has a heading.
-                            attrsList.Add(new GarroraReportOptions(includeFieldDisplayOptionsOnAllActions: true, hideFieldOnMainFormList: false, categoryFieldOverride: string.IsNullOrEmpty(link.QuestionText) ? "-blank question-" : link.QuestionText));
+                            attrsList.Add(new GarroraReportOptions(true, false, string.IsNullOrEmpty(link.QuestionText) ? "-blank question-" : link.QuestionText));
                             // The field name carries the link ID after the prefix; GetValue strips
                             // the prefix and parses the rest to find the matching answer.
                             props.Add(new XActionListAnswerPropertyDescriptor<T>("AL_QUESTION_" + link.ID.ToString(), attrsList.ToArray(), actionList.Description));
@@ -197,7 +197,7 @@ namespace Garrora.Data.X {
 
                             //Get list with added attribute for this action list item
                             var attrsList = new List<Attribute>(attributes);
-                            attrsList.Add(new GarroraReportOptions(includeFieldDisplayOptionsOnAllActions: true, hideFieldOnMainFormList: false, categoryFieldOverride: string.IsNullOrEmpty(item.Description) ? "-blank item-" : item.Description));
+                            attrsList.Add(new GarroraReportOptions(true, false, string.IsNullOrEmpty(item.Description) ? "-blank item-" : item.Description));
                             // The field name carries the item ID; GetValue matches it against
                             // ActionListItemTemplateID on the record's links.
                             props.Add(new XActionListAnswerPropertyDescriptor<T>("AL_ITEM_" + item.ID.ToString(), attrsList.ToArray(),actionList.Description));

@@ -7,7 +7,6 @@ namespace Garrora.Data.X
 	using System.Data.Common;
 	using System.Text;
 	using System.Web.UI;
-	using Garrora.Navigation;
 	using Garrora.Search;
 	using Garrora.ReportClasses;
 

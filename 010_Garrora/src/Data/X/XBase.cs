@@ -17,7 +17,6 @@ using Garrora.Data.X.ResultCaching;
 using System.Transactions;
 using Garrora.Data.X.Interfaces;
 using Garrora.Data.X.Attributes;
-using Garrora.PCAction;
 
 namespace Garrora.Data.X
 {

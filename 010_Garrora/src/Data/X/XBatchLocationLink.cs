@@ -4,7 +4,6 @@ using System.Data.Common;
 using System.Linq;
 using Garrora.Data.X;
 using Garrora.Search;
-using Garrora.Util;
 
 namespace Garrora.Data.X {
 	/// <summary>

@@ -8,7 +8,6 @@ using System.Text;
 
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Garrora.Util;
 
 namespace Garrora.Data.X
 {

@@ -1,6 +1,3 @@
-using Garrora.Conversion;
-using Garrora.Data.X.Caching;
-using Garrora.PrintServer.Fax;
 using Garrora.Search;
 using System.Collections.Generic;
 using System.Data.Common;

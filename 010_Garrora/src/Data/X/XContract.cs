@@ -1,8 +1,6 @@
 using System;
 using System.Data.Common;
 using System.Collections.Generic;
-using Garrora.Util;
-using Garrora.Util.Logging;
 using Garrora.Data;
 using Garrora.Data.X.Interfaces;
 using Garrora.Data.SchemaManagement.Schemas;

@@ -4,7 +4,6 @@ using Garrora.Data;
 using Garrora.Search;
 using System.Collections.Generic;
 using System.Data.Common;
-using Garrora.Util.Logging;
 
 namespace Garrora.Data.X
 {

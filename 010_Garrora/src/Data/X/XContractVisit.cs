@@ -4,8 +4,7 @@ using System.Data.Common;
 using Core;
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Newtonsoft.Json;
-using Garrora.ReportClasses.PropertyContainer;
+using static Garrora.ReportClasses.PropertyContainer;
 
 namespace Garrora.Data.X
 {
@@ -50,9 +49,9 @@ namespace Garrora.Data.X
         #region Notes Fields
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: false,
-            heading: "Site Notes (Plain Text)")]
+            true,
+            false,
+            "Site Notes (Plain Text)")]
         [XPropertyDependency("SiteAddress", "Notes_PlainText")]
         public string SiteNotes
         {
@@ -97,9 +96,9 @@ namespace Garrora.Data.X
 
         private string _Notes_PlainText = null;
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: false,
-            heading: "Notes (Plain Text)")]
+            true,
+            false,
+            "Notes (Plain Text)")]
         [XPropertyDependency("this", "Notes")]
         public string Notes_PlainText
         {
@@ -169,9 +168,9 @@ namespace Garrora.Data.X
         /// by MIN or MAX.
         /// </summary>
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Start Date")]
+            true,
+            true,
+            "Start Date")]
         [XField("StartDate")]
         [XGroupable]
         [XAggregateFuntion(new eAggregateFunctionType[] { eAggregateFunctionType.MIN, eAggregateFunctionType.MAX })]
@@ -182,9 +181,9 @@ namespace Garrora.Data.X
         #region EndDate
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "End Date")]
+            true,
+            true,
+            "End Date")]
         [XField("EndDate")]
         [XGroupable]
         [XAggregateFuntion(new eAggregateFunctionType[] { eAggregateFunctionType.MIN, eAggregateFunctionType.MAX })]
@@ -211,9 +210,9 @@ namespace Garrora.Data.X
         /// from zero.
         /// </summary>
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Contract No")]
+            true,
+            true,
+            "Contract No")]
         [XPropertyDependency("Contract", "ContractNumber")]
         [XAggregateFuntion(new eAggregateFunctionType[] { eAggregateFunctionType.MIN, eAggregateFunctionType.MAX })]
         public int? ContractNumber
@@ -234,9 +233,9 @@ namespace Garrora.Data.X
         #region CustomerReferenceD
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Contract Customer Ref")]
+            true,
+            true,
+            "Contract Customer Ref")]
         [XPropertyDependency("Contract", "CustomerReference")]
         public string ContractCustomerReference
         {
@@ -260,9 +259,9 @@ namespace Garrora.Data.X
         /// suspended".
         /// </summary>
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: false,
-            heading: "Contract Suspended")]
+            true,
+            false,
+            "Contract Suspended")]
         [XPropertyDependency("Contract", "ContractSuspended")]
         public bool? ContractSuspended
         {
@@ -282,9 +281,9 @@ namespace Garrora.Data.X
         #region ContractLevelClassificationDescription
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: false,
-            heading: "Contract Level")]
+            true,
+            false,
+            "Contract Level")]
         [XPropertyDependency("Contract", "ContractLevelClassificationDescription")]
         public string ContractLevelClassificationDescription
         {
@@ -304,9 +303,9 @@ namespace Garrora.Data.X
         #region ContractTypeClassificationDescription
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: false,
-            heading: "Contract Type")]
+            true,
+            false,
+            "Contract Type")]
         [XPropertyDependency("Contract", "ContractTypeClassificationDescription")]
         public string ContractTypeClassificationDescription
         {
@@ -358,9 +357,9 @@ namespace Garrora.Data.X
 
         [XField("Title")]
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Title")]
+            true,
+            true,
+            "Title")]
         [XGroupable]
         public string Title { get; private set; }
 
@@ -380,9 +379,9 @@ namespace Garrora.Data.X
         #region SiteDescription
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Address")]
+            true,
+            true,
+            "Site Address")]
         [XPropertyDependency("SiteAddress", "Description")]
         [XGroupable]
         public string SiteDescription
@@ -406,9 +405,9 @@ namespace Garrora.Data.X
 
         [XField("Complete")]
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Complete")]
+            true,
+            true,
+            "Complete")]
         [XGroupable]
         public bool Complete { get; private set; }
 
@@ -418,9 +417,9 @@ namespace Garrora.Data.X
 
         [XField("AllDay")]
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "All Day")]
+            true,
+            true,
+            "All Day")]
         public bool AllDay { get; private set; }
 
         #endregion
@@ -432,9 +431,9 @@ namespace Garrora.Data.X
         /// separator.
         /// </summary>
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Reference")]
+            true,
+            true,
+            "Reference")]
         [XPropertyDependency("Contract", "ContractNumber", "Prefix")]
         [XGroupable]
         public string Reference
@@ -457,9 +456,9 @@ namespace Garrora.Data.X
         #region Customer Reference
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Customer Reference")]
+            true,
+            true,
+            "Customer Reference")]
         [XPropertyDependency("Contract", "CustomerReference")]
         [XGroupable]
         public string CustomerReference
@@ -482,9 +481,9 @@ namespace Garrora.Data.X
         #region Contract Level
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Contract Level")]
+            true,
+            true,
+            "Contract Level")]
         [XPropertyDependency("Contract", "ContractLevelClassificationDescription")]
         [XGroupable]
         public string ContractLevel
@@ -507,9 +506,9 @@ namespace Garrora.Data.X
         #region Contract Type
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Contract Type")]
+            true,
+            true,
+            "Contract Type")]
         [XPropertyDependency("Contract", "ContractTypeClassificationDescription")]
         [XGroupable]
         public string ContractType
@@ -532,9 +531,9 @@ namespace Garrora.Data.X
         #region Contract Title
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Contract Title")]
+            true,
+            true,
+            "Contract Title")]
         [XPropertyDependency("Contract", "Title")]
         [XGroupable]
         public string ContractTitle
@@ -565,9 +564,9 @@ namespace Garrora.Data.X
         #region AddressPostcode
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Postdode")]
+            true,
+            true,
+            "Site Postdode")]
         [XPropertyDependency("SiteAddress", "Postcode")]
         public string AddressPostcode
         {
@@ -589,9 +588,9 @@ namespace Garrora.Data.X
         #region AddressLine1
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Line 1")]
+            true,
+            true,
+            "Site Line 1")]
         [XPropertyDependency("SiteAddress", "Line1")]
         public string AddressLine1
         {
@@ -613,9 +612,9 @@ namespace Garrora.Data.X
         #region AddressLine2
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Line 2")]
+            true,
+            true,
+            "Site Line 2")]
         [XPropertyDependency("SiteAddress", "Line2")]
         public string AddressLine2
         {
@@ -637,9 +636,9 @@ namespace Garrora.Data.X
         #region AddressLine3
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Line 3")]
+            true,
+            true,
+            "Site Line 3")]
         [XPropertyDependency("SiteAddress", "Line3")]
         public string AddressLine3
         {
@@ -661,9 +660,9 @@ namespace Garrora.Data.X
         #region AddressCounty
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site County")]
+            true,
+            true,
+            "Site County")]
         [XPropertyDependency("SiteAddress", "County")]
         public string AddressCounty
         {
@@ -685,9 +684,9 @@ namespace Garrora.Data.X
         #region AddressTown
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Town")]
+            true,
+            true,
+            "Site Town")]
         [XPropertyDependency("SiteAddress", "Town")]
         public string AddressTown
         {
@@ -709,9 +708,9 @@ namespace Garrora.Data.X
         #region AddressContactName
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Contact")]
+            true,
+            true,
+            "Site Contact")]
         [XPropertyDependency("SiteAddress", "MainContactName")]
         public string AddressContactName
         {
@@ -733,9 +732,9 @@ namespace Garrora.Data.X
         #region AddressContactTelNo
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Contact Tel No")]
+            true,
+            true,
+            "Site Contact Tel No")]
         [XPropertyDependency("SiteAddress", "MainContactTelNo")]
         public string AddressContactTelNo
         {
@@ -757,9 +756,9 @@ namespace Garrora.Data.X
         #region AddressContactMobileNo
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Contact Mobile No")]
+            true,
+            true,
+            "Site Contact Mobile No")]
         [XPropertyDependency("SiteAddress", "MainContactMobileNumber")]
         public string AddressContactMobileNo
         {
@@ -781,9 +780,9 @@ namespace Garrora.Data.X
         #region AddressContactEmail
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Site Contact Email")]
+            true,
+            true,
+            "Site Contact Email")]
         [XPropertyDependency("SiteAddress", "MainContactEmail")]
         public string AddressContactEmail
         {
@@ -812,9 +811,9 @@ namespace Garrora.Data.X
         /// populated.
         /// </summary>
         [GarroraReportOptions(
-                defaultVisibility: true,
-                defaultEditable: true,
-                heading: "Job Number(s)")]
+                true,
+                true,
+                "Job Number(s)")]
         [XPropertyDependency(eDatabaseType.SQLite, "JobLinkers", "JobNumber", "JobID")]
         [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers1", "JobNumber", "JobID")]
         [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers2", "JobNumber", "JobID")]
@@ -858,9 +857,9 @@ namespace Garrora.Data.X
         #region Contract Customer Name
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: true,
-            heading: "Customer")]
+            true,
+            true,
+            "Customer")]
         [XPropertyDependency("Contract", "CompanyName")]
         [XGroupable]
         public string ContractCompanyName
@@ -890,9 +889,9 @@ namespace Garrora.Data.X
         public List<XEngineerPlanning> EngineerPlannings { get; private set; }
 
         [GarroraReportOptions(
-            defaultVisibility: true,
-            defaultEditable: false,
-            heading: "Engineers")]
+            true,
+            false,
+            "Engineers")]
         [XPropertyDependency("EngineerPlannings", "EngineerName")]
         public string EngineerNames
         {
@@ -942,12 +941,12 @@ namespace Garrora.Data.X
 
 
         [GarroraReportOptions(
-          defaultVisibility: true,
-          defaultEditable: true,
-          heading: "Job Total Nett Cost",
-          format: GarroraReportOptions.eDisplayFormat.Money,
-          summary: GarroraReportOptions.eSummaryType.Custom,
-          defaultUsage: GarroraReportOptions.eUsage.ListsAndReports,
+          true,
+          true,
+          "Job Total Nett Cost",
+          displayFormat: GarroraReportOptions.eDisplayFormat.Money,
+          summaryType: GarroraReportOptions.eSummaryType.Custom,
+          usage: GarroraReportOptions.eUsage.ListsAndReports,
           alignment: GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
         [XPropertyDependency(eDatabaseType.SQLite, "JobLinkers", "JobTotalCost", "JobCurrency", "JobExchangeRate", "JobID")]
@@ -1055,12 +1054,12 @@ namespace Garrora.Data.X
         }
 
         [GarroraReportOptions(
-                defaultVisibility: true,
-                defaultEditable: true,
-                heading: "Job Total Nett",
-                format: GarroraReportOptions.eDisplayFormat.Money,
-                summary: GarroraReportOptions.eSummaryType.Custom,
-                defaultUsage: GarroraReportOptions.eUsage.ListsAndReports,
+                true,
+                true,
+                "Job Total Nett",
+                displayFormat: GarroraReportOptions.eDisplayFormat.Money,
+                summaryType: GarroraReportOptions.eSummaryType.Custom,
+                usage: GarroraReportOptions.eUsage.ListsAndReports,
                 alignment: GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
         [XPropertyDependency(eDatabaseType.SQLite, "JobLinkers", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]

@@ -6,11 +6,8 @@ using System.Text;
 using System.Xml.Linq;
 
 using Garrora.Interfaces;
-using Garrora.Reporting.DatabaseBuilder;
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Garrora.Data.XActions;
-using Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {

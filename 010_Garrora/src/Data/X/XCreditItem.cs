@@ -1,6 +1,4 @@
-using Garrora.ReportClasses.PropertyContainer;
-using Garrora.ReportOptions;
-using Garrora.ReportRenderer;
+using static Garrora.ReportClasses.PropertyContainer;
 using Garrora.Search;
 using Garrora.Utilities;
 using System;

@@ -3,7 +3,6 @@ using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.Drawing;
 using Garrora.Printing;
-using Garrora.Printing.PrintEngine;
 using Garrora.Search;
 using Garrora.Data;
 

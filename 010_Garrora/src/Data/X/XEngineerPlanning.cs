@@ -6,8 +6,6 @@ using System.Data.Common;
 using System.Collections;
 using Garrora;
 using Garrora.Search;
-using Garrora.DataLayer;
-using Garrora.Core.Security;
 using System.ComponentModel;
 using Garrora.ReportClasses;
 

@@ -6,8 +6,6 @@ using System.Data.Common;
 using Garrora.Search;
 using Garrora.Data;
 using Garrora.ReportClasses;
-using Garrora.Data.Extensions;
-using Garrora.Data.X.Extensions;
 #nullable enable annotations
 namespace Garrora.Data.X
 {
@@ -30,7 +28,7 @@ namespace Garrora.Data.X
         public override System.Collections.IList RunReport(
             Garrora.ReportClasses.TReportTemplate report, 
             string? cacheGuid, 
-            Garrora.Core.eMinorFlavour minorFlavour, 
+            Core.eMinorFlavour minorFlavour, 
             int customerID, 
             int userID, 
             int contactID, 

@@ -120,13 +120,13 @@ namespace Garrora.Data.X
         /// Filled by preloading notes whose ForeignID matches this row's ForeignID, for the job
         /// table.
         /// </summary>
-        [XPrecachedListProperty("ForeignID", BaseCore.TConst.TableJob)]
+        [XPrecachedListProperty("ForeignID", TConst.TableJob)]
         public List<XNote> JobNotes { get; private set; }
 
         /// <summary>
         /// Notes for the Job - bodge this in here so that the preloading fetches them for us
         /// </summary>
-        [XForeignKey("Note", "ForeignID|ForeignTable", "ForeignID|" + TConst.LITERAL_STRING + BaseCore.TConst.TableJob, eXReadOption.Active, eXJoinType.LEFT)]
+        [XForeignKey("Note", "ForeignID|ForeignTable", "ForeignID|" + TConst.LITERAL_STRING + TConst.TableJob, eXReadOption.Active, eXJoinType.LEFT)]
         public List<XNote> Notes_FORPRELOAD { get; private set; }
 
         /// <summary>

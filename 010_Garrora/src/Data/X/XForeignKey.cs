@@ -1,6 +1,5 @@
 using System;
 using System.Data.Common;
-using Newtonsoft.Json;
 
 namespace Garrora.Data.X {
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.Licensing;
 
 namespace Garrora.Data.X
 {

@@ -4,18 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data.Common;
-using DevExpress.XtraEditors;
 using System.Windows.Forms;
-using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraEditors.Controls;
 using System.Xml.Serialization;
 using Garrora.Search;
-using Garrora.DatabaseAccess;
 using Garrora.ReportClasses;
 using System.ComponentModel;
-using Garrora.Printing.PrintEngine;
 using System.Data.SqlClient;
 using Garrora;
 using Core;
@@ -85,11 +78,11 @@ namespace Garrora.Data.X
         //CURRENCY SNAPSHOT DETAIL CURRENCY SNAPSHOT DETAIL CURRENCY SNAPSHOT DETAIL CURRENCY SNAPSHOT DETAIL CURRENCY SNAPSHOT DETAIL CURRENCY SNAPSHOT DETAIL
 
         [XField("InvoiceNumber")]
-        [GarroraReportOptions(_Usable=true, _Printable = true, _DefaultPropertyName="Invoice No")]
+        [GarroraReportOptions(true, true, "Invoice No")]
         public int InvoiceNumber { get; private set; }
 
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Invoice No (Prefixed)")]
+        [GarroraReportOptions(true, false, "Invoice No (Prefixed)")]
         [XPropertyDependency("this", new string[] { "InvoiceNumber", "Prefix" })]
         public string FullInvoiceNumber
         {
@@ -120,7 +113,7 @@ namespace Garrora.Data.X
 
 
         [XField("DueByDate")]
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Due By")]
+        [GarroraReportOptions(true, true, "Due By")]
         public DateTime DueByDate { get; private set; }
 
         TimeSpan? _DueIn;
@@ -256,7 +249,7 @@ namespace Garrora.Data.X
 
 
         [XField("DespatchDate")]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Despatch Date")]
+        [GarroraReportOptions(true, false, "Despatch Date")]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
         public DateTime? DespatchDate { get; private set; }
 
@@ -271,7 +264,7 @@ namespace Garrora.Data.X
         public decimal ExchangeRate { get; private set; }
 
         [XField("InvoiceDate")]
-        [GarroraReportOptions(_Usable = true, _Printable= true, _DefaultPropertyName = "Date")]
+        [GarroraReportOptions(true, true, "Date")]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
         [XGroupable()]
         public DateTime? InvoiceDate { get; private set; }
@@ -318,21 +311,21 @@ namespace Garrora.Data.X
         public decimal TotalNettStored { get; private set; }
 
         [XField("Paid")]
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "")]
+        [GarroraReportOptions(true, true, "")]
         [XGroupable()]
         public bool Paid { get; private set; }
 
         [XField("PaidDate")]
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Paid Date")]
+        [GarroraReportOptions(true, true, "Paid Date")]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
         public DateTime? PaidDate { get; private set; }
 
         [XField("Prefix")]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "")]
+        [GarroraReportOptions(true, false, "")]
         [XGroupable()]
         public string Prefix { get; private set; }
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Accounts Description")]
+        [GarroraReportOptions(true, false, "Accounts Description")]
         [XField("AccountsDescription")]
         [XGroupable()]
         public string AccountsDescription { get; private set; }
@@ -355,13 +348,13 @@ namespace Garrora.Data.X
         }
 
         [XField("PostedAccountsDate")]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Posted Date")]
+        [GarroraReportOptions(true, false, "Posted Date")]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
         public DateTime? PostedAccountsDate { get; private set; }
 
 
         [XField("Terms")]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "")]
+        [GarroraReportOptions(true, false, "")]
         public int Terms { get; private set; }
 
 
@@ -369,7 +362,7 @@ namespace Garrora.Data.X
         //OrderReference OrderReference OrderReference OrderReference OrderReference OrderReference OrderReference
         //OrderReference OrderReference OrderReference OrderReference OrderReference OrderReference OrderReference
         [XField("OrderReference")]
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Cust Ref")]
+        [GarroraReportOptions(true, true, "Cust Ref")]
         [XGroupable()]
         public string OrderReference { get; private set; }
 
@@ -380,11 +373,11 @@ namespace Garrora.Data.X
 
 
         [XField("InvoiceReference")]
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Our Ref")]
+        [GarroraReportOptions(true, true, "Our Ref")]
         [XGroupable()]
         public string InvoiceReference { get; private set; }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Address Line 1")]
+        [GarroraReportOptions(true, true, "Address Line 1")]
         [XPropertyDependency("Address", new string[] { "Line1" })]
         [XGroupable()]
         public string AddressLine1
@@ -402,7 +395,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Postcode")]
+        [GarroraReportOptions(true, true, "Postcode")]
         [XPropertyDependency("Address", new string[] { "Postcode" })]
         [XGroupable()]
         public string Postcode
@@ -420,7 +413,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Town")]
+        [GarroraReportOptions(true, true, "Town")]
         [XPropertyDependency("Address", new string[] { "Town" })]
         [XGroupable()]
         public string Town
@@ -438,7 +431,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Address")]
+        [GarroraReportOptions(true, true, "Address")]
         [XPropertyDependency("Address", new string[] { "AddressOneLine" })]
         [XGroupable()]
         public string AddressTextOneLine
@@ -456,7 +449,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Address")]
+        [GarroraReportOptions(true, false, "Address")]
         [XPropertyDependency("Address", new string[] { "Description" })]
         [XGroupable()]
         public string AddressDescription
@@ -477,7 +470,7 @@ namespace Garrora.Data.X
         [XForeignKey("Address", "ID" , "InvoiceAddressID", eXReadOption.ActiveAndArchived)]
         public XAddress Address { get; private set; }
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Delivery Address")]
+        [GarroraReportOptions(true, false, "Delivery Address")]
         [XPropertyDependency("DeliveryAddress", new string[] { "AddressOneLine" })]
         [XGroupable()]
         public string DeliveryAddressTextOneLine
@@ -495,7 +488,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Delivery Address Desc")]
+        [GarroraReportOptions(true, false, "Delivery Address Desc")]
         [XPropertyDependency("DeliveryAddress", new string[] { "Description" })]
         [XGroupable()]
         public string DeliveryAddressDescription
@@ -513,7 +506,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Delivery Address (incl. Desc))")]
+        [GarroraReportOptions(true, false, "Delivery Address (incl. Desc))")]
         [XPropertyDependency("DeliveryAddress", new string[] { "DescriptionAndAddressOneLine" })]
         [XGroupable()]
         public string DeliveryAdressAndDescription
@@ -535,7 +528,7 @@ namespace Garrora.Data.X
         [XForeignKey("Address", "ID", "DeliveryAddressID", eXReadOption.ActiveAndArchived)]
         public XAddress DeliveryAddress { get; private set; }
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Account Manager")]
+        [GarroraReportOptions(true, false, "Account Manager")]
         [XPropertyDependency("Company", new string[] { "AccountManagerShortName" })]
         [XGroupable()]
         public string AccountManager
@@ -619,7 +612,7 @@ namespace Garrora.Data.X
         public int CompanyID { get; private set; }
 
       
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Account Code")]
+        [GarroraReportOptions(true, true, "Customer Account Code")]
         [XPropertyDependency("Company", new string[] { "CustomerAccountCode" })]
         public string CompanyAccountCode
         {
@@ -643,7 +636,7 @@ namespace Garrora.Data.X
         [XForeignKey("Company", "ID", "CompanyID", eXReadOption.ActiveAndArchived) ]
         public XCompany Company { get; private set; }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer")]
+        [GarroraReportOptions(true, true, "Customer")]
         [XPropertyDependency("Company", new string[] { "DisplayName" })]
         [XGroupable()]
         public string CompanyName
@@ -661,7 +654,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Main Contact")]
+        [GarroraReportOptions(true, true, "Customer Main Contact")]
         [XPropertyDependency("Company", new string[] { "MainContactName" })]
         [XGroupable()]
         public string CompanyMainContactName
@@ -679,7 +672,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Invoice Contact")]
+        [GarroraReportOptions(true, true, "Customer Invoice Contact")]
         [XPropertyDependency("Company", new string[] { "InvoiceContactName" })]
         [XGroupable()]
         public string CompanyInvoiceContactName
@@ -697,7 +690,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Main Contact Salutation")]
+        [GarroraReportOptions(true, true, "Customer Main Contact Salutation")]
         [XPropertyDependency("Company", new string[] { "MainContactSalutation" })]
         [XGroupable()]
         public string CompanyMainContactSalutation
@@ -716,7 +709,7 @@ namespace Garrora.Data.X
         }
 
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Main Contact First Name")]
+        [GarroraReportOptions(true, true, "Customer Main Contact First Name")]
         [XPropertyDependency("Company", new string[] { "MainContactFirstName" })]
         [XGroupable()]
         public string CompanyMainContactFirstName
@@ -735,7 +728,7 @@ namespace Garrora.Data.X
         }
 
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Main Contact Surname")]
+        [GarroraReportOptions(true, true, "Customer Main Contact Surname")]
         [XPropertyDependency("Company", new string[] { "MainContactSurname" })]
         [XGroupable()]
         public string CompanyMainContactSurname
@@ -754,7 +747,7 @@ namespace Garrora.Data.X
         }
 
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Invoice Contact Salutation")]
+        [GarroraReportOptions(true, true, "Customer Invoice Contact Salutation")]
         [XPropertyDependency("Company", new string[] { "InvoiceContactSalutation" })]
         [XGroupable()]
         public string CompanyInvoiceContactSalutation
@@ -772,7 +765,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Invoice Contact First Name")]
+        [GarroraReportOptions(true, true, "Customer Invoice Contact First Name")]
         [XPropertyDependency("Company", new string[] { "InvoiceContactFirstName" })]
         [XGroupable()]
         public string CompanyInvoiceFirstName
@@ -791,7 +784,7 @@ namespace Garrora.Data.X
         }
 
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Invoice Contact Surname")]
+        [GarroraReportOptions(true, true, "Customer Invoice Contact Surname")]
         [XPropertyDependency("Company", new string[] { "InvoiceContactSurname" })]
         [XGroupable()]
         public string CompanyInvoiceContactSurname
@@ -810,7 +803,7 @@ namespace Garrora.Data.X
         }
 
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Main Contact Email")]
+        [GarroraReportOptions(true, true, "Customer Main Contact Email")]
         [XPropertyDependency("Company", new string[] { "MainContactEmail" })]
         [XGroupable()]
         public string CompanyMainContactEmail
@@ -829,7 +822,7 @@ namespace Garrora.Data.X
         }
 
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Invoice Contact Email")]
+        [GarroraReportOptions(true, true, "Customer Invoice Contact Email")]
         [XPropertyDependency("Company", new string[] { "InvoiceContactEmail" })]
         [XGroupable()]
         public string CompanyInvoiceContactEmail
@@ -847,7 +840,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Invoice Contact Tel No")]
+        [GarroraReportOptions(true, true, "Customer Invoice Contact Tel No")]
         [XPropertyDependency("Company", new string[] { "InvoiceContactTelephoneNumber" })]
         [XGroupable()]
         public string CompanyInvoiceContactTelephoneNumber
@@ -865,7 +858,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "Customer Main Contact Tel No")]
+        [GarroraReportOptions(true, true, "Customer Main Contact Tel No")]
         [XPropertyDependency("Company", new string[] { "MainContactTelephoneNumber" })]
         [XGroupable()]
         public string CompanyMainContactTelephoneNumber
@@ -884,7 +877,7 @@ namespace Garrora.Data.X
         }
 
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Customer Accounts Dept")]
+        [GarroraReportOptions(true, false, "Customer Accounts Dept")]
         [XPropertyDependency("Company", new string[] { "AccountsDepartment" })]
         public int? CompanyAccountsDepartment
         {
@@ -901,7 +894,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Customer Nominal Code")]
+        [GarroraReportOptions(true, false, "Customer Nominal Code")]
         [XPropertyDependency("Company", new string[] { "CustomerNominalCode" })]
         public string CustomerNominalCode
         {
@@ -918,7 +911,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Customer Tax Code (General)")]
+        [GarroraReportOptions(true, false, "Customer Tax Code (General)")]
         [XPropertyDependency("Company", new string[] { "GeneralVATCode" })]
         public int? CustomerGeneralTaxCode
         {
@@ -956,7 +949,7 @@ namespace Garrora.Data.X
         int? _DaysFromQuoteToInvoice;
         bool DaysFromQuoteToInvoice_CACHED = false;
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Days from Quote")]
+        [GarroraReportOptions(true, false, "Days from Quote")]
         [XPropertyDependency("this", new string[] { "InvoiceDate" })]
         [XPropertyDependency((eDatabaseType.MYSQL55), "QuoteLinkers", new string[] { "QuoteDate" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "QuoteLinkers1", new string[] { "QuoteDate" })]
@@ -1112,7 +1105,7 @@ namespace Garrora.Data.X
         [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "JobCategory" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "JobCategory" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "JobCategory" })]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Job Category")]
+        [GarroraReportOptions(true, false, "Job Category")]
         [XGroupable()]
         public string JobCategory
         {
@@ -1148,7 +1141,7 @@ namespace Garrora.Data.X
         [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "JobNumber" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "JobNumber" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "JobNumber" })]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Job No")]
+        [GarroraReportOptions(true, false, "Job No")]
         [XGroupable()]
         public string JobNumber
         {
@@ -1182,7 +1175,7 @@ namespace Garrora.Data.X
         [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "JobNumberPrefixed" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "JobNumberPrefixed" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "JobNumberPrefixed" })]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Job No (Prefixed)")]
+        [GarroraReportOptions(true, false, "Job No (Prefixed)")]
         [XGroupable()]
         public string JobNumberPrefixed
         {
@@ -1217,7 +1210,7 @@ namespace Garrora.Data.X
         [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "LocationAddressOneLine" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "LocationAddressOneLine" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "LocationAddressOneLine" })]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Job Address")]
+        [GarroraReportOptions(true, false, "Job Address")]
         [XGroupable()]
         public string JobLocationAddressText
         {
@@ -1253,7 +1246,7 @@ namespace Garrora.Data.X
         [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "LocationAddressDescriptionAndAddressOneLine" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "LocationAddressDescriptionAndAddressOneLine" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "LocationAddressDescriptionAndAddressOneLine" })]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Job Address (inc. Description)")]
+        [GarroraReportOptions(true, false, "Job Address (inc. Description)")]
         [XGroupable()]
         public string JobLocationAddressAndDesc
         {
@@ -1285,7 +1278,7 @@ namespace Garrora.Data.X
         [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "LocationAddressDescription" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "LocationAddressDescription" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "LocationAddressDescription" })]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Job Address Description")]
+        [GarroraReportOptions(true, false, "Job Address Description")]
         [XGroupable()]
         public string JobLocationAddressDesc
         {
@@ -1545,7 +1538,7 @@ namespace Garrora.Data.X
 
 
         [XField("Commissioned")]
-        [GarroraReportOptions(_Usable = true, _Printable = true, _DefaultPropertyName = "")]
+        [GarroraReportOptions(true, true, "")]
         public bool Commissioned { get; private set; }
 
 
@@ -1618,7 +1611,7 @@ namespace Garrora.Data.X
      
 
 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Created By")]
+        [GarroraReportOptions(true, false, "Created By")]
         [XGroupable()]
         [XPropertyDependency("CreatedByUser", new string[] { "DisplayName" })]
         public string CreatedByUserText
@@ -1849,7 +1842,7 @@ namespace Garrora.Data.X
         string _PONumber;
         bool PONumber_CACHED = false;
         //PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "PO No")]
+        [GarroraReportOptions(true, false, "PO No")]
         [XGroupable()]
         [XPropertyDependency((eDatabaseType.MYSQL55), "POLinkers", new string[] { "PONumber" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "POLinkers1", new string[] { "PONumber" })]
@@ -1978,7 +1971,7 @@ namespace Garrora.Data.X
         bool CreditNumbers_CACHED = false;
         //CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers
         //CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers 
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Credit No/s")]
+        [GarroraReportOptions(true, false, "Credit No/s")]
         [XPropertyDependency((eDatabaseType.MYSQL55), "CreditLinkers", new string[] { "CreditNumber" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers1", new string[] { "CreditNumber" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers2", new string[] { "CreditNumber" })]
@@ -2258,7 +2251,7 @@ namespace Garrora.Data.X
         [XPropertyDependency((eDatabaseType.MYSQL55), "ProjectLinkers", new string[] { "ProjectNumber" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "ProjectLinkers1", new string[] { "ProjectNumber" })]
         [XPropertyDependency((eDatabaseType.MSSQL2016), "ProjectLinkers2", new string[] { "ProjectNumber" })]
-        [GarroraReportOptions(_Usable = true, _Printable = false, _DefaultPropertyName = "Project No")]
+        [GarroraReportOptions(true, false, "Project No")]
         [XGroupable()]
         public string ProjectNumber
         {

@@ -7,30 +7,11 @@ using System.Linq.Expressions;
 using System.Resources;
 using System.Text;
 using System.Windows.Forms;
-using Garrora.PopupGrid;
-using Garrora.Utilities.AddressPostcode;
-using DevExpress.XtraScheduler;
-using DevExpress.XtraScheduler.Native;
-using Garrora.PrintingSupport;
-using Garrora.PrintingSupport.Support_Electron;
 using Garrora.ReportClasses;
-using Garrora.Data.Funcs;
-using DevExpress.XtraSpellChecker;
-using DevExpress.XtraSpellChecker.Native;
 using Garrora.Interfaces;
-using Microsoft.Graph;
 using System.Collections.Concurrent;
 using Garrora.Printing;
-using DevExpress.XtraRichEdit.API.Native;
 using static System.FormattableString;
-using Garrora.ProcessingRaven;
-using Garrora.Printing.Cache;
-using Garrora.FileMangement;
-using Garrora.Licensing;
-using Garrora.CloudInterface;
-using Garrora.PrintingSupport.FormattingBanners;
-using Newtonsoft.Json;
-using Garrora.Support.Wizards;
 
 namespace Garrora.Data.X
 {
@@ -332,7 +313,7 @@ namespace Garrora.Data.X
                         // Converts from the job's stored rate to the home currency's current rate.
                         // The job's own rate is used rather than today's, so the figure stays as
                         // it was when the job was rated.
-                        _TotalTaxNativeCurrency = Garrora.Data.Utils.ConvertBetweenExchangeRates(
+                        _TotalTaxNativeCurrency = Utils.ConvertBetweenExchangeRates(
                                                     this.TotalTax,
                                                     this.Currency.ID, this.ExchangeRate,
                                                     this.DefaultCurrency.ID, this.DefaultCurrency.ExchangeRate);

@@ -6,8 +6,6 @@ using System.Web;
 using Garrora.Data.X.XGetters;
 using Garrora.Interfaces;
 using Garrora.Search;
-using Garrora.Xero.Xero_NetCore.Api.Garrora;
-using Intuit.Ipp.Data;
 
 namespace Garrora.Data.X
 {

@@ -4,9 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Garrora.ReportClasses;
-using Garrora.ReportClasses.PropertyContainer;
-using Garrora.Controls;
-using Garrora.Controls.MicroApp;
+using static Garrora.ReportClasses.PropertyContainer;
 using Garrora.Utilities;
 
 namespace Garrora.Data.X

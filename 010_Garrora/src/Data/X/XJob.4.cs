@@ -1,6 +1,4 @@
-using Garrora.Core;
-using Garrora.ReportClasses.PropertyContainer;
-using Garrora.Setup;
+using static Garrora.ReportClasses.PropertyContainer;
 using Garrora.Utilities;
 using System.Collections.Generic;
 namespace Garrora.Data.X

@@ -1,8 +1,6 @@
 using Garrora.Data.X;
-using Garrora.User.X;
 using Garrora.ReportClasses;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
 using Garrora.Interfaces;
 
 namespace Garrora.Data.X
@@ -57,7 +55,7 @@ namespace Garrora.Data.X
 									// unconverted.
 									if (XLink.QuoteCurrency != null && this.DefaultCurrency != null)
 									{
-										TotVal = BaseCore.Utils.ConvertBetweenExchangeRates((decimal)XLink.QuoteTotalMaterialsCost,XLink.QuoteCurrency.ID,QuoteExchangeRate,DefaultCurrency.ID,DefaultCurrency.ExchangeRate);
+										TotVal = Utils.ConvertBetweenExchangeRates((decimal)XLink.QuoteTotalMaterialsCost,XLink.QuoteCurrency.ID,QuoteExchangeRate,DefaultCurrency.ID,DefaultCurrency.ExchangeRate);
 									}
 									else
 									{
@@ -121,7 +119,7 @@ namespace Garrora.Data.X
 
                                     if (XLink.PurchaseOrder.Currency != null && this.DefaultCurrency != null)
                                     {
-                                        TotVal = BaseCore.Utils.ConvertBetweenExchangeRates(XLink.PurchaseOrder.Total, XLink.PurchaseOrder.Currency.ID, XLink.PurchaseOrder.ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                                        TotVal = Utils.ConvertBetweenExchangeRates(XLink.PurchaseOrder.Total, XLink.PurchaseOrder.Currency.ID, XLink.PurchaseOrder.ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                                     }
                                     else
                                     {
@@ -192,7 +190,7 @@ namespace Garrora.Data.X
 
                                     if (XLink.PurchaseInvoice.Currency != null && this.DefaultCurrency != null)
                                     {
-                                        TotVal = BaseCore.Utils.ConvertBetweenExchangeRates(XLink.PurchaseInvoice.Total, XLink.PurchaseInvoice.Currency.ID, XLink.PurchaseInvoice.ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                                        TotVal = Utils.ConvertBetweenExchangeRates(XLink.PurchaseInvoice.Total, XLink.PurchaseInvoice.Currency.ID, XLink.PurchaseInvoice.ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                                     }
                                     else
                                     {
@@ -279,7 +277,7 @@ namespace Garrora.Data.X
 
                                     if (XLink.PurchaseInvoice.Currency != null && this.DefaultCurrency != null)
                                     {
-                                        TotVal = BaseCore.Utils.ConvertBetweenExchangeRates(XLink.PurchaseInvoice.Total, XLink.PurchaseInvoice.Currency.ID, XLink.PurchaseInvoice.ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                                        TotVal = Utils.ConvertBetweenExchangeRates(XLink.PurchaseInvoice.Total, XLink.PurchaseInvoice.Currency.ID, XLink.PurchaseInvoice.ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                                     }
                                     else
                                     {
@@ -364,7 +362,7 @@ namespace Garrora.Data.X
 
                                     if (XLink.PurchaseOrder.Currency != null && this.DefaultCurrency != null)
                                     {
-                                        TotVal = BaseCore.Utils.ConvertBetweenExchangeRates(XLink.PurchaseOrder.Total, XLink.PurchaseOrder.Currency.ID, XLink.PurchaseOrder.ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                                        TotVal = Utils.ConvertBetweenExchangeRates(XLink.PurchaseOrder.Total, XLink.PurchaseOrder.Currency.ID, XLink.PurchaseOrder.ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                                     }
                                     else
                                     {
@@ -441,7 +439,7 @@ namespace Garrora.Data.X
 
                                     if (XLink.QuoteCurrency != null && this.DefaultCurrency != null)
                                     {
-                                        TotVal = BaseCore.Utils.ConvertBetweenExchangeRates((decimal)XLink.QuoteTotal, XLink.QuoteCurrency.ID, QuoteExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                                        TotVal = Utils.ConvertBetweenExchangeRates((decimal)XLink.QuoteTotal, XLink.QuoteCurrency.ID, QuoteExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                                     }
                                     else
                                     {
@@ -530,7 +528,7 @@ namespace Garrora.Data.X
 
                                     if (XLink.QuoteCurrency != null && this.DefaultCurrency != null)
                                     {
-                                        TotVal = BaseCore.Utils.ConvertBetweenExchangeRates((decimal)XLink.QuoteTotal, XLink.QuoteCurrency.ID, QuoteExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                                        TotVal = Utils.ConvertBetweenExchangeRates((decimal)XLink.QuoteTotal, XLink.QuoteCurrency.ID, QuoteExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                                     }
                                     else
                                     {
@@ -600,7 +598,7 @@ namespace Garrora.Data.X
 
                                     if (XLink.QuoteCurrency != null && this.DefaultCurrency != null)
                                     {
-                                        TotVal = BaseCore.Utils.ConvertBetweenExchangeRates((decimal)XLink.QuoteTotal, XLink.QuoteCurrency.ID, QuoteExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                                        TotVal = Utils.ConvertBetweenExchangeRates((decimal)XLink.QuoteTotal, XLink.QuoteCurrency.ID, QuoteExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                                     }
                                     else
                                     {

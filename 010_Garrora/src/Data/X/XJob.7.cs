@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using Garrora.Util;
 using Garrora.ReportClasses;
 
 namespace Garrora.Data.X

@@ -1,7 +1,3 @@
-using Garrora.Util;
-using Microsoft.Graph;
-using Microsoft.Identity.Client;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using Garrora.Extensions;
 using Garrora.ReportClasses;
 
 namespace Garrora.Data.X

@@ -3,16 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
 
-using Garrora.Data.X.Utils;
 using Garrora.Data.X.Interfaces;
 using Garrora.Search;
 using Garrora.ReportClasses;
-using Garrora.Reporting;
 using Garrora.Utilities;
 
 using Core;
-using GarroraProcesses;
-using PrintEngine;
 
 namespace Garrora.Data.X
 {

@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Garrora.Client;
-using Garrora.Data.X.ObjectModel;
-using Garrora.Data.X.Search;
-using Garrora.Finance;
-using Garrora.Licensing;
-using Garrora.Resource;
 using Garrora.Search;
 using Garrora.Utilities;
-using Garrora.Utilities.Info;
+using static Garrora.Utilities.Info;
 
 namespace Garrora.Data.X
 {

@@ -1,7 +1,4 @@
-using Garrora.Conversion;
-using Garrora.Data.X.Caching;
 using Garrora.Email;
-using Garrora.History.History;
 using Garrora.Search;
 using System;
 using System.Collections.Generic;

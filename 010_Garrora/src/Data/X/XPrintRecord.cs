@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using Garrora.Printing;
-using Garrora.Printing.PrintEngine;
 using Garrora.Search;
 
 #pragma warning disable 1591

@@ -1,7 +1,6 @@
 using System;
 using System.Data.Common;
 using System.Collections.Generic;
-using Garrora.DatabaseIO.DataAccess;
 using Garrora.Search;
 
 namespace Garrora.Data.X

@@ -4,7 +4,6 @@ using Garrora.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using Garrora.Printing.PrintEngine;
 using Core;
 using Garrora.ReportClasses;
 using Core.Exceptions;

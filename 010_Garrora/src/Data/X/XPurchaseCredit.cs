@@ -1,6 +1,4 @@
 using Garrora.Accounting;
-using Garrora.Data.Collections;
-using Garrora.Printing.PrintEngine;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

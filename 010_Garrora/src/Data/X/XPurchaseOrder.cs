@@ -6,7 +6,6 @@ using System.Text;
 using Garrora.Data.X;
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Garrora.Controls;
 using System.Collections;
 using System.Data.Common;
 using Garrora.Printing;
@@ -21,7 +20,7 @@ namespace Garrora.Data.X
         {
             get
             {
-                return Garrora.Data.TConst.ObjectMetadata[typeof(TPurchaseOrder)].DatabaseTable;
+                return TConst.ObjectMetadata[typeof(TPurchaseOrder)].DatabaseTable;
             }
         }
 

@@ -6,9 +6,7 @@ namespace Garrora.Data.X
 	using System.Data.Common;
 	
 	using Garrora.Search;
-	using Garrora.Search.SearchControlClasses;
 	using Garrora.ReportClasses;
-	using Garrora.Util;
 	
 
 	/// <summary>
@@ -24,7 +22,7 @@ namespace Garrora.Data.X
 			{
 				// The table name comes from the metadata registered for TPurchaseOrderItem, so
 				// this view reads the same table as that type.
-				return Garrora.Data.TConst.ObjectMetadata[typeof(Garrora.Data.TPurchaseOrderItem)].DatabaseTable;
+				return TConst.ObjectMetadata[typeof(Garrora.Data.TPurchaseOrderItem)].DatabaseTable;
 			}
 		}
 

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using Garrora.Data.X.ObjectModel;
-using Garrora.Data.X.Search;
-using Garrora.Resource;
 using Garrora.Search;
 using Garrora.Utilities;
 

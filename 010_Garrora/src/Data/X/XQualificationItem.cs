@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Text;
-using Garrora.Data.X.ObjectModel;
-using Garrora.Data.X.Search;
-using Garrora.Resource;
 using Garrora.Search;
 
 namespace Garrora.Data.X

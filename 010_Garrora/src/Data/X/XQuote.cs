@@ -1,6 +1,4 @@
 using Garrora.Data.X;
-using Garrora.Enums;
-using Garrora.Printing.PrintEngine;
 using Garrora.ReportClasses;
 using Garrora.Search;
 using Garrora.Utilities;

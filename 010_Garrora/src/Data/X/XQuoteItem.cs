@@ -8,7 +8,6 @@ using Garrora.Utilities;
 using Garrora.ReportClasses;
 using System.Web.UI.WebControls;
 using System.Xml.Serialization;
-using Garrora.Data.ActionPlanner;
 
 namespace Garrora.Data.X
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Garrora.ReportClasses.PropertyContainer;
+using static Garrora.ReportClasses.PropertyContainer;
 
 namespace Garrora.Data.X
 {

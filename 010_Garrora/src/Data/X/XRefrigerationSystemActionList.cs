@@ -111,13 +111,13 @@ namespace Garrora.Data.X
         /// This preloads notes where ForeignID matches and the table is the job table, using this
         /// row's ForeignID.
         /// </summary>
-        [XPrecachedListProperty("ForeignID", BaseCore.TConst.TableJob)]
+        [XPrecachedListProperty("ForeignID", TConst.TableJob)]
         public List<XNote> JobNotes { get; private set; }
 
         /// <summary>
         /// Notes for the Job - bodge this in here so that the preloading fetches them for us
         /// </summary>
-        [XForeignKey("Note", "ForeignID|ForeignTable", "ForeignID|" + TConst.LITERAL_STRING + BaseCore.TConst.TableJob, eXReadOption.Active, eXJoinType.LEFT)]
+        [XForeignKey("Note", "ForeignID|ForeignTable", "ForeignID|" + TConst.LITERAL_STRING + TConst.TableJob, eXReadOption.Active, eXJoinType.LEFT)]
         public List<XNote> Notes_FORPRELOAD { get; private set; }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace Garrora.Data.X
 
 		[XField("Amount")]
 		[XPropertyDependency("this", "Amount")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "Amount (kg)")]
+		[GarroraReportOptions(true, true, "Amount (kg)")]
 		public decimal AmountPositive
 		{
 			// Amount may be signed. Reports show the magnitude, so -2.5 shows as 2.5, while the
@@ -73,7 +73,7 @@ namespace Garrora.Data.X
 		public XRefirgerentType RefrigerentType { get; private set; }
 
 		[XPropertyDependency("RefrigerentType", "Description")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "Refrigerant")]
+		[GarroraReportOptions(true, true, "Refrigerant")]
 		public string RefrigerentTypeDescription
 		{
 			// Reports show "unknown" rather than a blank when the type join found nothing.
@@ -93,7 +93,7 @@ namespace Garrora.Data.X
 		}
 
 		[XPropertyDependency("this", "OriginTable", "DestinationTable", "TransactionGroupingType")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "Addition/Removal")]
+		[GarroraReportOptions(true, true, "Addition/Removal")]
 		public TRefrigerentAllocation.eTransactionType? AdditionOrRemoval
 		{
 			// The checks run in a fixed order. A system on either side wins over a cylinder, so a
@@ -116,7 +116,7 @@ namespace Garrora.Data.X
 		public TRefrigerentAllocation.eTransactionType TransactionType { get; private set; }
 
 		[XPropertyDependency("this", "TransactionGroupingType")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "Log Type")]
+		[GarroraReportOptions(true, true, "Log Type")]
 		public string TransactionGroupingTypeString
 		{
 			get
@@ -158,14 +158,14 @@ namespace Garrora.Data.X
 		[XField("TransactionGroupingType")]
 		public TRefrigerentAllocation.eTransactionGroupingType TransactionGroupingType { get; private set; }
 
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "Notes")]
+		[GarroraReportOptions(true, true, "Notes")]
 		[XField("AllocationNotes")]
 		public string AllocationNotes { get; private set; }
 
 		[XField("TransactionGUID")]
 		public string TransactionGUID { get; private set; }
 
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "Date")]
+		[GarroraReportOptions(true, true, "Date")]
 		[XField("AllocationDate")]
 		public DateTime AllocationDate { get; private set; }
 
@@ -181,7 +181,7 @@ namespace Garrora.Data.X
 		[XField("OriginTable")]
 		public string OriginTable { get; private set; }
 
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "Engineer Name")]
+		[GarroraReportOptions(true, true, "Engineer Name")]
 		[XPropertyDependency("Engineer", "FullName")]
 		public string EngineerName
 		{
@@ -220,7 +220,7 @@ namespace Garrora.Data.X
 		[XForeignKey("Vehicle", "ID|WhatIAm", "LocationID|LocationForeignTable", eXReadOption.ActiveAndArchived, eXJoinType.LEFT, ", '[Vehicle]' AS [WhatIAm]")]
 		public XVehicle Vehicle { get; private set; }
 
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "Cylinder Location/Vehicle")]
+		[GarroraReportOptions(true, false, "Cylinder Location/Vehicle")]
 		[XPropertyDependency(Core.eDatabaseType.Sql, "SiteAddress", "DescriptionAndAddressOneLine")]
 		[XPropertyDependency(Core.eDatabaseType.Sql, "Vehicle", "VehicleDescription")]
 		public string LocationDescription
@@ -281,35 +281,35 @@ namespace Garrora.Data.X
 		}
 
 		[XPropertyDependency("OriginCylinder", "SerialNumber")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "To Cylinder (Serial)")]
+		[GarroraReportOptions(true, false, "To Cylinder (Serial)")]
 		public string OriginCylinderSerial
 		{
 			get { return OriginCylinder != null ? OriginCylinder.SerialNumber : ""; }
 		}
 
 		[XPropertyDependency("OriginCylinder", "Description")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "To Cylinder")]
+		[GarroraReportOptions(true, false, "To Cylinder")]
 		public string OriginCylinderDescription
 		{
 			get { return OriginCylinder != null ? OriginCylinder.Description : ""; }
 		}
 
 		[XPropertyDependency("OriginCompany", "DisplayName")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "To Supplier")]
+		[GarroraReportOptions(true, false, "To Supplier")]
 		public string OriginCompanyName
 		{
 			get { return OriginCompany != null ? OriginCompany.DisplayName : ""; }
 		}
 
 		[XPropertyDependency("OriginSystem", "Description")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "To System")]
+		[GarroraReportOptions(true, false, "To System")]
 		public string OriginSystemDescription
 		{
 			get { return OriginSystem != null ? OriginSystem.Description : ""; }
 		}
 
 		[XPropertyDependency("this", "OriginSystemCustomer", "DestinationSystemCustomer")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "Customer")]
+		[GarroraReportOptions(true, true, "Customer")]
 		public string Customer
 		{
 			// The origin system is preferred. An empty or null origin value falls through to the
@@ -318,7 +318,7 @@ namespace Garrora.Data.X
 		}
 
 		[XPropertyDependency("this", "OriginSystemSiteAddress", "DestinationSystemSiteAddress")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "System Site Address")]
+		[GarroraReportOptions(true, true, "System Site Address")]
 		public string SystemSiteAddress
 		{
 			get { return string.IsNullOrEmpty(OriginSystemSiteAddress) ? DestinationSystemSiteAddress : OriginSystemSiteAddress; }
@@ -338,7 +338,7 @@ namespace Garrora.Data.X
 		}
 
 		[XPropertyDependency("this", "OriginSystemSiteDescription", "DestinationSystemSiteDescription")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "System Site Desc")]
+		[GarroraReportOptions(true, true, "System Site Desc")]
 		public string SystemSiteDescription
 		{
 			get { return string.IsNullOrEmpty(OriginSystemSiteDescription) ? DestinationSystemSiteDescription: OriginSystemSiteDescription; }
@@ -371,7 +371,7 @@ namespace Garrora.Data.X
 		}
 
 		[XPropertyDependency("this", "OriginSystemPlantLocation", "DestinationSystemPlantLocation")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "System Plant Location")]
+		[GarroraReportOptions(true, false, "System Plant Location")]
 		public string SystemPlantLocation
 		{
 			get { return string.IsNullOrEmpty(OriginSystemPlantLocation) ? DestinationSystemPlantLocation : OriginSystemPlantLocation; }
@@ -389,7 +389,7 @@ namespace Garrora.Data.X
 			get { return DestinationSystem != null ? DestinationSystem.PlantLocation : string.Empty; }
 		}
 
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "System Reference")]
+		[GarroraReportOptions(true, false, "System Reference")]
 		[XPropertyDependency("this", "OriginSystemReference", "DestinationSystemReference")]
 		public string SystemReference
 		{
@@ -408,7 +408,7 @@ namespace Garrora.Data.X
 			get { return DestinationSystem != null ? DestinationSystem.Reference : string.Empty; }
 		}
 
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "System GWP")]
+		[GarroraReportOptions(true, false, "System GWP")]
 		[XPropertyDependency("this", "OriginSystemGWP", "DestinationSystemGWP")]
 		public decimal SystemGWP
 		{
@@ -430,7 +430,7 @@ namespace Garrora.Data.X
 			get { return DestinationSystem != null ? DestinationSystem.GWP : 0; }
 		}
 
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "System Initial Charge")]
+		[GarroraReportOptions(true, false, "System Initial Charge")]
 		[XPropertyDependency("this", "OriginSystemInitialCharge", "DestinationSystemInitialCharge")]
 		public decimal SystemInitialCharge
 		{
@@ -450,7 +450,7 @@ namespace Garrora.Data.X
 			get { return DestinationSystem != null ? DestinationSystem.InitialCharge : 0; }
 		}
 
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "System Design Charge")]
+		[GarroraReportOptions(true, false, "System Design Charge")]
 		[XPropertyDependency("this", "OriginSystemDesignCharge", "DestinationSystemDesignCharge")]
 		public decimal SystemDesignCharge
 		{
@@ -470,7 +470,7 @@ namespace Garrora.Data.X
 			get { return DestinationSystem != null ? DestinationSystem.DesignCharge : 0; }
 		}
 
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "System Carbon Dioxide Tonnes")]
+		[GarroraReportOptions(true, false, "System Carbon Dioxide Tonnes")]
 		[XPropertyDependency("this", "OriginSystemCarbonDioxideTonnes", "DestinationSystemCarbonDioxideTonnes")]
 		public decimal SystemCarbonDioxideTonnes
 		{
@@ -555,7 +555,7 @@ namespace Garrora.Data.X
 		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginCylinder", "Description")]
 		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginCompany", "CompanyName")]
 		[XPropertyDependency("this", "OriginTable", "OriginID", "DatabaseType", "CorrectionReason")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "To")]
+		[GarroraReportOptions(true, false, "To")]
 		public string OriginDescription
 		{
 			get
@@ -589,7 +589,7 @@ namespace Garrora.Data.X
 		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginCylinder", "Description")]
 		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginCompany", "CompanyName")]
 		[XPropertyDependency("this", "OriginTable", "OriginID", "DatabaseType", "CorrectionReason")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "To (With Type)")]
+		[GarroraReportOptions(true, true, "To (With Type)")]
 		public string OriginDescriptionWithType
 		{
 			get
@@ -619,28 +619,28 @@ namespace Garrora.Data.X
 		}
 
 		[XPropertyDependency("DestinationCylinder", "Description")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "From Cylinder")]
+		[GarroraReportOptions(true, false, "From Cylinder")]
 		public string DestinationCylinderDescription
 		{
 			get { return DestinationCylinder != null ? DestinationCylinder.Description : ""; }
 		}
 
 		[XPropertyDependency("DestinationCylinder", "SerialNumber")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "From Cylinder (Serial)")]
+		[GarroraReportOptions(true, false, "From Cylinder (Serial)")]
 		public string DestinationCylinderSerialNumber
 		{
 			get { return DestinationCylinder != null ? DestinationCylinder.SerialNumber : ""; }
 		}
 
 		[XPropertyDependency("DestinationCompany", "DisplayName")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "From Supplier")]
+		[GarroraReportOptions(true, false, "From Supplier")]
 		public string DestinationCompanyName
 		{
 			get { return DestinationCompany != null ? DestinationCompany.DisplayName : ""; }
 		}
 
 		[XPropertyDependency("DestinationSystem", "Description")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "From System")]
+		[GarroraReportOptions(true, false, "From System")]
 		public string DestinationSystemDescription
 		{
 			get { return DestinationSystem != null ? DestinationSystem.Description : ""; }
@@ -663,7 +663,7 @@ namespace Garrora.Data.X
 		[XPropertyDependency(Core.eDatabaseType.Sql, "DestinationCompany", "CompanyName")]
 		[XPropertyDependency(Core.eDatabaseType.Access, "DestinationDescriptionAccess")]
 		[XPropertyDependency("this", "DestinationTable", "DestinationID", "DatabaseType", "CorrectionReason")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: false, enumDisplayName: "From")]
+		[GarroraReportOptions(true, false, "From")]
 		public string DestinationDescription
 		{
 			get
@@ -696,7 +696,7 @@ namespace Garrora.Data.X
 		[XPropertyDependency(Core.eDatabaseType.Sql, "DestinationCompany", "CompanyName")]
 		[XPropertyDependency(Core.eDatabaseType.Access, "DestinationDescriptionAccess")]
 		[XPropertyDependency("this", "DestinationTable", "DestinationID", "DatabaseType", "CorrectionReason")]
-		[GarroraReportOptions(enumIncludeInFieldSelection: true, enumIncludeInFiltering: true, enumDisplayName: "From (With Type)")]
+		[GarroraReportOptions(true, true, "From (With Type)")]
 		public string DestinationDescriptionWithType
 		{
 			get

@@ -1,5 +1,5 @@
 using Garrora.ReportClasses;
-using Garrora.ReportClasses.PropertyContainer;
+using static Garrora.ReportClasses.PropertyContainer;
 using Garrora.Search;
 using Core;
 using System;

@@ -1,8 +1,5 @@
-using Garrora.FM;
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Garrora.Util;
-using Garrora.Util.Extensions;
 using Core;
 using System.Collections;
 using System.Collections.Generic;

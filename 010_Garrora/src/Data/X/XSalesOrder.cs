@@ -4,15 +4,10 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Garrora.Data.X;
-using Garrora.DebugUtils;
 using Garrora.Interfaces;
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Garrora.Sys;
 using Core;
-using KeyValue;
-using Garrora.Util;
-using Garrora.Printing.PrintEngine;
 using System.ComponentModel;
 
 namespace Garrora.Data.X

@@ -1,9 +1,5 @@
-using Garrora.FM;
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Garrora.Util;
-using Garrora.Util.Extensions;
-using Garrora.Printing.PrintEngine;
 using Core;
 using System;
 using System.Collections;

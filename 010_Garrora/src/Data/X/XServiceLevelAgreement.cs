@@ -7,10 +7,7 @@ using System.Data.OleDb;
 using Garrora;
 using Garrora.Search;
 using Garrora.ReportClasses;
-using Garrora.Template;
 using Garrora.SLA;
-using Garrora.Mobile.Search;
-using Garrora.Mobile;
 using System.Drawing;
 
 namespace Garrora.Data.X
@@ -53,7 +50,7 @@ namespace Garrora.Data.X
         /// Minutes allowed from the instance start before the agreement counts as breached.
         /// </summary>
         [XField("ResponseTime")]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Response Time")]
+        [GarroraReportOptions(true, false, "Response Time")]
         public int ResponseTime { get; private set; }
 
         /// <summary>
@@ -75,7 +72,7 @@ namespace Garrora.Data.X
 		[XField("DisplayColour")]
 		public int DisplayColour { get; private set; }
 
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Exclude Weekends")]
+        [GarroraReportOptions(true, false, "Exclude Weekends")]
         [XField("ExcludeWeekends")]
         public bool ExcludeWeekends { get; private set; }
 
@@ -179,7 +176,7 @@ namespace Garrora.Data.X
 		/// PausedForExcludeWeekend.
 		/// </summary>
 		[XGroupable]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Status")]
+        [GarroraReportOptions(true, false, "Status")]
         [XPropertyDependency("this", "Breached", "StartDateTime", "TriggerTime", "IsActive", "EndDateTime", "ExcludeWeekends")]
 		public eDisplayStatus DisplayStatus
 		{
@@ -275,7 +272,7 @@ namespace Garrora.Data.X
 		/// less never triggers, and closed instances always report false.
 		/// </summary>
 		[XPropertyDependency("this", "IsActive", "Started", "TriggerTime", "StartDateTime")]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Triggered")]
+        [GarroraReportOptions(true, false, "Triggered")]
 		public bool TriggerBreached
 		{
 			get
@@ -299,18 +296,18 @@ namespace Garrora.Data.X
 		public int TriggerTime { get; private set; }
 
 		[XField("StartDateTime")]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "SLA Start", displayFormat: GarroraReportOptions.eDisplayFormat.DateAndTime)]
+        [GarroraReportOptions(true, false, "SLA Start", displayFormat: GarroraReportOptions.eDisplayFormat.DateAndTime)]
         public DateTime StartDateTime { get; private set; }
 
         [XField("EndDateTime")]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "SLA End", displayFormat: GarroraReportOptions.eDisplayFormat.DateAndTime)]
+        [GarroraReportOptions(true, false, "SLA End", displayFormat: GarroraReportOptions.eDisplayFormat.DateAndTime)]
 		public DateTime? EndDateTime { get; private set; }
 
 		[XField("LocationAddressID")]
 		public int LocationAddressID { get; private set; }
 
         [XField("IsActive")]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Active")]
+        [GarroraReportOptions(true, false, "Active")]
 
 		public bool IsActive { get; private set; }
 
@@ -344,7 +341,7 @@ namespace Garrora.Data.X
         /// Empty unless ExcludeWeekends is set. WeekendStartDay is cast to DayOfWeek, so 0 prints
         /// as Sunday.
         /// </summary>
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Weekend Start")]
+        [GarroraReportOptions(true, false, "Weekend Start")]
         [XPropertyDependency("this", "WeekendStartDay", "WeekendStartTime")]
         public string WeekendStart
         {
@@ -356,7 +353,7 @@ namespace Garrora.Data.X
                     return "";
             }
         }
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Weekend End")]
+        [GarroraReportOptions(true, false, "Weekend End")]
         [XPropertyDependency("this", "WeekendEndDay", "WeekendEndTime")]
         public string WeekendEnd
         {
@@ -374,7 +371,7 @@ namespace Garrora.Data.X
         [XForeignKey("Address", "ID", "LocationAddressID", eXReadOption.ActiveAndArchived, eXJoinType.LEFT)]
 		public XAddress LocationAddress { get; private set; }
 
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Site Description")]
+        [GarroraReportOptions(true, false, "Site Description")]
         [XPropertyDependency("LocationAddress", "Description")]
         public string LocationDescription
         {
@@ -385,7 +382,7 @@ namespace Garrora.Data.X
                 return LocationAddress.Description;
             }
         }
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Site Address")]
+        [GarroraReportOptions(true, false, "Site Address")]
         [XPropertyDependency("LocationAddress", "DescriptionAndAddressOneLine")]
         public string LocationAddressAndDescription
         {
@@ -433,7 +430,7 @@ namespace Garrora.Data.X
 		[XForeignKey("Job", "ID", "ForeignID", eXReadOption.ActiveAndArchived, eXJoinType.LEFT)]
 		public XJob Job { get; private set; }
 
-		[GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Job Duration (Call -> Complete)")]
+		[GarroraReportOptions(true, false, "Job Duration (Call -> Complete)")]
 		[XPropertyDependency("Job", "CallDate", "CompleteDate")]
 		public TimeSpan? JobDuration
 		{
@@ -482,7 +479,7 @@ namespace Garrora.Data.X
 		public XServiceLevelAgreement ServiceLevelAgreement { get; private set; }
 
 		[XGroupable]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Service Level Agreement Title")]
+        [GarroraReportOptions(true, false, "Service Level Agreement Title")]
         [XPropertyDependency("ServiceLevelAgreement", "Title")]
 		public string ServiceLevelAgreementTitle
 		{
@@ -519,7 +516,7 @@ namespace Garrora.Data.X
 		}
 
 		[XPropertyDependency("Job", "JobNumber")]
-		[GarroraReportOptions(visibleByDefault: true, reportTitle: "Job Number")]
+		[GarroraReportOptions(true, false, "Job Number")]
 		public int? JobNumber
 		{
 			get
@@ -537,7 +534,7 @@ namespace Garrora.Data.X
 
 		[XGroupable]
 		[XPropertyDependency("Job", "StatusDescription")]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Job Status")]
+        [GarroraReportOptions(true, false, "Job Status")]
         public string JobStatusClassificationString
 		{
 			get
@@ -555,7 +552,7 @@ namespace Garrora.Data.X
 
 		[XGroupable]
 		[XPropertyDependency("Job", "CategoryString")]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Job Category")]
+        [GarroraReportOptions(true, false, "Job Category")]
         public string JobCategoryClassificationString
 		{
 			get
@@ -573,7 +570,7 @@ namespace Garrora.Data.X
 
 		[XGroupable]
 		[XPropertyDependency("Job", "FaultCodeClassificationDescription")]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Job Fault Code")]
+        [GarroraReportOptions(true, false, "Job Fault Code")]
         public string JobFaultCodeClassificationString
 		{
 			get
@@ -595,7 +592,7 @@ namespace Garrora.Data.X
 		/// one.
 		/// </summary>
 		[XGroupable]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Achieved SLA")]
+        [GarroraReportOptions(true, false, "Achieved SLA")]
         [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "EffectiveResponseTime")]
 		public bool AchievedServiceLevelAgreement
 		{
@@ -616,7 +613,7 @@ namespace Garrora.Data.X
 		/// <summary>
 		/// A null TimeOver reads as zero, so open instances show zero time over.
 		/// </summary>
-		[GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Time Over SLA", displayFormat: GarroraReportOptions.eDisplayFormat.TimeSpan)]
+		[GarroraReportOptions(true, false, "Time Over SLA", displayFormat: GarroraReportOptions.eDisplayFormat.TimeSpan)]
         [XPropertyDependency("this", "TimeOver")]
 		public TimeSpan TimeOverValue
 		{
@@ -626,7 +623,7 @@ namespace Garrora.Data.X
 			}
 		}
 
-		[GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Recorded Response Time", displayFormat: GarroraReportOptions.eDisplayFormat.TimeSpan)]
+		[GarroraReportOptions(true, false, "Recorded Response Time", displayFormat: GarroraReportOptions.eDisplayFormat.TimeSpan)]
         [XPropertyDependency("this", "RecordedResponseTime")]
 		public TimeSpan RecordedResponseTimeValue
 		{
@@ -699,7 +696,7 @@ namespace Garrora.Data.X
         /// returns the elapsed duration, not the remaining time.
         /// </summary>
         [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "ResponseTime")]
-        [GarroraReportOptions(visibleByDefault: true, reportTitle: "Time Remaining", displayFormat: GarroraReportOptions.eDisplayFormat.TimeSpan)]
+        [GarroraReportOptions(true, false, "Time Remaining", displayFormat: GarroraReportOptions.eDisplayFormat.TimeSpan)]
         public TimeSpan TimeRemainingValue
 		{
 			get
@@ -734,7 +731,7 @@ namespace Garrora.Data.X
 
 		[XGroupable]
 		[XPropertyDependency("Job", "CompanyName")]
-        [GarroraReportOptions(visibleByDefault: true, groupable: false, reportTitle: "Company Name")]
+        [GarroraReportOptions(true, false, "Company Name")]
         public string CompanyName
 		{
 			get
@@ -754,7 +751,7 @@ namespace Garrora.Data.X
 		/// A StartDateTime in the future means not started, which keeps Breached and
 		/// TriggerBreached false.
 		/// </summary>
-		[GarroraReportOptions(visibleByDefault: true, reportTitle: "Started")]
+		[GarroraReportOptions(true, false, "Started")]
 		[XPropertyDependency("this", "StartDateTime")]
 		public bool Started
 		{
@@ -768,7 +765,7 @@ namespace Garrora.Data.X
 		/// An inactive instance with a null EndDateTime, or one that has not started, is never
 		/// breached.
 		/// </summary>
-		[GarroraReportOptions(visibleByDefault: true, reportTitle: "Breached")]
+		[GarroraReportOptions(true, false, "Breached")]
 		[XPropertyDependency("this", "EffectiveResponseTime", "StartDateTime", "EndDateTime", "IsActive", "Started")]
 		public bool Breached
 		{

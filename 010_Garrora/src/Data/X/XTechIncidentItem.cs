@@ -6,7 +6,6 @@ namespace Garrora.Data.X
     using Garrora.Data.X.Attributes;
     using Garrora.Data.X.Interfaces;
     using Garrora.Interfaces;
-    using Garrora.Printing.PrintEngine;
     using Garrora.ReportClasses;
     using Garrora.Search;
 

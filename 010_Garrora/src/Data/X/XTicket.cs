@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Garrora.Core;
 using Garrora.Search;
 using Garrora.ReportClasses;
-using Garrora.Data.GarroraReportClasses;
 using System.Data.Common;
 using TTicket = Garrora.Data.JoinTable.TTicket;
 

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Core;
 using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.DebugLib;
 using Garrora.Search;
-using Core.Debugging;
 
 namespace Garrora.Data.X
 {

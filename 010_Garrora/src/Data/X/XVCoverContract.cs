@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Garrora.Core;
 using Garrora.Data;
 using Garrora.Search;
 

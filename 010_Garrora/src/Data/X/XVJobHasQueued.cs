@@ -71,7 +71,7 @@ namespace Garrora.Data.X
 		{
             if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.SQLServer)
             {
-                Garrora.Sql.Execute
+                Sql.Execute
                 (
                     "create view " + DatabaseTableName + " as " +
                     "SELECT COUNT(ID) AS Count_ID, ID, SyncGUID " +

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 
 using Core;
-using Garrora.Conversion;
 using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.Data.X.Caching;
 using Garrora.Data.X.Interfaces;
 using Garrora.Search;
 

@@ -15,7 +15,7 @@ namespace Garrora.Data.X
         /// Looked up from the metadata for this type, so the view name used by CreateView and
         /// DropView matches what the read path queries.
         /// </summary>
-        public static string DatabaseTableName { get { return Garrora.Data.TConst.ObjectMetadata[typeof(Garrora.Data.X.XVProjectLinker)].DatabaseTable; } }
+        public static string DatabaseTableName { get { return TConst.ObjectMetadata[typeof(Garrora.Data.X.XVProjectLinker)].DatabaseTable; } }
         public Garrora.Data.SchemaManagement.Schemas.SchemaBase GetSchema()
         {
             return new Garrora.Data.SchemaManagement.Schemas.XViewSchema<Garrora.Data.X.XVProjectLinker>();
@@ -117,13 +117,13 @@ namespace Garrora.Data.X
         }
         public void CreateView()
         {
-            this.CreateView(Garrora.Data.TContext.Current.DbConfig.CurrentConnectionSpec, Garrora.Core.eMajorFlavour.Live);
+            this.CreateView(TContext.Current.DbConfig.CurrentConnectionSpec, Core.eMajorFlavour.Live);
         }
         /// <summary>
         /// Covers links where the project is stored in the second slot, so ID2 becomes ProjectID
         /// and the first side is reported as the foreign record.
         /// </summary>
-        public void CreateView1(string connectionSpec, Garrora.Core.eMajorFlavour majorFlavour)
+        public void CreateView1(string connectionSpec, Core.eMajorFlavour majorFlavour)
         {
             Sql.Execute(
                 "create view [VProjectLinker1] as " + "SELECT ID, ID2 AS ProjectID, ID1 AS ForeignID, Table1 AS ForeignTable, Reason " + "FROM Linker " +
@@ -135,7 +135,7 @@ namespace Garrora.Data.X
         /// Mirror of CreateView1 for links where the project is stored in the first slot; ID1
         /// becomes ProjectID and the second side is the foreign record.
         /// </summary>
-        public void CreateView2(string connectionSpec, Garrora.Core.eMajorFlavour majorFlavour)
+        public void CreateView2(string connectionSpec, Core.eMajorFlavour majorFlavour)
         {
             Sql.Execute(
                 "create view [VProjectLinker2] as " + "SELECT ID, ID1 AS ProjectID, ID2 AS ForeignID, Table2 AS ForeignTable, Reason " + "FROM Linker " +
@@ -147,9 +147,9 @@ namespace Garrora.Data.X
         /// On Oracle the link view is created as two separate views, one per direction; every other
         /// database gets a single view that unions both directions.
         /// </summary>
-        public void CreateView(string connectionSpec, Garrora.Core.eMajorFlavour majorFlavour)
+        public void CreateView(string connectionSpec, Core.eMajorFlavour majorFlavour)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Garrora.Core.eDatabaseType.Oracle)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Oracle)
             {
                 this.CreateView1(connectionSpec, majorFlavour);
                 this.CreateView2(connectionSpec, majorFlavour);
@@ -167,7 +167,7 @@ namespace Garrora.Data.X
         }
         public void DropView()
         {
-            this.DropView(Garrora.Data.TContext.Current.DbConfig.CurrentConnectionSpec);
+            this.DropView(TContext.Current.DbConfig.CurrentConnectionSpec);
         }
         /// <summary>
         /// Must mirror CreateView: Oracle drops both directional views, other databases drop the
@@ -175,7 +175,7 @@ namespace Garrora.Data.X
         /// </summary>
         public void DropView(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Garrora.Core.eDatabaseType.Oracle)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Oracle)
             {
                 // The false argument is passed on every drop here, so removing a view that does
                 // not exist is meant to be tolerated rather than stop the second drop.

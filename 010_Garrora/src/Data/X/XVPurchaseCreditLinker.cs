@@ -1,6 +1,5 @@
 using Garrora.Data.SchemaManagement.Schemas;
 using Core;
-using Core.Debugging;
 using System.Collections.Generic;
 using System.Data.Common;
 

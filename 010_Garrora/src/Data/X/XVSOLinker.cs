@@ -1,4 +1,3 @@
-using Garrora.Data.SchemaManagement.Attributes;
 using Garrora.Data.SchemaManagement.Schemas;
 using Garrora.Data.X.Interfaces;
 using Garrora.Search;

@@ -1,10 +1,5 @@
 using System.Collections.Generic;
 using Garrora.Data;
-using Utilities.Debugging;
-using Utilities.DecisionMaking;
-using Utilities.General;
-using Utilities.OutputGeneration;
-using Utilities.Serialisation;
 
 namespace Garrora.Data_Classes.DBModels
 {

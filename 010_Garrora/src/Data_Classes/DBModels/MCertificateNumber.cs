@@ -1,14 +1,7 @@
 using Garrora.Data;
-using Garrora.Data.Exceptions;
-using Garrora.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Utilities.Debugging;
-using Utilities.DecisionMaking;
-using Utilities.General;
-using Utilities.OutputGeneration;
-using Utilities.Serialisation;
 
 namespace Garrora.Data_Classes.DBModels
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
-using Garrora.Utilities.SQL;
 using System.Data.SqlClient;
 using System.Linq;
-using Garrora.Data.Providers;
 
 namespace Garrora.Data_Classes.DBModels
 {

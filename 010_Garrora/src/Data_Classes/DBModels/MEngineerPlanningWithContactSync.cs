@@ -1,12 +1,5 @@
 using Garrora.Data;
-using Garrora.Data.Exceptions;
-using Garrora.Logging;
 using System.Collections.Generic;
-using Utilities.Debugging;
-using Utilities.DecisionMaking;
-using Utilities.General;
-using Utilities.OutputGeneration;
-using Utilities.Serialisation;
 
 namespace Garrora.Data_Classes.DBModels
 {

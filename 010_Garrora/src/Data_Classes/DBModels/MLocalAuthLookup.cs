@@ -1,17 +1,8 @@
 using Garrora.Data;
-using Garrora.Data.Exceptions;
-using Garrora.Logging;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using Utilities.Debugging;
-using Utilities.DecisionMaking;
-using Utilities.FilingSystem;
-using Utilities.General;
-using Utilities.OutputGeneration;
-using Utilities.Properties;
-using Utilities.Serialisation;
 
 namespace Garrora.Data_Classes.DBModels
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SqlClient;
 using Garrora.Data;
-using Garrora.Data.Security;
 using Garrora.Data.X;
 
 namespace Garrora.Data_Classes.X
@@ -20,28 +19,28 @@ namespace Garrora.Data_Classes.X
         /// <summary>
         /// The display name equals the column name, so reports show the raw column name.
         /// </summary>
-        [GarroraReportOptions(true, false, DisplayName: "SchemaGUID")]
+        [GarroraReportOptions(true, false, "SchemaGUID")]
         [XField("SchemaGUID")]
         [XGroupable]
         public string SchemaGUID { get; private set; }
 
         #endregion
         #region BaseColour
-        [GarroraReportOptions(true, false, DisplayName: "BaseColourHex")]
+        [GarroraReportOptions(true, false, "BaseColourHex")]
         [XField("BaseColourHex")]
         [XGroupable]
         public string BaseColourHex { get; private set; }
 
         #endregion
         #region ShortCode
-        [GarroraReportOptions(true, false, DisplayName: "ShortCode")]
+        [GarroraReportOptions(true, false, "ShortCode")]
         [XField("ShortCode")]
         [XGroupable]
         public string ShortCode { get; private set; }
 
         #endregion
         #region Description
-        [GarroraReportOptions(true, false, DisplayName: "Description")]
+        [GarroraReportOptions(true, false, "Description")]
         [XField("Description")]
         [XGroupable]
         public string Description { get; private set; }

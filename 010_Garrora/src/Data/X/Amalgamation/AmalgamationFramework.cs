@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-using BaseCore.Classes.DataDictionary;
-using BaseCore.Enum;
 
 namespace Garrora.Data.X.Amalgamation
 {

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using System;
 using System.ComponentModel;
 using System.Collections;
-using Garrora.Common;
 using Garrora.Data.X.Amalgamation.Search;
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Garrora.Translation;
 
 namespace Garrora.Data.X.Amalgamation
 {

@@ -249,7 +249,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Item Type (Invoice/Credit).
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Type (Invoice/Credit)")]
+        [GarroraReportOptions(true, false, "Type (Invoice/Credit)")]
         [XGroupable]
         public string RowTypeString
         {
@@ -303,7 +303,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "ProjectNumber" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "ProjectNumber" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Project Number")]
+        [GarroraReportOptions(true, false, "Project Number")]
         [XGroupable]
         public string ProjectNumber
         {
@@ -329,7 +329,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Job Numbers.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Job Number/s")]
+        [GarroraReportOptions(true, false, "Job Number/s")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "JobNumber" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "JobNumber" })]
         [XGroupable]
@@ -357,7 +357,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Purchase Order Number/s.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "PO Number/s")]
+        [GarroraReportOptions(true, false, "PO Number/s")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "PONumber" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "PONumber" })]
         [XGroupable]
@@ -387,7 +387,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "Accepted" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "Accepted" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Accepted")]
+        [GarroraReportOptions(true, true, "Accepted")]
         [XGroupable]
         public bool? Accepted
         {
@@ -415,7 +415,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Items Tax codes.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Item Tax Code/s")]
+        [GarroraReportOptions(true, false, "Item Tax Code/s")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "ItemsTaxCode" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "ItemsTaxCode" })]
         public string ItemsTaxCode
@@ -442,7 +442,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Items Nominal Acc Codes.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Item Nominal Code/s")]
+        [GarroraReportOptions(true, false, "Item Nominal Code/s")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "ItemsNominalCode" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "ItemsNominalCode" })]
         public string ItemsNominalCode
@@ -469,7 +469,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Items Nominal Acc Dept.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Item Dept/s")]
+        [GarroraReportOptions(true, false, "Item Dept/s")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "ItemsDeptCode" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "ItemsDeptCode" })]
         public string ItemsDeptCode
@@ -496,7 +496,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Carriage Tax Code.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Carriage Tax Code")]
+        [GarroraReportOptions(true, false, "Carriage Tax Code")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "CarriageTaxCode_Code" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CarriageTaxCode_Code" })]
         public int? CarriageTaxCode
@@ -525,7 +525,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Carriage Tax Rate.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Carriage Tax Rate", display: GarroraReportOptions.eDisplayFormat.Percent)]
+        [GarroraReportOptions(true, false, "Carriage Tax Rate", displayFormat: GarroraReportOptions.eDisplayFormat.Percent)]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "CarriageTaxCode_Rate" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CarriageTaxCode_Rate" })]
         public Decimal? CarriageTaxRate
@@ -554,7 +554,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Notes.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Notes")]
+        [GarroraReportOptions(true, false, "Notes")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "PINotes_PlainText" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "PCNotes_PlainText" })]
         [XGroupable]
@@ -586,7 +586,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "RoundItemTax" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "RoundItemTax" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Round tax per item")]
+        [GarroraReportOptions(true, false, "Round tax per item")]
         [XGroupable]
         public bool RoundItemTax
         {
@@ -616,7 +616,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "IsEmailed" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "IsEmailed" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Emailed")]
+        [GarroraReportOptions(true, false, "Emailed")]
         [XGroupable]
         public bool IsEmailed
         {
@@ -644,7 +644,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "IsPrinted" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "IsPrinted" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Printed")]
+        [GarroraReportOptions(true, false, "Printed")]
         [XGroupable]
         public bool IsPrinted
         {
@@ -670,7 +670,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Supplier Accounts Dept.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Supplier Accounts Dept")]
+        [GarroraReportOptions(true, true, "Supplier Accounts Dept")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "SupplierAccountsDept" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "SupplierAccountsDept" })]
         public int? SupplierAccountsDept
@@ -697,7 +697,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Supplier Account Code.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Supplier Account Code")]
+        [GarroraReportOptions(true, true, "Supplier Account Code")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "SupplierAccountCode" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "SupplierAccountCode" })]
         public string SupplierAccountCode
@@ -724,7 +724,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Supplier Nominal Code.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Supplier Nominal Code")]
+        [GarroraReportOptions(true, true, "Supplier Nominal Code")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "SupplierNominalCode" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "SupplierNominalCode" })]
         public string SupplierNominalCode
@@ -751,7 +751,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Supplier.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Supplier")]
+        [GarroraReportOptions(true, true, "Supplier")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "SupplierName" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "SupplierName" })]
         [XGroupable]
@@ -781,7 +781,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Supplier Address.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Supplier Address")]
+        [GarroraReportOptions(true, false, "Supplier Address")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "SupplierAddress" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "SupplierAddress" })]
         public string SupplierAddress
@@ -808,7 +808,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Accounts Description.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Accounts Description")]
+        [GarroraReportOptions(true, false, "Accounts Description")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "AccountsDescription" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "AccountsDescription" })]
         public string AccountsDescription
@@ -836,7 +836,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Posted Accounts.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true)]
+        [GarroraReportOptions(true, true)]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "PostedAccounts" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "PostedAccounts" })]
         [XGroupable]
@@ -865,7 +865,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Posted Accounts Date.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Posted Date")]
+        [GarroraReportOptions(true, true, "Posted Date")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "PostedAccountsDate" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "PostedAccountsDate" })]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
@@ -895,7 +895,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Reference.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Invoice/Credit Ref")]
+        [GarroraReportOptions(true, true, "Invoice/Credit Ref")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "InvoiceRef" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CreditRef" })]
         [XGroupable]
@@ -925,7 +925,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Our Ref.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Our Ref")]
+        [GarroraReportOptions(true, true, "Our Ref")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "OurRef" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "OurRef" })]
         [XGroupable]
@@ -953,7 +953,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Due Date.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Invoice Due Date")]
+        [GarroraReportOptions(true, false, "Invoice Due Date")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "DueDate" })]
         public DateTime? DueDateFormmated
         {
@@ -981,7 +981,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "InvoiceDate" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CreditDate" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Date")]
+        [GarroraReportOptions(true, true, "Date")]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
         [XGroupable]
         public DateTime? ItemDate
@@ -1010,7 +1010,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Title.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Title")]
+        [GarroraReportOptions(true, true, "Title")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "Title" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "Title" })]
         [XGroupable]
@@ -1117,7 +1117,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Created By.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Created By")]
+        [GarroraReportOptions(true, false, "Created By")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "CreatedByUserText" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CreatedByUserText" })]
         [XGroupable]
@@ -1145,7 +1145,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Category.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Category")]
+        [GarroraReportOptions(true, false, "Category")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "CategoryString" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CategoryString" })]
         [XGroupable]
@@ -1175,7 +1175,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "AddressString" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "AddressString" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Address")]
+        [GarroraReportOptions(true, true, "Address")]
         [XGroupable]
         public string Address
         {
@@ -1203,7 +1203,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "DeliveryAddressString" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "DeliveryAddressString" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Delivery Address")]
+        [GarroraReportOptions(true, true, "Delivery Address")]
         [XGroupable]
         public string DeliveryAddress
         {
@@ -1229,7 +1229,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Total Nett.
         /// </summary>
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Total Nett", display: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, true, "Total Nett", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "TotalNettNativeCurrency" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "TotalNettNativeCurrency" })]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
@@ -1264,7 +1264,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "TotalTaxNativeCurrency" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "TotalTaxNativeCurrency" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Total Tax", display: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, true, "Total Tax", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         public decimal TotalTaxNativeCurrency
         {
@@ -1296,7 +1296,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "TotalGrossNativeCurrency" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "TotalGrossNativeCurrency" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: true, displayName: "Total Gross", display: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, true, "Total Gross", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         public decimal TotalGrossNativeCurrency
         {
@@ -1328,7 +1328,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "CarriageNativeCurrency" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CarriageNativeCurrency" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Carriage", display: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Carriage", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         public decimal? CarriageNativeCurrency
         {
@@ -1361,7 +1361,7 @@ namespace Garrora.Data.X.Amalgamation
         /// </summary>
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "CarriageTaxNativeCurrency" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CarriageTaxNativeCurrency" })]
-        [GarroraReportOptions(displayed: true, displayedByDefault: false, displayName: "Carriage Tax", display: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Carriage Tax", displayFormat: GarroraReportOptions.eDisplayFormat.Money, summaryType: GarroraReportOptions.eSummaryType.Sum)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         public decimal? CarriageTaxNativeCurrency
         {

@@ -368,7 +368,7 @@ namespace Garrora.Data.X.Amalgamation
 		/// The value is a preformatted string from the source item, so the summary type is None:
 		/// the column cannot be summed numerically.
 		/// </summary>
-		[GarroraReportOptions(true, true, "Total Nett",displayFormat:GarroraReportOptions.eDisplayFormat.None,summaryType:GarroraReportOptions.eSummaryType.None,usage: GarroraReportOptions.eUsage.ListsAndReports,alignment: GarroraReportOptions.eAlignment.Right)]
+		[GarroraReportOptions(true, true, "Total Nett",displayFormat: GarroraReportOptions.eDisplayFormat.None,summaryType: GarroraReportOptions.eSummaryType.None,usage: GarroraReportOptions.eUsage.ListsAndReports,alignment: GarroraReportOptions.eAlignment.Right)]
 		[XGroupable]
 		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "TotalNettFormatted" })]
 		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "TotalNettFormatted" })]

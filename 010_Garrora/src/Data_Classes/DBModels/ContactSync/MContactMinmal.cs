@@ -1,8 +1,3 @@
-using Utilities.Debugging;
-using Utilities.DecisionMaking;
-using Utilities.General;
-using Utilities.OutputGeneration;
-using Utilities.Serialisation;
 
 namespace Garrora.Data_Classes.DBModels.ContactSync 
 {

@@ -1,9 +1,6 @@
 using Garrora.Data;
 using System.Collections.Generic;
 using System.Linq;
-using Utilities.DecisionMaking;
-using Utilities.General;
-using Utilities.Serialisation;
 
 namespace Garrora.Data_Classes.DBModels.ContactSync
 {

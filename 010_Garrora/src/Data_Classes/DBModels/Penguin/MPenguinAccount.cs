@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Utilities.Debugging;
-using Utilities.DecisionMaking;
-using Utilities.General;
-using Utilities.Serialisation;
 
 namespace Garrora.Data_Classes.DBModels.Penguin
 {

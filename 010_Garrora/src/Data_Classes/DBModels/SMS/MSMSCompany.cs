@@ -1,13 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Garrora.Data;
-using Garrora.Data.Exceptions;
-using Garrora.Logging;
-using Utilities.Debugging;
-using Utilities.DecisionMaking;
-using Utilities.General;
-using Utilities.OutputGeneration;
-using Utilities.Serialisation;
 
 namespace Garrora.Data_Classes.DBModels.SMS
 {

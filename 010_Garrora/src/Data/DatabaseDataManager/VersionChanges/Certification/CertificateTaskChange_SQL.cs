@@ -1,5 +1,4 @@
 using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.App;
 
 namespace Garrora.Data.DatabaseDataManager.VersionChanges.Certification
 {

@@ -1,4 +1,3 @@
-using Garrora.Database.Access.TableSchema;
 using System.Collections.Generic;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

@@ -1,4 +1,3 @@
-using Garrora.Util;
 using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions {

@@ -1,6 +1,4 @@
-using Garrora.Database.Access.TableSchema;
-using Garrora.Sql;
-using Garrora.Util;
+using static Garrora.Data.Sql;
 using Core;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class CertificateData : TableSchemaBase
     {
         public CertificateData()
-            : base(typeof(Core.TCertificateData))
+            : base(typeof(TCertificateData))
         {
         }
 

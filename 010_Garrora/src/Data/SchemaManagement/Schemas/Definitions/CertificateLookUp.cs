@@ -1,6 +1,5 @@
 using System;
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -10,7 +9,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class CertificateLookUp : TableSchemaBase
     {
         public CertificateLookUp()
-            : base(typeof(Core.TCertificateLookUp))
+            : base(typeof(TCertificateLookUp))
         {
         }
 

@@ -1,6 +1,5 @@
 using System;
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -11,7 +10,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class CertificateReminder : TableSchemaBase
     {
         public CertificateReminder()
-            : base(typeof(Core.TCertificateReminder))
+            : base(typeof(TCertificateReminder))
         {
         }
 

@@ -1,4 +1,3 @@
-using Garrora.Data.Schema.TableStructures;
 using Core;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -9,7 +8,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class ConsignmentNote : TableSchemaBase
     {
         public ConsignmentNote()
-            : base(typeof(Core.TConsignmentNote))
+            : base(typeof(TConsignmentNote))
         {
 
         }

@@ -1,7 +1,5 @@
-using Garrora.Data.Schema.TableStructures;
 using Core;
 using System.Collections.Generic;
-using static Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

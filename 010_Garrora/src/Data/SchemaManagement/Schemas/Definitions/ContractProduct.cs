@@ -1,4 +1,3 @@
-using Garrora.Data.Schema.TableStructures;
 using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

@@ -1,8 +1,6 @@
 using Core;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using Garrora.Data.Schema.TableStructures;
-using static Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Garrora.Util;
 using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions {

@@ -1,5 +1,3 @@
-using Garrora.Database.Access.TableSchema;
-using Garrora.Sql;
 using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

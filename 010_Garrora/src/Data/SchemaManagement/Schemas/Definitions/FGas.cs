@@ -1,4 +1,3 @@
-using Garrora.Database.Access.TableSchema;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

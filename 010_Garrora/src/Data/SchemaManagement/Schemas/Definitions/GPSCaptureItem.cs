@@ -1,4 +1,3 @@
-using Garrora.Database.Access.TableSchema;
 using System;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

@@ -1,11 +1,10 @@
-using Garrora.Util;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions {
 
     /// <summary>
     /// T table schema: GarroraCustomerCertificateGroup.
     /// </summary>
-    public class GarroraCustomerCertificateGroup : TableSchemaBase {
+    public class GalbeZoCustomerCertificateGroup : TableSchemaBase {
 
         /// <summary>
         /// The empty list means this table is not listed for any application type.
@@ -16,8 +15,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions {
             }
         }
         
-        public GarroraCustomerCertificateGroup()
-            : base(typeof(GalbeZoCustomerCertificateGroup)) {
+        public GalbeZoCustomerCertificateGroup()
+            : base(typeof(Garrora.Data.GalbeZoCustomerCertificateGroup)) {
         }
 
         public override string[,] Columns

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -8,7 +7,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     /// Schema definition for the customer certificate link table, bound to
     /// Core.GalbeZoCustomerCertificateLink through the base constructor.
     /// </summary>
-    public class GarroraCustomerCertificateLink : TableSchemaBase
+    public class GalbeZoCustomerCertificateLink : TableSchemaBase
     {
         /// <summary>
         /// An empty list is returned here, so this table names no application database types of its
@@ -16,8 +15,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override List<eDatabaseTypeRequired> ApplicationTypes => new List<eDatabaseTypeRequired>();
 
-        public GarroraCustomerCertificateLink()
-            : base(typeof(Core.GalbeZoCustomerCertificateLink))
+        public GalbeZoCustomerCertificateLink()
+            : base(typeof(Garrora.Data.GalbeZoCustomerCertificateLink))
         {
         }
 

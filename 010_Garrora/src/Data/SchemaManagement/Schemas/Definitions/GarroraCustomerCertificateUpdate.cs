@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -8,7 +7,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     /// Schema definition for certificate update records per customer and product code, bound to
     /// Core.GalbeZoCustomerCertificateUpdate.
     /// </summary>
-    public class GarroraCustomerCertificateUpdate : TableSchemaBase
+    public class GalbeZoCustomerCertificateUpdate : TableSchemaBase
     {
         /// <summary>
         /// An empty list is returned here, so this table names no application database types of its
@@ -16,8 +15,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override List<eDatabaseTypeRequired> ApplicationTypes => new List<eDatabaseTypeRequired>();
 
-        public GarroraCustomerCertificateUpdate()
-            : base(typeof(Core.GalbeZoCustomerCertificateUpdate))
+        public GalbeZoCustomerCertificateUpdate()
+            : base(typeof(Garrora.Data.GalbeZoCustomerCertificateUpdate))
         {
         }
 

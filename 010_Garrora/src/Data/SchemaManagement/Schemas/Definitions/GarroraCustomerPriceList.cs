@@ -6,7 +6,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     /// <summary>
     /// Schema definition for customer price lists, bound to Core.GalbeZoCustomerPriceList.
     /// </summary>
-    public class GarroraCustomerPriceList : TableSchemaBase
+    public class GalbeZoCustomerPriceList : TableSchemaBase
     {
         /// <summary>
         /// An empty list is returned here, so this table names no application database types of its
@@ -14,8 +14,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override List<eDatabaseTypeRequired> ApplicationTypes => new List<eDatabaseTypeRequired>();
 
-        public GarroraCustomerPriceList()
-            : base(typeof(Core.GalbeZoCustomerPriceList))
+        public GalbeZoCustomerPriceList()
+            : base(typeof(Garrora.Data.GalbeZoCustomerPriceList))
         {
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Core;
-using Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -10,7 +10,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     /// Schema definition for customer print share sessions, bound to
     /// Core.GalbeZoCustomerPrintShareSession.
     /// </summary>
-    public class GarroraCustomerPrintShareSession : TableSchemaBase
+    public class GalbeZoCustomerPrintShareSession : TableSchemaBase
     {
         /// <summary>
         /// An empty list is returned here, so this table names no application database types of its
@@ -18,8 +18,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override List<eDatabaseTypeRequired> ApplicationTypes => new List<eDatabaseTypeRequired>();
 
-        public GarroraCustomerPrintShareSession()
-            : base(typeof(Core.GalbeZoCustomerPrintShareSession))
+        public GalbeZoCustomerPrintShareSession()
+            : base(typeof(Garrora.Data.GalbeZoCustomerPrintShareSession))
         {
         }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -8,7 +7,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     /// Schema definition for customer print templates. The template itself is stored as a binary
     /// package in DocumentPackage.
     /// </summary>
-    public class GarroraCustomerPrintTemplate : TableSchemaBase
+    public class GalbeZoCustomerPrintTemplate : TableSchemaBase
     {
         /// <summary>
         /// An empty list is returned here, so this table names no application database types of its
@@ -16,8 +15,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override List<eDatabaseTypeRequired> ApplicationTypes => new List<eDatabaseTypeRequired>();
         
-        public GarroraCustomerPrintTemplate()
-            : base(typeof(Core.GalbeZoCustomerPrintTemplate))
+        public GalbeZoCustomerPrintTemplate()
+            : base(typeof(Garrora.Data.GalbeZoCustomerPrintTemplate))
         {
         }
 

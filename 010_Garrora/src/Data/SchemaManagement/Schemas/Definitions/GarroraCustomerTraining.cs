@@ -7,7 +7,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     /// Schema definition for customer training totals. SupersededByID points to the row that
     /// replaces this one.
     /// </summary>
-    public class GarroraCustomerTraining : TableSchemaBase
+    public class GalbeZoCustomerTraining : TableSchemaBase
     {
         /// <summary>
         /// An empty list is returned here, so this table names no application database types of its
@@ -15,8 +15,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override List<eDatabaseTypeRequired> ApplicationTypes => new List<eDatabaseTypeRequired>();
 
-        public GarroraCustomerTraining()
-            : base(typeof(Core.GalbeZoCustomerTraining))
+        public GalbeZoCustomerTraining()
+            : base(typeof(Garrora.Data.GalbeZoCustomerTraining))
         {
         }
 

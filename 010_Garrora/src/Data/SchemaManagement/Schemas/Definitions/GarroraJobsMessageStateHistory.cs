@@ -4,10 +4,10 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     /// Schema definition for the message state history of jobs, keyed by EngineerPlanningID and the
     /// device, version and sync GUIDs.
     /// </summary>
-    public class GarroraJobsMessageStateHistory : TableSchemaBase
+    public class GalbeZoJobsMessageStateHistory : TableSchemaBase
     {
-        public GarroraJobsMessageStateHistory()
-            : base(typeof(Core.GalbeZoJobsMessageStateHistory))
+        public GalbeZoJobsMessageStateHistory()
+            : base(typeof(Garrora.Data.GalbeZoJobsMessageStateHistory))
         {
 
         }

@@ -1,6 +1,4 @@
-using Garrora.Database.Access.TableSchema;
 using Core;
-using Garrora.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

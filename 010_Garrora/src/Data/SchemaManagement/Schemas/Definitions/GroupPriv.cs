@@ -1,7 +1,6 @@
-using Garrora.Database.Access.TableSchema;
 using System.Collections.Generic;
 using Core;
-using Garrora.Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,5 +1,4 @@
-using Garrora.Database.Access.TableSchema;
-using Garrora.Sql;
+using static Garrora.Data.Sql;
 using System.Collections.Generic;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

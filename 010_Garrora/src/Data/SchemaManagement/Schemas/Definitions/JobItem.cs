@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Garrora.Data.SchemaManagement.Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -34,7 +34,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// <summary>
         /// The extra JobIDIndex uses the same key columns as the base index.
         /// </summary>
-        public override List<IndexInfo> GetExtraIndexes(Garrora.Core.eDatabaseType dbType)
+        public override List<IndexInfo> GetExtraIndexes(Core.eDatabaseType dbType)
         {
             return new List<IndexInfo>()
             {

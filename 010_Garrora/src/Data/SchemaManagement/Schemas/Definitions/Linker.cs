@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Garrora.Data.SchemaManagement.Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -40,7 +40,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// Two extra indexes, one for each end of the link, so a record can be found whichever side
         /// it is stored on.
         /// </summary>
-        public override List<IndexInfo> GetExtraIndexes(Garrora.Core.eDatabaseType dbType)
+        public override List<IndexInfo> GetExtraIndexes(Core.eDatabaseType dbType)
         {
             return new List<IndexInfo>()
             {

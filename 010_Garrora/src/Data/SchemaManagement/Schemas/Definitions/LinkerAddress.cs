@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Garrora.Data.SchemaManagement.Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,4 +1,3 @@
-using Garrora.Data.SchemaManagement.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

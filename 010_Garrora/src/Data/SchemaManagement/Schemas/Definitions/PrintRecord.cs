@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Garrora.Data.SchemaManagement.Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -30,7 +30,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// need no extra table reads. A new column that those lookups read should be added to the
         /// include list.
         /// </summary>
-        public override List<IndexInfo> GetExtraIndexes(Garrora.Core.eDatabaseType dbType)
+        public override List<IndexInfo> GetExtraIndexes(Core.eDatabaseType dbType)
         {
             return new List<IndexInfo>()
             {

@@ -1,5 +1,4 @@
 using System;
-using Garrora.Data.SchemaManagement.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Garrora.Data.Framework;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -6,7 +6,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class Qualification : TableSchemaBase
     {
         public Qualification()
-            : base(typeof(Core.TQualification))
+            : base(typeof(TQualification))
         {
         }
 

@@ -6,7 +6,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class QualificationItem : TableSchemaBase
     {
         public QualificationItem()
-            : base(typeof(Core.TQualificationItem))
+            : base(typeof(TQualificationItem))
         {
         }
 

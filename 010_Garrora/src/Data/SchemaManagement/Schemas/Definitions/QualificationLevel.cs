@@ -6,7 +6,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class QualificationLevel : TableSchemaBase
     {
         public QualificationLevel()
-            : base(typeof(Core.TQualificationLevel))
+            : base(typeof(TQualificationLevel))
         {
         }
 

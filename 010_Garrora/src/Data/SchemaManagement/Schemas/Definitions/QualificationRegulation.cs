@@ -7,7 +7,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class QualificationRegulation : TableSchemaBase
     {
         public QualificationRegulation()
-            : base(typeof(Core.TQualificationRegulation))
+            : base(typeof(TQualificationRegulation))
         {
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Garrora.Data.Framework;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

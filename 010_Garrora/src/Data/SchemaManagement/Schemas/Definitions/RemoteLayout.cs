@@ -1,4 +1,3 @@
-using Garrora.Data.Framework;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

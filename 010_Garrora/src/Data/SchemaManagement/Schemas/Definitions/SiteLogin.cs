@@ -6,7 +6,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class SiteLogin : TableSchemaBase
     {
         public SiteLogin()
-            : base(typeof(Core.TSiteLogin))
+            : base(typeof(TSiteLogin))
         {
         }
 

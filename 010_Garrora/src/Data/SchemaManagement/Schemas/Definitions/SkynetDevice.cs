@@ -7,7 +7,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class SkynetDevice : TableSchemaBase
     {
         public SkynetDevice()
-            : base(typeof(Core.TSkynetDevice))
+            : base(typeof(TSkynetDevice))
         {
         }
 

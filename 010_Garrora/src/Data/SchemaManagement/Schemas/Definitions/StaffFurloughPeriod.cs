@@ -7,7 +7,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class StaffFurloughPeriod : TableSchemaBase
     {
         public StaffFurloughPeriod()
-            : base(typeof(Core.TStaffFurloughPeriod))
+            : base(typeof(TStaffFurloughPeriod))
         {
         }
 

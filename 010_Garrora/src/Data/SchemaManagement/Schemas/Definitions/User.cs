@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using Core;
-using Core.Data;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

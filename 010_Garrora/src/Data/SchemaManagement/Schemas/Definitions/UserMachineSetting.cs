@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using Core;
-using Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -11,7 +11,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class UserMachineSetting : TableSchemaBase
     {
 
-        public UserMachineSetting() : base(typeof(Core.TUserMachineSetting))
+        public UserMachineSetting() : base(typeof(TUserMachineSetting))
         {
 
         }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using Core;
-using Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -12,7 +12,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class UserObjectInterestLink : TableSchemaBase
     {
 
-        public UserObjectInterestLink() : base(typeof(Core.TUserObjectInterestLink))
+        public UserObjectInterestLink() : base(typeof(TUserObjectInterestLink))
         {
 
         }

@@ -1,5 +1,4 @@
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -11,7 +10,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     {
 
         public UserObjectInterestLinkContainer()
-            : base(typeof(Core.TUserObjectInterestLinkContainer))
+            : base(typeof(TUserObjectInterestLinkContainer))
         {
 
         }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using Core;
-using Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -17,7 +17,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override bool IsUsedBySync => true;
 
-        public UserPriv() : base(typeof(Core.TUserPriv))
+        public UserPriv() : base(typeof(TUserPriv))
         {
         }
 

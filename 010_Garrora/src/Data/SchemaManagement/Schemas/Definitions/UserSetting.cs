@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using Core;
-using Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -16,7 +16,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override bool IsUsedBySync => true;
 
-        public UserSetting() : base(typeof(Core.TUserSetting))
+        public UserSetting() : base(typeof(TUserSetting))
         {
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Core;
-using Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -17,7 +17,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override bool IsUsedBySync => true;
 
-        public Vehicle() : base(typeof(Core.TVehicle))
+        public Vehicle() : base(typeof(TVehicle))
         {
         }
 

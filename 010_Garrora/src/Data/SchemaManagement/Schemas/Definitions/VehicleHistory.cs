@@ -1,5 +1,4 @@
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -10,7 +9,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class VehicleHistory : TableSchemaBase
     {        
         public VehicleHistory()
-            : base(typeof(Core.TVehicleHistory))
+            : base(typeof(TVehicleHistory))
         {
 
         }

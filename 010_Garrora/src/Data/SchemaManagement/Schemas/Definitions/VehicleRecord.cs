@@ -1,5 +1,4 @@
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -10,7 +9,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class VehicleRecord : TableSchemaBase
     {        
         public VehicleRecord()
-            : base(typeof(Core.TVehicleRecord))
+            : base(typeof(TVehicleRecord))
         {
 
         }

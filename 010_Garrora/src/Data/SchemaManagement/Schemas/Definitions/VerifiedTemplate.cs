@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Core;
-using Sql;
+using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -12,7 +12,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class VerifiedTemplate : TableSchemaBase
     {
         public VerifiedTemplate()
-            : base(typeof(Core.TVerifiedTemplate))
+            : base(typeof(TVerifiedTemplate))
         {
         }
 

@@ -7,7 +7,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class VerifiedTemplateCategory : TableSchemaBase
     {
         public VerifiedTemplateCategory()
-            : base(typeof(Core.TVerifiedTemplateCategory))
+            : base(typeof(TVerifiedTemplateCategory))
         {
         }
 

@@ -1,6 +1,5 @@
 using System;
 using Core;
-using Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -10,7 +9,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
     public class Widget : TableSchemaBase
     {
         public Widget()
-            : base(typeof(Core.TWidget))
+            : base(typeof(TWidget))
         {
         }
 

@@ -1,5 +1,4 @@
 using System;
-using BaseCore.Enum;
 
 namespace Garrora.Data.X.Amalgamation.Search
 {

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 
 using Garrora.Search;
-using Garrora.Sf.Phx.BaseObjects.Client.Core.DataMuncher;
 
 namespace Garrora.Data.X.Amalgamation.Search {
     /// <summary>

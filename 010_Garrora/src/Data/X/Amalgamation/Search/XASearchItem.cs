@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Garrora.Sf.Phx.BaseObjects.Client.Core.DataMuncher;
 
 namespace Garrora.Data.X.Amalgamation.Search {
     /// <summary>
