@@ -76,6 +76,7 @@ namespace Garrora.ECBExchangeRates
                 currency.ISOCODEN=DefaultData.INC.ToString();
                 currency.ISONAME=DefaultData.Description;
                 currency.Symbol=DefaultData.Symbol;
+                currency.Update();
 
                 // Added to the shared list so a repeated code in the same batch updates it instead
                 // of adding it again.

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Garrora.Data;
-using Garrora.BusinessObjects;
 using System.Web.Configuration;
 using System.Web;
 using Garrora.Interfaces;
 using System.Linq;
-using Microsoft.Graph;
 using System.Net.Mail;
 using System.Security.Cryptography.X509Certificates;
 

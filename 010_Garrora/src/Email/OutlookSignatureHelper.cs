@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using Garrora.BusinessObjects;
 using Garrora.Data;
-using Garrora.Framework.Global.Delegates;
 using System.Security.Policy;
 using System.ServiceProcess;
 

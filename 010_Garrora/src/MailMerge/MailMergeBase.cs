@@ -6,7 +6,7 @@ using System.IO;
 
 namespace Garrora.MailMerge
 {
-    public interface IMailMerge { };
+
 
     public class TMailMergeBase
     {

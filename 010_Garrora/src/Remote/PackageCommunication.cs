@@ -31,8 +31,7 @@ namespace Garrora.Remote
                 Host = String.Format("http://{0}", Host);
             }
 
-            // The format string already has a '/', so the result holds "//Message/CS".
-            return String.Format("{0}/{1}", Host, "/Message/CS"); ;
+            return String.Format("{0}/{1}", Host, "Message/CS");
         }
 
         /// <summary>
@@ -73,9 +72,7 @@ namespace Garrora.Remote
                 {
                     Uri Address = new Uri(p.URL);
 
-                    // The message is not URL-encoded, so '&' or '=' in it would split the form
-                    // fields.
-                    string data = "m=" + p.Message;
+                    string data = "m=" + Uri.EscapeDataString(p.Message ?? "");
 
                     if (p.UserID.HasValue)
                     {
@@ -93,11 +90,13 @@ namespace Garrora.Remote
                     // passed in.
                     req.Headers.Add("CS4_USERID", TContext.Current.UserInfo.UserID.ToString());
 
-                    // Only the request body is written and no response is read; all errors are
-                    // swallowed.
+                    // The response is read only to close the connection; all errors are swallowed.
                     using (Stream stream = req.GetRequestStream())
                     {
                         stream.Write(PostBytes, 0, PostBytes.Length);
+                    }
+                    using (WebResponse resp = req.GetResponse())
+                    {
                     }
                 }
             }

@@ -15,7 +15,7 @@ namespace Garrora.Remote
         /// </summary>
         public static List<GarroraRemoteuserContainer> RemoteUserContainer()
         {
-            List<TBase> remoteLogins = TUser.GetRemote2Logins();
+            List<TUser> remoteLogins = TUser.GetRemote2Logins();
             List<GarroraRemoteuserContainer> garroraRemoteuserContainers = new List<GarroraRemoteuserContainer>();
 
             foreach (TUser remoteLogin in remoteLogins)

@@ -3,7 +3,6 @@ using Garrora.Data;
 using System.Data.Common;
 using Core;
 using Garrora.Interfaces;
-using BaseCore;
 
 namespace Garrora.Remote
 {

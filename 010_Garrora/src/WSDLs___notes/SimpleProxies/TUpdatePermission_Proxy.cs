@@ -3,7 +3,6 @@ using Garrora.Attributes;
 using Garrora.Containers;
 using Garrora.Data;
 using Garrora.Interfaces;
-using Garrora.Localisations;
 using Garrora.Utilities;
 using Core;
 

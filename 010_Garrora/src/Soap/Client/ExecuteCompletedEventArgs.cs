@@ -1,0 +1,26 @@
+namespace Garrora.Soap.Client
+{
+    using System.CodeDom.Compiler;
+    using System.ComponentModel;
+    using System.Diagnostics;
+
+    [GeneratedCode("wsdl", "4.0.30319.17929")]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    public partial class ExecuteCompletedEventArgs : AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        internal ExecuteCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+
+        public bool Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((bool)(this.results[0]));
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+namespace Garrora.Soap.Google
+{
+    using System.CodeDom.Compiler;
+    using System.ComponentModel;
+    using System.Diagnostics;
+
+    [GeneratedCode("wsdl", "4.8.3928.0")]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    public partial class DirectionsRequestCompletedEventArgs : AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        internal DirectionsRequestCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+
+        public string Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((string)(this.results[0]));
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Garrora.Soap.Registration
+{
+    using System.CodeDom.Compiler;
+
+    [GeneratedCode("wsdl", "4.8.3928.0")]
+    public delegate void IsActivatedCompletedEventHandler(object sender, IsActivatedCompletedEventArgs e);
+}

@@ -1,0 +1,26 @@
+namespace Garrora.Soap.SMS
+{
+    using System.CodeDom.Compiler;
+    using System.ComponentModel;
+    using System.Diagnostics;
+
+    [GeneratedCode("wsdl", "2.0.50727.3038")]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    public partial class getUserInfoCompletedEventArgs : AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        internal getUserInfoCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+
+        public TSOAPUser Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((TSOAPUser)(this.results[0]));
+            }
+        }
+    }
+}

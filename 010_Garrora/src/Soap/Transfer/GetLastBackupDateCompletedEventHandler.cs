@@ -1,0 +1,7 @@
+namespace Garrora.Soap.Transfer
+{
+    using System.CodeDom.Compiler;
+
+    [GeneratedCode("wsdl", "4.8.3928.0")]
+    public delegate void GetLastBackupDateCompletedEventHandler(object sender, GetLastBackupDateCompletedEventArgs e);
+}

@@ -1,0 +1,33 @@
+namespace Garrora.Soap.Transfer
+{
+    using System.CodeDom.Compiler;
+    using System.ComponentModel;
+    using System.Diagnostics;
+
+    [GeneratedCode("wsdl", "4.8.3928.0")]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    public partial class JoinFilesCompletedEventArgs : AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        internal JoinFilesCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+
+        public bool Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((bool)(this.results[0]));
+            }
+        }
+
+        public string returnMessage {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((string)(this.results[1]));
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+namespace Garrora.Soap.Update
+{
+    using System.CodeDom.Compiler;
+    using System.ComponentModel;
+    using System.Diagnostics;
+
+    [GeneratedCode("wsdl", "4.8.3928.0")]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    public partial class GetUpdateInfo3CompletedEventArgs : AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        internal GetUpdateInfo3CompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+
+        public RemoteUpdateQueryResult Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((RemoteUpdateQueryResult)(this.results[0]));
+            }
+        }
+
+        public string returnMessage {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((string)(this.results[1]));
+            }
+        }
+
+        public System.Nullable<System.DateTime> garroraCoverExpiryDate {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((System.Nullable<System.DateTime>)(this.results[2]));
+            }
+        }
+
+        public string accountManager {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((string)(this.results[3]));
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Garrora.Soap.Update
+{
+    using System.CodeDom.Compiler;
+
+    [GeneratedCode("wsdl", "4.8.3928.0")]
+    public delegate void LatestVersion5CompletedEventHandler(object sender, LatestVersion5CompletedEventArgs e);
+}
