@@ -1,11 +1,11 @@
 namespace Garrora.MSGraph
 {
-    using global::MSGraphManager;
+    using static Garrora.MSGraph.MSGraphManager;
     using Microsoft.Identity.Client;
     using Microsoft.Graph;
     using System;
     using System.Collections.Generic;
-    using Garrora.Server;
+    using static Garrora.Server;
 
     /// <summary>
     /// The same key is passed to every progress, failure and completion call for one upload, so a

@@ -1,6 +1,4 @@
-using Garrora.DataModel; // TConst
 using Garrora.MSGraph.Settings;
-using Garrora.Util;
 using DevExpress.XtraExport.Helpers;
 using DevExpress.XtraScheduler;
 using Microsoft.Graph;

@@ -1,5 +1,4 @@
 using Garrora.MvvmFramework;
-using Garrora.Util;
 using Garrora.Util.Context;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;

@@ -5,8 +5,6 @@ using System.Net;
 using System.Threading.Tasks;
 using Garrora.Data;
 using Garrora.MSGraph.DBHelper;
-using Garrora.Util;
-using Garrora.Win;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
 

@@ -20,7 +20,7 @@ namespace Garrora.Accounting.Factories
                 throw new GarroraDeveloperException("You MUST supply company selector delegate !");
             }
             
-            if (Garrora.Settings.Accounts.Provider == AccountsProvider.Sage50)
+            if (Garrora.Settings.Accounts.Provider == AccountsProvider.SageL50)
             {
                 return new Providers.Sage50.SageAccountsProvider(companySelectorDelegate);
             }

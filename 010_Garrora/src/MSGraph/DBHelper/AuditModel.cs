@@ -4,7 +4,7 @@ using System.Linq;
 using System.Data.Common;
 using Garrora.Data;
 using Core.Exceptions;
-using static TConst;
+using static Garrora.TConst;
 
 namespace Garrora.MSGraph.DBHelper {
     /// <summary>

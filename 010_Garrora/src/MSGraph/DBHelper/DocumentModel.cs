@@ -1,6 +1,5 @@
 using System.Data.Common;
 
-using BraviLix.Data;
 
 namespace Garrora.MSGraph.DBHelper
 {

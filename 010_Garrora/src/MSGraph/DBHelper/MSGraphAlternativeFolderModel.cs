@@ -1,6 +1,6 @@
 using Garrora.Data;
 using System.Data.Common;
-using static TConst;
+using static Garrora.TConst;
 
 namespace Garrora.MSGraph.DBHelper {
     /// <summary>

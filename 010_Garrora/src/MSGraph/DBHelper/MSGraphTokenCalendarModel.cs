@@ -2,7 +2,6 @@ using System.Data.Common;
 
 using Microsoft.Graph;
 
-using BraviLix.Data;
 
 using Garrora.Data;
 using Garrora.Interfaces;

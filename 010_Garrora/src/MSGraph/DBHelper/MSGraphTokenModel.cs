@@ -7,7 +7,6 @@ using System.Text;
 
 using OAuthenticationWrapper;
 
-using BraviLix.Data;
 
 using Garrora.Data;
 

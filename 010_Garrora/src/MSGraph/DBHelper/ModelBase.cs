@@ -1,7 +1,7 @@
 using System;
 using System.Data.Common;
 using Garrora.Data;
-using static TConst;
+using static Garrora.TConst;
 
 namespace Garrora.MSGraph.DBHelper {
     /// <summary>

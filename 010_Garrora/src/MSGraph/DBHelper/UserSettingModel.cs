@@ -2,7 +2,6 @@ using System.Data.Common;
 
 using Garrora.Data;
 
-using BraviLix.Data;
 
 using Core;
 using BraviLix.Core;

@@ -2,7 +2,7 @@ using Garrora.Accounting.Interfaces;
 using Garrora.Accounting.Interfaces.Test;
 using Garrora.Data;
 using Garrora.Data.DataManagerQueries;
-using Garrora.Settings.Accounts.QBO;
+using static Garrora.Settings.Accounts.QBO;
 using Intuit.Ipp.Core;
 using Intuit.Ipp.Data;
 using Intuit.Ipp.DataService;

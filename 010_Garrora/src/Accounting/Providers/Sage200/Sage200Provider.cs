@@ -1,7 +1,7 @@
 using Garrora.Accounting.Interfaces;
 using Garrora.Accounting.Interfaces.Test;
 using Garrora.Core;
-using Garrora.Settings.Accounts;
+using static Garrora.Settings.Accounts;
 using Sage200Core_Common;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using Garrora.Accounting.Interfaces;
-using Garrora.Settings.Accounts;
+using static Garrora.Settings.Accounts;
 using System;
 
 namespace Garrora.Accounting.Providers.Sage200

@@ -1,7 +1,6 @@
 using System;
 using Garrora.Printing;
 
-using Garrora.Accounting.Domain;
 using Garrora.Accounting.Interfaces;
 
 namespace Garrora.Accounting.Providers.Sage50 {

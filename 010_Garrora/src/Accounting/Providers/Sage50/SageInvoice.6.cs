@@ -1,5 +1,4 @@
 using Garrora.Accounting.Interfaces;
-using Garrora.Accounting.Objects;
 using SageDataObject160;
 using System.Runtime.Serialization.Json;
 

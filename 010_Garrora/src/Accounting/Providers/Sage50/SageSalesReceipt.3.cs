@@ -1,6 +1,4 @@
 using System;
-using Zenlelio.BaseClasses;
-using Garrora.Accounting.Info;
 using Garrora.Accounting.Interfaces;
 using Garrora.Accounting;
 using Garrora.Documents;

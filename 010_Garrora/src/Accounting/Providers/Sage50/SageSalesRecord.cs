@@ -1,4 +1,3 @@
-using Garrora.Accounting.Enums;
 using Garrora.Accounting.Interfaces;
 using Garrora.Data;
 using Garrora.Data.Enums;

@@ -23,7 +23,7 @@ namespace Garrora.Accounting.Providers.Xero.Helpers
     using Garrora.Accounting.Providers.XeroShared.Extensions;
     using Garrora.Containers;
     using Garrora.Data;
-    using Garrora.Settings.Accounts;
+    using static Garrora.Settings.Accounts;
     using global::Core.Exceptions;
     using global::Core.ORM;
     using System.Web;

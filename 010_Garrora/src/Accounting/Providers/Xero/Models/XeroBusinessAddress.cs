@@ -1,5 +1,4 @@
 using System;
-using Garrora.Accounting.Exceptions;
 using Garrora.Accounting.Interfaces;
 
 namespace Garrora.Accounting.Providers.Xero.Models

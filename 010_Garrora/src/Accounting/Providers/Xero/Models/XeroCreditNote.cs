@@ -1,4 +1,3 @@
-using Garrora.Accounting.Exceptions;
 using Garrora.Accounting.Interfaces;
 using Garrora.Accounting.Providers.Xero.Helpers;
 using Garrora.Accounting.Providers.Xero.Interfaces;

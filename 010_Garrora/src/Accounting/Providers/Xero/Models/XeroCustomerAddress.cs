@@ -1,4 +1,3 @@
-using Garrora.Accounting.Exceptions;
 using Garrora.Accounting.Interfaces;
 
 namespace Garrora.Accounting.Providers.Xero.Models

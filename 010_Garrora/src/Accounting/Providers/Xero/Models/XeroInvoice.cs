@@ -11,7 +11,6 @@ using Xero.Api.Infrastructure;
 using Xero.Api.Infrastructure.Interfaces;
 using Xero.Api.Infrastructure.OAuth;
 using Xero.Api.Infrastructure.Validation;
-using Garrora.Accounting.Exceptions;
 using Garrora.Accounting.Interfaces;
 using Garrora.Accounting.Providers.Xero.Interfaces;
 using Xero.Api.Core.Model.Types;

@@ -1,0 +1,9 @@
+namespace Garrora.Accounting.Interfaces
+{
+    /// <summary>
+    /// Represents an address associated with a customer
+    /// </summary>
+    public interface ICustomerAddress : IBusinessAddress
+    {
+    }
+}
