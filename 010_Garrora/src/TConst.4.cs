@@ -680,15 +680,11 @@ namespace Garrora
             private const string _folder = "Service/";
             private const string _service = "audit.asmx";
             public const string Key = "AUDIT_SOAP_KEY_PLACEHOLDER";
-            /// <summary>
-            /// The address is built from private constants, so changing the public Server field
-            /// does not change the Url.
-            /// </summary>
             public static string Url
             {
                 get
                 {
-                    return _server + _folder + _service;
+                    return Server + _folder + _service;
                 }
             }
         }
@@ -705,7 +701,7 @@ namespace Garrora
             {
                 get
                 {
-                    return _server + _folder + _service;
+                    return Server + _folder + _service;
                 }
             }
         }
@@ -723,7 +719,7 @@ namespace Garrora
             {
                 get
                 {
-                    return _server + _folder + _service;
+                    return Server + _folder + _service;
                 }
             }
         }
@@ -779,7 +775,7 @@ namespace Garrora
             {
                 get
                 {
-                    return _server + _folder + _service;
+                    return Server + _folder + _service;
                 }
             }
         }
@@ -796,7 +792,7 @@ namespace Garrora
             {
                 get
                 {
-                    return _server + _folder + _service;
+                    return Server + _folder + _service;
                 }
             }
         }
@@ -817,7 +813,7 @@ namespace Garrora
             {
                 get
                 {
-                    return _server + _folder + _service;
+                    return Server + _service;
                 }
             }
         }
@@ -834,7 +830,7 @@ namespace Garrora
             {
                 get
                 {
-                    return _server + _folder + _service;
+                    return Server + _folder + _service;
                 }
             }
         }
@@ -852,7 +848,7 @@ namespace Garrora
             {
                 get
                 {
-                    return _server + _folder + _service;
+                    return Server + _folder + _service;
                 }
             }
         }
@@ -886,7 +882,7 @@ namespace Garrora
             {
                 get
                 {
-                    return _server + _folder + _service;
+                    return Server + _folder + _service;
                 }
             }
 

@@ -51,7 +51,7 @@ namespace Garrora.MSGraph.DBHelper {
             SQL = Sql.Convert(dbConfig, SQL);
             if(dbConfig.TransportProtocol == Core.eTransportProtocol.WebServices) {
                 container.dataReader = Sql.Soap.ExecuteGetDR(SQL);
-            } else if(dbConfig.CurrDb.DatabaseType != Core.eDatabaseType.UnitTest) {
+            } else if(dbConfig.CurrDb.DatabaseType != Core.eDatabaseType.None) {
                 DbCommand dbCommand;
                 string connectionString = dbConfig.ConnectionString;
                 if((dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)) {

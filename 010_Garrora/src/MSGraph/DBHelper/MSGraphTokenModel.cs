@@ -77,14 +77,14 @@ namespace Garrora.MSGraph.DBHelper
             DbConnection connection = null;
             switch (dbConfig.CurrDb.DatabaseType)
             {
-                case eDatabaseType.SQLSVR:
+                case eDatabaseType.SQLServer:
                     connection = new SqlConnection(dbConfig.ConnectionString);
                     command = new SqlCommand(querystring);
                     ((SqlCommand)command).Parameters.Add("@bin", System.Data.SqlDbType.Binary, _TokenData.Length).Value = _TokenData;
                     command.Connection = (SqlConnection)connection;
                     command.CommandTimeout = dbConfig.CommandTimeout;
                     break;
-                case eDatabaseType.MSAccess:
+                case eDatabaseType.Access:
                     command = new OleDbCommand(querystring);
                     ((OleDbCommand)command).Parameters.Add("@bin", OleDbType.Binary, _TokenData.Length).Value = _TokenData;
                     // Access uses a shared connection that this method neither opens nor closes.
@@ -97,7 +97,7 @@ namespace Garrora.MSGraph.DBHelper
             // written.
             if (command != null)
             {
-                if (dbConfig.CurrDb.DatabaseType == eDatabaseType.SQLSVR)
+                if (dbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                 {
                     connection.Open();
                 }
@@ -107,7 +107,7 @@ namespace Garrora.MSGraph.DBHelper
                 }
                 finally
                 {
-                    if (dbConfig.CurrDb.DatabaseType == eDatabaseType.SQLSVR)
+                    if (dbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                     {
                         connection.Close();
                     }

@@ -1,5 +1,4 @@
 using Garrora.Accounting.Interfaces;
-using Garrora.Accounting.Providers.SageCommon;
 using System;
 
 namespace Garrora.Accounting.Providers.Sage50

@@ -8,10 +8,10 @@ namespace Garrora.Accounting.Providers.Sage50
     public partial class SageInvoice : IInvoice, IStringNumbered
     {
         /// <summary>Company object or workspace, dependant on the Sage version. If you want to post the invoice in the background, set this variable</summary>
-        public Object WorkSpace { get; set; }
+        public dynamic WorkSpace { get; set; }
 
         /// <summary>Company object or workspace, dependant on the Sage version. If you want to post the invoice in the background, set this variable</summary>
-        public Object SDOEngine { get; set; }
+        public dynamic SDOEngine { get; set; }
 
         public int? DefaultProjectId { get; set; }
 
