@@ -8,10 +8,8 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using Microsoft.Identity.Client;
 using Microsoft.Graph;
-using Garrora.Collections;
 using System.IO;
 using Microsoft.Graph.CallRecords;
-using TeamsRequestClasses;
 using System.Diagnostics;
 
 namespace Garrora.MSGraph

@@ -5,10 +5,10 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 
-using OAuthenticationWrapper;
 
 
 using Garrora.Data;
+using Core.Licensing;
 
 using Core;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Data.Common;
 using Garrora.Data;
+using Core.Licensing;
 using static Garrora.TConst;
 
 namespace Garrora.MSGraph.DBHelper {

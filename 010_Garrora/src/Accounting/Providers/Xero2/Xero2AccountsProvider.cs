@@ -429,6 +429,54 @@ namespace Garrora.Accounting.Providers.Xero2
             return new XeroCreditNote(Api) { Type = CreditNote.TypeEnum.ACCPAYCREDIT };
         }
 
+        /// <inheritdoc />
+        public IInvoice CreatePurchaseProductInvoice()
+        {
+            return new XeroInvoice(Api)
+            {
+                InvoiceType = InvoiceType.PurchaseInvoice,
+                LedgerType = LedgerType.Product,
+                PaymentType = TransactionType.PurchaseInvoice
+            };
+        }
+
+        // Xero keeps no sales orders, receipts, ledger records or stock records of its own, and
+        // numbers its documents itself, so these are not supported (as for QuickBooks Online).
+        public ISalesOrder CreateSalesOrder()
+        {
+            throw new NotSupportedException();
+        }
+
+        public ISalesReceipt CreateSalesReceipt()
+        {
+            throw new NotSupportedException();
+        }
+
+        public ISalesRecord CreateSalesRecord()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IPurchaseRecord CreatePurchaseRecord()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IStockRecords CreateStockRecords()
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetNextInvoiceRef()
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetNextPORef()
+        {
+            throw new NotSupportedException();
+        }
+
         public bool CustomerExists(string accountRef)
         {
             return CustomerExists(accountRef, null);
