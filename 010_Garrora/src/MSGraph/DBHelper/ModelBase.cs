@@ -1,7 +1,8 @@
 using System;
 using System.Data.Common;
 using Garrora.Data;
-using static TConst;
+using Core.Licensing;
+using static Garrora.TConst;
 
 namespace Garrora.MSGraph.DBHelper {
     /// <summary>
