@@ -4,7 +4,6 @@ using Garrora.Data;
 
 
 using Core;
-using BraviLix.Core;
 
 namespace Garrora.MSGraph.DBHelper
 {
