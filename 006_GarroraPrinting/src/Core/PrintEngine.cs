@@ -382,6 +382,16 @@ namespace Garrora.Printing
                     SetPageVisibility(sequence);
                 }
             }
+
+            // The cells the layout drew are recorded as drawn; the output render draws them
+            // again from the start.
+            foreach (PageEntity page in processor.OutputDocument.Pages)
+            {
+                List<Entity> all = new List<Entity>();
+                page.GetAllEnitites(ref all);
+                foreach (TableEntity table in all.OfType<TableEntity>())
+                    table.RowBreaks.Clear();
+            }
         }
 
         private PageEntity LayoutPage(PageEntity page, Graphics g, DocumentProcessor processor, PrintPackage package)

@@ -102,7 +102,9 @@ namespace Garrora.Printing
                 return;
             e.Graphics.PageUnit = GraphicsUnit.Pixel;
             e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
-            using (MEGARenderer renderer = new MEGARenderer(new GdiGraphicsCanvas(e.Graphics), RendererOptions, Document, BaseRenderer.eRenderMode.FinalOutput))
+            // Drawn as a replay (Pass): the screen is painted again and again, and only the output
+            // render records where rows broke.
+            using (MEGARenderer renderer = new MEGARenderer(new GdiGraphicsCanvas(e.Graphics), RendererOptions, Document, BaseRenderer.eRenderMode.Pass))
             {
                 renderer.RenderScale = Document.DocumentScale * Zoom;
                 Engine.RenderAll(Page, renderer);
