@@ -1,6 +1,5 @@
 using Garrora.Printing.Shared.Document;
-using Microsoft.CodeAnalysis;
-using Microsoft.CodeAnalysis.Scripting.CSharp;
+using Microsoft.CodeAnalysis.CSharp.Scripting;
 using Microsoft.CodeAnalysis.Scripting;
 using System;
 using System.Drawing;
@@ -33,21 +32,20 @@ namespace Garrora.Printing.Scripting
                 var drawAssmebly = typeof(Color).Assembly;
 
                 options = options.AddReferences(myAssembly, runtimeAssembly, PrintAssmebly, drawAssmebly);
-                options = options.AddNamespaces("System");
-                options = options.AddNamespaces("System.Linq");
-                options = options.AddNamespaces("System.Collections.Generic");
-                options = options.AddNamespaces("System.Drawing");
-                options = options.AddNamespaces("Garrora.Printing.Shared.Document");
-                options = options.AddNamespaces("Garrora.Printing.Shared.Entities");
-                options = options.AddNamespaces("Garrora.Printing.Shared.Components");
+                options = options.AddImports("System");
+                options = options.AddImports("System.Linq");
+                options = options.AddImports("System.Collections.Generic");
+                options = options.AddImports("System.Drawing");
+                options = options.AddImports("Garrora.Printing.Shared.Document");
+                options = options.AddImports("Garrora.Printing.Shared.Entities");
+                options = options.AddImports("Garrora.Printing.Shared.Components");
 
 
                 Microsoft.CodeAnalysis.Scripting.Script scriptWithGlobals =
-                CSharpScript.Create(Script.Code, options)
-                    .WithGlobalsType(typeof(DocumentOutline));        
+                CSharpScript.Create(Script.Code, options, typeof(DocumentOutline));
              
-                scriptWithGlobals.Build();
-                return scriptWithGlobals.Run(Document); 
+                scriptWithGlobals.Compile();
+                return scriptWithGlobals.RunAsync(Document).Result.ReturnValue; 
             } catch (Exception)
             {
                 RunOk = false;
