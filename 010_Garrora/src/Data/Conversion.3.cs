@@ -769,7 +769,7 @@ namespace Garrora.Data
             finally
             {
                 // The reader's connection is closed only when the database is MSSQL.
-                if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.MSSQL)
+                if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
                 {
                     dbc.Close();
                 }

@@ -799,7 +799,7 @@ namespace Garrora.Data
                 // On SQL Server, IsNull turns an empty item sum into 0, so the quote total is
                 // callout plus carriage. On other databases, SUM over no rows is null, and adding
                 // it to the other terms makes the total null.
-                if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.mssql)
+                if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
                 {
 
                 Sql.Execute(Sql.Format("update [Quote] Set Total = ((select IsNull(SUM([QuoteItem].[Total]), 0) from QuoteItem where QuoteID = {0}) + Quote.Callout + Quote.Carriage) where id={0};",

@@ -47,10 +47,10 @@ namespace Garrora.Data
 			sourceContextInfo = TContext.FindByConnectionSpecName(SourceConnectionSpecName);
 			destinationContextInfo = TContext.FindByConnectionSpecName(DestinationConnectionSpecName);
 
-			if (sourceContextInfo.DbConfig.DatabaseType != Core.eDatabaseType.MicrosoftAccess)
+			if (sourceContextInfo.DbConfig.DatabaseType != Core.eDatabaseType.Access)
 				throw new GarroraGeneralException("Migration only works from Access to SQL");
 
-			if (destinationContextInfo.DbConfig.DatabaseType != Core.eDatabaseType.MicrosoftSQLServer)
+			if (destinationContextInfo.DbConfig.DatabaseType != Core.eDatabaseType.SQLServer)
 				throw new GarroraGeneralException("Migration only works from Access to SQL");
 
 		}
@@ -110,7 +110,7 @@ namespace Garrora.Data
 
 			status(origMessage, 0, 0, progressCurrent, progressTotal);
 
-			if (sourceContextInfo.DbConfig.DatabaseType != Core.eDatabaseType.MicrosoftAccess)
+			if (sourceContextInfo.DbConfig.DatabaseType != Core.eDatabaseType.Access)
 				throw new GarroraGeneralException("Migration only works from Access to SQL");
 
 

@@ -16,7 +16,7 @@ namespace Garrora.Data
 
         public static void Create(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == eDatabaseType.MSSQL)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
             {
                 // Format placeholder {0} is the procedure name; braces in the SQL body would need
                 // doubling.

@@ -14,7 +14,7 @@ namespace Garrora.Data
 
             // The procedure is only installed on MSSQL; other database types are skipped without
             // any message.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.MSSQL)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
             {
                 string procText = "";
                 procText += "create proc [SearchAllTables] ";

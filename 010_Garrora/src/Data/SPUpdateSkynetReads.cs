@@ -14,7 +14,7 @@ namespace Garrora.Data
         public static void Create(string connectionSpec)
         {
 
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == eDatabaseType.MSSQL)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
             {
                 // This text goes through string.Format, so any literal brace added to the SQL has
                 // to be written as {{ or }}.

@@ -257,7 +257,7 @@ namespace Garrora.Data
                         FileInfo FI = new FileInfo(ci.DbConfig.FileLoc);
                         size = ((decimal)FI.Length / 1024 / 1024).ToString("#.## MB");
                     }
-                    else if (ci.DbConfig.CurrDb.DatabaseType != Core.eDatabaseType.Oracle)
+                    else if (ci.DbConfig.CurrDb.DatabaseType != Core.eDatabaseType.Access)
                     {
                         throw new Core.Exceptions.NotImplementedYet("SOAP in Garrora.Data.Sql.DatabaseSize");
                     }
@@ -1167,7 +1167,7 @@ SELECT CASE ServerProperty('EngineEdition')
                             }
                         }
                     }
-                    else if (ci.DbConfig.CurrDb.DatabaseType != Core.eDatabaseType.Oracle)
+                    else if (ci.DbConfig.CurrDb.DatabaseType != Core.eDatabaseType.Access)
                     {
                         throw new Core.Exceptions.NotImplementedYet("SOAP in Garrora.Data.Sql.GetListOfTables");
                     }

@@ -162,7 +162,7 @@ namespace Garrora.Data
 		/// <summary>
 		/// Fixed from the database type in effect when the object is created.
 		/// </summary>
-		protected bool KeyGUIDShouldNeverBeNull = TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.GarroraAccess;
+		protected bool KeyGUIDShouldNeverBeNull = TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access;
 		#endregion
 
 		#region Public ints
@@ -309,7 +309,7 @@ namespace Garrora.Data
 			_objectFriendlyName = GetObjectFriendlyName;
 			_HasBeenInitalised = true;
 
-			if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.GarroraAccess) DBNullsBecomeEmptyStrings = false;
+			if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.Access) DBNullsBecomeEmptyStrings = false;
 			// The ID setter sees the previous _ID (0 at this point), so _newRecord starts false
 			// even when itemID is -1.
 			ID = itemID;
@@ -3390,7 +3390,7 @@ namespace Garrora.Data
 		{
 			TContext.TContextInfo c = TContext.FindByConnectionSpecName(connectionSpec);
 
-			if (c.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+			if (c.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
 			{
 				if (TableExists(c, tableName) == true)
 				{
@@ -3407,7 +3407,7 @@ namespace Garrora.Data
 		{
 			// Access always reports true, so BaseDropTable drops Access tables without checking
 			// first.
-			if (ci.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.GarroraAccess) return true;
+			if (ci.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Access) return true;
 
 			var sql = "select count(*) from {schema} where {table}='" + tableName.Replace("[", "").Replace("]", "") + "'";
 			sql = Sql.Format(sql);
@@ -3993,7 +3993,7 @@ namespace Garrora.Data
             string sqlDeleteString;
 			if (deleteFromTable || DeleteMethod() == eDeleteMethod.DeleteFromDatabase)
 			{
-				if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+				if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
 				{
 					// If key GUID is set then use this instead of the actual version number
 					// This cheats the package download mechanism into doing an update instead of an add
@@ -4336,15 +4336,15 @@ namespace Garrora.Data
                     {
                         switch (TContext.Current.DbConfig.CurrDb.DatabaseType)
                         {
-                            case Core.eDatabaseType.Garrora4SQLServer:
+                            case Core.eDatabaseType.SQLServer:
                                 createdID = DoUpdateSql(tableName, _ID, cloneColumns, ref versionNumber, isDraft);
                                 break;
 
-                            case Core.eDatabaseType.GarroraAccess:
+                            case Core.eDatabaseType.Access:
                                 createdID = DoUpdateOleDb(tableName, _ID, cloneColumns, ref versionNumber, isDraft);
                                 break;
 
-                            case Core.eDatabaseType.GarroraRemote:
+                            case Core.eDatabaseType.None:
                                 createdID = 1; // Don't need an ID as return value!
                                 break;
                         }
@@ -4463,7 +4463,7 @@ namespace Garrora.Data
             // synced copy keeps the values it arrived with.
             if (!KeepUserInfo)
 			{
-				if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+				if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
 				{
 					columns.Add(new columnInfo("DateModified", DateTime.Now));
 				}
@@ -4601,7 +4601,7 @@ namespace Garrora.Data
 				// Every draft save gets a new random __KeyGUID and a fresh draft date.
 				columns.Add(new columnInfo("__KeyGUID", Guid.NewGuid().ToString()));
 				columns.Add(new columnInfo("__Draft", true));
-				if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+				if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
 				{
 					columns.Add(new columnInfo("__DraftDate", DateTime.Now));
 				}
@@ -4643,7 +4643,7 @@ namespace Garrora.Data
                 }
                 else if (!KeepUserInfo)
 				{
-					if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+					if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
 					{
 						columns.Add(new columnInfo("DateAdded", DateTime.Now));
 					}
@@ -5148,7 +5148,7 @@ namespace Garrora.Data
                     // A SQL Server read without a transaction opens a new connection held in
                     // _sqlServerConnection, which ReadDatabase closes afterwards. Access reads use
                     // the shared static connection.
-                    if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+                    if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
                     {
                         if (transactionalConnection == null)
                         {
@@ -5169,7 +5169,7 @@ namespace Garrora.Data
 
                         command.CommandTimeout = TContext.Current.DbConfig.CommandTimeout;
                     }
-                    else if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.GarroraAccess)
+                    else if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Access)
                     {
                         if (transactionalConnection == null)
                         {
@@ -5204,7 +5204,7 @@ namespace Garrora.Data
 
                     try
                     {
-                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer && transactionalConnection == null)
+                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer && transactionalConnection == null)
                         { 
                             _sqlServerConnection.Open();
                         }
@@ -5216,7 +5216,7 @@ namespace Garrora.Data
                         // CannotSeeDatabase leads to a retry.
                         if (dr.HasRows == false)
                         {
-                            if (transactionalConnection == null && TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+                            if (transactionalConnection == null && TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
                             {
                                 _sqlServerConnection.Close();
                             }
@@ -5235,7 +5235,7 @@ namespace Garrora.Data
                     }
                     catch (Exception ex) // error has occurred, show an appropriate error to end user
                     {
-                        if (transactionalConnection == null && TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+                        if (transactionalConnection == null && TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
                         {
                             _sqlServerConnection.Close();
                         }
@@ -5270,7 +5270,7 @@ namespace Garrora.Data
 		{
 			// Only connections ReadDbRow opened on SQL Server without a transaction are closed.
 			// The shared Access connection and transaction connections stay open.
-			if (transactionalConnection == null && TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+			if (transactionalConnection == null && TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
 			{
 				if (_sqlServerConnection != null)
 				{
@@ -5581,7 +5581,7 @@ namespace Garrora.Data
 		protected static void IncreaseIDs(int id, string databaseTableName)
 		{
 			string SQL = "";
-			if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Garrora4SQLServer)
+			if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
 			{
 				// Inserting an explicit ID above the current identity value moves the SQL Server
 				// seed past it, so the next generated ID follows it. Example: id 5000 makes the

@@ -866,7 +866,7 @@ namespace Garrora.Data
         public static List<TCall> GetList(Int32 companyID, bool preloadNotes)
         {
             string SQL;
-            if (preloadNotes && TContext.Current.DbConfig.DatabaseType!=Core.eDatabaseType.Postgress)
+            if (preloadNotes && TContext.Current.DbConfig.DatabaseType!=Core.eDatabaseType.Access)
             {
                 SQL = "select {0}.*, Note.Notes_PlainText as [PRELOAD_NOTES_PLAIN] "+
                     " from ({0} left join [Note] on [Note].ForeignID=Call.ID and Note.ForeignTable='[Call]') " +
@@ -885,7 +885,7 @@ namespace Garrora.Data
         public static List<TCall> GetCallBackList(Int32 companyID, bool preloadNotes)
         {
             String SQL;
-            if (preloadNotes && TContext.Current.DbConfig.DatabaseType!=Core.eDatabaseType.Postgress)
+            if (preloadNotes && TContext.Current.DbConfig.DatabaseType!=Core.eDatabaseType.Access)
             {
                 SQL = "select {0}.*, Note.Notes_PlainText as [PRELOAD_NOTES_PLAIN] " +
                     " from ({0} left join [Note] on [Note].ForeignID=Call.ID and Note.ForeignTable='[Call]') " +
@@ -954,7 +954,7 @@ namespace Garrora.Data
                 EndDateString = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(end.Value);
             }
             int ct = callType == eCallType.Call ? 0 : 1; 
-            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.Postgress)
+            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.Access)
             {
                 string SQL = "select {0}.* ,Note.Notes_PlainText as [PRELOAD_NOTES_PLAIN] "+
                     "from ({0} left join [Note]"+
@@ -1008,7 +1008,7 @@ namespace Garrora.Data
             {
                 EndDateString = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(end.Value);
             }
-            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.Postgress)
+            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.Access)
             {
                 string SQL = "select {0}.* ,Note.Notes_PlainText as [PRELOAD_NOTES_PLAIN] " +
                     "from ({0} left join [Note]" +

@@ -358,7 +358,7 @@ namespace Garrora.Data
                 }
                 catch (ArgumentNullException)
                 {
-                    _DatabaseType = Core.eDatabaseType.individual; // default
+                    _DatabaseType = Core.eDatabaseType.None; // default
                 }
 
 

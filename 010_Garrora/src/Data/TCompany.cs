@@ -78,11 +78,11 @@ namespace Garrora.Data
         {
             List<TCompany> returnList = new List<TCompany>();
 
-            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLAzure)
+            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
                 returnList.AddRange(SoundExCompanies(suppliedCompanies));
 
             else
-                if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLLan)
+                if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer)
                 {
                     if (Sql.GetSQLMajorVersion() >= 10)
                     {

@@ -164,7 +164,7 @@ namespace Garrora.Data {
             string SQLNakedStatingCountSQL;
             // MSSQL and other databases get separate statements. The non-MSSQL one also returns
             // Address.* and places the ForeignTable test after the date group.
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.MSSQL) {
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer) {
                 SQL = "SELECT Job.*, Company.CompanyName as _PRELOAD_COMPANYNAME, Company.Salutation as _PRELOAD_SALUTATION, Company.FirstName as _PRELOAD_FIRSTNAME, Company.SurName as _PRELOAD_LASTNAME, Company.RecordType as _PRELOAD_RECORDTYPE FROM (([Job]";
                 SQL += " LEFT JOIN Company on Company.ID = Job.CompanyID) ";
                 SQL += " LEFT JOIN Address on Address.ID = Job.LocationAddressID) ";
@@ -560,7 +560,7 @@ namespace Garrora.Data {
             DbContainer o = null;
             int limit = -1;
             HashSet<PlannigCountItem> PlanningCountItems = null;
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.NONE) { return itemList; }
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.None) { return itemList; }
             // The count query runs and is fully read and closed before the main query opens, so
             // only one reader is open at a time.
             if (loadEngineerPlanningCount) {

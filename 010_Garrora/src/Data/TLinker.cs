@@ -542,7 +542,7 @@ namespace Garrora.Data
                 // On SQLite the ID and table columns are repeated as explicit aliases after the t
                 // and i columns. LoadData reads ID1, ID2, Table1 and Table2 by name, so these
                 // names must survive the union.
-                if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLite)
+                if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
                 {
                     sql += "select *, table2 as t, id2 as i,   id1 as id1, id2 as id2, table1 as table1, table2 as table2 from linker ";
                 }
@@ -564,7 +564,7 @@ namespace Garrora.Data
 
             if (direction == eLinkDirection.To || direction == eLinkDirection.ANY)
             {
-                if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLite)
+                if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
                 {
                     sql += "select *, table1 as t, id1 as i ,   id1 as id1, id2 as id2, table1 as table1, table2 as table2 from linker ";
                 }

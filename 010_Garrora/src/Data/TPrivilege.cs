@@ -442,7 +442,7 @@ namespace Garrora.Data
                 {
                     // Demo databases accept missing defaults; any other database type stops with a
                     // developer error naming the missing enum value.
-                    if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.Demo)
+                    if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.None)
                     {
                         throw new GarroraDeveloperException(string.Format("DEVELOPMENT ERROR\n\r\n\rMissing default setting for TPrivilege.ePriv.{0}." +
                             "\n\rPlease add to TConst.GetDefaults() ", priv.ToString()));

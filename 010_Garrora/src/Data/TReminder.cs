@@ -2959,7 +2959,7 @@ namespace Garrora.Data
             List<Data.TReminder> removals = new List<Data.TReminder>();
 
             // contract visits are removed differently now.. going forward as well, to handle future reminders
-            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.MySQL)
+            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.Access)
             {
                 if (res.Exists(o => o.ForeignTable == TContractVisit.DatabaseTableName))
                 {
@@ -3008,7 +3008,7 @@ namespace Garrora.Data
             // these dont contain reminder objects and should also be removed as they expire
 
             List<TReminder> reminders;
-            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.MySQL)
+            if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.Access)
             {
                 // also clean rem here.. if this is the same table and not MySQL - contract visits handled above
                 reminders = res.FindAll(o => o.ForeignTable != TContractVisit.DatabaseTableName && ((o.ForeignObject == null && o.ForeignTable == TMessageQueue.DatabaseTableName) || o.ForeignObject is TDiary || o.ForeignObject is TContractVisit || o.ForeignObject is TCertificateReminder));
@@ -3115,7 +3115,7 @@ namespace Garrora.Data
             TSuperBase.DbContainer rs = new TSuperBase.DbContainer();
             int maxRecords = -1;
             
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQL_Server)
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
             {
                 // This only matches queries written exactly as "from [Reminder]".
                 sqlText = sqlText.Replace("from [Reminder]", "from [Reminder] with (nolock) ");

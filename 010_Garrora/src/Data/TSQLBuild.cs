@@ -84,7 +84,7 @@ namespace Garrora.Data
 		/// </summary>
 		public static string BuildIndexSQL(string tableName, string indexName, string[] indexOn)
 			{
-			return BuildIndexSQL(TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SqlServer, tableName, indexName, indexOn, false, null);
+			return BuildIndexSQL(TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer, tableName, indexName, indexOn, false, null);
 			}
 
 
@@ -98,7 +98,7 @@ namespace Garrora.Data
 
 		public static string BuildIndexSQL(string tableName, string indexName, string[] indexOn, bool useInclude, string[] includes)
 			{
-			return BuildIndexSQL(TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SqlServer, tableName, indexName, indexOn, useInclude, includes);
+			return BuildIndexSQL(TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer, tableName, indexName, indexOn, useInclude, includes);
 			}
 
 
@@ -302,14 +302,11 @@ namespace Garrora.Data
 
 			switch (ci.DbConfig.CurrDb.DatabaseType)
 				{
-				case Core.eDatabaseType.SqlServer:
+				case Core.eDatabaseType.SQLServer:
 					sql += SqlServer.CreateStart(tableName);
 					break;
 				case Core.eDatabaseType.Access:
 					sql += Access.CreateStart(tableName);
-					break;
-				case Core.eDatabaseType.CarrierPigeon:
-					sql += CarrierPigeon.CreateStart(tableName);
 					break;
 				case Core.eDatabaseType.None:
 					break;
@@ -336,14 +333,11 @@ namespace Garrora.Data
 			// always add standard columns
 			switch (ci.DbConfig.CurrDb.DatabaseType)
 				{
-				case Core.eDatabaseType.SqlServer:
+				case Core.eDatabaseType.SQLServer:
 					sql += SqlServer.CreateEnd(majorFlavour, constaintName, constraintColumnsWithSquareBrackets);
 					break;
 				case Core.eDatabaseType.Access:
 					sql += Access.CreateEnd(majorFlavour, constaintName, constraintColumnsWithSquareBrackets);
-					break;
-				case Core.eDatabaseType.CarrierPigeon:
-					sql += CarrierPigeon.CreateEnd(majorFlavour, constaintName, constraintColumnsWithSquareBrackets);
 					break;
 				case Core.eDatabaseType.None:
 					break;

@@ -526,7 +526,7 @@ namespace Garrora.Data
             // Runs the two queries separately and concatenates the results here, instead of using
             // UNION as the other branch does. The MySQL path can therefore return duplicates that
             // the UNION path removes.
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.mysql)
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 string sql = "select Signature.*, " +
                             "Contact.FirstName as Firstname, " +

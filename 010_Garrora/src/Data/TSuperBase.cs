@@ -78,7 +78,7 @@ namespace Garrora.Data
                     else currentContext = _accessConnectionCurrentContext;
                     // Only non-SQL databases may use a shared per-thread connection. SQL Server
                     // opens a fresh connection for each query in GetListStart.
-                    if (currentContext.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Sql)
+                    if (currentContext.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
                        throw new Core.Exceptions.GarroraGeneralException("SQL Server shouldn't be using single connection");
                     OleDbConnection aConnection = new OleDbConnection(currentContext.DbConfig.ConnectionString);
                     try
@@ -156,7 +156,7 @@ namespace Garrora.Data
             // caller passes.
             useCache = false;
             DBGCallback?.Invoke("After Setting list");
-      if (useCache && dbConfig.CurrDb.DatabaseType != Core.eDatabaseType.Sql)
+      if (useCache && dbConfig.CurrDb.DatabaseType != Core.eDatabaseType.SQLServer)
         useCache = false;
       bool qcExists = false;
       bool refreshCache = false;
@@ -260,11 +260,11 @@ namespace Garrora.Data
         }
         else
         {
-          if (dbConfig.CurrDb.DatabaseType != Core.eDatabaseType.Unset)
+          if (dbConfig.CurrDb.DatabaseType != Core.eDatabaseType.None)
           {
             String connection = dbConfig.ConnectionString;
             DbCommand dbCmd;
-            if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Sql)
+            if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
             {
               container.connection = new SqlConnection(connection);
               dbCmd = new SqlCommand(SQL);
@@ -303,13 +303,13 @@ namespace Garrora.Data
                         // Only SQL Server connections are opened here; the Access connection is
                         // already opened by its getter. The loop repeats while the handler asks
                         // for a retry.
-                        if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Sql) container.connection.Open();
+                        if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer) container.connection.Open();
                 TBase.PossibleDatabaseIssue = false;
               }
                     catch (Exception ex)
                     {
                         DBGCallback?.Invoke(ex.ToString());
-                        if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Sql)
+                        if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
                           container.connection.Close();
                 Exception unwrappedEx = ExceptionHandling.ExceptionHandler(ex, "TBase.GetListStart", null, null, SQL);
                 string currentMethod = MethodBase.GetCurrentMethod().DeclaringType.Name.ToString() + "." + MethodBase.GetCurrentMethod().Name.ToString();
@@ -396,7 +396,7 @@ namespace Garrora.Data
         }
         // The connection is closed and disposed only for SQL Server. The per-thread Access
         // connection is kept open for reuse.
-        if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Sql)
+        if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
         {
           if (container.connection != null)
           {

@@ -54,9 +54,9 @@ namespace Garrora.Data
                     else
                         ci = _ci;
 
-                    if (ci.DbConfig.DatabaseType == Core.eDatabaseType.MicrosoftSQLServer)
+                    if (ci.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
                         _transactionalConnection = new SqlConnection(ci.DbConfig.ConnectionString);
-                    else if (ci.DbConfig.DatabaseType == Core.eDatabaseType.MicrosoftAccess)
+                    else if (ci.DbConfig.DatabaseType == Core.eDatabaseType.Access)
                         _transactionalConnection = new OleDbConnection(ci.DbConfig.ConnectionString);
                     else
                         throw new Core.Exceptions.NotImplementedYet("unimplemented database type");
@@ -88,9 +88,9 @@ namespace Garrora.Data
         {
             // Reads _ci directly, so an instance built with a null context fails here even though
             // the getter would fall back to the current context.
-            if (_ci.DbConfig.DatabaseType == Core.eDatabaseType.MicrosoftSQLServer)
+            if (_ci.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
                 dbTransaction = (TransactionalConnection as SqlConnection).BeginTransaction(transactionMode);
-            else if (_ci.DbConfig.DatabaseType == Core.eDatabaseType.MicrosoftAccess)
+            else if (_ci.DbConfig.DatabaseType == Core.eDatabaseType.Access)
                 dbTransaction = (TransactionalConnection as OleDbConnection).BeginTransaction(transactionMode);
             else
                 throw new NotImplementedYet();

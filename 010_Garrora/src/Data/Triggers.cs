@@ -59,7 +59,7 @@ namespace Garrora.Data
 			var ci = TContext.FindByConnectionSpecName(connectionSpec);
 
 			// Only SqlServer triggers currently supported.
-			if (ci.DbConfig.DatabaseType != Core.eDatabaseType.SqlServer)
+			if (ci.DbConfig.DatabaseType != Core.eDatabaseType.SQLServer)
 				return;
 
 			// No Audit table - no triggers.
@@ -83,7 +83,7 @@ namespace Garrora.Data
 
 		static void TableTriggers(string connectionSpec, eTriggerProcess process)
 			{
-			if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType != Core.eDatabaseType.SqlServer)
+			if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType != Core.eDatabaseType.SQLServer)
 				return;
 
 			foreach (KeyValuePair<Type, TConst.ObjectDescription> kv in TConst.ObjectMetadata)
@@ -125,7 +125,7 @@ namespace Garrora.Data
 
 		static void DatabaseTriggers(string connectionSpec, eTriggerProcess process)
 			{
-			if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType != Core.eDatabaseType.SqlServer)
+			if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType != Core.eDatabaseType.SQLServer)
 				return;
 
 			// Create or Drop  
@@ -153,7 +153,7 @@ namespace Garrora.Data
 				{
 				// Only SQL Server gets the delete trigger; other database types leave this method
 				// without doing anything.
-				if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SqlServer)
+				if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
 					{
 					string sql = "";
 					sql += @"
@@ -254,7 +254,7 @@ namespace Garrora.Data
 
 			public static void Create(string connectionSpec, string TriggerOnTable)
 				{
-				if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SqlServer)
+				if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
 					{
 					string sql = "";
 					sql += @"
@@ -330,7 +330,7 @@ namespace Garrora.Data
 
 			public static void Create(string connectionSpec)
 				{
-				if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SqlServer)
+				if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
 					{
 					string sql = "";
 					sql += @"

@@ -51,7 +51,7 @@ namespace Garrora.Data_Classes
 
 		public static List<MCompanyAndClassification> GetClassificationSearchResultsByELLATRAAccountNumber(string searchValue, int classificaitonID)
 		{
-			if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SqlServer)
+			if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
 			{
 				string sqlText = Sql.Format("Select Top 50 C.ID, CASE WHEN C.RecordType = 'Person' THEN Ltrim(IsNull(FirstName, '') + ' ' + isNull(Surname, '')) ELSE CompanyName END DisplayName, A.ID, A.Line1, A.Line2, A.Line3, A.Town, A.Postcode, CL.ID as ClassificationLinkID, CL.ClassificationID, CL.UserValueText as ClassificationLinkValue "
 					+ "from Company as C inner join (Select * From Address Where CurrentVersion = 1 and ForeignTable = '[Company]' and MainAddress = 1 and Archived = 0 and Deleted = 0 and __Draft = 0) as A on A.ForeignID = C.ID "

@@ -48,7 +48,7 @@ namespace Garrora.Data_Classes
 
 		public static List<MCompanyAndMainSite> GetCompanySearchResultsByCompanyName(string searchValue)
 		{
-			if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SqlServer)
+			if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
 			{
 				string sqlText = GetSQL();
 
@@ -74,7 +74,7 @@ namespace Garrora.Data_Classes
 
 		public static List<MCompanyAndMainSite> GetCompanySearchResultsByPostCode(string searchValue)
 		{
-			if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SqlServer)
+			if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
 			{
 				string sqlText = GetSQL();
 

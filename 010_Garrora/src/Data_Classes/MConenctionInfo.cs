@@ -33,12 +33,12 @@ namespace Garrora.Data_Classes
 
 		private void SetupConnection(string sql)
 		{
-			if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SqlServer)
+			if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer)
 			{
 				conn = new SqlConnection(TContext.Current.DbConfig.ConnectionString);
 				command = new SqlCommand(sql, conn as SqlConnection);
 			}
-			else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.FlightPath)
+			else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
 			{
 				conn = new OleDbConnection(TContext.Current.DbConfig.ConnectionString);
 				command = new OleDbCommand(sql, conn as OleDbConnection);

@@ -17,7 +17,7 @@ namespace Garrora.Data.DatabaseDataManager
         {
             // SQL Server does this in one statement, and NewID() gives each row its own key. Other
             // databases fetch the IDs and update one row at a time with a GUID made here.
-            if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLSERVER)
+            if (TContext.Current.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
             {
                 // Only live TIME items on template jobs are archived. Items that are already
                 // archived, deleted or draft are left alone.

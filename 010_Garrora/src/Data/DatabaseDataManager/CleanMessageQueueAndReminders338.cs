@@ -69,7 +69,7 @@ namespace Garrora.Data.DatabaseDataManager
 
         public override DataVersionChangeRunResult Run()
         {
-            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLSERVER)
+            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer)
             {
                 // We have to prevent re-entrancy (because the update might be quite slow)
                 if (Settings.System.DataVersion.MQ_REMINDER_CLEANUP_GUID_338 != "")

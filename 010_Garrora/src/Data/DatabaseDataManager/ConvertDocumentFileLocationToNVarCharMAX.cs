@@ -39,11 +39,11 @@ namespace Garrora.Data.DatabaseDataManager
         public override DataVersionChangeRunResult Run()
         {
             //Increase the size of the file location.
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQL2k)
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
             {
                 Sql.Execute("ALTER TABLE [Document] ALTER COLUMN [FileLocation] nvarchar(max) NULL");
             }
-            else if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Pervasive)
+            else if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 // Pervasive has no nvarchar(max), so memo is used as its long-text column type.
                 Sql.Execute("ALTER TABLE [Document] ALTER COLUMN [FileLocation] memo NULL");

@@ -13,7 +13,7 @@ namespace Garrora.Data.DatabaseDataManager
             // MySQL uses IIF and other databases use CASE. Both set 1 when Data is null and 0
             // otherwise. Only rows with a null DocumentType change, and CloudStorageStatus is
             // reset to 0 on those rows.
-            if(TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.MYSQL)
+            if(TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 Sql.Execute(Sql.Format("UPDATE [Document] SET [DocumentType] = IIF([Data] IS NULL, 1, 0), [CloudStorageStatus]=0 WHERE [DocumentType] IS NULL {!dad}"));
             }

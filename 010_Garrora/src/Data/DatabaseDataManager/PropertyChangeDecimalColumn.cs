@@ -13,12 +13,12 @@ namespace Garrora.Data.DatabaseDataManager
             // Both columns become nullable decimal(18,2): up to 16 digits before the point and 2
             // after. On SQL Server 1234.567 is stored as 1234.57. Other database types are not
             // changed.
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLSERVER)
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
             {
                 Sql.Execute("ALTER TABLE [PropertyChange] ALTER COLUMN [TargetToNumber] [decimal](18,2) NULL");
                 Sql.Execute("ALTER TABLE [PropertyChange] ALTER COLUMN [TargetToNumber2] [decimal](18,2) NULL");
             }
-            else if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.MYSQL)
+            else if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 Sql.Execute("ALTER TABLE [PropertyChange] ALTER COLUMN [TargetToNumber] DECIMAL (18,2) NULL");
                 Sql.Execute("ALTER TABLE [PropertyChange] ALTER COLUMN [TargetToNumber2] DECIMAL (18,2) NULL");

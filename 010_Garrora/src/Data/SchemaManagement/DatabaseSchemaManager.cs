@@ -94,7 +94,7 @@ namespace Garrora.Data.SchemaManagement
             var savedContext = TContext.FindByConnectionSpecName(connectionName);
 
             // Anything other than SqlServer is treated as Access.
-            bool isSql = savedContext.DbConfig.DatabaseType == eDatabaseType.SqlServer;
+            bool isSql = savedContext.DbConfig.DatabaseType == eDatabaseType.SQLServer;
 
             SchemaInfoBase schemaInfo;
 
@@ -239,7 +239,7 @@ namespace Garrora.Data.SchemaManagement
 
             // After Access fixes the shared connection is dropped and a collection forced so the
             // database file is released; the three-second pause precedes this.
-            if(TContext.Current.DbConfig.DatabaseType == eDatabaseType.AccessDao)
+            if(TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
             {
                 TSuperBase.accessConnection = null;
                 Thread.Sleep(3000);
@@ -494,7 +494,7 @@ namespace Garrora.Data.SchemaManagement
                         }
 
                         //Added for identifying included columns on an index
-                        if (dbType == eDatabaseType.SqlServer)
+                        if (dbType == eDatabaseType.SQLServer)
                         {
                             string[] columnsIncluded = new string[] { };
                             if (!string.IsNullOrEmpty(indexInfo.IncludedColumns))
@@ -564,7 +564,7 @@ namespace Garrora.Data.SchemaManagement
             {
                 List<string> checkPrimaryKey = new List<string>();
 
-                if (dbType == eDatabaseType.AccessDao)
+                if (dbType == eDatabaseType.Access)
                 {
                     // Access primary keys appear as "Index_" or "PrimaryKey" names, SQL Server
                     // ones as "PK_"; these are never reported as unexpected.

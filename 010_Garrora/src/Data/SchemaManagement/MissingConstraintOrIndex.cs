@@ -59,7 +59,7 @@ namespace Garrora.Data.SchemaManagement
         
             // Only SQLOLEDB counts as SQL Server; any other type is passed to the index builders
             // as false.
-            var isSql = (context.DbConfig.DatabaseType == eDatabaseType.SQLOLEDB);
+            var isSql = (context.DbConfig.DatabaseType == eDatabaseType.SQLServer);
 
             // Split on commas. Index column names are trimmed below, while constraint columns are
             // passed on as split.

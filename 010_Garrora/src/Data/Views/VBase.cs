@@ -115,7 +115,7 @@ namespace Garrora.Data.Views
             {
                 DbCommand dbcom;
                 string connectionString = TContext.Current.DbConfig.ConnectionString;
-                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.MsSql)
+                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                 {
                     returnContainer.connection = new SqlConnection(connectionString);
                     dbcom = new SqlCommand(SQL);
@@ -142,7 +142,7 @@ namespace Garrora.Data.Views
                     bRetry = false;
                     try
                     {
-                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.MsSql)
+                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                         {
                             returnContainer.connection.Open();
                         }
@@ -150,7 +150,7 @@ namespace Garrora.Data.Views
                     }
                     catch (Exception ex)
                     {
-                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.MsSql)
+                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                         {
                             returnContainer.connection.Close();
                         }
@@ -220,7 +220,7 @@ namespace Garrora.Data.Views
                 {
                     container.dataReader.Close();
                 }
-                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.MsSql && container.connection != null)
+                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer && container.connection != null)
                 {
                     container.connection.Close();
                     container.connection.Dispose();

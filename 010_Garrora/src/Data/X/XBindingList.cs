@@ -46,7 +46,7 @@ namespace Garrora.Data.X
 
       // The cloud status check runs only on MS SQL Server databases. The timestamp set here delays
       // the first refresh by five seconds after loading.
-      cloudCheckOkForThisDBType = TContext.Current.DbConfig.DatabaseType == eDatabaseType.MS_SQL_SERVER;
+      cloudCheckOkForThisDBType = TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer;
       lastCloudStatusTimestamp = DateTime.Now;
       // The reset event tells bound grids to re-read every row after the backing collections are
       // replaced.

@@ -635,9 +635,9 @@ namespace Garrora.Data.X
         string _JobNumbers;
         bool JobNumbers_CACHED;
         [XPropertyDependency("this", new string[] { nameof(JobNumber) })]
-        [XPropertyDependency(eDatabaseType.eMSSQL, nameof(JobLinkers), new string[] { nameof(XVJobLinker.JobNumber) })]
-        [XPropertyDependency(eDatabaseType.ePostgres, nameof(JobLinkers1), new string[] { nameof(XVJobLinker.JobNumber) })]
-        [XPropertyDependency(eDatabaseType.ePostgres, nameof(JobLinkers2), new string[] { nameof(XVJobLinker.JobNumber) })]
+        [XPropertyDependency(eDatabaseType.SQLServer, nameof(JobLinkers), new string[] { nameof(XVJobLinker.JobNumber) })]
+        [XPropertyDependency(eDatabaseType.Access, nameof(JobLinkers1), new string[] { nameof(XVJobLinker.JobNumber) })]
+        [XPropertyDependency(eDatabaseType.Access, nameof(JobLinkers2), new string[] { nameof(XVJobLinker.JobNumber) })]
         [GarroraReportOptions(true, false, "Job Number/s")]
         public string JobNumbers
         {

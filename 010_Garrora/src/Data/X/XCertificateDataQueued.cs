@@ -650,9 +650,9 @@ namespace Garrora.Data.X
         /// MariaDB, and JobLinkers1 and JobLinkers2 for MSSQL. EffectiveJobLinkers merges whichever
         /// ones were loaded.
         /// </summary>
-        [XPropertyDependency(Core.eDatabaseType.MariaDB, "JobLinkers", "JobNumber")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "JobLinkers1", "JobNumber")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "JobLinkers2", "JobNumber")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "JobLinkers", "JobNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "JobLinkers1", "JobNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "JobLinkers2", "JobNumber")]
         [GarroraReportOptions(true, false, "Job Number/s")]
         public string JobNumbers
         {

@@ -534,9 +534,9 @@ namespace Garrora.Data.X
 
 		#region Invoice Cols
 		[GarroraReportOptions(true, false, "Last Invoice Date", GarroraReportOptions.eDisplayFormat.DateOnly)]
-		[XPropertyDependency(eDatabaseType.Intelligent, "InvoiceLinkers", "InvoiceDate")]
-		[XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers1", "InvoiceDate")]
-		[XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers2", "InvoiceDate")]
+		[XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceDate")]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "InvoiceDate")]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "InvoiceDate")]
 		public DateTime? LastInvoiceDate
 		{
 			get
@@ -582,9 +582,9 @@ namespace Garrora.Data.X
 
 		[GarroraReportOptions(true, false, "Invoiced Amount", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom)]
 		[XPropertyDependency("this", "DefaultCurrency" )]
-		[XPropertyDependency(eDatabaseType.Intelligent, "InvoiceLinkers", "TotalNettStoredNativeCurrency", "InvoiceID", "Reason", "TotalCreditNettNativeCurrency")]
-		[XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers1", "TotalNettStoredNativeCurrency", "InvoiceID", "Reason", "TotalCreditNettNativeCurrency")]
-		[XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers2", "TotalNettStoredNativeCurrency", "InvoiceID", "Reason", "TotalCreditNettNativeCurrency")]
+		[XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "TotalNettStoredNativeCurrency", "InvoiceID", "Reason", "TotalCreditNettNativeCurrency")]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "TotalNettStoredNativeCurrency", "InvoiceID", "Reason", "TotalCreditNettNativeCurrency")]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "TotalNettStoredNativeCurrency", "InvoiceID", "Reason", "TotalCreditNettNativeCurrency")]
 
 		public decimal InvoicedAmount
 		{

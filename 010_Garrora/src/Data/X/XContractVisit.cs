@@ -814,9 +814,9 @@ namespace Garrora.Data.X
                 true,
                 true,
                 "Job Number(s)")]
-        [XPropertyDependency(eDatabaseType.SQLite, "JobLinkers", "JobNumber", "JobID")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers1", "JobNumber", "JobID")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers2", "JobNumber", "JobID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "JobLinkers", "JobNumber", "JobID")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers1", "JobNumber", "JobID")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers2", "JobNumber", "JobID")]
         public string JobNumbers
         {
             get
@@ -949,9 +949,9 @@ namespace Garrora.Data.X
           usage: GarroraReportOptions.eUsage.ListsAndReports,
           alignment: GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.SQLite, "JobLinkers", "JobTotalCost", "JobCurrency", "JobExchangeRate", "JobID")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers1", "JobTotalCost", "JobCurrency", "JobExchangeRate", "JobID")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers2", "JobTotalCost", "JobCurrency", "JobExchangeRate", "JobID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "JobLinkers", "JobTotalCost", "JobCurrency", "JobExchangeRate", "JobID")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers1", "JobTotalCost", "JobCurrency", "JobExchangeRate", "JobID")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers2", "JobTotalCost", "JobCurrency", "JobExchangeRate", "JobID")]
         public decimal? JobTotalNettCostNativeCurrency
         {
             get
@@ -1062,9 +1062,9 @@ namespace Garrora.Data.X
                 usage: GarroraReportOptions.eUsage.ListsAndReports,
                 alignment: GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.SQLite, "JobLinkers", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers1", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers2", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "JobLinkers", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers1", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers2", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
         public decimal? JobTotalNettNativeCurrency
         {
             get

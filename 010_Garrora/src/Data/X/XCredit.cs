@@ -740,9 +740,9 @@ namespace Garrora.Data.X
         /// Which linker lists feed this column depends on the database type: one list for Sage50
         /// and two for Sage200. EffectiveInvoiceLinkers merges whichever of them were loaded.
         /// </summary>
-        [XPropertyDependency(Core.eDatabaseType.Sage50, "InvoiceLinkers", new string[] { "ProjectNumber" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers1", new string[] { "ProjectNumber" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers2", new string[] { "ProjectNumber" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new string[] { "ProjectNumber" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new string[] { "ProjectNumber" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new string[] { "ProjectNumber" })]
         [GarroraReportOptions(true, true, "Project No")]
         public string ProjectNumber
         {
@@ -770,9 +770,9 @@ namespace Garrora.Data.X
             }
         }
 
-        [XPropertyDependency(Core.eDatabaseType.Sage50, "InvoiceLinkers", new string[] { "InvoiceNumber" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers1", new string[] { "InvoiceNumber" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers2", new string[] { "InvoiceNumber" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new string[] { "InvoiceNumber" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new string[] { "InvoiceNumber" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new string[] { "InvoiceNumber" })]
         [GarroraReportOptions(true, true, "Invoice No")]
         public string InvoiceNumber
         {
@@ -798,9 +798,9 @@ namespace Garrora.Data.X
             }
         }
 
-        [XPropertyDependency(Core.eDatabaseType.Sage50, "InvoiceLinkers", new string[] { "InvoiceDate" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers1", new string[] { "InvoiceDate" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers2", new string[] { "InvoiceDate" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new string[] { "InvoiceDate" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new string[] { "InvoiceDate" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new string[] { "InvoiceDate" })]
         [GarroraReportOptions(true, false, "Invoice Date")]
         public DateTime? InvoiceDate
         {
@@ -831,9 +831,9 @@ namespace Garrora.Data.X
             }
         }
 
-        [XPropertyDependency(Core.eDatabaseType.Sage50, "InvoiceLinkers", new string[] { "InvoicePaid" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers1", new string[] { "InvoicePaid" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers2", new string[] { "InvoicePaid" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new string[] { "InvoicePaid" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new string[] { "InvoicePaid" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new string[] { "InvoicePaid" })]
         [GarroraReportOptions(true, false, "Invoice Paid")]
         public bool? InvoicePaid
         {
@@ -866,9 +866,9 @@ namespace Garrora.Data.X
             }
         }
 
-        [XPropertyDependency(Core.eDatabaseType.Sage50, "InvoiceLinkers", new string[] { "InvoicePaidDate" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers1", new string[] { "InvoicePaidDate" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers2", new string[] { "InvoicePaidDate" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new string[] { "InvoicePaidDate" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new string[] { "InvoicePaidDate" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new string[] { "InvoicePaidDate" })]
         [GarroraReportOptions(true, false, "Invoice Paid Date")]
         public DateTime? InvoicePaidDate
         {
@@ -898,9 +898,9 @@ namespace Garrora.Data.X
             }
         }
 
-        [XPropertyDependency(Core.eDatabaseType.Sage50, "InvoiceLinkers", new string[] { "TotalNettStoredNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers1", new string[] { "TotalNettStoredNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers2", new string[] { "TotalNettStoredNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new string[] { "TotalNettStoredNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new string[] { "TotalNettStoredNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new string[] { "TotalNettStoredNativeCurrency" })]
         [GarroraReportOptions(true, false, "Invoice Total Nett", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         public decimal? InvoiceTotalNettNativeCurrency
         {
@@ -931,9 +931,9 @@ namespace Garrora.Data.X
             }
         }
 
-        [XPropertyDependency(Core.eDatabaseType.Sage50, "InvoiceLinkers", new string[] { "TotalGrossStoredNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers1", new string[] { "TotalGrossStoredNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers2", new string[] { "TotalGrossStoredNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new string[] { "TotalGrossStoredNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new string[] { "TotalGrossStoredNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new string[] { "TotalGrossStoredNativeCurrency" })]
         [GarroraReportOptions(true, false, "Invoice Total Gross", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         public decimal? InvoiceTotalGrossNativeCurrency
         {
@@ -962,9 +962,9 @@ namespace Garrora.Data.X
             }
         }
 
-        [XPropertyDependency(Core.eDatabaseType.Sage50, "InvoiceLinkers", new string[] { "TotalTaxStoredNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers1", new string[] { "TotalTaxStoredNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Sage200, "InvoiceLinkers2", new string[] { "TotalTaxStoredNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new string[] { "TotalTaxStoredNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new string[] { "TotalTaxStoredNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new string[] { "TotalTaxStoredNativeCurrency" })]
         [GarroraReportOptions(true, false, "Invoice Total Tax", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         public decimal? InvoiceTotalTaxNativeCurrency
         {

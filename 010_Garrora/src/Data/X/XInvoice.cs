@@ -951,9 +951,9 @@ namespace Garrora.Data.X
 
         [GarroraReportOptions(true, false, "Days from Quote")]
         [XPropertyDependency("this", new string[] { "InvoiceDate" })]
-        [XPropertyDependency((eDatabaseType.MYSQL55), "QuoteLinkers", new string[] { "QuoteDate" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "QuoteLinkers1", new string[] { "QuoteDate" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "QuoteLinkers2", new string[] { "QuoteDate" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "QuoteLinkers", new string[] { "QuoteDate" })]
+        [XPropertyDependency((eDatabaseType.Access), "QuoteLinkers1", new string[] { "QuoteDate" })]
+        [XPropertyDependency((eDatabaseType.Access), "QuoteLinkers2", new string[] { "QuoteDate" })]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         public int? DaysFromQuoteToInvoice
         {
@@ -1102,9 +1102,9 @@ namespace Garrora.Data.X
         string _JobCategory;
         bool JobCategory_CACHED = false;
         //JobCategory JobCategory JobCategory JobCategory JobCategory JobCategory JobCategory JobCategory JobCategory
-        [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "JobCategory" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "JobCategory" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "JobCategory" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "JobLinkers", new string[] { "JobCategory" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers1", new string[] { "JobCategory" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers2", new string[] { "JobCategory" })]
         [GarroraReportOptions(true, false, "Job Category")]
         [XGroupable()]
         public string JobCategory
@@ -1138,9 +1138,9 @@ namespace Garrora.Data.X
         string _JobNumber;
         bool JobNumber_CACHED = false;
         //JobNumber JobNumber JobNumber JobNumber JobNumber JobNumber JobNumber JobNumber JobNumber JobNumber JobNumber
-        [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "JobNumber" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "JobNumber" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "JobNumber" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "JobLinkers", new string[] { "JobNumber" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers1", new string[] { "JobNumber" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers2", new string[] { "JobNumber" })]
         [GarroraReportOptions(true, false, "Job No")]
         [XGroupable()]
         public string JobNumber
@@ -1172,9 +1172,9 @@ namespace Garrora.Data.X
         string _JobNumberPrefixed;
         bool JobNumberPrefixed_CACHED = false;
         //JobNumberPrefixed JobNumberPrefixed JobNumberPrefixed JobNumberPrefixed JobNumberPrefixed JobNumberPrefixed JobNumberPrefixed JobNumberPrefixed
-        [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "JobNumberPrefixed" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "JobNumberPrefixed" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "JobNumberPrefixed" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "JobLinkers", new string[] { "JobNumberPrefixed" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers1", new string[] { "JobNumberPrefixed" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers2", new string[] { "JobNumberPrefixed" })]
         [GarroraReportOptions(true, false, "Job No (Prefixed)")]
         [XGroupable()]
         public string JobNumberPrefixed
@@ -1207,9 +1207,9 @@ namespace Garrora.Data.X
         string _JobLocationAddressText;
         bool JobLocationAddressText_CACHED = false;
         //JobLocationAddressText JobLocationAddressText JobLocationAddressText JobLocationAddressText JobLocationAddressText JobLocationAddressText
-        [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "LocationAddressOneLine" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "LocationAddressOneLine" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "LocationAddressOneLine" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "JobLinkers", new string[] { "LocationAddressOneLine" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers1", new string[] { "LocationAddressOneLine" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers2", new string[] { "LocationAddressOneLine" })]
         [GarroraReportOptions(true, false, "Job Address")]
         [XGroupable()]
         public string JobLocationAddressText
@@ -1243,9 +1243,9 @@ namespace Garrora.Data.X
         string _JobLocationAddressAndDesc;
         bool JobLocationAddressAndDesc_CACHED = false;
         //JobLocationAddressAndDesc JobLocationAddressAndDesc JobLocationAddressAndDesc JobLocationAddressAndDesc JobLocationAddressAndDesc JobLocationAddressAndDesc JobLocationAddressAndDesc 
-        [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "LocationAddressDescriptionAndAddressOneLine" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "LocationAddressDescriptionAndAddressOneLine" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "LocationAddressDescriptionAndAddressOneLine" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "JobLinkers", new string[] { "LocationAddressDescriptionAndAddressOneLine" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers1", new string[] { "LocationAddressDescriptionAndAddressOneLine" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers2", new string[] { "LocationAddressDescriptionAndAddressOneLine" })]
         [GarroraReportOptions(true, false, "Job Address (inc. Description)")]
         [XGroupable()]
         public string JobLocationAddressAndDesc
@@ -1275,9 +1275,9 @@ namespace Garrora.Data.X
         string _JobLocationAddressDesc;
         bool JobLocationAddressDesc_CACHED = false;
         //JobLocationAddressDesc JobLocationAddressDesc JobLocationAddressDesc JobLocationAddressDesc JobLocationAddressDesc JobLocationAddressDesc JobLocationAddressDesc
-        [XPropertyDependency((eDatabaseType.MYSQL55), "JobLinkers", new string[] { "LocationAddressDescription" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers1", new string[] { "LocationAddressDescription" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "JobLinkers2", new string[] { "LocationAddressDescription" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "JobLinkers", new string[] { "LocationAddressDescription" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers1", new string[] { "LocationAddressDescription" })]
+        [XPropertyDependency((eDatabaseType.Access), "JobLinkers2", new string[] { "LocationAddressDescription" })]
         [GarroraReportOptions(true, false, "Job Address Description")]
         [XGroupable()]
         public string JobLocationAddressDesc
@@ -1317,9 +1317,9 @@ namespace Garrora.Data.X
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "Quote Total (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", new string[] { "DefaultCurrency" })]
-        [XPropertyDependency((eDatabaseType.MYSQL55), "QuoteLinkers", new string[] { "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "QuoteLinkers1", new string[] { "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "QuoteLinkers2", new string[] { "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "QuoteLinkers", new string[] { "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID" })]
+        [XPropertyDependency((eDatabaseType.Access), "QuoteLinkers1", new string[] { "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID" })]
+        [XPropertyDependency((eDatabaseType.Access), "QuoteLinkers2", new string[] { "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID" })]
         public decimal? QuoteTotalNativeCurrency
         {
             get
@@ -1434,9 +1434,9 @@ namespace Garrora.Data.X
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "Sales Order Total (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", new string[] { "DefaultCurrency" })]
-        [XPropertyDependency((eDatabaseType.MYSQL55), "SOLinkers", new string[] { "SOTotal", "SOCurrency", "SOExchangeRate", "SOID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "SOLinkers1", new string[] { "SOTotal", "SOCurrency", "SOExchangeRate", "SOID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "SOLinkers2", new string[] { "SOTotal", "SOCurrency", "SOExchangeRate", "SOID" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "SOLinkers", new string[] { "SOTotal", "SOCurrency", "SOExchangeRate", "SOID" })]
+        [XPropertyDependency((eDatabaseType.Access), "SOLinkers1", new string[] { "SOTotal", "SOCurrency", "SOExchangeRate", "SOID" })]
+        [XPropertyDependency((eDatabaseType.Access), "SOLinkers2", new string[] { "SOTotal", "SOCurrency", "SOExchangeRate", "SOID" })]
         public decimal? SOTotalNativeCurrency
         {
             get
@@ -1636,7 +1636,7 @@ namespace Garrora.Data.X
         /// The attribute limits this property to MYSQL55 databases. It sums CostTotal over the
         /// loaded items, giving 0 when no items are loaded.
         /// </summary>
-        [XLimitDatabaseTypes(eDatabaseType.MYSQL55)]
+        [XLimitDatabaseTypes(eDatabaseType.SQLServer)]
         [XPropertyDependency("Items", new string[] { "CostTotal" })]
         public decimal TotalCost
         {
@@ -1785,9 +1785,9 @@ namespace Garrora.Data.X
         [XForeignKey("InvoiceItem", "InvoiceID", "ID", eXReadOption.Active)]
         public List<XInvoiceItem> Items { get; private set; }
 
-        [XPropertyDependency((eDatabaseType.MYSQL55), "POLinkers", new string[] { "POID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "POLinkers1", new string[] { "POID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "POLinkers2", new string[] { "POID" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "POLinkers", new string[] { "POID" })]
+        [XPropertyDependency((eDatabaseType.Access), "POLinkers1", new string[] { "POID" })]
+        [XPropertyDependency((eDatabaseType.Access), "POLinkers2", new string[] { "POID" })]
         public int POLinkers_POID
         {
             [Obsolete("This property does not exist! It is used to force the load of another table!", false)]
@@ -1844,9 +1844,9 @@ namespace Garrora.Data.X
         //PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber PONumber
         [GarroraReportOptions(true, false, "PO No")]
         [XGroupable()]
-        [XPropertyDependency((eDatabaseType.MYSQL55), "POLinkers", new string[] { "PONumber" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "POLinkers1", new string[] { "PONumber" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "POLinkers2", new string[] { "PONumber" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "POLinkers", new string[] { "PONumber" })]
+        [XPropertyDependency((eDatabaseType.Access), "POLinkers1", new string[] { "PONumber" })]
+        [XPropertyDependency((eDatabaseType.Access), "POLinkers2", new string[] { "PONumber" })]
         public string PONumber
         {
             get
@@ -1921,9 +1921,9 @@ namespace Garrora.Data.X
         //CreditTotalNettNativeCurrency CreditTotalNettNativeCurrency CreditTotalNettNativeCurrency CreditTotalNettNativeCurrency CreditTotalNettNativeCurrency
         [GarroraReportOptions(true, false, "Credit Total Nett", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
-        [XPropertyDependency((eDatabaseType.MYSQL55), "CreditLinkers", new string[] { "TotalNettStoredNativeCurrency", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers1", new string[] { "TotalNettStoredNativeCurrency", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers2", new string[] { "TotalNettStoredNativeCurrency", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "CreditLinkers", new string[] { "TotalNettStoredNativeCurrency", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers1", new string[] { "TotalNettStoredNativeCurrency", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers2", new string[] { "TotalNettStoredNativeCurrency", "CreditID" })]
         public decimal? CreditTotalNettNativeCurrency
         {
             get
@@ -1972,9 +1972,9 @@ namespace Garrora.Data.X
         //CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers
         //CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers CreditNumbers 
         [GarroraReportOptions(true, false, "Credit No/s")]
-        [XPropertyDependency((eDatabaseType.MYSQL55), "CreditLinkers", new string[] { "CreditNumber" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers1", new string[] { "CreditNumber" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers2", new string[] { "CreditNumber" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "CreditLinkers", new string[] { "CreditNumber" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers1", new string[] { "CreditNumber" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers2", new string[] { "CreditNumber" })]
         public string CreditNumbers
         {
             get
@@ -2009,9 +2009,9 @@ namespace Garrora.Data.X
         bool CreditTotalNett_CACHED = false;
         //CreditTotalNett CreditTotalNett CreditTotalNett CreditTotalNett CreditTotalNett CreditTotalNett CreditTotalNett 
         //CreditTotalNett CreditTotalNett CreditTotalNett CreditTotalNett CreditTotalNett CreditTotalNett 
-        [XPropertyDependency((eDatabaseType.MYSQL55), "CreditLinkers", new string[] { "TotalNettStored", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers1", new string[] { "TotalNettStored", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers2", new string[] { "TotalNettStored", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "CreditLinkers", new string[] { "TotalNettStored", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers1", new string[] { "TotalNettStored", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers2", new string[] { "TotalNettStored", "CreditID" })]
         public decimal? CreditTotalNett
         {
             get
@@ -2052,9 +2052,9 @@ namespace Garrora.Data.X
         }
 
         //CreditMaxDate CreditMaxDate CreditMaxDate CreditMaxDate CreditMaxDate CreditMaxDate CreditMaxDate
-        [XPropertyDependency((eDatabaseType.MYSQL55), "CreditLinkers", new string[] { "CreditDate" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers1", new string[] { "CreditDate" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers2", new string[] { "CreditDate" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "CreditLinkers", new string[] { "CreditDate" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers1", new string[] { "CreditDate" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers2", new string[] { "CreditDate" })]
         public DateTime? CreditMaxDate
         {
             get
@@ -2076,9 +2076,9 @@ namespace Garrora.Data.X
         decimal? _CreditTotalGross;
         bool CreditTotalGross_CACHED = false;
         //CreditTotalGross CreditTotalGross CreditTotalGross CreditTotalGross CreditTotalGross CreditTotalGross CreditTotalGross
-        [XPropertyDependency((eDatabaseType.MYSQL55), "CreditLinkers", new string[] { "TotalGrossStored", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers1", new string[] { "TotalGrossStored", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers2", new string[] { "TotalGrossStored", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "CreditLinkers", new string[] { "TotalGrossStored", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers1", new string[] { "TotalGrossStored", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers2", new string[] { "TotalGrossStored", "CreditID" })]
         public decimal? CreditTotalGross
         {
             get
@@ -2122,9 +2122,9 @@ namespace Garrora.Data.X
         string _CreditIDs;
         bool CreditIDs_CACHED = false;
         //CreditIDs CreditIDs CreditIDs CreditIDs CreditIDs CreditIDs CreditIDs CreditIDs 
-        [XPropertyDependency((eDatabaseType.MYSQL55), "CreditLinkers", new string[] { "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers1", new string[] { "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers2", new string[] { "CreditID" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "CreditLinkers", new string[] { "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers1", new string[] { "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers2", new string[] { "CreditID" })]
         public string CreditIDs
         {
             get
@@ -2153,9 +2153,9 @@ namespace Garrora.Data.X
         //CreditTotalGrossNativeCurrency CreditTotalGrossNativeCurrency CreditTotalGrossNativeCurrency CreditTotalGrossNativeCurrency CreditTotalGrossNativeCurrency
         [GarroraReportOptions(true, false, "Credit Total Gross", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
-        [XPropertyDependency((eDatabaseType.MYSQL55), "CreditLinkers", new string[] { "TotalGrossStoredNativeCurrency", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers1", new string[] { "TotalGrossStoredNativeCurrency", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers2", new string[] { "TotalGrossStoredNativeCurrency", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "CreditLinkers", new string[] { "TotalGrossStoredNativeCurrency", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers1", new string[] { "TotalGrossStoredNativeCurrency", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers2", new string[] { "TotalGrossStoredNativeCurrency", "CreditID" })]
         public decimal? CreditTotalGrossNativeCurrency
         {
             get
@@ -2200,9 +2200,9 @@ namespace Garrora.Data.X
         //TotalTaxStoredNativeCurrency TotalTaxStoredNativeCurrency TotalTaxStoredNativeCurrency TotalTaxStoredNativeCurrency TotalTaxStoredNativeCurrency
         [GarroraReportOptions(true, false, "Credit Total Tax", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
-        [XPropertyDependency((eDatabaseType.MYSQL55), "CreditLinkers", new string[] { "TotalTaxStoredNativeCurrency", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers1", new string[] { "TotalTaxStoredNativeCurrency", "CreditID" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "CreditLinkers2", new string[] { "TotalTaxStoredNativeCurrency", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "CreditLinkers", new string[] { "TotalTaxStoredNativeCurrency", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers1", new string[] { "TotalTaxStoredNativeCurrency", "CreditID" })]
+        [XPropertyDependency((eDatabaseType.Access), "CreditLinkers2", new string[] { "TotalTaxStoredNativeCurrency", "CreditID" })]
         public decimal? CreditTotalTaxNativeCurrency
         {
             get
@@ -2248,9 +2248,9 @@ namespace Garrora.Data.X
         string _ProjectNumber;
         bool ProjectNumber_CACHED = false;
         //ProjectNumber ProjectNumber ProjectNumber ProjectNumber ProjectNumber ProjectNumber ProjectNumber ProjectNumber ProjectNumber ProjectNumber ProjectNumber ProjectNumber
-        [XPropertyDependency((eDatabaseType.MYSQL55), "ProjectLinkers", new string[] { "ProjectNumber" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "ProjectLinkers1", new string[] { "ProjectNumber" })]
-        [XPropertyDependency((eDatabaseType.MSSQL2016), "ProjectLinkers2", new string[] { "ProjectNumber" })]
+        [XPropertyDependency((eDatabaseType.SQLServer), "ProjectLinkers", new string[] { "ProjectNumber" })]
+        [XPropertyDependency((eDatabaseType.Access), "ProjectLinkers1", new string[] { "ProjectNumber" })]
+        [XPropertyDependency((eDatabaseType.Access), "ProjectLinkers2", new string[] { "ProjectNumber" })]
         [GarroraReportOptions(true, false, "Project No")]
         [XGroupable()]
         public string ProjectNumber

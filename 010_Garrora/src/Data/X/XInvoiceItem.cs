@@ -308,9 +308,9 @@ namespace Garrora.Data.X
         [XForeignKey("Invoice", "ID", "InvoiceID", eXReadOption.Active, eXJoinType.LEFT, "")]
         public XInvoice Invoice { get; private set; }
 
-        [XPropertyDependency(Core.eDatabaseType.Source_outGoingM, "POItemLinkers", "ID", "POID")]
-        [XPropertyDependency(Core.eDatabaseType.Source_outGoingL, "POItemLinkers1", "ID", "POID")]
-        [XPropertyDependency(Core.eDatabaseType.Source_outGoingL, "POItemLinkers2", "ID", "POID")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "POItemLinkers", "ID", "POID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "POItemLinkers1", "ID", "POID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "POItemLinkers2", "ID", "POID")]
         public int POItemCount
         {
             // A null and an empty linker list both count as 0.
@@ -415,9 +415,9 @@ namespace Garrora.Data.X
         [XPropertyDependency("this", "POItemsTotalInInvoiceCurrency", "CostFromPOItem", "POItemCount", "EffectiveQuantity",
                              "UnitOfSale", "CostEach", "ItemGroupQty", "InvoicePOLinkers_POID", "CurrencyID", "ExchangeRate", "DefaultCurrency")]
         [XPropertyDependency("Invoice", "ExchangeRate", "CurrencyID")]
-        [XPropertyDependency(Core.eDatabaseType.Source_outGoingM, "POItemLinkers", "TotalNativeCurrency")]
-        [XPropertyDependency(Core.eDatabaseType.Source_outGoingL, "POItemLinkers1", "TotalNativeCurrency")]
-        [XPropertyDependency(Core.eDatabaseType.Source_outGoingL, "POItemLinkers2", "TotalNativeCurrency")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "POItemLinkers", "TotalNativeCurrency")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "POItemLinkers1", "TotalNativeCurrency")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "POItemLinkers2", "TotalNativeCurrency")]
         public decimal CostTotal
         {
             get

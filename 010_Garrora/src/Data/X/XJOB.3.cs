@@ -506,9 +506,9 @@ namespace Garrora.Data.X
 
         #region HasUnpaidInvoice
         [GarroraReportOptions(true, false, "Unpaid Invoice/s")]
-        [XPropertyDependency(Core.eDatabaseType.SQLite, "InvoiceLinkers", "InvoicePaid")]
-        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers1", "InvoicePaid")]
-        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers2", "InvoicePaid")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", "InvoicePaid")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", "InvoicePaid")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", "InvoicePaid")]
         [XGroupable]
         public bool UnpaidInvoices
         {

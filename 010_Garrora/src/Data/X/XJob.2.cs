@@ -153,9 +153,9 @@ namespace Garrora.Data.X
           , GarroraReportOptions.eSummaryType.Custom
           , GarroraReportOptions.eUsage.ListsAndReports
         )]
-        [XPropertyDependency(Core.eDatabaseType.Main, "InvoiceLinkers", new String[] { "TotalGrossStoredNativeCurrency", "InvoiceID", "TotalCreditGrossNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Legacy, "InvoiceLinkers1", new String[] { "TotalGrossStoredNativeCurrency", "InvoiceID", "TotalCreditGrossNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Legacy, "InvoiceLinkers2", new String[] { "TotalGrossStoredNativeCurrency", "InvoiceID", "TotalCreditGrossNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new String[] { "TotalGrossStoredNativeCurrency", "InvoiceID", "TotalCreditGrossNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new String[] { "TotalGrossStoredNativeCurrency", "InvoiceID", "TotalCreditGrossNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new String[] { "TotalGrossStoredNativeCurrency", "InvoiceID", "TotalCreditGrossNativeCurrency" })]
         public Decimal? TotalInvoiceValue
         {
             get
@@ -292,9 +292,9 @@ namespace Garrora.Data.X
           , GarroraReportOptions.eSummaryType.Custom
           , GarroraReportOptions.eUsage.ListsAndReports
         )]
-        [XPropertyDependency(Core.eDatabaseType.Main, "InvoiceLinkers", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency", "InvoiceDate", "CreditMaxDate" })]
-        [XPropertyDependency(Core.eDatabaseType.Legacy, "InvoiceLinkers1", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency", "InvoiceDate", "CreditMaxDate" })]
-        [XPropertyDependency(Core.eDatabaseType.Legacy, "InvoiceLinkers2", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency", "InvoiceDate", "CreditMaxDate" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency", "InvoiceDate", "CreditMaxDate" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency", "InvoiceDate", "CreditMaxDate" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency", "InvoiceDate", "CreditMaxDate" })]
         public Decimal? TotalInvoiceValueNettThisMonth
         {
             get
@@ -446,9 +446,9 @@ namespace Garrora.Data.X
           , GarroraReportOptions.eSummaryType.Custom
           , GarroraReportOptions.eUsage.ListsAndReports
         )]
-        [XPropertyDependency(Core.eDatabaseType.Main, "InvoiceLinkers", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Legacy, "InvoiceLinkers1", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency" })]
-        [XPropertyDependency(Core.eDatabaseType.Legacy, "InvoiceLinkers2", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", new String[] { "TotalNettStoredNativeCurrency", "InvoiceID", "TotalCreditNettNativeCurrency" })]
         public Decimal? TotalInvoiceValueNett
         {
             get
@@ -764,7 +764,7 @@ namespace Garrora.Data.X
         [XAggregateFuntion(Garrora.ReportClasses.PropertyContainer.eAggregateFunctionType.MIN,
                             Garrora.ReportClasses.PropertyContainer.eAggregateFunctionType.MAX)]
         [GarroraReportOptions(true, true, "Target Close Date", GarroraReportOptions.eDisplayFormat.DateAndTime)]
-        [XLimitDatabaseTypes(new Core.eDatabaseType[] { Core.eDatabaseType.Main })]
+        [XLimitDatabaseTypes(new Core.eDatabaseType[] { Core.eDatabaseType.SQLServer })]
         [XPropertyDependency("this", new String[] { "CallDate", "LocationAddressGrouping" })]
         [XPropertyDependency("ApplicableSLAs", new String[] { "ResponseTime" })]
         public DateTime? TargetCloseDate

@@ -168,9 +168,9 @@ namespace Garrora.Data.X
 		/// it pulls in the linker on POID for each database type: POLinkers on MSSQL, and
 		/// POLinkers1 and POLinkers2 on MySQL.
 		/// </summary>
-		[XPropertyDependency(eDatabaseType.MSSQL, "POLinkers", "POID")]
-		[XPropertyDependency(eDatabaseType.MYSQL, "POLinkers1", "POID")]
-		[XPropertyDependency(eDatabaseType.MYSQL, "POLinkers2", "POID")]
+		[XPropertyDependency(eDatabaseType.SQLServer, "POLinkers", "POID")]
+		[XPropertyDependency(eDatabaseType.Access, "POLinkers1", "POID")]
+		[XPropertyDependency(eDatabaseType.Access, "POLinkers2", "POID")]
 		public int POLinkers_POID
 		{
 			get
@@ -442,7 +442,7 @@ namespace Garrora.Data.X
 				// On MySQL, or when the setting is off, the stored Cost field is returned as is.
 				// The job items are summed only on other databases and only when the setting is
 				// on.
-				if (DatabaseType == eDatabaseType.MYSQL || !Setting_XJobCalculateJobItemCostInsteadOfFastField)
+				if (DatabaseType == eDatabaseType.Access || !Setting_XJobCalculateJobItemCostInsteadOfFastField)
 				{
 					return Cost;
 				}

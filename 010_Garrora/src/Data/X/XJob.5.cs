@@ -623,9 +623,9 @@ namespace Garrora.Data.X
             PropertyContainer.eAggregateFunctionType.MAX
         )]
         [GarroraReportOptions(true, false, "Quote Date")]
-        [XPropertyDependency(Core.eDatabaseType.SQLSERVER, nameof(QuoteLinkers), nameof(XVQuoteLinker.QuoteDate))]
-        [XPropertyDependency(Core.eDatabaseType.SQL_ANYWHERE, nameof(QuoteLinkers1), nameof(XVQuoteLinker.QuoteDate))]
-        [XPropertyDependency(Core.eDatabaseType.SQL_ANYWHERE, nameof(QuoteLinkers2), nameof(XVQuoteLinker.QuoteDate))]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, nameof(QuoteLinkers), nameof(XVQuoteLinker.QuoteDate))]
+        [XPropertyDependency(Core.eDatabaseType.Access, nameof(QuoteLinkers1), nameof(XVQuoteLinker.QuoteDate))]
+        [XPropertyDependency(Core.eDatabaseType.Access, nameof(QuoteLinkers2), nameof(XVQuoteLinker.QuoteDate))]
         public DateTime? QuoteDate_DateTime
         {
             get
@@ -665,9 +665,9 @@ namespace Garrora.Data.X
         }
 
         [GarroraReportOptions(true, false, "Quote Dates (multiple quotes)")]
-        [XPropertyDependency(Core.eDatabaseType.SQLSERVER, nameof(QuoteLinkers), nameof(XVQuoteLinker.QuoteDate))]
-        [XPropertyDependency(Core.eDatabaseType.SQL_ANYWHERE, nameof(QuoteLinkers1), nameof(XVQuoteLinker.QuoteDate))]
-        [XPropertyDependency(Core.eDatabaseType.SQL_ANYWHERE, nameof(QuoteLinkers2), nameof(XVQuoteLinker.QuoteDate))]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, nameof(QuoteLinkers), nameof(XVQuoteLinker.QuoteDate))]
+        [XPropertyDependency(Core.eDatabaseType.Access, nameof(QuoteLinkers1), nameof(XVQuoteLinker.QuoteDate))]
+        [XPropertyDependency(Core.eDatabaseType.Access, nameof(QuoteLinkers2), nameof(XVQuoteLinker.QuoteDate))]
         public string QuoteDate
         {
             get
@@ -754,9 +754,9 @@ namespace Garrora.Data.X
             GarroraReportOptions.eSummaryType.Custom
         )]
         [XPropertyDependency("this", nameof(DefaultCurrency))]
-        [XPropertyDependency(Core.eDatabaseType.SQLSERVER, nameof(QuoteLinkers), nameof(XVQuoteLinker.QuoteTotal), nameof(XVQuoteLinker.QuoteCurrency), nameof(XVQuoteLinker.QuoteExchangeRate), nameof(XVQuoteLinker.QuoteID))]
-        [XPropertyDependency(Core.eDatabaseType.SQL_ANYWHERE, nameof(QuoteLinkers1), nameof(XVQuoteLinker.QuoteTotal), nameof(XVQuoteLinker.QuoteCurrency), nameof(XVQuoteLinker.QuoteExchangeRate), nameof(XVQuoteLinker.QuoteID))]
-        [XPropertyDependency(Core.eDatabaseType.SQL_ANYWHERE, nameof(QuoteLinkers2), nameof(XVQuoteLinker.QuoteTotal), nameof(XVQuoteLinker.QuoteCurrency), nameof(XVQuoteLinker.QuoteExchangeRate), nameof(XVQuoteLinker.QuoteID))]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, nameof(QuoteLinkers), nameof(XVQuoteLinker.QuoteTotal), nameof(XVQuoteLinker.QuoteCurrency), nameof(XVQuoteLinker.QuoteExchangeRate), nameof(XVQuoteLinker.QuoteID))]
+        [XPropertyDependency(Core.eDatabaseType.Access, nameof(QuoteLinkers1), nameof(XVQuoteLinker.QuoteTotal), nameof(XVQuoteLinker.QuoteCurrency), nameof(XVQuoteLinker.QuoteExchangeRate), nameof(XVQuoteLinker.QuoteID))]
+        [XPropertyDependency(Core.eDatabaseType.Access, nameof(QuoteLinkers2), nameof(XVQuoteLinker.QuoteTotal), nameof(XVQuoteLinker.QuoteCurrency), nameof(XVQuoteLinker.QuoteExchangeRate), nameof(XVQuoteLinker.QuoteID))]
         public decimal? QuoteTotalNativeCurrency
         {
             get

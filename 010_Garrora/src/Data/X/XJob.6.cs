@@ -401,12 +401,12 @@ namespace Garrora.Data.X
 		[XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
 		[GarroraReportOptions(true, false, "Quoted Total - Invoice Total", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPre2012, "QuoteLinkers", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPost2012, "QuoteLinkers1", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPost2012, "QuoteLinkers2", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPre2012, "InvoiceLinkers", "TotalNettStoredNativeCurrency", "InvoiceID")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPost2012, "InvoiceLinkers1", "TotalNettStoredNativeCurrency", "InvoiceID")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPost2012, "InvoiceLinkers2", "TotalNettStoredNativeCurrency", "InvoiceID")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "QuoteLinkers", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "QuoteLinkers1", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "QuoteLinkers2", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", "TotalNettStoredNativeCurrency", "InvoiceID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", "TotalNettStoredNativeCurrency", "InvoiceID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", "TotalNettStoredNativeCurrency", "InvoiceID")]
         public decimal Diff_QuoteCharge_InvoiceCharge_NativeCurrency
 		{
 			get
@@ -495,9 +495,9 @@ namespace Garrora.Data.X
 		[GarroraReportOptions(true, false, "Quoted Total - Job Total", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports)]
         [XPropertyDependency("this", "TotalStoredNativeCurrency")]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPre2012, "QuoteLinkers", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPost2012, "QuoteLinkers1", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPost2012, "QuoteLinkers2", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "QuoteLinkers", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "QuoteLinkers1", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "QuoteLinkers2", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
         public decimal Diff_QuoteCharge_JobCharge_NativeCurrency
 		{
 			get
@@ -565,9 +565,9 @@ namespace Garrora.Data.X
 		[GarroraReportOptions(true, false, "Quoted Total - Job Total Cost", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports)]
         [XPropertyDependency("this", "TotalStoredCostNativeCurrency")]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPre2012, "QuoteLinkers", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPost2012, "QuoteLinkers1", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQLPost2012, "QuoteLinkers2", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "QuoteLinkers", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "QuoteLinkers1", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "QuoteLinkers2", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
         public decimal Diff_QuoteCharge_JobCost_NativeCurrency
 		{
 			get

@@ -94,9 +94,9 @@ namespace Garrora.Data.X
 		/// </summary>
 		[GarroraReportOptions(true, false, "PO No")]
 		[XGroupable]
-		[XPropertyDependency(Core.eDatabaseType.XMLDB, "POLinkers.PurchaseOrder", new string[] { "PONumber" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "POLinkers1.PurchaseOrder", new string[] { "PONumber" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "POLinkers2.PurchaseOrder", new string[] { "PONumber" })]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "POLinkers.PurchaseOrder", new string[] { "PONumber" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "POLinkers1.PurchaseOrder", new string[] { "PONumber" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "POLinkers2.PurchaseOrder", new string[] { "PONumber" })]
 		public string PONumber
 		{
 			get
@@ -140,9 +140,9 @@ namespace Garrora.Data.X
 				Garrora.ReportClasses.PropertyContainer.eAggregateFunctionType.SUM})
 				]
 		[XPropertyDependency("this", new string[] { "DefaultCurrency" })]
-		[XPropertyDependency(Core.eDatabaseType.XMLDB, "POLinkers", new string[] { "POID" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "POLinkers1", new string[] { "POID" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "POLinkers2", new string[] { "POID" })]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "POLinkers", new string[] { "POID" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "POLinkers1", new string[] { "POID" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "POLinkers2", new string[] { "POID" })]
 		public decimal? POTotalNativeCurrency
 		{
 			get
@@ -225,9 +225,9 @@ namespace Garrora.Data.X
 				Garrora.ReportClasses.PropertyContainer.eAggregateFunctionType.SUM})
 				]
 		[XPropertyDependency("this", new string[] { "DefaultCurrency" })]
-		[XPropertyDependency(Core.eDatabaseType.XMLDB, "POLinkers", new string[] { "POID" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "POLinkers1", new string[] { "POID" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "POLinkers2", new string[] { "POID" })]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "POLinkers", new string[] { "POID" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "POLinkers1", new string[] { "POID" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "POLinkers2", new string[] { "POID" })]
 		public decimal? LinkedPOItemsTotalNativeCurrency
 		{
 			get
@@ -403,9 +403,9 @@ namespace Garrora.Data.X
 				Garrora.ReportClasses.PropertyContainer.eAggregateFunctionType.SUM})
 				]
 		[XPropertyDependency("this", new string[] { "DefaultCurrency" })]
-		[XPropertyDependency(Core.eDatabaseType.XMLDB, "PILinkers", new string[] { "PIID" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "PILinkers1", new string[] { "PIID" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "PILinkers2", new string[] { "PIID" })]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "PILinkers", new string[] { "PIID" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "PILinkers1", new string[] { "PIID" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "PILinkers2", new string[] { "PIID" })]
 		public decimal? PITotalNativeCurrency
 		{
 			get
@@ -688,9 +688,9 @@ namespace Garrora.Data.X
 				Garrora.ReportClasses.PropertyContainer.eAggregateFunctionType.SUM})
 				]
 		[XPropertyDependency("this", new string[] { "DefaultCurrency" })]
-		[XPropertyDependency(Core.eDatabaseType.XMLDB, "PILinkers", new string[] { "PIID" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "PILinkers1", new string[] { "PIID" })]
-		[XPropertyDependency(Core.eDatabaseType.SQL, "PILinkers2", new string[] { "PIID" })]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "PILinkers", new string[] { "PIID" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "PILinkers1", new string[] { "PIID" })]
+		[XPropertyDependency(Core.eDatabaseType.Access, "PILinkers2", new string[] { "PIID" })]
 		public decimal? LinkedPIItemsTotalNativeCurrency
 		{
 			get

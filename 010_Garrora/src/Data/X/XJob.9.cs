@@ -14,9 +14,9 @@ namespace Garrora.Data.X {
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "PI Linked Items Total (via PO Items)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(Core.eDatabaseType.SKYNET, "POLinkers", "POID")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "POLinkers1", "POID")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "POLinkers2", "POID")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "POLinkers", "POID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "POLinkers1", "POID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "POLinkers2", "POID")]
         public decimal? LinkedPIFromPOItemsTotalNativeCurrency {
             get {
                 if (!(LinkedPIFromPOItemsTotalNativeCurrency_CACHED)) {
@@ -92,9 +92,9 @@ namespace Garrora.Data.X {
         [XGroupable]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
         [GarroraReportOptions(true, false, "Project(s)")]
-        [XPropertyDependency(Core.eDatabaseType.SKYNET, "ProjectLinkers", "ProjectNumber")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "ProjectLinkers1", "ProjectNumber")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "ProjectLinkers2", "ProjectNumber")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "ProjectLinkers", "ProjectNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "ProjectLinkers1", "ProjectNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "ProjectLinkers2", "ProjectNumber")]
         public string ProjectNumber {
             get {
                 if (!(ProjectNumber_CACHED)) {
@@ -114,9 +114,9 @@ namespace Garrora.Data.X {
             }
         }
 
-        [XPropertyDependency(Core.eDatabaseType.SKYNET, "InvoiceLinkers", "InvoiceID")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "InvoiceLinkers1", "InvoiceID")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "InvoiceLinkers2", "InvoiceID")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", "InvoiceID")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", "InvoiceID")]
         public List<int> InvoiceIDs {
             get {
                 if (!(InvoiceIDs_CACHED)) {
@@ -137,9 +137,9 @@ namespace Garrora.Data.X {
         }
 
         [GarroraReportOptions(true, false, "Invoice number(s)")]
-        [XPropertyDependency(Core.eDatabaseType.SKYNET, "InvoiceLinkers", "InvoiceNumber")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "InvoiceLinkers1", "InvoiceNumber")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "InvoiceLinkers2", "InvoiceNumber")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", "InvoiceNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", "InvoiceNumber")]
         public string InvoiceNumbers {
             get {
                 if (!(InvoiceNumbers_CACHED)) {
@@ -165,9 +165,9 @@ namespace Garrora.Data.X {
 
         [GarroraReportOptions(true, false, "Invoiced")]
         [XGroupable()]
-        [XPropertyDependency(Core.eDatabaseType.SKYNET, "InvoiceLinkers", "InvoiceNumber")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "InvoiceLinkers1", "InvoiceNumber")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "InvoiceLinkers2", "InvoiceNumber")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", "InvoiceNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", "InvoiceNumber")]
         public bool Invoiced {
             get {
 
@@ -183,9 +183,9 @@ namespace Garrora.Data.X {
 
         [XGroupable]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
-        [XPropertyDependency(Core.eDatabaseType.SKYNET, "InvoiceLinkers", "InvoiceNumber")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "InvoiceLinkers1", "InvoiceNumber")]
-        [XPropertyDependency(Core.eDatabaseType.TEAM, "InvoiceLinkers2", "InvoiceNumber")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers1", "InvoiceNumber")]
+        [XPropertyDependency(Core.eDatabaseType.Access, "InvoiceLinkers2", "InvoiceNumber")]
         [GarroraReportOptions(true, false, "Inv No")]
         public string InvoiceNumber {
             get {
@@ -276,7 +276,7 @@ namespace Garrora.Data.X {
             }
         }
 
-        [XLimitDatabaseTypes(Core.eDatabaseType.SKYNET)]
+        [XLimitDatabaseTypes(Core.eDatabaseType.SQLServer)]
         [XPropertyDependency("this", "SyncVersionGUID", "HasQueued", "LastSkyNetAuditAction", "LastSkyNetAuditObjectVersionGuid")]
         public eSkynetStatus SkynetStatus {
             get {

@@ -1038,9 +1038,9 @@ namespace Garrora.Data.X
 			}
 		}
 
-		[XPropertyDependency(eDatabaseType.MSSQL2008, "POItemLinkers", "ID", "POID")]
-		[XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers1", "ID", "POID")]
-		[XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers2", "ID", "POID")]
+		[XPropertyDependency(eDatabaseType.SQLServer, "POItemLinkers", "ID", "POID")]
+		[XPropertyDependency(eDatabaseType.Access, "POItemLinkers1", "ID", "POID")]
+		[XPropertyDependency(eDatabaseType.Access, "POItemLinkers2", "ID", "POID")]
 		public int POItemCount
 		{
 			get
@@ -1885,11 +1885,11 @@ namespace Garrora.Data.X
 		[XPropertyDependency("this", "ItemType", "CostTotalFromDB", "CostFromPOItem", "JobPOLinkers_POID", "DefaultCurrency")]
 		[XPropertyDependency("Job", 
 			new string[] { "CurrencyID", "ExchangeRate" })]
-		[XPropertyDependency(eDatabaseType.MSSQL2008, "POItemLinkers",
+		[XPropertyDependency(eDatabaseType.SQLServer, "POItemLinkers",
 							 new string[] { "TotalNativeCurrency", "POID" })]
-		[XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers1",
+		[XPropertyDependency(eDatabaseType.Access, "POItemLinkers1",
 							 new string[] { "TotalNativeCurrency", "POID" })]
-		[XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers2",
+		[XPropertyDependency(eDatabaseType.Access, "POItemLinkers2",
 							 new string[] { "TotalNativeCurrency", "POID" })]
 		public decimal CostTotal
 		{
@@ -2305,9 +2305,9 @@ namespace Garrora.Data.X
 		private bool _Invoiced = false;
 		private bool Invoiced_CACHED = false;
 
-		[XPropertyDependency(eDatabaseType.MSSQL2008, "InvoiceItemLinkers", "InvoiceNumber", "InvoiceID")]
-		[XPropertyDependency(eDatabaseType.MySQL, "InvoiceItemLinkers1", "InvoiceNumber", "InvoiceID")]
-		[XPropertyDependency(eDatabaseType.MySQL, "InvoiceItemLinkers2", "InvoiceNumber", "InvoiceID")]
+		[XPropertyDependency(eDatabaseType.SQLServer, "InvoiceItemLinkers", "InvoiceNumber", "InvoiceID")]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceItemLinkers1", "InvoiceNumber", "InvoiceID")]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceItemLinkers2", "InvoiceNumber", "InvoiceID")]
 		[GarroraReportOptions(true, false, "Invoiced")]
 		[XPropertyDependency("Job", 
 			new string[] { "InvoiceIDs", "InvoiceNumbers" })]
@@ -2346,9 +2346,9 @@ namespace Garrora.Data.X
 			}
 
 		}
-		[XPropertyDependency(eDatabaseType.MSSQL2008, "POItemLinkers", "FullPONumber")]
-		[XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers1", "FullPONumber")]
-		[XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers2", "FullPONumber")]
+		[XPropertyDependency(eDatabaseType.SQLServer, "POItemLinkers", "FullPONumber")]
+		[XPropertyDependency(eDatabaseType.Access, "POItemLinkers1", "FullPONumber")]
+		[XPropertyDependency(eDatabaseType.Access, "POItemLinkers2", "FullPONumber")]
 		[GarroraReportOptions(true, false, "Purchase Order Number/s")]
 		public string FullPONumber
 		{

@@ -591,8 +591,8 @@ namespace Garrora.Data.X
 		public List<XVPILinker> PurchaseInvoiceLinkers2 { get; private set; }
 		#region ProjectNumber variables
 		[XPropertyDependency(Core.eDatabaseType.SQLServer, "PurchaseInvoiceLinkers", "PIProjectNumber")]
-		[XPropertyDependency(Core.eDatabaseType.MySQL, "PurchaseInvoiceLinkers1", "PIProjectNumber")]
-		[XPropertyDependency(Core.eDatabaseType.MySQL, "PurchaseInvoiceLinkers2", "PIProjectNumber")]
+		[XPropertyDependency(Core.eDatabaseType.Access, "PurchaseInvoiceLinkers1", "PIProjectNumber")]
+		[XPropertyDependency(Core.eDatabaseType.Access, "PurchaseInvoiceLinkers2", "PIProjectNumber")]
 		[GarroraReportOptions(true, true, "Project No")]
 		public string ProjectNumber
 		{
@@ -660,8 +660,8 @@ namespace Garrora.Data.X
 		#region JobNumber variables
 		[GarroraReportOptions(true, false, "Job Number/s")]
 		[XPropertyDependency(Core.eDatabaseType.SQLServer, "JobLinkers", "JobNumber", "JobID")]
-		[XPropertyDependency(Core.eDatabaseType.MySQL, "JobLinkers1", "JobNumber", "JobID")]
-		[XPropertyDependency(Core.eDatabaseType.MySQL, "JobLinkers2", "JobNumber", "JobID")]
+		[XPropertyDependency(Core.eDatabaseType.Access, "JobLinkers1", "JobNumber", "JobID")]
+		[XPropertyDependency(Core.eDatabaseType.Access, "JobLinkers2", "JobNumber", "JobID")]
 		public string JobNumber
 		{
 			get
@@ -706,8 +706,8 @@ namespace Garrora.Data.X
 		[GarroraReportOptions(true, false, "PO No/s")]
 		[XGroupable]
 		[XPropertyDependency(Core.eDatabaseType.SQLServer, "POLinkers.PurchaseOrder", "PONumber")]
-		[XPropertyDependency(Core.eDatabaseType.MySQL, "POLinkers1.PurchaseOrder", "PONumber")]
-		[XPropertyDependency(Core.eDatabaseType.MySQL, "POLinkers2.PurchaseOrder", "PONumber")]
+		[XPropertyDependency(Core.eDatabaseType.Access, "POLinkers1.PurchaseOrder", "PONumber")]
+		[XPropertyDependency(Core.eDatabaseType.Access, "POLinkers2.PurchaseOrder", "PONumber")]
 		public string PONumber
 		{
 			get

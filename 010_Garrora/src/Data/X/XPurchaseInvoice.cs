@@ -517,9 +517,9 @@ namespace Garrora.Data.X
         [XForeignKey("VJobLinker2", "ForeignTable|ForeignID", "#LITERAL_STRING#" + TConst.TPurchaseInvoiceTable + "|ID", eXReadOption.NONE_UseWithCare)]
         public List<XVJobLinker> JobLinkers2 {get; private set;}
         [GarroraReportOptions(true, false, "Job Number/s")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "JobLinkers", new string[]{ "JobNumber", "JobID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "JobLinkers1", new string[]{ "JobNumber", "JobID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "JobLinkers2", new string[]{ "JobNumber", "JobID"})]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "JobLinkers", new string[]{ "JobNumber", "JobID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "JobLinkers1", new string[]{ "JobNumber", "JobID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "JobLinkers2", new string[]{ "JobNumber", "JobID"})]
         public string JobNumber {
             get { 
 				if (JobNumber_CACHED == false)
@@ -713,9 +713,9 @@ namespace Garrora.Data.X
         }
         [XGroupable]
         [GarroraReportOptions(true, false, "PO No/s")]
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "POLinkers.PurchaseOrder", new string[]{ "PONumber"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "POLinkers1.PurchaseOrder", new string[]{ "PONumber"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "POLinkers2.PurchaseOrder", new string[]{ "PONumber"})]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "POLinkers.PurchaseOrder", new string[]{ "PONumber"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "POLinkers1.PurchaseOrder", new string[]{ "PONumber"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "POLinkers2.PurchaseOrder", new string[]{ "PONumber"})]
         public string PONumber {
             get { 
 				if (PONumber_CACHED == false)
@@ -812,9 +812,9 @@ namespace Garrora.Data.X
         public List<XVPurchaseCreditLinker> PurchaseCreditLinkers1 {get; private set;}
         [XForeignKey("VPurchaseCreditLinker2", "ForeignTable|ForeignID", "#LITERAL_STRING#" + TConst.TPurchaseInvoiceTable + "|ID", eXReadOption.NONE_UseWithCare)]
         public List<XVPurchaseCreditLinker> PurchaseCreditLinkers2 {get; private set;}
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "PurchaseCreditLinkers", new string[]{ "PurchaseCreditID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers1", new string[]{ "PurchaseCreditID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers2", new string[]{ "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "PurchaseCreditLinkers", new string[]{ "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers1", new string[]{ "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers2", new string[]{ "PurchaseCreditID"})]
         public string PurchaseCreditIDs {
             get { 
 				if (PurchaseCreditIDs_CACHED == false)
@@ -836,9 +836,9 @@ namespace Garrora.Data.X
 				return _PurchaseCreditIDs;
 			}
         }
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "PurchaseCreditLinkers", new string[]{ "CreditRef"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers1", new string[]{ "CreditRef"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers2", new string[]{ "CreditRef"})]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "PurchaseCreditLinkers", new string[]{ "CreditRef"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers1", new string[]{ "CreditRef"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers2", new string[]{ "CreditRef"})]
         public string PurchaseCreditRefs {
             get { 
 				if (PurchaseCreditRefs_CACHED == false)
@@ -861,9 +861,9 @@ namespace Garrora.Data.X
         }
         [GarroraReportOptions(true, false, "Purchase Credit Total Nett", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "PurchaseCreditLinkers", new string[]{ "TotalNettStoredNativeCurrency", "PurchaseCreditID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers1", new string[]{ "TotalNettStoredNativeCurrency", "PurchaseCreditID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers2", new string[]{ "TotalNettStoredNativeCurrency", "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "PurchaseCreditLinkers", new string[]{ "TotalNettStoredNativeCurrency", "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers1", new string[]{ "TotalNettStoredNativeCurrency", "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers2", new string[]{ "TotalNettStoredNativeCurrency", "PurchaseCreditID"})]
         public decimal? PurchaseCreditTotalNettNativeCurrency {
             get { 
 				if (PurchaseCreditTotalNettNativeCurrency_CACHED == false)
@@ -916,9 +916,9 @@ namespace Garrora.Data.X
         }
         [GarroraReportOptions(true, false, "Purchase Credit Total Gross", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "PurchaseCreditLinkers", new string[]{ "TotalGrossStoredNativeCurrency", "PurchaseCreditID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers1", new string[]{ "TotalGrossStoredNativeCurrency", "PurchaseCreditID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers2", new string[]{ "TotalGrossStoredNativeCurrency", "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "PurchaseCreditLinkers", new string[]{ "TotalGrossStoredNativeCurrency", "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers1", new string[]{ "TotalGrossStoredNativeCurrency", "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers2", new string[]{ "TotalGrossStoredNativeCurrency", "PurchaseCreditID"})]
         public decimal? PurchaseCreditTotalGrossNativeCurrency {
             get { 
 				if (PurchaseCreditTotalGrossNativeCurrency_CACHED == false)
@@ -959,9 +959,9 @@ namespace Garrora.Data.X
         }
         [GarroraReportOptions(true, false, "Purchase Credit Total Tax", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports)]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "PurchaseCreditLinkers", new string[]{ "TotalTaxStoredNativeCurrency", "PurchaseCreditID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers1", new string[]{ "TotalTaxStoredNativeCurrency", "PurchaseCreditID"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "PurchaseCreditLinkers2", new string[]{ "TotalTaxStoredNativeCurrency", "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "PurchaseCreditLinkers", new string[]{ "TotalTaxStoredNativeCurrency", "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers1", new string[]{ "TotalTaxStoredNativeCurrency", "PurchaseCreditID"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PurchaseCreditLinkers2", new string[]{ "TotalTaxStoredNativeCurrency", "PurchaseCreditID"})]
         public decimal? PurchaseCreditTotalTaxNativeCurrency {
             get { 
 				if (PurchaseCreditTotalTaxNativeCurrency_CACHED == false)
@@ -1001,9 +1001,9 @@ namespace Garrora.Data.X
 				return _PurchaseCreditTotalTaxNativeCurrency;
 			}
         }
-        [XPropertyDependency(Core.eDatabaseType.MSSQL, "ProjectLinkers", new string[]{ "ProjectNumber"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "ProjectLinkers1", new string[]{ "ProjectNumber"})]
-        [XPropertyDependency(Core.eDatabaseType.PGSQL, "ProjectLinkers2", new string[]{ "ProjectNumber"})]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "ProjectLinkers", new string[]{ "ProjectNumber"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "ProjectLinkers1", new string[]{ "ProjectNumber"})]
+        [XPropertyDependency(Core.eDatabaseType.Access, "ProjectLinkers2", new string[]{ "ProjectNumber"})]
         [GarroraReportOptions(true, false, "Project No")]
         [XGroupable]
         public string ProjectNumber {

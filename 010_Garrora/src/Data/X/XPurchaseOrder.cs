@@ -415,8 +415,8 @@ namespace Garrora.Data.X
         public TCurrency DefaultCurrency { get; private set; }
 
         [XPropertyDependency(Core.eDatabaseType.SQLServer, "PILinkers", new string[] { "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers1", new string[] { "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers2", new string[] { "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers1", new string[] { "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers2", new string[] { "PIID" })]
         public int PILinkersPIID { get { return default(int); } } // never used, here to trigger prefetch priority logic
 
         /// <summary>
@@ -471,8 +471,8 @@ namespace Garrora.Data.X
             GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", new string[] { "DefaultCurrency" })]
         [XPropertyDependency(Core.eDatabaseType.SQLServer, "PILinkers", new string[] { "PITotal", "PICurrency", "PIExchangeRate", "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers1", new string[] { "PITotal", "PICurrency", "PIExchangeRate", "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers2", new string[] { "PITotal", "PICurrency", "PIExchangeRate", "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers1", new string[] { "PITotal", "PICurrency", "PIExchangeRate", "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers2", new string[] { "PITotal", "PICurrency", "PIExchangeRate", "PIID" })]
         public decimal? PITotalNativeCurrency
         {
             get
@@ -544,8 +544,8 @@ namespace Garrora.Data.X
         private bool _PIPosted;
         private bool PIPosted_CACHED;
         [XPropertyDependency(Core.eDatabaseType.SQLServer, "PILinkers", new string[] { "PIPostedAccounts" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers1", new string[] { "PIPostedAccounts" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers2", new string[] { "PIPostedAccounts" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers1", new string[] { "PIPostedAccounts" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers2", new string[] { "PIPostedAccounts" })]
         [GarroraReportOptions(true, false, "PI Posted")]
         public bool PIPosted
         {
@@ -584,8 +584,8 @@ namespace Garrora.Data.X
         private string _PurchaseInvoiceNumber;
         private bool PurchaseInvoiceNumber_CACHED;
         [XPropertyDependency(Core.eDatabaseType.SQLServer, "PILinkers", new string[] { "PIInvoiceRef", "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers1", new string[] { "PIInvoiceRef", "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers2", new string[] { "PIInvoiceRef", "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers1", new string[] { "PIInvoiceRef", "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers2", new string[] { "PIInvoiceRef", "PIID" })]
         [GarroraReportOptions(true, false, "Purchase Invoice Ref")]
         public string PurchaseInvoiceNumber
         {
@@ -625,8 +625,8 @@ namespace Garrora.Data.X
         private DateTime? _PurchaseInvoiceDate;
         private bool PurchaseInvoiceDate_CACHED;
         [XPropertyDependency(Core.eDatabaseType.SQLServer, "PILinkers", new string[] { "PIInvoiceDate", "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers1", new string[] { "PIInvoiceDate", "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers2", new string[] { "PIInvoiceDate", "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers1", new string[] { "PIInvoiceDate", "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers2", new string[] { "PIInvoiceDate", "PIID" })]
         [GarroraReportOptions(true, false, "Purchase Invoice Date")]
         public DateTime? PurchaseInvoiceDate
         {
@@ -678,8 +678,8 @@ namespace Garrora.Data.X
             GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", new string[] { "DefaultCurrency" })]
         [XPropertyDependency(Core.eDatabaseType.SQLServer, "PILinkers", new string[] { "PITotalGross", "PICurrency", "PIExchangeRate", "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers1", new string[] { "PITotalGross", "PICurrency", "PIExchangeRate", "PIID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers2", new string[] { "PITotalGross", "PICurrency", "PIExchangeRate", "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers1", new string[] { "PITotalGross", "PICurrency", "PIExchangeRate", "PIID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers2", new string[] { "PITotalGross", "PICurrency", "PIExchangeRate", "PIID" })]
         public decimal? PITotalGrossNativeCurrency
         {
             get
@@ -740,8 +740,8 @@ namespace Garrora.Data.X
         private string _PurchaseCreditRef;
         private bool PurchaseCreditRef_CACHED;
         [XPropertyDependency(Core.eDatabaseType.SQLServer, "PILinkers", new string[] { "PurchaseCreditRefs", "PurchaseCreditID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers1", new string[] { "PurchaseCreditRefs", "PurchaseCreditID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "PILinkers2", new string[] { "PurchaseCreditRefs", "PurchaseCreditID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers1", new string[] { "PurchaseCreditRefs", "PurchaseCreditID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "PILinkers2", new string[] { "PurchaseCreditRefs", "PurchaseCreditID" })]
         [GarroraReportOptions(true, false, "Purchase Credit Ref")]
         public string PurchaseCreditRef
         {
@@ -817,8 +817,8 @@ namespace Garrora.Data.X
         private string _JobNumber;
         private bool JobNumber_CACHED;
         [XPropertyDependency(Core.eDatabaseType.SQLServer, "JobLinkers", new string[] { "JobNumber", "JobID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "JobLinkers1", new string[] { "JobNumber", "JobID" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "JobLinkers2", new string[] { "JobNumber", "JobID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "JobLinkers1", new string[] { "JobNumber", "JobID" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "JobLinkers2", new string[] { "JobNumber", "JobID" })]
         [XAggregateFuntion(
             PropertyContainer.eAggregateFunctionType.MIN,
             PropertyContainer.eAggregateFunctionType.MAX)]
@@ -986,8 +986,8 @@ namespace Garrora.Data.X
         private string _ProjectNumber;
         private bool ProjectNumber_CACHED;
         [XPropertyDependency(Core.eDatabaseType.SQLServer, "ProjectLinkers", new string[] { "ProjectNumber" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "ProjectLinkers1", new string[] { "ProjectNumber" })]
-        [XPropertyDependency(Core.eDatabaseType.SQLCE, "ProjectLinkers2", new string[] { "ProjectNumber" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "ProjectLinkers1", new string[] { "ProjectNumber" })]
+        [XPropertyDependency(Core.eDatabaseType.Access, "ProjectLinkers2", new string[] { "ProjectNumber" })]
         [GarroraReportOptions(true, false, "Project No")]
         [XGroupable]
         public string ProjectNumber

@@ -1317,9 +1317,9 @@ namespace Garrora.Data.X
         /// </summary>
         private string _PIRefs;
         private Boolean PIRefs_CACHED;
-        [XPropertyDependency(eDatabaseType.MSSQL, "POLinkers", "PIInvoiceRefs")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "POLinkers1", "PIInvoiceRefs")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "POLinkers2", "PIInvoiceRefs")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POLinkers", "PIInvoiceRefs")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers1", "PIInvoiceRefs")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers2", "PIInvoiceRefs")]
         [GarroraReportOptions(true, false, "PI Ref(s)")]
         public string PIRefs
         {
@@ -1361,9 +1361,9 @@ namespace Garrora.Data.X
         /// </summary>
         private string _PCRefs;
         private Boolean PCRefs_CACHED;
-        [XPropertyDependency(eDatabaseType.MSSQL, "POLinkers", "PurchaseCreditRefs")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "POLinkers1", "PurchaseCreditRefs")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "POLinkers2", "PurchaseCreditRefs")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POLinkers", "PurchaseCreditRefs")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers1", "PurchaseCreditRefs")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers2", "PurchaseCreditRefs")]
         [GarroraReportOptions(true, false, "PC Ref(s)")]
         public string PCRefs
         {
@@ -1399,9 +1399,9 @@ namespace Garrora.Data.X
         /// </summary>
         private string _PONumbers;
         private Boolean PONumbers_CACHED;
-        [XPropertyDependency(eDatabaseType.MSSQL, "POLinkers", "PONumber")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "POLinkers1", "PONumber")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "POLinkers2", "PONumber")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POLinkers", "PONumber")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers1", "PONumber")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers2", "PONumber")]
         [GarroraReportOptions(true, false, "PO No(s)")]
         public string PONumbers
         {
@@ -1489,9 +1489,9 @@ namespace Garrora.Data.X
         /// </summary>
         private string _JobNumbers;
         private Boolean JobNumbers_CACHED;
-        [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers", "JobNumber")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "JobLinkers1", "JobNumber")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "JobLinkers2", "JobNumber")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "JobLinkers", "JobNumber")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers1", "JobNumber")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers2", "JobNumber")]
         [GarroraReportOptions(true, false, "Job number(s)")]
         public string JobNumbers
         {
@@ -1572,9 +1572,9 @@ namespace Garrora.Data.X
         private List<int> _InvoiceIDs;
         private Boolean InvoiceIDs_CACHED;
 
-        [XPropertyDependency(eDatabaseType.MSSQL, "InvoiceLinkers", "InvoiceID")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "InvoiceLinkers1", "InvoiceID")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "InvoiceLinkers2", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "InvoiceID")]
 
         public List<int> InvoiceIDs
         {
@@ -1601,9 +1601,9 @@ namespace Garrora.Data.X
         /// </summary>
         private string _InvoiceNumbers;
         private Boolean InvoiceNumbers_CACHED;
-        [XPropertyDependency(eDatabaseType.MSSQL, "InvoiceLinkers", "InvoiceNumber")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "InvoiceLinkers1", "InvoiceNumber")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "InvoiceLinkers2", "InvoiceNumber")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceNumber")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "InvoiceNumber")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "InvoiceNumber")]
         [GarroraReportOptions(true, false, "Invoice number(s)")]
         public string InvoiceNumbers
         {
@@ -1682,9 +1682,9 @@ namespace Garrora.Data.X
         /// are ignored, so a quote whose invoices all have an unknown paid state reports false.
         /// </summary>
         [XGroupable]
-        [XPropertyDependency(eDatabaseType.MSSQL, "InvoiceLinkers", "InvoicePaid")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "InvoiceLinkers1", "InvoicePaid")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "InvoiceLinkers2", "InvoicePaid")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "InvoicePaid")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "InvoicePaid")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "InvoicePaid")]
         [GarroraReportOptions(true, false, "Unpaid Invoice/s")]
         public bool UnpaidInvoices
         {
@@ -1711,9 +1711,9 @@ namespace Garrora.Data.X
         /// Any linker counts, paid or not. An empty combined list gives false, as does null.
         /// </summary>
         [XGroupable]
-        [XPropertyDependency(eDatabaseType.MSSQL, "InvoiceLinkers", "InvoiceID")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "InvoiceLinkers1", "InvoiceID")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "InvoiceLinkers2", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "InvoiceID")]
         [GarroraReportOptions(true, false, "Invoiced")]
         public bool Invoiced
         {
@@ -2022,9 +2022,9 @@ namespace Garrora.Data.X
         private decimal? _SOTotalNativeCurrency;
         private bool SOTotalNativeCurrency_CACHED;
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "SOLinkers", "SOTotal", "SOCurrency", "SOExchangeRate", "SOID")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "SOLinkers1", "SOTotal", "SOCurrency", "SOExchangeRate", "SOID")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "SOLinkers2", "SOTotal", "SOCurrency", "SOExchangeRate", "SOID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "SOLinkers", "SOTotal", "SOCurrency", "SOExchangeRate", "SOID")]
+        [XPropertyDependency(eDatabaseType.Access, "SOLinkers1", "SOTotal", "SOCurrency", "SOExchangeRate", "SOID")]
+        [XPropertyDependency(eDatabaseType.Access, "SOLinkers2", "SOTotal", "SOCurrency", "SOExchangeRate", "SOID")]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "Sales Order Total (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         public decimal? SOTotalNativeCurrency
@@ -2099,9 +2099,9 @@ namespace Garrora.Data.X
         private decimal? _SOTotalGrossNativeCurrency;
         private bool SOTotalGrossNativeCurrency_CACHED;
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "SOLinkers", "SOTotalGross", "SOCurrency", "SOExchangeRate", "SOID")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "SOLinkers1", "SOTotalGross", "SOCurrency", "SOExchangeRate", "SOID")]
-        [XPropertyDependency(eDatabaseType.MYSQL, "SOLinkers2", "SOTotalGross", "SOCurrency", "SOExchangeRate", "SOID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "SOLinkers", "SOTotalGross", "SOCurrency", "SOExchangeRate", "SOID")]
+        [XPropertyDependency(eDatabaseType.Access, "SOLinkers1", "SOTotalGross", "SOCurrency", "SOExchangeRate", "SOID")]
+        [XPropertyDependency(eDatabaseType.Access, "SOLinkers2", "SOTotalGross", "SOCurrency", "SOExchangeRate", "SOID")]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.AVG, PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX, PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "Sales Order Total (Gross)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         public decimal? SOTotalGrossNativeCurrency

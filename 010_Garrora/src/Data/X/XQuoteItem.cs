@@ -621,9 +621,9 @@ namespace Garrora.Data.X
 		[XForeignKey("Product", "ID", "ProductID", eXReadOption.NONE_UseWithCare, eXJoinType.LEFT, "")]
 		public XProduct Product { get; private set; }
 		[GarroraReportOptions(true, false, "Invoiced")]
-		[XPropertyDependency(eDatabaseType.MSSQL, "InvoiceItemLinkers", new[] { "InvoiceNumber", "InvoiceID" })]
-		[XPropertyDependency(eDatabaseType.MySQL, "InvoiceItemLinkers1", new[] { "InvoiceNumber", "InvoiceID" })]
-		[XPropertyDependency(eDatabaseType.MySQL, "InvoiceItemLinkers2", new[] { "InvoiceNumber", "InvoiceID" })]
+		[XPropertyDependency(eDatabaseType.SQLServer, "InvoiceItemLinkers", new[] { "InvoiceNumber", "InvoiceID" })]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceItemLinkers1", new[] { "InvoiceNumber", "InvoiceID" })]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceItemLinkers2", new[] { "InvoiceNumber", "InvoiceID" })]
 		[XPropertyDependency("Quote", new[] { "InvoiceIDs", "InvoiceNumbers" })]
 		public bool Invoiced
 		{
@@ -654,9 +654,9 @@ namespace Garrora.Data.X
 			}
 		}
 		[GarroraReportOptions(true, false, "Invoice Number/s")]
-		[XPropertyDependency(eDatabaseType.MSSQL, "InvoiceItemLinkers", new[] { "InvoiceNumber", "InvoiceID" })]
-		[XPropertyDependency(eDatabaseType.MySQL, "InvoiceItemLinkers1", new[] { "InvoiceNumber", "InvoiceID" })]
-		[XPropertyDependency(eDatabaseType.MySQL, "InvoiceItemLinkers2", new[] { "InvoiceNumber", "InvoiceID" })]
+		[XPropertyDependency(eDatabaseType.SQLServer, "InvoiceItemLinkers", new[] { "InvoiceNumber", "InvoiceID" })]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceItemLinkers1", new[] { "InvoiceNumber", "InvoiceID" })]
+		[XPropertyDependency(eDatabaseType.Access, "InvoiceItemLinkers2", new[] { "InvoiceNumber", "InvoiceID" })]
 		[XPropertyDependency("Quote", new[] { "InvoiceIDs", "InvoiceNumbers" })]
 		public string InvoiceNumbers
 		{

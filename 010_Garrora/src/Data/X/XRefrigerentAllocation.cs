@@ -221,15 +221,15 @@ namespace Garrora.Data.X
 		public XVehicle Vehicle { get; private set; }
 
 		[GarroraReportOptions(true, false, "Cylinder Location/Vehicle")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "SiteAddress", "DescriptionAndAddressOneLine")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "Vehicle", "VehicleDescription")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "SiteAddress", "DescriptionAndAddressOneLine")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "Vehicle", "VehicleDescription")]
 		public string LocationDescription
 		{
 			// Under Sql the joined objects are used, and an address takes precedence over a
 			// vehicle. The result is "-" when neither is joined.
 			get
 			{
-				if (DatabaseType == Core.eDatabaseType.Sql)
+				if (DatabaseType == Core.eDatabaseType.SQLServer)
 				{
 					string locationDescription = "-";
 					if (this.SiteAddress != null)
@@ -551,9 +551,9 @@ namespace Garrora.Data.X
 			}
 		}
 
-		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginSystem", "Description")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginCylinder", "Description")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginCompany", "CompanyName")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "OriginSystem", "Description")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "OriginCylinder", "Description")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "OriginCompany", "CompanyName")]
 		[XPropertyDependency("this", "OriginTable", "OriginID", "DatabaseType", "CorrectionReason")]
 		[GarroraReportOptions(true, false, "To")]
 		public string OriginDescription
@@ -564,7 +564,7 @@ namespace Garrora.Data.X
 				// InitialCharge gives the "Pre Charged" text and Correction gives the log-type
 				// text. Anything else, and any database type other than Sql or Access, stays "-".
 				string originDescription = "-";
-				if (DatabaseType == Core.eDatabaseType.Sql)
+				if (DatabaseType == Core.eDatabaseType.SQLServer)
 				{
 					if (OriginCylinder != null)
 						originDescription = OriginCylinder.Description;
@@ -585,9 +585,9 @@ namespace Garrora.Data.X
 			}
 		}
 
-		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginSystem", "Description")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginCylinder", "Description")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "OriginCompany", "CompanyName")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "OriginSystem", "Description")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "OriginCylinder", "Description")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "OriginCompany", "CompanyName")]
 		[XPropertyDependency("this", "OriginTable", "OriginID", "DatabaseType", "CorrectionReason")]
 		[GarroraReportOptions(true, true, "To (With Type)")]
 		public string OriginDescriptionWithType
@@ -597,7 +597,7 @@ namespace Garrora.Data.X
 				// This follows the same order as OriginDescription, but the type is appended in
 				// parentheses, e.g. "Rack 3 (System)".
 				string originDescription = "-";
-				if (DatabaseType == Core.eDatabaseType.Sql)
+				if (DatabaseType == Core.eDatabaseType.SQLServer)
 				{
 					if (OriginCylinder != null)
 						originDescription = string.Format("{0} ({1})", OriginCylinder.Description, "Cylinder");
@@ -658,9 +658,9 @@ namespace Garrora.Data.X
 		[XForeignKey("RefrigerationSystem", "ID|WhatIAm", "DestinationID|DestinationTable", eXReadOption.ActiveAndArchived, eXJoinType.LEFT, ", '[RefrigerationSystem]' AS [WhatIAm]")]
 		public XRefrigerentSystem DestinationSystem { get; private set; }
 
-		[XPropertyDependency(Core.eDatabaseType.Sql, "DestinationSystem", "Description")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "DestinationCylinder", "Description")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "DestinationCompany", "CompanyName")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "DestinationSystem", "Description")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "DestinationCylinder", "Description")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "DestinationCompany", "CompanyName")]
 		[XPropertyDependency(Core.eDatabaseType.Access, "DestinationDescriptionAccess")]
 		[XPropertyDependency("this", "DestinationTable", "DestinationID", "DatabaseType", "CorrectionReason")]
 		[GarroraReportOptions(true, false, "From")]
@@ -670,7 +670,7 @@ namespace Garrora.Data.X
 			{
 				// This mirrors OriginDescription for the destination side.
 				string destDescription = "-";
-				if (DatabaseType == Core.eDatabaseType.Sql)
+				if (DatabaseType == Core.eDatabaseType.SQLServer)
 				{
 					if (DestinationCylinder != null)
 						destDescription = DestinationCylinder.Description;
@@ -691,9 +691,9 @@ namespace Garrora.Data.X
 			}
 		}
 
-		[XPropertyDependency(Core.eDatabaseType.Sql, "DestinationSystem", "Description")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "DestinationCylinder", "Description")]
-		[XPropertyDependency(Core.eDatabaseType.Sql, "DestinationCompany", "CompanyName")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "DestinationSystem", "Description")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "DestinationCylinder", "Description")]
+		[XPropertyDependency(Core.eDatabaseType.SQLServer, "DestinationCompany", "CompanyName")]
 		[XPropertyDependency(Core.eDatabaseType.Access, "DestinationDescriptionAccess")]
 		[XPropertyDependency("this", "DestinationTable", "DestinationID", "DatabaseType", "CorrectionReason")]
 		[GarroraReportOptions(true, true, "From (With Type)")]
@@ -703,7 +703,7 @@ namespace Garrora.Data.X
 			{
 				// This mirrors OriginDescriptionWithType for the destination side.
 				string destDescription = "-";
-				if (DatabaseType == Core.eDatabaseType.Sql)
+				if (DatabaseType == Core.eDatabaseType.SQLServer)
 				{
 					if (DestinationCylinder != null)
 						destDescription = string.Format("{0} ({1})", DestinationCylinder.Description, "Cylinder");

@@ -48,7 +48,7 @@ namespace Garrora.Data.X
             // read, so callers that read this many times in a loop pay for a query each time.
             get
             {
-                if (DatabaseType == eDatabaseType.Sage200)
+                if (DatabaseType == eDatabaseType.SQLServer)
                     return _RefrigerentTransactions;
                 else
                     return AccessRefrigerantAllocations();
@@ -86,7 +86,7 @@ namespace Garrora.Data.X
             // LastActionListAdded is also null there.
             get
             {
-                if (DatabaseType == eDatabaseType.Sage200)
+                if (DatabaseType == eDatabaseType.SQLServer)
                     return _ActionLists;
                 else
                     return null;
@@ -182,7 +182,7 @@ namespace Garrora.Data.X
 
         [GarroraReportOptions(true, true, "Log Total (kg)")]
         [XPropertyDependency("this", new string[] { "DatabaseType" })]
-        [XPropertyDependency(eDatabaseType.Sage200, "RefrigerentTransactions", new string[] { "Amount" })]
+        [XPropertyDependency(eDatabaseType.SQLServer, "RefrigerentTransactions", new string[] { "Amount" })]
         public decimal TotalAllocationAmount
         {
             // Same sum as ActualSystemChargeCalculated, but it is non-nullable and feeds
@@ -205,7 +205,7 @@ namespace Garrora.Data.X
 
         [GarroraReportOptions(true, true, "Log Count")]
         [XPropertyDependency("this", new string[] { "DatabaseType" })]
-        [XPropertyDependency(eDatabaseType.Sage200, "this", new string[] { "RefrigerentTransactions" })]
+        [XPropertyDependency(eDatabaseType.SQLServer, "this", new string[] { "RefrigerentTransactions" })]
         public decimal TotalAllocationCount
         {
             get
@@ -366,7 +366,7 @@ namespace Garrora.Data.X
 
         [GarroraReportOptions(true, true, "Next Leak Test")]
         [XPropertyDependency("this", new string[] { "CommissioningDate", "DatabaseType", "LeakTestInterval" })]
-        [XPropertyDependency(eDatabaseType.Sage200, "RefrigerentTransactions", new string[] { "AllocationDate", "TransactionGroupingType" })]
+        [XPropertyDependency(eDatabaseType.SQLServer, "RefrigerentTransactions", new string[] { "AllocationDate", "TransactionGroupingType" })]
         public DateTime? NextLeakTest
         {
             // Each read recomputes the value into a field that outlives the call. If
@@ -448,9 +448,9 @@ namespace Garrora.Data.X
         private string _JobNumber = null;
         [XGroupable]
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
-        [XPropertyDependency(eDatabaseType.Sage200, "JobLinkers", new string[] { "JobNumber" })]
-        [XPropertyDependency(eDatabaseType.AccessDb, "JobLinkers1", new string[] { "JobNumber" })]
-        [XPropertyDependency(eDatabaseType.AccessDb, "JobLinkers2", new string[] { "JobNumber" })]
+        [XPropertyDependency(eDatabaseType.SQLServer, "JobLinkers", new string[] { "JobNumber" })]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers1", new string[] { "JobNumber" })]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers2", new string[] { "JobNumber" })]
         [GarroraReportOptions(true, false, "Job No")]
         public string JobNumber
         {

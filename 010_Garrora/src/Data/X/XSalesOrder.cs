@@ -242,7 +242,7 @@ namespace Garrora.Data.X
         /// summed from the items' CostTotal.
         /// </summary>
         [XPropertyDependency("SOItems", "CostTotal")]
-        [XLimitDatabaseTypes(Core.eDatabaseType.Cloud)]
+        [XLimitDatabaseTypes(Core.eDatabaseType.SQLServer)]
         public decimal TotalCost
         {
             get
@@ -659,9 +659,9 @@ namespace Garrora.Data.X
             PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "Quote Total (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.Cloud, "QuoteLinkers", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
-        [XPropertyDependency(eDatabaseType.Local, "QuoteLinkers1", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
-        [XPropertyDependency(eDatabaseType.Local, "QuoteLinkers2", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "QuoteLinkers", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(eDatabaseType.Access, "QuoteLinkers1", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
+        [XPropertyDependency(eDatabaseType.Access, "QuoteLinkers2", "QuoteTotal", "QuoteCurrency", "QuoteExchangeRate", "QuoteID")]
         public decimal? QuoteTotalNativeCurrency
         {
             get
@@ -787,9 +787,9 @@ namespace Garrora.Data.X
             PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "Job Total (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.Cloud, "JobLinkers", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
-        [XPropertyDependency(eDatabaseType.Local, "JobLinkers1", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
-        [XPropertyDependency(eDatabaseType.Local, "JobLinkers2", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "JobLinkers", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers1", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers2", "JobTotal", "JobCurrency", "JobExchangeRate", "JobID")]
         public decimal? JobTotalNativeCurrency
         {
             get
@@ -893,9 +893,9 @@ namespace Garrora.Data.X
             PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "PO Total (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.Cloud, "POLinkers", "POTotal", "POCurrency", "POExchangeRate", "POID")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers1", "POTotal", "POCurrency", "POExchangeRate", "POID")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers2", "POTotal", "POCurrency", "POExchangeRate", "POID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POLinkers", "POTotal", "POCurrency", "POExchangeRate", "POID")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers1", "POTotal", "POCurrency", "POExchangeRate", "POID")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers2", "POTotal", "POCurrency", "POExchangeRate", "POID")]
         public decimal? POTotalNativeCurrency
         {
             get
@@ -957,9 +957,9 @@ namespace Garrora.Data.X
             PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "PO Total (Gross)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.Cloud, "POLinkers", "POTotalGross", "POCurrency", "POExchangeRate", "POID")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers1", "POTotalGross", "POCurrency", "POExchangeRate", "POID")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers2", "POTotalGross", "POCurrency", "POExchangeRate", "POID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POLinkers", "POTotalGross", "POCurrency", "POExchangeRate", "POID")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers1", "POTotalGross", "POCurrency", "POExchangeRate", "POID")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers2", "POTotalGross", "POCurrency", "POExchangeRate", "POID")]
         public decimal? POTotalGrossNativeCurrency
         {
             get
@@ -1059,9 +1059,9 @@ namespace Garrora.Data.X
             PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "Project Estimate Value (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.Cloud, "ProjectLinkers", "ProjectTotalEstimatedCharge", "ProjectCurrency", "ProjectExchangeRate", "ProjectID")]
-        [XPropertyDependency(eDatabaseType.Local, "ProjectLinkers1", "ProjectTotalEstimatedCharge", "ProjectCurrency", "ProjectExchangeRate", "ProjectID")]
-        [XPropertyDependency(eDatabaseType.Local, "ProjectLinkers2", "ProjectTotalEstimatedCharge", "ProjectCurrency", "ProjectExchangeRate", "ProjectID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "ProjectLinkers", "ProjectTotalEstimatedCharge", "ProjectCurrency", "ProjectExchangeRate", "ProjectID")]
+        [XPropertyDependency(eDatabaseType.Access, "ProjectLinkers1", "ProjectTotalEstimatedCharge", "ProjectCurrency", "ProjectExchangeRate", "ProjectID")]
+        [XPropertyDependency(eDatabaseType.Access, "ProjectLinkers2", "ProjectTotalEstimatedCharge", "ProjectCurrency", "ProjectExchangeRate", "ProjectID")]
         public decimal? ProjectTotalEstimateNativeCurrency
         {
             get
@@ -1160,9 +1160,9 @@ namespace Garrora.Data.X
 
         [GarroraReportOptions(true, false, "PI Total (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.Cloud, "POLinkers", "PITotalNativeCurrency")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers1", "PITotalNativeCurrency")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers2", "PITotalNativeCurrency")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POLinkers", "PITotalNativeCurrency")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers1", "PITotalNativeCurrency")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers2", "PITotalNativeCurrency")]
         public decimal? POPITotalNativeCurrency
         {
             get
@@ -1233,9 +1233,9 @@ namespace Garrora.Data.X
 
         [GarroraReportOptions(true, false, "PI Total (Gross)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
         [XPropertyDependency("this", "DefaultCurrency")]
-        [XPropertyDependency(eDatabaseType.Cloud, "POLinkers", "PITotalGrossNativeCurrency")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers1", "PITotalGrossNativeCurrency")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers2", "PITotalGrossNativeCurrency")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POLinkers", "PITotalGrossNativeCurrency")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers1", "PITotalGrossNativeCurrency")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers2", "PITotalGrossNativeCurrency")]
         public decimal? POPITotalGrossNativeCurrency
         {
             get
@@ -1343,9 +1343,9 @@ namespace Garrora.Data.X
             PropertyContainer.eAggregateFunctionType.MAX,
             PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "Invoice Value (Gross)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
-        [XPropertyDependency(eDatabaseType.Cloud, "InvoiceLinkers", "TotalGrossStoredNativeCurrency", "InvoiceID")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers1", "TotalGrossStoredNativeCurrency", "InvoiceID")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers2", "TotalGrossStoredNativeCurrency", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "TotalGrossStoredNativeCurrency", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "TotalGrossStoredNativeCurrency", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "TotalGrossStoredNativeCurrency", "InvoiceID")]
         public decimal? TotalInvoiceValue
         {
             get
@@ -1393,9 +1393,9 @@ namespace Garrora.Data.X
             PropertyContainer.eAggregateFunctionType.MAX,
             PropertyContainer.eAggregateFunctionType.SUM)]
         [GarroraReportOptions(true, false, "Invoice Value (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Custom, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Default)]
-        [XPropertyDependency(eDatabaseType.Cloud, "InvoiceLinkers", "TotalNettStoredNativeCurrency", "InvoiceID")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers1", "TotalNettStoredNativeCurrency", "InvoiceID")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers2", "TotalNettStoredNativeCurrency", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "TotalNettStoredNativeCurrency", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "TotalNettStoredNativeCurrency", "InvoiceID")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "TotalNettStoredNativeCurrency", "InvoiceID")]
         public decimal? TotalInvoiceValueNett
         {
             get
@@ -1431,9 +1431,9 @@ namespace Garrora.Data.X
         }
 
         [GarroraReportOptions(true, false, "Unpaid Invoice/s")]
-        [XPropertyDependency(eDatabaseType.Cloud, "InvoiceLinkers", "InvoicePaid")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers1", "InvoicePaid")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers2", "InvoicePaid")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "InvoicePaid")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "InvoicePaid")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "InvoicePaid")]
         [XGroupable]
         public bool UnpaidInvoices
         {
@@ -1465,9 +1465,9 @@ namespace Garrora.Data.X
         [XAggregateFuntion(
             PropertyContainer.eAggregateFunctionType.MIN,
             PropertyContainer.eAggregateFunctionType.MAX)]
-        [XPropertyDependency(eDatabaseType.Cloud, "InvoiceLinkers", "InvoiceDate")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers1", "InvoiceDate")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers2", "InvoiceDate")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceDate")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "InvoiceDate")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "InvoiceDate")]
         [GarroraReportOptions(true, false, "Invoice Date")]
         public DateTime? InvoiceDate
         {
@@ -1493,9 +1493,9 @@ namespace Garrora.Data.X
 
         [XGroupable]
         [GarroraReportOptions(true, false, "Invoiced")]
-        [XPropertyDependency(eDatabaseType.Cloud, "InvoiceLinkers", "InvoiceNumber")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers1", "InvoiceNumber")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers2", "InvoiceNumber")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceNumber")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "InvoiceNumber")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "InvoiceNumber")]
         public bool Invoiced
         {
             get
@@ -1513,9 +1513,9 @@ namespace Garrora.Data.X
         [XAggregateFuntion(
             PropertyContainer.eAggregateFunctionType.MIN,
             PropertyContainer.eAggregateFunctionType.MAX)]
-        [XPropertyDependency(eDatabaseType.Cloud, "InvoiceLinkers", "InvoiceNumber")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers1", "InvoiceNumber")]
-        [XPropertyDependency(eDatabaseType.Local, "InvoiceLinkers2", "InvoiceNumber")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "InvoiceLinkers", "InvoiceNumber")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers1", "InvoiceNumber")]
+        [XPropertyDependency(eDatabaseType.Access, "InvoiceLinkers2", "InvoiceNumber")]
         [GarroraReportOptions(true, false, "Invoice No")]
         public string InvoiceNumber
         {
@@ -1713,9 +1713,9 @@ namespace Garrora.Data.X
         /// Always returns 0. The property exists so that its dependency attributes cause POID to be
         /// loaded on every linker variant.
         /// </summary>
-        [XPropertyDependency(eDatabaseType.Cloud, "POLinkers", "POID")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers1", "POID")]
-        [XPropertyDependency(eDatabaseType.Local, "POLinkers2", "POID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POLinkers", "POID")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers1", "POID")]
+        [XPropertyDependency(eDatabaseType.Access, "POLinkers2", "POID")]
         public int POLinkers_POID { get { return 0; } }
 
         #endregion

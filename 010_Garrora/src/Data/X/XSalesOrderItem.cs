@@ -123,9 +123,9 @@ namespace Garrora.Data.X
         /// SQL loads linkers through one relation and MySQL through two, and all of them are merged
         /// in EffectivePOItemLinkers.
         /// </summary>
-        [XPropertyDependency(eDatabaseType.SQL, "POItemLinkers", "ID", "POID")]
-        [XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers1", "ID", "POID")]
-        [XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers2", "ID", "POID")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POItemLinkers", "ID", "POID")]
+        [XPropertyDependency(eDatabaseType.Access, "POItemLinkers1", "ID", "POID")]
+        [XPropertyDependency(eDatabaseType.Access, "POItemLinkers2", "ID", "POID")]
         public int POItemCount
         {
             get
@@ -154,9 +154,9 @@ namespace Garrora.Data.X
         [XPropertyDependency("this", "DefaultCurrency")]
         [XPropertyDependency("SalesOrder", "ExchangeRate")]
         [XPropertyDependency("SalesOrder", "CurrencyID")]
-        [XPropertyDependency(eDatabaseType.SQL, "POItemLinkers", "TotalNativeCurrency")]
-        [XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers1", "TotalNativeCurrency")]
-        [XPropertyDependency(eDatabaseType.MySQL, "POItemLinkers2", "TotalNativeCurrency")]
+        [XPropertyDependency(eDatabaseType.SQLServer, "POItemLinkers", "TotalNativeCurrency")]
+        [XPropertyDependency(eDatabaseType.Access, "POItemLinkers1", "TotalNativeCurrency")]
+        [XPropertyDependency(eDatabaseType.Access, "POItemLinkers2", "TotalNativeCurrency")]
         public Decimal CostTotal
         {
             get

@@ -581,9 +581,9 @@ namespace Garrora.Data.X
         /// </summary>
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
         [GarroraReportOptions(true, false, "Quote Number/s")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "QuoteLinkers", new[] { "QuoteNumber", "QuoteID" })]
-        [XPropertyDependency(eDatabaseType.Oracle, "QuoteLinkers1", new[] { "QuoteNumber", "QuoteID" })]
-        [XPropertyDependency(eDatabaseType.Oracle, "QuoteLinkers2", new[] { "QuoteNumber", "QuoteID" })]
+        [XPropertyDependency(eDatabaseType.SQLServer, "QuoteLinkers", new[] { "QuoteNumber", "QuoteID" })]
+        [XPropertyDependency(eDatabaseType.Access, "QuoteLinkers1", new[] { "QuoteNumber", "QuoteID" })]
+        [XPropertyDependency(eDatabaseType.Access, "QuoteLinkers2", new[] { "QuoteNumber", "QuoteID" })]
         public string QuoteNumber
         {
             get
@@ -675,9 +675,9 @@ namespace Garrora.Data.X
         bool JobNumber_CACHED = false;
         [XAggregateFuntion(PropertyContainer.eAggregateFunctionType.MIN, PropertyContainer.eAggregateFunctionType.MAX)]
         [GarroraReportOptions(true, false, "Job Number/s")]
-        [XPropertyDependency(eDatabaseType.MSSQL, "JobLinkers", new[] { "JobNumber", "JobID" })]
-        [XPropertyDependency(eDatabaseType.Oracle, "JobLinkers1", new[] { "JobNumber", "JobID" })]
-        [XPropertyDependency(eDatabaseType.Oracle, "JobLinkers2", new[] { "JobNumber", "JobID" })]
+        [XPropertyDependency(eDatabaseType.SQLServer, "JobLinkers", new[] { "JobNumber", "JobID" })]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers1", new[] { "JobNumber", "JobID" })]
+        [XPropertyDependency(eDatabaseType.Access, "JobLinkers2", new[] { "JobNumber", "JobID" })]
         public string JobNumber
         {
             get

@@ -37,7 +37,7 @@ namespace Garrora.Data.X
             {
                 case (eDatabaseType.SQLServer):
                     return ".";
-                case (eDatabaseType.MySQl):
+                case (eDatabaseType.Access):
                     return "$";
                 default:
                     return ".";

@@ -307,9 +307,9 @@ namespace Garrora.Data.X
         /// the unsupported type instead of a place.
         /// </summary>
         [XPropertyDependency("this", "DatabaseType")]
-        [XPropertyDependency(Core.eDatabaseType.Garrora, "Vehicle", "VehicleDescription")]
-        [XPropertyDependency(Core.eDatabaseType.Garrora, "Contact", "FullName")]
-        [XPropertyDependency(Core.eDatabaseType.Garrora, "Address", "DescriptionAndAddressOneLine")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "Vehicle", "VehicleDescription")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "Contact", "FullName")]
+        [XPropertyDependency(Core.eDatabaseType.SQLServer, "Address", "DescriptionAndAddressOneLine")]
         [GarroraReportOptions(true, false, "Location")]
         public string LocationText
         {
@@ -319,7 +319,7 @@ namespace Garrora.Data.X
                 // objects must all be loaded before anything reads LocationText.
                 if (!LocationText_CACHED)
                 {
-                    if (DatabaseType == Core.eDatabaseType.Garrora)
+                    if (DatabaseType == Core.eDatabaseType.SQLServer)
                     {
                         _LocationText = "";
                         // A vehicle wins over a contact, and a contact wins over an address. If

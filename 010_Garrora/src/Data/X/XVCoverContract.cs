@@ -112,7 +112,7 @@ namespace Garrora.Data.X
         /// </summary>
         public static void CreateView()
         {
-            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQL2k)
+            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer)
             {
                 // Only contracts with a company, not archived, deleted, draft or queued, are
                 // shown, and only those whose type is a child of classification 575 because of the

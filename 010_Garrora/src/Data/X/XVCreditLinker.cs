@@ -279,7 +279,7 @@ namespace Garrora.Data.X
 		/// </summary>
 		public void CreateView(string connectionSpec, Core.eMajorFlavour majorFlavour)
 		{
-			if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.MySQL)
+			if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
 			{
 				CreateView1(connectionSpec, majorFlavour);
 				CreateView2(connectionSpec, majorFlavour);
@@ -319,7 +319,7 @@ namespace Garrora.Data.X
 		/// </summary>
 		public void DropView(string connectionSpec)
 		{
-			if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.MySQL)
+			if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
 			{
 				Sql.Execute("drop view [VCreditLinker1]", false);
 

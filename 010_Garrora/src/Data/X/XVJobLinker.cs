@@ -238,7 +238,7 @@ namespace Garrora.Data.X
         {
             // On MSSQL the two halves are made as separate views, VJobLinker1 and VJobLinker2,
             // rather than one union view under DatabaseTableName.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.MSSQL)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);   
                 CreateView2(connectionSpec, majorFlavour);
@@ -273,7 +273,7 @@ namespace Garrora.Data.X
         {
             // The drop must match the creation path: MSSQL has two views to remove, every other
             // database has one.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.MSSQL)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 // The false argument is passed on each drop, so running it when a view is already
                 // gone behaves the same as in the single-view branch.

@@ -112,7 +112,7 @@ namespace Garrora.Data.X
         /// </summary>
         public void CreateView(string connectionSpec, Core.eMajorFlavour majorFlavour)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Oracle)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -145,7 +145,7 @@ namespace Garrora.Data.X
         /// </summary>
         public void DropView(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Oracle)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 Sql.Execute("drop view [VPIItemLinker1]", throwException: false);
                 Sql.Execute("drop view [VPIItemLinker2]", throwException: false);

@@ -344,7 +344,7 @@ namespace Garrora.Data.X
         {
             // On Oracle this creates two separate views instead of one union view. DropView has to
             // mirror this branch.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Oracle)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -377,7 +377,7 @@ namespace Garrora.Data.X
         /// </summary>
         public void DropView(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Oracle)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 // Both Oracle views are dropped separately. The second drop still runs if the
                 // first one fails.

@@ -134,7 +134,7 @@ namespace Garrora.Data.X
         /// </summary>
         public void CreateView(string connectionSpec, eMajorFlavour majorFlavour)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.SQLSERVER)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -164,7 +164,7 @@ namespace Garrora.Data.X
         {
             // Mirrors the branch in CreateView; the false argument is passed the same way to each
             // drop call.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.SQLSERVER)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.Access)
             {
                 Sql.Execute("drop view [VPOItemLinker1]", false);
                 Sql.Execute("drop view [VPOItemLinker2]", false);

@@ -158,7 +158,7 @@ namespace Garrora.Data.X
         /// </summary>
         public void CreateView(string connectionSpec, eMajorFlavour majorFlavour)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.SQLSERVER)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -188,7 +188,7 @@ namespace Garrora.Data.X
         {
             // Must branch the same way as CreateView so that only the views that were created get
             // dropped.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.SQLSERVER)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.Access)
             {
                 Sql.Execute("drop view [VPOLinker1]", false);
                 Sql.Execute("drop view [VPOLinker2]", false);

@@ -149,7 +149,7 @@ namespace Garrora.Data.X
         /// </summary>
         public void CreateView(string connectionSpec, Core.eMajorFlavour majorFlavour)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Oracle)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 this.CreateView1(connectionSpec, majorFlavour);
                 this.CreateView2(connectionSpec, majorFlavour);
@@ -175,7 +175,7 @@ namespace Garrora.Data.X
         /// </summary>
         public void DropView(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Oracle)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 // The false argument is passed on every drop here, so removing a view that does
                 // not exist is meant to be tolerated rather than stop the second drop.

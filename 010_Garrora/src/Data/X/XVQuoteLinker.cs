@@ -305,7 +305,7 @@ namespace Garrora.Data.X
         {
             // MS Access does not support both sides of a UNION in a view, so two views are created instead.
             var typeOfDatabase = TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType;
-            if (typeOfDatabase == Core.eDatabaseType.MsAccess)
+            if (typeOfDatabase == Core.eDatabaseType.Access)
             {
                 // The Access views have the fixed names VQuoteLinker1 and VQuoteLinker2 rather
                 // than DatabaseTableName, so DropView has to use the same names.
@@ -343,7 +343,7 @@ namespace Garrora.Data.X
         {
             // MS Access uses two separate views instead of a UNION view.
             var typeOfDatabase = TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType;
-            if (typeOfDatabase == Core.eDatabaseType.MsAccess)
+            if (typeOfDatabase == Core.eDatabaseType.Access)
             {
                 // Ignore exception before attempting to drop in case the view isn't there.
                 Sql.Execute("drop view [VQuoteLinker1]", false);

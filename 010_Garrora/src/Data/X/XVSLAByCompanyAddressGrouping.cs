@@ -31,7 +31,7 @@ namespace Garrora.Data.X
     /// The schema is declared for the standard application database on MSSQL only, matching the
     /// guard in CreateView and DropView.
     /// </summary>
-    public SchemaBase GetSchema(){return new XViewSchema<XVSLAByCompanyAddressGrouping>(new List<eDatabaseTypeRequired>() {eDatabaseTypeRequired.StandardApplication}, new List<eDatabaseType>() { eDatabaseType.MSSQL});}
+    public SchemaBase GetSchema(){return new XViewSchema<XVSLAByCompanyAddressGrouping>(new List<eDatabaseTypeRequired>() {eDatabaseTypeRequired.StandardApplication}, new List<eDatabaseType>() { eDatabaseType.SQLServer});}
 
     [XField("ContractID")]
     public int ContractID {get; private set;}
@@ -173,7 +173,7 @@ namespace Garrora.Data.X
     public void CreateView(string connectionSpec, eMajorFlavour majorFlavour)
     {
       // The view is built only for MSSQL connections. On other database types it is not created.
-      if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.MSSQL)
+      if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.SQLServer)
       {
 
 
@@ -195,7 +195,7 @@ namespace Garrora.Data.X
     {
         // The drop uses the same MSSQL guard as the create, so other database types never attempt
         // it.
-        if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.MSSQL)
+        if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == eDatabaseType.SQLServer)
             Sql.Execute("drop view " + DatabaseTableName, false);
     }
   }

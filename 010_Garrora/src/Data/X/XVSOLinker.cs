@@ -193,7 +193,7 @@ namespace Garrora.Data.X
 
         public void CreateView(string connectionSpec, Core.eMajorFlavour majorFlavour)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Excel)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -222,7 +222,7 @@ namespace Garrora.Data.X
 
         public void DropView(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Excel)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 // The false argument is passed on every drop call; the views dropped must match
                 // the ones CreateView made for the same database type.

@@ -57,7 +57,7 @@ namespace Garrora.Data.SchemaManagement.Schemas
         {
             get
             {
-                return new List<Core.eDatabaseType> { Core.eDatabaseType.AccessDao, Core.eDatabaseType.SqlServer };
+                return new List<Core.eDatabaseType> { Core.eDatabaseType.Access, Core.eDatabaseType.SQLServer };
             }
         }
        

@@ -190,7 +190,7 @@ namespace Garrora.Data.SchemaManagement.Schemas {
         /// being added again on later calls.
         /// </summary>
         public List<Sql.IndexInfo> GetBaseIndexes(eDatabaseType dbType) {
-            if (dbType == eDatabaseType.SQLServer2005) {
+            if (dbType == eDatabaseType.SQLServer) {
                 var indices = this.GetSQLServerBaseIndexes();
 
                 var baseIndex = indices.Find(o => o.Name == "BASE_Index");
@@ -300,7 +300,7 @@ namespace Garrora.Data.SchemaManagement.Schemas {
         public override void Drop(string connectionSpec) {
             TContext.TContextInfo ci = TContext.FindByConnectionSpecName(connectionSpec);
 
-            if (ci.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer2005) {
+            if (ci.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer) {
                 if (TableSchemaBase.tableExists(ci, DatabaseTable)) {
                     Sql.Execute(ci, "drop table " + DatabaseTable, false);
                 }
@@ -312,7 +312,7 @@ namespace Garrora.Data.SchemaManagement.Schemas {
 
         private static bool tableExists(TContext.TContextInfo ci, string tableName) {
             // Access has no existence check here and is always reported as present.
-            if (ci.DbConfig.CurrDb.DatabaseType == eDatabaseType.Access03) {
+            if (ci.DbConfig.CurrDb.DatabaseType == eDatabaseType.Access) {
                 return true;
             }
 

@@ -44,7 +44,7 @@ namespace Garrora.Data.SchemaManagement.Schemas {
         /// Server.
         /// </summary>
         public XViewSchema()
-            : this(new List<eDatabaseTypeRequired>() { eDatabaseTypeRequired.StandardApplication }, new List<Core.eDatabaseType>() { Core.eDatabaseType.Access03, Core.eDatabaseType.SQLServer2005 }) {
+            : this(new List<eDatabaseTypeRequired>() { eDatabaseTypeRequired.StandardApplication }, new List<Core.eDatabaseType>() { Core.eDatabaseType.Access, Core.eDatabaseType.SQLServer }) {
         }
 
         public XViewSchema(List<eDatabaseTypeRequired> appTypes, List<Core.eDatabaseType> dbTypes)
