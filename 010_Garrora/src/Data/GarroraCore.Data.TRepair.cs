@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Exceptions;
 using System.Data.Common;
+using Garrora.Interfaces;
 
 
 namespace Garrora.Data

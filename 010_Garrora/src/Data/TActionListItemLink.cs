@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Collections;
 using System.Reflection;
+using Core.Exceptions;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

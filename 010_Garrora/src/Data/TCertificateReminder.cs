@@ -5,6 +5,7 @@ using System.Data.Common;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

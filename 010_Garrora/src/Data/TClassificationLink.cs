@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.HTMLParser;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

@@ -9,6 +9,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Web;
 using Core.Exceptions;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

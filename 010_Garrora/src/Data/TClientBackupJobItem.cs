@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Windows.Forms;
 using static Garrora.Data.TClientBackupJobItem;
+using Core.Exceptions;
 
 namespace Garrora.Data
 {

@@ -17,6 +17,7 @@ using Garrora.Interfaces;
 using Garrora.SLA;
 using System.Data.SqlClient;
 using Garrora.Attributes;
+using Core.Exceptions;
 
 namespace Garrora.Data
 {

@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

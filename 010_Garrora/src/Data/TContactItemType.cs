@@ -1,3 +1,4 @@
+using Garrora.Interfaces;
 namespace Garrora.Data
 {
     public class TContactItemType : TGlobalSetting, IChksum

@@ -6,6 +6,7 @@ using System.Data.Common;
 using Garrora.Containers;
 using System.Reflection;
 using Core.Exceptions;
+using Core;
 
 namespace Garrora.Data
 {

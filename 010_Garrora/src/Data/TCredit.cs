@@ -19,6 +19,7 @@ using Garrora.Interfaces;
 using System.Reflection.Emit;
 using Garrora.Accounting.Providers.QuickBooksOnline;
 using Core.Exceptions;
+using Core.Licensing;
 
 namespace Garrora.Data
 {

@@ -14,6 +14,7 @@ using Garrora.MSGraph;
 using ComponentModel = System.ComponentModel;
 using System.Data.Common;
 using System.Linq;
+using Garrora.Interfaces;
 #endregion
 
 namespace Garrora.Data

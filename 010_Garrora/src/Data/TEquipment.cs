@@ -7,6 +7,7 @@ using System.Data.Common;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

@@ -7,6 +7,7 @@ using System.Reflection;
 using Core;
 using Core.Exceptions;
 using System.Web.UI.WebControls;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

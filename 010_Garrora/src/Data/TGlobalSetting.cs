@@ -5,6 +5,7 @@ using System.Data.Common;
 using Core;
 using System.Runtime.Serialization;
 using System.Reflection;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

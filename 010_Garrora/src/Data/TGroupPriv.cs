@@ -1,3 +1,4 @@
+using Garrora.Interfaces;
 namespace Garrora.Data {
     using System;
     using System.Collections;

@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Windows.Forms;
+using Core.Exceptions;
+using Garrora.Accounting.Interfaces;
 
 namespace Garrora.Data
 {

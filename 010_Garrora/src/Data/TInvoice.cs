@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml.Serialization;
 using Garrora.Utilities;
 using System.Windows.Forms;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

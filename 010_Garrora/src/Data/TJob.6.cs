@@ -8,6 +8,7 @@ using System.Runtime.Serialization;
 using static Garrora.Data.TBase;
 using static Garrora.Data.TJobItem;
 using static Garrora.Data.TLinker;
+using Core.Exceptions;
 
 namespace Garrora.Data
 {

@@ -10,6 +10,7 @@ using System.Text;
 using System.Linq;
 using Garrora.Utilities;
 using Garrora.Interfaces;
+using Core.Exceptions;
 
 namespace Garrora.Data
 {

@@ -1,3 +1,6 @@
+using Core.Exceptions;
+using Core.Licensing;
+using Core;
 namespace Garrora.Data
 {
     using System;

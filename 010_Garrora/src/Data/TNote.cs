@@ -9,6 +9,7 @@ using Garrora.HTMLParser;
 using Garrora.Notes;
 using System.Text.RegularExpressions;
 using System.Reflection;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

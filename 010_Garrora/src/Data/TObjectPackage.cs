@@ -9,6 +9,7 @@ using System.Text;
 using System.IO;
 using System.Collections.Generic;
 using Core.Exceptions;
+using Garrora.Interfaces;
 
 //==========================================================================================
 namespace Garrora.Data

@@ -5,6 +5,7 @@ using System.Collections;
 using System.Linq;
 using System.Data.Common;
 using Garrora.Utilities;
+using Core.Exceptions;
 
 
 namespace Garrora.Data

@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.IO;
 using System.IO.Compression;
 using Garrora.Components;
+using Garrora.Interfaces;
 
 namespace Garrora.Data {
   public class TPrintTemplate : TBase, IIsLinkable {

@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web;
 using System.Data.Common;
 using System.Runtime.Serialization;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

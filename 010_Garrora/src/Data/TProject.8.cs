@@ -6,6 +6,8 @@ using System.Windows.Forms;
 using Garrora.Accounting;
 
 using Garrora.Documents;
+using Core.Exceptions;
+using Garrora.Interfaces;
 
 
 namespace Garrora.Data

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using Garrora.Interfaces;
 using Garrora.Utilities;
+using Core.Licensing;
 
 namespace Garrora.Data
 {

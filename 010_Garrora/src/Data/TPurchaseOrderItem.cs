@@ -6,6 +6,7 @@ using Garrora.Attributes;
 using Garrora.Remote;
 using System.Collections;
 using Garrora.Utilities;
+using Core.Exceptions;
 
 namespace Garrora.Data
 {

@@ -5,6 +5,7 @@ using Garrora.Data;
 using Garrora.Attributes;
 using System.Collections.Generic;
 using System.Reflection;
+using Core.Exceptions;
 
 namespace Garrora.Data
 {

@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using Garrora.Accounting;
 using Garrora.Email;
 using Garrora.Interfaces;
+using Core.Exceptions;
 
 namespace Garrora.Data
 {

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using Garrora.Accounting;
 using Garrora.Interfaces;
+using Core.Exceptions;
 
 #endregion
 

@@ -1,5 +1,6 @@
 using System.Data.Common;
 using Garrora;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

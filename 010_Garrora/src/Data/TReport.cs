@@ -7,6 +7,7 @@ using System.Data.Common;
 using System.Linq;
 using System.Resources;
 using Resources = Garrora.Resources;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

@@ -7,6 +7,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

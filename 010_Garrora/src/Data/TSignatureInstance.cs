@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Microsoft.VisualBasic;
 using Garrora.Data;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

@@ -3,6 +3,7 @@ using System.Data.Common;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using Core.Exceptions;
 
 namespace Garrora.Data
 {

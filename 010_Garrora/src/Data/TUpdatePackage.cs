@@ -1,3 +1,4 @@
+using Core;
 namespace Garrora.Data
 {
     using System;

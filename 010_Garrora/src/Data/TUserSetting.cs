@@ -6,6 +6,7 @@ using Core.Exceptions;
 using System.Windows.Forms;
 using System.Data.Common;
 using System.Runtime.Serialization;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

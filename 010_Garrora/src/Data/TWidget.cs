@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using Garrora.Remote;
+using Garrora.Interfaces;
 
 namespace Garrora.Data
 {

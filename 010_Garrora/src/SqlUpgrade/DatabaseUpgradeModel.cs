@@ -9,6 +9,7 @@ using System.Diagnostics;
 using System.Configuration;
 using System.Text.RegularExpressions;
 using Garrora.Utilities;
+using Core.Licensing;
 
 namespace Garrora.SqlUpgrade
 

@@ -5,6 +5,8 @@ using System.Data.SqlClient;
 using System.Reflection;
 
 using System.Text;
+using Core;
+using Core.Exceptions;
 
 namespace Garrora.Data.Views
 {

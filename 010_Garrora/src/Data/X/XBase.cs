@@ -22,6 +22,12 @@ namespace Garrora.Data.X
 {
     public abstract class XBase : TSuperBase, INotifyPropertyChanged, IDisposable, Interfaces.IXClassificationTypeDescriptor, IXHasCustomTotals, Garrora.ReportClasses.IXSummaryReport, Garrora.Data_Classes.X.Interfaces.IXBase
     {
+        /// <summary>
+        /// Marks a foreign key value as a quoted constant rather than a column, e.g.
+        /// "ForeignID|#LITERAL_STRING#[Job]".
+        /// </summary>
+        public const string LITERAL_STRING = "#LITERAL_STRING#";
+
         #region Multithreaded Tasks
         /// <summary>
         /// Number of finished records cleared down per parallel batch.
@@ -1050,7 +1056,7 @@ namespace Garrora.Data.X
             {
                 foreach (var precacheItem in container.PrecacheItems)
                 {
-                    if (precacheItem.SpecialType == eXPrecachedSpecialType.None && precacheItem.ObjectProperty.PropertyType == typeof(XSkynetAudit))
+                    if (precacheItem.SpecialType == eXPrecachedSpecialType.NONE && precacheItem.ObjectProperty.PropertyType == typeof(XSkynetAudit))
                     {
                         for (int a = 1; a <= 2; a++)
                         {
@@ -1753,7 +1759,7 @@ namespace Garrora.Data.X
                             else
                             {
                                 foreignsb.Append(" ([__draft] = {false}) AND ([deleted] = {false}) AND (([queued] IS NULL) OR ([queued] = {false}))");
-                                if (flc.ForeignKeySpec.ReadOption == eXReadOption.StandardReadOption_RespectArchiveSettingForTable)
+                                if (flc.ForeignKeySpec.ReadOption == eXReadOption.Active)
                                 {
                                     foreignsb.Append(" AND ([archived] = {false})");
                                 }
@@ -1837,7 +1843,7 @@ namespace Garrora.Data.X
                     // Joined tables are aliased by their path and matched against the parent
                     // path's alias. The parent must already be in the text, which holds because
                     // parents are added to the list before their children.
-                    selectsb.Append(" " + ((flc.ForeignKeySpec.JoinType == eXForeignKeyJoinType.LEFT) ? "LEFT" : "INNER") + " JOIN " + foreignClause + " AS " +
+                    selectsb.Append(" " + ((flc.ForeignKeySpec.JoinType == eXJoinType.LEFT) ? "LEFT" : "INNER") + " JOIN " + foreignClause + " AS " +
                         "[" + joinTableName + "]" + " ON (");
                     for (int i = 0; i < columnReferencesInForeignTable.Count; i++)
                     {

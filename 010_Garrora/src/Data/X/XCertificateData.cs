@@ -14,6 +14,8 @@ using Task = System.Threading.Tasks.Task;
 using System.Net.Http;
 using System.Data;
 using System.Windows.Forms;
+using Core;
+using Garrora.Data.SchemaManagement.Schemas.Definitions;
 
 namespace Garrora.Data.X
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Search;
+using Garrora.Data.SchemaManagement.Schemas.Definitions;
 
 namespace Garrora.Data.X
 {

@@ -4,6 +4,7 @@ using Garrora.Search;
 using Garrora.ReportClasses;
 using System.Data.Common;
 using System.Collections;
+using Core;
 
 namespace Garrora.Data.X
 {
@@ -126,7 +127,7 @@ namespace Garrora.Data.X
         /// <summary>
         /// Notes for the Job - bodge this in here so that the preloading fetches them for us
         /// </summary>
-        [XForeignKey("Note", "ForeignID|ForeignTable", "ForeignID|" + TConst.LITERAL_STRING + TConst.TableJob, eXReadOption.Active, eXJoinType.LEFT)]
+        [XForeignKey("Note", "ForeignID|ForeignTable", "ForeignID|" + XBase.LITERAL_STRING + TConst.TableJob, eXReadOption.Active, eXJoinType.LEFT)]
         public List<XNote> Notes_FORPRELOAD { get; private set; }
 
         /// <summary>

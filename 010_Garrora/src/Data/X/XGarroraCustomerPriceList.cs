@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Data;
 using Garrora.Search;
+using Core;
 
 namespace Garrora.Data.X
 {

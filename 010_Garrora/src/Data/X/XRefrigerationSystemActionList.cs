@@ -117,7 +117,7 @@ namespace Garrora.Data.X
         /// <summary>
         /// Notes for the Job - bodge this in here so that the preloading fetches them for us
         /// </summary>
-        [XForeignKey("Note", "ForeignID|ForeignTable", "ForeignID|" + TConst.LITERAL_STRING + TConst.TableJob, eXReadOption.Active, eXJoinType.LEFT)]
+        [XForeignKey("Note", "ForeignID|ForeignTable", "ForeignID|" + XBase.LITERAL_STRING + TConst.TableJob, eXReadOption.Active, eXJoinType.LEFT)]
         public List<XNote> Notes_FORPRELOAD { get; private set; }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using Garrora.ReportClasses;
 
 namespace Garrora.Data.X
 {

@@ -2,6 +2,7 @@ using Garrora.Data;
 using Garrora.Data.X.Interfaces;
 using System;
 using System.Collections.Generic;
+using Core;
 
 namespace Garrora.Data.X
 {

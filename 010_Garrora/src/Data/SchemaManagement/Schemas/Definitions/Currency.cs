@@ -1,3 +1,4 @@
+using static Garrora.Data.Sql;
 using Core;
 using System.Collections.Generic;
 using System.Data.SqlClient;

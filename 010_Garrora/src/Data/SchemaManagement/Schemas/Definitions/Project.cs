@@ -1,3 +1,4 @@
+using static Garrora.Data.Sql;
 using System.Collections.Generic;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

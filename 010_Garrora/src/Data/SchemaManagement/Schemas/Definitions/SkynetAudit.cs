@@ -1,3 +1,4 @@
+using static Garrora.Data.Sql;
 using System;
 using System.Collections.Generic;
 
