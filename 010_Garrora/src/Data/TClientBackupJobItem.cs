@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Windows.Forms;
 using static Garrora.Data.TClientBackupJobItem;
+using Core.Exceptions;
 
 namespace Garrora.Data
 {
@@ -358,7 +359,7 @@ namespace Garrora.Data
                 }
                 catch (ArgumentNullException)
                 {
-                    _DatabaseType = Core.eDatabaseType.individual; // default
+                    _DatabaseType = Core.eDatabaseType.None; // default
                 }
 
 

@@ -5,6 +5,8 @@ using System.Data.SqlClient;
 using System.Reflection;
 
 using System.Text;
+using Core;
+using Core.Exceptions;
 
 namespace Garrora.Data.Views
 {
@@ -115,7 +117,7 @@ namespace Garrora.Data.Views
             {
                 DbCommand dbcom;
                 string connectionString = TContext.Current.DbConfig.ConnectionString;
-                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.MsSql)
+                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                 {
                     returnContainer.connection = new SqlConnection(connectionString);
                     dbcom = new SqlCommand(SQL);
@@ -142,7 +144,7 @@ namespace Garrora.Data.Views
                     bRetry = false;
                     try
                     {
-                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.MsSql)
+                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                         {
                             returnContainer.connection.Open();
                         }
@@ -150,7 +152,7 @@ namespace Garrora.Data.Views
                     }
                     catch (Exception ex)
                     {
-                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.MsSql)
+                        if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
                         {
                             returnContainer.connection.Close();
                         }
@@ -220,7 +222,7 @@ namespace Garrora.Data.Views
                 {
                     container.dataReader.Close();
                 }
-                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.MsSql && container.connection != null)
+                if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer && container.connection != null)
                 {
                     container.connection.Close();
                     container.connection.Dispose();

@@ -14,6 +14,8 @@ using Task = System.Threading.Tasks.Task;
 using System.Net.Http;
 using System.Data;
 using System.Windows.Forms;
+using Core;
+using Garrora.Data.SchemaManagement.Schemas.Definitions;
 
 namespace Garrora.Data.X
 {
@@ -635,9 +637,9 @@ namespace Garrora.Data.X
         string _JobNumbers;
         bool JobNumbers_CACHED;
         [XPropertyDependency("this", new string[] { nameof(JobNumber) })]
-        [XPropertyDependency(eDatabaseType.eMSSQL, nameof(JobLinkers), new string[] { nameof(XVJobLinker.JobNumber) })]
-        [XPropertyDependency(eDatabaseType.ePostgres, nameof(JobLinkers1), new string[] { nameof(XVJobLinker.JobNumber) })]
-        [XPropertyDependency(eDatabaseType.ePostgres, nameof(JobLinkers2), new string[] { nameof(XVJobLinker.JobNumber) })]
+        [XPropertyDependency(eDatabaseType.SQLServer, nameof(JobLinkers), new string[] { nameof(XVJobLinker.JobNumber) })]
+        [XPropertyDependency(eDatabaseType.Access, nameof(JobLinkers1), new string[] { nameof(XVJobLinker.JobNumber) })]
+        [XPropertyDependency(eDatabaseType.Access, nameof(JobLinkers2), new string[] { nameof(XVJobLinker.JobNumber) })]
         [GarroraReportOptions(true, false, "Job Number/s")]
         public string JobNumbers
         {
