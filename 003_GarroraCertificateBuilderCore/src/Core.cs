@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Resources;
 using System.Xml.Serialization;
-using static Garrora.CertificateBuilder.Core.CertificateCore;
+using Garrora.CertificateBuilder.Core.CertificateCore;
 
 namespace Garrora.CertificateBuilder.Core
 {

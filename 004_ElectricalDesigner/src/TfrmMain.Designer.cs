@@ -94,7 +94,7 @@ namespace ElectricalDesigner
             cableRenderer1.ShowDebugInfo = false;
             cableRenderer1.UseBezier = false;
             this.canvas1.CableRenderer = cableRenderer1;
-            this.canvas1.DisplayMode = ElectricalDesigner.Controls.Canvas.eDisplayMode.Normal;
+            this.canvas1.DisplayMode = ElectricalDesigner.Controls.Canvas.eDisplayMode.FlowLayout;
             this.canvas1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.canvas1.GridSpacingX = 2F;
             this.canvas1.HideNoSupplyingCircuits = false;

@@ -8,7 +8,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Garrora.CertificateBuilder.Core;
-using Garrora.CertificateBuilder.Core.Certificate;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.CertificateBuilder.Core.CertificateModel;
 using Garrora.CertificateBuilder.Core.DBD;
@@ -20,9 +19,6 @@ using Garrora.Printing;
 using Garrora.Reporting;
 using Garrora.Reporting.JSON;
 using Garrora.Security.WindowsSecurity;
-using DevExpress.XtraEditors;
-using DevExpress.XtraEditors.DXErrorProvider;
-using DevExpress.XtraEditors.Filtering;
 using ElectricalDesigner.Controls;
 using ElectricalDesigner.Core;
 using ElectricalDesigner.Core.Project;
@@ -169,7 +165,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "1";
-                    List<Circuit> l = CircuitGenerator.Generate(4, 1, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(4, 1, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -182,7 +178,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "1";
-                    List<Circuit> l = CircuitGenerator.Generate(6, 1, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(6, 1, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -195,7 +191,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "1";
-                    List<Circuit> l = CircuitGenerator.Generate(7, 1, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(7, 1, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -208,7 +204,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "1";
-                    List<Circuit> l = CircuitGenerator.Generate(8, 1, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(8, 1, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -221,7 +217,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "1";
-                    List<Circuit> l = CircuitGenerator.Generate(12, 1, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(12, 1, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -234,7 +230,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "1";
-                    List<Circuit> l = CircuitGenerator.Generate(16, 1, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(16, 1, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -248,7 +244,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "3";
-                    List<Circuit> l = CircuitGenerator.Generate(4, 3, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(4, 3, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -261,7 +257,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "3";
-                    List<Circuit> l = CircuitGenerator.Generate(6, 3, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(6, 3, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -274,7 +270,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "3";
-                    List<Circuit> l = CircuitGenerator.Generate(7, 3, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(7, 3, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -287,7 +283,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "3";
-                    List<Circuit> l = CircuitGenerator.Generate(8, 3, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(8, 3, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -300,7 +296,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "3";
-                    List<Circuit> l = CircuitGenerator.Generate(12, 3, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(12, 3, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -313,7 +309,7 @@ namespace ElectricalDesigner
                 if (db != null)
                 {
                     db.NoOfPhases = "3";
-                    List<Circuit> l = CircuitGenerator.Generate(16, 3, 1, CircuitFormat);
+                    List<Circuit> l = CircuitGenerator.Generate(16, 3, 1, CircuitFormat, 0);
                     foreach (var item in l)
                     {
                         db.AddChild(item);
@@ -502,7 +498,7 @@ namespace ElectricalDesigner
         /// Handles a toolbox drop onto the canvas. target is null when the drop lands on empty
         /// space. The tree is rebuilt at the end so it matches the model.
         /// </summary>
-        private void Canvas1_OnItemDropped(Type droppedNodeType, BaseNode target, DragDrop.DragDropInfo ddInfo)
+        private void Canvas1_OnItemDropped(Type droppedNodeType, BaseNode target, Core.DragDrop.DragDropInfo ddInfo)
         {
             if (project == null)
             {
@@ -938,7 +934,7 @@ namespace ElectricalDesigner
 
                 d.Data = ASCIIEncoding.ASCII.GetString(project.Save());
                 d.Description = project.Title;
-                d.DataType = TAuxiliaryData.eAuxiliaryDataType.Electrical;
+                d.DataType = TAuxiliaryData.eAuxiliaryDataType.DistributionBoardElectricalDesigner;
                 if (isnew)
                 {
                     d.Add();
@@ -1474,14 +1470,14 @@ namespace ElectricalDesigner
         /// </summary>
         private void toolStripButton3_Click_2(object sender, EventArgs e)
         {
-            if (canvas1.DisplayMode == Canvas.eDisplayMode.Normal)
+            if (canvas1.DisplayMode == Canvas.eDisplayMode.FlowLayout)
             {
-                canvas1.DisplayMode = Canvas.eDisplayMode.DBDrawing;
+                canvas1.DisplayMode = Canvas.eDisplayMode.Simplified;
                 canvas1.UseBezier = false;
             }
             else
             {
-                canvas1.DisplayMode = Canvas.eDisplayMode.Normal;
+                canvas1.DisplayMode = Canvas.eDisplayMode.FlowLayout;
             }
 
             canvas1.Invalidate();
@@ -1495,7 +1491,7 @@ namespace ElectricalDesigner
         /// </summary>
         private void TfrmMain_Shown(object sender, EventArgs e)
         {
-            if (OpenMode.OpenMode == Program.eOpenMode.Certificate)
+            if (OpenMode.OpenMode == Program.eOpenMode.Certificate || OpenMode.OpenMode == Program.eOpenMode.ConstructFromCert)
             {
                 OpenCertificate(OpenMode.OpeningID);
             }

@@ -1,6 +1,5 @@
-using DevExpress.Utils.Drawing;
 
-using ElectricalDesigner.Controls.Canvas;
+using static ElectricalDesigner.Controls.Canvas;
 using ElectricalDesigner.Controls.Extensions;
 
 using Garrora.CertificateBuilder.Core;
@@ -17,7 +16,6 @@ using Garrora.Printing.Shared.Components;
 using Garrora.Printing.Shared.Document;
 using Garrora.Printing.Shared.Entities;
 
-using DevExpress.XtraEditors;
 
 using System;
 using System.Collections.Generic;
@@ -57,7 +55,7 @@ namespace ElectricalDesigner.Printing
 		#region Main Methods
 		private void SetupPageStyles()
 		{
-			if (options.DrawMode == eDisplayMode.Design)
+			if (options.DrawMode == eDisplayMode.FlowLayout)
 			{
 				doc.AddStyle(new StyleComponent()
 				{
@@ -138,7 +136,7 @@ namespace ElectricalDesigner.Printing
 			// In landscape the two page sizes swap, so topage_width takes the shorter side.
 			float topage_width = Landscape ? portrait_height : portrait_width;
 			float topage_height = Landscape ? portrait_width : portrait_height;
-			if (options.DrawMode == eDisplayMode.Design)
+			if (options.DrawMode == eDisplayMode.FlowLayout)
 			{
 				if (h * nodeEntityScale < topage_width)
 				{
@@ -256,7 +254,7 @@ namespace ElectricalDesigner.Printing
 		{
 			// Zones are only drawn in NodeDesign mode. They always go on the first page, offset by
 			// the centring shift.
-			if (options.DrawMode == eDisplayMode.NodeDesign)
+			if (options.DrawMode == eDisplayMode.Simplified)
 			{
 				Tuple<Point, PageEntity> page = GetPage(null);
 				PointF offsets = page.Item1;
@@ -268,7 +266,7 @@ namespace ElectricalDesigner.Printing
 
 				foreach (var zone in PrintProject.Model.Zones)
 				{
-					using (Font font = new Font("Segoue UI", 8.0f, FontStyle.Regular))
+					using (Font font = new Font("Segoe UI", 8.0f, FontStyle.Regular))
 					{
 						TextEntity te = new TextEntity()
 						{
@@ -318,7 +316,7 @@ namespace ElectricalDesigner.Printing
 			}
 			if (nodePage != null)
 			{
-                if (options.DrawMode == eDisplayMode.Design)
+                if (options.DrawMode == eDisplayMode.FlowLayout)
                 { 
                     if (currentNode is Core.DistributionBoard nodeBoard)
                     {
@@ -363,7 +361,7 @@ namespace ElectricalDesigner.Printing
 
 		private void DrawCable(Core.BaseNode node)
 		{
-			if(options.DrawMode == eDisplayMode.Design)
+			if(options.DrawMode == eDisplayMode.FlowLayout)
 			{
 				if (node is Core.Circuit circuit)
 				{

@@ -1,4 +1,4 @@
-using ElectricalDesigner.Controls.Canvas;
+using static ElectricalDesigner.Controls.Canvas;
 
 namespace ElectricalDesigner.Printing
 {

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.CertificateBuilder.Core.DBD;
-using Garrora.CertificateBuilder.Core.DBD.Simplified;
 
 namespace ElectricalDesigner.Controls
 {
@@ -23,7 +22,7 @@ namespace ElectricalDesigner.Controls
     public class Canvas : System.Windows.Forms.UserControl
     {
         private const string NO_PROJECT_SELECTED = "No project selected";
-        public const string RENDER_FONT = "Segoue UI";
+        public const string RENDER_FONT = "Segoe UI";
 
         #region Properties and Fields
 
@@ -643,7 +642,7 @@ namespace ElectricalDesigner.Controls
                             }
                             else
                             {
-                                typeOfWiringDesc = this.WiringTypes.Find(o => o.Code == circ.TypeOfWiring)?.Description ?? "";
+                                typeOfWiringDesc = this.WiringTypes?.Find(o => o.Code == circ.TypeOfWiring)?.Description ?? "";
                             }
                             
                             bool drawWiring = !string.IsNullOrWhiteSpace(typeOfWiringDesc);
