@@ -2,7 +2,6 @@ using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.CertificateBuilder.Core.Calculation;
 using Garrora.CertificateBuilder.Core.CertificateVerification;
 using Garrora.CertificateBuilder.Core.Controls;
-using Garrora.CertificateBuilder.Core.Utilities;
 using Garrora.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -527,7 +526,7 @@ namespace Garrora.CertificateBuilder.Core
                     // For OBJECT properties the third argument carries the database object type;
                     // other types get an empty string.
                     var newProp=CertificateCore.GarroraProperty.Create(Property.PropertyName, Property.DataType, Property.DataType == "OBJECT" ? Property.DBObjectType : "");
-                    if (Default.DefaulType == CertificatePropertyDefault.eDefaulType.text)
+                    if (Default.DefaulType == CertificatePropertyDefault.eType.Simple)
                     {
                         newProp.setValue(Default.Value, false);
                     }

@@ -1,6 +1,4 @@
 using Garrora.CertificateBuilder.Core.CertificateCore;
-using Garrora.CertificateBuilder.Core.CertificateGenerator;
-using Garrora.CertificateBuilder.Core.CertificateTables;
 
 using System.Collections.Generic;
 using System.Text;

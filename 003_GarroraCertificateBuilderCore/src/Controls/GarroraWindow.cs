@@ -1,7 +1,6 @@
 using Garrora.CertificateBuilder.Core.Controls;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.CertificateBuilder.Core.Serialisation;
-using Garrora.Xpo.Models;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -6,8 +6,6 @@ using Newtonsoft.Json.Linq;
 
 using Garrora.CertificateBuilder.Core.Controls;
 using Garrora.CertificateBuilder.Core.CertificateCore;
-using Garrora.CertificateBuilder.Core.Calculation.Calculators;
-using Garrora.CertificateBuilder.Core.Calculation;
 
 
 namespace Garrora.CertificateBuilder.Core.Serialisation
