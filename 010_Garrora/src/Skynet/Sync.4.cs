@@ -3,7 +3,6 @@ using Garrora.Controls.Web;
 using Garrora.Data;
 using Garrora.Data_Classes.Skynet;
 using Garrora.Data.ClientDummy;
-using DevExpress.XtraEditors;
 using System;
 using System.Collections;
 using System.IO;
@@ -554,7 +553,7 @@ namespace Garrora.Skynet
         private Boolean DatabaseSeverChanged()
         {
             // Only SQL Server and Access are handled; any other database type throws.
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQL)
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
             {
                 return SQL_DatabaseSeverChanged();
             }
