@@ -135,9 +135,9 @@ namespace ElectricalDesigner
     /// </summary>
     public class TfrmDrawing : TfrmBase
     {
-        private readonly Controls.Canvas canvas = new Controls.Canvas() { Dock = DockStyle.Fill, DisplayMode = Controls.Canvas.eDisplayMode.Simplified };
+        private readonly global::ElectricalDesigner.Controls.Canvas canvas = new global::ElectricalDesigner.Controls.Canvas() { Dock = DockStyle.Fill, DisplayMode = global::ElectricalDesigner.Controls.Canvas.eDisplayMode.Simplified };
 
-        public TfrmDrawing(Controls.Canvas.onItemDoubleClickedHandler onItemDoubleClick)
+        public TfrmDrawing(global::ElectricalDesigner.Controls.Canvas.onItemDoubleClickedHandler onItemDoubleClick)
         {
             this.Text = "Drawing";
             this.Controls.Add(canvas);

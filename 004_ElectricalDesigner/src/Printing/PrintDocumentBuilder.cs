@@ -1,14 +1,8 @@
 
 using static ElectricalDesigner.Controls.Canvas;
-using ElectricalDesigner.Controls.Extensions;
 
 using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.DBD;
-using Garrora.CertificateBuilder.Shared.RuleFramework;
-using Garrora.CertificateBuilder.Shared.RuleFramework.Models;
-using Garrora.CertificateBuilder.Shared.RuleFramework.Models.Attributes;
-using Garrora.CertificateBuilder.Shared.RuleFramework.Models.Data;
-using Garrora.CertificateBuilder.Shared.RuleFramework.ViewModels;
 using Garrora.Printing;
 using Garrora.Printing.Renderers;
 using Garrora.Printing.Shared;

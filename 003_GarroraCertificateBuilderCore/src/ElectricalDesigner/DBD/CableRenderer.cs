@@ -26,6 +26,11 @@ namespace Garrora.CertificateBuilder.Core.DBD
 
         public bool ShowDebugInfo { get; set; }
 
+        /// <summary>
+        /// Cables are drawn as curves through the route's bends instead of straight runs.
+        /// </summary>
+        public bool UseBezier { get; set; }
+
         public Dictionary<BaseNode, ExitCount> ExitLocations { get; } = new Dictionary<BaseNode, ExitCount>();
 
         public void Reset(Project project)
@@ -100,7 +105,14 @@ namespace Garrora.CertificateBuilder.Core.DBD
                 {
                     p.DashStyle = DashStyle.Dot;
                 }
-                g.DrawLines(p, route);
+                if (UseBezier)
+                {
+                    g.DrawBezier(p, route[0], route[1], route[2], route[3]);
+                }
+                else
+                {
+                    g.DrawLines(p, route);
+                }
             }
         }
 
