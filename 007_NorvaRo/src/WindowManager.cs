@@ -65,8 +65,8 @@ namespace NorvaRo
 			}
 		}
 
-		public void Show(CertificateBuilder.Core.Certificate certificate, Data.TCertificateData certificateData, Data.TVerifiedTemplate certificateSchema,
-						CertificateWindowCloseEventHandler cloaseHandler, Func<CertificateBuilder.Core.Certificate, Data.TCertificateData, Data.TVerifiedTemplate, Window> createCertWindowCallback)
+		public void Show(Garrora.CertificateBuilder.Core.Certificate certificate, Garrora.Data.TCertificateData certificateData, Garrora.Data.TVerifiedTemplate certificateSchema,
+						CertificateWindowCloseEventHandler cloaseHandler, Func<Garrora.CertificateBuilder.Core.Certificate, Garrora.Data.TCertificateData, Garrora.Data.TVerifiedTemplate, Window> createCertWindowCallback)
 		{
 			// The close handler plays no part in the lookup, so when the window is already open
 			// this handler is dropped.

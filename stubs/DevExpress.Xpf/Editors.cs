@@ -111,3 +111,14 @@ namespace DevExpress.Xpf.Editors.DateNavigator
         }
     }
 }
+
+namespace DevExpress.Xpf.SpellChecker
+{
+    /// <summary>
+    /// The spell checker of the certificate text boxes; the stand-in leaves spelling to WPF's
+    /// own TextBox.SpellCheck.
+    /// </summary>
+    public partial class SpellChecker
+    {
+    }
+}

@@ -1,7 +1,7 @@
 using Garrora.CertificateBuilder.Core;
 
 using ElectricalDesigner;
-using ElectricalDesigner.Program;
+using static ElectricalDesigner.Program;
 
 using System.Windows.Forms;
 

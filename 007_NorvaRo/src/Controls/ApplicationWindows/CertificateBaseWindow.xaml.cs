@@ -32,67 +32,6 @@ using System.Windows.Media.Animation;
 
 namespace NorvaRo.Controls.ApplicationWindows {
 	/// <summary>
-	/// Specifies the interaction with host window with actual certificate
-	/// </summary>
-	public class CertificateLoadData {
-		public Garrora.CertificateBuilder.Core.Certificate Certificate { get; set; }
-		public TCertificateData CertificateData { get; set; }
-		public TVerifiedTemplate Template { get; set; }
-	}
-
-	public class ExternalCertificateFunctions {
-		public delegate void UnlockCertificateHandler(int certificateDataId, string pageSchemaGuid, out CertificateLoadData certLoadData);
-		public UnlockCertificateHandler UnlockField;
-
-		public delegate CertificateUpdate.eUpgradeResult CertificateUpdateProcessHandler(TCertificateData certData);
-		public CertificateUpdateProcessHandler CertificateUpdateProcess;
-
-		public delegate ApplicationCommon.eApplicationMode GetApplicationModeHandler();
-		public GetApplicationModeHandler GetApplicationMode;
-
-		public delegate void ApplyTemplateHandler(Garrora.CertificateBuilder.Core.Certificate template, TCertificateData certData, CertificateRecovery recovery, int? schemaVersion);
-		public ApplyTemplateHandler ApplyTemplate;
-
-		public delegate void ApplyNumberHandler(Garrora.CertificateBuilder.Core.Certificate template, TCertificateData certData, TVerifiedTemplate schema);
-		public ApplyNumberHandler ApplyNumber;
-
-		public delegate void RemoveNumberHandler(TCertificateData certData, Garrora.CertificateBuilder.Core.Certificate certificate);
-		public RemoveNumberHandler RemoveNumber;
-
-		public delegate void AppStartHandler(Garrora.CertificateBuilder.Core.Certificate cert);
-		public AppStartHandler AppStart;
-
-		public delegate void SpellcheckHandler(Garrora.CertificateBuilder.Core.Certificate cert, BuildCertificate.Builder builder);
-		public SpellcheckHandler RequestSpellcheckStart;
-
-		public delegate void OutputCertificateHandler(Garrora.CertificateBuilder.Core.Certificate cert, TCertificateData certData, eOutputMode outputMode, string defaultFilename, CertificatePrintMode printMode);
-		public OutputCertificateHandler OutputCertificate;
-
-		public delegate void ViewCertHistoryHandler(int certificateDataId);
-		public ViewCertHistoryHandler ViewCertHistory;
-
-		public delegate void OpenReminderHandler(int reminderID);
-		public OpenReminderHandler OpenReminder;
-
-		public delegate void CreateReminderHandler(TCertificateData certData);
-		public CreateReminderHandler CreateReminder;
-
-		public delegate void CreateTemplateHandler(int certificateDataId);
-		public CreateTemplateHandler CreateTemplate;
-
-		public delegate ApplicationCommon.eRegistrationStatus GetRegistrationStatusHandler();
-		public GetRegistrationStatusHandler GetRegistrationStatus;
-
-		public delegate ApplicationCommon.eNumberMode GetNumberingModeHandler();
-		public GetNumberingModeHandler GetNumberingMode;
-
-		public delegate bool CheckPrivHandler(TConst.ePriv priv);
-		public CheckPrivHandler CheckPriv;
-
-
-	}
-
-	/// <summary>
 	/// Interaction logic for CertificateBaseWindow.xaml
 	/// </summary>
 	public partial class CertificateBaseWindow : GarroraBaseWindow, IGarroraWindow {
@@ -886,7 +825,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 			}
 
 
-			Builder contentBuilder = new Builder(builder.Cert, builder.Cert.Configuration.ConfigGUID, map, false);
+			Builder contentBuilder = new Builder(builder.Cert, builder.Cert.Configuration.ConfigGUID, map, false, CertificateData?.ID);
 			contentBuilder.OnRequestLookupWindow += CertificateBuilder_OnRequestLookupWindow;
 			contentBuilder.BuildCertificateWindow(Builder.eBuildMode.Canvas, definition.AuxView);
 
