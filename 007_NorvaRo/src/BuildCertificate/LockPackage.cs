@@ -4,8 +4,8 @@ using Garrora.CertificateBuilder.Core.Controls;
 using System;
 using System.Windows;
 using SystemControl = System.Windows.Controls.Control;
+using CertificateCore = Garrora.CertificateBuilder.Core.CertificateCore;
 
-using static Core.CertificateMap.CoreDefinitions;
 
 namespace NorvaRo.BuildCertificate
 {

@@ -1,7 +1,6 @@
 using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.CertificateBuilder.Core.Controls;
-using Garrora.Settings.Certification;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

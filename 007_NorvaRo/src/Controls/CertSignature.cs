@@ -10,9 +10,8 @@ using System.Windows.Media.Imaging;
 using NorvaRo.Controls;
 using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.Controls;
-using Garrora.Core.DesignerCore;
 using Garrora.Data;
-using NorvaRo.Controls.Certification;
+using CertificateCore = Garrora.CertificateBuilder.Core.CertificateCore;
 
 namespace NorvaRo.Controls
 {

@@ -1,4 +1,5 @@
 using Garrora.CertificateBuilder.Core;
+using CertificateCore = Garrora.CertificateBuilder.Core.CertificateCore;
 using NorvaRo.Controls.ApplicationWindows;
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
 using Garrora.CertificateBuilder.Core.CertificateCore;
-using NorvaRo.BuildCertificate.Builder;
+using static NorvaRo.BuildCertificate.Builder;
 
 namespace NorvaRo.HelperWindow.Lookup
 {

@@ -12,7 +12,7 @@ using Garrora.Data;
 using Garrora.Data.X;
 using Garrora.ControlLibrary.Window;
 using Garrora.ControlLibrary.Buttons;
-using NorvaRo.BuildCertificate.Builder;
+using static NorvaRo.BuildCertificate.Builder;
 using NorvaRo.HelperWindow.Search;
 using NorvaRo.HelperWindow.ResultContainers;
 
