@@ -5,14 +5,11 @@ using System.ComponentModel;
 using System.Timers;
 using System.Windows.Media.Animation;
 using System.Runtime.CompilerServices;
-using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Core;
 using System.Windows.Markup;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.ControlLibrary;
 using System.Windows.Threading;
 using Garrora.CertificateBuilder.Core.Controls;
-using Garrora.CertificateBuilder.Shared;
 
 namespace NorvaRo.Controls
 {

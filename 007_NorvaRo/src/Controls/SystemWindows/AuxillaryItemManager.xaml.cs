@@ -1,7 +1,6 @@
 using Garrora;
 using Garrora.Data;
 using Core.Exceptions;
-using DevExpress.Data.Mask;
 using DevExpress.Xpf.Grid;
 using System;
 using System.Collections.Generic;

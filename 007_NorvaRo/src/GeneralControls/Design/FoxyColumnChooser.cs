@@ -1,21 +1,6 @@
 using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
-using DevExpress.Data;
-using DevExpress.Data.Filtering;
-using DevExpress.Data.Helpers;
-using DevExpress.Data.Internal;
-using DevExpress.Data.Utils;
-using DevExpress.Utils;
-using DevExpress.Utils.DragDrop;
-using DevExpress.Xpf.Core;
-using DevExpress.Xpf.Core.DataSources;
-using DevExpress.Xpf.Core.Native;
-using DevExpress.Xpf.Core.ServerMode;
-using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Editors.Flyout;
-using DevExpress.Xpf.Grid.Native;
-using DevExpress.Xpf.Resources;
 using DevExpress.Xpf.Grid;
 
 namespace NorvaRo.GeneralControls.Design

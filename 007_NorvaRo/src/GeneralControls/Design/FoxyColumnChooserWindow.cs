@@ -2,9 +2,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DevExpress.Data;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Core;
 using System.Windows.Threading;
 
 namespace NorvaRo.GeneralControls.Design

@@ -1,13 +1,7 @@
 using Garrora.CertificateBuilder.Core.Controls;
-using Garrora.ControlLibrary.ControlValues;
-using NorvaRo.Common;
-using DevExpress.Xpf.Grid;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using Garrora.CertificateBuilder.Shared;
 using Garrora.CertificateBuilder.Core.CertificateCore;
-using DevExpress.Xpf.Core;
-using NorvaRo.ElectricalDesigner;
 using System.Windows;
 
 namespace NorvaRo.HelperWindow.Lookup

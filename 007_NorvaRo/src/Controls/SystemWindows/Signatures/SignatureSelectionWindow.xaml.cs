@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Core;
 
 using NorvaRo.HelperWindow.Lookup;
 using Garrora.Data;
