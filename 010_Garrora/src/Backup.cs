@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using Garrora.Data;
 using Garrora.Utilities;
 using Core;
-using Core.Db;
 using Core.Exceptions;
 
 namespace Garrora
@@ -1011,9 +1010,9 @@ namespace Garrora
 			return Result;
 		}
 
-		public static Errors RestoreDatabase(string connection, string saPassword, string backupFileFullPath, bool threaded)
+		public static Core.Db.Errors RestoreDatabase(string connection, string saPassword, string backupFileFullPath, bool threaded)
 		{
-			Errors Result = Core.Db.Errors.UnknownError;
+			Core.Db.Errors Result = Core.Db.Errors.UnknownError;
 			TContext.TContextInfo ci = TContext.FindByConnectionSpecName(connection);
 			if (ci.DbConfig.DatabaseType == eDatabaseType.SQLServer)
 			{
@@ -1293,8 +1292,8 @@ namespace Garrora
 							string companyName = TContext.Current.ActivationInfo.CompanyName;
 							string machineName = TContext.Current.UserInfo.MachineName;
 							string IPAddress = TContext.Current.UserInfo.IPAddress;
-							Garrora.Soap.Transfer.eMajorFlavour major = TContext.Current.ApplicationFlavour.Major;
-							Garrora.Soap.Transfer.eMinorFlavour minor = TContext.Current.ApplicationFlavour.Minor;
+							Garrora.Soap.Transfer.eMajorFlavour major = (Garrora.Soap.Transfer.eMajorFlavour)TContext.Current.ApplicationFlavour.Major;
+							Garrora.Soap.Transfer.eMinorFlavour minor = (Garrora.Soap.Transfer.eMinorFlavour)TContext.Current.ApplicationFlavour.Minor;
 							string applicationVersion = TContext.Current.ApplicationVersion;
 							string coreVersion = TContext.Current.CoreVersion;
 							int result = 0;
@@ -1754,9 +1753,9 @@ namespace Garrora
 			return Result;
 		}
 
-		private static Errors RestoreAccessDatabase(TContext.TContextInfo ci, string backupFileFullPath)
+		private static Core.Db.Errors RestoreAccessDatabase(TContext.TContextInfo ci, string backupFileFullPath)
 		{
-			Errors Result = Core.Db.Errors.UnknownError;
+			Core.Db.Errors Result = Core.Db.Errors.UnknownError;
 			int tries = 0;
 			bool ok = false;
 			// Retries the copy up to 5 times, 1 second apart, to allow for the file being briefly
@@ -1782,9 +1781,9 @@ namespace Garrora
 			return Result;
 		}
 
-		private static Errors RestoreSQLDatabase(TContext.TContextInfo ci, string saPassword, string backupFileFullPath, bool threaded)
+		private static Core.Db.Errors RestoreSQLDatabase(TContext.TContextInfo ci, string saPassword, string backupFileFullPath, bool threaded)
 		{
-			Errors Result;
+			Core.Db.Errors Result;
 			if (threaded)
 			{
 				// Set before the thread starts, so a poll made before the worker finishes never
@@ -1807,9 +1806,9 @@ namespace Garrora
 			return Result;
 		}
 
-		private static Errors _restoreSQLDatabase(TContext.TContextInfo ci, string saPassword, string backupFileFullPath, bool threaded)
+		private static Core.Db.Errors _restoreSQLDatabase(TContext.TContextInfo ci, string saPassword, string backupFileFullPath, bool threaded)
 		{
-			Errors Result = Core.Db.Errors.UnknownError;
+			Core.Db.Errors Result = Core.Db.Errors.UnknownError;
 			bool setMulti = false;
 			// Elevates to sa on master. The finally block undoes this only after multi-user mode
 			// has been restored and the application user has been recreated.
@@ -1832,7 +1831,7 @@ namespace Garrora
 				}
 				catch (Core.Exceptions.DbException dbex)
 				{
-					string sqlError = dbex.Error;
+					string sqlError = dbex.Error.ToString();
 				}
 				sql = "";
 				sql += "restore database {0} ";
@@ -2441,7 +2440,7 @@ namespace Garrora
 
 		private static int _clientID = 0;
 
-		public static Errors RestoreResult = Core.Db.Errors.UnknownError;
+		public static Core.Db.Errors RestoreResult = Core.Db.Errors.UnknownError;
 
 		private enum BackupLocation
 		{

@@ -3,11 +3,9 @@ using System.Data.SqlClient;
 using System.IO;
 
 using Microsoft.VisualBasic;
-using Garrora.DatabaseDesign;
 using System.Text.RegularExpressions;
 
 using Garrora.Skynet;
-using Garrora.Core.DataExtensions;
 
 namespace Garrora
 {

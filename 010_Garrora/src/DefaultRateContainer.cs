@@ -1,7 +1,6 @@
 using Garrora.Data;
 using System.Collections.Generic;
 using Garrora.Interfaces;
-using Databases;
 
 namespace Garrora
 {

@@ -211,4 +211,14 @@ namespace Garrora
             return pConnection + pDefaultUserName + password + pCreatedBy;
         }
     }
+
+    /// <summary>
+    /// The user that logs in by itself on a connection, and the hash that proves the stored password.
+    /// </summary>
+    public class DefaultUserRecord
+    {
+        public string Connection { get; set; }
+        public string DefaultUser { get; set; }
+        public string Hash { get; set; }
+    }
 }

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.Scheduling;
 using System;
 using System.Collections.Generic;
 using System.Management;

@@ -1,3 +1,4 @@
+using Core.Licensing;
 using Garrora.Data;
 
 namespace Garrora

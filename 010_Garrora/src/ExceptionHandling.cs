@@ -4,7 +4,6 @@ using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Web.Services.Protocols;
 using Core;
-using Core.Db;
 using Core.Exceptions;
 using Garrora.Data;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Garrora;
+using Garrora.Data;
 
 namespace Garrora
 {

@@ -2,7 +2,6 @@ using Garrora.Data;
 using Garrora.Printing;
 using Garrora.Soap.Audit;
 using Core;
-using Licensing;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Garrora.RedemptionHelpers;
 using Microsoft.Office.Interop.Outlook;
 using Redemption;
 using System;

@@ -1,4 +1,5 @@
 using Garrora.Data;
+using Core.Licensing;
 using System;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -40,6 +41,8 @@ namespace Garrora
             // A TypeInitializationException from this block is logged and swallowed, so startup
             // goes on with whichever context values were already assigned.
             TContext.Current.ApplicationFlavour = TConst.GarroraFlavours[Core.cUtils.Flavour(major, minor)];
+            TContext.Current.ApplicationFlavour.Major = major;
+            TContext.Current.ApplicationFlavour.Minor = minor;
             TContext.Current.ActivationInfo = ai;
             TContext.Current.ApplicationVersion = ApplicationVersion;
             TContext.Current.CoreVersion = Utils.CoreVersion;

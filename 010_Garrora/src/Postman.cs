@@ -3,7 +3,6 @@
 using Garrora.Data;
 using Core;
 using Core.Exceptions;
-using Settings;
 using System;
 using System.Data.SqlClient;
 using System.Threading;

@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Core;
-using Core.Licensing.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.IO;

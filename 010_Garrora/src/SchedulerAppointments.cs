@@ -1,8 +1,6 @@
 using Core;
-using Core.Expressions;
 using Garrora.Data;
 using System.Windows.Forms;
-using Status = Garrora.Data.Status;
 
 namespace Garrora
 {

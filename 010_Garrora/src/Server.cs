@@ -8,18 +8,14 @@ using Garrora.Controls.Schedule;
 using Garrora.Data;
 using Garrora.Data.X;
 using Garrora.ECBExchangeRates;
-using Garrora.EquipmentPlanning;
-using Garrora.Financial;
 using Garrora.Skynet;
 using Core;
 using Core.Exceptions;
-using Structures;
 using static Garrora.TConst.LicenceControl;
 using System.Threading.Tasks;
 using Garrora.Search;
 using Garrora.MSGraph;
 using Microsoft.Graph;
-using Response = Garrora.Email.Response;
 using System.Linq;
 
 namespace Garrora

@@ -1,4 +1,3 @@
-using Core.Expressions;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;

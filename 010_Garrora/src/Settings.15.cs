@@ -60,7 +60,7 @@ namespace Garrora
                 }
             }
 
-            public partial class Sage50
+            public partial class SageL50
             {
                 /// <summary>
                 /// The section name and key strings are the identity of the saved value. Changing

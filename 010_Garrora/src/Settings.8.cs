@@ -3,7 +3,6 @@ namespace Garrora
     using System;
     using Garrora.Data;
 
-    using BusinessObjects;
 
     public partial class Settings
     {

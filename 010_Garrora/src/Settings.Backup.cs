@@ -28,7 +28,7 @@ namespace Garrora
                     // even if claiming the preferred role does nothing.
                     if (value == true)
                     {
-                        Postman pm = new Postman(false);
+                        Garrora.Postman pm = new Garrora.Postman(false);
                         if (pm.IsThereAPreferedPostman() == false)
                         {
                             pm.MakeMyselfPreferedPostman();

@@ -3,7 +3,6 @@ using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Garrora.Data;
-using Garrora.Data.Global;
 using Garrora.MSGraph;
 using Garrora.Utilities;
 

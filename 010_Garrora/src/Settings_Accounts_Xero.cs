@@ -26,7 +26,7 @@ namespace Garrora
                         set
                         {
                             
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "ConsumerKey", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), eLockAndNotification: TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "ConsumerKey", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
                     /// <summary>
@@ -55,7 +55,7 @@ namespace Garrora
                         set
                         {
                             
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "ClientId", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), eLockAndNotification: TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "ClientId", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
                     public static string ClientSecret
@@ -81,7 +81,7 @@ namespace Garrora
                                 ClientSecret_DateTime = DateTime.Now;
                             }
                             
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "ClientSecret", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), eLockAndNotification: TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "ClientSecret", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
                     /// <summary>
@@ -118,7 +118,7 @@ namespace Garrora
                         set
                         {
                             
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "AccessToken", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), eLockAndNotification: TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "AccessToken", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -132,7 +132,7 @@ namespace Garrora
                         set
                         {
                             
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "RefreshToken", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), eLockAndNotification: TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "RefreshToken", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -151,7 +151,7 @@ namespace Garrora
                         set
                         {
                             
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "Tenant_TenantId", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), eLockAndNotification: TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "Tenant_TenantId", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -166,7 +166,7 @@ namespace Garrora
                         {
                            
                             
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "Tenant_TenantName", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), eLockAndNotification: TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "Tenant_TenantName", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -182,7 +182,7 @@ namespace Garrora
                         {
                            
                             
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "ConnectionID", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), eLockAndNotification: TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", "ConnectionID", TCrypt.EncryptText(value, TCrypt.ePurpose.Accounts_Xero, false), TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -227,7 +227,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"ALLOWTICKPOSTED", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"ALLOWTICKPOSTED", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -371,7 +371,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"MatchContactByAccountNumber", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"MatchContactByAccountNumber", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -388,7 +388,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseXeroDocumentNumbers", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseXeroDocumentNumbers", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -406,7 +406,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SaveXeroDocumentNumbersIntoGarrora", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SaveXeroDocumentNumbersIntoGarrora", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -422,7 +422,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"ExtractXeroPrefix", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"ExtractXeroPrefix", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -439,7 +439,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post credit as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post credit as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -451,7 +451,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post invoice as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post invoice as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -463,7 +463,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post PO as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post PO as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -475,7 +475,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post PI as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post PI as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -487,7 +487,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post PC as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Post PC as single item", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -502,7 +502,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseInventoryTaxCode", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseInventoryTaxCode", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -515,7 +515,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseInventoryNominalCode", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseInventoryNominalCode", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -528,7 +528,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseXeroExchangeRates", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseXeroExchangeRates", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -545,7 +545,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SIFormatNumDigits", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SIFormatNumDigits", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -561,7 +561,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SIFormatIncludePrefix", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SIFormatIncludePrefix", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -574,7 +574,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SCFormatNumDigits", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SCFormatNumDigits", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -586,7 +586,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SCFormatIncludePrefix", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"SCFormatIncludePrefix", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -598,7 +598,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"POFormatNumDigits", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"POFormatNumDigits", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -610,7 +610,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"POFormatIncludePrefix", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"POFormatIncludePrefix", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -625,7 +625,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"AutomaticallyCreateNewAccounts", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"AutomaticallyCreateNewAccounts", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -638,7 +638,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseCompanyNominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"UseCompanyNominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
 
                     }
@@ -659,7 +659,7 @@ namespace Garrora
                             // The value is written as given. Null and empty strings are stored
                             // without checks, and what they read back as depends on
                             // TGlobalSetting.
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"General Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"General Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -671,7 +671,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Product Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Product Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -683,7 +683,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Engineer Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Engineer Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -695,7 +695,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Carriage Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Carriage Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -707,7 +707,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Labour Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Labour Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -719,7 +719,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Materials Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Materials Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -731,7 +731,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Misc Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Misc Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -743,7 +743,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Callout Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Callout Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -755,7 +755,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Mileage Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Mileage Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -767,7 +767,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Travel Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Travel Sales Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -783,7 +783,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"General Purchase Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"General Purchase Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -795,7 +795,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Product Purchase Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Product Purchase Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -808,7 +808,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Materials Purchase Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Materials Purchase Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 
@@ -820,7 +820,7 @@ namespace Garrora
                         }
                         set
                         {
-                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Carriage Purchase Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, force: true);
+                            TGlobalSetting.Write(@"ACCOUNTS_XERO", @"Carriage Purchase Nominal", value, TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
                         }
                     }
 

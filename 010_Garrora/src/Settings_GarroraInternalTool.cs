@@ -1,4 +1,3 @@
-using Garrora.Core.Exceptions;
 using Garrora.Data;
 
 namespace Garrora

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Garrora.Data;
 using System.Linq;
-using Garrora.Core.Exceptions;
 
 namespace Garrora
 {

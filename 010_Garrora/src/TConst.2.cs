@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using Garrora.Licensing;
 using System.Collections.Generic;
 using Core;
 

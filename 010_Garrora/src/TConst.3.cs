@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Core.SQL;
 using System.Windows.Forms;
 using System.Drawing.Design;
 using Core;
-using Core.Files;
-using Core.Enums;
 using Core.Exceptions;
 using System.Text.RegularExpressions;
-using Core.Reporting;
 
 namespace Garrora
 {

@@ -7,7 +7,7 @@ using Garrora.Data.X;
 using Garrora.Data;
 using Garrora.Printing;
 using Garrora.Accounting.Caching;
-using Xero.Api.Model;
+using Core.Licensing;
 using Core.Exceptions;
 
 namespace Garrora

@@ -41,7 +41,7 @@ namespace Garrora
         #region my statics
         public class Debug
         {
-            public static int DebugOutputMethods = (int)DebugMethod.None;
+            public static int DebugOutputMethods = Core.Const.DebugOutputMethods.NONE;
             public static int ThresholdForLoggingSlowSQLms = 1000;
             public static eDebugType DebugLevel = eDebugType.Critical;
 
@@ -51,9 +51,9 @@ namespace Garrora
 
                 // Each set flag adds its name to the list. For example, Console plus File gives
                 // "console, file".
-                if ((DebugOutputMethods & (int)DebugMethod.Console) > 0) returnValue += (returnValue == "" ? "" : ", ") + @"console";
-                if ((DebugOutputMethods & (int)DebugMethod.Database) > 0) returnValue += (returnValue == "" ? "" : ", ") + @"database";
-                if ((DebugOutputMethods & (int)DebugMethod.File) > 0) returnValue += (returnValue == "" ? "" : ", ") + @"file";
+                if ((DebugOutputMethods & Core.Const.DebugOutputMethods.CONSOLE) > 0) returnValue += (returnValue == "" ? "" : ", ") + @"console";
+                if ((DebugOutputMethods & Core.Const.DebugOutputMethods.DATABASE) > 0) returnValue += (returnValue == "" ? "" : ", ") + @"database";
+                if ((DebugOutputMethods & Core.Const.DebugOutputMethods.FILE) > 0) returnValue += (returnValue == "" ? "" : ", ") + @"file";
                 if (returnValue == "") returnValue = @"none";
 
                 return returnValue;

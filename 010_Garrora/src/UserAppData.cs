@@ -127,7 +127,7 @@ namespace Garrora
         /// Returns null for a missing or empty file and for XML that does not deserialise. Other
         /// exceptions propagate.
         /// </summary>
-        public static IXmlSerializable ReadObject(string fileName, string rootName, Type t, bool defaultUsers)
+        public static IXmlSerializable ReadObject(string fileName, string rootName, Type t, bool defaultUsers = false)
         {
             try
             {
@@ -182,7 +182,7 @@ namespace Garrora
 
 
 
-        public static void WriteObject(string fileName, IXmlSerializable obj, string rootName, bool defaultUsers)
+        public static void WriteObject(string fileName, IXmlSerializable obj, string rootName, bool defaultUsers = false)
         {
             string xmlString = obj.XmlString(rootName);
             Write(fileName, xmlString, defaultUsers);

@@ -19,9 +19,7 @@ using Garrora;
 using Garrora.Data;
 using Core;
 using Garrora.Printing;
-using Garrora.Exceptions;
 using Core.Exceptions;
-using Core.Xero;
 
 namespace Garrora
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using TConst = Garrora.Data.TConst;
 
 namespace Garrora
 {
@@ -1551,12 +1550,12 @@ namespace Garrora
             catch (Exception ex)
             { // will be in same boat as old method
               // however we want to log the error somewhere
-                Garrora.Data.TAudit.RemoteWrite(Garrora.Data.TConst.eRemoteAuditType.Developer, "Exception in FoundProductInXmlFile.  Will try old way", "", "", "", "", "", 0, null, "", 0);
-                Garrora.Data.TAudit.RemoteWrite(Garrora.Data.TConst.eRemoteAuditType.Developer, string.Format("   exception was: {0}", ex.Message), "", "", "", "", "", 0, null, "", 0);
+                Garrora.Data.TAudit.RemoteWrite(Garrora.TConst.eRemoteAuditType.Developer, "Exception in FoundProductInXmlFile.  Will try old way", "", "", "", "", "", 0, null, "", 0);
+                Garrora.Data.TAudit.RemoteWrite(Garrora.TConst.eRemoteAuditType.Developer, string.Format("   exception was: {0}", ex.Message), "", "", "", "", "", 0, null, "", 0);
                 // The fallback's result becomes the answer. It is logged both before and after so
                 // that the cause is kept.
                 res = FoundProductInXmlFile_OldWay(product, productVersion);
-                Garrora.Data.TAudit.RemoteWrite(Garrora.Data.TConst.eRemoteAuditType.Developer, string.Format("After old way, res is {0}", res), "", "", "", "", "", 0, null, "", 0);
+                Garrora.Data.TAudit.RemoteWrite(Garrora.TConst.eRemoteAuditType.Developer, string.Format("After old way, res is {0}", res), "", "", "", "", "", 0, null, "", 0);
             }
 
             return res;

@@ -1,4 +1,3 @@
-using Garrora.Attributes.PropertyAttributes;
 
 namespace Garrora
 {

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.Remoting;
 
 namespace Garrora
 {

@@ -1,4 +1,3 @@
-using Garrora.Tables;
 using Garrora.Data;
 
 namespace Garrora.Containers

@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Email;
-using Garrora.Sage200;
 using Garrora.Utilities;
 using System;
 using System.Collections.Generic;

@@ -79,6 +79,11 @@ namespace Garrora.Data
         public bool IsSendToAll { get; set; } = true;
 
 
+        public TGlobalSetting(int ItemID) : this(ItemID, eReadOptions.Archived)
+        {
+        }
+
+
         public TGlobalSetting(int ItemID, eReadOptions opt) : base(ItemID, opt)
         {
             // History is turned off for every setting, whichever constructor is used.
@@ -500,7 +505,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, string value, string description, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, string value, string description, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             // Writing always creates the row first when the pair is missing, then sets the value
             // again on the same object before updating.
@@ -522,7 +527,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, string value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, string value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value, "", lockMode, audit);
         }
@@ -531,7 +536,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, DateTime value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, DateTime value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             // The "o" format gives a round-trip form such as 2020-01-31T09:30:00.0000000Z that
             // keeps the DateTimeKind.
@@ -543,7 +548,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, int value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, int value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), lockMode, audit);
         }
@@ -553,7 +558,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, bool value, string description, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, bool value, string description, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), description, lockMode, audit);
         }
@@ -562,7 +567,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, bool value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, bool value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), lockMode, audit);
         }
@@ -573,7 +578,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, decimal value, string description, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, decimal value, string description, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), description, lockMode, audit);
         }
@@ -582,7 +587,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, decimal value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, decimal value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), lockMode, audit);
         }
@@ -822,6 +827,29 @@ namespace Garrora.Data
         public static string FriendlyName = TConst.ObjectMetadata[typeof(TGlobalSetting)].FriendlyName;
 
         #endregion
+
+        /// <summary>
+        /// Section names shared by the settings classes.
+        /// </summary>
+        public static class eGeneral
+        {
+            public const string GENERAL = "GENERAL";
+        }
+
+        public static class eCRM
+        {
+            public const string CRM = "CRM";
+        }
+
+        public static class eSMTPGroup
+        {
+            public const string SMTP = "SMTP";
+        }
+
+        public static class eRates
+        {
+            public const string RATES = "RATES";
+        }
 
         // Global settings for locking and auditing etc.
         public enum eGlobalSettingLockAndNotificationMode

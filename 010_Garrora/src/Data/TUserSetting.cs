@@ -165,7 +165,7 @@ namespace Garrora.Data
                 return defaultValue;
         }
 
-        public static string Read(string section, string key, string defaultValue, int userID = 0)
+        public static string Read(string section, string key, string defaultValue = "", int userID = 0)
         {
             if (TContext.Current.UserInfo == null)
             {
@@ -361,5 +361,23 @@ namespace Garrora.Data
 		protected override string GetDatabaseTableName {get{return DatabaseTableName;}}
 		public static string DatabaseTableName = TConst.ObjectMetadata[ typeof(TUserSetting) ].DatabaseTable;
 		public static string FriendlyName = TConst.ObjectMetadata[ typeof(TUserSetting) ].FriendlyName;
+
+        /// <summary>
+        /// Section names shared by the per-user settings.
+        /// </summary>
+        public static class eGeneral
+        {
+            public const string GENERAL = "GENERAL";
+        }
+
+        public static class eCRM
+        {
+            public const string CRM = "CRM";
+        }
+
+        public static class eSMTP
+        {
+            public const string EMAIL = "EMAIL";
+        }
 	}
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Garrora.Data;
-using Garrora.Extensions;
 
 namespace Garrora.FGas
 {

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.Shared_Funcs;
 
 namespace Garrora.Interfaces
 {

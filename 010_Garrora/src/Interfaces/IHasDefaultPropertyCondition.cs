@@ -1,4 +1,3 @@
-using Garrora.Property_Change_V2;
 
 namespace Garrora.Interfaces
 {

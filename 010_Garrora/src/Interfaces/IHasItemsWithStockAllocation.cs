@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Stock;
-using Garrora.Stock.StockDifferenceProcessor;
 using System.Collections.Generic;
 
 namespace Garrora.Interfaces

@@ -1,7 +1,6 @@
 using Garrora.Data;
 using System.Collections.Generic;
 using Garrora.Stock;
-using Garrora.Stock.Items;
 
 namespace Garrora.Interfaces
 {

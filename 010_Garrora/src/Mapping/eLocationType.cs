@@ -1,11 +1,9 @@
 namespace Garrora.Mapping
 {
-    using CacheManagerData;
     using Garrora.Data;
     using Garrora.Interfaces;
     using Garrora.MSGraph;
     using Garrora.Remote;
-    using Garrora.Server;
     using Garrora.Soap.Google;
     using global::MSGraphManager;
 

@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
-using Garrora.Helper;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using System.Linq;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Garrora.HTMLParser;
-using Garrora.Common;
-using Garrora.Common.Settings;
 using Garrora.Data;
 using Garrora.Printing.Parse;
 

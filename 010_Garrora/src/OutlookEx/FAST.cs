@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Apps;
-using Data;
 using static Garrora.Data.TRecurringItem;
 using System.Windows.Forms;
 using static ReccurrenceCalculator;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Garrora.Common.Core;
 using Garrora.Data;
 using Garrora.Interfaces;
 using Garrora.Search;

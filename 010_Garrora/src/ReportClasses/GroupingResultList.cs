@@ -5,11 +5,8 @@ using System.Reflection;
 using Garrora.Data.X;
 using Garrora.Utilities;
 using Core;
-using Garrora.Date;
 using System.Windows.Forms;
 using Core.Exceptions;
-using Garrora.DataAccess;
-using Core.Users;
 
 namespace Garrora.ReportClasses
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Garrora.Data;
 using Garrora.Search;
-using Garrora.Schedule;
 using Garrora.Interfaces;
 
 namespace Garrora.ReportClasses

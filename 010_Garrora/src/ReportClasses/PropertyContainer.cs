@@ -5,7 +5,6 @@ using System.Reflection;
 
 using Garrora.Data;
 
-using Garrora.Reporting;
 using System.Xml.Serialization;
 
 namespace Garrora.ReportClasses

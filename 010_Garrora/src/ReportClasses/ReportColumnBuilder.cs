@@ -1,4 +1,3 @@
-using Garrora.Data.Classes.ListManager;
 using Garrora.Data.X;
 using Garrora.Utilities;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Garrora.Data;
 using Garrora.Data.X.Amalgamation.Search;
 using System.Xml.Serialization;
-using Garrora.Util;
 
 namespace Garrora.ReportClasses
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Garrora.Search;
 using Garrora.Data;
-using Garrora.Reporting;
 using Garrora.Interfaces;
 
 namespace Garrora.ReportClasses

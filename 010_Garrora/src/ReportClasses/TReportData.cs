@@ -1,4 +1,3 @@
-using Garrora.ClassificationSystem;
 using Garrora.Data;
 using Garrora.Data.X;
 using Garrora.Data.X.Amalgamation;

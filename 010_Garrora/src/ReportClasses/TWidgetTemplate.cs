@@ -1,9 +1,5 @@
 using Garrora.Controls.Schedule;
-using Garrora.Encryption;
-using Garrora.ExpressionParser;
-using Garrora.SurveyData;
 using Garrora.Utilities;
-using Garrora.XData.BackgroundOperations;
 using System;
 using System.IO;
 using System.Linq;

@@ -3,12 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections;
 using System.Reflection;
-using Garrora.Collections.Generic;
-using Garrora.ComponentModel;
 using Garrora.Search;
 using Garrora.Data.X;
 using Garrora.Data;
-using Garrora.Data.Classification;
 
 namespace Garrora.ReportClasses
 {

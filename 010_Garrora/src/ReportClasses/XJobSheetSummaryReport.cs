@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Garrora.Collections.Generic;
 using Garrora.Search;
 using Garrora.Data.X;
 

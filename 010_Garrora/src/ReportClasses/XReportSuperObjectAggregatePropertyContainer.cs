@@ -1,5 +1,4 @@
 using System.ComponentModel.Design;
-using Garrora.Collections.Generic;
 using Garrora.Data.X;
 
 namespace Garrora.ReportClasses

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Garrora.Collections.Generic;
 using Garrora.Data.X;
 
 namespace Garrora.ReportClasses

@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.Cache;
 using System;
 using System.Collections.Generic;
 using System.Linq;

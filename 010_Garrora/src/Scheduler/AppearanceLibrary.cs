@@ -1,12 +1,4 @@
 using Garrora.Controls.Schedule.Core;
-using Core.Data.Miscellaneous;
-using Core.Data.Types.Common;
-using Core.Domain.Extensions;
-using Core.Domain.Interfaces;
-using Core.Domain.Models.Common;
-using Core.Domain.Persistence.Constraints;
-using Core.Domain.Types;
-using Data.Entity.CustomEntities;
 using System.Collections.Generic;
 
 namespace Garrora.Scheduler

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.MSGraph;
-using Garrora.Util;
 using Microsoft.Graph;
 using static Garrora.MSGraph.MSGraphClient;
 

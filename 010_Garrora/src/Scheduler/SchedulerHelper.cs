@@ -4,7 +4,6 @@ using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.Data.X;
 using System.Drawing;
-using Garrora.Controls.Core;
 using System.Web.Util;
 
 namespace Garrora.Scheduler

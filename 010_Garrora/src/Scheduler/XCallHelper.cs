@@ -1,6 +1,5 @@
 using Garrora.Controls.Schedule.Core;
 using Garrora.Data.X;
-using Garrora.Scheduler.Core;
 using Garrora.Search;
 using System;
 using System.Collections.Generic;

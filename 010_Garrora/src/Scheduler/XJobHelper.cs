@@ -1,7 +1,6 @@
 using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.Scheduler.Core;
 using Garrora.Search;
 using System;
 using System.Collections.Generic;

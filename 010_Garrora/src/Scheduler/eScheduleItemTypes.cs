@@ -1,6 +1,5 @@
 namespace Garrora.Scheduler
 {
-    using BaseCore;
     using Core;
     using Data;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Garrora.Data;
-using Core.Data;
 using System.Linq;
-using Core.Misc;
 
 namespace Garrora.Search
 {

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Core.Misc;
 using System;
 using System.Collections.Generic;
 

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Garrora.Data;
-using Garrora.DevExpress;
 using System.Linq;
 using System.Data.SqlClient;
-using Core.Misc;
-using Core.Extensions;
 using Core;
 
 namespace Garrora.Search

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Garrora.Data;
 using Core;
-using Core.Data;
-using Core.Misc;
 using System.Linq;
 using Garrora.Search;
 

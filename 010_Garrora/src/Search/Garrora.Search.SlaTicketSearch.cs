@@ -1,8 +1,5 @@
 using Garrora.Data;
-using Garrora.DevExpress;
 using System.Data.SqlClient;
-using Core.Misc;
-using Core.Extensions;
 using Core;
 
 namespace Garrora.Search

@@ -1,14 +1,9 @@
 using System.Data.SqlClient;
 using System.Web;
-using Garrora.DVelop.Logging;
-using Garrora.Util;
 using Garrora.Data;
-using Garrora.Util.DatabaseConnection;
-using Garrora.Data.DataConvert;
 using Garrora.Email;
 
 
-using QueryTools;
 
 namespace Garrora.Search
 {

@@ -1,11 +1,9 @@
-using Garrora.BaseClasses;
 using Garrora.Data;
 using System;
 using System.Collections.Generic;
 
 namespace Garrora.Search
 {
-    using QueryBuilding;
 
     /// <summary>
     /// Enumeration class for fields that are searchable and sortable on

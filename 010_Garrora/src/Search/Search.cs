@@ -7,7 +7,6 @@ using Garrora.Data;
 using System.Data.SqlClient;
 using System.Data;
 using System.Reflection;
-using Garrora.Controls;
 using GarroraLib = global::Garrora.Data.Sql.SqlServer;
 using System.ComponentModel;
 using Garrora.Data.X;

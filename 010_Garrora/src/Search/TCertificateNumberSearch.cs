@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Web;
-using Garrora.DVelop.Logging;
-using Garrora.Util;
 using Garrora.Data;
-using Garrora.Util.DatabaseConnection;
 using Garrora.Email;
-using System.Linq.Dynamic;
 
 
 namespace Garrora.Search

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Data.SqlClient;
-using Garrora.Util.Integration;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Core;
 using Garrora.Data;
 using System.Data.Common;
 using Core.Exceptions;
-using Garrora.Util;
 
 namespace Garrora.Search
 {

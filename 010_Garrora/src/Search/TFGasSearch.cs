@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Garrora.Data;
-using Garrora.SearchingFramework;
 
 namespace Garrora.Search
 

@@ -3,7 +3,6 @@ namespace Garrora.Search
     using System;
     using System.Collections.Generic;
     using Garrora.Data;
-    using Garrora.Util;
 
     #region Class TJobActionListSearch...
 

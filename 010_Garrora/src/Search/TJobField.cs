@@ -3,7 +3,6 @@ using Garrora.Search;
 using Core;
 using System;
 using System.Linq;
-using static Garrora.Data.TClassificationBasedFieldClass_ExtensionMethods;
 
 namespace Garrora.Search
 {

@@ -1,11 +1,9 @@
 using Core;
 using Garrora.Data;
-using Garrora.Common;
 
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Garrora.Columns;
 
 namespace Garrora.Search
 {

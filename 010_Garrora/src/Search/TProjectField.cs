@@ -1,4 +1,3 @@
-using Garrora.SearchingFramework;
 using System;
 
 namespace Garrora.Search

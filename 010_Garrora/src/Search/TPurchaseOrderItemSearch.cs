@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Garrora.Core;
 using Garrora.Data;
 
 namespace Garrora.Search

@@ -1,9 +1,7 @@
-using Garrora.BaseClasses;
 using Garrora.Data;
 
 namespace Garrora.Search
 {
-    using QueryBuilding;
 
     /// <summary>
     /// Enumeration class for fields that are searchable and sortable on

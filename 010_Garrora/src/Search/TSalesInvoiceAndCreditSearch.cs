@@ -8,9 +8,6 @@ using Garrora.Search;
 using System.Data.SqlClient;
 using System.Data;
 using Core.Exceptions;
-using Garrora.ClassificationLink;
-using Garrora.Invoice.Interfaces;
-using Garrora.Credit.Interfaces;
 
 
 namespace Garrora.Search

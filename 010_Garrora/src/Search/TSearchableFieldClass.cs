@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.Licensing;
 
 namespace Garrora.Search
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Garrora.Data;
-using Garrora.Localization;
-using Garrora.Reflection;
-using Garrora.Security;
 
 namespace Garrora.Search
 {

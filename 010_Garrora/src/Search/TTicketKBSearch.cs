@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;
-using Garrora.Util;
 using Garrora.Data;
 
 namespace Garrora.Search

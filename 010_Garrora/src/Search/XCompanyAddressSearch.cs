@@ -4,16 +4,10 @@ using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;
-using Garrora.DVelop.Logging;
-using Garrora.Util;
 using Garrora.Data;
-using Garrora.Util.DatabaseConnection;
-using Garrora.Data.DataConvert;
 using Garrora.Email;
 
 
-using QueryTools;
-using Garrora.Search.DataFormats;
 
 namespace Garrora.Search
 {

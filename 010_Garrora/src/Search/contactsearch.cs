@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Garrora.Collections;
 using Garrora.Data;
 
 namespace Garrora.Search

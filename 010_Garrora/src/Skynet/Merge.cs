@@ -1,7 +1,6 @@
 using Garrora.Components;
 using Garrora.Containers;
 using Garrora.Data;
-using Garrora.DataUtilities;
 using Garrora.Documents;
 using Garrora.FGas;
 using Garrora.Interfaces;

@@ -1,6 +1,4 @@
 using Garrora.Data;
-using Garrora.Skynet.Messaging;
-using Garrora.Util
 ;
 using Garrora.Skynet;
 using Core;

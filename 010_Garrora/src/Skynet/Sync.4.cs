@@ -1,5 +1,3 @@
-using Garrora.Controls;
-using Garrora.Controls.Web;
 using Garrora.Data;
 using Garrora.Data_Classes.Skynet;
 using Garrora.Data.ClientDummy;
@@ -740,7 +738,7 @@ namespace Garrora.Skynet
             if (this.SyncVersion < 5)
             {
                 // We only worry about this if Garrora Jobs is already on V5 syncing (and only certificates is on the V4 COLOSSUS loop)
-                if (Garrora.Licensing.RunInfo.HowManyProductsHaveTouchedMe() > 1)
+                if (Garrora.RunInfo.HowManyProductsHaveTouchedMe() > 1)
                 {
                     if (_Sync == eSync.GarroraJobs)
                     {
@@ -868,8 +866,8 @@ namespace Garrora.Skynet
                 throw new Core.Exceptions.SkynetException(Core.eSkynetError.General, "Huh? Product type?");
             }
 
-            Garrora.Licensing.Activation.ActivationInfo ai = new Garrora.Licensing.Activation.ActivationInfo();
-            Licensing.Activation activation = new Licensing.Activation();
+            Core.Licensing.Activation.ActivationInfo ai = new Core.Licensing.Activation.ActivationInfo();
+            Core.Licensing.Activation activation = new Core.Licensing.Activation();
             try
             {
                 // A product code that fails to decode is treated the same as a bad checksum.

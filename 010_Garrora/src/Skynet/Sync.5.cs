@@ -7,15 +7,8 @@ using System.ServiceProcess;
 using Garrora.Data;
 using Garrora.Data_Classes.DBModels;
 using Garrora.JobMerge;
-using Garrora.Skynet.Core;
-using Garrora.Skynet.Core.JSONClasses;
-using Garrora.Skynet.JSONClasses;
-using Garrora.Skynet.JSONClasses.Certification;
-using Garrora.Skynet.JSONClasses.Jobs;
 using Core;
-using Core.Builders;
 using Core.Exceptions;
-using Core.Helpers;
 using Newtonsoft.Json;
 
 namespace Garrora.Skynet

@@ -8,8 +8,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Garrora.Printing;
 using Garrora.Controls.Schedule.Core;
-using Garrora.DataAccessLayer;
-using Core.Encryption;
 using Core.Exceptions;
 using Garrora.Data;
 using Core;

@@ -1,9 +1,4 @@
-using Garrora.Controls.Progress;
 using Garrora.Data;
-using Garrora.Data.ConSys;
-using Garrora.Data.ConSys.Query.Functions;
-using Garrora.Data.Control;
-using Garrora.Data.Password;
 using Garrora.Utilities;
 using System;
 using System.Collections.Concurrent;
@@ -12,7 +7,7 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using static TConst;
+using static Garrora.TConst;
 
 namespace Garrora.Skynet
 {

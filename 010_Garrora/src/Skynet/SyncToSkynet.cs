@@ -7,14 +7,9 @@ using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 
 using Garrora.Data;
-using Garrora.Data.Backgrounds;
-using Garrora.Data_Classes.CustomerPortal;
 using Garrora.Data_Classes.DBModels;
-using Garrora.Skynet.Device;
-using Garrora.Skynet.Enums;
 using Core;
 
-using SkynetSQL;
 using Microsoft.VisualBasic.Logging;
 
 namespace Garrora.Skynet

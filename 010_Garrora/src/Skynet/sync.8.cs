@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using Garrora.Data;
-using Garrora.Diagnostics;
-using ProcessHandlers;
 using Core;
 using Core.Exceptions;
 using System.Windows.Forms;

@@ -4,10 +4,7 @@ using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using Garrora.Data;
-using Garrora.Data.Core;
 using System.Threading;
-using Garrora.Core.Cache;
-using GarroraCoreGlobals;
 
 namespace Garrora.Stock
 {

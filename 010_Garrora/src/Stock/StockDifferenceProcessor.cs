@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Garrora.Data;
 using Garrora.Interfaces;
-using Garrora.Stock.Items;
 
 namespace Garrora.Stock;
 

@@ -1,4 +1,3 @@
-using Garrora.Data.Core;
 using System.Data.SqlClient;
 
 

@@ -1,7 +1,5 @@
-using Garrora.Controls;
 using Garrora.Data;
 using Garrora.Data_Classes.DBModels;
-using Garrora.Sylatro.SylatroSyncService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.Util.StringUtil;
 using System;
 using System.Collections.Generic;
 

@@ -1,8 +1,6 @@
 using Garrora.Data;
-using Garrora.Printing.CustomScheme;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Log;
 
 namespace Garrora.ThingCreator {
     public class PC : CreatorBase {

@@ -3,7 +3,6 @@ using Core.Exceptions;
 using Garrora.Printing;
 using System;
 using System.Collections.Generic;
-using Log;
 using Garrora.Interfaces;
 using Garrora.HTMLParser;
 

@@ -3,10 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Log;
 using Garrora.Interfaces;
 using Garrora.HTMLParser;
-using Garrora.Controls.InformationBoxes;
 
 namespace Garrora.ThingCreator {
     public class Quote : CreatorBase {

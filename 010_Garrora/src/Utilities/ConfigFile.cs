@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 
-using Garrora.Util;
 
-using Garrora.Data.Definition;
 using Core;
 using Core.Exceptions;
 

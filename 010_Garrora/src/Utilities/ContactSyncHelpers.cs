@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Core;
-using Core.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,10 +2,8 @@ namespace Garrora.Utilities
 {
     using Garrora.Attributes;
     using Garrora.Data;
-    using Garrora.Extensions;
     using Garrora.Interfaces;
     using Garrora.Messaging;
-    using Garrora.Property_Change_V2;
     using Garrora.Search;
     using Garrora.TagReplacement;
     using Core.Exceptions;

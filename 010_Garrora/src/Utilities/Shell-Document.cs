@@ -1,9 +1,7 @@
 using System;
 using Garrora.Data;
-using Garrora.Backups;
 using System.IO;
 using Newtonsoft.Json;
-using Garrora.Helpers;
 using System.Data.SqlClient;
 using System.Security.Principal;
 using Garrora.Skynet;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Garrora.Skynet;
-using Garrora.Helpers;
 using Garrora.Data;
 using Microsoft.Win32;
 using System.Windows.Forms;

@@ -1,6 +1,5 @@
 using System;
 using Garrora.Skynet;
-using Garrora.Helpers;
 using Garrora.Data;
 using System.IO;
 using Microsoft.Win32;

@@ -3,16 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using Garrora.Utilities.Strings;
 using Core.Exceptions;
 using Garrora.Data;
 using Garrora.Data_Classes.DBModels;
 using Garrora.Printing;
 using Garrora.Skynet;
-using Settings;
-using Garrora.Data.Maintenance;
-using Garrora.Licensing;
-using Garrora.Utilities.Skynet;
 
 namespace Garrora.Utilities
 {

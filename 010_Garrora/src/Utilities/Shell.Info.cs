@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.Data.SkynetDataSetTableAdapters;
 using Garrora.Printing;
 using System;
 using System.Collections.Generic;

@@ -9,21 +9,16 @@ using System.Web;
 using System.IO;
 using System.Reflection;
 using Garrora.Data.X;
-using Garrora.Core.Utilities;
 using System.Threading;
-using Garrora.Core;
 using Garrora.Search;
 using Garrora.SLA;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
-using Garrora.POLK;
-using Garrora.ExtUtils;
 using Garrora.Service.JobSync;
 using Garrora.Service.JobSync.SageProcessing;
 using Garrora.Service.JobSync.SageOperations;
 using Postcode2;
 using Lab.Sage200Rest.NullTech;
-using Garrora.Shell.Operations;
 
 namespace Garrora.Utilities
 {

@@ -1,12 +1,5 @@
 using Garrora.Data;
 using Core;
-using Core.Code;
-using Core.Code.Egress;
-using Core.Code.Services.Work;
-using Core.Code.Settings;
-using Core.Code.UI;
-using Core.Code.UI.Forms;
-using Core.Code.UI.State;
 using System;
 using System.Windows.Forms;
 

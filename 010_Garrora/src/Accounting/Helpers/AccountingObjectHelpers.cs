@@ -32,9 +32,9 @@ namespace Garrora.Accounting.Helpers
 
                     if (Garrora.Settings.Accounts.Provider == AccountsProvider.SageL50)
                     {
-                        if (!Garrora.Settings.Accounts.Sage50.UseGarroraNumbers)
+                        if (!Garrora.Settings.Accounts.SageL50.UseGarroraNumbers)
                         {
-                            if (Garrora.Settings.Accounts.Sage50.SynchroniseNumbers)
+                            if (Garrora.Settings.Accounts.SageL50.SynchroniseNumbers)
                             {
                                 // Sage50 numbers are taken over only when local numbering is off
                                 // and synchronising is on. Convert throws if the number is not a

@@ -1,10 +1,8 @@
 using Garrora.Data;
-using Garrora.PostcodeServices;
 using Garrora.Printing;
 using Garrora.Printing.Binding;
 using Garrora.Printing.Shared;
 using Garrora.Printing.Shared.Entities;
-using Garrora.Printing.Shared.SP;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -7,9 +7,7 @@ using Garrora.Printing;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using Garrora.Printing.Shared;
-using Garrora.Printing.Shared.SP;
 using Garrora.Printing.Shared.Entities;
-using Garrora.PostcodeServices;
 using static Garrora.Printing.Shared.Entities.OpportunityEntity;
 
 

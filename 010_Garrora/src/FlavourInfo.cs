@@ -1,0 +1,24 @@
+namespace Garrora
+{
+    /// <summary>
+    /// One product flavour: the name shown for it and its number, and the major and minor
+    /// flavour it stands for once a program runs as it.
+    /// </summary>
+    public class FlavourInfo
+    {
+        public string DisplayName { get; set; }
+        public int ID { get; set; }
+        public Core.eMajorFlavour Major { get; set; } = Core.eMajorFlavour.NotSet;
+        public Core.eMinorFlavour Minor { get; set; } = Core.eMinorFlavour.NotSet;
+
+        public FlavourInfo() : this("", 0)
+        {
+        }
+
+        public FlavourInfo(string displayName, int id)
+        {
+            DisplayName = displayName;
+            ID = id;
+        }
+    }
+}
