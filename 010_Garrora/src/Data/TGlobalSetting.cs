@@ -80,6 +80,11 @@ namespace Garrora.Data
         public bool IsSendToAll { get; set; } = true;
 
 
+        public TGlobalSetting(int ItemID) : this(ItemID, eReadOptions.Archived)
+        {
+        }
+
+
         public TGlobalSetting(int ItemID, eReadOptions opt) : base(ItemID, opt)
         {
             // History is turned off for every setting, whichever constructor is used.
@@ -501,7 +506,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, string value, string description, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, string value, string description, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             // Writing always creates the row first when the pair is missing, then sets the value
             // again on the same object before updating.
@@ -523,7 +528,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, string value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, string value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value, "", lockMode, audit);
         }
@@ -532,7 +537,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, DateTime value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, DateTime value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             // The "o" format gives a round-trip form such as 2020-01-31T09:30:00.0000000Z that
             // keeps the DateTimeKind.
@@ -544,7 +549,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, int value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, int value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), lockMode, audit);
         }
@@ -554,7 +559,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, bool value, string description, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, bool value, string description, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), description, lockMode, audit);
         }
@@ -563,7 +568,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, bool value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, bool value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), lockMode, audit);
         }
@@ -574,7 +579,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, decimal value, string description, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, decimal value, string description, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), description, lockMode, audit);
         }
@@ -583,7 +588,7 @@ namespace Garrora.Data
         /// <param name="section"></param>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public static void Write(string section, string key, decimal value, eGlobalSettingLockAndNotificationMode lockMode, bool audit = true)
+        public static void Write(string section, string key, decimal value, eGlobalSettingLockAndNotificationMode lockMode = eGlobalSettingLockAndNotificationMode.Lock, bool audit = true)
         {
             Write(section, key, value.ToString(), lockMode, audit);
         }
@@ -823,6 +828,29 @@ namespace Garrora.Data
         public static string FriendlyName = TConst.ObjectMetadata[typeof(TGlobalSetting)].FriendlyName;
 
         #endregion
+
+        /// <summary>
+        /// Section names shared by the settings classes.
+        /// </summary>
+        public static class eGeneral
+        {
+            public const string GENERAL = "GENERAL";
+        }
+
+        public static class eCRM
+        {
+            public const string CRM = "CRM";
+        }
+
+        public static class eSMTPGroup
+        {
+            public const string SMTP = "SMTP";
+        }
+
+        public static class eRates
+        {
+            public const string RATES = "RATES";
+        }
 
         // Global settings for locking and auditing etc.
         public enum eGlobalSettingLockAndNotificationMode
