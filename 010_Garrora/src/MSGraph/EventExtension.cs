@@ -1,4 +1,3 @@
-using Garrora.Controls.Schedule.Core;
 using Microsoft.Graph;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,8 @@
 using Garrora.Data;
-using Garrora.Diagnostics;
 using Garrora.Interfaces;
 using Garrora.MSGraph.DBHelper;
-using Garrora.Templates;
 using Core;
 using Core.Exceptions;
-using Core.MsGraph;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
 using Newtonsoft.Json;

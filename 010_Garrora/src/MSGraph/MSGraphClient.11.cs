@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.DatabaseORM.Database;
 using DocumentFormat.OpenXml;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;

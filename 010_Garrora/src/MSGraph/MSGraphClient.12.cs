@@ -1,10 +1,6 @@
-using Garrora.MSGraph.Settings;
-using DevExpress.XtraExport.Helpers;
 using DevExpress.XtraScheduler;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
-using Server;
-using Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -101,7 +101,7 @@ namespace Garrora.MSGraph
             await Graph
                 .Me
                 .Request()
-                .WithAccount(null, shared: true)
+                .WithAccount(null, useSharedClient: true)
                 .WithScopes(ResolveScopes(scopeFlags))
                 .WithAuthType(MSGraphAuthProvider.AuthType.Full)
                 .GetAsync();

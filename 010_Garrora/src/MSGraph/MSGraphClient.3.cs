@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Printing;
-using Garrora.Utility;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
 using Newtonsoft.Json;
@@ -13,7 +12,7 @@ using System.Net.Http.Headers;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Web;
-using static Garrora.Utility.TConst;
+using static Garrora.TConst;
 using Calendar = Microsoft.Graph.Calendar;
 using Event = Microsoft.Graph.Event;
 using EventType = Microsoft.Graph.EventType;

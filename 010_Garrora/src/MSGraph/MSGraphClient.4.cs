@@ -1,5 +1,3 @@
-using BaseCore;
-using Garrora.CoreLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;

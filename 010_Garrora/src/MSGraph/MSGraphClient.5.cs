@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Threading.Tasks;
 using Microsoft.Identity.Client;
 using Microsoft.Graph;
-using Microsoft.Graph.Core.Requests;
 using Newtonsoft.Json;
 using System.Net;
 using Garrora.Data;

@@ -9,7 +9,6 @@ using System.Net.Http.Headers;
 using Microsoft.Identity.Client;
 using Microsoft.Graph;
 using System.IO;
-using Microsoft.Graph.CallRecords;
 using System.Diagnostics;
 
 namespace Garrora.MSGraph

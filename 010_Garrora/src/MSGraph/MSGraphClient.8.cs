@@ -1,5 +1,3 @@
-using Garrora.MvvmFramework;
-using Garrora.Util.Context;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
 using System;

@@ -1,8 +1,6 @@
 namespace Garrora.MSGraph
 {
     using Garrora.Data;
-    using Garrora.Data.Jobs;
-    using Garrora.DateUtils;
     using Microsoft.Graph;
     using Microsoft.Identity.Client;
     using System;

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.Enums;
 using Garrora.MSGraph.DBHelper;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;

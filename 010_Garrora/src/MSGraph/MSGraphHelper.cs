@@ -1148,7 +1148,7 @@ namespace Garrora.MSGraph
             return new FileAttachment()
             {
                 Name = Path.GetFileName(filePath),
-                ContentBytes = File.ReadAllBytes(filePath)
+                ContentBytes = System.IO.File.ReadAllBytes(filePath)
             };
         }
 

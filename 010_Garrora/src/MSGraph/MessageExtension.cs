@@ -1,4 +1,3 @@
-using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.MSGraph.DBHelper;
 using Microsoft.Graph;
