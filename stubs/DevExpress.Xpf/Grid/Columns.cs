@@ -82,6 +82,15 @@ namespace DevExpress.Xpf.Grid
 
         public ColumnSortMode SortMode { get; set; }
 
+        /// <summary>
+        /// Whether the column's cells can be edited; Default leaves it to the grid's view.
+        /// </summary>
+        public DevExpress.Utils.DefaultBoolean AllowEditing
+        {
+            get { return IsReadOnly ? DevExpress.Utils.DefaultBoolean.False : DevExpress.Utils.DefaultBoolean.True; }
+            set { IsReadOnly = value == DevExpress.Utils.DefaultBoolean.False; }
+        }
+
         public bool IsSorted
         {
             get { return SortOrder != ColumnSortOrder.None; }
