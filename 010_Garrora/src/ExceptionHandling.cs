@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Web.Services.Protocols;
 using Core;
 using Core.Exceptions;
+using static Core.Db;
 using Garrora.Data;
 
 namespace Garrora

@@ -1,5 +1,7 @@
 using Garrora.Data;
 using Core;
+using Core.Licensing;
+using static Core.Licensing.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Garrora.Data;
 using System.Linq;
+using Core.Exceptions;
 
 namespace Garrora
 {

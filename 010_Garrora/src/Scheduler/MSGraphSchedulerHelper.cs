@@ -11,6 +11,7 @@ using static Garrora.MSGraph.MSGraphClient;
 
 namespace Garrora.Scheduler
 {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
     /// <summary>
     /// Static state shared by the whole process: the Graph client, the calendars chosen for viewing
     /// and exporting, and a queue of background batches that load calendar events. Instances only

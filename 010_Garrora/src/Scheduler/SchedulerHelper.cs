@@ -8,6 +8,7 @@ using System.Web.Util;
 
 namespace Garrora.Scheduler
 {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
     public class SchedulerHelper
     {
         //Builds appointments for Company diaries

@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Reflection;
 
 namespace Garrora.Scheduler {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
 	/// <summary>
 	/// Builds diary data for calls. The colouring flag is read once when the helper is created.
 	/// </summary>

@@ -8,6 +8,7 @@ using System.Linq;
 
 namespace Garrora.Scheduler
 {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
     public class XCertificateReminderHelper
     {
         #region Methods (2) 

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Reflection;
 
 namespace Garrora.Scheduler {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
 	/// <summary>
 	/// Builds diary data for jobs and their engineer bookings. The colouring flag is read once per
 	/// instance, so a settings change only applies to helpers created afterwards.

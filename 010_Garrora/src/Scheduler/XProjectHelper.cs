@@ -9,6 +9,7 @@ using System.Reflection;
 
 namespace Garrora.Scheduler
 {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
     public class XProjectHelper
     {
 

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 
 namespace Garrora.Scheduler
 {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
     public class XTaskHelper
     {
         public List<TAppointment> BuildAppointments(List<XTask> xTasks, System.Drawing.Font defaultFont, int defaultAppearenceID, int defaultResourceID)
