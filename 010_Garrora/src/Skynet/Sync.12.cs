@@ -1,5 +1,4 @@
 using Garrora.Data;
-;
 using Garrora.Skynet;
 using Core;
 using Core.Exceptions;
