@@ -128,7 +128,7 @@ namespace WelviMex
 
 				case Core.eMinorFlavour.ELLATRA:
 
-					if (mode != eApplicationRunningMode.WindowsFieldDevice)
+					if (mode != eApplicationRunningMode.Field)
 						resource = "GarroraCertificate.ELLATRATheme.xaml";
 					else
 						resource = "GarroraCertificate.ELLATRATheme_Field.xaml";
@@ -162,7 +162,7 @@ namespace WelviMex
 			SetGarroraTheme(minorFlavour, runMode);
 
 			//  Set device app version
-			if (runMode == eApplicationRunningMode.WindowsFieldDevice)
+			if (runMode == eApplicationRunningMode.Field)
 				DeviceRequest.GetSyncronisingApplicationVersion = () => { return "1.0.58.2"; };
 
 			//  Initialise common application settings
@@ -174,7 +174,7 @@ namespace WelviMex
 				app = new App();
 				ApplicationContainer.ApplicationMinorFlavour = minorFlavour;
 				ApplicationContainer.ArgsRunMode = runMode;
-				ApplicationContainer.ApplicationMode = runMode == eApplicationRunningMode.WindowsFieldDevice ? ApplicationCommon.eApplicationMode.Device : ApplicationCommon.eApplicationMode.Office;
+				ApplicationContainer.ApplicationMode = runMode == eApplicationRunningMode.Field ? ApplicationCommon.eApplicationMode.Device : ApplicationCommon.eApplicationMode.Office;
 				app.InitializeComponent();
 
 				hasError = hasError || !WelviMex.Loader.PreLoader.AfterAppInit(app);
