@@ -71,6 +71,20 @@ namespace WelviMex.Controls_and_Objects.Models
         }
         #endregion
 
+        /// <summary>
+        /// The sync server sends a JSON value: a string comes quoted and escaped, and is
+        /// returned as its plain text; anything else is returned trimmed.
+        /// </summary>
+        public static string CleanSkynetResponse(string response)
+        {
+            if (response == null)
+                return null;
+            string trimmed = response.Trim();
+            if (trimmed.Length >= 2 && trimmed.StartsWith("\"") && trimmed.EndsWith("\""))
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<string>(trimmed);
+            return trimmed;
+        }
+
         public bool HasPriv(TConst.ePriv priv)
         {
             return TContext.Current.UserInfo != null && TContext.Current.UserInfo.User != null && TContext.Current.UserInfo.User.HasPrivilege(priv);
@@ -79,11 +93,11 @@ namespace WelviMex.Controls_and_Objects.Models
         /// <summary>
         /// Tells the user that the privilege is missing; the link explains privileges.
         /// </summary>
-        public void PrivilegeBox(TConst.ePriv priv, string helpURL)
+        public void PrivilegeBox(TConst.ePriv priv, string uHelpUrl)
         {
             var result = DevExpress.Xpf.WindowsUI.WinUIMessageBox.Show(String.Format("You do not have the privilege '{0}'.\n\nAsk your administrator to grant it. Would you like to read more about privileges?", priv), "Privileges", MessageBoxButton.YesNo, MessageBoxImage.Information);
             if (result == MessageBoxResult.Yes)
-                LoadURLInSupportPage(helpURL);
+                LoadURLInSupportPage(uHelpUrl);
         }
 
         /// <summary>
