@@ -475,7 +475,7 @@ namespace WelviMex
             // In Normal mode the activation's company name and licence code, and the ELLATRA
             // account number, win over the database copies. Each is written only when it differs,
             // to avoid needless writes to synced settings.
-            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Normal)
+            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office)
             {
                 //these settings are always to be held at the server, and overwrite whats in the database (who may have edited it)
                 if (Garrora.Settings.Syncable.RegisteredCompanyName != activation.CompanyName)
@@ -509,7 +509,7 @@ namespace WelviMex
             // leaves the database untouched.
             CheckAndGenerateMissingData();
 
-            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Normal)
+            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office)
             {
                 UpdateDatabaseFilePathCheck();
 
@@ -549,7 +549,7 @@ namespace WelviMex
 
         private void CheckAndGenerateMissingData()
         {
-            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Normal)
+            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office)
             {
                 //the repair tool will setup all the classifications, but in case of quick install it needs done here
                 Garrora.Data.TOwnerCompany ownerCompany = new GarroraDataObjects.TOwnerCompany();
@@ -886,7 +886,7 @@ namespace WelviMex
             cantBackup = (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device);
 
             List<string> connectionNames = new List<string>();
-            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Normal)
+            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office)
             {
                 connectionNames.AddRange(Garrora.TDbConfig.KnownNONDeviceConnectionSpecs());
             }

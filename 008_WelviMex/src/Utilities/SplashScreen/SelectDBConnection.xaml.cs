@@ -9,10 +9,8 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Markup;
 using Garrora;
-using Garrora.Logging;
 using Core.Exceptions;
 using Core.Licensing;
-using Core.Threads;
 using DevExpress.Xpf.Core;
 
 namespace WelviMex.Utilities.SplashScreen

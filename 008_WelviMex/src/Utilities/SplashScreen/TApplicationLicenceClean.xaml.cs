@@ -1,5 +1,4 @@
 using Garrora.Data;
-using WelviMex.Core.SplashScreen;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

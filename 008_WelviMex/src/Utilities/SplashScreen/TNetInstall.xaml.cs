@@ -1,4 +1,3 @@
-using WelviMex.Core.SplashScreen;
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -4,10 +4,9 @@ using System.Windows;
 using Garrora.CertificateBuilder.Core.Application;
 using System.Windows.Media.Animation;
 using System.Windows.Input;
-using WelviMex.Core.SplashScreen;
 using Garrora;
 using Core.Certification.Registry;
-using Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
+using static Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
 
 
 namespace WelviMex.Utilities.SplashScreen
@@ -44,7 +43,7 @@ namespace WelviMex.Utilities.SplashScreen
                
             }
             // A mode already set to server hides the office choice, so only field mode remains.
-            if(App.ApplicationContainer.ApplicationMode == eApplicationMode.eServer)
+            if(App.ApplicationContainer.ApplicationMode == eApplicationMode.Device)
             {
                 
                 rdoOffice.Visibility = Visibility.Collapsed;
@@ -108,7 +107,7 @@ namespace WelviMex.Utilities.SplashScreen
         {
             switch (App.ApplicationContainer.ApplicationMode)
             {
-                case eApplicationMode.eWorkStation:
+                case eApplicationMode.Office:
                     {
                         rdoRemote.Visibility = Visibility.Collapsed;
                         Loader.DoPreConnectionFnctions();
@@ -116,7 +115,7 @@ namespace WelviMex.Utilities.SplashScreen
                         pbLoading.IsActive = true;
                         break;
                     }
-                case eApplicationMode.eServer:
+                case eApplicationMode.Device:
                     {
                         rdoOffice.Visibility = Visibility.Collapsed;
 
@@ -138,7 +137,7 @@ namespace WelviMex.Utilities.SplashScreen
 
         private void rdoOffice_Checked(object sender, RoutedEventArgs e)
         {
-            App.ApplicationContainer.ApplicationMode = eApplicationMode.eWorkStation;
+            App.ApplicationContainer.ApplicationMode = eApplicationMode.Office;
             DoAnimation(rdoOffice, rdoRemote);
         }
 
@@ -148,7 +147,7 @@ namespace WelviMex.Utilities.SplashScreen
             // the loader reads it in SetRunningMode.
             App.ApplicationContainer.ArgsRunMode = NorvaRo.Helpers.eApplicationRunningMode.RunFromCollector;
 
-            App.ApplicationContainer.ApplicationMode = eApplicationMode.eServer;
+            App.ApplicationContainer.ApplicationMode = eApplicationMode.Device;
             Loader.SetRunningMode();
 
             DoAnimation(rdoRemote, rdoOffice);
