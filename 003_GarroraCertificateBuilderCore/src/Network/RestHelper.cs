@@ -1,0 +1,92 @@
+using System;
+using System.Configuration;
+using System.Net;
+using Newtonsoft.Json;
+using RestSharp;
+
+namespace Garrora.CertificateBuilder.Core.Network
+{
+    /// <summary>
+    /// Calls the vendor REST service. Its address comes from the GarroraRestService setting
+    /// (appSettings of the program's .config file); nothing is called while it is blank.
+    /// </summary>
+    public class RestHelper
+    {
+        public const string SERVICE_SETTING = "GarroraRestService";
+
+        private static RestHelper _instance;
+        private readonly string _serviceUrl;
+
+        private RestHelper()
+        {
+            _serviceUrl = ConfigurationManager.AppSettings[SERVICE_SETTING];
+        }
+
+        /// <summary>
+        /// The shared instance; newInstance makes a fresh one that reads the setting again.
+        /// </summary>
+        public static RestHelper GetInstance(bool newInstance = false)
+        {
+            if (_instance == null || newInstance)
+            {
+                _instance = new RestHelper();
+            }
+            return _instance;
+        }
+
+        /// <summary>
+        /// A server's share, published under a PIN so clients can find it.
+        /// </summary>
+        public class ServerShareData
+        {
+            public string Pin { get; set; }
+            public string Location { get; set; }
+        }
+
+        /// <summary>
+        /// Publishes the share under the PIN. Returns the PIN the service keeps it under, which
+        /// differs from the one asked for when that one is taken.
+        /// </summary>
+        public string RegisterServerShare(string pin, string location)
+        {
+            RestRequest request = new RestRequest("setup/servershare", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(new ServerShareData { Pin = pin, Location = location });
+
+            ServerShareData reply = Execute<ServerShareData>(request);
+            return string.IsNullOrEmpty(reply?.Pin) ? pin : reply.Pin;
+        }
+
+        /// <summary>
+        /// The share published under the PIN, or null when there is none.
+        /// </summary>
+        public string GetServerShare(string pin)
+        {
+            RestRequest request = new RestRequest("setup/servershare/{pin}", Method.GET);
+            request.AddUrlSegment("pin", pin);
+
+            return Execute<ServerShareData>(request)?.Location;
+        }
+
+        private T Execute<T>(RestRequest request) where T : class
+        {
+            if (string.IsNullOrWhiteSpace(_serviceUrl))
+            {
+                throw new InvalidOperationException(string.Format("The address of the REST service is not set ({0})", SERVICE_SETTING));
+            }
+
+            IRestResponse response = new RestClient(_serviceUrl).Execute(request);
+
+            if (response.StatusCode == HttpStatusCode.NotFound)
+            {
+                return null;
+            }
+            if (!response.IsSuccessful)
+            {
+                throw new ApplicationException(response.ErrorMessage ?? string.Format("The REST service answered {0}", (int)response.StatusCode));
+            }
+
+            return JsonConvert.DeserializeObject<T>(response.Content);
+        }
+    }
+}
