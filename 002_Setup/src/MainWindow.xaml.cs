@@ -1,5 +1,3 @@
-using Garrora.CertificateBuilder.Shared.Helpers;
-using Garrora.CertificateBuilder.Shared.Models;
 using NorvaRo.Helpers;
 using Setup.Models;
 using System;
@@ -81,7 +79,7 @@ namespace Setup
         {
             // The first navigation has no content to fade out, so it goes straight through; later
             // ones are cancelled and replayed once the fade-out ends.
-            if (Content != null && !_allowDirectNavigation)
+            if (MainFrame.Content != null && !_allowDirectNavigation)
             {
                 e.Cancel = true;
                 _navArgs = e;

@@ -84,7 +84,7 @@ namespace Setup.Helpers
             {
                 _setupWizard.Mode = SetupWizardModel.eMode.Server;
                 forceServer = true;
-                CurrentPageEnum = ePage.Server;
+                CurrentPageEnum = ePage.ProgramData2;
             }
             else if (args.Length > 1)
             {
@@ -213,12 +213,11 @@ namespace Setup.Helpers
 
         /// <summary>
         /// In server and client modes Index stops at the last entry, so extra calls keep returning
-        /// the last page. A forced server starts on the Server page with Index 0, so its first step
-        /// forward lands on Finish (Index 1).
+        /// the last page. The First and Server pages lie before the lists and go by the switch.
         /// </summary>
         public Page NavigateForward()
         {
-            if (_setupWizard.Mode == SetupWizardModel.eMode.Server)
+            if (_setupWizard.Mode == SetupWizardModel.eMode.Server && CurrentPageEnum != ePage.First && CurrentPageEnum != ePage.Server)
             {
                 if (Index + 1 < ServerPageNavigation.Count)
                 {
@@ -231,7 +230,7 @@ namespace Setup.Helpers
                 CurrentPageEnum = ServerPageNavigation[Index];
                 return CurrentPage;
             }
-            else if (_setupWizard.Mode == SetupWizardModel.eMode.Client)
+            else if (_setupWizard.Mode == SetupWizardModel.eMode.Client && CurrentPageEnum != ePage.First)
             {
 
                 if (Index + 1 < ClientPageNavigation.Count)
@@ -247,8 +246,8 @@ namespace Setup.Helpers
             }
             else
             {
-                // These modes do not use Index. The next page depends on the page now shown, and a
-                // page with no case here stays where it is.
+                // The next page depends on the page now shown, and a page with no case here stays
+                // where it is. Each page this leads to is at Index 0 of its mode's list.
                 switch (CurrentPageEnum)
                 {
                     case ePage.First:
@@ -269,8 +268,12 @@ namespace Setup.Helpers
                             CurrentPageEnum = ePage.ProgramData2;
                             break;
                         }
-                    case ePage.Client:
                     case ePage.Server:
+                        {
+                            CurrentPageEnum = ePage.ProgramData2;
+                            break;
+                        }
+                    case ePage.Client:
                     case ePage.ProgramData2:
                         {
                             CurrentPageEnum = ePage.Finish;
@@ -280,59 +283,46 @@ namespace Setup.Helpers
                 return EnumToPage(CurrentPageEnum);
             }
         }
+        /// <summary>
+        /// Retraces NavigateForward: along the mode's list while Index is above 0, and from the
+        /// start of a list, or in shared-data mode, back through the switch to the First page.
+        /// </summary>
         public Page NavigateBack()
         {
-
-            // Index never goes below 0, so going back from the first list entry returns that entry
-            // again.
-            if (Index - 1 > -1)
+            if (Index > 0 && _setupWizard.Mode == SetupWizardModel.eMode.Server)
             {
                 Index -= 1;
-            }
-            else
-            {
-                Index = 0;
-            }
-
-            // The list lookup uses the Index that was just lowered. This is valid only while Index
-            // stays within the list for the current mode.
-            if (_setupWizard.Mode == SetupWizardModel.eMode.Server)
-            {
                 CurrentPageEnum = ServerPageNavigation[Index];
                 return CurrentPage;
             }
-            else if (_setupWizard.Mode == SetupWizardModel.eMode.Client)
+            else if (Index > 0 && _setupWizard.Mode == SetupWizardModel.eMode.Client)
             {
-
+                Index -= 1;
                 CurrentPageEnum = ClientPageNavigation[Index];
                 return CurrentPage;
             }
             else
             {
-
                 switch (CurrentPageEnum)
                 {
-                    case ePage.First:
+                    case ePage.Finish:
                         {
-                            if (_setupWizard.IsClient)
-                                CurrentPageEnum = ePage.Client;
-                            else if (_setupWizard.IsServer)
-                                CurrentPageEnum = ePage.Server;
-                            else
-                                CurrentPageEnum = ePage.ProgramData2;
+                            CurrentPageEnum = ePage.ProgramData2;
                             break;
                         }
-                    case ePage.ProgramData1:
+                    case ePage.ProgramData2:
                         {
-
-                            CurrentPageEnum = ePage.ProgramData2;
+                            if (_setupWizard.IsServer)
+                                CurrentPageEnum = ePage.Server;
+                            else
+                                CurrentPageEnum = ePage.First;
                             break;
                         }
                     case ePage.Client:
                     case ePage.Server:
-                    case ePage.ProgramData2:
+                    case ePage.ProgramData1:
                         {
-                            CurrentPageEnum = ePage.Finish;
+                            CurrentPageEnum = ePage.First;
                             break;
                         }
                 }

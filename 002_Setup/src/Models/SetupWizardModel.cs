@@ -82,13 +82,13 @@ namespace Setup.Models
                 _ProgramDataPath = CertificationLoaderHelper.DefaultProgramDataDir(
                     MinorFlavour, RunningMode);
             }
-            else if(flavourfileResult.Result == AppFlavourHelper.eResult.InvalidHashFile)
+            else if(flavourfileResult.Result == AppFlavourHelper.eResult.InvalidHash)
             {
                 // An invalid and a missing flavour file are reported apart. In both cases
                 // MinorFlavour keeps its default.
                 InvalidHashFile = true;
             }
-            else if(flavourfileResult.Result == AppFlavourHelper.eResult.HashFileMissing)
+            else if(flavourfileResult.Result == AppFlavourHelper.eResult.MissingFile)
             {
                 MissingHashFile = true;
             }
@@ -413,7 +413,7 @@ namespace Setup.Models
         }
         
         /// <summary>
-        /// Back is disabled on whichever page a forced mode starts on, and on Intro otherwise.
+        /// Back is disabled on whichever page a forced mode starts on, and on First otherwise.
         /// </summary>
         public bool EnableBackButton
         {
@@ -438,7 +438,7 @@ namespace Setup.Models
                 }
                 else
                 {
-                    return !(Navigator.CurrentPageEnum == Helpers.PageNavigator.ePage.Intro);
+                    return !(Navigator.CurrentPageEnum == Helpers.PageNavigator.ePage.First);
                 }
             }
         }
