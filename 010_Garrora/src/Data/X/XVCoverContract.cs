@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Data;
 using Garrora.Search;
+using Core;
 
 namespace Garrora.Data.X
 {
@@ -112,7 +113,7 @@ namespace Garrora.Data.X
         /// </summary>
         public static void CreateView()
         {
-            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQL2k)
+            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.SQLServer)
             {
                 // Only contracts with a company, not archived, deleted, draft or queued, are
                 // shown, and only those whose type is a child of classification 575 because of the
