@@ -71,7 +71,7 @@ namespace WelviMex
 			// IsValid value.
 			TCertificateData.HasCertificateNumberFunc = (cert) =>
 			{
-				if (ApplicationContainer.GetAppliationNumberMode == ApplicationCommon.eNumberMode.Server)
+				if (ApplicationContainer.GetAppliationNumberMode == ApplicationCommon.eNumberMode.Cloud)
 				{
 					if (cert.ServerCertificateNumber > 0)
 						return true;

@@ -363,11 +363,11 @@ namespace WelviMex
                 SetWindowTitle();
                 ApplyRegistrationUI();
 
-                txtLicences.Visibility = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.ManagementSystem ? Visibility.Visible : Visibility.Hidden;
+                txtLicences.Visibility = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office ? Visibility.Visible : Visibility.Hidden;
 
-                mnuDataMigration.Visibility = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.ManagementSystem ? Visibility.Visible : Visibility.Collapsed;
-                btnOpenReminders.Visibility = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.ManagementSystem ? Visibility.Visible : Visibility.Collapsed;
-                btn_OpenNotifications.Visibility = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.ManagementSystem ? Visibility.Visible : Visibility.Collapsed;
+                mnuDataMigration.Visibility = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office ? Visibility.Visible : Visibility.Collapsed;
+                btnOpenReminders.Visibility = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office ? Visibility.Visible : Visibility.Collapsed;
+                btn_OpenNotifications.Visibility = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office ? Visibility.Visible : Visibility.Collapsed;
 
                 UpdateMenuVisiblilties();
 
@@ -386,7 +386,7 @@ namespace WelviMex
                 }
 
 
-                if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.ManagementSystem)
+                if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office)
                 {
                     var v = new Garrora.Data.DatabaseDataManager.VersionInfo.ApplicationVersionInfo(new TVersionInfo().Detailed());
                     var lastRun = new Garrora.Data.DatabaseDataManager.VersionInfo.ApplicationVersionInfo(Settings.Certification.ELLATRA.LastKnowRunningVersion);
@@ -397,7 +397,7 @@ namespace WelviMex
                         Settings.Certification.ELLATRA.LastKnowRunningVersion = v.ToString();
                     }
                 }
-                else if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.QuickStart)
+                else if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device)
                 {
                     var v = new Garrora.Data.DatabaseDataManager.VersionInfo.ApplicationVersionInfo(new TVersionInfo().Detailed());
                     var gMin = new Garrora.Data.DatabaseDataManager.VersionInfo.ApplicationVersionInfo("1.0.35");
@@ -526,7 +526,7 @@ namespace WelviMex
 
         private void ApplyPrivs()
         {
-            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.ManagementSystem)
+            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office)
             {
                 if (!App.ApplicationContainer.HasPriv(TConst.ePriv.UsersSection))
                 {
@@ -616,7 +616,7 @@ namespace WelviMex
             App.ApplicationContainer.TaskDispatcher.AddTask(promptRemindersCheckTask);
 
 
-            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.ManagementSystem)
+            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office)
             {
                 TimedDistributionTask skynetSyncTask = null;
                 App.ApplicationContainer.IsSync5 = Settings.Skynet.Garrora4.SyncV5;
@@ -937,7 +937,7 @@ namespace WelviMex
                 }
             }
 
-            service = ((App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.QuickStart) ? "- [Field Mode]" : "");
+            service = ((App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device) ? "- [Field Mode]" : "");
 
             switch (TContext.Current.ApplicationFlavour.Minor)
             {
@@ -2046,8 +2046,8 @@ namespace WelviMex
         private void UpdateMenuVisiblilties()
         {
 
-            var vis = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.QuickStart ? Visibility.Collapsed : Visibility.Visible;
-            var devicevis = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.QuickStart ? Visibility.Visible : Visibility.Collapsed;
+            var vis = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device ? Visibility.Collapsed : Visibility.Visible;
+            var devicevis = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device ? Visibility.Visible : Visibility.Collapsed;
 
             miMyAccount.Visibility =
             miLogin.Visibility =  vis;
@@ -2074,7 +2074,7 @@ namespace WelviMex
 
             mnuDeviceCertNumbers.Visibility = devicevis;
 
-            if (App.ApplicationContainer.GetAppliationNumberMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eNumberMode.Cloud && Settings.Syncable.IsQSModeEnabled && App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.QuickStart)
+            if (App.ApplicationContainer.GetAppliationNumberMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eNumberMode.Cloud && Settings.Syncable.IsQSModeEnabled && App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device)
             {
                 mnuDeviceCertNumbers.Visibility = Visibility.Visible;
             }
@@ -2280,7 +2280,7 @@ namespace WelviMex
         private void MiLogOutDeviceMode_Click(object sender, RoutedEventArgs e)
         {
 
-            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.QuickStart && App.ApplicationContainer.GetAppliationNumberMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eNumberMode.Cloud)
+            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device && App.ApplicationContainer.GetAppliationNumberMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eNumberMode.Cloud)
             {
                 int? counter = Sql.ExecuteGetFirstValue(Sql.Format("select count(id) from {0} where ServerCertificateID > 0 and ServerCertificateNumber > 0 {!dad}", TCertificateData.DatabaseTableName));
                 if (counter != null && counter > 0)

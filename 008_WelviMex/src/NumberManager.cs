@@ -70,7 +70,7 @@ namespace WelviMex
 
                         // In field mode, the account number, licence and company name come from
                         // the synced settings instead of the local config file.
-                        if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.FieldMode)
+                        if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Device)
                         {
                             accountNumber = Garrora.Settings.Syncable.ELLATRAAccountNumber;
                             productCode = Garrora.Settings.Syncable.RegisteredLicence;
@@ -260,7 +260,7 @@ namespace WelviMex
                             string productCode = readCompanyFromXMLConfigFile.ProductCode;
                             string companyName = readCompanyFromXMLConfigFile.CompanyName;
 
-                            if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.FieldMode)
+                            if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Device)
                             {
                                 accountNumber = Garrora.Settings.Syncable.ELLATRAAccountNumber;
                                 productCode = Garrora.Settings.Syncable.RegisteredLicence;
@@ -275,7 +275,7 @@ namespace WelviMex
                                 CompanyName = companyName,
                                 ProductCode = productCode,
                                 DatabaseGUID = Garrora.Settings.Certification.Device.ClientDBGUID,
-                                DeviceID = "windows device " + (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.FieldMode ? "(field mode)" : "(desktop)"),
+                                DeviceID = "windows device " + (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Device ? "(field mode)" : "(desktop)"),
                                 ItemCode = CertificateData.ShortCode,
                                 LoggedInUserID = TContext.Current.UserInfo.UserID,
                                 LoggedInUserName = TContext.Current.UserInfo.User.UserName,

@@ -1052,7 +1052,7 @@ namespace WelviMex.Controls_and_Objects
                         cdata.Add(true);
                         if (certy.Configuration.SupportsCustomNumbers)
                         {
-                            if (App.ApplicationContainer.GetAppliationNumberMode == CertificateBuilder.Core.Application.ApplicationCommon.eNumberMode.Auto_Incremental)
+                            if (App.ApplicationContainer.GetAppliationNumberMode == CertificateBuilder.Core.Application.ApplicationCommon.eNumberMode.InApp)
                             {
                                 var max = GarroraData.TCertificateNumber.GetMaxCertNumberForType(vTemplate.SchemaGUID);
                                 if (max != null)

@@ -49,7 +49,7 @@ namespace WelviMex.Views
             InitializeComponent();
             // The tablet tab is shown only when the product is registered and a tablet licence
             // value is present; an empty or null licence hides it.
-            if (ActivationModel.GetRegistrationStatus() != Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eRegistrationStatus.eRegistrationStatus_NotRegistered
+            if (ActivationModel.GetRegistrationStatus() != Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eRegistrationStatus.NotRegistered
                 && !string.IsNullOrEmpty(Garrora.Settings.Certification.ELLATRA.TabletLicense))
             {
                 tb_TabletSettings.Visibility = Visibility.Visible;

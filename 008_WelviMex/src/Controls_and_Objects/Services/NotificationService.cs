@@ -172,7 +172,7 @@ namespace WelviMex.Controls_and_Objects.Services
         {
             // Template notifications are only built for online registered installs; otherwise
             // null.
-            if(ActivationModel.GetRegistrationStatus() == ApplicationCommon.eRegistrationStatus.OnlineRegistered)
+            if(ActivationModel.GetRegistrationStatus() == ApplicationCommon.eRegistrationStatus.Registered)
             {
                 var newCount = 0;
                 var updateCount = 0;

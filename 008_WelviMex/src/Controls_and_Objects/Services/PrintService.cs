@@ -60,7 +60,7 @@ namespace WelviMex.Controls_and_Objects.Services
             {
                 // Unlike Output, this always uses the configuration's print template and gives no
                 // output file name; the first flag is true only in field mode.
-                var pc = new CertificationPrintableCertificate(CertificateDatas[increment], App.ApplicationContainer.ApplicationMode == eApplicationMode.FieldMode, ActivationModel.GetRegistrationStatus() == eRegistrationStatus.Registered, cert.Configuration.PrintTemplateFilename, Certificates[increment], string.Empty);
+                var pc = new CertificationPrintableCertificate(CertificateDatas[increment], App.ApplicationContainer.ApplicationMode == eApplicationMode.Device, ActivationModel.GetRegistrationStatus() == eRegistrationStatus.Registered, cert.Configuration.PrintTemplateFilename, Certificates[increment], string.Empty);
                 increment++;
                 certList.Add(pc);
             }

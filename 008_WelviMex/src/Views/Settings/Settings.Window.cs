@@ -147,7 +147,7 @@ namespace WelviMex.Views.Settings
 
                 // Field Users appears only when the product is licensed and a tablet licence
                 // string is present.
-                if (status != ApplicationCommon.eRegistrationStatus.Unlicensed && !string.IsNullOrEmpty(ELLATRA.TabletLicense))
+                if (status != ApplicationCommon.eRegistrationStatus.NotRegistered && !string.IsNullOrEmpty(ELLATRA.TabletLicense))
                 {
                     SettingsModels.Add(new SettingsMenuItemModel(OnGarroraAction)
                     {

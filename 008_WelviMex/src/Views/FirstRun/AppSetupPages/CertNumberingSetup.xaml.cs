@@ -35,7 +35,7 @@ namespace WelviMex.Views.FirstRun.AppSetupPages
             }
 
             // Unregistered installs get a read-only grid and a status message explaining why.
-            if(ActivationModel.GetRegistrationStatus() != ApplicationCommon.eRegistrationStatus.Valid)
+            if(ActivationModel.GetRegistrationStatus() != ApplicationCommon.eRegistrationStatus.Registered)
             {
                 gc_ActiveUsers.IsEnabled = false;
                 model.UploadStatus = "You must be registered to set your starting numbers";
@@ -50,7 +50,7 @@ namespace WelviMex.Views.FirstRun.AppSetupPages
         /// </summary>
         public void Save(Action<bool> OnCompleteAction)
         {
-            if (ActivationModel.GetRegistrationStatus() == ApplicationCommon.eRegistrationStatus.Valid)
+            if (ActivationModel.GetRegistrationStatus() == ApplicationCommon.eRegistrationStatus.Registered)
             {
                 gc_ActiveUsers.IsEnabled = false;
 

@@ -30,7 +30,7 @@ namespace WelviMex.Views.FirstRun.AppSetupPages
         {
             // Start numbers are only saved with a valid registration. Otherwise the user is
             // informed and the step still completes, so an unregistered install is not blocked.
-            if (Controls_and_Objects.Models.ActivationModel.GetRegistrationStatus() == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eRegistrationStatus.Valid)
+            if (Controls_and_Objects.Models.ActivationModel.GetRegistrationStatus() == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eRegistrationStatus.Registered)
             {
                 if(View is CertNumberingSetup setup)
                 {
