@@ -4,8 +4,8 @@ using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Web.Services.Protocols;
 using Core;
-using Core.Db;
 using Core.Exceptions;
+using static Core.Db;
 using Garrora.Data;
 
 namespace Garrora

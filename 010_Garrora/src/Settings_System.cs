@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Garrora.Data;
 using System.Linq;
-using Garrora.Core.Exceptions;
+using Core.Exceptions;
 
 namespace Garrora
 {

@@ -6,12 +6,12 @@ using System.Threading.Tasks;
 using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.MSGraph;
-using Garrora.Util;
 using Microsoft.Graph;
 using static Garrora.MSGraph.MSGraphClient;
 
 namespace Garrora.Scheduler
 {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
     /// <summary>
     /// Static state shared by the whole process: the Graph client, the calendars chosen for viewing
     /// and exporting, and a queue of background batches that load calendar events. Instances only

@@ -4,11 +4,11 @@ using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.Data.X;
 using System.Drawing;
-using Garrora.Controls.Core;
 using System.Web.Util;
 
 namespace Garrora.Scheduler
 {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
     public class SchedulerHelper
     {
         //Builds appointments for Company diaries

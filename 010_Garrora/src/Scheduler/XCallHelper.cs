@@ -1,6 +1,5 @@
 using Garrora.Controls.Schedule.Core;
 using Garrora.Data.X;
-using Garrora.Scheduler.Core;
 using Garrora.Search;
 using System;
 using System.Collections.Generic;
@@ -8,6 +7,7 @@ using System.Drawing;
 using System.Reflection;
 
 namespace Garrora.Scheduler {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
 	/// <summary>
 	/// Builds diary data for calls. The colouring flag is read once when the helper is created.
 	/// </summary>

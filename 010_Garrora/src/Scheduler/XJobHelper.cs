@@ -1,7 +1,6 @@
 using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.Scheduler.Core;
 using Garrora.Search;
 using System;
 using System.Collections.Generic;
@@ -9,6 +8,7 @@ using System.Drawing;
 using System.Reflection;
 
 namespace Garrora.Scheduler {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
 	/// <summary>
 	/// Builds diary data for jobs and their engineer bookings. The colouring flag is read once per
 	/// instance, so a settings change only applies to helpers created afterwards.
