@@ -52,26 +52,13 @@ namespace Garrora.Printing
         /// </summary>
         public enum TPrintRecordType
         {
-            Print,
-            PRINT,
+            Other,
+            Pdf,
             Printed,
-            PDF,
-            PDF_All,
-            PDF_BYITEM,
-            PDFCreated,
-            CreatePDF,
-            SAVEASPDF,
-            SAVEASZIP,
-            EMAIL,
-            Emailed,
-            EmailedPDF,
-            EmailSent,
-            EMAILCERT,
-            FILE,
-            DRIVE,
-            CreateMSDoc,
-            Manual,
-            eImpressRecord
+            PdfAndEmailed,
+            PdfFromRemote,
+            TextMessage,
+            Zip
         }
 
         public delegate DocumentOutline ProcessDocumentDelegate(PrintPackage package);

@@ -429,11 +429,11 @@ namespace WelviMex.Views
 
                                 if (certToUpdate.Path.EndsWith(".pdf"))
                                 {
-                                    theUpdateableCert.UpdatePrintRecord(Garrora.Printing.PrintEngine.TPrintRecordType.SAVEASPDF);
+                                    theUpdateableCert.UpdatePrintRecord(Garrora.Printing.PrintEngine.TPrintRecordType.Pdf);
                                 }
                                 else if (certToUpdate.Path.EndsWith(".zip"))
                                 {
-                                    theUpdateableCert.UpdatePrintRecord(Garrora.Printing.PrintEngine.TPrintRecordType.SAVEASZIP);
+                                    theUpdateableCert.UpdatePrintRecord(Garrora.Printing.PrintEngine.TPrintRecordType.Zip);
                                 }
                             }
                         }
@@ -598,7 +598,7 @@ namespace WelviMex.Views
                     TCertificateData cert = entity as TCertificateData;
                     if (cert != null)
                     {
-                        cert.UpdatePrintRecord(Garrora.Printing.PrintEngine.TPrintRecordType.EMAILCERT);
+                        cert.UpdatePrintRecord(Garrora.Printing.PrintEngine.TPrintRecordType.PdfAndEmailed);
                     }
                 }
 

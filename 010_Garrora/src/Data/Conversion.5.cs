@@ -217,7 +217,7 @@ namespace Garrora.Data
                         xTPrintRecord.UseLockingForThisObject = false;
                         xTPrintRecord.ForignTable = TInvoice.DatabaseTableName;
                         xTPrintRecord.ForignID = id;
-                        xTPrintRecord.RecordType = Garrora.Printing.PrintEngine.TPrintRecordType.eImpressRecord;
+                        xTPrintRecord.RecordType = Garrora.Printing.PrintEngine.TPrintRecordType.Other;
                         xTPrintRecord.Add();
                         xTPrintRecord.Update();
                     }

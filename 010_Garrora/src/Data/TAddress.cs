@@ -22,6 +22,17 @@ namespace Garrora.Data
         IHasContractVisits, IHasContracts, IHasCompany, IHasCalls, IRemoteCustomerIsolation, IRemoteSiteIsolation, IObjectWithSLA,
 		IBase, IHasEquipment, IAudit, IIsSyncable, IIsCustomPCNType, IHasContactSyncEntries
     {
+		/// <summary>The names of this table's columns, for SQL built from them.</summary>
+		public static class TableColumns
+		{
+			public const string Description = "Description";
+			public const string Grouping = "Grouping";
+			public const string ID = "ID";
+			public const string Line1 = "Line1";
+			public const string Line2 = "Line2";
+			public const string Postcode = "Postcode";
+		}
+
         public static String DatabaseTableName = TConst.ObjectMetadata[typeof(TAddress)].DatabaseTable;
 		public static String FriendlyName = TConst.ObjectMetadata[typeof(TAddress)].FriendlyName;
 

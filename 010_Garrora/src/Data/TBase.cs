@@ -750,6 +750,23 @@ namespace Garrora.Data
 			if (source.Equals(DBNull.Value)) return Guid.Empty;
 			return (Guid)source;
 		}
+
+		/// <summary>
+		/// The same with the type named: DBNull gives the empty value of the overloads above.
+		/// </summary>
+		protected static T AssignValue<T>(T o, object source)
+		{
+			if (source == null || source.Equals(DBNull.Value))
+			{
+				if (typeof(T) == typeof(string)) return (T)(object)"";
+				if (typeof(T) == typeof(DateTime)) return (T)(object)TContext.Current.DbConfig.CurrDb.MinDate();
+				return default(T);
+			}
+			if (source is T) return (T)source;
+			Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+			if (type.IsEnum) return (T)Enum.ToObject(type, source);
+			return (T)Convert.ChangeType(source, type);
+		}
 		#endregion
 
 		#region Locking identifiers
@@ -3080,6 +3097,17 @@ namespace Garrora.Data
 		protected bool propertyChangeChecks(object sender, object oldValue, object newValue, bool valuesSupplied) { return propertyChangeChecks(sender, string.Empty, oldValue, newValue, valuesSupplied); }
 
 		/// <summary>
+		/// The short form a setter calls on its own object: the old and the new value.
+		/// </summary>
+		protected bool propertyChangeChecks<T>(T oldValue, T newValue, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = "") { return propertyChangeChecks(this, propertyName, oldValue, newValue, true); }
+
+		/// <summary>
+		/// Put before a property's name where a setter names itself; the property name alone is
+		/// the name that the checks, audit and notifications use.
+		/// </summary>
+		protected const string propertyPrefix = "";
+
+		/// <summary>
 		/// Checks to see if an attempt has been made to change a value and acts accordingly
 		/// </summary>
 		/// <param name="callingObject">Either the referring object (for public properties) or the 'this' object (for private properties (use simmple propertyChangeChecks(); instead))</param>
@@ -3281,7 +3309,7 @@ namespace Garrora.Data
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-		protected void afterPropertyChanged(string propertyName)
+		protected void afterPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
 		{
 			// Root decides which mechanism the whole tree uses. A child's change is raised on the
 			// child and again on Root.
@@ -5654,7 +5682,7 @@ namespace Garrora.Data
             {
                 if (PrintRecord != null)
                 {
-                    return PrintRecord.FindAll(o => o.RecordType == TPrintRecordType.Emailed).Count > 0;
+                    return PrintRecord.FindAll(o => o.RecordType == TPrintRecordType.PdfAndEmailed).Count > 0;
                 }
 
                 return false;
@@ -5669,7 +5697,7 @@ namespace Garrora.Data
                 if (PrintRecord != null)
                 {
                     // UBLPDF counts as PDF.
-                    return PrintRecord.FindAll(o => (o.RecordType == TPrintRecordType.PDF || o.RecordType == TPrintRecordType.UBLPDF)).Count > 0;
+                    return PrintRecord.FindAll(o => (o.RecordType == TPrintRecordType.Pdf || o.RecordType == TPrintRecordType.Pdf)).Count > 0;
                 }
 
                 return false;

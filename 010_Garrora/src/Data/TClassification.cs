@@ -14,6 +14,15 @@ namespace Garrora.Data {
     [DataContract]
     [Serializable()]
     public class TClassification : TBase, Core.Sync.IIsSyncable {
+        /// <summary>The names of this table's columns, for SQL built from them.</summary>
+        public static class TableColumns
+        {
+            public const string ID = "ID";
+            public const string ParentClassifications = "ParentClassifications";
+            public const string RemoteHideForCustomer = "RemoteHideForCustomer";
+            public const string RemoteHideForEngineer = "RemoteHideForEngineer";
+        }
+
         #region Constructors
         public TClassification() : this(-1, eReadOptions.none) { }
 

@@ -11,6 +11,15 @@ namespace Garrora.Data
   [System.Runtime.Serialization.DataContract]
   public class TClassificationLink : TBase, IClassificationControlFields, IIsSyncable
   {
+        /// <summary>The names of this table's columns, for SQL built from them.</summary>
+        public static class TableColumns
+        {
+            public const string UserValueDateTime = "UserValueDateTime";
+            public const string UserValueNumber = "UserValueNumber";
+            public const string UserValueText = "UserValueText";
+            public const string UserValueYesNo = "UserValueYesNo";
+        }
+
     #region Attributes & Properties
     public static string DatabaseTableName = (string)TConst.ObjectMetadata[typeof(TClassificationLink)].DatabaseTable;
     public static string FriendlyName = (string)TConst.ObjectMetadata[typeof(TClassificationLink)].FriendlyName;

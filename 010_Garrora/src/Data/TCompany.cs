@@ -18,6 +18,16 @@ namespace Garrora.Data
         IHasContact, IHasContactItems, IHasPurchaseOrders, IHasPurchaseInvoices, IIsGenericSearchable, INetworkNotifyOnDelete, IHasContacts, IHasAddresses, IHasProjects, IHasIncidents, IHasInvoicesAndCredits, IHasCalls,
         IHasRefrigerentTransactions, IBase, IHasQualifications, IRemoteCustomerIsolation, IRemoteSiteIsolation, SLA.IObjectWithSLA, IChksum, IIsSyncable, IAudit, ISupportsPropertyChangeNotificationsV2
     {
+        /// <summary>The names of this table's columns, for SQL built from them.</summary>
+        public static class TableColumns
+        {
+            public const string AccountManagerID = "AccountManagerID";
+            public const string CompanyName = "CompanyName";
+            public const string FirstName = "FirstName";
+            public const string ID = "ID";
+            public const string Surname = "Surname";
+        }
+
         private List<TDocument> _DocumentsNoDataIncludingDeleted;
         [GarroraCacheFlag]
         public bool Documents_No_Data_CACHED;

@@ -19,6 +19,12 @@ namespace Garrora.Data
 	[DataContract()]
 	public class TContact : TBase, IHasClassifications, IHasNotes, IHasRates, IHasCostRates, IIsLinkable, IHasContactItems, IHasDocuments, IRecipient, IHasQualifications, IBase, IRemoteCustomerIsolation, IRemoteSiteIsolation, IChksum, IAmAListType, IIsSyncable, IAudit
 	{
+		/// <summary>The names of this table's columns, for SQL built from them.</summary>
+		public static class TableColumns
+		{
+			public const string ID = "ID";
+		}
+
 		#region Private variables
 		private TAddress _Address;
 		private string _Salutation;

@@ -16,6 +16,16 @@ namespace Garrora.Data
     [DataContract()]
     public class TEquipment : TBase, IHasNotes, IHasClassifications, Garrora.Interfaces.IIsGenericSearchable, Garrora.Interfaces.IHasReminderNotificationDescriptor, Garrora.Interfaces.IRemoteCustomerIsolation, IObjectWithSLA, Garrora.Interfaces.IBase, IHasDocuments, IIsSyncable, Garrora.Interfaces.IAmAListType, Garrora.Interfaces.IHasEquipmentActionListTemplateLinks, Garrora.Interfaces.ISupportsPropertyChangeNotificationsV2
     {
+        /// <summary>The names of this table's columns, for SQL built from them.</summary>
+        public static class TableColumns
+        {
+            public const string Description = "Description";
+            public const string Make = "Make";
+            public const string Model = "Model";
+            public const string RefNo = "RefNo";
+            public const string Serial = "Serial";
+        }
+
         // fields
 
         private int _AddressID;

@@ -501,67 +501,67 @@ namespace Garrora.Data
                 do
                 {
                     updates.Clear();
-                    updates.Add(new TSuperBase.columnInfo("IsTemplate", IsTemplate));
-                    updates.Add(new TSuperBase.columnInfo("TemplateDescription", TemplateDescription));
+                    updates.Add(new TBase.columnInfo("IsTemplate", IsTemplate));
+                    updates.Add(new TBase.columnInfo("TemplateDescription", TemplateDescription));
 
                     if (IsTemplate)
                     {
-                        updates.Add(new TSuperBase.columnInfo("TemplateGUID", TemplateGUID));
+                        updates.Add(new TBase.columnInfo("TemplateGUID", TemplateGUID));
                     }
                     else
                     {
                         // A non-template stores an empty TemplateGUID, so saving a copy of a
                         // template as an invoice clears its template identity.
-                        updates.Add(new TSuperBase.columnInfo("TemplateGUID", ""));
+                        updates.Add(new TBase.columnInfo("TemplateGUID", ""));
                     }
-                    updates.Add(new TSuperBase.columnInfo("CompanyID", _CompanyID));
+                    updates.Add(new TBase.columnInfo("CompanyID", _CompanyID));
                     // The address IDs are written only when the matching v3 address text is empty.
                     // When v3 text is present, the stored ID column is left as it is.
-                    if (string.IsNullOrEmpty(v3InvoiceAddress)) { updates.Add(new TSuperBase.columnInfo("InvoiceAddressID", InvoiceAddress == null ? 0 : InvoiceAddress.ID)); }
-                    if (string.IsNullOrEmpty(v3DeliveryAddress)) { updates.Add(new TSuperBase.columnInfo("DeliveryAddressID", DeliveryAddress == null ? 0 : DeliveryAddress.ID)); }
-                    updates.Add(new TSuperBase.columnInfo("InvoiceNumber", InvoiceNumber));
-                    updates.Add(new TSuperBase.columnInfo("Prefix", Prefix));
-                    updates.Add(new TSuperBase.columnInfo("InvoiceDate", InvoiceDate));
-                    updates.Add(new TSuperBase.columnInfo("DueByDate", DueByDate));
-                    updates.Add(new TSuperBase.columnInfo("Paid", Paid));
-                    updates.Add(new TSuperBase.columnInfo("PaidDate", PaidDate));
-                    updates.Add(new TSuperBase.columnInfo("InvoiceReference", InvoiceReference));
-                    updates.Add(new TSuperBase.columnInfo("OrderReference", OrderReference));
-                    updates.Add(new TSuperBase.columnInfo("CurrencyID", _CurrencyID));
-                    updates.Add(new TSuperBase.columnInfo("ExchangeRate", _ExchangeRate));
-                    updates.Add(new TSuperBase.columnInfo("ExchangeRateDate", _ExchangeRateDate));
-                    updates.Add(new TSuperBase.columnInfo("Carriage", _Carriage));
+                    if (string.IsNullOrEmpty(v3InvoiceAddress)) { updates.Add(new TBase.columnInfo("InvoiceAddressID", InvoiceAddress == null ? 0 : InvoiceAddress.ID)); }
+                    if (string.IsNullOrEmpty(v3DeliveryAddress)) { updates.Add(new TBase.columnInfo("DeliveryAddressID", DeliveryAddress == null ? 0 : DeliveryAddress.ID)); }
+                    updates.Add(new TBase.columnInfo("InvoiceNumber", InvoiceNumber));
+                    updates.Add(new TBase.columnInfo("Prefix", Prefix));
+                    updates.Add(new TBase.columnInfo("InvoiceDate", InvoiceDate));
+                    updates.Add(new TBase.columnInfo("DueByDate", DueByDate));
+                    updates.Add(new TBase.columnInfo("Paid", Paid));
+                    updates.Add(new TBase.columnInfo("PaidDate", PaidDate));
+                    updates.Add(new TBase.columnInfo("InvoiceReference", InvoiceReference));
+                    updates.Add(new TBase.columnInfo("OrderReference", OrderReference));
+                    updates.Add(new TBase.columnInfo("CurrencyID", _CurrencyID));
+                    updates.Add(new TBase.columnInfo("ExchangeRate", _ExchangeRate));
+                    updates.Add(new TBase.columnInfo("ExchangeRateDate", _ExchangeRateDate));
+                    updates.Add(new TBase.columnInfo("Carriage", _Carriage));
                     // The totals are written from the calculated values. On load they come back
                     // into the separate stored fields.
-                    updates.Add(new TSuperBase.columnInfo("TotalNett", TotalNettCalculated));
-                    updates.Add(new TSuperBase.columnInfo("TotalTax", TotalTaxCalculated));
-                    updates.Add(new TSuperBase.columnInfo("RoundItemTax", RoundItemTax));
-                    updates.Add(new TSuperBase.columnInfo("CarriageTaxCodeID", CarriageTaxCodeID));
-                    updates.Add(new TSuperBase.columnInfo("CarriageTaxRate", CarriageTaxRate));
-                    updates.Add(new TSuperBase.columnInfo("CarriageTaxAmount", CarriageTaxAmount));
-                    updates.Add(new TSuperBase.columnInfo("CarriageTaxAmountNotRounded", CarriageTaxAmountNotRounded));
-                    updates.Add(new TSuperBase.columnInfo("NettMonthly", NettMonthly));
-                    updates.Add(new TSuperBase.columnInfo("Terms", Terms));
-                    updates.Add(new TSuperBase.columnInfo("DespatchDate", DespatchDate));
-                    updates.Add(new TSuperBase.columnInfo("InvoiceCategoryClassificationID", InvoiceCategoryClassificationID));
-                    updates.Add(new TSuperBase.columnInfo("Commissioned", Commissioned));
-                    updates.Add(new TSuperBase.columnInfo("CarriageNominalCode2", CarriageNominalCode));
-                    updates.Add(new TSuperBase.columnInfo("PostedAccounts", PostedAccounts));
-                    updates.Add(new TSuperBase.columnInfo("PostedAccountsDate", PostedAccountsDate));
-                    updates.Add(new TSuperBase.columnInfo("AccountsDescription", AccountsDescription));
-                    updates.Add(new TSuperBase.columnInfo("CreatedFromRecurringItemID", CreatedFromRecurringItemID));
-                    updates.Add(new TSuperBase.columnInfo("RecurringOccurrenceDate", RecurringOccurrenceDate));
-                    updates.Add(new TSuperBase.columnInfo("AutoAllocateStock", AutoAllocateStock));
-                    updates.Add(new TSuperBase.columnInfo("v3InvoiceAddress", v3InvoiceAddress));
-                    updates.Add(new TSuperBase.columnInfo("v3DeliveryAddress", v3DeliveryAddress));
-                    updates.Add(new TSuperBase.columnInfo("Sage200CarriageCostCentre", _Sage200CarriageCostCentre));
-                    updates.Add(new TSuperBase.columnInfo("Sage200CarriageDept", _Sage200CarriageDept));
-                    updates.Add(new TSuperBase.columnInfo("GroupedView", GroupedView));
-                    updates.Add(new TSuperBase.columnInfo("AutoDespatch", AutoDespatch));
-                    updates.Add(new TSuperBase.columnInfo("CarriageDRCRate", CarriageDRCRate));
-                    updates.Add(new TSuperBase.columnInfo("CarriageDRCAmount", CarriageDRCAmount));
-                    updates.Add(new TSuperBase.columnInfo("CarriageDRCAmountNotRounded", CarriageDRCAmountNotRounded));
-                    updates.Add(new TSuperBase.columnInfo("TotalDRC", TotalDRCCalculated));
+                    updates.Add(new TBase.columnInfo("TotalNett", TotalNettCalculated));
+                    updates.Add(new TBase.columnInfo("TotalTax", TotalTaxCalculated));
+                    updates.Add(new TBase.columnInfo("RoundItemTax", RoundItemTax));
+                    updates.Add(new TBase.columnInfo("CarriageTaxCodeID", CarriageTaxCodeID));
+                    updates.Add(new TBase.columnInfo("CarriageTaxRate", CarriageTaxRate));
+                    updates.Add(new TBase.columnInfo("CarriageTaxAmount", CarriageTaxAmount));
+                    updates.Add(new TBase.columnInfo("CarriageTaxAmountNotRounded", CarriageTaxAmountNotRounded));
+                    updates.Add(new TBase.columnInfo("NettMonthly", NettMonthly));
+                    updates.Add(new TBase.columnInfo("Terms", Terms));
+                    updates.Add(new TBase.columnInfo("DespatchDate", DespatchDate));
+                    updates.Add(new TBase.columnInfo("InvoiceCategoryClassificationID", InvoiceCategoryClassificationID));
+                    updates.Add(new TBase.columnInfo("Commissioned", Commissioned));
+                    updates.Add(new TBase.columnInfo("CarriageNominalCode2", CarriageNominalCode));
+                    updates.Add(new TBase.columnInfo("PostedAccounts", PostedAccounts));
+                    updates.Add(new TBase.columnInfo("PostedAccountsDate", PostedAccountsDate));
+                    updates.Add(new TBase.columnInfo("AccountsDescription", AccountsDescription));
+                    updates.Add(new TBase.columnInfo("CreatedFromRecurringItemID", CreatedFromRecurringItemID));
+                    updates.Add(new TBase.columnInfo("RecurringOccurrenceDate", RecurringOccurrenceDate));
+                    updates.Add(new TBase.columnInfo("AutoAllocateStock", AutoAllocateStock));
+                    updates.Add(new TBase.columnInfo("v3InvoiceAddress", v3InvoiceAddress));
+                    updates.Add(new TBase.columnInfo("v3DeliveryAddress", v3DeliveryAddress));
+                    updates.Add(new TBase.columnInfo("Sage200CarriageCostCentre", _Sage200CarriageCostCentre));
+                    updates.Add(new TBase.columnInfo("Sage200CarriageDept", _Sage200CarriageDept));
+                    updates.Add(new TBase.columnInfo("GroupedView", GroupedView));
+                    updates.Add(new TBase.columnInfo("AutoDespatch", AutoDespatch));
+                    updates.Add(new TBase.columnInfo("CarriageDRCRate", CarriageDRCRate));
+                    updates.Add(new TBase.columnInfo("CarriageDRCAmount", CarriageDRCAmount));
+                    updates.Add(new TBase.columnInfo("CarriageDRCAmountNotRounded", CarriageDRCAmountNotRounded));
+                    updates.Add(new TBase.columnInfo("TotalDRC", TotalDRCCalculated));
                     try
                     {
                         // DoUpdate returns the stored row's ID and writes the new version number

@@ -11,6 +11,12 @@ namespace Garrora.Data
 {
     public partial class TInvoice : Garrora.Data.TBase, Garrora.Accounting.Interfaces.IAccountingInvoiceObject, Garrora.Accounting.Interfaces.IAccountingObject, Garrora.Accounting.Interfaces.INumberedAccountingObject, Garrora.Interfaces.IHasItemsWithStockAllocation, IIsLinkable, Garrora.Interfaces.IHasItems, Garrora.Interfaces.IHasMaterialItems, Garrora.Interfaces.IHasCurrency, IHasNotes, Garrora.Interfaces.IHasCredits, Garrora.Interfaces.IHasCompany, Garrora.Interfaces.IHasJobSheets, Garrora.Interfaces.IPrintable, Garrora.Interfaces.IHasContact, Garrora.Interfaces.IHasUserDeliveryAddress, Garrora.Interfaces.IHasProjects, Garrora.Interfaces.IObjectLinkDescription, IHasClassifications, Garrora.Interfaces.IHasSalesOrders, Garrora.Interfaces.IHasQuotes, INetworkNotifyOnDelete, Garrora.Interfaces.IHasPurchaseOrders, Garrora.Interfaces.IIsGenericSearchable, Garrora.Interfaces.ISalesInvoiceOrCredit, Garrora.Interfaces.IHasGroupedItems, Garrora.Interfaces.IHasUserInvoiceAddress, Garrora.Interfaces.IHasContracts, Garrora.Interfaces.IHasCalls, Garrora.Interfaces.IRemoteCustomerIsolation, Garrora.Interfaces.IRemoteSiteIsolation, IHasDocuments, Garrora.Interfaces.IHasItemNumber, Garrora.Interfaces.ISupportsPropertyChangeNotificationsV2, Garrora.Interfaces.IHasTemplates, Garrora.Interfaces.ISupportsOldPCN
 	{
+		/// <summary>The names of this table's columns, for SQL built from them.</summary>
+		public static class TableColumns
+		{
+			public const string InvoiceNumber = "InvoiceNumber";
+		}
+
 		private int _CompanyID;
 		private int _InvoiceAddressID;
 		private int _DeliveryAddressID;

@@ -21,6 +21,35 @@ namespace Garrora.Data
 												, Garrora.Interfaces.IHasEquipmentActionListTemplateLinks, Garrora.MSGraph.IMSGraphExportable, Garrora.Interfaces.ISupportsPropertyChangeNotificationsV2, Garrora.Interfaces.IHasPCNCalculatedFields, Garrora.Interfaces.IAudit, Garrora.Interfaces.IHasTemplates, Garrora.Interfaces.IHasCertificates
 																													, Garrora.Interfaces.IHasPrintTemplateFromTemplate, Garrora.Interfaces.ISupportsOldPCN, Garrora.Interfaces.IMergeableParentObject
 		{
+		/// <summary>The names of this table's columns, for SQL built from them.</summary>
+		public static class TableColumns
+		{
+			public const string ActualWorkDone = "ActualWorkDone";
+			public const string AddedUserID = "AddedUserID";
+			public const string CallDate = "CallDate";
+			public const string CategoryClassificationID = "CategoryClassificationID";
+			public const string CompanyID = "CompanyID";
+			public const string Complete = "Complete";
+			public const string CompleteDate = "CompleteDate";
+			public const string Description = "Description";
+			public const string EndDate = "EndDate";
+			public const string FaultCodeClassificationID = "FaultCodeClassificationID";
+			public const string ID = "ID";
+			public const string InvoiceCompanyID = "InvoiceCompanyID";
+			public const string IsChargeable = "IsChargeable";
+			public const string IsTemplate = "IsTemplate";
+			public const string JobNumber = "JobNumber";
+			public const string JobRef = "JobRef";
+			public const string LocationAddressID = "LocationAddressID";
+			public const string LocationCompanyID = "LocationCompanyID";
+			public const string OrderRef = "OrderRef";
+			public const string Prefix = "Prefix";
+			public const string ResponsibleContactID = "ResponsibleContactID";
+			public const string StartDate = "StartDate";
+			public const string StatusClassificationID = "StatusClassificationID";
+			public const string Title = "Title";
+		}
+
 			public const string NOTES_DESCRIPTOR = "Notes";
 			public const string DESCRIPTION_WORK_DONE_DESCRIPTIOR = "ActualWorkDone";
 			public const string DESCRIPTION_DESCRIPTIOR = "WorkToBeDone";

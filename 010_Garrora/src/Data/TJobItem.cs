@@ -20,6 +20,21 @@ namespace Garrora.Data
     public class TJobItem : TBase, IItem, IHasStockAllocation, ISortableItem, IHasProduct, IIsLinkable, ITimeItem, IAmAListType, IMaterialItem, IMiscItem,
         IHasTaxCode, IHasLinks, IHasLinkedPOItems, IHasPOItems, IHasTaxRate, IHasItemGroup, IHasClassifications, IItemHasSupplier, IChksum, IIsSyncable
     {
+        /// <summary>The names of this table's columns, for SQL built from them.</summary>
+        public static class TableColumns
+        {
+            public const string ContactID = "ContactID";
+            public const string Description = "Description";
+            public const string ID = "ID";
+            public const string ItemDate = "ItemDate";
+            public const string ItemType = "ItemType";
+            public const string JobID = "JobID";
+            public const string PartRef = "PartRef";
+            public const string ProductAllocationID = "ProductAllocationID";
+            public const string StatusClassificationID = "StatusClassificationID";
+            public const string SupplierID = "SupplierID";
+        }
+
         #region Instance variables needed for GARRORA Compare
         //Job Item
         private int _JobID = 0;

@@ -16,6 +16,12 @@ namespace Garrora.Data
     [DataContract]
     public class TNote : TBase, IIsSyncable
     {
+        /// <summary>The names of this table's columns, for SQL built from them.</summary>
+        public static class TableColumns
+        {
+            public const string Notes = "Notes";
+        }
+
         #region table information
 
         public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TNote)].DatabaseTable;

@@ -13,6 +13,14 @@ namespace Garrora.Data
     [DataContract]
     public class TProductAllocation : TBase, IIsSyncable
     {
+        /// <summary>The names of this table's columns, for SQL built from them.</summary>
+        public static class TableColumns
+        {
+            public const string ControlsStock = "ControlsStock";
+            public const string ID = "ID";
+            public const string ProductID = "ProductID";
+        }
+
         private string _GUID;
         private decimal _Quantity;
         private int _ProductID;

@@ -36,6 +36,30 @@ namespace Garrora.Data
 	/// </summary>
 	public class TPurchaseInvoice : TBase, IAccountingInvoiceObject, IHasNotes, IHasDocuments, IHasClassifications, IIsLinkable, IHasActionLists, IHasCurrency, IHasCompany, IHasUserDeliveryAddress, IHasPurchaseOrders, IObjectLinkDescription, IIsGenericSearchable, IPrintable, IHasJobSheets, IHasCalls, IHasSignatures, IHasPurchaseCredits, ISupportsPropertyChangeNotificationsV2, IHasPCNCalculatedFields
 	{
+		// Column names of the PurchaseInvoice table, for SQL built from them.
+		public const string DBFIELDNAME_AccountsDescription = "AccountsDescription";
+		public const string DBFIELDNAME_AddedUserID = "AddedUserID";
+		public const string DBFIELDNAME_AddressGrouping = "AddressGrouping";
+		public const string DBFIELDNAME_Carriage = "Carriage";
+		public const string DBFIELDNAME_CarriageTaxAmount = "CarriageTaxAmount";
+		public const string DBFIELDNAME_CarriageTaxCodeID = "CarriageTaxCodeID";
+		public const string DBFIELDNAME_CategoryClassificationID = "CategoryClassificationID";
+		public const string DBFIELDNAME_CompanyID = "CompanyID";
+		public const string DBFIELDNAME_CurrencyID = "CurrencyID";
+		public const string DBFIELDNAME_DeliveryAddressID = "DeliveryAddressID";
+		public const string DBFIELDNAME_DueDate = "DueDate";
+		public const string DBFIELDNAME_ExchangeRate = "ExchangeRate";
+		public const string DBFIELDNAME_ID = "ID";
+		public const string DBFIELDNAME_InvoiceDate = "InvoiceDate";
+		public const string DBFIELDNAME_InvoiceRef = "InvoiceRef";
+		public const string DBFIELDNAME_OurRef = "OurRef";
+		public const string DBFIELDNAME_PostedAccounts = "PostedAccounts";
+		public const string DBFIELDNAME_PostedAccountsDate = "PostedAccountsDate";
+		public const string DBFIELDNAME_RoundItemTax = "RoundItemTax";
+		public const string DBFIELDNAME_Title = "Title";
+		public const string DBFIELDNAME_TotalNett = "TotalNett";
+		public const string DBFIELDNAME_TotalTax = "TotalTax";
+
 		#region Fields
 
 		private int _DeliveryAddressID;

@@ -1954,7 +1954,7 @@ namespace Garrora.Data
             }
         }
 
-        [Attributes.ObjectTree("Posted To Accounts", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Posted To Accounts", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [Attributes.PCNProperty(typeof(Boolean), "Posted To Accounts", "PostedAccounts")]
         public bool PostedAccounts
         {
@@ -1968,7 +1968,7 @@ namespace Garrora.Data
                 }
             }
         }
-        [Attributes.ObjectTree("Posted Date", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
+        [Attributes.ObjectTree("Posted Date", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
         [Attributes.PCNProperty(typeof(DateTime), "Posted Date", "PostedAccountsDate", DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
         public DateTime? PostedAccountsDate
         {
@@ -1982,7 +1982,7 @@ namespace Garrora.Data
                 }
             }
         }
-        [Attributes.ObjectTree("Accounts Description", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Accounts Description", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [Attributes.PCNProperty(typeof(string), "Accounts Description", "AccountsDescription")]
         public string AccountsDescription
         {
@@ -1996,7 +1996,7 @@ namespace Garrora.Data
                 }
             }
         }
-        [Attributes.ObjectTree("Order Placed", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Order Placed", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [Attributes.PCNProperty(typeof(bool), "Order Placed", "OrderPlaced")]
         [UserVisible("Order Placed", typeof(bool), false)]
         public bool OrderPlaced
@@ -2024,7 +2024,7 @@ namespace Garrora.Data
                 }
             }
         }
-        [Attributes.ObjectTree("Required By (Date)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
+        [Attributes.ObjectTree("Required By (Date)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
         [Attributes.PCNProperty(typeof(DateTime), "Required By (Date)", "RequiredByDate", DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
         [GarroraReportOptions(true, true, "Required By (Date)")]
         public DateTime? RequiredByDate
@@ -2197,7 +2197,7 @@ namespace Garrora.Data
             }
         }
 
-        [Attributes.ObjectTree("Category", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Category", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public string Category
         {
             // An order without a category shows an empty string.
@@ -2242,7 +2242,7 @@ namespace Garrora.Data
 
         [GarroraReportOptions(true, true, "Carriage", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         [Attributes.PCNCalculatedProperty(typeof(Decimal), GarroraReportOptions.eDisplayFormat.Money, "Carriage (Native)", "CarriageNativeCurrency")]
-        [Attributes.ObjectTree("Carriage (Native)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
+        [Attributes.ObjectTree("Carriage (Native)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
         public Decimal CarriageNativeCurrency
         {
             get => Utils.ConvertBetweenExchangeRates(Carriage, _CurrencyID, ExchangeRate, Data.TCurrency.DefaultCurrency.ID, Data.TCurrency.DefaultCurrency.ExchangeRate);
@@ -2423,7 +2423,7 @@ namespace Garrora.Data
         #endregion
         #region Receipt Methods
         [Attributes.PCNCalculatedProperty(typeof(bool), GarroraReportOptions.eDisplayFormat.None, "All Goods Received", "AllGoodsReceived", DropDownSpec = "FORCE_TRUE_BOOLEAN_FORCE")]
-        [Attributes.ObjectTree("All Goods Received", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("All Goods Received", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [GarroraReportOptions(true, false, "All Goods Received")]
         public bool AllGoodsReceived
         {
@@ -2477,7 +2477,7 @@ namespace Garrora.Data
         /// <summary>
         /// Represents the DB field PONumber
         /// </summary>
-        [Attributes.ObjectTree("Purchase Order No", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Purchase Order No", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [GarroraObjectNumber]
         [GarroraReportOptions(true, false, "Purchase Order No")]
         public int PONumber
@@ -2496,7 +2496,7 @@ namespace Garrora.Data
         /// <summary>
         /// Represents the DB field Title
         /// </summary>
-        [Attributes.ObjectTree("Title", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Title", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [DatabaseFieldName("Title")]
         [GarroraReportOptions(true, true, "Title")]
         public string Title
@@ -2515,7 +2515,7 @@ namespace Garrora.Data
         /// <summary>
         /// Represents the DB field Prefix
         /// </summary>
-        [Attributes.ObjectTree("Prefix", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Prefix", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [Attributes.PCNProperty(typeof(string), "Prefix", "Prefix")]
         [DatabaseFieldName("Prefix")]
         [GarroraReportOptions(true, false, "Prefix")]
@@ -2535,7 +2535,7 @@ namespace Garrora.Data
         /// <summary>
         /// Represents the DB field OrderDate
         /// </summary>
-        [Attributes.ObjectTree("Order Date", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
+        [Attributes.ObjectTree("Order Date", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
         [Attributes.PCNProperty(typeof(DateTime), "Order Date", "OrderDate", DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
         [GarroraReportOptions(true, true, "Order Date", GarroraReportOptions.eDisplayFormat.DateOnly)]
         [GarroraDemoDate]
@@ -2556,7 +2556,7 @@ namespace Garrora.Data
         /// <summary>
         /// Represents the DB field OurRef
         /// </summary>
-        [Attributes.ObjectTree("Our Ref", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Our Ref", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [Attributes.PCNProperty(typeof(string), "Our Ref", "OurRef")]
         [DatabaseFieldName("OurRef")]
         [GarroraReportOptions(true, true, "Our Ref")]
@@ -2576,7 +2576,7 @@ namespace Garrora.Data
         /// <summary>
         /// Represents the DB field SupplierRef
         /// </summary>
-        [Attributes.ObjectTree("Supplier Ref", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Supplier Ref", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [Attributes.PCNProperty(typeof(string), "Supplier Ref", "SupplierRef")]
         [DatabaseFieldName("SupplierRef")]
         [GarroraReportOptions(true, true, "Supplier Ref")]
@@ -2706,7 +2706,7 @@ namespace Garrora.Data
 
         [GarroraReportOptions(true, true, "Total (Gross)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         [Attributes.PCNCalculatedProperty(typeof(Decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Gross (Native)", "TotalGrossStoredNativeCurrency")]
-        [Attributes.ObjectTree("Total Gross (Native)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
+        [Attributes.ObjectTree("Total Gross (Native)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
         public decimal TotalGrossStoredNativeCurrency
         {
             get
@@ -2717,7 +2717,7 @@ namespace Garrora.Data
 
         [GarroraReportOptions(true, true, "Total Tax", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         [Attributes.PCNCalculatedProperty(typeof(Decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Tax (Native)", "TotalTaxStoredNativeCurrency")]
-        [Attributes.ObjectTree("Total Tax (Native)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
+        [Attributes.ObjectTree("Total Tax (Native)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
         public decimal TotalTaxStoredNativeCurrency
         {
             // The native-currency totals convert using this order's exchange rate into the default
@@ -2727,7 +2727,7 @@ namespace Garrora.Data
 
         [GarroraReportOptions(true, true, "Total (Nett)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         [Attributes.PCNCalculatedProperty(typeof(Decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Nett (Native)", "TotalStoredNativeCurrency")]
-        [Attributes.ObjectTree("Total Nett (Native)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
+        [Attributes.ObjectTree("Total Nett (Native)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
         public decimal TotalStoredNativeCurrency
         {
             get => Utils.ConvertBetweenExchangeRates(_TotalStored, _CurrencyID, ExchangeRate, Data.TCurrency.DefaultCurrency.ID, Data.TCurrency.DefaultCurrency.ExchangeRate);
@@ -2828,7 +2828,7 @@ namespace Garrora.Data
                 return FullPONumber;
             }
         }
-        [Attributes.ObjectTree("Purchase Order No (full)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Purchase Order No (full)", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [GarroraReportOptions(true, true, "Purchase Order No (full)")]
         public string FullPONumber
         {
@@ -2946,7 +2946,7 @@ namespace Garrora.Data
         /// Represents the DB field Company
         /// </summary>
         [ActionRecipient("Company (Main Contact)")]
-        [Attributes.ObjectTree("Company", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Company", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public TCompany Company
         {
             get
@@ -3073,7 +3073,7 @@ namespace Garrora.Data
         /// <summary>
         /// Represents the Invoice Address
         /// </summary>
-        [Attributes.ObjectTree("Address", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Address", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public TAddress Address
         {
             get
@@ -3113,7 +3113,7 @@ namespace Garrora.Data
         }
 
         [GarroraReportOptions(true, true, "Company (location)")]
-        [Attributes.ObjectTree("Location Company", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Location Company", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public TCompany LocationCompany
         {
             get
@@ -3282,7 +3282,7 @@ namespace Garrora.Data
         /// Represents the DB field DeliveryAddress
         /// </summary>
         [ActionRecipient("Delivery Address Contact")]
-        [Attributes.ObjectTree("Delivery Address", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Delivery Address", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public TAddress DeliveryAddress
         {
             get
@@ -3415,7 +3415,7 @@ namespace Garrora.Data
                 return _LinkedObjects;
             }
         }
-        [Attributes.ObjectTree("Linked Objects", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Linked Objects", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public List<string> LinkedObjects_FriendlyList
         {
             get
@@ -4126,7 +4126,7 @@ namespace Garrora.Data
             }
         }
 
-        [Attributes.ObjectTree("Stock Items Recieved", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Stock Items Recieved", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         [Attributes.PCNCalculatedProperty(typeof(Boolean), GarroraReportOptions.eDisplayFormat.Boolean, "Stock Items Recieved", "StockItemsRecieved")]
         public decimal StockItemsRecieved
         {
@@ -4148,7 +4148,7 @@ namespace Garrora.Data
         /// <summary>
         /// Represents the DB field RequisitionItems
         /// </summary>
-        [Attributes.ObjectTree("Items", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice, ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
+        [Attributes.ObjectTree("Items", "", ObjectTreeAttribute.ePurpose.Office365Event | ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public List<Data.TPurchaseOrderItem> Items
         {
             get

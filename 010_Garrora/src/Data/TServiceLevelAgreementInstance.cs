@@ -15,6 +15,12 @@ namespace Garrora.Data
     /// </summary>
     public class TServiceLevelAgreementInstance : TBase
     {
+        /// <summary>The names of this table's columns, for SQL built from them.</summary>
+        public static class TableColumns
+        {
+            public const string ID = "ID";
+        }
+
         public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TServiceLevelAgreementInstance)].DatabaseTable;
         public static string FriendlyName = TConst.ObjectMetadata[typeof(TServiceLevelAgreementInstance)].FriendlyName;
 

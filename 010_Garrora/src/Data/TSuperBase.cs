@@ -133,7 +133,7 @@ namespace Garrora.Data
       public DbDataReader dataReader;
     }
 
-    protected static DbContainer GetListStart(string SQL, BeginGetListHandler beginListHandler, List<string> tableList = null, bool useCache = false)
+    protected static DbContainer GetListStart(string SQL, BeginGetListHandler beginListHandler = null, List<string> tableList = null, bool useCache = false)
     {
       return GetListStart(SQL, beginListHandler, TContext.Current.DbConfig, CommandBehavior.Default, tableList, useCache);
     }
@@ -378,7 +378,7 @@ namespace Garrora.Data
     }
 
     protected static void GetListEnd(
-      DbContainer container, EndGetListHandler endListHandler)
+      DbContainer container, EndGetListHandler endListHandler = null)
     {
       GetListEnd(container, endListHandler, TContext.Current.DbConfig);
     }

@@ -9,7 +9,7 @@ namespace Garrora.Utilities
     /// </summary>
     public static class Rounding
     {
-        public static decimal Round(decimal value, int decimalPlaces)
+        public static decimal Round(decimal value, int decimalPlaces = 2)
         {
             return Math.Round(value, decimalPlaces, MidpointRounding.AwayFromZero);
         }

@@ -2450,6 +2450,27 @@ namespace Garrora.Data.X
             }
         }
 
+        /// <summary>
+        /// The same with the type named: DBNull gives the empty value of the overloads above.
+        /// </summary>
+        protected static T XAssignValue<T>(T o, object source)
+        {
+            if (Convert.IsDBNull(source) || source == null)
+            {
+                return typeof(T) == typeof(string) ? (T)(object)String.Empty : default(T);
+            }
+            if (source is T)
+            {
+                return (T)source;
+            }
+            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            if (type.IsEnum)
+            {
+                return (T)Enum.ToObject(type, source);
+            }
+            return (T)Convert.ChangeType(source, type);
+        }
+
         #endregion
 
         #endregion

@@ -784,7 +784,7 @@ namespace Garrora.Data.X
                     {
                         _IsPrinted = (PrintRecords.Find((o) =>
                         {
-                            return o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.PRINT;
+                            return o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Printed;
                         }) != null);
                     }
 
@@ -812,7 +812,7 @@ namespace Garrora.Data.X
                         // is cached the same way as IsPrinted.
                         _IsEmailed = (PrintRecords.Find((o) =>
                         {
-                            return o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.EMAIL;
+                            return o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.PdfAndEmailed;
                         }) != null);
                     }
 
@@ -839,7 +839,7 @@ namespace Garrora.Data.X
                         // Both saving to a file and saving to a drive count as a PDF output.
                         _IsPDF = (PrintRecords.Find((o) =>
                          {
-                             return o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.FILE || o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.DRIVE;
+                             return o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Pdf || o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Pdf;
                          }) != null);
                     }
 

@@ -772,7 +772,7 @@ namespace Garrora.Data.X
                     {
                         // Only Manual print records count as printed. Emailed and PDF records are
                         // reported by their own properties.
-                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Manual) != null;
+                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Printed) != null;
                     }
                     IsPrinted_CACHED = true;
                 }
@@ -793,7 +793,7 @@ namespace Garrora.Data.X
                     if (PrintRecords != null)
                     {
                         // Only Emailed print records count here.
-                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Emailed) != null;
+                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsEmailed_CACHED = true;
                 }
@@ -814,7 +814,7 @@ namespace Garrora.Data.X
                     if (PrintRecords != null)
                     {
                         // Both PDF and PDF_All records count as saved as a PDF.
-                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.PDF || o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.PDF_All) != null;
+                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Pdf || o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Pdf) != null;
                     }
                     IsPDF_CACHED = true;
                 }

@@ -707,7 +707,7 @@ namespace Garrora.Data.X
                     if (PrintRecords != null)
                     {
                         // A PDF written to file and a PDF sent by email both count.
-                        _IsPDF = PrintRecords.Find(delegate(XPrintRecord o) { return o.PrintRecordType == TPrintRecordType.PDFFile || o.PrintRecordType == TPrintRecordType.PDFEmailed; }) != null;
+                        _IsPDF = PrintRecords.Find(delegate(XPrintRecord o) { return o.PrintRecordType == TPrintRecordType.Pdf || o.PrintRecordType == TPrintRecordType.PdfAndEmailed; }) != null;
                     }
                     IsPDF_CACHED = true;
                 }
@@ -728,7 +728,7 @@ namespace Garrora.Data.X
                     {
                         // Only the Emailed type counts here; PDFEmailed is counted by IsPDF and
                         // not by this flag.
-                        _IsEmailed = PrintRecords.Find(delegate(XPrintRecord o) { return o.PrintRecordType == TPrintRecordType.Emailed; }) != null;
+                        _IsEmailed = PrintRecords.Find(delegate(XPrintRecord o) { return o.PrintRecordType == TPrintRecordType.PdfAndEmailed; }) != null;
                     }
                     IsEmailed_CACHED = true;
                 }

@@ -1701,7 +1701,7 @@ namespace Garrora.Data.X
                     // false.
                     if (PrintRecords != null)
                     {
-                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PRINTRECORD_FOR_PRINT) != null;
+                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Printed) != null;
                     }
                     IsPrinted_CACHED = true;
                 }
@@ -1722,7 +1722,7 @@ namespace Garrora.Data.X
                 {
                     if (PrintRecords != null)
                     {
-                        _IsEmailed = (PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PRINTRECORD_FOR_EMAIL) != null);
+                        _IsEmailed = (PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null);
                     }
                     IsEmailed_CACHED = true;
                 }
@@ -1743,7 +1743,7 @@ namespace Garrora.Data.X
                     if (PrintRecords != null)
                     {
                         // Both PDF record types count as PDF.
-                        _IsPDF = (PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PRINTRECORD_FOR_PDF || o.PrintRecordType == TPrintRecordType.PRINTRECORD_FOR_PDF_FORCE) != null);
+                        _IsPDF = (PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Pdf || o.PrintRecordType == TPrintRecordType.Pdf) != null);
                     }
                     IsPDF_CACHED = true;
                 }

@@ -358,7 +358,7 @@ namespace Garrora.Data.X {
                     // A null PrintRecords leaves the cached value at its field default and still
                     // marks it cached.
                     if (PrintRecords != null) {
-                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Print) != null;
+                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Printed) != null;
                     }
                     IsPrinted_CACHED = true;
                 }
@@ -372,7 +372,7 @@ namespace Garrora.Data.X {
             get {
                 if (!IsEmailed_CACHED) {
                     if (PrintRecords != null) {
-                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.EmailSent) != null;
+                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsEmailed_CACHED = true;
                 }
@@ -388,7 +388,7 @@ namespace Garrora.Data.X {
                 if (!IsPDF_CACHED) {
                     if (PrintRecords != null) {
                         // Either a PDF or an MS document export counts as "PDF".
-                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.CreatePDF || o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.CreateMSDoc) != null;
+                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Pdf || o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Pdf) != null;
                     }
                     IsPDF_CACHED = true;
                 }

@@ -136,7 +136,7 @@ namespace Garrora.Data.X
                 {
                     if (PrintRecords != null)
                     {
-                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == Printing.PrintEngine.TPrintRecordType.PRINT) != null;
+                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == Printing.PrintEngine.TPrintRecordType.Printed) != null;
                     }
                     IsPrinted_CACHED = true;
                 }
@@ -157,7 +157,7 @@ namespace Garrora.Data.X
                 {
                     if (PrintRecords != null)
                     {
-                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == Printing.PrintEngine.TPrintRecordType.EMAIL) != null;
+                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == Printing.PrintEngine.TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsEmailed_CACHED = true;
                 }
@@ -179,7 +179,7 @@ namespace Garrora.Data.X
                     if (PrintRecords != null)
                     {
                         // Both PDF and PDF_AND_EMAIL records count as PDF.
-                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PDF || o.PrintRecordType == TPrintRecordType.PDF_AND_EMAIL) != null;
+                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Pdf || o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsPDF_CACHED = true;
                 }

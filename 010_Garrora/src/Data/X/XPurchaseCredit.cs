@@ -313,7 +313,7 @@ namespace Garrora.Data.X
 					{
 						// A credit counts as printed if any print record has the Print type; email
 						// records do not count toward this.
-						_IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Print) != null;
+						_IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Printed) != null;
 					}
 					IsPrinted_CACHED = true;
 				}
@@ -338,7 +338,7 @@ namespace Garrora.Data.X
 					{
 						// Printed and emailed are separate flags that read the same PrintRecords
 						// list. A credit that has been both printed and emailed is true for both.
-						_IsEmailed = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Email) != null;
+						_IsEmailed = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
 					}
 					IsEmailed_CACHED = true;
 				}

@@ -286,7 +286,7 @@ namespace Garrora.Data.X
 				{
 					if (PrintRecords != null)
 					{
-						_IsEmailed = PrintRecords.Find(o =>  o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Emailed) != null;
+						_IsEmailed = PrintRecords.Find(o =>  o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.PdfAndEmailed) != null;
 					}
 					IsEmailed_CACHED = true;
 				}
@@ -302,7 +302,7 @@ namespace Garrora.Data.X
 					if (PrintRecords != null)
 					{
 						// Both a created PDF and an emailed PDF count as a PDF.
-						_IsPDF = PrintRecords.Find(o =>  o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.PDFCreated || o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.EmailedPDF) != null;
+						_IsPDF = PrintRecords.Find(o =>  o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.Pdf || o.PrintRecordType == Garrora.Printing.PrintEngine.TPrintRecordType.PdfAndEmailed) != null;
 					}
 					IsPDF_CACHED = true;
 				}

@@ -892,7 +892,7 @@ namespace Garrora.Data.X
                     {
                         // This is true when any print record of type PRINT exists. When
                         // PrintRecords is null, it stays false and that result is cached.
-                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == PrintEngine.TPrintRecordType.PRINT) != null;
+                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == PrintEngine.TPrintRecordType.Printed) != null;
                     }
                     IsPrinted_CACHED = true;
                 }
@@ -913,7 +913,7 @@ namespace Garrora.Data.X
                 {
                     if (PrintRecords != null)
                     {
-                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == PrintEngine.TPrintRecordType.EMAIL) != null;
+                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == PrintEngine.TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsEmailed_CACHED = true;
                 }
@@ -934,7 +934,7 @@ namespace Garrora.Data.X
                     if (PrintRecords != null)
                     {
                         // Both the whole-document PDF type and the per-item PDF type count.
-                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == PrintEngine.TPrintRecordType.PDF || o.PrintRecordType == PrintEngine.TPrintRecordType.PDF_BYITEM) != null;
+                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == PrintEngine.TPrintRecordType.Pdf || o.PrintRecordType == PrintEngine.TPrintRecordType.Pdf) != null;
                     }
                     IsPDF_CACHED = true;
                 }

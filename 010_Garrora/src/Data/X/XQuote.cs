@@ -1912,7 +1912,7 @@ namespace Garrora.Data.X
                 {
                     if (this.PrintRecords != null)
                     {
-                        _IsEmailed = this.PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Emailed) != null;
+                        _IsEmailed = this.PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsEmailed_CACHED = true;
                 }
@@ -1935,7 +1935,7 @@ namespace Garrora.Data.X
                 {
                     if (this.PrintRecords != null)
                     {
-                        _IsPDF = this.PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PDF || o.PrintRecordType == TPrintRecordType.EmailedPDF) != null;
+                        _IsPDF = this.PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Pdf || o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsPDF_CACHED = true;
                 }

@@ -906,7 +906,7 @@ namespace Garrora.Data.X
                     {
                         // True when at least one print record of the Emailed type exists,
                         // independent of whether it was also printed.
-                        _IsEmailed = (this.PrintRecords.Find(o => (o.PrintRecordType == TPrintRecordType.Emailed)) != null);
+                        _IsEmailed = (this.PrintRecords.Find(o => (o.PrintRecordType == TPrintRecordType.PdfAndEmailed)) != null);
                     }
                     IsEmailed_CACHED = true;
                 }

@@ -1569,7 +1569,7 @@ namespace Garrora.Data.X
                     // When PrintRecords is null, the flag stays false. Any single Paper record is
                     // enough to make it true.
                     if (PrintRecords != null)
-                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Paper) != null;
+                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Printed) != null;
                     IsPrinted_CACHED = true;
                 }
                 return _IsPrinted;
@@ -1590,7 +1590,7 @@ namespace Garrora.Data.X
                 {
                     if (PrintRecords != null)
                         _IsEmailed = PrintRecords.Find(o =>
-                        o.PrintRecordType == TPrintRecordType.Email) != null;
+                        o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     IsEmailed_CACHED = true;
                 }
                 return _IsEmailed;
@@ -1611,7 +1611,7 @@ namespace Garrora.Data.X
                     // Both PDF and ToFile records count as PDF output.
                     if (PrintRecords != null)
                         _IsPDF = PrintRecords.Find(o =>
-                        o.PrintRecordType == TPrintRecordType.PDF || o.PrintRecordType == TPrintRecordType.ToFile) != null;
+                        o.PrintRecordType == TPrintRecordType.Pdf || o.PrintRecordType == TPrintRecordType.Pdf) != null;
                     IsPDF_CACHED = true;
                 }
                 return _IsPDF;

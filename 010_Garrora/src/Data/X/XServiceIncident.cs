@@ -112,7 +112,7 @@ namespace Garrora.Data.X
                 {
                     if (PrintRecords != null)
                     {
-                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Emailed) != null;
+                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsEmailed_CACHED = true;
                 }
@@ -136,8 +136,8 @@ namespace Garrora.Data.X
                     {
                         // Both saving a PDF and e-mailing one count as PDF. Plain printing or
                         // e-mailing does not.
-                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PDFSaved ||
-                            o.PrintRecordType == TPrintRecordType.PDFEmailed) != null;
+                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Pdf ||
+                            o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsPDF_CACHED = true;
                 }

@@ -518,7 +518,7 @@ namespace Garrora.Data.X
                 {
                     if (this.PrintRecords != null)
                     {
-                        this._IsPrinted = (this.PrintRecords.Find(x => x.PrintRecordType == TPrintRecordType.Printer) != null);
+                        this._IsPrinted = (this.PrintRecords.Find(x => x.PrintRecordType == TPrintRecordType.Printed) != null);
                     }
                     
                     this.IsPrinted_CACHED = true;
@@ -542,7 +542,7 @@ namespace Garrora.Data.X
                 {
                     if (this.PrintRecords != null)
                     {
-                        this._IsEmailed = (this.PrintRecords.Find(x => x.PrintRecordType == TPrintRecordType.Email) != null);
+                        this._IsEmailed = (this.PrintRecords.Find(x => x.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null);
                     }
 
                     this.IsEmailed_CACHED = true;
