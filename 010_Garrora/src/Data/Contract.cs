@@ -159,22 +159,22 @@ namespace Garrora.Data
         {
             try
             {
-                this._ContractID = this.AssignValue(this._ContractID, dr["ContractID"]);
-                this._ProductID = this.AssignValue(this._ProductID, dr["ProductID"]);
-                this._Qty = this.AssignValue(this._Qty, dr["Qty"]);
-                this._IsCustom = this.AssignValue(this._IsCustom, dr["IsCustom"]);
+                this._ContractID = AssignValue(this._ContractID, dr["ContractID"]);
+                this._ProductID = AssignValue(this._ProductID, dr["ProductID"]);
+                this._Qty = AssignValue(this._Qty, dr["Qty"]);
+                this._IsCustom = AssignValue(this._IsCustom, dr["IsCustom"]);
                 // Mirrors UpdateSpecific: a non-custom row ignores the stored custom columns and
                 // resets them. _TaxCode is not reset here, so it keeps its value from before the
                 // load.
                 if (_IsCustom)
                 {
-                    this._Description = this.AssignValue(this._Description, dr["Description_HTML"]);
-                    this._Description_Formatted = this.AssignValue(this._Description_Formatted, dr["Description_Formatted"]);
-                    this._PriceEach = this.AssignValue(this._PriceEach, dr["PriceEach"]);
+                    this._Description = AssignValue(this._Description, dr["Description_HTML"]);
+                    this._Description_Formatted = AssignValue(this._Description_Formatted, dr["Description_Formatted"]);
+                    this._PriceEach = AssignValue(this._PriceEach, dr["PriceEach"]);
 
-                    this._CostEach = this.AssignValue(this._CostEach, dr["CostEach"]);
-                    this._ProductCode = this.AssignValue(this._ProductCode, dr["ProductCode"]);
-                    this._CurrencyID = this.AssignValue(this._CurrencyID, dr["CurrencyID"]);
+                    this._CostEach = AssignValue(this._CostEach, dr["CostEach"]);
+                    this._ProductCode = AssignValue(this._ProductCode, dr["ProductCode"]);
+                    this._CurrencyID = AssignValue(this._CurrencyID, dr["CurrencyID"]);
                     this._TaxCode = AssignValue(this._TaxCode, dr["TaxCode"]);
                 }
                 else
@@ -912,8 +912,8 @@ namespace Garrora.Data
         {
             try
             {
-                this._ContractID = this.AssignValue(this._ContractID, dr["ContractID"]);
-                this._AddresssGrouping = this.AssignValue(this._AddresssGrouping, dr["AddressGrouping"]);
+                this._ContractID = AssignValue(this._ContractID, dr["ContractID"]);
+                this._AddresssGrouping = AssignValue(this._AddresssGrouping, dr["AddressGrouping"]);
             }
             catch (IndexOutOfRangeException ex)
             {
@@ -1170,8 +1170,8 @@ namespace Garrora.Data
         {
             try
             {
-                this._AddressGrouping = this.AssignValue(this._AddressGrouping, dr["AddressGrouping"]);
-                this._ForeignID = this.AssignValue(this._ForeignID, dr["ForeignID"]);
+                this._AddressGrouping = AssignValue(this._AddressGrouping, dr["AddressGrouping"]);
+                this._ForeignID = AssignValue(this._ForeignID, dr["ForeignID"]);
                 this._ForeignTable = AssignValue(this._ForeignTable, dr["ForeignTable"]);
 
                 // A reason that is missing, or is not a name in eLinkReason, loads as UNKNOWN.

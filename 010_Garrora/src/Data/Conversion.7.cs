@@ -40,9 +40,9 @@ namespace Garrora.Data
 						if (this._callback != null)
 							this._callback(counter, total, ("job link: " + this.GetValue(dr, "ID")));
 					}
-					int v3id = this.GetValueI(dr, "ID");
-					int job1ID = this.GetValueI(dr, "Job1ID");
-					int job2ID = this.GetValueI(dr, "Job2ID");
+					int v3id = GetValueI(dr, "ID");
+					int job1ID = GetValueI(dr, "Job1ID");
+					int job2ID = GetValueI(dr, "Job2ID");
 
 					// Unmapped v3 jobs give 0 here, because the lookup uses GetValueOrDefault, and
 					// the link is still created with that 0.
@@ -130,7 +130,7 @@ namespace Garrora.Data
 						if (this._callback != null)
 							this._callback(counter, total, ("Job Standard Faults: " + this.GetValue(dr, "ID")));
 					}
-					int v3id = this.GetValueI(dr, "ID");
+					int v3id = GetValueI(dr, "ID");
 
 					// Builder takes the reader so that it has the source row's schema, as the note
 					// below says.
@@ -192,9 +192,9 @@ namespace Garrora.Data
 						if (this._callback != null)
 							this._callback(counter, total, ("Job Engineer: " + this.GetValue(dr, "ID")));
 					}
-					int v3id = this.GetValueI(dr, "ID");
-					int jobID = this.GetValueI(dr, "jobid");
-					int engineerID = this.GetValueI(dr, "engineerid"); //V3 StaffID
+					int v3id = GetValueI(dr, "ID");
+					int jobID = GetValueI(dr, "jobid");
+					int engineerID = GetValueI(dr, "engineerid"); //V3 StaffID
 
 					// Both lookups return 0 when the job or staff member was never converted, so
 					// jobs and staff must be imported before this runs.

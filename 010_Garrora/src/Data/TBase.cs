@@ -22,6 +22,8 @@ using System.Runtime.Serialization;
 using Garrora.SpellChecker;
 using Garrora.Attributes;
 using Garrora.Utilities;
+using Garrora;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data
 {

@@ -43,7 +43,7 @@ namespace Garrora.Data
 
 		protected override string GetObjectFriendlyName { get { return FriendlyName; } }
 		protected override string GetDatabaseTableName { get { return DatabaseTableName; } }	
-		[TSuperBase.DatabaseFieldName("Title")]
+		[DatabaseFieldName("Title")]
 		public string Title 
 		{ 
 			get { return _Title; } 

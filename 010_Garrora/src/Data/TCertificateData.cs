@@ -13,6 +13,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using Core.Exceptions;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data
 {

@@ -105,7 +105,7 @@ namespace Garrora.Data
 			newItemGroup.ParentObject = this;
 			newItemGroup.Qty = 1;
 			newItemGroup.ForeignID = this.ID;
-			newItemGroup.ForeignTable = this.DatabaseTableName;
+			newItemGroup.ForeignTable = DatabaseTableName;
 
 			this.ItemGroups_IncludingDeleted.Add(newItemGroup);
 

@@ -636,9 +636,9 @@ namespace Garrora.Data
                     {
                         // Live groups are re-pointed to this table and ID before saving. Groups
                         // deleted in memory keep their old links until they are deleted.
-                        if (group.ForeignTable != this.DatabaseTableName)
+                        if (group.ForeignTable != DatabaseTableName)
                         {
-                            group.ForeignTable = this.DatabaseTableName;
+                            group.ForeignTable = DatabaseTableName;
                         }
                     }
 
@@ -776,7 +776,7 @@ namespace Garrora.Data
             {
                 // A column missing from the reader stops the assignments at that point. Fields
                 // after the missing column keep their earlier values.
-                MissingColumnError(this.DatabaseTableName, ex.Message);
+                MissingColumnError(DatabaseTableName, ex.Message);
             }
         }
 

@@ -232,7 +232,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[DatabaseFieldNameAttribute("Sage200CostCentre")]
+		[DatabaseFieldName("Sage200CostCentre")]
 		public string Sage200CostCentre
 		{
 			get
@@ -249,7 +249,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[DatabaseFieldNameAttribute("Sage200Dept")]
+		[DatabaseFieldName("Sage200Dept")]
 		public string Sage200Dept
 		{
 			get
@@ -364,7 +364,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[DatabaseFieldNameAttribute("SageNominalCode2")]
+		[DatabaseFieldName("SageNominalCode2")]
 		[GarroraReportOptions(true, false, "Nominal Code")]
 		public string SageNominalCode
 		{
@@ -456,7 +456,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[DatabaseFieldNameAttribute("PartReference")]
+		[DatabaseFieldName("PartReference")]
 		[GarroraReportOptions(true, true, "Part Ref")]
 		public string PartRef
 		{

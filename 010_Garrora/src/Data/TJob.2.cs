@@ -615,7 +615,7 @@ namespace Garrora.Data
             {
                 if (!Faults_IncludingDeleted_CACHED)
                 {
-                    _Faults_IncludingDeleted = TFault.GetList(this.ID, this.DatabaseTableName, this);
+                    _Faults_IncludingDeleted = TFault.GetList(this.ID, DatabaseTableName, this);
                     Faults_IncludingDeleted_CACHED = true;
                 }
                 return _Faults_IncludingDeleted;
@@ -636,7 +636,7 @@ namespace Garrora.Data
             {
                 if (!Repairs_IncludingDeleted_CACHED)
                 {
-                    _Repairs_IncludingDeleted = TRepair.GetList(this.ID, this.DatabaseTableName, this);
+                    _Repairs_IncludingDeleted = TRepair.GetList(this.ID, DatabaseTableName, this);
                     Repairs_IncludingDeleted_CACHED = true;
                 }
                 return _Repairs_IncludingDeleted;
@@ -732,7 +732,7 @@ namespace Garrora.Data
             {
                 if (!OutlookEntryIDs_CACHED)
                 {
-                    _OutlookEntryIDs = TOutlookEntry.GetList(_ID, this.DatabaseTableName);
+                    _OutlookEntryIDs = TOutlookEntry.GetList(_ID, DatabaseTableName);
                     OutlookEntryIDs_CACHED = true;
                 }
                 return _OutlookEntryIDs;
@@ -880,7 +880,7 @@ namespace Garrora.Data
             {
                 if (!EngineerPlanningsEntriesIncludingDeleted_CACHED)
                 {
-                    _EngineerPlanningsEntriesIncludingDeleted = TEngineerPlanning.GetListForForeignItem(this.ID, this.DatabaseTableName, this);
+                    _EngineerPlanningsEntriesIncludingDeleted = TEngineerPlanning.GetListForForeignItem(this.ID, DatabaseTableName, this);
                     EngineerPlanningsEntriesIncludingDeleted_CACHED = true;
                 }
                 return _EngineerPlanningsEntriesIncludingDeleted;
@@ -947,7 +947,7 @@ namespace Garrora.Data
             {
                 if (!ActionLists_CACHED)
                 {
-                    _ActionLists = TActionList.GetList(this.DatabaseTableName, this.ID, this, false);
+                    _ActionLists = TActionList.GetList(DatabaseTableName, this.ID, this, false);
                     ActionLists_CACHED = true;
                 }
                 return _ActionLists;

@@ -47,7 +47,7 @@ namespace Garrora.Data
         /// </summary>
         /// <remarks></remarks>
         [DataMember(Name = "Total")]
-        [Garrora.Attributes.GarroraReportOptions(true, false, "Total Nett", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Nett", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalNettCalculated
         {
             get
@@ -101,7 +101,7 @@ namespace Garrora.Data
         /// <value></value>
         /// <returns></returns>
         /// <remarks></remarks>
-        [Garrora.Attributes.GarroraReportOptions(true, false, "Total Gross", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Gross", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         [CalculatedProperty()]
         public decimal TotalGrossCalculated
         {
@@ -119,7 +119,7 @@ namespace Garrora.Data
         /// <value></value>
         /// <returns></returns>
         /// <remarks></remarks>
-        [Garrora.Attributes.GarroraReportOptions(true, false, "Total Tax", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Tax", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         [CalculatedProperty()]
         public decimal TotalTaxCalculated
         {
@@ -466,7 +466,7 @@ namespace Garrora.Data
         /// <returns></returns>
         /// <remarks></remarks>
         [Garrora.Attributes.ObjectTree("Total Hours Duration", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2))]
-        [Garrora.Attributes.GarroraReportOptions(true, false, "Total Hours Duration")]
+        [GarroraReportOptions(true, false, "Total Hours Duration")]
         public decimal TotalHours
         {
             get
@@ -511,7 +511,7 @@ namespace Garrora.Data
         /// <remarks></remarks>
         [Garrora.Attributes.PCNCalculatedProperty(typeof(decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Times (Native)", "TotalTimesNativeCurrency")]
         [Garrora.Attributes.ObjectTree("Total Times (Native)", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2), DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
-        [Garrora.Attributes.GarroraReportOptions(true, false, "Total Times (Native)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Times (Native)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalTimesNativeCurrency
         {
             get
@@ -545,7 +545,7 @@ namespace Garrora.Data
 
         [Garrora.Attributes.PCNCalculatedProperty(typeof(decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Materials (Native)", "TotalMaterialsNativeCurrency")]
         [Garrora.Attributes.ObjectTree("Total Materials (Native)", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2), DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
-        [Garrora.Attributes.GarroraReportOptions(true, false, "Total Materials (Native)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Materials (Native)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalMaterialsNativeCurrency
         {
             get
@@ -577,7 +577,7 @@ namespace Garrora.Data
 
         [Garrora.Attributes.PCNCalculatedProperty(typeof(decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Misc (Native)", "TotalMiscNativeCurrency")]
         [Garrora.Attributes.ObjectTree("Total Misc (Native)", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2), DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
-        [Garrora.Attributes.GarroraReportOptions(true, false, "Total Misc (Native)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
+        [GarroraReportOptions(true, false, "Total Misc (Native)", GarroraReportOptions.eDisplayFormat.Money, GarroraReportOptions.eSummaryType.Sum)]
         public decimal TotalMiscNativeCurrency
         {
             get
@@ -644,7 +644,7 @@ namespace Garrora.Data
         /// <returns></returns>
         /// <remarks></remarks>
         [Garrora.Attributes.ObjectTree("Job No (full)", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2))]
-        [Garrora.Attributes.GarroraReportOptions(true, true, "Job No (full)")]
+        [GarroraReportOptions(true, true, "Job No (full)")]
         public string FullJobNumber
         {
             get
@@ -719,7 +719,7 @@ namespace Garrora.Data
         /// <value></value>
         /// <returns></returns>
         /// <remarks></remarks>
-        [Garrora.Attributes.GarroraReportOptions(true, false, "Currency")]
+        [GarroraReportOptions(true, false, "Currency")]
         public TCurrency Currency
         {
             get
@@ -1016,7 +1016,7 @@ namespace Garrora.Data
         /// Internal Use Only
         /// </summary>
         /// <remarks></remarks>
-        [Garrora.Attributes.GarroraReportOptions(true, true, "Company (owner)")]
+        [GarroraReportOptions(true, true, "Company (owner)")]
         public string CompanyName
         {
             get
@@ -1071,7 +1071,7 @@ namespace Garrora.Data
         /// Internal Use Only
         /// </summary>
         /// <remarks></remarks>
-        [Garrora.Attributes.GarroraReportOptions(true, true, "Company (invoice)")]
+        [GarroraReportOptions(true, true, "Company (invoice)")]
         public string InvoiceCompanyName
         {
             get
@@ -1088,7 +1088,7 @@ namespace Garrora.Data
         /// Internal Use Only
         /// </summary>
         /// <remarks></remarks>
-        [Garrora.Attributes.GarroraReportOptions(true, true, "Company (location)")]
+        [GarroraReportOptions(true, true, "Company (location)")]
         public string LocationCompanyName
         {
             get

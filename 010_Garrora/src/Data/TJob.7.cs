@@ -12,6 +12,7 @@ using Core.Exceptions;
 using Garrora.Interfaces;
 using Garrora.SLA;
 using Garrora.MSGraph;
+using Garrora.Printing.Parse;
 
 
 #endregion

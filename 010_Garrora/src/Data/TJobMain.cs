@@ -764,7 +764,7 @@ namespace Garrora.Data
         public TJob(int ItemID, TBase.eReadOptions opt)
             : base(ItemID, opt)
         {
-            this._databaseTableName = this.DatabaseTableName;
+            this._databaseTableName = DatabaseTableName;
             {
                 if (ItemID > 0)
                 {

@@ -498,7 +498,7 @@ namespace Garrora.Data
                     {
                         // A link is added only when none exists for this job and system, so saving
                         // again makes no duplicate.
-                        if (TLinker.GetLinker(this.DatabaseTableName, this.ID, refrigeration.DatabaseTable, refrigeration.ID, TLinker.eLinkReason.RefrigerationToObjectLinker) == null)
+                        if (TLinker.GetLinker(DatabaseTableName, this.ID, refrigeration.DatabaseTable, refrigeration.ID, TLinker.eLinkReason.RefrigerationToObjectLinker) == null)
                         {
                             TLinker newLink = new TLinker
                             {
@@ -587,7 +587,7 @@ namespace Garrora.Data
 
                             // Set after Add so a new entry is linked to the job row just written.
                             ep.ForeignID = this.ID;
-                            ep.ForeignTable = this.DatabaseTableName;
+                            ep.ForeignTable = DatabaseTableName;
                             ep.Update();
                         }
                         else if (!ep.InMemoryDeleted && Settings.JobSheets.UpdateEPWhenJobUpdated)
@@ -799,9 +799,9 @@ namespace Garrora.Data
                     {
                         // Live action lists are repointed at this job before saving, so lists made
                         // before the job had an ID are linked to it.
-                        if (!actionList.InMemoryDeleted && actionList.ForeignTable != this.DatabaseTableName)
+                        if (!actionList.InMemoryDeleted && actionList.ForeignTable != DatabaseTableName)
                         {
-                            actionList.ForeignTable = this.DatabaseTableName;
+                            actionList.ForeignTable = DatabaseTableName;
                         }
                         if (!actionList.InMemoryDeleted && actionList.ForeignID != this.ID)
                         {
@@ -835,7 +835,7 @@ namespace Garrora.Data
                         {
                             // Only rate links with no table or this job's table are saved against
                             // the job; links for another table are cancelled.
-                            if (string.IsNullOrEmpty(rateLink.ForeignTable) || rateLink.ForeignTable == this.DatabaseTableName)
+                            if (string.IsNullOrEmpty(rateLink.ForeignTable) || rateLink.ForeignTable == DatabaseTableName)
                             {
                                 // AddCalled stops Add from running twice when a new link is saved
                                 // again before it has an ID.
@@ -844,7 +844,7 @@ namespace Garrora.Data
                                     rateLink.Add();
                                 }
                                 rateLink.ForeignID = this.ID;
-                                rateLink.ForeignTable = this.DatabaseTableName;
+                                rateLink.ForeignTable = DatabaseTableName;
                                 // Key violations on rate links are swallowed, so a duplicate link
                                 // does not fail the whole save.
                                 try
@@ -884,7 +884,7 @@ namespace Garrora.Data
                                 entry.Add();
                             }
                             entry.ForeignID = this.ID;
-                            entry.ForeignTable = this.DatabaseTableName;
+                            entry.ForeignTable = DatabaseTableName;
                             // Key violations on entries are swallowed, as with rate links.
                             try
                             {

@@ -10,6 +10,7 @@ using Garrora.Notes;
 using System.Text.RegularExpressions;
 using System.Reflection;
 using Garrora.Interfaces;
+using Garrora.Printing.Parse;
 
 namespace Garrora.Data
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Data.Common;
 using Garrora.Utilities;
 using Core.Exceptions;
+using static Garrora.Printing.PrintEngine;
 
 
 namespace Garrora.Data

@@ -264,7 +264,7 @@ namespace Garrora.Data
             {
                 if (!EngineerPlanningsEntriesIncludingDeleted_CACHED)
                 {
-                    _EngineerPlanningEntriesIncludingDeleted = TEngineerPlanning.GetListForForeignItem(this.ID, this.DatabaseTableName, this);
+                    _EngineerPlanningEntriesIncludingDeleted = TEngineerPlanning.GetListForForeignItem(this.ID, DatabaseTableName, this);
                     EngineerPlanningsEntriesIncludingDeleted_CACHED = true;
                 }
                 return _EngineerPlanningEntriesIncludingDeleted;
@@ -421,7 +421,7 @@ namespace Garrora.Data
 
                     List<TClassification> lc2 = new List<TClassification>();
 
-                    _RateLinks = TRateLink.GetListByForeignID(this.DatabaseTableName, this.ID, this);
+                    _RateLinks = TRateLink.GetListByForeignID(DatabaseTableName, this.ID, this);
 
 
 

@@ -806,7 +806,7 @@ namespace Garrora.Data
                 {
                     // Loaded once per instance. Lists added afterwards are not seen until the
                     // cache is reset.
-                    _ActionLists = TActionList.GetList(this.DatabaseTableName, this.ID, this, false);
+                    _ActionLists = TActionList.GetList(DatabaseTableName, this.ID, this, false);
                     ActionLists_CACHED = true;
                 }
 

@@ -460,7 +460,7 @@ namespace Garrora.Data
                     // lookup is not retried.
                     if (OriginTable != null)
                     {
-                        var o = Core.Utils.ObjectFromTable(OriginTable, OriginID
+                        var o = Garrora.Utils.ObjectFromTable(OriginTable, OriginID
                             , TBase.eReadOptions.Archived);
                         if (o is Interfaces.IHasRefrigerentTransactions)
                         {
@@ -495,7 +495,7 @@ namespace Garrora.Data
                 {
                     if (this.DestinationTable != null)
                     {
-                        var o = Core.Utils.ObjectFromTable(this.DestinationTable, DestinationID
+                        var o = Garrora.Utils.ObjectFromTable(this.DestinationTable, DestinationID
                             , TBase.eReadOptions.Archived);
                         if (o is Interfaces.IHasRefrigerentTransactions)
                         {

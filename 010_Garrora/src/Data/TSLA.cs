@@ -57,14 +57,14 @@ namespace Garrora.Data
 		}
 
 		/// <summary>The title of the SLA</summary>
-		[DatabaseFieldNameAttribute("Title")]
+		[DatabaseFieldName("Title")]
 		public string Title
 		{
 			get { return _Title; }
 			set { if (propertyChangeChecks(this, _Title, value, nameof(Title))) { _Title = value; afterPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name); } }
 		}
 		/// <summary>The table of the database this SLA is based on.</summary>
-		[DatabaseFieldNameAttribute("ForignTable")]
+		[DatabaseFieldName("ForignTable")]
 		public string ForeignTable
 		{
 			get { return _ForeignTable; }
@@ -72,7 +72,7 @@ namespace Garrora.Data
 		}
 
 		/// <summary>The property the SLA will be based on.</summary>
-		[DatabaseFieldNameAttribute("ForignProperty")]
+		[DatabaseFieldName("ForignProperty")]
 		public string ForeignProperty
 		{
 			get { return _ForeignProperty; }
@@ -80,7 +80,7 @@ namespace Garrora.Data
 		}
 
 		/// <summary>The value to match the property against. If they match the SLA is applicable.</summary>
-		[DatabaseFieldNameAttribute("ForeignPropertyValue")]
+		[DatabaseFieldName("ForeignPropertyValue")]
 		public string ForeignPropertyValue
 		{
 			get { return _ForeignPropertyValue; }
@@ -95,7 +95,7 @@ namespace Garrora.Data
 		}
 
 		/// <summary>The actual SLA value</summary>
-		[DatabaseFieldNameAttribute("SLAValue")]
+		[DatabaseFieldName("SLAValue")]
 		public string SLAValue
 		{
 			get { return _SLAValue; }
@@ -103,7 +103,7 @@ namespace Garrora.Data
 		}
 
 		/// <summary>The Trigger Value of the SLA</summary>
-		[DatabaseFieldNameAttribute("TriggerValue")]
+		[DatabaseFieldName("TriggerValue")]
 		public string TriggerValue
 		{
 			get { return _TriggerValue; }

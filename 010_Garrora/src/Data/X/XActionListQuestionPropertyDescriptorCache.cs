@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Garrora.Data.X.Interfaces;
 namespace Garrora.Data.X {
     internal class XActionListAnswerProvider<T> : TypeDescriptionProvider where T : IXActionListAnswerProvider, new() {
         private TypeDescriptionProvider _baseProvider;

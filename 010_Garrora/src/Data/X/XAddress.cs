@@ -9,6 +9,7 @@ namespace Garrora.Data.X
 	using System.Web.UI;
 	using Garrora.Search;
 	using Garrora.ReportClasses;
+using Garrora.Data.X.Interfaces;
 
 	#endregion
 

@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.Serialization;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

@@ -8,6 +8,7 @@ using System.Text;
 
 using Garrora.ReportClasses;
 using Garrora.Search;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

@@ -8,6 +8,7 @@ using Garrora.ReportClasses;
 using Garrora.Search;
 using Core;
 using System.Data.Common;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

@@ -8,6 +8,7 @@ using System.Xml.Linq;
 using Garrora.Interfaces;
 using Garrora.ReportClasses;
 using Garrora.Search;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {

@@ -6,6 +6,7 @@ using System.Data.Common;
 using Garrora.Search;
 using Garrora.Data;
 using Garrora.ReportClasses;
+using Garrora.Data.X.Interfaces;
 #nullable enable annotations
 namespace Garrora.Data.X
 {
@@ -382,64 +383,64 @@ namespace Garrora.Data.X
             this.ReadSingleton<Garrora.Data.X.XEquipment, Garrora.Data.X.XCompany>(path, stuff, "Supplier");
             this.ReadList<Garrora.Data.X.XEquipment, Garrora.Data.X.XEquipmentLink>(path, stuff, "JobEquipmentLinks");
         }
-        protected override void LoadDataSpecific(DbDataReader dr, List<Garrora.Data.XBase.FieldItem> nonXBaseFieldItems)
+        protected override void LoadDataSpecific(DbDataReader dr, List<Garrora.Data.X.XBase.FieldItem> nonXBaseFieldItems)
         {
-            foreach (Garrora.Data.XBase.FieldItem fieldItem in nonXBaseFieldItems)
+            foreach (Garrora.Data.X.XBase.FieldItem fieldItem in nonXBaseFieldItems)
             {
                 switch (fieldItem.FieldName)
                 {
                     case "EquipmentID":
                         // The current ID is passed as the existing value, so the column read under
                         // the EquipmentID name is assigned through the same type as ID.
-                        EquipmentID = Garrora.Data.XBase.XAssignValue(this.ID, dr[fieldItem.Ordinal]);
+                        EquipmentID = Garrora.Data.X.XBase.XAssignValue(this.ID, dr[fieldItem.Ordinal]);
                         break;
                     case "AddressID":
-                        AddressID = Garrora.Data.XBase.XAssignValue(this.AddressID, dr[fieldItem.Ordinal]);
+                        AddressID = Garrora.Data.X.XBase.XAssignValue(this.AddressID, dr[fieldItem.Ordinal]);
                         break;
                     case "CategoryClassificationID":
-                        CategoryClassificationID = Garrora.Data.XBase.XAssignValue(this.CategoryClassificationID, dr[fieldItem.Ordinal]);
+                        CategoryClassificationID = Garrora.Data.X.XBase.XAssignValue(this.CategoryClassificationID, dr[fieldItem.Ordinal]);
                         break;
                     case "AddressGrouping":
-                        AddressGrouping = Garrora.Data.XBase.XAssignValue(this.AddressGrouping, dr[fieldItem.Ordinal]);
+                        AddressGrouping = Garrora.Data.X.XBase.XAssignValue(this.AddressGrouping, dr[fieldItem.Ordinal]);
                         break;
                     case "SupplierCompanyID":
-                        SupplierCompanyID = Garrora.Data.XBase.XAssignValue(this.SupplierCompanyID, dr[fieldItem.Ordinal]);
+                        SupplierCompanyID = Garrora.Data.X.XBase.XAssignValue(this.SupplierCompanyID, dr[fieldItem.Ordinal]);
                         break;
                     case "Description":
-                        Description = Garrora.Data.XBase.XAssignValue(this.Description, dr[fieldItem.Ordinal]);
+                        Description = Garrora.Data.X.XBase.XAssignValue(this.Description, dr[fieldItem.Ordinal]);
                         break;
                     case "Make":
-                        Make = Garrora.Data.XBase.XAssignValue(this.Make, dr[fieldItem.Ordinal]);
+                        Make = Garrora.Data.X.XBase.XAssignValue(this.Make, dr[fieldItem.Ordinal]);
                         break;
                     case "Model":
-                        Model = Garrora.Data.XBase.XAssignValue(this.Model, dr[fieldItem.Ordinal]);
+                        Model = Garrora.Data.X.XBase.XAssignValue(this.Model, dr[fieldItem.Ordinal]);
                         break;
                     case "Serial":
-                        Serial = Garrora.Data.XBase.XAssignValue(this.Serial, dr[fieldItem.Ordinal]);
+                        Serial = Garrora.Data.X.XBase.XAssignValue(this.Serial, dr[fieldItem.Ordinal]);
                         break;
                     case "RefNo":
-                        RefNo = Garrora.Data.XBase.XAssignValue(this.RefNo, dr[fieldItem.Ordinal]);
+                        RefNo = Garrora.Data.X.XBase.XAssignValue(this.RefNo, dr[fieldItem.Ordinal]);
                         break;
                     case "InstallDate":
-                        InstallDate = Garrora.Data.XBase.XAssignValue(this.InstallDate!, dr[fieldItem.Ordinal]);
+                        InstallDate = Garrora.Data.X.XBase.XAssignValue(this.InstallDate!, dr[fieldItem.Ordinal]);
                         break;
                     case "Decommissioned":
-                        Decommissioned = Garrora.Data.XBase.XAssignValue(this.Decommissioned, dr[fieldItem.Ordinal]);
+                        Decommissioned = Garrora.Data.X.XBase.XAssignValue(this.Decommissioned, dr[fieldItem.Ordinal]);
                         break;
                     case "DecommissionedDate":
-                        DecommissionedDate = Garrora.Data.XBase.XAssignValue(this.DecommissionedDate!, dr[fieldItem.Ordinal]);
+                        DecommissionedDate = Garrora.Data.X.XBase.XAssignValue(this.DecommissionedDate!, dr[fieldItem.Ordinal]);
                         break;
                     case "WarrantyExpiry":
-                        WarrantyExpiry = Garrora.Data.XBase.XAssignValue(this.WarrantyExpiry!, dr[fieldItem.Ordinal]);
+                        WarrantyExpiry = Garrora.Data.X.XBase.XAssignValue(this.WarrantyExpiry!, dr[fieldItem.Ordinal]);
                         break;
                     case "NextServiceDue":
-                        NextServiceDue = Garrora.Data.XBase.XAssignValue(this.NextServiceDue!, dr[fieldItem.Ordinal]);
+                        NextServiceDue = Garrora.Data.X.XBase.XAssignValue(this.NextServiceDue!, dr[fieldItem.Ordinal]);
                         break;
                     case "PlantLocation":
-                        PlantLocation = Garrora.Data.XBase.XAssignValue(this.PlantLocation, dr[fieldItem.Ordinal]);
+                        PlantLocation = Garrora.Data.X.XBase.XAssignValue(this.PlantLocation, dr[fieldItem.Ordinal]);
                         break;
                     case "RefrigerentSystemID":
-                        RefrigerentSystemID = Garrora.Data.XBase.XAssignValue(this.RefrigerentSystemID, dr[fieldItem.Ordinal]);
+                        RefrigerentSystemID = Garrora.Data.X.XBase.XAssignValue(this.RefrigerentSystemID, dr[fieldItem.Ordinal]);
                         break;
                 }
             }

@@ -165,20 +165,20 @@ namespace Garrora.Data.X
             this.ReadSingleton<XEquipmentLink, XEquipment>(path, stuff, "Equipment");
             this.ReadSingleton<XEquipmentLink, XJob>(path, stuff, "Job");
         }
-        protected override void LoadDataSpecific(DbDataReader dr, List<Garrora.Data.XBase.FieldItem> nonXBaseFieldItems)
+        protected override void LoadDataSpecific(DbDataReader dr, List<Garrora.Data.X.XBase.FieldItem> nonXBaseFieldItems)
         {
-            foreach (Garrora.Data.XBase.FieldItem fieldItem in nonXBaseFieldItems)
+            foreach (Garrora.Data.X.XBase.FieldItem fieldItem in nonXBaseFieldItems)
             {
                 switch (fieldItem.FieldName)
                 {
                     case "ForeignID":
-                        ForeignID = Garrora.Data.XBase.XAssignValue(this.ForeignID, dr[fieldItem.Ordinal]);
+                        ForeignID = Garrora.Data.X.XBase.XAssignValue(this.ForeignID, dr[fieldItem.Ordinal]);
                         break;
                     case "ForeignTable":
-                        ForeignTable = Garrora.Data.XBase.XAssignValue(this.ForeignTable, dr[fieldItem.Ordinal])!;
+                        ForeignTable = Garrora.Data.X.XBase.XAssignValue(this.ForeignTable, dr[fieldItem.Ordinal])!;
                         break;
                     case "EquipmentID":
-                        EquipmentID = Garrora.Data.XBase.XAssignValue(this.EquipmentID, dr[fieldItem.Ordinal]);
+                        EquipmentID = Garrora.Data.X.XBase.XAssignValue(this.EquipmentID, dr[fieldItem.Ordinal]);
                         break;
                 }
             }

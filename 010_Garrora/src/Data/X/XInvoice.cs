@@ -12,6 +12,8 @@ using System.ComponentModel;
 using System.Data.SqlClient;
 using Garrora;
 using Core;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {

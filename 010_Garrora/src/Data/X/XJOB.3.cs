@@ -11,6 +11,7 @@ using Garrora.ReportClasses;
 using Garrora.Interfaces;
 using System.Collections.Concurrent;
 using Garrora.Printing;
+using Garrora.Data.X.Interfaces;
 using static System.FormattableString;
 
 namespace Garrora.Data.X

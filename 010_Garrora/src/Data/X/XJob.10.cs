@@ -6,6 +6,7 @@ using System.Web;
 using Garrora.Data.X.XGetters;
 using Garrora.Interfaces;
 using Garrora.Search;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

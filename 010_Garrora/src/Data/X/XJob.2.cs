@@ -6,6 +6,7 @@ using System.Drawing;
 using Garrora.ReportClasses;
 using static Garrora.ReportClasses.PropertyContainer;
 using Garrora.Utilities;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

@@ -2,6 +2,7 @@ using static Garrora.ReportClasses.PropertyContainer;
 using Garrora.Utilities;
 using System.Collections.Generic;
 using Core;
+using Garrora.Data.X.Interfaces;
 namespace Garrora.Data.X
 {
 	public partial class XJob : XBase, IXClassifications, Garrora.Interfaces.IHasCloudStatus, IXPreloadNotes, Garrora.Interfaces.IPrintable, Garrora.Interfaces.INumberedDocument

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using Garrora.Data.X;
 using Garrora.ReportClasses;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

@@ -2,6 +2,7 @@ using Garrora.Data.X;
 using Garrora.ReportClasses;
 using System.Windows.Forms;
 using Garrora.Interfaces;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {	

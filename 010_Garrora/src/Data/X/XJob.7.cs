@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using Garrora.ReportClasses;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

@@ -12,6 +12,7 @@ using System.Web;
 using System.Web.Services.Description;
 using System.Windows.Forms;
 using System.Xml.Serialization;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

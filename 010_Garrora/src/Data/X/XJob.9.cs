@@ -5,6 +5,7 @@ using System.Text;
 using Garrora.ReportClasses;
 using Garrora.Data;
 using System.Drawing;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X {
     #region Handwritten Parts

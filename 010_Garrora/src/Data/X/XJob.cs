@@ -1,6 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using Garrora.ReportClasses;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

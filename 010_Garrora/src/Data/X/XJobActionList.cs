@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.ComponentModel;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X{
     /// <summary>

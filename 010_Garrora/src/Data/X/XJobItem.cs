@@ -2481,11 +2481,11 @@ namespace Garrora.Data.X
 						break;
 
 					case "ChargeOutRate_FirstX":
-						this.ChargeOutRate_FirstX = this.XAssignValue(this.ChargeOutRate_FirstX, dr[fi.Ordinal]);
+						this.ChargeOutRate_FirstX = XAssignValue(this.ChargeOutRate_FirstX, dr[fi.Ordinal]);
 						break;
 
 					case "Mileage":
-						this.Mileage = this.XAssignValue(this.Mileage, dr[fi.Ordinal]);
+						this.Mileage = XAssignValue(this.Mileage, dr[fi.Ordinal]);
 						break;
 
 					case "CostRate_FirstXRate":

@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.Windows.Forms;
 using Garrora.Printing;
 using Garrora.Search;
+using static Garrora.Printing.PrintEngine;
 
 #pragma warning disable 1591
 

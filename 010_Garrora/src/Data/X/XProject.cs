@@ -10,6 +10,8 @@ using Core.Exceptions;
 using System.Data.Common;
 using System.Drawing;
 using Garrora.Search;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {
@@ -404,7 +406,7 @@ namespace Garrora.Data.X
                                     // currency. A zero rate on either side is replaced by 1 so the
                                     // conversion never divides by zero.
                                     if (link.InvoiceExchangeRate != null)
-                                        num = Core.Utils.ConvertBetweenExchangeRates(link.TotalNettStored.Value, link.InvoiceCurrencyID, link.InvoiceExchangeRate.Value != 0 ? link.InvoiceExchangeRate.Value : 1m, this.CurrencyID, this.ExchangeRate != 0 ? this.ExchangeRate : 1);
+                                        num = Garrora.Utils.ConvertBetweenExchangeRates(link.TotalNettStored.Value, link.InvoiceCurrencyID, link.InvoiceExchangeRate.Value != 0 ? link.InvoiceExchangeRate.Value : 1m, this.CurrencyID, this.ExchangeRate != 0 ? this.ExchangeRate : 1);
                                     if (_SellTotalNettProjectCurrency != null)
                                         _SellTotalNettProjectCurrency = _SellTotalNettProjectCurrency + num;
                                     else
@@ -432,7 +434,7 @@ namespace Garrora.Data.X
                                             // only when a credit rate exists, and treat a zero
                                             // rate as 1.
                                             if (credLink.CreditExchangeRate != null)
-                                                num3 = Core.Utils.ConvertBetweenExchangeRates(credLink.TotalNettStored.Value, credLink.CreditCurrencyID, credLink.CreditExchangeRate.Value != 0 ? credLink.CreditExchangeRate.Value : 1m, this.CurrencyID, this.ExchangeRate != 0 ? this.ExchangeRate : 1);
+                                                num3 = Garrora.Utils.ConvertBetweenExchangeRates(credLink.TotalNettStored.Value, credLink.CreditCurrencyID, credLink.CreditExchangeRate.Value != 0 ? credLink.CreditExchangeRate.Value : 1m, this.CurrencyID, this.ExchangeRate != 0 ? this.ExchangeRate : 1);
                                             
                                             if (_SellTotalNettProjectCurrency != null)
                                                 _SellTotalNettProjectCurrency = _SellTotalNettProjectCurrency - num3;
@@ -481,7 +483,7 @@ namespace Garrora.Data.X
                     // figure.
                     if (this.DefaultCurrency != null && this.ExchangeRate != 0)
                     {
-                        return Core.Utils.ConvertBetweenExchangeRates(this.CostsTotal.Value, this.CurrencyID, this.ExchangeRate, this.DefaultCurrency.ID, this.DefaultCurrency.ExchangeRate);
+                        return Garrora.Utils.ConvertBetweenExchangeRates(this.CostsTotal.Value, this.CurrencyID, this.ExchangeRate, this.DefaultCurrency.ID, this.DefaultCurrency.ExchangeRate);
                     }
                     else
                     {
@@ -606,7 +608,7 @@ namespace Garrora.Data.X
                                         // were already in project currency.
                                         if (link.JobCurrencyID != null && link.JobExchangeRate != null && link.JobExchangeRate.Value != 0)
                                         {
-                                            result += Core.Utils.ConvertBetweenExchangeRates(link.JobTotalCost.Value, link.JobCurrencyID.Value, link.JobExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
+                                            result += Garrora.Utils.ConvertBetweenExchangeRates(link.JobTotalCost.Value, link.JobCurrencyID.Value, link.JobExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
                                         }
                                         else
                                         {
@@ -627,7 +629,7 @@ namespace Garrora.Data.X
                                     {
                                         if (link.POCurrencyID != null && link.POExchangeRate != null && link.POExchangeRate.Value != 0)
                                         {
-                                            result += Core.Utils.ConvertBetweenExchangeRates(link.POTotal.Value, link.POCurrencyID.Value, link.POExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
+                                            result += Garrora.Utils.ConvertBetweenExchangeRates(link.POTotal.Value, link.POCurrencyID.Value, link.POExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
                                         }
                                         else
                                         {
@@ -647,7 +649,7 @@ namespace Garrora.Data.X
                                     {
                                         if (link2.JobCurrencyID != null && link2.JobExchangeRate != null && link2.JobExchangeRate.Value != 0)
                                         {
-                                            result += Core.Utils.ConvertBetweenExchangeRates(link2.JobTotalTimeCost.Value, link2.JobCurrencyID.Value, link2.JobExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
+                                            result += Garrora.Utils.ConvertBetweenExchangeRates(link2.JobTotalTimeCost.Value, link2.JobCurrencyID.Value, link2.JobExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
                                         }
                                         else
                                         {
@@ -668,7 +670,7 @@ namespace Garrora.Data.X
                                     {
                                         if (link.PICurrencyID != null && link.PIExchangeRate != null && link.PIExchangeRate.Value != 0)
                                         {
-                                            result += Core.Utils.ConvertBetweenExchangeRates(link.PITotal.Value, link.PICurrencyID.Value, link.PIExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
+                                            result += Garrora.Utils.ConvertBetweenExchangeRates(link.PITotal.Value, link.PICurrencyID.Value, link.PIExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
                                         }
                                         else
                                         {
@@ -687,7 +689,7 @@ namespace Garrora.Data.X
                                             {
                                                 if (pcLink.PCCurrencyID != null && pcLink.PCExchangeRate != null && pcLink.PCExchangeRate.Value != 0)
                                                 {
-                                                    result -= Core.Utils.ConvertBetweenExchangeRates(pcLink.PCTotal.Value, pcLink.PCCurrencyID.Value, pcLink.PCExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
+                                                    result -= Garrora.Utils.ConvertBetweenExchangeRates(pcLink.PCTotal.Value, pcLink.PCCurrencyID.Value, pcLink.PCExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
                                                 }
                                                 else
                                                 {
@@ -708,7 +710,7 @@ namespace Garrora.Data.X
                                     {
                                         if (link2.JobCurrencyID != null && link2.JobExchangeRate != null && link2.JobExchangeRate.Value != 0)
                                         {
-                                            result += Core.Utils.ConvertBetweenExchangeRates(link2.JobTotalTimeCost.Value, link2.JobCurrencyID.Value, link2.JobExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
+                                            result += Garrora.Utils.ConvertBetweenExchangeRates(link2.JobTotalTimeCost.Value, link2.JobCurrencyID.Value, link2.JobExchangeRate.Value, this.CurrencyID, this.ExchangeRate);
                                         }
                                         else
                                         {
@@ -858,7 +860,7 @@ namespace Garrora.Data.X
                                 // Unlike the cost modes, this always converts. A missing job rate
                                 // is treated as 1 and a missing job currency as ID 0.
                                 decimal jobExchangeRate = link.JobExchangeRate.HasValue && link.JobExchangeRate.Value != 0 ? link.JobExchangeRate.Value : 1;
-                                value = Core.Utils.ConvertBetweenExchangeRates(value, link.JobCurrencyID ?? 0, jobExchangeRate, this.CurrencyID, this.ExchangeRate);
+                                value = Garrora.Utils.ConvertBetweenExchangeRates(value, link.JobCurrencyID ?? 0, jobExchangeRate, this.CurrencyID, this.ExchangeRate);
 
                                 if (this._JobSheetMaterialCostProjectCurrency != null)
                                     this._JobSheetMaterialCostProjectCurrency = this._JobSheetMaterialCostProjectCurrency + value;
@@ -1028,7 +1030,7 @@ namespace Garrora.Data.X
                 // unchanged.
                 if (Currency != null && DefaultCurrency != null)
                 {
-                    return Core.Utils.ConvertBetweenExchangeRates(this.EstimatedTotalCharge, Currency.ID, ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                    return Garrora.Utils.ConvertBetweenExchangeRates(this.EstimatedTotalCharge, Currency.ID, ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                 }
                 else
                 {
@@ -1064,7 +1066,7 @@ namespace Garrora.Data.X
             {
                 if (Currency != null && DefaultCurrency != null)
                 {
-                    return Core.Utils.ConvertBetweenExchangeRates(EstimatedTotalCost, Currency.ID, ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                    return Garrora.Utils.ConvertBetweenExchangeRates(EstimatedTotalCost, Currency.ID, ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                 }
                 else
                 {
@@ -1200,7 +1202,7 @@ namespace Garrora.Data.X
             {
                 if (Currency != null && DefaultCurrency != null)
                 {
-                    return Core.Utils.ConvertBetweenExchangeRates(EstimatedMargin, Currency.ID, ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
+                    return Garrora.Utils.ConvertBetweenExchangeRates(EstimatedMargin, Currency.ID, ExchangeRate, DefaultCurrency.ID, DefaultCurrency.ExchangeRate);
                 }
                 else
                 {

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq.Expressions;
 using System.Text;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Data.Common;
 using System.Linq;
 using Garrora.ReportClasses;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

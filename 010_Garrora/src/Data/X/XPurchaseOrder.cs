@@ -10,6 +10,7 @@ using System.Collections;
 using System.Data.Common;
 using Garrora.Printing;
 using Garrora.Accounting;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

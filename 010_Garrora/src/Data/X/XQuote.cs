@@ -10,6 +10,8 @@ using System.Data.Common;
 using System.Drawing;
 using System.Text;
 using System.Linq;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.Common;
 using System.Linq;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

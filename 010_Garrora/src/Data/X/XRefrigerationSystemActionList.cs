@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Data.Common;
 using System.Linq;
 using Garrora.Search;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

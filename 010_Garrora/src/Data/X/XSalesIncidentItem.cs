@@ -9,6 +9,7 @@ namespace Garrora.Data.X
     using System.Collections;
     using System.Collections.Generic;
     using System.Data.Common;
+using static Garrora.Printing.PrintEngine;
 
     public class XSalesIncidentItem : XBase, IXPreloadNotes, IPrintable, IXProactiveCleardown
     {

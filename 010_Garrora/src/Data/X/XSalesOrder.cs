@@ -9,6 +9,8 @@ using Garrora.ReportClasses;
 using Garrora.Search;
 using Core;
 using System.ComponentModel;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {
@@ -1533,7 +1535,7 @@ namespace Garrora.Data.X
                                 // Numbers are joined with MULTIPLE_SEPARATOR, and the separator is
                                 // placed only before the second and later entries. Linkers with a
                                 // null number are left out entirely.
-                                sb.Append(sb.Length == 0 ? il.InvoiceNumber.ToString() : this.MULTIPLE_SEPARATOR + il.InvoiceNumber.ToString());
+                                sb.Append(sb.Length == 0 ? il.InvoiceNumber.ToString() : MULTIPLE_SEPARATOR + il.InvoiceNumber.ToString());
                             }
                         }
                     }

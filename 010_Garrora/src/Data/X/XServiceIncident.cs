@@ -10,6 +10,8 @@ using System.Data.SqlClient;
 using System.Net.Mail;
 using System.Runtime.CompilerServices;
 using Garrora.Interfaces;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {

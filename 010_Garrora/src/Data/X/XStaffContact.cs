@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Garrora.ReportClasses;
 using Garrora.Search;
+using Garrora.Data.X.Interfaces;
 
 using Core = Garrora.X.Core;
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Core;
 using Garrora.Data;
+using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {

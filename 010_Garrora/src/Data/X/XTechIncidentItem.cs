@@ -8,6 +8,7 @@ namespace Garrora.Data.X
     using Garrora.Interfaces;
     using Garrora.ReportClasses;
     using Garrora.Search;
+using static Garrora.Printing.PrintEngine;
 
     /// <summary>
     /// Record for a single incident item row, exposing the report columns derived from the parent

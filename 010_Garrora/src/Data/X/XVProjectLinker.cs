@@ -94,23 +94,23 @@ namespace Garrora.Data.X
         /// Only the fields named here are copied; any other column in nonXBaseFieldItems is
         /// ignored.
         /// </summary>
-        protected override void LoadDataSpecific(DbDataReader dr, List<Garrora.Data.XBase.FieldItem> nonXBaseFieldItems)
+        protected override void LoadDataSpecific(DbDataReader dr, List<Garrora.Data.X.XBase.FieldItem> nonXBaseFieldItems)
         {
-            foreach (Garrora.Data.XBase.FieldItem fieldItem in nonXBaseFieldItems)
+            foreach (Garrora.Data.X.XBase.FieldItem fieldItem in nonXBaseFieldItems)
             {
                 switch (fieldItem.FieldName)
                 {
                     case "ProjectID":
-                        ProjectID = Garrora.Data.XBase.XAssignValue(this.ProjectID, dr[fieldItem.Ordinal]);
+                        ProjectID = Garrora.Data.X.XBase.XAssignValue(this.ProjectID, dr[fieldItem.Ordinal]);
                         break;
                     case "ForeignID":
-                        ForeignID = Garrora.Data.XBase.XAssignValue(this.ForeignID, dr[fieldItem.Ordinal]);
+                        ForeignID = Garrora.Data.X.XBase.XAssignValue(this.ForeignID, dr[fieldItem.Ordinal]);
                         break;
                     case "ForeignTable":
-                        ForeignTable = Garrora.Data.XBase.XAssignValue(this.ForeignTable, dr[fieldItem.Ordinal])!;
+                        ForeignTable = Garrora.Data.X.XBase.XAssignValue(this.ForeignTable, dr[fieldItem.Ordinal])!;
                         break;
                     case "Reason":
-                        Reason = Garrora.Data.XBase.XAssignValue(this.Reason, dr[fieldItem.Ordinal])!;
+                        Reason = Garrora.Data.X.XBase.XAssignValue(this.Reason, dr[fieldItem.Ordinal])!;
                         break;
                 }
             }

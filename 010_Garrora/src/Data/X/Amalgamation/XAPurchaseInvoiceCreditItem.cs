@@ -175,8 +175,8 @@ namespace Garrora.Data.X.Amalgamation
 		/// the names passed to GetValue below, or the value is not fetched.
 		/// </summary>
 		[XGroupable]
-		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "PurchaseInvoiceID" })]
-		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "PurchaseCreditID" })]
+		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), new string[] { "PurchaseInvoiceID" })]
+		[XAmalgamationDependency(typeof(XPurchaseCreditItem), new string[] { "PurchaseCreditID" })]
 		public int ParentObjectID
 		{
 			get
@@ -205,8 +205,8 @@ namespace Garrora.Data.X.Amalgamation
 		/// </summary>
 		[GarroraReportOptions(true, true, "Invoice/Credit Date")]
 		[XGroupable]
-		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "InvoiceDate" })]
-		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "CreditDate" })]
+		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), new string[] { "InvoiceDate" })]
+		[XAmalgamationDependency(typeof(XPurchaseCreditItem), new string[] { "CreditDate" })]
 		public DateTime? InvoiceCreditDate
 		{
 			get
@@ -231,8 +231,8 @@ namespace Garrora.Data.X.Amalgamation
 
 		[GarroraReportOptions(true, true, "Description")]
 		[XGroupable]
-		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "Description" })]
-		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "Description" })]
+		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), new string[] { "Description" })]
+		[XAmalgamationDependency(typeof(XPurchaseCreditItem), new string[] { "Description" })]
 		public string Description
 		{
 			get
@@ -257,8 +257,8 @@ namespace Garrora.Data.X.Amalgamation
 
 		[GarroraReportOptions(true, true, "Part Ref")]
 		[XGroupable]
-		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "PartReference" })]
-		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "PartReference" })]
+		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), new string[] { "PartReference" })]
+		[XAmalgamationDependency(typeof(XPurchaseCreditItem), new string[] { "PartReference" })]
 		public string PartReference
 		{
 			get
@@ -283,8 +283,8 @@ namespace Garrora.Data.X.Amalgamation
 
 		[GarroraReportOptions(true, true, "Supplier")]
 		[XGroupable]
-		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "SupplierName" })]
-		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "SupplierName" })]
+		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), new string[] { "SupplierName" })]
+		[XAmalgamationDependency(typeof(XPurchaseCreditItem), new string[] { "SupplierName" })]
 		public string SupplierName
 		{
 			get
@@ -309,8 +309,8 @@ namespace Garrora.Data.X.Amalgamation
 
 		[GarroraReportOptions(true, true, "Quantity")]
 		[XGroupable]
-		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "Quantity" })]
-		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "Quantity" })]
+		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), new string[] { "Quantity" })]
+		[XAmalgamationDependency(typeof(XPurchaseCreditItem), new string[] { "Quantity" })]
 		public decimal Quantity
 		{
 			get
@@ -340,8 +340,8 @@ namespace Garrora.Data.X.Amalgamation
 		/// </summary>
 		[GarroraReportOptions(true, true, "Invoice/Credit Ref")]
 		[XGroupable]
-		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "InvoiceRef" })]
-		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "CreditRef" })]
+		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), new string[] { "InvoiceRef" })]
+		[XAmalgamationDependency(typeof(XPurchaseCreditItem), new string[] { "CreditRef" })]
 		public string Ref
 		{
 			get
@@ -370,8 +370,8 @@ namespace Garrora.Data.X.Amalgamation
 		/// </summary>
 		[GarroraReportOptions(true, true, "Total Nett",displayFormat: GarroraReportOptions.eDisplayFormat.None,summaryType: GarroraReportOptions.eSummaryType.None,usage: GarroraReportOptions.eUsage.ListsAndReports,alignment: GarroraReportOptions.eAlignment.Right)]
 		[XGroupable]
-		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "TotalNettFormatted" })]
-		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "TotalNettFormatted" })]
+		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), new string[] { "TotalNettFormatted" })]
+		[XAmalgamationDependency(typeof(XPurchaseCreditItem), new string[] { "TotalNettFormatted" })]
 		public string TotalNettFormatted
 		{
 			get
@@ -396,8 +396,8 @@ namespace Garrora.Data.X.Amalgamation
 
 		[GarroraReportOptions(true, true, "Price Each", displayFormat: GarroraReportOptions.eDisplayFormat.None, summaryType: GarroraReportOptions.eSummaryType.None, usage: GarroraReportOptions.eUsage.ListsAndReports, alignment: GarroraReportOptions.eAlignment.Right)]
 		[XGroupable]
-		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), properties: new string[] { "PriceEachFormatted" })]
-		[XAmalgamationDependency(typeof(XPurchaseCreditItem), properties: new string[] { "PriceEachFormatted" })]
+		[XAmalgamationDependency(typeof(XPurchaseInvoiceItem), new string[] { "PriceEachFormatted" })]
+		[XAmalgamationDependency(typeof(XPurchaseCreditItem), new string[] { "PriceEachFormatted" })]
 		public string PriceEachFormatted
 		{
 			get
