@@ -1,5 +1,4 @@
 using Garrora.Accounting.Interfaces;
-using SageDataObject160;
 using System.Runtime.Serialization.Json;
 
 namespace Garrora.Accounting.Providers.Sage50

@@ -148,11 +148,11 @@ namespace Garrora.Accounting.Providers.Sage50
                         throw new SageException("Unallocated splits remaining after Receipt and Discount fully cleared during SalesReceipt transaction");
                     // The receipt is allocated first. Both remaining amounts are passed by ref, so
                     // each call reduces what is left for the next line and the next call.
-                    AllocatePayments(this, header, split, receiptsplit, ref allocationamount, ref receiptremaining);
+                    AllocatePayments(header, split, receiptsplit, ref allocationamount, ref receiptremaining);
                     // The discount is drawn on only after the receipt is fully spent. A line the
                     // receipt covered only in part gets its remainder from the discount.
                     if (receiptremaining == 0d)
-                        AllocatePayments(this, header, split, discountsplit, ref allocationamount, ref discountremaining);
+                        AllocatePayments(header, split, discountsplit, ref allocationamount, ref discountremaining);
                 } while (split.MoveNext());
                 MessageBox.Show("Posting allocation has been successful");
             }
