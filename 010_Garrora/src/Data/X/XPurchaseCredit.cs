@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq.Expressions;
 using System.Text;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {
@@ -313,7 +315,7 @@ namespace Garrora.Data.X
 					{
 						// A credit counts as printed if any print record has the Print type; email
 						// records do not count toward this.
-						_IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Print) != null;
+						_IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Printed) != null;
 					}
 					IsPrinted_CACHED = true;
 				}
@@ -338,7 +340,7 @@ namespace Garrora.Data.X
 					{
 						// Printed and emailed are separate flags that read the same PrintRecords
 						// list. A credit that has been both printed and emailed is true for both.
-						_IsEmailed = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Email) != null;
+						_IsEmailed = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
 					}
 					IsEmailed_CACHED = true;
 				}

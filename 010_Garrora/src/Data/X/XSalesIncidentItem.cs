@@ -9,6 +9,7 @@ namespace Garrora.Data.X
     using System.Collections;
     using System.Collections.Generic;
     using System.Data.Common;
+using static Garrora.Printing.PrintEngine;
 
     public class XSalesIncidentItem : XBase, IXPreloadNotes, IPrintable, IXProactiveCleardown
     {
@@ -906,7 +907,7 @@ namespace Garrora.Data.X
                     {
                         // True when at least one print record of the Emailed type exists,
                         // independent of whether it was also printed.
-                        _IsEmailed = (this.PrintRecords.Find(o => (o.PrintRecordType == TPrintRecordType.Emailed)) != null);
+                        _IsEmailed = (this.PrintRecords.Find(o => (o.PrintRecordType == TPrintRecordType.PdfAndEmailed)) != null);
                     }
                     IsEmailed_CACHED = true;
                 }

@@ -10,6 +10,8 @@ using System.Data.SqlClient;
 using System.Net.Mail;
 using System.Runtime.CompilerServices;
 using Garrora.Interfaces;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {
@@ -112,7 +114,7 @@ namespace Garrora.Data.X
                 {
                     if (PrintRecords != null)
                     {
-                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Emailed) != null;
+                        _IsEmailed = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsEmailed_CACHED = true;
                 }
@@ -136,8 +138,8 @@ namespace Garrora.Data.X
                     {
                         // Both saving a PDF and e-mailing one count as PDF. Plain printing or
                         // e-mailing does not.
-                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PDFSaved ||
-                            o.PrintRecordType == TPrintRecordType.PDFEmailed) != null;
+                        _IsPDF = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Pdf ||
+                            o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsPDF_CACHED = true;
                 }
