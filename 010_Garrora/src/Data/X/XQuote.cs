@@ -10,6 +10,8 @@ using System.Data.Common;
 using System.Drawing;
 using System.Text;
 using System.Linq;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {
@@ -1912,7 +1914,7 @@ namespace Garrora.Data.X
                 {
                     if (this.PrintRecords != null)
                     {
-                        _IsEmailed = this.PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Emailed) != null;
+                        _IsEmailed = this.PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsEmailed_CACHED = true;
                 }
@@ -1935,7 +1937,7 @@ namespace Garrora.Data.X
                 {
                     if (this.PrintRecords != null)
                     {
-                        _IsPDF = this.PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.PDF || o.PrintRecordType == TPrintRecordType.EmailedPDF) != null;
+                        _IsPDF = this.PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Pdf || o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     }
                     IsPDF_CACHED = true;
                 }

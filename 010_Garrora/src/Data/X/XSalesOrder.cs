@@ -9,6 +9,8 @@ using Garrora.ReportClasses;
 using Garrora.Search;
 using Core;
 using System.ComponentModel;
+using Garrora.Data.X.Interfaces;
+using static Garrora.Printing.PrintEngine;
 
 namespace Garrora.Data.X
 {
@@ -1533,7 +1535,7 @@ namespace Garrora.Data.X
                                 // Numbers are joined with MULTIPLE_SEPARATOR, and the separator is
                                 // placed only before the second and later entries. Linkers with a
                                 // null number are left out entirely.
-                                sb.Append(sb.Length == 0 ? il.InvoiceNumber.ToString() : this.MULTIPLE_SEPARATOR + il.InvoiceNumber.ToString());
+                                sb.Append(sb.Length == 0 ? il.InvoiceNumber.ToString() : MULTIPLE_SEPARATOR + il.InvoiceNumber.ToString());
                             }
                         }
                     }
@@ -1569,7 +1571,7 @@ namespace Garrora.Data.X
                     // When PrintRecords is null, the flag stays false. Any single Paper record is
                     // enough to make it true.
                     if (PrintRecords != null)
-                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Paper) != null;
+                        _IsPrinted = PrintRecords.Find(o => o.PrintRecordType == TPrintRecordType.Printed) != null;
                     IsPrinted_CACHED = true;
                 }
                 return _IsPrinted;
@@ -1590,7 +1592,7 @@ namespace Garrora.Data.X
                 {
                     if (PrintRecords != null)
                         _IsEmailed = PrintRecords.Find(o =>
-                        o.PrintRecordType == TPrintRecordType.Email) != null;
+                        o.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null;
                     IsEmailed_CACHED = true;
                 }
                 return _IsEmailed;
@@ -1611,7 +1613,7 @@ namespace Garrora.Data.X
                     // Both PDF and ToFile records count as PDF output.
                     if (PrintRecords != null)
                         _IsPDF = PrintRecords.Find(o =>
-                        o.PrintRecordType == TPrintRecordType.PDF || o.PrintRecordType == TPrintRecordType.ToFile) != null;
+                        o.PrintRecordType == TPrintRecordType.Pdf || o.PrintRecordType == TPrintRecordType.Pdf) != null;
                     IsPDF_CACHED = true;
                 }
                 return _IsPDF;

@@ -8,6 +8,7 @@ namespace Garrora.Data.X
     using Garrora.Interfaces;
     using Garrora.ReportClasses;
     using Garrora.Search;
+using static Garrora.Printing.PrintEngine;
 
     /// <summary>
     /// Record for a single incident item row, exposing the report columns derived from the parent
@@ -518,7 +519,7 @@ namespace Garrora.Data.X
                 {
                     if (this.PrintRecords != null)
                     {
-                        this._IsPrinted = (this.PrintRecords.Find(x => x.PrintRecordType == TPrintRecordType.Printer) != null);
+                        this._IsPrinted = (this.PrintRecords.Find(x => x.PrintRecordType == TPrintRecordType.Printed) != null);
                     }
                     
                     this.IsPrinted_CACHED = true;
@@ -542,7 +543,7 @@ namespace Garrora.Data.X
                 {
                     if (this.PrintRecords != null)
                     {
-                        this._IsEmailed = (this.PrintRecords.Find(x => x.PrintRecordType == TPrintRecordType.Email) != null);
+                        this._IsEmailed = (this.PrintRecords.Find(x => x.PrintRecordType == TPrintRecordType.PdfAndEmailed) != null);
                     }
 
                     this.IsEmailed_CACHED = true;
