@@ -9,6 +9,7 @@ using System.Text;
 using Garrora.Utilities;
 using Garrora.Search;
 using Core.Exceptions;
+using static Garrora.OutlookEx.ReccurrenceCalculator;
 
 namespace Garrora.Data
 {
@@ -1940,7 +1941,7 @@ namespace Garrora.Data
                             // The reminder falls NextServiceReminderDays before the occurrence
                             // date, at the configured time of day. For example, an occurrence on
                             // 10 June with 3 days and 08:30 gives 7 June 08:30.
-                            createReminders(userid, t.NextServiceUserObjectInterestLinkContainer, eReminderSource.ToolNextService, occ.NextOccurrence.Value, occ.NextOccurrence.Value.Date.AddDays(-t.NextServiceReminderDays).AddTicks(t.NextServiceReminderTime.Ticks), objectList, allowResetOfOldDataWithMissingPreSnoozeReminderStart);
+                            createReminders(userid, t.NextServiceUserObjectInterestLinkContainer, eReminderSource.ToolNextService, occ.NextOccurrence.Value, occ.NextOccurrence.Value.Date.AddDays(-t.NextServiceReminderDays).AddTicks(t.NextServiceReminderTime.TimeOfDay.Ticks), objectList, allowResetOfOldDataWithMissingPreSnoozeReminderStart);
                         }
                         else if (occ.PreviousOccurrence.HasValue)
                         {
@@ -1949,7 +1950,7 @@ namespace Garrora.Data
                             // where rem.ReminderDue occurs after rem.ReminderDueBeforeSnooze
                             // but it is possible that its been through (.Date.AddDays(-t.NextServiceReminderDays)) twice and then rem.ReminderDue has the time ticks removed
                             // this check prevents that
-                            createReminders(userid, t.NextServiceUserObjectInterestLinkContainer, eReminderSource.ToolNextService, occ.PreviousOccurrence.Value, occ.PreviousOccurrence.Value.Date.AddDays(-t.NextServiceReminderDays).AddTicks(t.NextServiceReminderTime.Ticks), objectList, allowResetOfOldDataWithMissingPreSnoozeReminderStart);
+                            createReminders(userid, t.NextServiceUserObjectInterestLinkContainer, eReminderSource.ToolNextService, occ.PreviousOccurrence.Value, occ.PreviousOccurrence.Value.Date.AddDays(-t.NextServiceReminderDays).AddTicks(t.NextServiceReminderTime.TimeOfDay.Ticks), objectList, allowResetOfOldDataWithMissingPreSnoozeReminderStart);
                         }
                     }
                 }

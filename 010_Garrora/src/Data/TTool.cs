@@ -612,7 +612,7 @@ namespace Garrora.Data
                 if (NextServiceRecurringItem == null) return null;
                 // The occurrence is worked out from now, at date resolution. Each call can
                 // therefore give a later date as time passes.
-                DateTimeRange range = TRecurringItem.GetOccurrenceInfo(DateTime.Now, NextServiceRecurringItem, NextServiceReminderDays, NextServiceReminderTime, ReccurrenceCalculator.eDateResolution.Date);
+                TRecurringItem.OccurrenceInfoClass range = TRecurringItem.GetOccurrenceInfo(DateTime.Now, NextServiceRecurringItem, NextServiceReminderDays, NextServiceReminderTime, ReccurrenceCalculator.eDateResolution.Date);
                 return range.NextOccurrence;
             }
             else
@@ -625,7 +625,7 @@ namespace Garrora.Data
                 if (CalibrationRecurringItem == null) return null;
                 // The occurrence is worked out from now, at date resolution, using the calibration
                 // reminder days and time.
-                DateTimeRange range = TRecurringItem.GetOccurrenceInfo(DateTime.Now, CalibrationRecurringItem, CalibrationReminderDays, CalibrationReminderTime, ReccurrenceCalculator.eDateResolution.Date);
+                TRecurringItem.OccurrenceInfoClass range = TRecurringItem.GetOccurrenceInfo(DateTime.Now, CalibrationRecurringItem, CalibrationReminderDays, CalibrationReminderTime, ReccurrenceCalculator.eDateResolution.Date);
                 return range.NextOccurrence;
             }
             else

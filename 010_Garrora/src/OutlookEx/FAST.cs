@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using static Garrora.Data.TRecurringItem;
 using System.Windows.Forms;
-using static ReccurrenceCalculator;
+using static Garrora.OutlookEx.ReccurrenceCalculator;
 using Garrora.Interfaces;
 using System.Data.SqlClient;
 

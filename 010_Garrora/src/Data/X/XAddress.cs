@@ -443,7 +443,7 @@ using Garrora.Data.X.Interfaces;
 			StringBuilder addressBody = new StringBuilder();
 
 			// HtmlMultiLine breaks with a tag and SingleLine uses MULTIPLE_SEPARATOR. Every other
-			// format, DatabaseType included, falls back to CRLF.
+			// format, MultiLine included, falls back to CRLF.
 			string lineBreak;
 			switch (format)
 			{
@@ -462,9 +462,9 @@ using Garrora.Data.X.Interfaces;
 
 			switch (format)
 			{
-				// In DatabaseType, Line1 is appended with no separator and later parts use CRLF.
+				// In MultiLine, Line1 is appended with no separator and later parts use CRLF.
 				// Every other format passes lineBreak here too.
-				case eAddressFormat.DatabaseType:
+				case eAddressFormat.MultiLine:
 					addressBody.AppendIfNotBlank(Line1);
 					break;
 				default:
