@@ -1238,6 +1238,9 @@ SELECT CASE ServerProperty('EngineEdition')
             string formattedSQL;
             int ndx;
 
+            // A single null argument arrives as a null array: it stands for one null value.
+            if (objects == null) objects = new object[] { null };
+
             if (objects != null)
             {
                 for (ndx = 0; ndx <= objects.Length - 1; ndx++)
@@ -1503,6 +1506,7 @@ SELECT CASE ServerProperty('EngineEdition')
                             }
                         }
                         transaction.Commit();
+                        retVal = true;
                     }
                     finally
                     {
@@ -1540,6 +1544,7 @@ SELECT CASE ServerProperty('EngineEdition')
                             throw ExceptionHandling.ExceptionHandler(ex, procName, "", null, s);
                         }
                     }
+                    retVal = true;
                 }
                 else
                 {

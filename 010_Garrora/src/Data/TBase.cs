@@ -863,7 +863,7 @@ namespace Garrora.Data
 				foreach (object attr in bProp.GetCustomAttributes(true))
 				{
 					ObjectValidation validation = attr as ObjectValidation;
-					if (validation != null && validation.ObjectValidationType == eObjectValidationType.Required)
+					if (validation != null && validation.ObjectValidationType == ObjectValidation.ValidationType.RequiredField)
 					{
 						object value = bProp.GetValue(this, null);
 						string propertyName = bProp.Name;
@@ -1294,7 +1294,7 @@ namespace Garrora.Data
             }	
 		}
 
-		public int? GetIDForSyncGUID(SchemaManagement.Schemas.eQueuedStatus o)
+		public int? GetIDForSyncGUID(eQueuedStatus o)
 		{
 			string sql = string.Format("select id from {0} where [SyncGuid] = '{1}' ", _databaseTableName, SqlEscape(_SyncGUID));
 			if (o == eQueuedStatus.QueuedOnly) sql += "and Queued = {true} ";

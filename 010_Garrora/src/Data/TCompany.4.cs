@@ -661,7 +661,7 @@ namespace Garrora.Data
                 {
                     nameToWorkOn = nameToWorkOn.Replace(" ", "");
                     //remove the slash from the company name for sage 50
-                    if (Settings.Accounts.Provider == AccountsProvider.Sage50)
+                    if (Settings.Accounts.Provider == AccountsProvider.SageL50)
                     {
                         nameToWorkOn = nameToWorkOn.Replace("/", "");
                     }
@@ -847,7 +847,7 @@ namespace Garrora.Data
                                 #endregion
                             }
                         }
-                        else if (Settings.Accounts.Provider == AccountsProvider.Sage50 && Settings.Accounts.SageL50.CheckSageForAccountCodes)
+                        else if (Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.CheckSageForAccountCodes)
                         {
                             // Sage code styling drops the zero padding, so the first candidate is
                             // ACME1 instead of ACME001.

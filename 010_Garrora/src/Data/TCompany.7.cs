@@ -19,15 +19,6 @@ namespace Garrora.Data
                                                                     , IHasProjects, IHasIncidents, IHasInvoicesAndCredits, IHasCalls, IHasRefrigerentTransactions, IBase, IHasQualifications, IRemoteCustomerIsolation, IRemoteSiteIsolation, IObjectWithSLA
                                                                     , IChksum, IIsSyncable, IAudit, ISupportsPropertyChangeNotificationsV2
     {
-        public enum eGarroraCoverStatus
-        {
-            unknown,
-            noContract,
-            expired,
-            expires30days,
-            OK
-        }
-
         public enum eCompanyClassificationType
         {
             Customer,
@@ -188,7 +179,6 @@ namespace Garrora.Data
 
         #region Refrigerant
 
-        private BindingList<TRefrigerentAllocation> _RefrigerentAllocations = null;
 
         public BindingList<TRefrigerentAllocation> RefrigerentTransactions
         {
@@ -207,7 +197,6 @@ namespace Garrora.Data
             }
         }
 
-        private List<XRefrigerentAllocation> _Allocations;
 
         /// <summary>
         /// Allocations whose origin is this company, read with only the listed columns; the list is
@@ -278,7 +267,6 @@ namespace Garrora.Data
 
         #region Qualifications
 
-        private TQualificationItem _GasSafeRegisterNumber = null;
 
         public TQualificationItem GasSafeRegisterQualificationNumber
         {
@@ -316,7 +304,6 @@ namespace Garrora.Data
             }
         }
 
-        private List<TQualificationItem> _QualificationItems;
 
         public List<TQualificationItem> Qualifications
         {
@@ -334,7 +321,6 @@ namespace Garrora.Data
             }
         }
 
-        private TQualificationItem _OftecRegisterNumber = null;
 
         public TQualificationItem OftecRegisterQualificationNumber
         {
@@ -395,7 +381,6 @@ namespace Garrora.Data
                 return DisplayName;
             }
         }
-        private TServiceLevelAgreementLinker _SLALinker;
 
         public TServiceLevelAgreementLinker SLALinker
         {
@@ -475,7 +460,6 @@ namespace Garrora.Data
         }
 
         [Obsolete("Now using - Garrora.Settings.Certification.ELLATRA.AccountNumber")]
-        private TClassificationLink _ELLATRAAccountNumberClassification;
 
         [Obsolete("Now using - Garrora.Settings.Certification.ELLATRA.AccountNumber")]
         public TClassificationLink ELLATRAAccountNumberClassification
@@ -533,7 +517,6 @@ namespace Garrora.Data
             }
         }
 
-        private TClassificationLink _ELLATRAEnrolmentNumberClassification;
         public TClassificationLink ELLATRAEnrolmentNumberClassification
         {
             get
@@ -676,7 +659,6 @@ namespace Garrora.Data
             }
         }
 
-        private TClassificationLink _CustomerType_Installer_Classifications;
         public TClassificationLink CustomerType_Installer_Classification
         {
             get
@@ -729,7 +711,6 @@ namespace Garrora.Data
             }
         }
 
-        private TClassificationLink _CustomerType_Designer_Classifications;
         public TClassificationLink CustomerType_Designer_Classification
         {
             get
@@ -780,7 +761,6 @@ namespace Garrora.Data
         }
 
 
-        private TClassificationLink _CustomerType_SubContractor_Classifications;
         public TClassificationLink CustomerType_SubContractor_Classification
         {
             get

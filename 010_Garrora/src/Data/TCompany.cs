@@ -971,12 +971,6 @@ namespace Garrora.Data
 
         #region " Other methods "
 
-        public enum eCompanyType
-        {
-            Person = 0,
-            Company = 1
-        }
-
 
 
         #endregion

@@ -151,7 +151,7 @@ namespace Garrora.Data
 
 			if (Settings.Accounts.EnableAccountsIntegration == false)
 				info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.integrationNotEnabled;
-			else if (Settings.Accounts.Provider == AccountsProvider.Sage50) { CheckForAccountsSageL50(info, ap, accountsInvoice, checkStuff); }
+			else if (Settings.Accounts.Provider == AccountsProvider.SageL50) { CheckForAccountsSageL50(info, ap, accountsInvoice, checkStuff); }
 			else if (Settings.Accounts.Provider == AccountsProvider.Sage200) { CheckForAccountsSage200(info, ap, accountsInvoice); }
 			else if (Settings.Accounts.Provider == AccountsProvider.QuickBooks) { CheckForAccountsQB(info, ap, accountsInvoice); }
 			else if (Settings.Accounts.Provider == AccountsProvider.Xero)
@@ -326,7 +326,7 @@ namespace Garrora.Data
 					int iDAddressLineIndex = 1;  // Start the delivery address at the first line
 
 					// Only include delivery description in sage
-					if (Settings.Accounts.Provider == AccountsProvider.Sage50 && Settings.Accounts.SageL50.PostDeliveryAddressDescription == true)
+					if (Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.PostDeliveryAddressDescription == true)
 					{
 						// The site description takes the first delivery line, pushing the address
 						// lines down by one.
@@ -409,7 +409,7 @@ namespace Garrora.Data
 				// replace it with this credit's number where configured.
 				accountsInvoice.InvoiceNumber = "0";
 				// Invoice Number and Reference
-                if (Settings.Accounts.Provider == AccountsProvider.Sage50)
+                if (Settings.Accounts.Provider == AccountsProvider.SageL50)
                 {
                     if (Settings.Accounts.SageL50.PostMethod == Garrora.Settings.Accounts.SageL50.ePostMethod.Ledger)
                     {
@@ -546,7 +546,7 @@ namespace Garrora.Data
                         accountsInvoiceItem.NominalCode = Company.CustomerNominalCode;
 						accountsInvoiceItem.NominalCode_CC = Company.Sage200SalesCostCentre;
 						accountsInvoiceItem.NominalCode_Dept = Company.Sage200SalesDept;
-						if (Settings.Accounts.Provider == AccountsProvider.Sage50)
+						if (Settings.Accounts.Provider == AccountsProvider.SageL50)
                         {
 							accountsInvoiceItem.TaxCode = Company.GeneralVATCode.ToString();
 
@@ -567,7 +567,7 @@ namespace Garrora.Data
                     }
 
 					// IF we are not posting a single items nominalcode, then post the nominalcode of one of our items...
-                    if ((Settings.Accounts.Provider == AccountsProvider.Sage50 && Settings.Accounts.SageL50.UseCompanyNominal == false) ||
+                    if ((Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyNominal == false) ||
 					    (Settings.Accounts.Provider == AccountsProvider.Xero && Settings.Accounts.Xero.UseCompanyNominal == false))
 						{
 							List<string> lsNominals = new List<string>();
@@ -583,7 +583,7 @@ namespace Garrora.Data
 						}
 
 					// IF we are not posting a single items department, then post the department of one of our items...
-                    if ((Settings.Accounts.Provider == AccountsProvider.Sage50 && Settings.Accounts.SageL50.UseCompanyDept == false) ||
+                    if ((Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyDept == false) ||
                         Settings.Accounts.Provider == AccountsProvider.Xero)
                     {
 						List<int> lsDepts = new List<int>();
@@ -618,7 +618,7 @@ namespace Garrora.Data
 
                     // Projects need Sage 50 data version 24 or later, the project link enabled and
                     // project module support.
-                    if (Settings.Accounts.Provider == AccountsProvider.Sage50 && Garrora.Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && Settings.Accounts.SageL50.DisableProjectLink == false && ((Garrora.Accounting.Providers.Sage50.SageAccountsProvider)provider).ProjectModuleSupported() == true)
+                    if (Settings.Accounts.Provider == AccountsProvider.SageL50 && Garrora.Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && Settings.Accounts.SageL50.DisableProjectLink == false && ((Garrora.Accounting.Providers.Sage50.SageAccountsProvider)provider).ProjectModuleSupported() == true)
 					{
 						List<int> items = (from o in Items select o.Sage50ProjectId).Distinct().ToList();
 						// A project is only set when every item has the same positive project ID.

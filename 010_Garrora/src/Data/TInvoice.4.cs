@@ -145,7 +145,7 @@ namespace Garrora.Data
 				// This checks the configured provider setting, not the provider instance. The
 				// description then goes in as the first delivery address line, and every later
 				// line number shifts down by one.
-				if (Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.Sage50 && Settings.Accounts.SageL50.PostDeliveryAddressDescription)
+				if (Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.SageL50 && Settings.Accounts.SageL50.PostDeliveryAddressDescription)
 				{
 					AddIInvoiceAddressLine(accountingInvoice, DeliveryAddress.Description, ref no, true);
 				}
@@ -246,7 +246,7 @@ namespace Garrora.Data
 			// "0" is the default number when the provider's settings do not ask for this invoice's
 			// number.
 			accountingInvoice.InvoiceNumber = "0";
-			if (Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.Sage50)
+			if (Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.SageL50)
 			{
 				if (Settings.Accounts.SageL50.PostMethod == Settings.Accounts.SageL50.ePostMethod.Ledger)
 				{
@@ -297,7 +297,7 @@ namespace Garrora.Data
 
 			// When the "our ref to order no" option is on, OrderNumber takes InvoiceReference
 			// instead of the customer's OrderReference.
-			if ((Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.Sage50 && Settings.Accounts.SageL50.OurRefToOrderNo) ||
+			if ((Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.SageL50 && Settings.Accounts.SageL50.OurRefToOrderNo) ||
 				 (Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.QuickBooks && Settings.Accounts.QuickBooks.OurRefToOrderNo))
 			{
 				if (InvoiceReference == null)
@@ -397,7 +397,7 @@ namespace Garrora.Data
 				}
 
 
-				if (Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.Sage50 && Settings.Accounts.SageL50.IncludeOrderNumberInItemDetail)
+				if (Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.SageL50 && Settings.Accounts.SageL50.IncludeOrderNumberInItemDetail)
 				{
 					string frefString = InvoiceReference;
 
@@ -485,7 +485,7 @@ namespace Garrora.Data
 					{
 						Garrora.Accounting.InvoiceItem aci = new Garrora.Accounting.InvoiceItem();
 
-						if (((Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.Sage50 && Settings.Accounts.SageL50.IncludePartRefInInvoiceCreditItemDescription) ||
+						if (((Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.SageL50 && Settings.Accounts.SageL50.IncludePartRefInInvoiceCreditItemDescription) ||
 							 (Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.QuickBooks && Settings.Accounts.QuickBooks.IncludePartRefInInvoiceDescription))
 							&& invoiceItem.PartRef != null && invoiceItem.PartRef != "")
 						{

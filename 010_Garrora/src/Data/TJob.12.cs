@@ -910,20 +910,6 @@ namespace Garrora.Data
 
         #region Nested types
 
-        private class InvalidatedCostDetails
-        {
-            public int ID { get; set; }
-            public int VersionNumber { get; set; }
-            public decimal newTotalCost { get; set; }
-
-            public InvalidatedCostDetails(int id, int version, decimal total)
-            {
-                ID = id;
-                VersionNumber = version;
-                newTotalCost = total;
-            }
-        }
-
         public class TJobInvoiceCreationTaxWrapper
         {
             public TTaxCode MatCode { get; set; }
@@ -936,12 +922,6 @@ namespace Garrora.Data
                 TimeCode = timeCode;
                 MiscCode = miscCode;
             }
-        }
-
-        private class PlannigCountItem
-        {
-            public int count;
-            public int jobID;
         }
 
         public delegate void HTMLSetFailedHandler(TJob sender, EventArgs e);

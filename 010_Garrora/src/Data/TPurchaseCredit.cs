@@ -241,7 +241,7 @@ namespace Garrora.Data {
                 // UseCompanyNominal is off. Blank item nominals are ignored, so one coded item
                 // plus uncoded items still counts as a match. Two distinct codes keep the supplier
                 // nominal.
-                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50 && !Accounting.Settings.Accounts.SageL50.UseCompanyNominal
+                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && !Accounting.Settings.Accounts.SageL50.UseCompanyNominal
                     || (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero && !Accounting.Settings.Accounts.Xero.UseCompanyNominal)) {
                     List<string> uniqueNominals = new List<string>();
                     foreach (TPurchaseCreditItem item in this.Items) {
@@ -256,7 +256,7 @@ namespace Garrora.Data {
                 // For Xero, department agreement is checked regardless of any company-department
                 // setting. Unlike nominals, departments include 0, so items with and without a
                 // department count as differing.
-                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50 && !Accounting.Settings.Accounts.SageL50.UseCompanyDept
+                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && !Accounting.Settings.Accounts.SageL50.UseCompanyDept
                     || Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
                     List<int> uniqueDepts = new List<int>();
                     foreach (TPurchaseCreditItem item in this.Items) {
@@ -276,7 +276,7 @@ namespace Garrora.Data {
                 // Project links need Sage 50 data version 24 or later, the project module, and the
                 // link not disabled. The same project with a different cost code counts as
                 // distinct. If items differ, no project is set.
-                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50 && Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Accounting.Settings.Accounts.SageL50.Path) >= 24
+                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Accounting.Settings.Accounts.SageL50.Path) >= 24
                         && !Accounting.Settings.Accounts.SageL50.DisableProjectLink
                         && ((Accounting.Providers.Sage50.SageAccountsProvider)provider).ProjectModuleSupported()) {
                     List<Tuple<int, string, string>> uniqueProjs = new List<Tuple<int, string, string>>();
@@ -540,7 +540,7 @@ namespace Garrora.Data {
             TInvoice.AccountingCheckInfo retAcctCheckInfo = new TInvoice.AccountingCheckInfo();
             if (!Garrora.Accounting.Settings.Accounts.EnableAccountsIntegration) {
                 retAcctCheckInfo.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.integrationNotEnabled;
-            } else if (Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50) {
+            } else if (Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50) {
                 CheckForAccountsSageL50(retAcctCheckInfo, ap, accountsInvoice, checkStuff);
             } else if (Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200) {
                 CheckForAccountsSage200(retAcctCheckInfo, ap, accountsInvoice);

@@ -1060,7 +1060,7 @@ namespace Garrora.Data
 			{
 				info.ErrorCode = AccountingCheckInfo.eErrorCode.integrationNotEnabled;
 			}
-			else if (Settings.Accounts.Provider == AccountsProvider.SageLine50)
+			else if (Settings.Accounts.Provider == AccountsProvider.SageL50)
 			{
 				CheckForAccountsSageL50(info, ap, accountsInvoice, checkStuff);
 			}
@@ -1339,7 +1339,7 @@ namespace Garrora.Data
 				// When the company nominal is turned off, the single line takes the items'
 				// nominal, but only if every item with a nominal shares the same one. Otherwise it
 				// keeps the company nominal set above.
-				if (Settings.Accounts.Provider == AccountsProvider.SageLine50 && Settings.Accounts.SageL50.UseCompanyNominal == false ||
+				if (Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyNominal == false ||
 					Settings.Accounts.Provider == AccountsProvider.Xero && Settings.Accounts.Xero.UseCompanyNominal == false)
 				{
 					//NominalCode is blank from Company so try to work it out from Items
@@ -1364,7 +1364,7 @@ namespace Garrora.Data
 
 				// The department works the same way: it is used only when all items share one. A
 				// department of 0 counts as a value here.
-				if (Settings.Accounts.Provider == AccountsProvider.SageLine50 && Settings.Accounts.SageL50.UseCompanyDept == false ||
+				if (Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyDept == false ||
 					Settings.Accounts.Provider == AccountsProvider.Xero)
 				{
 					//AccountsDepartment is 0 from Company so try to work it out from Items
@@ -1399,7 +1399,7 @@ namespace Garrora.Data
 				// Sage 50 project links need data version 24 or later and the project module. A
 				// project is given to the summary line only when every item that has one shares
 				// the same project ID and cost code.
-				if (Settings.Accounts.Provider == AccountsProvider.SageLine50 && SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && !Settings.Accounts.SageL50.DisableProjectLink)
+				if (Settings.Accounts.Provider == AccountsProvider.SageL50 && SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && !Settings.Accounts.SageL50.DisableProjectLink)
 				{
 					if (((SageAccountsProvider)provider).ProjectModuleSupported())
 					{

@@ -890,7 +890,7 @@ namespace Garrora.Data
             {
                 info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.integrationNotEnabled;
             }
-            else if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50)
+            else if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50)
             {
                 CheckForAccountsSageL50(info, ap, accountsPO, checkStuff);
             }
@@ -1112,7 +1112,7 @@ namespace Garrora.Data
             // "0" is the default order number. Each provider's setting decides whether this
             // system's number replaces it.
             accountsPO.OrderNumber = "0";
-            if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50)
+            if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50)
             {
                 if (Settings.Accounts.SageL50.UseGarroraNumbers)
                     accountsPO.OrderNumber = PONumber.ToString();
@@ -1247,7 +1247,7 @@ namespace Garrora.Data
                 }
                 // If company nominals are not forced, a single nominal shared by all items
                 // replaces the company's. Items with blank nominals are ignored in the comparison.
-                if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50 && Settings.Accounts.SageL50.UseCompanyNominal == false || Settings.Accounts.Provider == Accounting.AccountsProvider.Xero && Settings.Accounts.Xero.UseCompanyNominal == false)
+                if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyNominal == false || Settings.Accounts.Provider == Accounting.AccountsProvider.Xero && Settings.Accounts.Xero.UseCompanyNominal == false)
                 {
                     List<string> nominalCodes = new List<string>();
                     foreach (TPurchaseOrderItem i in Items)
@@ -1265,7 +1265,7 @@ namespace Garrora.Data
 
                 // Xero always considers the item departments. Sage 50 does so only when the
                 // company department is not forced.
-                if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50 && Settings.Accounts.SageL50.UseCompanyDept == false || Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
+                if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyDept == false || Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
                 {
                     List<int> accountDepts = new List<int>();
                     foreach (TPurchaseOrderItem i in Items)
@@ -1294,7 +1294,7 @@ namespace Garrora.Data
 
                 // Sage 50 needs a special stock code. S1 is used for a taxed line and S2 for a
                 // zero-rated one.
-                if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50)
+                if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50)
                 {
                     if (item.TaxRate > 0)
                         item.StockCode = "S1";
@@ -1302,7 +1302,7 @@ namespace Garrora.Data
                         item.StockCode = "S2";
                 }
 
-                if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50)
+                if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50)
                 {
                     if (Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && !Settings.Accounts.SageL50.DisableProjectLink && ((Accounting.Providers.Sage50.SageAccountsProvider)provider).ProjectModuleSupported())
                     {

@@ -201,9 +201,9 @@ namespace Garrora.SqlUpgrade
                 SAPassword = DBPassword;
             }
 
-            Core.Db.Errors clearDBTask = Core.Db.CreateDb(eDatabaseTypeRequired.StandardApplication, Core.eMajorFlavour.NotSet, Core.eMinorFlavour.NotSet, connection.Name, "sa", SAPassword, true, false, false, true, SetStatusMessage);
+            Core.Db.Errors clearDBTask = Garrora.Db.CreateDb(eDatabaseTypeRequired.StandardApplication, Core.eMajorFlavour.NotSet, Core.eMinorFlavour.NotSet, connection.Name, "sa", SAPassword, true, false, false, true, SetStatusMessage);
 
-            if (clearDBTask== Core.Db.Errors.OK)
+            if (clearDBTask== Core.Db.Errors.Ok)
             {
                 OnReportProgress?.Invoke("Converting old data", eTaskStage.ConvertinDB);
                 DatabaseConverter dbConverter = new DatabaseConverter();
