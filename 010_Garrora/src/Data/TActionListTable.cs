@@ -11,8 +11,8 @@ namespace Garrora.Data
     [DataContract]
     public class TActionListTable : TBase
     {
-        public static string DatabaseTableName = Core.TConst.ObjectMetadata[typeof(TActionListTable)].DatabaseTable;
-        public static string FriendlyName = Core.TConst.ObjectMetadata[typeof(TActionListTable)].FriendlyName;
+        public static string DatabaseTableName = Garrora.TConst.ObjectMetadata[typeof(TActionListTable)].DatabaseTable;
+        public static string FriendlyName = Garrora.TConst.ObjectMetadata[typeof(TActionListTable)].FriendlyName;
 
         public int ActionListID
         {

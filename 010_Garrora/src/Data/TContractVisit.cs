@@ -1861,8 +1861,8 @@ namespace Garrora.Data
 
             if (startDate != null && endDate != null)
             {
-                string startDatestr = Core.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(((DateTime)startDate));
-                string endDatestr = Core.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(((DateTime)endDate));
+                string startDatestr = Garrora.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(((DateTime)startDate));
+                string endDatestr = Garrora.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(((DateTime)endDate));
 
                 listText += " AND (";
                 // The overlap test takes visits that start in the range, end in the range, or

@@ -52,31 +52,31 @@ namespace Garrora.Data
 
 		// Cached objects
 		private TItemGroup _ItemGroup;
-		[Garrora.Data.GarroraCacheFlag]
+		[Garrora.GarroraCacheFlag]
 		public bool ItemGroup_CACHED;
 
 		private TTaxCode _TaxCode;
-        [Garrora.Data.GarroraCacheFlag]
+        [Garrora.GarroraCacheFlag]
         public bool TaxCode_CACHED = false;
 
         private string _Description_PlainText;
-        [Garrora.Data.GarroraCacheFlag]
+        [Garrora.GarroraCacheFlag]
         private bool Description_PlainText_CACHED = false;
 
         private string _Description_Formatted;
 
 
         private TCredit _Credit;
-        [Garrora.Data.GarroraCacheFlag]
+        [Garrora.GarroraCacheFlag]
         public bool Credit_CACHED = false;
 
         private List<TJobItem> _JobItems;
-        [Garrora.Data.GarroraCacheFlag]
+        [Garrora.GarroraCacheFlag]
         private bool JobItems_CACHED = false;
 
         private int _ProductAllocationID;
         private TProductAllocation _ProductAllocation;
-        [Garrora.Data.GarroraCacheFlag]
+        [Garrora.GarroraCacheFlag]
         public bool ProductAllocation_CACHED = false;
 
         #endregion

@@ -191,7 +191,7 @@ namespace Garrora.Data
             ExportToMSGraph();
         }
 
-        public Action<MSGraph.Server.MSGraphExportResult> ExportToMSGraphDone { get; set; }
+        public Action<Garrora.Server.MSGraphExportResult> ExportToMSGraphDone { get; set; }
         /// <summary>
         /// Pushes this diary to the linked calendar of every user who has a token with an
         /// export-enabled calendar and who is linked to the diary, either directly or through their
@@ -254,7 +254,7 @@ namespace Garrora.Data
                             if (thisDiary.UserObjectInterestLinks.Exists(o => o.ForeignTable == TUser.DatabaseTableName && o.ForeignID == userID) ||
                                 thisDiary.UserObjectInterestLinks.Exists(o => o.ForeignTable == TGroup.DatabaseTableName && o.ForeignID == user.GroupID))
                             {
-                                MSGraph.Server server = new MSGraph.Server();
+                                Garrora.Server server = new Garrora.Server();
                                 server.ExportItemToMSGraph(user, ExportToMSGraphDone, thisDiary);
                             }
                         }
@@ -1288,11 +1288,11 @@ namespace Garrora.Data
             }
         }
 
-        public Garrora.Interfaces.eReminderSource ReminderSource
+        public Garrora.eReminderSource ReminderSource
         {
             get
             {
-                return Garrora.Interfaces.eReminderSource.Diary;
+                return Garrora.eReminderSource.Diary;
             }
         }
 

@@ -2335,7 +2335,7 @@ namespace Garrora.Data
             }
         }
 
-        public Garrora.Data.eReminderSource ReminderSource
+        public Garrora.eReminderSource ReminderSource
         {
             get
             {

@@ -371,7 +371,7 @@ namespace Garrora.Data
                 base.State = value;
                 // Templates never take a snapshot, which matches UpdateSpecific and its skipping
                 // of stock processing for templates.
-                if (!IsTemplate && value == TBase.eState.Edit && changed)
+                if (!IsTemplate && value == Garrora.eState.Edit && changed)
                 {
                     if (_productAllocations == null)
                     {

@@ -905,7 +905,7 @@ namespace Garrora.Data
                 if (!InvoiceItems_CACHED)
                 {
                     _InvoiceItems = new List<TInvoiceItem>();
-                    foreach (Core.TBase linkedObj in TLinker.GetListOfLinkedObjects(typeof(TInvoiceItem), TLinker.eLinkDirection.ANY, this))
+                    foreach (Garrora.Data.TBase linkedObj in TLinker.GetListOfLinkedObjects(typeof(TInvoiceItem), TLinker.eLinkDirection.ANY, this))
                     {
                         _InvoiceItems.Add((TInvoiceItem)linkedObj);
                     }
@@ -1245,7 +1245,7 @@ namespace Garrora.Data
 
                     _ItemDate = value;
 
-                    if (ParentObject != null && ParentObject is TJob && ItemType == Core.eItemType.Time &&
+                    if (ParentObject != null && ParentObject is TJob && ItemType == Garrora.eItemType.Time &&
                         Settings.JobSheets.Behaviour.UpdateJobEndDateWhenAddingLabour)
                     {
                         TJob job = (TJob)ParentObject;

@@ -146,14 +146,14 @@ namespace Garrora.Data
                     this._Notes = Utils.RTFtoHTML(this._Notes);
                     if (this.ID > 0)
                     {
-                        Sql.Execute(Sql.Format(" update [Note] set Notes_HTML='{0}' where ID={1}", Garrora.HTMLParser.Conversion.CleanInsertHTML(this._Notes), this.ID));
+                        Sql.Execute(Sql.Format(" update [Note] set Notes_HTML='{0}' where ID={1}", Garrora.Data.Conversion.CleanInsertHTML(this._Notes), this.ID));
                     }
                 }
                 else if (string.IsNullOrEmpty(_Notes) && !string.IsNullOrEmpty(_Notes_PlainText))
                 {
                     if (this.ID > 0)
                     {
-                        Sql.Execute(Sql.Format(" update [Note] set Notes_HTML='{0}' where ID={1}", Garrora.HTMLParser.Conversion.CleanInsertHTML(this._Notes_PlainText), this.ID));
+                        Sql.Execute(Sql.Format(" update [Note] set Notes_HTML='{0}' where ID={1}", Garrora.Data.Conversion.CleanInsertHTML(this._Notes_PlainText), this.ID));
                     }
                     this._Notes = this._Notes_PlainText;
                 }
@@ -199,7 +199,7 @@ namespace Garrora.Data
                     // done once per row rather than on every read.
                     if (this.ID > 0)
                     {
-                        Sql.Execute(Sql.Format(" update [Note] set Notes_PlainText='{0}' where ID={1}", Garrora.HTMLParser.Conversion.CleanInsertHTML(this._Notes_PlainText), this.ID));
+                        Sql.Execute(Sql.Format(" update [Note] set Notes_PlainText='{0}' where ID={1}", Garrora.Data.Conversion.CleanInsertHTML(this._Notes_PlainText), this.ID));
                     }
                 }
                 return this._Notes_PlainText;

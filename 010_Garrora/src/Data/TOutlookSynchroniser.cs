@@ -510,41 +510,41 @@ public class TOutlookSynchroniser : TBase
         ORC.DaysOfWeekMask = 0;
         if (recurringItem.RecurringWeeklySundays)
         {
-          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | GarroraRedemption.OlDaysOfWeek.olSunday;
+          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | Garrora.Data.OlDaysOfWeek.olSunday;
         }
         if (recurringItem.RecurringWeeklyMondays)
         {
-          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | GarroraRedemption.OlDaysOfWeek.olMonday;
+          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | Garrora.Data.OlDaysOfWeek.olMonday;
         }
         if (recurringItem.RecurringWeeklyTuesdays)
         {
-          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | GarroraRedemption.OlDaysOfWeek.olTuesday;
+          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | Garrora.Data.OlDaysOfWeek.olTuesday;
         }
         if (recurringItem.RecurringWeeklyWednesdays)
         {
-          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | GarroraRedemption.OlDaysOfWeek.olWednesday;
+          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | Garrora.Data.OlDaysOfWeek.olWednesday;
         }
         if (recurringItem.RecurringWeeklyThursdays)
         {
-          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | GarroraRedemption.OlDaysOfWeek.olThursday;
+          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | Garrora.Data.OlDaysOfWeek.olThursday;
         }
         if (recurringItem.RecurringWeeklyFridays)
         {
-          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | Garrora.Data.OlDaysOfWeek.olFriday;
         }
         if (recurringItem.RecurringWeeklySaturdays)
         {
-          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | GarroraRedemption.OlDaysOfWeek.olSaturday;
+          ORC.DaysOfWeekMask = ORC.DaysOfWeekMask | Garrora.Data.OlDaysOfWeek.olSaturday;
         }
         // A weekly pattern with no days ticked falls back to Monday to Friday, so the mask is
         // never empty.
         if (ORC.DaysOfWeekMask == 0)
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olMonday |
-                               GarroraRedemption.OlDaysOfWeek.olTuesday |
-                               GarroraRedemption.OlDaysOfWeek.olWednesday |
-                               GarroraRedemption.OlDaysOfWeek.olThursday |
-                               GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olMonday |
+                               Garrora.Data.OlDaysOfWeek.olTuesday |
+                               Garrora.Data.OlDaysOfWeek.olWednesday |
+                               Garrora.Data.OlDaysOfWeek.olThursday |
+                               Garrora.Data.OlDaysOfWeek.olFriday;
         }
       }
       else if (recurringItem.RecurringType == TRecurringItem.eRecurringType.Monthly && recurringItem.RecurringMonthlyByDayNo == true)
@@ -593,11 +593,11 @@ public class TOutlookSynchroniser : TBase
         // A missing day name means weekdays, the same as the final fallback.
         if (recurringItem.RecurringMonthlyByDayDayName == null)
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olMonday |
-                      GarroraRedemption.OlDaysOfWeek.olTuesday |
-                      GarroraRedemption.OlDaysOfWeek.olWednesday |
-                      GarroraRedemption.OlDaysOfWeek.olThursday |
-                      GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olMonday |
+                      Garrora.Data.OlDaysOfWeek.olTuesday |
+                      Garrora.Data.OlDaysOfWeek.olWednesday |
+                      Garrora.Data.OlDaysOfWeek.olThursday |
+                      Garrora.Data.OlDaysOfWeek.olFriday;
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower() == "day")
         {
@@ -606,52 +606,52 @@ public class TOutlookSynchroniser : TBase
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower() == "weekday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olMonday |
-                      GarroraRedemption.OlDaysOfWeek.olTuesday |
-                      GarroraRedemption.OlDaysOfWeek.olWednesday |
-                      GarroraRedemption.OlDaysOfWeek.olThursday |
-                      GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olMonday |
+                      Garrora.Data.OlDaysOfWeek.olTuesday |
+                      Garrora.Data.OlDaysOfWeek.olWednesday |
+                      Garrora.Data.OlDaysOfWeek.olThursday |
+                      Garrora.Data.OlDaysOfWeek.olFriday;
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower().Replace(" ", "") == "weekendday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olSunday |
-                      GarroraRedemption.OlDaysOfWeek.olSaturday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olSunday |
+                      Garrora.Data.OlDaysOfWeek.olSaturday;
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower() == "monday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olMonday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olMonday;
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower() == "tuesday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olTuesday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olTuesday;
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower() == "wednesday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olWednesday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olWednesday;
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower() == "thursday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olThursday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olThursday;
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower() == "friday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olFriday;
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower() == "saturday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olSaturday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olSaturday;
         }
         else if (recurringItem.RecurringMonthlyByDayDayName.ToLower() == "sunday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olSunday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olSunday;
         }
         else
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olMonday |
-                      GarroraRedemption.OlDaysOfWeek.olTuesday |
-                      GarroraRedemption.OlDaysOfWeek.olWednesday |
-                      GarroraRedemption.OlDaysOfWeek.olThursday |
-                      GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olMonday |
+                      Garrora.Data.OlDaysOfWeek.olTuesday |
+                      Garrora.Data.OlDaysOfWeek.olWednesday |
+                      Garrora.Data.OlDaysOfWeek.olThursday |
+                      Garrora.Data.OlDaysOfWeek.olFriday;
         }
 
         ORC.N = recurringItem.RecurringMonthlyByDayNMonths;
@@ -804,11 +804,11 @@ public class TOutlookSynchroniser : TBase
 
         if (recurringItem.RecurringYearlyDayName == null)
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olMonday |
-                      GarroraRedemption.OlDaysOfWeek.olTuesday |
-                      GarroraRedemption.OlDaysOfWeek.olWednesday |
-                      GarroraRedemption.OlDaysOfWeek.olThursday |
-                      GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olMonday |
+                      Garrora.Data.OlDaysOfWeek.olTuesday |
+                      Garrora.Data.OlDaysOfWeek.olWednesday |
+                      Garrora.Data.OlDaysOfWeek.olThursday |
+                      Garrora.Data.OlDaysOfWeek.olFriday;
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower() == "day")
         {
@@ -816,52 +816,52 @@ public class TOutlookSynchroniser : TBase
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower() == "weekday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olMonday |
-                      GarroraRedemption.OlDaysOfWeek.olTuesday |
-                      GarroraRedemption.OlDaysOfWeek.olWednesday |
-                      GarroraRedemption.OlDaysOfWeek.olThursday |
-                      GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olMonday |
+                      Garrora.Data.OlDaysOfWeek.olTuesday |
+                      Garrora.Data.OlDaysOfWeek.olWednesday |
+                      Garrora.Data.OlDaysOfWeek.olThursday |
+                      Garrora.Data.OlDaysOfWeek.olFriday;
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower().Replace(" ", "") == "weekendday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olSunday |
-                      GarroraRedemption.OlDaysOfWeek.olSaturday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olSunday |
+                      Garrora.Data.OlDaysOfWeek.olSaturday;
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower() == "monday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olMonday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olMonday;
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower() == "tuesday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olTuesday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olTuesday;
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower() == "wednesday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olWednesday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olWednesday;
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower() == "thursday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olThursday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olThursday;
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower() == "friday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olFriday;
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower() == "saturday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olSaturday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olSaturday;
         }
         else if (recurringItem.RecurringYearlyDayName.ToLower() == "sunday")
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olSunday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olSunday;
         }
         else
         {
-          ORC.DaysOfWeekMask = GarroraRedemption.OlDaysOfWeek.olMonday |
-                      GarroraRedemption.OlDaysOfWeek.olTuesday |
-                      GarroraRedemption.OlDaysOfWeek.olWednesday |
-                      GarroraRedemption.OlDaysOfWeek.olThursday |
-                      GarroraRedemption.OlDaysOfWeek.olFriday;
+          ORC.DaysOfWeekMask = Garrora.Data.OlDaysOfWeek.olMonday |
+                      Garrora.Data.OlDaysOfWeek.olTuesday |
+                      Garrora.Data.OlDaysOfWeek.olWednesday |
+                      Garrora.Data.OlDaysOfWeek.olThursday |
+                      Garrora.Data.OlDaysOfWeek.olFriday;
         }
       }
 

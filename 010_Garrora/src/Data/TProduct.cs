@@ -3396,7 +3396,7 @@ namespace Garrora.Data
                 throw new GarroraDeveloperException("'objectWithMaterials' parameter does not implement IHasCompany interface");
             }
 
-            _item.ItemType = Garrora.Interfaces.eItemType.Material;
+            _item.ItemType = Garrora.eItemType.Material;
             _item.ParentObject = objectWithMaterials as TBase;
             _item.Quantity = qty;
             AppliedProductInfo info = new AppliedProductInfo();

@@ -217,7 +217,7 @@ namespace Garrora.Data
         {
             get
             {
-                return (Address == null) ? "" : Address.ToString(TAddress.eAddressFormat.SingleLine);
+                return (Address == null) ? "" : Address.ToString(Garrora.Data.eAddressFormat.SingleLine);
             }
         }
 
@@ -321,7 +321,7 @@ namespace Garrora.Data
         {
             get
             {
-                return JobCostingItems.Where(ci => ci.ItemType == TJobCostingItem.eItemType.Time).Cast<ITimeItem>().ToList();
+                return JobCostingItems.Where(ci => ci.ItemType == Garrora.eItemType.Time).Cast<ITimeItem>().ToList();
             }
         }
 
@@ -702,7 +702,7 @@ namespace Garrora.Data
                 {
                     if(!Settings.CRM.OnlyOverrideNonZeroMarkup || Company.MarkupDiscount != 0)
                     {
-                        if (jci.ItemType == TJobCostingItem.eItemType.Material)
+                        if (jci.ItemType == Garrora.eItemType.Material)
                             jci.Markup = Company.MarkupDiscount;
                     }
                 }

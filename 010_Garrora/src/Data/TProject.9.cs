@@ -17,7 +17,7 @@ namespace Garrora.Data
     {
         void AddJCItemToInvoice(TJobCostingItem jcItem, TInvoice inv, bool groupTravel)
         {
-            if (jcItem.ItemType == TJobCostingItem.eItemType.Material)
+            if (jcItem.ItemType == Garrora.eItemType.Material)
             {
                 TInvoiceItem _invItem1;
                 _invItem1 = new TInvoiceItem();
@@ -105,7 +105,7 @@ namespace Garrora.Data
 
                 new TLinker(jcItem, _invItem1, TLinker.eLinkReason.ProjectINV);
             }
-            else if (jcItem.ItemType == TJobCostingItem.eItemType.Time)
+            else if (jcItem.ItemType == Garrora.eItemType.Time)
             {
                 if (groupTravel)
                 {
@@ -497,7 +497,7 @@ namespace Garrora.Data
                     }
                 }
             }
-            else if (jcItem.ItemType == TJobCostingItem.eItemType.Misc)
+            else if (jcItem.ItemType == Garrora.eItemType.Misc)
             {
                 TInvoiceItem _invItemMisc = new TInvoiceItem();
                 inv.AddItem(_invItemMisc, null, null, false);

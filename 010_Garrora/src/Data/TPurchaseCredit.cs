@@ -12,8 +12,8 @@ namespace Garrora.Data {
     public class TPurchaseCredit : TBase,
         Accounting.Interfaces.IAccountingInvoiceObject,
         Accounting.Interfaces.IAccountingObject,
-        Garrora.Interfaces.IHasNotes,
-        Garrora.Interfaces.IHasDocuments,
+        Garrora.IHasNotes,
+        Garrora.IHasDocuments,
         Garrora.Interfaces.IHasClassifications,
         Garrora.Interfaces.IIsLinkable,
         Garrora.Interfaces.IHasCurrency,
@@ -56,12 +56,12 @@ namespace Garrora.Data {
                 // the same rule for Xero. A contact Guid is pre-resolved only when contact caching
                 // is on. Otherwise CheckForAccountsXero looks the contact up live.
                 if (provider is Accounting.Providers.Xero.IXeroAccountsProvider) {
-                    if (Garrora.Accounting.Settings.Accounts.Xero.MatchContactByAccountNumber) {
-                        if (Garrora.Accounting.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
+                    if (Garrora.Settings.Accounts.Xero.MatchContactByAccountNumber) {
+                        if (Garrora.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
                             ((Accounting.Providers.XeroShared.IXeroCreditNote)ai_pc).ContactId = TContext.Current.ConnectionSpecificData.AccountsCache.GetContactGuidForAccountRef(provider, this.Company.CustomerAccountCode);
                         ai_pc.AccountRef = this.Company.CustomerAccountCode;
                     } else {
-                        if (Garrora.Accounting.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
+                        if (Garrora.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
                             ((Accounting.Providers.XeroShared.IXeroCreditNote)ai_pc).ContactId = TContext.Current.ConnectionSpecificData.AccountsCache.GetContactGuidForContactName(provider, this.Company.DisplayName);
                         ai_pc.ContactName = this.Company.DisplayName;
                     }
@@ -85,11 +85,11 @@ namespace Garrora.Data {
                     // Line1, Line2, Line3, Town and Postcode in that fixed order; County is never
                     // sent in that path.
                     int addressLinesCounter = 1;
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine1), ref addressLinesCounter, false);
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine2), ref addressLinesCounter, false);
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine3), ref addressLinesCounter, false);
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine4), ref addressLinesCounter, false);
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine5), ref addressLinesCounter, false);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine1), ref addressLinesCounter, false);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine2), ref addressLinesCounter, false);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine3), ref addressLinesCounter, false);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine4), ref addressLinesCounter, false);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50AddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine5), ref addressLinesCounter, false);
                 } else {
                     int addressLinesCounter = 1;
                     Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, this.Address.Line1, ref addressLinesCounter, false);
@@ -103,11 +103,11 @@ namespace Garrora.Data {
             if (this.DeliveryAddress != null) {
                 if (provider is Accounting.Providers.Sage50.SageAccountsProvider) {
                     int addressLinesCounter = 1;
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine1), ref addressLinesCounter, true);
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine2), ref addressLinesCounter, true);
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine3), ref addressLinesCounter, true);
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine4), ref addressLinesCounter, true);
-                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Accounting.Settings.Accounts.SageL50.AddressMapping_SageLine5), ref addressLinesCounter, true);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine1), ref addressLinesCounter, true);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine2), ref addressLinesCounter, true);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine3), ref addressLinesCounter, true);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine4), ref addressLinesCounter, true);
+                    Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, populateSage50DeliveryAddressField(Garrora.Settings.Accounts.SageL50.AddressMapping_SageLine5), ref addressLinesCounter, true);
                 } else {
                     int addressLinesCounter = 1;
                     Garrora.Data.TInvoice.AddIInvoiceAddressLine(ai_pc, this.DeliveryAddress.Line1, ref addressLinesCounter, true);
@@ -131,8 +131,8 @@ namespace Garrora.Data {
                     ai_pc.ForeignCurrencyCode = this.Currency.ISOCODEA;
                 // This check uses the global provider setting, while the lines above test the
                 // runtime provider type.
-                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
-                    if (!Accounting.Settings.Accounts.Xero.UseXeroExchangeRates) ai_pc.ForeignRate = Convert.ToDouble(this.ExchangeRate);
+                if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
+                    if (!Garrora.Settings.Accounts.Xero.UseXeroExchangeRates) ai_pc.ForeignRate = Convert.ToDouble(this.ExchangeRate);
                 } else ai_pc.ForeignRate = Convert.ToDouble(this.ExchangeRate);
             }
 
@@ -143,7 +143,7 @@ namespace Garrora.Data {
                 ai_pc.CarriageNet = Convert.ToDouble(this.Carriage);
                 // With UseCompanyNominal on Sage 50, carriage goes to the supplier's nominal, the
                 // same code the item lines use.
-                if (provider is Accounting.Providers.Sage50.SageAccountsProvider && Accounting.Settings.Accounts.SageL50.UseCompanyNominal && this.Company != null) {
+                if (provider is Accounting.Providers.Sage50.SageAccountsProvider && Garrora.Settings.Accounts.SageL50.UseCompanyNominal && this.Company != null) {
                     ai_pc.CarriageNominalCode = this.Company.SupplierNominalCode;
                 } else {
                     ai_pc.CarriageNominalCode = this.CarriageNominalCode;
@@ -169,14 +169,14 @@ namespace Garrora.Data {
             }
             // Uses the global provider setting. It reassigns the same CreditRef already set on
             // line 44.
-            if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200) {
+            if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200) {
                 ai_pc.InvoiceNumber = this.CreditRef.ToString();
             }
             // Single-line mode posts the whole credit as one line with quantity 1. The nominal,
             // department and project are refined below only when every item agrees on them.
             if (
-                (Accounting.Settings.Accounts.SageL50.PostPCAsSingleItem && provider is Accounting.Providers.Sage50.SageAccountsProvider) ||
-                (Accounting.Settings.Accounts.Xero.PostPCAsSingleItem && provider is Accounting.Providers.Xero.IXeroAccountsProvider)
+                (Garrora.Settings.Accounts.SageL50.PostPCAsSingleItem && provider is Accounting.Providers.Sage50.SageAccountsProvider) ||
+                (Garrora.Settings.Accounts.Xero.PostPCAsSingleItem && provider is Accounting.Providers.Xero.IXeroAccountsProvider)
             ) {
                 Accounting.InvoiceItem invItem = new Accounting.InvoiceItem();
                 invItem.OrderQuantity = 1;
@@ -241,8 +241,8 @@ namespace Garrora.Data {
                 // UseCompanyNominal is off. Blank item nominals are ignored, so one coded item
                 // plus uncoded items still counts as a match. Two distinct codes keep the supplier
                 // nominal.
-                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && !Accounting.Settings.Accounts.SageL50.UseCompanyNominal
-                    || (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero && !Accounting.Settings.Accounts.Xero.UseCompanyNominal)) {
+                if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && !Garrora.Settings.Accounts.SageL50.UseCompanyNominal
+                    || (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero && !Garrora.Settings.Accounts.Xero.UseCompanyNominal)) {
                     List<string> uniqueNominals = new List<string>();
                     foreach (TPurchaseCreditItem item in this.Items) {
                         if (item.SageNominalCode != null && item.SageNominalCode != "" &&
@@ -256,8 +256,8 @@ namespace Garrora.Data {
                 // For Xero, department agreement is checked regardless of any company-department
                 // setting. Unlike nominals, departments include 0, so items with and without a
                 // department count as differing.
-                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && !Accounting.Settings.Accounts.SageL50.UseCompanyDept
-                    || Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
+                if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && !Garrora.Settings.Accounts.SageL50.UseCompanyDept
+                    || Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
                     List<int> uniqueDepts = new List<int>();
                     foreach (TPurchaseCreditItem item in this.Items) {
                         if (!uniqueDepts.Contains(item.AccountsDepartment)) uniqueDepts.Add(item.AccountsDepartment);
@@ -276,8 +276,8 @@ namespace Garrora.Data {
                 // Project links need Sage 50 data version 24 or later, the project module, and the
                 // link not disabled. The same project with a different cost code counts as
                 // distinct. If items differ, no project is set.
-                if (Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Accounting.Settings.Accounts.SageL50.Path) >= 24
-                        && !Accounting.Settings.Accounts.SageL50.DisableProjectLink
+                if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Garrora.Settings.Accounts.SageL50.Path) >= 24
+                        && !Garrora.Settings.Accounts.SageL50.DisableProjectLink
                         && ((Accounting.Providers.Sage50.SageAccountsProvider)provider).ProjectModuleSupported()) {
                     List<Tuple<int, string, string>> uniqueProjs = new List<Tuple<int, string, string>>();
                     foreach (var ii in Items) {
@@ -306,7 +306,7 @@ namespace Garrora.Data {
                 foreach (TPurchaseCreditItem item in sortedList) {
                     // Outside Xero, items with a net of 0 or less are left out. Xero receives
                     // every line, zero and negative included.
-                    if (item.TotalNett > 0 || Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
+                    if (item.TotalNett > 0 || Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
                         Accounting.InvoiceItem invItem = new Accounting.InvoiceItem();
 
                         invItem.ExtOrderRef = this.OurRef;
@@ -314,7 +314,7 @@ namespace Garrora.Data {
                         // Sage 50 can prefix the description with the part reference when that
                         // setting is on and the reference is not blank.
                         if (provider is Accounting.Providers.Sage50.SageAccountsProvider
-                            && Accounting.Settings.Accounts.SageL50.IncludePartRefInInvoiceCreditItemDescription
+                            && Garrora.Settings.Accounts.SageL50.IncludePartRefInInvoiceCreditItemDescription
                             && item.PartReference != null && item.PartReference != "")
                             invItem.Description = item.PartReference + " - " + item.Description_PlainText;
                         else
@@ -324,7 +324,7 @@ namespace Garrora.Data {
                         if (provider is Accounting.Providers.Sage50.SageAccountsProvider
                             || provider is Accounting.Providers.Sage200.Sage200Provider) {
                             if (provider is Accounting.Providers.Sage50.SageAccountsProvider
-                                && Accounting.Settings.Accounts.SageL50.UseCompanyNominal && this.Company != null)
+                                && Garrora.Settings.Accounts.SageL50.UseCompanyNominal && this.Company != null)
                                 invItem.NominalCode = this.Company.SupplierNominalCode;
                             else
                                 invItem.NominalCode = item.SageNominalCode;
@@ -348,7 +348,7 @@ namespace Garrora.Data {
                         if (provider is Accounting.Providers.Xero.IXeroAccountsProvider && !String.IsNullOrEmpty(item.PartReference)) {
                             if (TContext.Current.ConnectionSpecificData.AccountsCache.InventoryStockCodeExists(provider, item.PartReference)) {
                                 invItem.StockCode = item.PartReference;
-                            } else if (Accounting.Settings.Accounts.Xero.IncludeUnknownPartRefInDescription) {
+                            } else if (Garrora.Settings.Accounts.Xero.IncludeUnknownPartRefInDescription) {
                                 invItem.Description = item.PartReference + " " + invItem.Description;
                             }
                         }
@@ -358,7 +358,7 @@ namespace Garrora.Data {
                         // nominal if UseCompanyNominal is set, then the item's own nominal.
                         if (provider is Accounting.Providers.Xero.IXeroAccountsProvider) { //not sure if this is appropriate in other providers...
                             bool done = false;
-                            if (Accounting.Settings.Accounts.Xero.UseInventoryNominalCode) {
+                            if (Garrora.Settings.Accounts.Xero.UseInventoryNominalCode) {
                                 string nc = TContext.Current.ConnectionSpecificData.AccountsCache.GetInventoryPurchaseNominalCode(provider, item.PartReference);
                                 if (!String.IsNullOrEmpty(nc)) {
                                     done = true;
@@ -366,7 +366,7 @@ namespace Garrora.Data {
                                 }
                             }
                             if (!done) {
-                                if (Accounting.Settings.Accounts.Xero.UseCompanyNominal && this.Company != null)
+                                if (Garrora.Settings.Accounts.Xero.UseCompanyNominal && this.Company != null)
                                     invItem.NominalCode = this.Company.SupplierNominalCode;
                                 else
                                     invItem.NominalCode = item.SageNominalCode;
@@ -384,7 +384,7 @@ namespace Garrora.Data {
                         // neither exists it stays unset.
                         if (provider is Accounting.Providers.Xero.IXeroAccountsProvider) {
                             bool done = false;
-                            if (Accounting.Settings.Accounts.Xero.UseInventoryTaxCode) {
+                            if (Garrora.Settings.Accounts.Xero.UseInventoryTaxCode) {
                                 string tc = TContext.Current.ConnectionSpecificData.AccountsCache.GetInventoryPurchaseTaxType(provider, item.PartReference);
                                 if (!String.IsNullOrEmpty(tc)) {
                                     done = true;
@@ -414,7 +414,7 @@ namespace Garrora.Data {
                         // divides the quantity: 12 units in packs of 6 post as 2. Otherwise it
                         // divides the unit price. NetAmount is not changed.
                         if (provider is Accounting.Providers.Xero.IXeroAccountsProvider && item.UnitOfPurchase > 1) {
-                            if (Accounting.Settings.Accounts.Xero.UnitOfPurchaseMode == Settings.Accounts.Xero.eUnitOfSalePurchaseMode.Quantity)
+                            if (Garrora.Settings.Accounts.Xero.UnitOfPurchaseMode == Settings.Accounts.Xero.eUnitOfSalePurchaseMode.Quantity)
                                 invItem.OrderQuantity = (double)item.Quantity / item.UnitOfPurchase;
                             else
                                 invItem.UnitPrice = Convert.ToDouble(invItem.UnitPrice) / item.UnitOfPurchase;
@@ -426,7 +426,7 @@ namespace Garrora.Data {
                         // The Sage 50 UseCompanyDept setting sends the supplier's department in
                         // place of the item's. This branch also runs for every other provider with
                         // the item's department.
-                        if (provider is Accounting.Providers.Sage50.SageAccountsProvider && Accounting.Settings.Accounts.SageL50.UseCompanyDept && this.Company != null)
+                        if (provider is Accounting.Providers.Sage50.SageAccountsProvider && Garrora.Settings.Accounts.SageL50.UseCompanyDept && this.Company != null)
                             invItem.Department = this.Company.AccountsDepartment.ToString();
                         else {
                             invItem.Department = item.AccountsDepartment.ToString();
@@ -435,8 +435,8 @@ namespace Garrora.Data {
                             invItem.ForeignNetAmount = invItem.FullNetAmount;
                             invItem.ForeignTaxAmount = invItem.TaxAmount;
                         }
-                        if (provider is Accounting.Providers.Sage50.SageAccountsProvider && Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Accounting.Settings.Accounts.SageL50.Path) >= 24
-                            && !Accounting.Settings.Accounts.SageL50.DisableProjectLink
+                        if (provider is Accounting.Providers.Sage50.SageAccountsProvider && Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Garrora.Settings.Accounts.SageL50.Path) >= 24
+                            && !Garrora.Settings.Accounts.SageL50.DisableProjectLink
                             && ((Accounting.Providers.Sage50.SageAccountsProvider)provider).ProjectModuleSupported()) {
                             // The project ID and reference are copied only for a positive ID. The
                             // cost code is copied whenever the project link is active.
@@ -458,9 +458,9 @@ namespace Garrora.Data {
                     if (CarriageTaxCode != null)
                         invItem.TaxCode = CarriageTaxCode.XeroTaxTypePurchases;
                     invItem.NominalCode = this.CarriageNominalCode;
-                    if (!String.IsNullOrEmpty(Accounting.Settings.Accounts.Xero.CarriageInventoryStockCode)) {
-                        if (TContext.Current.ConnectionSpecificData.AccountsCache.InventoryStockCodeExists(provider, Accounting.Settings.Accounts.Xero.CarriageInventoryStockCode)) {
-                            invItem.StockCode = Accounting.Settings.Accounts.Xero.CarriageInventoryStockCode;
+                    if (!String.IsNullOrEmpty(Garrora.Settings.Accounts.Xero.CarriageInventoryStockCode)) {
+                        if (TContext.Current.ConnectionSpecificData.AccountsCache.InventoryStockCodeExists(provider, Garrora.Settings.Accounts.Xero.CarriageInventoryStockCode)) {
+                            invItem.StockCode = Garrora.Settings.Accounts.Xero.CarriageInventoryStockCode;
                         }
                     }
                     invItem.OrderQuantity = 1;
@@ -472,7 +472,7 @@ namespace Garrora.Data {
                     invItem.UnitOfSale = "1";
                     invItem.FullNetAmount = Convert.ToDouble(this.Carriage);
                     invItem.TaxRate = Convert.ToDouble(this.CarriageTaxRate);
-                    invItem.Text = Accounting.Settings.Accounts.Xero.CarriageDescription;
+                    invItem.Text = Garrora.Settings.Accounts.Xero.CarriageDescription;
                     invItem.Description = invItem.Text;
                     if (CurrencyID != TCurrency.DefaultCurrency.ID) {
                         invItem.ForeignNetAmount = invItem.FullNetAmount;
@@ -489,19 +489,19 @@ namespace Garrora.Data {
         /// Maps the configured Sage 50 address slot to a field of the invoice address. Unmapped
         /// slots give "". It is called only when Address is not null.
         /// </summary>
-        private string populateSage50AddressField(Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField garroraAddressField) {
+        private string populateSage50AddressField(Garrora.Settings.Accounts.SageL50.eGarroraAddressField garroraAddressField) {
             switch (garroraAddressField) {
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Line1:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Line1:
                     return this.Address.Line1;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Line2:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Line2:
                     return this.Address.Line2;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Line3:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Line3:
                     return this.Address.Line3;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.County:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.County:
                     return this.Address.County;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Town:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Town:
                     return this.Address.Town;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Postcode:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Postcode:
                     return this.Address.Postcode;
                 default:
                     return "";
@@ -512,19 +512,19 @@ namespace Garrora.Data {
         /// Same as above for the delivery address. It is called only when DeliveryAddress is not
         /// null.
         /// </summary>
-        private string populateSage50DeliveryAddressField(Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField garroraAddressField) {
+        private string populateSage50DeliveryAddressField(Garrora.Settings.Accounts.SageL50.eGarroraAddressField garroraAddressField) {
             switch (garroraAddressField) {
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Line1:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Line1:
                     return this.DeliveryAddress.Line1;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Line2:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Line2:
                     return this.DeliveryAddress.Line2;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Line3:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Line3:
                     return this.DeliveryAddress.Line3;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.County:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.County:
                     return this.DeliveryAddress.County;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Town:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Town:
                     return this.DeliveryAddress.Town;
-                case Garrora.Accounting.Settings.Accounts.SageL50.eGarroraAddressField.Postcode:
+                case Garrora.Settings.Accounts.SageL50.eGarroraAddressField.Postcode:
                     return this.DeliveryAddress.Postcode;
                 default:
                     return "";
@@ -538,20 +538,20 @@ namespace Garrora.Data {
         /// </summary>
         public TInvoice.AccountingCheckInfo CheckForAccounts(Accounting.Interfaces.IAccountsProvider ap, Accounting.Interfaces.IInvoice accountsInvoice, Accounting.CheckStuff checkStuff) {
             TInvoice.AccountingCheckInfo retAcctCheckInfo = new TInvoice.AccountingCheckInfo();
-            if (!Garrora.Accounting.Settings.Accounts.EnableAccountsIntegration) {
+            if (!Garrora.Settings.Accounts.EnableAccountsIntegration) {
                 retAcctCheckInfo.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.integrationNotEnabled;
-            } else if (Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50) {
+            } else if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50) {
                 CheckForAccountsSageL50(retAcctCheckInfo, ap, accountsInvoice, checkStuff);
-            } else if (Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200) {
+            } else if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200) {
                 CheckForAccountsSage200(retAcctCheckInfo, ap, accountsInvoice);
-            } else if (Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
+            } else if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
                 CheckForAccountsXero(retAcctCheckInfo, ap as Accounting.Providers.Xero.IXeroAccountsProvider, accountsInvoice);
-            } else if (Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.QBO) {
+            } else if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.QBO) {
                 // QBO reuses the purchase invoice checks and passes this credit's items, supplier
                 // and carriage.
                 TPurchaseInvoice.CheckForAccountsQBO(retAcctCheckInfo, (Accounting.Providers.QuickBooksOnline.QBOAccountsProvider)ap,
                     (Accounting.Providers.QuickBooksOnline.QBOPurchaseCredit)accountsInvoice, this.Items.ConvertAll(o => (TBase)o), this.Company, this.Carriage,
-                    this.CarriageTaxCode, Garrora.Accounting.Settings.Accounts.QBO.PostPurchaseCreditAsSingleItem, checkStuff);
+                    this.CarriageTaxCode, Garrora.Settings.Accounts.QBO.PostPurchaseCreditAsSingleItem, checkStuff);
             } else {
                 retAcctCheckInfo.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.unknownProvider;
             }
@@ -582,7 +582,7 @@ namespace Garrora.Data {
                     ai_pc.Name = comName;
                     // With caching on, the supplier ID comes from the contact cache. Otherwise QBO
                     // is queried by name, and an empty result leaves SupplierId unset.
-                    if (Accounting.Settings.Accounts.QBO.EnableCache) {
+                    if (Garrora.Settings.Accounts.QBO.EnableCache) {
                         ((Accounting.Providers.QuickBooksOnline.QBOPurchaseTransaction)ai_pc).SupplierId = TContext.Current.ConnectionSpecificData.AccountsCache.GetContactIdForContactName(pr, comName);
                     } else {
                         string supID = pr.GetSupplierID(comName);
@@ -616,9 +616,9 @@ namespace Garrora.Data {
                 Accounting.Providers.QuickBooksOnline.QBOItemAnalyser.Item carriageItem = new Accounting.Providers.QuickBooksOnline.QBOItemAnalyser.Item(-1, true);
                 // Carriage can be matched to a configured product or service instead of the
                 // carriage nominal.
-                if (Accounting.Settings.Accounts.QBO.ExpenseUseSalesProductCodeForCarriage) {
-                    carriageItem.ProductCode = Accounting.Settings.Accounts.QBO.CarriageProductOrService_ProductCode;
-                    carriageItem.Description = Accounting.Settings.Accounts.QBO.CarriageProductOrService_Desc;
+                if (Garrora.Settings.Accounts.QBO.ExpenseUseSalesProductCodeForCarriage) {
+                    carriageItem.ProductCode = Garrora.Settings.Accounts.QBO.CarriageProductOrService_ProductCode;
+                    carriageItem.Description = Garrora.Settings.Accounts.QBO.CarriageProductOrService_Desc;
                 } else {
                     carriageItem.Nominal = this.CarriageNominalCode;
                 }
@@ -626,9 +626,9 @@ namespace Garrora.Data {
             }
             Accounting.Providers.QuickBooksOnline.QBOItemAnalyser.ProcessItems_PURCHASE(ap as Garrora.Accounting.Providers.QuickBooksOnline.QBOAccountsProvider, ((Accounting.Providers.QuickBooksOnline.QBOPurchaseTransaction)ai_pc).Analysis);
 
-            bool includePartRefInInvoiceCreditPostedPurchaseCreditItems = Accounting.Settings.Accounts.QBO.IncludePartRefInDesc; //decide if we will include PartRef or not
+            bool includePartRefInInvoiceCreditPostedPurchaseCreditItems = Garrora.Settings.Accounts.QBO.IncludePartRefInDesc; //decide if we will include PartRef or not
 
-            if (Accounting.Settings.Accounts.QBO.PostPurchaseCreditAsSingleItem) {
+            if (Garrora.Settings.Accounts.QBO.PostPurchaseCreditAsSingleItem) {
                 ai_pc.Items.Add(this._AsQBOAccountingPC_SingleItem(pr, ai_pc, taxCodes));
             } else {
                 //!!! normal mode ITEM LINES
@@ -669,7 +669,7 @@ namespace Garrora.Data {
                     // A pack size above 1 rescales the QBO line the same way as for Xero, but from
                     // PriceEach before discount.
                     if (item.UnitOfPurchase > 1) {
-                        if (Accounting.Settings.Accounts.QBO.UnitOfPurchaseMode == Settings.Accounts.QBO.eUnitOfSalePurchaseMode.Quantity)
+                        if (Garrora.Settings.Accounts.QBO.UnitOfPurchaseMode == Settings.Accounts.QBO.eUnitOfSalePurchaseMode.Quantity)
                             ii.OrderQuantity = (double)item.Quantity / item.UnitOfPurchase;
                         else
                             ii.UnitPrice = Convert.ToDouble(item.PriceEach) / item.UnitOfPurchase;
@@ -710,7 +710,7 @@ namespace Garrora.Data {
                     ii.UnitOfSale = "1";
                     ii.FullNetAmount = Convert.ToDouble(this.Carriage);
                     ii.TaxRate = Convert.ToDouble(this.CarriageTaxRate);
-                    ii.Description = Accounting.Settings.Accounts.QBO.CarriageText;
+                    ii.Description = Garrora.Settings.Accounts.QBO.CarriageText;
                     ai_pc.Items.Add(ii);
                 }
             }
@@ -742,7 +742,7 @@ namespace Garrora.Data {
             // Tax code fallback: the global general code, then the supplier's general VAT code. A
             // single code shared by every item and by carriage wins over both. Mixed codes keep
             // the fallback.
-            int taxCodeToUse = Garrora.Accounting.Settings.Tax.GeneralTaxCode; //use this if there's nothing in items...
+            int taxCodeToUse = Garrora.Settings.Tax.GeneralTaxCode; //use this if there's nothing in items...
             if (this.Company != null)
                 taxCodeToUse = this.Company.GeneralVATCode;
 
@@ -790,21 +790,21 @@ namespace Garrora.Data {
             List<Accounting.TaxCode> taxCodes = ap.GetTaxCodes();
 
             bool isAutoGenerateAccountNumbersSet = false;
-            if (Accounting.Settings.Accounts.Sage200.Version == 16) {
+            if (Garrora.Settings.Accounts.Sage200.Version == 16) {
                 Sage200Core16.Sage200_16_App a = new Sage200Core16.Sage200_16_App();
                 isAutoGenerateAccountNumbersSet = a.IsAutoGenerateAccountNumbersSet_PURCHASE;
-            } else if (Accounting.Settings.Accounts.Sage200.Version == 17) {
+            } else if (Garrora.Settings.Accounts.Sage200.Version == 17) {
                 Sage200Core17_r2_sp1.Sage200_17_r2_sp1_App a = new Sage200Core17_r2_sp1.Sage200_17_r2_sp1_App();
                 isAutoGenerateAccountNumbersSet = a.IsAutoGenerateAccountNumbersSet_PURCHASE;
-            } else if (Accounting.Settings.Accounts.Sage200.Version == 18) {
+            } else if (Garrora.Settings.Accounts.Sage200.Version == 18) {
                 Sage200Core18.Sage200_18_App a = new Sage200Core18.Sage200_18_App();
                 isAutoGenerateAccountNumbersSet = a.IsAutoGenerateAccountNumbersSet_PURCHASE;
             }
-            else if (Accounting.Settings.Accounts.Sage200.Version == 19) {
+            else if (Garrora.Settings.Accounts.Sage200.Version == 19) {
                 Sage200Core19.Sage200_19_App a = new Sage200Core19.Sage200_19_App();
                 isAutoGenerateAccountNumbersSet = a.IsAutoGenerateAccountNumbersSet_PURCHASE;
             }
-            else if (Accounting.Settings.Accounts.Sage200.Version == 20)
+            else if (Garrora.Settings.Accounts.Sage200.Version == 20)
             {
                 Sage200Core20.Sage200_20_App a = new Sage200Core20.Sage200_20_App();
                 isAutoGenerateAccountNumbersSet = a.IsAutoGenerateAccountNumbersSet_PURCHASE;
@@ -832,7 +832,7 @@ namespace Garrora.Data {
                 if (!ap.SupplierExists(accountsInvoice.AccountRef)) {
                     info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.accountDoesntExist;
                     info.AdditionalInfo = accountsInvoice.AccountRef;
-                    if (this.Company != null && Accounting.Settings.Accounts.Sage200.AutoCreateNewAccounts) {
+                    if (this.Company != null && Garrora.Settings.Accounts.Sage200.AutoCreateNewAccounts) {
                         Accounting.Interfaces.IPurchaseRecord pr = this.Company.AsAccountingPurchaseRecord(ap);
                         string accountCode = "";
                         if ((pr as Accounting.Providers.Sage200.Sage200PurchaseRecord).SaveAsNew(out accountCode)) {
@@ -961,7 +961,7 @@ namespace Garrora.Data {
                     info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.accountDoesntExist;
                     info.AdditionalInfo = accountsInvoice.AccountRef;
 
-                    if (this.Company != null && Garrora.Accounting.Settings.Accounts.SageL50.AutoCreateNewAccounts
+                    if (this.Company != null && Garrora.Settings.Accounts.SageL50.AutoCreateNewAccounts
                         && this.Company.AsAccountingPurchaseRecord(ap).SaveAsNew()) {
                         if (ap.SupplierExists(accountsInvoice.AccountRef)) {
                             info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.unknown;
@@ -1039,7 +1039,7 @@ namespace Garrora.Data {
         /// setting.
         /// </summary>
         private void CheckForAccountsXero(TInvoice.AccountingCheckInfo info, Accounting.Providers.Xero.IXeroAccountsProvider ap, Accounting.Interfaces.IInvoice accountsPI) {
-            if (!Garrora.Accounting.Settings.Accounts.Xero.PostPIAsSingleItem) {
+            if (!Garrora.Settings.Accounts.Xero.PostPIAsSingleItem) {
                 decimal total = this.CarriageTaxAmount;
                 foreach (TPurchaseCreditItem item in this.Items)
                     total += item.TaxAmount;
@@ -1082,7 +1082,7 @@ namespace Garrora.Data {
 
             // When matching by account number, a blank CustomerAccountCode fails unless new
             // contacts get generated numbers.
-            if (Garrora.Accounting.Settings.Accounts.Xero.MatchContactByAccountNumber && string.IsNullOrEmpty(this.Company.CustomerAccountCode) && !Settings.Accounts.Xero.GenerateAccountNumbersForNewContacts) {
+            if (Garrora.Settings.Accounts.Xero.MatchContactByAccountNumber && string.IsNullOrEmpty(this.Company.CustomerAccountCode) && !Settings.Accounts.Xero.GenerateAccountNumbersForNewContacts) {
                 info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.accountCreationFailed;
                 info.AdditionalInfo = "The account number for '" + this.Company.DisplayName + "' is missing";
                 return;
@@ -1092,8 +1092,8 @@ namespace Garrora.Data {
 
             // Without a cache the contact is looked up live and its ID stored on the credit.
             // Guid.Empty means not found and is replaced by null.
-            if (Garrora.Accounting.Settings.Accounts.Xero.ContactCacheMode == Accounting.Settings.Accounts.Xero.eContactCacheMode.DoNotCache) {
-                if (Garrora.Accounting.Settings.Accounts.Xero.MatchContactByAccountNumber) {
+            if (Garrora.Settings.Accounts.Xero.ContactCacheMode == Garrora.Settings.Accounts.Xero.eContactCacheMode.DoNotCache) {
+                if (Garrora.Settings.Accounts.Xero.MatchContactByAccountNumber) {
                     if (ap is Accounting.Providers.Xero.XeroAccountsProvider) {
                         ((Accounting.Providers.XeroShared.IXeroCreditNote)accountsPI).ContactId = (ap as Accounting.Providers.Xero.XeroAccountsProvider).GetXeroContactIDFromGarroraCompany(accountsPI.AccountRef, Accounting.Providers.Xero.Helpers.XeroHelper.eCompanySearchMode.AccountNumber);
                     } else if (ap is Accounting.Providers.Xero2.Xero2AccountsProvider) {
@@ -1109,7 +1109,7 @@ namespace Garrora.Data {
                 companyExists = (((Accounting.Providers.XeroShared.IXeroCreditNote)accountsPI).ContactId != Guid.Empty);
                 if (!companyExists) ((Accounting.Providers.XeroShared.IXeroCreditNote)accountsPI).ContactId = null;
             } else {
-                if (Garrora.Accounting.Settings.Accounts.Xero.MatchContactByAccountNumber)
+                if (Garrora.Settings.Accounts.Xero.MatchContactByAccountNumber)
                     companyExists = TContext.Current.ConnectionSpecificData.AccountsCache.ContactExists(ap, accountsPI.AccountRef);
                 else
                     companyExists = TContext.Current.ConnectionSpecificData.AccountsCache.ContactNameExists(ap, this.Company.DisplayName);
@@ -1117,7 +1117,7 @@ namespace Garrora.Data {
 
             if (info.OK && !companyExists) {
                 info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.accountDoesntExist;
-                if (Garrora.Accounting.Settings.Accounts.Xero.MatchContactByAccountNumber)
+                if (Garrora.Settings.Accounts.Xero.MatchContactByAccountNumber)
                     info.AdditionalInfo = accountsPI.AccountRef;
                 else
                     info.AdditionalInfo = this.Company.DisplayName;
@@ -1127,10 +1127,10 @@ namespace Garrora.Data {
                 // accountCreationFailed, but info.OK is set back to true on most paths, so the
                 // caller receives the error code with OK still true. When caching is on, success
                 // is reported as a delayed existence check instead.
-                if (this.Company != null && Garrora.Accounting.Settings.Accounts.Xero.AutomaticallyCreateNewAccounts) {
+                if (this.Company != null && Garrora.Settings.Accounts.Xero.AutomaticallyCreateNewAccounts) {
                     try {
                         bool missingRequiredAddressFields = false;
-                        if (Accounting.Settings.Accounts.Xero.GenerateAccountNumbersForNewContacts) {
+                        if (Garrora.Settings.Accounts.Xero.GenerateAccountNumbersForNewContacts) {
                             this.Company.GenerateCompanyAccountCode(true, false, ref missingRequiredAddressFields, false);
                             if (this.Company.SomethingChanged) {
                                 this.Company.Update();
@@ -1139,7 +1139,7 @@ namespace Garrora.Data {
                         }
 
                         if (missingRequiredAddressFields) {
-                            if (Accounting.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
+                            if (Garrora.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
                                 info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.xeroDelayedContactExistenceCheck;
                             info.OK = true;
 
@@ -1148,7 +1148,7 @@ namespace Garrora.Data {
                                 if ((ap as Accounting.Providers.Xero.XeroAccountsProvider).CreateCompanyAndPost(this.Company, 
                                         Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByAccountNumber : Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByName)
                                         != null) {
-                                    if (Accounting.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
+                                    if (Garrora.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
                                         info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.xeroDelayedContactExistenceCheck;
                                     info.OK = true;
                                     return;
@@ -1158,7 +1158,7 @@ namespace Garrora.Data {
                                 if ((ap as Accounting.Providers.Xero2.Xero2AccountsProvider).CreateCompanyAndPost(this.Company,
                                             Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByAccountNumber : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByName)
                                             != null) {
-                                    if (Accounting.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
+                                    if (Garrora.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
                                         info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.xeroDelayedContactExistenceCheck;
                                     info.OK = true;
                                     return;
@@ -2084,7 +2084,7 @@ namespace Garrora.Data {
                 if (!CompanyAccountCode_CACHED) {
                     this._CompanyAccountCode = string.Empty;
                     if (this.Company != null)
-                        if (Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
+                        if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
                             this._CompanyAccountCode = this.Company.CustomerAccountCode;
                         else
                             this._CompanyAccountCode = this.Company.SupplierAccountCode;
@@ -2411,15 +2411,15 @@ namespace Garrora.Data {
                 this.Currency = TCurrency.DefaultCurrency;
                 this.CarriageTaxCodeID = TTaxCode.GetIDFromCode(Settings.Tax.CarriageTaxCode);
             }
-            if (Garrora.Accounting.Settings.Accounts.EnableAccountsIntegration
-                && Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200) {
-                this.CarriageNominalCode = Garrora.Accounting.Settings.Accounts.Sage200.CarriagePurchaseNominal;
-                this.Sage200CarriageCostCentre = Garrora.Accounting.Settings.Accounts.Sage200.CarriagePurchaseNominalCC;
-                this.Sage200CarriageDept = Garrora.Accounting.Settings.Accounts.Sage200.CarriagePurchaseNominalDept;
-            } else if (Garrora.Accounting.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
-                this.CarriageNominalCode = Garrora.Accounting.Settings.Accounts.Xero.CarriagePurchaseNominal;
+            if (Garrora.Settings.Accounts.EnableAccountsIntegration
+                && Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200) {
+                this.CarriageNominalCode = Garrora.Settings.Accounts.Sage200.CarriagePurchaseNominal;
+                this.Sage200CarriageCostCentre = Garrora.Settings.Accounts.Sage200.CarriagePurchaseNominalCC;
+                this.Sage200CarriageDept = Garrora.Settings.Accounts.Sage200.CarriagePurchaseNominalDept;
+            } else if (Garrora.Settings.Accounts.Provider == Accounting.AccountsProvider.Xero) {
+                this.CarriageNominalCode = Garrora.Settings.Accounts.Xero.CarriagePurchaseNominal;
             } else {
-                this.CarriageNominalCode = Garrora.Accounting.Settings.Accounts.SageL50.CarriagePurchaseNominal;
+                this.CarriageNominalCode = Garrora.Settings.Accounts.SageL50.CarriagePurchaseNominal;
             }
         }
 
@@ -2607,12 +2607,12 @@ namespace Garrora.Data {
                 // The nominal copy mode decides the source. CopyFromProduct takes the product's
                 // purchase nominal, or the item's own nominal when the product has none.
                 // CopyFromItem takes the item's nominal. Any other mode leaves it blank.
-                if (Garrora.Accounting.Settings.Products.CopyNominalMode == Garrora.Accounting.Settings.Products.eCopyNominalMode.CopyFromProduct
+                if (Garrora.Settings.Products.CopyNominalMode == Garrora.Settings.Products.eCopyNominalMode.CopyFromProduct
                     && poi.Product != null && !String.IsNullOrEmpty(poi.Product.PurchaseNominalCode)) {
                     poiTo.SageNominalCode = poi.Product.PurchaseNominalCode;
                 }
-                else if (Settings.Products.CopyNominalMode == Garrora.Accounting.Settings.Products.eCopyNominalMode.CopyFromProduct
-                    || Settings.Products.CopyNominalMode == Garrora.Accounting.Settings.Products.eCopyNominalMode.CopyFromItem) {
+                else if (Settings.Products.CopyNominalMode == Garrora.Settings.Products.eCopyNominalMode.CopyFromProduct
+                    || Settings.Products.CopyNominalMode == Garrora.Settings.Products.eCopyNominalMode.CopyFromItem) {
                     poiTo.SageNominalCode = poi.SageNominalCode;
                 }
             }

@@ -2830,14 +2830,14 @@ namespace Garrora.Data
 				TContact c = new TContact(SignatureToAdd.ForeignID, eReadOptions.Active);
 				if (c.ID > 0 && TContext.Current.UserInfo.User.ContactID != c.ID && c.NotifyOnSignautreUse == true)
 				{
-					Garrora.Data.eMessageTransport e = eMessageTransport.Unknown;
+					Garrora.eMessageTransport e = eMessageTransport.Unknown;
 					// An unknown or blank transport value parses to the default and sends nothing.
-					Enum.TryParse<Garrora.Data.eMessageTransport>(c.NotifyOnSignatureUseTrasportation, out e);
+					Enum.TryParse<Garrora.eMessageTransport>(c.NotifyOnSignatureUseTrasportation, out e);
 					switch (e)
 					{
-						case Garrora.Data.eMessageTransport.Unknown:
+						case Garrora.eMessageTransport.Unknown:
 							break;
-						case Garrora.Data.eMessageTransport.SMTP:
+						case Garrora.eMessageTransport.SMTP:
 							// When Graph sending is on, the SMTP option goes through Microsoft
 							// Graph, and the message is queued without a from address.
 							if (Settings.MSGraph.SendAutomatedEmailsViaMSGraph)
@@ -2849,10 +2849,10 @@ namespace Garrora.Data
 								new Garrora.Data.TMessageQueue(e, c.EmailAddress, Settings.SMTP.FromAddress, "Your signature has just been applied to PI " + InvoiceRef + " by " + TContext.Current.UserInfo.User.DisplayName);
 							}
 							break;
-						case Garrora.Data.eMessageTransport.SMS:
+						case Garrora.eMessageTransport.SMS:
 							new Garrora.Data.TMessageQueue(eMessageTransport.SMS, c.Mobile, Settings.TextMessage.FromNumber, "Your signature has just been applied to PI " + InvoiceRef + " by " + TContext.Current.UserInfo.User.DisplayName);
 							break;
-						case Garrora.Data.eMessageTransport.Internal:
+						case Garrora.eMessageTransport.Internal:
 							if (c.User != null)
 							{
 								new Garrora.Data.TMessageQueue(eInternalMessageType.Message, "", c.User.ID, "Your signature has just been applied to PI " + InvoiceRef + " by " + TContext.Current.UserInfo.User.DisplayName, false);

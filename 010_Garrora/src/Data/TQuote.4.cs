@@ -1,6 +1,7 @@
 using Garrora.Interfaces;
 namespace Garrora.Data {
 	using Garrora.Accounting;
+	using Settings = Garrora.Settings;
 	using System;
 	using System.Collections.Generic;
 	using System.Data;

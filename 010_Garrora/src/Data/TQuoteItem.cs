@@ -1226,7 +1226,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _ChargeOutRate_Rate, value))
                 {
                     _ChargeOutRate_Rate = value;
-                    if (this.ItemType == TBase.eItemType.Time &&
+                    if (this.ItemType == Garrora.eItemType.Time &&
                         this.CostRate_Rate != 0)
                     {
                         // This is the inverse of the Markup setter: charge 50 and cost 40 give
@@ -1293,7 +1293,7 @@ namespace Garrora.Data
                     // The markup is recomputed only for a positive cost rate. A negative cost rate
                     // leaves the markup unchanged here, whereas the charge-rate setter accepts any
                     // nonzero value.
-                    if (this.ItemType == TBase.eItemType.Time && this.CostRate_Rate > 0)
+                    if (this.ItemType == Garrora.eItemType.Time && this.CostRate_Rate > 0)
                     {
                         this._Markup = Rounding.Round((ChargeOutRate_Rate - CostRate_Rate) / CostRate_Rate * 100m, 2);
                     }

@@ -694,7 +694,7 @@ namespace Garrora.Data
             // ForeignTable is put into the text inside quotes, so its value becomes part of the
             // SQL.
             return GetList(
-                Core.Sql.Format(
+                Garrora.Data.Sql.Format(
                 @"select  {0}.* 
 						from {0} 
 						where OriginTable='{1}' and OriginID = {2} {!dad}", true

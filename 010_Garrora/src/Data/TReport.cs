@@ -16,8 +16,8 @@ namespace Garrora.Data
     /// </summary>
     public class TReport : TBase, IIsLinkable
     {
-        public static string DatabaseTableName = Core.TConst.ObjectMetadata[typeof(TReport)].DatabaseTable;
-        public static string FriendlyName = Core.TConst.ObjectMetadata[typeof(TReport)].FriendlyName;
+        public static string DatabaseTableName = Garrora.TConst.ObjectMetadata[typeof(TReport)].DatabaseTable;
+        public static string FriendlyName = Garrora.TConst.ObjectMetadata[typeof(TReport)].FriendlyName;
 
         bool _IsWidget;
 

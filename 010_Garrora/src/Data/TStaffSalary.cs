@@ -16,8 +16,8 @@ namespace Garrora.Data
             Hourly
         }
 
-        public static string DatabaseTableName = Core.TConst.ObjectMetadata[typeof(TStaffSalary)].DatabaseTable;
-        public static string FriendlyName = Core.TConst.ObjectMetadata[typeof(TStaffSalary)].FriendlyName;
+        public static string DatabaseTableName = Garrora.TConst.ObjectMetadata[typeof(TStaffSalary)].DatabaseTable;
+        public static string FriendlyName = Garrora.TConst.ObjectMetadata[typeof(TStaffSalary)].FriendlyName;
 
         public int ContactID
         { 

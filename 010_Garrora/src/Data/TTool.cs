@@ -1553,7 +1553,7 @@ namespace Garrora.Data
         public string GetSubject(eMessageTransport transportType, TUserObjectInterestLinkContainer linkContainer)
         {
             // SMS messages have no subject, so an empty string is always returned for them.
-            if(transportType == TBase.eMessageTransport.SMS)
+            if(transportType == Garrora.eMessageTransport.SMS)
             {
                 return "";
             }
@@ -1579,7 +1579,7 @@ namespace Garrora.Data
         public string GetMessage(eMessageTransport transportType, TUserObjectInterestLinkContainer linkContainer)
         {
             // SMS gets the short plain text used for email subjects, with no HTML.
-            if (transportType == TBase.eMessageTransport.SMS)
+            if (transportType == Garrora.eMessageTransport.SMS)
             {
                 if (linkContainer != null)
                 {

@@ -2799,7 +2799,7 @@ namespace Garrora.Data
         //
         public static void LogLogin()
         {
-            TUserInfo userInfo = Core.TBase.GetUserInfo();
+            TUserInfo userInfo = Garrora.Data.TBase.GetUserInfo();
 
             Int32 id = userInfo.UserID;
             try

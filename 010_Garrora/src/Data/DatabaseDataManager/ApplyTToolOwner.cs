@@ -12,7 +12,7 @@ namespace Garrora.Data.DatabaseDataManager
         {
             // Every TTool row that matches {!dad} gets OwnerApp set to the TTool enum value,
             // stored as its int.
-            Sql.Execute(Sql.Format("update {0} set [OwnerApp]={1} where 1=1 {!dad}", TTool.DatabaseTableName, (int)Core.TConst.eOwnerApp.TTool));
+            Sql.Execute(Sql.Format("update {0} set [OwnerApp]={1} where 1=1 {!dad}", TTool.DatabaseTableName, (int)Garrora.TConst.eOwnerApp.TTool));
 
             return new DataVersionChangeRunResult() { Message = "OK", Result = eResult.OK };
         }

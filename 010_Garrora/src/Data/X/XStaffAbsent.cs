@@ -15,7 +15,7 @@ namespace Garrora.Data.X
     /// table, so absences share the staff member's classifications rather than having their own.
     /// </summary>
     [TypeDescriptionProvider(typeof(XClassificationTypeDescriptionProvider<XStaffAbsent>))]
-    public class XStaffAbsent : XBase, IXClassifications, Interfaces.IAbsent
+    public class XStaffAbsent : XBase, IXClassifications, Garrora.Interfaces.IAbsent
     {
         protected override string GetDatabaseTableName
         {

@@ -13,7 +13,7 @@ namespace Garrora.Data.X.Amalgamation
     /// this row type.
     /// </summary>
     [TypeDescriptionProvider(typeof(XClassificationTypeDescriptionProvider<XAInvoiceCredit>))]
-    public class XAInvoiceCredit : XABase, Interfaces.IPrintable
+    public class XAInvoiceCredit : XABase, Garrora.Interfaces.IPrintable
     {
         public override int GetHashCode()
         {
