@@ -10,9 +10,9 @@ namespace Garrora.Data.DatabaseDataManager
 
         public override DataVersionChangeRunResult Run()
         {
-            // Every TTool row that matches {!dad} gets OwnerApp set to the TTool enum value,
-            // stored as its int.
-            Sql.Execute(Sql.Format("update {0} set [OwnerApp]={1} where 1=1 {!dad}", TTool.DatabaseTableName, (int)Core.TConst.eOwnerApp.TTool));
+            // Every TTool row that matches {!dad} gets OwnerApp set to the running application's
+            // flavour, as TTool.Add stamps new tools, stored as its int.
+            Sql.Execute(Sql.Format("update {0} set [OwnerApp]={1} where 1=1 {!dad}", TTool.DatabaseTableName, (int)TContext.Current.ApplicationFlavour.Minor));
 
             return new DataVersionChangeRunResult() { Message = "OK", Result = eResult.OK };
         }

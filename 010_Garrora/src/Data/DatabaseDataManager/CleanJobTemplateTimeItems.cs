@@ -26,7 +26,7 @@ namespace Garrora.Data.DatabaseDataManager
             }
             else
             {
-                List<int> jobItemIds = Sql.ExecuteSQLGetIntList(Sql.Format("select JobItem.ID from JobItem inner join Job on Job.ID = JobItem.JobID Where Job.IsTemplate = {true} and JobItem.ItemType = 'TIME' and JobItem.Archived = {false} and JobItem.Deleted = {false} and JobITem.[__Draft] = {false}"), returnListOfZeroWhenTableIsEmpty: false);
+                List<int> jobItemIds = Sql.ExecuteSQLGetIntList(Sql.Format("select JobItem.ID from JobItem inner join Job on Job.ID = JobItem.JobID Where Job.IsTemplate = {true} and JobItem.ItemType = 'TIME' and JobItem.Archived = {false} and JobItem.Deleted = {false} and JobITem.[__Draft] = {false}"));
 
                 // If no items match, the list is empty and no update runs.
                 if (jobItemIds.Count > 0)

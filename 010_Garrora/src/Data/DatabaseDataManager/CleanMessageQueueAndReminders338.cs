@@ -76,7 +76,7 @@ namespace Garrora.Data.DatabaseDataManager
                 {
                     try
                     {
-                        TGlobalSetting reentrancy = new TGlobalSetting("SYSTEM", "338 MQ/REMINDER CLEANUP GUID", false);
+                        TGlobalSetting reentrancy = new TGlobalSetting("SYSTEM", "338 MQ/REMINDER CLEANUP GUID", false, "");
                         TimeSpan ts = DateTime.Now - reentrancy.DateAdded;
                         // A lock setting older than one hour counts as stale and is deleted, so an
                         // interrupted run does not block this step forever.

@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using Garrora.Data.X.Attributes;
 using static Core.Db;
 using Core;
-using System.Core.Support;
 
 namespace Garrora.Data.SchemaManagement
 {

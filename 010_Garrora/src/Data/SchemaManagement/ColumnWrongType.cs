@@ -1,7 +1,6 @@
 using System;
 using Garrora.Data.SchemaManagement.Schemas;
 using Core;
-using System.Core.Support;
 
 namespace Garrora.Data.SchemaManagement
 {

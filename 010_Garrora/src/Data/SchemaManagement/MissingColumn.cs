@@ -1,6 +1,5 @@
 using Garrora.Data.SchemaManagement.Schemas;
 using Core;
-using System.Core.Support;
 using Core.Exceptions;
 
 namespace Garrora.Data.SchemaManagement

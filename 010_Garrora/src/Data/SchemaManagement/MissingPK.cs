@@ -1,4 +1,3 @@
-using System.Core.Support;
 using Core.Exceptions;
 
 namespace Garrora.Data.SchemaManagement

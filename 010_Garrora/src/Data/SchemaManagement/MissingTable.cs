@@ -4,7 +4,6 @@ using Garrora.Data.SchemaManagement.Schemas;
 using System.IO;
 using Core;
 using Core.Exceptions;
-using System.Core.Support;
 
 namespace Garrora.Data.SchemaManagement
 {

@@ -3,7 +3,6 @@ using Garrora.Data.SchemaManagement.Schemas;
 using System.IO;
 using Core;
 using Core.Exceptions;
-using System.Core.Support;
 
 namespace Garrora.Data.SchemaManagement
 {

@@ -249,6 +249,16 @@ namespace Garrora.Data.X
         }
 
         /// <summary>
+        /// Runs the template for this object's own type; the X classes override it with the typed call.
+        /// </summary>
+        public virtual IList RunReport(TReportTemplate report, string cacheGuid, Core.eMinorFlavour minorFlavour, int customerID, int userID, int contactID, IEnumerable<int> siteGroupings)
+        {
+            MethodInfo runReport = typeof(XBase).GetMethods(BindingFlags.Public | BindingFlags.Static)
+                .First(m => m.Name == nameof(RunReport) && m.IsGenericMethodDefinition && m.GetParameters().Length == 7);
+            return (IList)runReport.MakeGenericMethod(GetType()).Invoke(null, new object[] { report, cacheGuid, minorFlavour, customerID, userID, contactID, siteGroupings });
+        }
+
+        /// <summary>
         /// Only the four remote portal flavours are restricted; every other flavour gets the
         /// criteria unchanged. The search class comes from the template's descriptor. If it is not
         /// a TSearchableFieldClass, the criteria are also unchanged.
@@ -3992,7 +4002,23 @@ namespace Garrora.Data.X
         // ===== Data Loading ===== //
         #region Data Loading
 
-        public abstract TSearch GetSearchObject();
+        /// <summary>
+        /// The search that GetList runs when the caller hands none in; by default one over this
+        /// class's own table.
+        /// </summary>
+        public virtual TSearch GetSearchObject()
+        {
+            return new XTableSearch(GetDatabaseTableName, GetTBaseType());
+        }
+
+        /// <summary>
+        /// The search field ("friendly name|(type)|table|column") that selects one object of this
+        /// type by its ID.
+        /// </summary>
+        public virtual string GetSearchIDFieldName
+        {
+            get { return "ID|(int)|" + GetDatabaseTableName.Trim('[', ']') + "|ID"; }
+        }
 
         internal abstract void BuildResultSpecific(string path, XStuff stuff);
 

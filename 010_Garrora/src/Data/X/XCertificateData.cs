@@ -199,10 +199,10 @@ namespace Garrora.Data.X
             private set;
         }
 
-        [Garrora.Data_Classes.X.XPropertyDependency("ContactSyncs", new string[] {
+        [XPropertyDependency("ContactSyncs", new string[] {
             "ID"
         })]
-        [Garrora.Data_Classes.X.XPropertyDependency("this", new string[] { nameof(Queued) })]
+        [XPropertyDependency("this", new string[] { nameof(Queued) })]
         [GarroraReportOptions(true, false, "Cloud Status")]
         public string Status
         {

@@ -29,7 +29,7 @@ namespace Garrora.Data.X
         {
             // The table name comes from the metadata registered for TCertificateData, so this
             // read-only view always reads the same table as the editable class.
-            get { return Garrora.Data_Classes.TConst.ObjectMetadata[typeof(Garrora.Data_Classes.TCertificateData)].DatabaseTable; }
+            get { return TConst.ObjectMetadata[typeof(TCertificateData)].DatabaseTable; }
         }
 
         #region XForeignKeys

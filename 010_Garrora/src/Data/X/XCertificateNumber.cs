@@ -10,7 +10,7 @@ namespace Garrora.Data.X
     {
         protected override string GetDatabaseTableName
         {
-            get { return Garrora.Data_Classes.TConst.ObjectMetadata[typeof(Garrora.Data_Classes.TCertificateNumber)].DatabaseTable; }
+            get { return TConst.ObjectMetadata[typeof(TCertificateNumber)].DatabaseTable; }
         }
 
         #region Fields

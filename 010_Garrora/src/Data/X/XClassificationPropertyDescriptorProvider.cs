@@ -53,7 +53,7 @@ namespace Garrora.Data.X {
                     case eClassificationFreeNumberFormat.WholeNumber:
                         returnValue = $"{classificationContainerPropertyName}.{ClassificationUtils.EncodeClassification(c.ID)}.ValueInteger";
                         break;
-                    case eClassificationFreeNumberFormat.DecimalToFourDP:
+                    case eClassificationFreeNumberFormat.Decimal:
                         returnValue = $"{classificationContainerPropertyName}.{ClassificationUtils.EncodeClassification(c.ID)}.ValueDecimal";
                         break;
                     default:

@@ -375,7 +375,7 @@ namespace Garrora.Data.X
         /// Each name here must match the property behind its foreign key; the related properties
         /// stay null or empty if the read is left out.
         /// </summary>
-        internal override void BuildResultSpecific(string path, Garrora.Data.XStuff stuff)
+        internal override void BuildResultSpecific(string path, XStuff stuff)
         {
             this.ReadList<Garrora.Data.X.XEquipment, Garrora.Data.X.XClassificationLink>(path, stuff, "ClassificationLinks");
             this.ReadSingleton<Garrora.Data.X.XEquipment, Garrora.Data.X.XRefrigerentSystem>(path, stuff, "RefrigerationSystem");

@@ -15,7 +15,7 @@ namespace Garrora.Data.X
     /// ActionListRequiredProperties and ActionListGroup exist to meet that contract.
     /// </summary>
     [TypeDescriptionProvider(typeof(XActionListAnswerProvider<XEquipmentActionListLink>))]
-    public class XEquipmentActionListLink : XBase, Garrora.Data.X.IXActionListAnswerProvider
+    public class XEquipmentActionListLink : XBase, Interfaces.IXActionListAnswerProvider
     {
         public override TSearch GetSearchObject()
         {

@@ -160,7 +160,7 @@ namespace Garrora.Data.X
         /// Fills both the Equipment and Job references from the joined result; the derived
         /// properties read empty or zero until this has run.
         /// </summary>
-        internal override void BuildResultSpecific(string path, Garrora.Data.XStuff stuff)
+        internal override void BuildResultSpecific(string path, XStuff stuff)
         {
             this.ReadSingleton<XEquipmentLink, XEquipment>(path, stuff, "Equipment");
             this.ReadSingleton<XEquipmentLink, XJob>(path, stuff, "Job");

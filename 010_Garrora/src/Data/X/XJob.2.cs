@@ -10,7 +10,7 @@ using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {
-    public partial class XJob : XBase, IXClassifications, Interfaces.IHasCloudStatus, IXPreloadNotes, Interfaces.IPrintable, Interfaces.INumberedDocument
+    public partial class XJob : XBase, IXClassifications, Garrora.Interfaces.IHasCloudStatus, IXPreloadNotes, Garrora.Interfaces.IPrintable, Garrora.Interfaces.INumberedDocument
     {
         #region Item/Activity Hours
 

@@ -263,7 +263,7 @@ namespace Garrora.Data.X {
             }
         }
 
-        [XForeignKey("VJobHasQueued", "SyncGUID", "SyncGUID", XBase.eXReadOption.NONE_UseWithCare, XBase.eXJoinType.LEFT)]
+        [XForeignKey("VJobHasQueued", "SyncGUID", "SyncGUID", eXReadOption.NONE_UseWithCare, eXJoinType.LEFT)]
         public XVJobHasQueued JobHasQueued { get; private set; }
 
         /// <summary>
@@ -537,13 +537,13 @@ namespace Garrora.Data.X {
         /// Joined on the literal table name "[Job]" plus this job's ID, since the linker view is
         /// shared across record types.
         /// </summary>
-        [XForeignKey("VSILinker", "ForeignTable|ForeignID", "#LITERAL_STRING#[Job]|ID", XBase.eXReadOption.NONE_UseWithCare, XBase.eXJoinType.LEFT)]
+        [XForeignKey("VSILinker", "ForeignTable|ForeignID", "#LITERAL_STRING#[Job]|ID", eXReadOption.NONE_UseWithCare, eXJoinType.LEFT)]
         public List<XVSILinker> SILinkers { get; private set; }
 
-        [XForeignKey("VSILinker1", "ForeignTable|ForeignID", "#LITERAL_STRING#[Job]|ID", XBase.eXReadOption.NONE_UseWithCare, XBase.eXJoinType.LEFT)]
+        [XForeignKey("VSILinker1", "ForeignTable|ForeignID", "#LITERAL_STRING#[Job]|ID", eXReadOption.NONE_UseWithCare, eXJoinType.LEFT)]
         public List<XVSILinker> SILinkers1 { get; private set; }
 
-        [XForeignKey("VSILinker2", "ForeignTable|ForeignID", "#LITERAL_STRING#[Job]|ID", XBase.eXReadOption.NONE_UseWithCare, XBase.eXJoinType.LEFT)]
+        [XForeignKey("VSILinker2", "ForeignTable|ForeignID", "#LITERAL_STRING#[Job]|ID", eXReadOption.NONE_UseWithCare, eXJoinType.LEFT)]
         public List<XVSILinker> SILinkers2 { get; private set; }
 
 

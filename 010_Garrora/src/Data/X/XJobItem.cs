@@ -47,7 +47,7 @@ namespace Garrora.Data.X
 		#endregion
 		#region Classification
 
-		[Garrora.Data.XFoxyClassificationContainer(eClassificationTableName.JobSheet, "Jobsheet")]
+		[XFoxyClassificationContainer(eClassificationTableName.JobSheet, "Jobsheet")]
 		[XPropertyDependency("Job", "ClassificationContainer")]
 		public TClassificationContainer JobClassificationContainer
 		{

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Search;
 using Garrora.Utilities;
-using static Garrora.Utilities.Info;
 
 namespace Garrora.Data.X
 {

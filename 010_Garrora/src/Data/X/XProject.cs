@@ -54,7 +54,7 @@ namespace Garrora.Data.X
             return XBase.GetPropertyName<int>(() => this.ProjectNumber);
         }
 
-        [XForeignKey("Contact", "ID", "ResponsibleUserID", Core.eXReadOption.ActiveAndArchived, Core.eXJoinType.LEFT, "")]
+        [XForeignKey("Contact", "ID", "ResponsibleUserID", eXReadOption.ActiveAndArchived, eXJoinType.LEFT, "")]
         public XContact ResponsibleUser { get; private set; }
 
         [XPropertyDependency("ResponsibleUser", new string[] { "FullName" })]
@@ -72,7 +72,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [XForeignKey("User", "ID", "AddedUserID", Core.eXReadOption.ActiveAndArchived, Core.eXJoinType.LEFT, "")]
+        [XForeignKey("User", "ID", "AddedUserID", eXReadOption.ActiveAndArchived, eXJoinType.LEFT, "")]
         public XUser CreatedByUser { get; private set; }
 
         private bool Notes_Sorted = false;

@@ -186,7 +186,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [XForeignKey(nameof(ServiceLevelAgreement), "ID", nameof(ServiceLevelAgreementID))]
+        [XForeignKey(nameof(ServiceLevelAgreement), "ID", nameof(ServiceLevelAgreementID), eXReadOption.NONE_UseWithCare)]
         public XServiceLevelAgreement ServiceLevelAgreement { get; private set; }
 
         // Dependent on persisted properties in ServiceLevelAgreement object
@@ -573,7 +573,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [XForeignKey(nameof(Ticket), "ID", nameof(ForeignID))]
+        [XForeignKey(nameof(Ticket), "ID", nameof(ForeignID), eXReadOption.NONE_UseWithCare)]
         public XTicket Ticket { get; private set; }
         #region Custom SLA
         public System.Collections.Generic.List<DayOfWeek> GetWorkDays() 
@@ -590,10 +590,10 @@ namespace Garrora.Data.X
 
         internal override void BuildResultSpecific(string path, XStuff stuff)
         {
-            // Both the agreement and the ticket are read with deleted rows included, so instances
-            // tied to deleted records still report their details.
-            ReadSingleton<XServiceLevelAgreementInstanceTicket, XServiceLevelAgreement>(path, stuff, "ServiceLevelAgreement", readDeleted: true);
-            ReadSingleton<XServiceLevelAgreementInstanceTicket, XTicket>(path, stuff, "Ticket", readDeleted: true);
+            // Both joins read deleted rows too (their foreign keys read with no status filter), so
+            // instances tied to deleted records still report their details.
+            ReadSingleton<XServiceLevelAgreementInstanceTicket, XServiceLevelAgreement>(path, stuff, "ServiceLevelAgreement");
+            ReadSingleton<XServiceLevelAgreementInstanceTicket, XTicket>(path, stuff, "Ticket");
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using Garrora.ReportClasses;
 using Garrora.Search;
 using Garrora.Data.X.Interfaces;
 
-using Core = Garrora.X.Core;
 
 namespace Garrora.Data.X
 {
@@ -15,7 +14,7 @@ namespace Garrora.Data.X
     /// table, so absences share the staff member's classifications rather than having their own.
     /// </summary>
     [TypeDescriptionProvider(typeof(XClassificationTypeDescriptionProvider<XStaffAbsent>))]
-    public class XStaffAbsent : XBase, IXClassifications, Interfaces.IAbsent
+    public class XStaffAbsent : XBase, IXClassifications, Garrora.Interfaces.IAbsent
     {
         protected override string GetDatabaseTableName
         {

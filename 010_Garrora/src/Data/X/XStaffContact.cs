@@ -623,15 +623,15 @@ namespace Garrora.Data.X
                     {
                         // The list is handed over as IAbsent so the shared calculation on TContact
                         // can score it.
-                        return o as Interfaces.IAbsent;
+                        return o as Garrora.Interfaces.IAbsent;
                     }), true);
             }
         }
 
-        [XForeignKey("StaffVacation", "ContactID", "ID", XBase.eXReadOption.Active, XBase.eXJoinType.LEFT)]
+        [XForeignKey("StaffVacation", "ContactID", "ID", eXReadOption.Active, eXJoinType.LEFT)]
         public List<XStaffVacation> Holidays { get; private set; }
 
-        [XForeignKey("StaffAbsent", "ContactID", "ID", XBase.eXReadOption.Active, XBase.eXJoinType.LEFT)]
+        [XForeignKey("StaffAbsent", "ContactID", "ID", eXReadOption.Active, eXJoinType.LEFT)]
         public List<XStaffAbsent> AbsentList { get; private set; }
 
         [GarroraReportOptions(true, false, "Furlough Ref")]
@@ -731,7 +731,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [XForeignKey("StaffFurlough", "ContactID", "ID", XBase.eXReadOption.Active, XBase.eXJoinType.LEFT)]
+        [XForeignKey("StaffFurlough", "ContactID", "ID", eXReadOption.Active, eXJoinType.LEFT)]
         public List<XStaffFurlough> FurloughList { get; private set; }
 
         /// <summary>

@@ -221,14 +221,14 @@ namespace Garrora.Data.X
             }
         }
 
-        [XForeignKey(nameof(Contact), "ID", "ContactID")]
+        [XForeignKey(nameof(Contact), "ID", "ContactID", eXReadOption.NONE_UseWithCare)]
         public XContact Contact { get; private set; }
         internal override void BuildResultSpecific(string path, XStuff stuff)
         {
             // Classification links are read so that the type description provider on this class
-            // can expose them. Deleted links and deleted contacts are included.
-            ReadList<XStaffFurlough, XClassificationLink>(path, stuff, "ClassificationLinks", readDeleted: true);
-            ReadSingleton<XStaffFurlough, XContact>(path, stuff, "Contact", readDeleted: true);
+            // can expose them. The contact's join reads deleted contacts too.
+            ReadList<XStaffFurlough, XClassificationLink>(path, stuff, "ClassificationLinks");
+            ReadSingleton<XStaffFurlough, XContact>(path, stuff, "Contact");
         }
 
         protected override void LoadDataSpecific(System.Data.Common.DbDataReader dr, System.Collections.Generic.List<FieldItem> nonXBaseFieldItems)

@@ -6,7 +6,6 @@ using Garrora.ReportClasses;
 using Garrora.Search;
 using Garrora.Data.X.Interfaces;
 
-using Core = Garrora.X.Core;
 
 namespace Garrora.Data.X
 {

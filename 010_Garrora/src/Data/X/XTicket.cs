@@ -6,7 +6,6 @@ using System.Text;
 using Garrora.Search;
 using Garrora.ReportClasses;
 using System.Data.Common;
-using TTicket = Garrora.Data.JoinTable.TTicket;
 
 namespace Garrora.Data.X
 {
@@ -18,9 +17,7 @@ namespace Garrora.Data.X
     {
         protected override string GetDatabaseTableName
         {
-            // Table name taken from the metadata of the join-table ticket type, so both must point
-            // at the same table.
-            get { return Garrora.Data.JoinTable.TConst.ObjectMetadata[typeof(Garrora.Data.JoinTable.TTicket)].DatabaseTable; }
+            get { return TConst.ObjectMetadata[typeof(TTicket)].DatabaseTable; }
         }
 
         public override System.Collections.IList RunReport(Garrora.ReportClasses.TReportTemplate report, String cacheGuid, Core.eMinorFlavour minorFlavour, int customerID, int userID, int contactID, IEnumerable<int> siteGroupings)

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Garrora.ReportClasses;
 using Garrora.Search;
 
-using Core = Garrora.X.Core;
 
 namespace Garrora.Data.X
 {

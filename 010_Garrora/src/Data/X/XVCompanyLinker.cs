@@ -48,7 +48,7 @@ namespace Garrora.Data.X
 		/// LEFT join with the active read option, so Company is null for a link to a company that
 		/// is not active.
 		/// </summary>
-		[XForeignKey("Company", "ID", "CompanyID", Core.eXReadOption.Active, Core.eXJoinType.LEFT)]
+		[XForeignKey("Company", "ID", "CompanyID", eXReadOption.Active, eXJoinType.LEFT)]
 		public XCompany Company { get; private set; }
 
 		#region MANUALLY ADD ADDITIONAL FIELDS HERE - DO NOT REMOVE THESE LINES:  EOT20110308111107 STATIC CODE

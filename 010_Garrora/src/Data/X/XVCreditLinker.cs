@@ -54,7 +54,7 @@ namespace Garrora.Data.X
 		/// LEFT join with the active read option: when the credit is not active the row still comes
 		/// back, with Credit left null.
 		/// </summary>
-		[XForeignKey("Credit", "ID", "CreditID", Core.eXReadOption.Active, Core.eXJoinType.LEFT)]
+		[XForeignKey("Credit", "ID", "CreditID", eXReadOption.Active, eXJoinType.LEFT)]
 		public XCredit Credit { get; private set; }
 
 		[XPropertyDependency("Credit", "CreditNumber")]

@@ -50,7 +50,7 @@ namespace Garrora.Data.X
 		/// <summary>
 		/// LEFT join, so PurchaseCreditItem is null when the linked line is not active.
 		/// </summary>
-		[XForeignKey("PurchaseCreditItem", "ID", "PCItemID", Core.eXReadOption.Active, Core.eXJoinType.LEFT)]
+		[XForeignKey("PurchaseCreditItem", "ID", "PCItemID", eXReadOption.Active, eXJoinType.LEFT)]
 		public XPurchaseCreditItem PurchaseCreditItem { get; private set; }
 
 

@@ -147,12 +147,12 @@ namespace Garrora.Data.X
         {
             if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
-                Sql.Execute("drop view [VPIItemLinker1]", throwException: false);
-                Sql.Execute("drop view [VPIItemLinker2]", throwException: false);
+                Sql.Execute("drop view [VPIItemLinker1]", exceptionOnError: false);
+                Sql.Execute("drop view [VPIItemLinker2]", exceptionOnError: false);
             }
             else
             {
-                Sql.Execute("drop view " + DatabaseTableName, throwException: false);
+                Sql.Execute("drop view " + DatabaseTableName, exceptionOnError: false);
             }
         }
     }

@@ -86,7 +86,7 @@ namespace Garrora.Data.X
         /// Fills the Project reference from the joined result; the ProjectNumber, charge, currency
         /// and rate properties stay null until this has run.
         /// </summary>
-        internal override void BuildResultSpecific(string path, Garrora.Data.XStuff stuff)
+        internal override void BuildResultSpecific(string path, XStuff stuff)
         {
             this.ReadSingleton<Garrora.Data.X.XVProjectLinker, Garrora.Data.X.XProject>(path, stuff, "Project");
         }

@@ -44,7 +44,7 @@ namespace Garrora.Data.X
 		public string Reason { get; private set; }
 
 
-		[XForeignKey("PurchaseCredit", "ID", "PurchaseCreditID", Core.eXReadOption.Active, Core.eXJoinType.LEFT)]
+		[XForeignKey("PurchaseCredit", "ID", "PurchaseCreditID", eXReadOption.Active, eXJoinType.LEFT)]
 		public XPurchaseCredit PurchaseCredit { get; private set; }
 
 		[XPropertyDependency("PurchaseCredit", "TotalGrossNativeCurrency")]

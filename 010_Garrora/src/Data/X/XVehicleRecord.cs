@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Garrora.ReportClasses;
 using Garrora.Search;
 
-using Core = Garrora.X.Core;
 
 namespace Garrora.Data.X
 {

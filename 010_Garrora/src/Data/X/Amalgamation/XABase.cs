@@ -32,6 +32,16 @@ namespace Garrora.Data.X.Amalgamation
 			return XABase._RunReport<T>(report, searchCriteria, new List<eOverridingParams>() { eOverridingParams.SearchCriteria }, cacheGuid, minorFlavour, customerID,userID,contactID,siteGroupings);
 		}
 
+		/// <summary>
+		/// Runs the template for this row's own type; the row classes override it with the typed call.
+		/// </summary>
+		public virtual IList RunReport(TReportTemplate report, string cacheGuid, Core.eMinorFlavour minorFlavour, Int32 customerID, int userID, int contactID, IEnumerable<int> siteGroupings)
+		{
+			System.Reflection.MethodInfo runReport = typeof(XABase).GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+				.First(m => m.Name == nameof(RunReport) && m.IsGenericMethodDefinition && m.GetParameters().Length == 7);
+			return (IList)runReport.MakeGenericMethod(GetType()).Invoke(null, new object[] { report, cacheGuid, minorFlavour, customerID, userID, contactID, siteGroupings });
+		}
+
 		enum eOverridingParams
 		{
 			SearchCriteria

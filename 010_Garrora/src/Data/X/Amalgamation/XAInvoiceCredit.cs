@@ -13,7 +13,7 @@ namespace Garrora.Data.X.Amalgamation
     /// this row type.
     /// </summary>
     [TypeDescriptionProvider(typeof(XClassificationTypeDescriptionProvider<XAInvoiceCredit>))]
-    public class XAInvoiceCredit : XABase, Interfaces.IPrintable
+    public class XAInvoiceCredit : XABase, Garrora.Interfaces.IPrintable
     {
         public override int GetHashCode()
         {
@@ -43,7 +43,7 @@ namespace Garrora.Data.X.Amalgamation
             {
                 // Only the properties needed by the requested columns are passed on. These are
                 // resolved through the dependency attributes for the invoice type.
-                List<string> subObjectProperties = GetSubObjectProperties<XInvoice, XAInvoiceCredit>(requiredProperties);
+                List<string> subObjectProperties = XAmalgamationItemBase.GetSubObjectProperties<XInvoice, XAInvoiceCredit>(requiredProperties);
                 // Criteria written against the combined field set are mapped onto invoice fields.
                 // Each engine therefore receives criteria it can run against its own type.
                 TSearchCriteriaGroup invoiceCriteria = BuildMappedSearchCriteriaGroup(typeof(Search.XAInvoiceCreditField), typeof(TInvoiceField), searchCriteria);
@@ -53,7 +53,7 @@ namespace Garrora.Data.X.Amalgamation
 
             if (objectTypes.Contains(Search.XASearchEngineBase.eObjectTypes.Credits))
             {
-                List<string> subObjectProperties = GetSubObjectProperties<XCredit, XAInvoiceCredit>(requiredProperties);
+                List<string> subObjectProperties = XAmalgamationItemBase.GetSubObjectProperties<XCredit, XAInvoiceCredit>(requiredProperties);
                 // The same incoming criteria are mapped separately onto credit fields. The invoice
                 // and credit engines never share a criteria instance.
                 TSearchCriteriaGroup creditCriteria = BuildMappedSearchCriteriaGroup(typeof(Search.XAInvoiceCreditField), typeof(TCreditField), searchCriteria);

@@ -49,7 +49,7 @@ namespace Garrora.Data.X.Amalgamation
 			var result = new List<XASearchItem_Base>();
 			if (objectTypes.Contains(XASearchEngineBase.eObjectTypes.InvoiceItems))
 			{
-				var subObjectProperties = GetSubObjectProperties<XInvoiceItem, XAInvoiceCreditItem>(requiredProperties);
+				var subObjectProperties = XAmalgamationItemBase.GetSubObjectProperties<XInvoiceItem, XAInvoiceCreditItem>(requiredProperties);
 				// Criteria written against the combined fields are mapped onto invoice-item
 				// fields, because the engine queries the source type.
 				var mappedSearchCriteria = BuildMappedSearchCriteriaGroup(typeof(XAInvoiceCreditItemField), typeof(TInvoiceItemField), searchCriteria);
@@ -57,7 +57,7 @@ namespace Garrora.Data.X.Amalgamation
 			}
 			if (objectTypes.Contains(XASearchEngineBase.eObjectTypes.CreditItems))
 			{
-				var subObjectProperties = GetSubObjectProperties<XCreditItem, XAInvoiceCreditItem>(requiredProperties);
+				var subObjectProperties = XAmalgamationItemBase.GetSubObjectProperties<XCreditItem, XAInvoiceCreditItem>(requiredProperties);
 				// The same criteria are mapped separately onto credit-item fields, since the two
 				// sources name some columns differently, such as InvoiceDate and CreditDate.
 				var mappedSearchCriteria = BuildMappedSearchCriteriaGroup(typeof(XAInvoiceCreditItemField), typeof(TCreditItemField), searchCriteria);

@@ -1038,7 +1038,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Supplier Classification Container.
         /// </summary>
-        [XFoxyClassificationContainer(Garrora.eClassificationTableName.Company, "Supplier")]
+        [XFoxyClassificationContainer(eClassificationTableName.Company, "Supplier")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "CompanyClassificationContainer" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CompanyClassificationContainer" })]
         public TClassificationContainer CompanyClassificationContainer
@@ -1067,7 +1067,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Invoice Classification Container.
         /// </summary>
-        [XFoxyClassificationContainer(Garrora.eClassificationTableName.PurchaseInvoice, "Invoice")]
+        [XFoxyClassificationContainer(eClassificationTableName.PurchaseInvoice, "Invoice")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "ClassificationContainer" })]
         public TClassificationContainer InvoiceClassificationContainer
         {
@@ -1093,7 +1093,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Credit Classification Container.
         /// </summary>
-        [XFoxyClassificationContainer(Garrora.eClassificationTableName.PurchaseCredit, "Credit")]
+        [XFoxyClassificationContainer(eClassificationTableName.PurchaseCredit, "Credit")]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "ClassificationContainer" })]
         public TClassificationContainer CreditClassificationContainer
         {

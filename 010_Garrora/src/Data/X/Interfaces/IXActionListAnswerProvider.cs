@@ -8,5 +8,7 @@ namespace Garrora.Data.X.Interfaces
     public interface IXActionListAnswerProvider
     {
         List<XActionListItemLink> ActionListItemLinks { get; }
+
+        eActionListGroups ActionListGroup { get; }
     }
 }

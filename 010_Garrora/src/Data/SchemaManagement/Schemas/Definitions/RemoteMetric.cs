@@ -12,11 +12,11 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// <summary>
         /// Returns an empty list of required database types.
         /// </summary>
-        public override System.Collections.Generic.List<Garrora.Data.eDatabaseTypeRequired> ApplicationTypes
+        public override System.Collections.Generic.List<eDatabaseTypeRequired> ApplicationTypes
         {
             get
             {
-                return new System.Collections.Generic.List<Data.eDatabaseTypeRequired>()
+                return new System.Collections.Generic.List<eDatabaseTypeRequired>()
                 {};
             }
         }

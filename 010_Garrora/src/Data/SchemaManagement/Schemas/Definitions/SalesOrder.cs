@@ -32,7 +32,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// IsTemplate, for date-ordered order lists that leave out templates. The ?? passes an
         /// empty table name when StrippedTableName is null.
         /// </summary>
-        protected override List<Garrora.Data.SchemaManagement.Sql.IndexInfo> GetSQLServerBaseIndexes()
+        protected override List<Sql.IndexInfo> GetSQLServerBaseIndexes()
         {
             return new List<Sql.IndexInfo>
             {

@@ -16,7 +16,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// The dbType argument is ignored. The SOID-leading index serves fetching all live lines of
         /// one order.
         /// </summary>
-        public override List<Garrora.Data.SchemaManagement.Sql.IndexInfo> GetExtraIndexes(Core.eDatabaseType dbType)
+        public override List<Sql.IndexInfo> GetExtraIndexes(Core.eDatabaseType dbType)
         {
             return new List<Sql.IndexInfo>()
             {

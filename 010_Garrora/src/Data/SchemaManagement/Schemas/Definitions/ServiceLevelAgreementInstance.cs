@@ -16,7 +16,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// The dbType argument is ignored. The index leads with ForeignID and ForeignTable to find
         /// the instances for one row, filtered by the standard state flags.
         /// </summary>
-        public override List<Garrora.Data.SchemaManagement.Sql.IndexInfo> GetExtraIndexes(Core.eDatabaseType dbType)
+        public override List<Sql.IndexInfo> GetExtraIndexes(Core.eDatabaseType dbType)
         {
             return new List<Sql.IndexInfo>()
             {

@@ -18,7 +18,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// This overrides the default SQL Server base index. Because StrippedTableName can be null,
         /// the ?? passes an empty string to IndexInfo when no stripped name is set.
         /// </summary>
-        protected override List<Garrora.Data.SchemaManagement.Sql.IndexInfo> GetSQLServerBaseIndexes()
+        protected override List<Sql.IndexInfo> GetSQLServerBaseIndexes()
         {
             // The key leads with ObjectType and ObjectID, so lookups by object type, or by type
             // and ID, can use it along with the standard state columns.
@@ -31,7 +31,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// <summary>
         /// The dbType argument is ignored, so every database type gets the same two indexes.
         /// </summary>
-        public override List<Garrora.Data.SchemaManagement.Sql.IndexInfo> GetExtraIndexes(Core.eDatabaseType dbType)
+        public override List<Sql.IndexInfo> GetExtraIndexes(Core.eDatabaseType dbType)
         {
             // Index "2" covers lookups by type, state, Origin and ObjectSyncGUID and includes ID
             // and DateAdded. Index "Origin" covers lookups by Origin and includes DateModified.
