@@ -628,10 +628,10 @@ namespace Garrora.Data.X
             }
         }
 
-        [XForeignKey("StaffVacation", "ContactID", "ID", Garrora.Data.X.eXReadOption.Active, Garrora.Data.X.eXJoinType.LEFT)]
+        [XForeignKey("StaffVacation", "ContactID", "ID", eXReadOption.Active, eXJoinType.LEFT)]
         public List<XStaffVacation> Holidays { get; private set; }
 
-        [XForeignKey("StaffAbsent", "ContactID", "ID", Garrora.Data.X.eXReadOption.Active, Garrora.Data.X.eXJoinType.LEFT)]
+        [XForeignKey("StaffAbsent", "ContactID", "ID", eXReadOption.Active, eXJoinType.LEFT)]
         public List<XStaffAbsent> AbsentList { get; private set; }
 
         [GarroraReportOptions(true, false, "Furlough Ref")]
@@ -731,7 +731,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [XForeignKey("StaffFurlough", "ContactID", "ID", Garrora.Data.X.eXReadOption.Active, Garrora.Data.X.eXJoinType.LEFT)]
+        [XForeignKey("StaffFurlough", "ContactID", "ID", eXReadOption.Active, eXJoinType.LEFT)]
         public List<XStaffFurlough> FurloughList { get; private set; }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace Garrora.Data.X
 		public string Reason { get; private set; }
 
 
-		[XForeignKey("PurchaseCredit", "ID", "PurchaseCreditID", Garrora.Data.X.eXReadOption.Active, Garrora.Data.X.eXJoinType.LEFT)]
+		[XForeignKey("PurchaseCredit", "ID", "PurchaseCreditID", eXReadOption.Active, eXJoinType.LEFT)]
 		public XPurchaseCredit PurchaseCredit { get; private set; }
 
 		[XPropertyDependency("PurchaseCredit", "TotalGrossNativeCurrency")]
