@@ -3725,7 +3725,7 @@ namespace Garrora.Data
 		public override void Add()
 		{
 			if (HasPrivs(TConst.ePriv.CanCreateCredits) == false)
-				throw new Exceptions.NoRights("Cannot create Credit, you do not have the correct privileges");
+				throw new Core.Exceptions.NoRights("Cannot create Credit, you do not have the correct privileges");
 
 			base.Add();
 			// Defaults are applied after base.Add, so they pass through the property setters with
@@ -3738,7 +3738,7 @@ namespace Garrora.Data
 		public override void Add(bool CreateDraft)
 		{
 			if (HasPrivs(TConst.ePriv.CanCreateCredits) == false)
-				throw new Exceptions.NoRights("Cannot create Credit, you do not have the correct privileges");
+				throw new Core.Exceptions.NoRights("Cannot create Credit, you do not have the correct privileges");
 
 			base.Add(CreateDraft);
 			SetDefaultValues();
@@ -3753,12 +3753,12 @@ namespace Garrora.Data
 				// refusal is handled and reported as false rather than thrown.
 				if(IsDraft == false && HasPrivs(TConst.ePriv.CanEditCredits) == false)
                     {
-					throw new Exceptions.NoRights("Cannot edit Credit, you do not have the correct privileges");
+					throw new Core.Exceptions.NoRights("Cannot edit Credit, you do not have the correct privileges");
 				}
 
 				return true;
 			}
-			catch (Exceptions.NoRights ex)
+			catch (Core.Exceptions.NoRights ex)
 			{
 				HandlePrivilgeError(ex);
 				return false;
@@ -3773,7 +3773,7 @@ namespace Garrora.Data
 		public override void Delete()
 		{
 			if (HasPrivs(TConst.ePriv.CanDeleteCredits) == false)
-				throw new Exceptions.NoRights("Cannot delete Credit, you do not have the correct privileges");
+				throw new Core.Exceptions.NoRights("Cannot delete Credit, you do not have the correct privileges");
 
 			base.Delete();
 		}

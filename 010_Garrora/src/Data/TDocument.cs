@@ -361,7 +361,7 @@ namespace Garrora.Data
          get { if (_StatusClassificationID >= 0) return _StatusClassificationID; else return 0; }
          set
          {
-            if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _StatusClassificationID, value))
+            if (propertyChangeChecks(this, _StatusClassificationID, value, System.Reflection.MethodBase.GetCurrentMethod().Name))
             {
                _StatusClassificationID = value;
                // Changing the ID drops the cached classification so the next read fetches the new

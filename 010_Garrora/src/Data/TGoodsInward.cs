@@ -51,7 +51,7 @@ namespace Garrora.Data
 
 
 		[GarroraListField ("POID", "PurchaseOrderID", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("POID", true)]
+		[GarroraMailMerge("POID", "POID", false, true)]
 		public int POID
 		{
 			get { return _POID; }
@@ -65,7 +65,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraListField ("POItemID", "PurchaseOrderItemID", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("POItemID", true)]
+		[GarroraMailMerge("POItemID", "POItemID", false, true)]
 		public int POItemID
 		{
 			get { return _POItemID; }
@@ -79,7 +79,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraListField ("DateReceived", "DateReceived", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("DateReceived", true)]
+		[GarroraMailMerge("DateReceived", "DateReceived", false, true)]
 		public DateTime DateReceived
 		{
 			get { return _DateReceived; }
@@ -93,7 +93,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraListField ("QtyReceived", "QtyReceived", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("QtyReceived", true)]
+		[GarroraMailMerge("QtyReceived", "QtyReceived", false, true)]
 		public decimal QtyReceived
 		{
 			get { return _QtyReceived; }
@@ -107,7 +107,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraListField ("ReceivedBy", "ReceivedBy", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("ReceivedBy", true)]
+		[GarroraMailMerge("ReceivedBy", "ReceivedBy", false, true)]
 		public string ReceivedBy
 		{
 			get { return _ReceivedBy; }
@@ -121,7 +121,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraListField ("Carrier", "Carrier", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("Carrier", true)]
+		[GarroraMailMerge("Carrier", "Carrier", false, true)]
 		public string Carrier
 		{
 			get { return _Carrier; }
@@ -135,7 +135,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraListField ("ProductLocationID", "ProductLocationID", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("ProductLocationID", true)]
+		[GarroraMailMerge("ProductLocationID", "ProductLocationID", false, true)]
 		public int ProductLocationID
 		{
 			get { return _ProductLocationID; }
@@ -149,7 +149,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraListField ("ProductID", "ProductID", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("ProductID", true)]
+		[GarroraMailMerge("ProductID", "ProductID", false, true)]
 		public int ProductID
 		{
 			get { return _ProductID; }

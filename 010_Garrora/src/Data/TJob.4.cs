@@ -157,7 +157,7 @@ namespace Garrora.Data {
 		public int CategoryClassificationID {
 			get { return Math.Max(_CategoryClassificationID, 0); }
 			set {
-				if (propertyChangeChecks(this, MethodInfo.GetCurrentMethod().Name, _CategoryClassificationID, value)) {
+				if (propertyChangeChecks(this, _CategoryClassificationID, value, MethodInfo.GetCurrentMethod().Name)) {
 					_CategoryClassificationID = value;
 					CategoryClassification_CACHED = false;
 					afterPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name);
@@ -182,7 +182,7 @@ namespace Garrora.Data {
 				return 0;
 			}
 			set {
-				if (propertyChangeChecks(this, MethodInfo.GetCurrentMethod().Name, _StatusClassificationID, value)) {
+				if (propertyChangeChecks(this, _StatusClassificationID, value, MethodInfo.GetCurrentMethod().Name)) {
 					_StatusClassificationID = value;
 					// Picking the "Complete" status marks the job complete only when
 					// DoCompleteProcessing is set. Picking another status never clears Complete;

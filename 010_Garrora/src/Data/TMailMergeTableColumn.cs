@@ -126,7 +126,7 @@ namespace Garrora.Data
 
 
 		[GarroraListField ("PropertyName", "PropertyName", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("Property Name", true)]
+		[GarroraMailMerge("Property Name", "Property Name", false, true)]
 		public string PropertyName
 		{
 			get { return _PropertyName; }
@@ -140,7 +140,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraListField ("BaseObject", "BaseObject", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("Base Object", true)]
+		[GarroraMailMerge("Base Object", "Base Object", false, true)]
 		public string BaseObject
 		{
 			get { return _BaseObject; }
@@ -154,7 +154,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraBoolean ("DisplayColumn", "DisplayColumn", true, false, "")]
-		[GarroraMailMerge ("Display Column", true)]
+		[GarroraMailMerge("Display Column", "Display Column", false, true)]
 		public bool DisplayColumn
 		{
 			get { return _DisplayColumn; }
@@ -168,7 +168,7 @@ namespace Garrora.Data
 			}
 		}
 		[GarroraListField ("Ordering", "Ordering", true, 0, 100, 0, "1")]
-		[GarroraMailMerge ("Ordering", true)]
+		[GarroraMailMerge("Ordering", "Ordering", false, true)]
 		public int Ordering
 		{
 			get { return _Ordering; }

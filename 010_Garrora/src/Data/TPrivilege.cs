@@ -280,22 +280,22 @@ namespace Garrora.Data
         private static Dictionary<TConst.ePriv, string> BuildVisibilityDictionary()
         {
             Dictionary<TConst.ePriv, string> dict = new Dictionary<TConst.ePriv, string> { 
-                {TConst.ePriv.AccessProjects,UserVisibility.ShowProjects_NAME}, 
-                {TConst.ePriv.AccessJobSheets,UserVisibility.ShowJobsheets_NAME},     
-                {TConst.ePriv.AccessSales,UserVisibility.ShowSales_NAME}, 
-                {TConst.ePriv.AccessInvoices,UserVisibility.ShowInvoices_NAME}, 
-                {TConst.ePriv.AccessContracts,UserVisibility.ShowContracts_NAME}, 
-                {TConst.ePriv.AccessProducts,UserVisibility.ShowProducts_NAME}, 
-                {TConst.ePriv.AccessNews,UserVisibility.ShowNews_NAME}, 
-                {TConst.ePriv.AccessPurchasing,UserVisibility.ShowPurchasing_NAME}, 
-                {TConst.ePriv.AccessQuotes,UserVisibility.ShowQuotes_NAME}, 
-                {TConst.ePriv.AccessTechIncidents,UserVisibility.ShowTechIncidents_NAME}, 
-                {TConst.ePriv.AccessTasks,UserVisibility.ShowTasks_NAME}, 
-                {TConst.ePriv.AccessSitesAndEquipment,UserVisibility.ShowSitesAndEquipment_NAME}, 
-                {TConst.ePriv.AccessTools,UserVisibility.ShowTools_NAME}, 
-                {TConst.ePriv.AccessVehicles,UserVisibility.ShowVehicles_NAME}, 
-                {TConst.ePriv.AccessCylinders,UserVisibility.ShowCylinders_NAME}, 
-                {TConst.ePriv.AccessFGAS,UserVisibility.ShowFGas_NAME} };
+                {TConst.ePriv.AccessProjects,Settings.UserVisibility.ShowProjects_NAME}, 
+                {TConst.ePriv.AccessJobSheets,Settings.UserVisibility.ShowJobsheets_NAME},     
+                {TConst.ePriv.AccessSales,Settings.UserVisibility.ShowSales_NAME}, 
+                {TConst.ePriv.AccessInvoices,Settings.UserVisibility.ShowInvoices_NAME}, 
+                {TConst.ePriv.AccessContracts,Settings.UserVisibility.ShowContracts_NAME}, 
+                {TConst.ePriv.AccessProducts,Settings.UserVisibility.ShowProducts_NAME}, 
+                {TConst.ePriv.AccessNews,Settings.UserVisibility.ShowNews_NAME}, 
+                {TConst.ePriv.AccessPurchasing,Settings.UserVisibility.ShowPurchasing_NAME}, 
+                {TConst.ePriv.AccessQuotes,Settings.UserVisibility.ShowQuotes_NAME}, 
+                {TConst.ePriv.AccessTechIncidents,Settings.UserVisibility.ShowTechIncidents_NAME}, 
+                {TConst.ePriv.AccessTasks,Settings.UserVisibility.ShowTasks_NAME}, 
+                {TConst.ePriv.AccessSitesAndEquipment,Settings.UserVisibility.ShowSitesAndEquipment_NAME}, 
+                {TConst.ePriv.AccessTools,Settings.UserVisibility.ShowTools_NAME}, 
+                {TConst.ePriv.AccessVehicles,Settings.UserVisibility.ShowVehicles_NAME}, 
+                {TConst.ePriv.AccessCylinders,Settings.UserVisibility.ShowCylinders_NAME}, 
+                {TConst.ePriv.AccessFGAS,Settings.UserVisibility.ShowFGas_NAME} };
             return dict;
         }
         public static bool HasVisibilitySetting(TConst.ePriv priv)

@@ -28,7 +28,7 @@ namespace Garrora.Data
                 if (ji != null && !ji.ArchivedOrDeleted && ji.Job != null && !ji.Job.ArchivedOrDeleted && jobitems.Find(o => o.ID == ji.ID) == null)
                 {
                     // WHEN LOOPING THROUGH JOB ITEMS (WHOLE RAID), WE ALSO CHECK THE LINKED PO AND PI ITEMS
-                    if (pass == eLinkedItemCostPass.Two && this.CostSetting == eProjectCostMode.JC_JobItems)
+                    if (pass == eLinkedItemCostPass.Two && this.CostSetting == Settings.Projects.eProjectCostMode.JC_JobItems)
                     {
                         //Simply count the jobmtg items and stop
                         //No linked POs, PIs or PCs are counted up
@@ -52,7 +52,7 @@ namespace Garrora.Data
                                 // walked. Otherwise the code descends to the PI items, so a PO and
                                 // its invoice are never both counted.
                                 if (pass == eLinkedItemCostPass.Two &&
-                                    (this.CostSetting == eProjectCostMode.JC_POItems || this.CostSetting == eProjectCostMode.POItems_LinkedToProjectJob))
+                                    (this.CostSetting == Settings.Projects.eProjectCostMode.JC_POItems || this.CostSetting == Settings.Projects.eProjectCostMode.POItems_LinkedToProjectJob))
                                 {
                                     // Check the PO item against linkedItems before adding its
                                     // cost. Violations are still counted in the total.
@@ -73,7 +73,7 @@ namespace Garrora.Data
                                             // mode. Their credit items are subtracted here too, so
                                             // credits reduce the total only when invoices are what
                                             // is being costed.
-                                            if (pass == eLinkedItemCostPass.Two && (this.CostSetting == eProjectCostMode.JC_PIItems || this.CostSetting == eProjectCostMode.PIItems_LinkedToProjectJob))
+                                            if (pass == eLinkedItemCostPass.Two && (this.CostSetting == Settings.Projects.eProjectCostMode.JC_PIItems || this.CostSetting == Settings.Projects.eProjectCostMode.PIItems_LinkedToProjectJob))
                                             {
                                                 // Same violation check as for PO items, applied to
                                                 // the invoice item.
@@ -175,7 +175,7 @@ namespace Garrora.Data
                     // Pass Two in a PO mode costs the PO item itself. Any other case looks only at
                     // its invoice items.
                     if (pass == eLinkedItemCostPass.Two &&
-                        (this.CostSetting == eProjectCostMode.JC_POItems || this.CostSetting == eProjectCostMode.POItems_LinkedToProjectJob))
+                        (this.CostSetting == Settings.Projects.eProjectCostMode.JC_POItems || this.CostSetting == Settings.Projects.eProjectCostMode.POItems_LinkedToProjectJob))
                     {
                         violators.AddRange(ItemLinkedToItemOutsideOfThisProject(linkedItems, poi, costViolaterInfoList, containerListOnlyContainsViolations));
 
@@ -192,7 +192,7 @@ namespace Garrora.Data
                             {
                                 // Invoice items are costed only in a PI mode. The credits under
                                 // them are subtracted.
-                                if (pass == eLinkedItemCostPass.Two && (this.CostSetting == eProjectCostMode.JC_PIItems || this.CostSetting == eProjectCostMode.PIItems_LinkedToProjectJob))
+                                if (pass == eLinkedItemCostPass.Two && (this.CostSetting == Settings.Projects.eProjectCostMode.JC_PIItems || this.CostSetting == Settings.Projects.eProjectCostMode.PIItems_LinkedToProjectJob))
                                 {
                                     violators.AddRange(ItemLinkedToItemOutsideOfThisProject(linkedItems, pii, costViolaterInfoList, containerListOnlyContainsViolations));
 
@@ -239,7 +239,7 @@ namespace Garrora.Data
                 {
                     // Only a PI cost mode on pass Two adds anything. Other modes just mark the
                     // items as visited.
-                    if (pass == eLinkedItemCostPass.Two && (this.CostSetting == eProjectCostMode.JC_PIItems || this.CostSetting == eProjectCostMode.PIItems_LinkedToProjectJob))
+                    if (pass == eLinkedItemCostPass.Two && (this.CostSetting == Settings.Projects.eProjectCostMode.JC_PIItems || this.CostSetting == Settings.Projects.eProjectCostMode.PIItems_LinkedToProjectJob))
                     {
                         violators.AddRange(ItemLinkedToItemOutsideOfThisProject(linkedItems, pii, costViolaterInfoList, containerListOnlyContainsViolations));
 

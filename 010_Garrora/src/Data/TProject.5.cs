@@ -342,11 +342,11 @@ namespace Garrora.Data
                                     return null;
                                 // Job totals are converted from the job's own currency and rate
                                 // into this project's currency and rate before they are summed.
-                                jobCostifiedTotal += job.TotalCost.ConvertBetweenExchangeRates(job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                jobCostifiedTotal += Utils.ConvertBetweenExchangeRates(job.TotalCost, job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
                             }
                             else
                             {
-                                jobCostifiedTotal += job.TotalCost.ConvertBetweenExchangeRates(job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                jobCostifiedTotal += Utils.ConvertBetweenExchangeRates(job.TotalCost, job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
                             }
                         }
 
@@ -367,11 +367,11 @@ namespace Garrora.Data
                                 var x = linkedProjects.Find(o => o.ID != this.ID);
                                 if (x != null)
                                     return null;
-                                nettCostifiedPOTotal += po.TotalStored.ConvertBetweenExchangeRates(po.CurrencyID, po.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                nettCostifiedPOTotal += Utils.ConvertBetweenExchangeRates(po.TotalStored, po.CurrencyID, po.ExchangeRate, _CurrencyID, this.ExchangeRate);
                             }
                             else
                             {
-                                nettCostifiedPOTotal += po.TotalStored.ConvertBetweenExchangeRates(po.CurrencyID, po.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                nettCostifiedPOTotal += Utils.ConvertBetweenExchangeRates(po.TotalStored, po.CurrencyID, po.ExchangeRate, _CurrencyID, this.ExchangeRate);
                             }
                            
                         }
@@ -394,11 +394,11 @@ namespace Garrora.Data
                                     var x = linkedProjects.Find(o => o.ID != this.ID);
                                     if (x != null)
                                         return null;
-                                    nettCostifiedPOTotal += job.TotalCostTimes.ConvertBetweenExchangeRates(job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                    nettCostifiedPOTotal += Utils.ConvertBetweenExchangeRates(job.TotalCostTimes, job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
                                 }
                                 else
                                 {
-                                    nettCostifiedPOTotal += job.TotalCostTimes.ConvertBetweenExchangeRates(job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                    nettCostifiedPOTotal += Utils.ConvertBetweenExchangeRates(job.TotalCostTimes, job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
                                 }
                             }
                         }
@@ -421,16 +421,16 @@ namespace Garrora.Data
                                 var x = linkedProjects.Find(o => o.ID != this.ID);
                                 if (x != null)
                                     return null;
-                                nettCostifiedPITotal += pi.TotalStored.ConvertBetweenExchangeRates(pi.CurrencyID, pi.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                nettCostifiedPITotal += Utils.ConvertBetweenExchangeRates(pi.TotalStored, pi.CurrencyID, pi.ExchangeRate, _CurrencyID, this.ExchangeRate);
                             }
                             else
                             {
-                                nettCostifiedPITotal += pi.TotalStored.ConvertBetweenExchangeRates(pi.CurrencyID, pi.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                nettCostifiedPITotal += Utils.ConvertBetweenExchangeRates(pi.TotalStored, pi.CurrencyID, pi.ExchangeRate, _CurrencyID, this.ExchangeRate);
                                 // In this branch each credit on the invoice is converted and
                                 // subtracted, so the sum is net of credits.
                                 foreach (TPurchaseCredit pc in pi.PurchaseCredits)
                                 {
-                                    nettCostifiedPITotal -= pc.TotalStored.ConvertBetweenExchangeRates(pc.CurrencyID, pc.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                    nettCostifiedPITotal -= Utils.ConvertBetweenExchangeRates(pc.TotalStored, pc.CurrencyID, pc.ExchangeRate, _CurrencyID, this.ExchangeRate);
                                 }
                             }
 
@@ -454,11 +454,11 @@ namespace Garrora.Data
                                     var x = linkedProjects.Find(o => o.ID != this.ID);
                                     if (x != null)
                                         return null;
-                                    nettCostifiedPITotal += job.TotalCostTimes.ConvertBetweenExchangeRates(job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                    nettCostifiedPITotal += Utils.ConvertBetweenExchangeRates(job.TotalCostTimes, job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
                                 }
                                 else
                                 {
-                                    nettCostifiedPITotal += job.TotalCostTimes.ConvertBetweenExchangeRates(job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                                    nettCostifiedPITotal += Utils.ConvertBetweenExchangeRates(job.TotalCostTimes, job.CurrencyID, job.ExchangeRate, _CurrencyID, this.ExchangeRate);
                                 }
                             }
                         }
@@ -514,10 +514,10 @@ namespace Garrora.Data
 
                 foreach (TInvoice ti in Invoices)
                 {
-                    x += ti.TotalNettStored.ConvertBetweenExchangeRates(ti.CurrencyID, ti.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                    x += Utils.ConvertBetweenExchangeRates(ti.TotalNettStored, ti.CurrencyID, ti.ExchangeRate, _CurrencyID, this.ExchangeRate);
                     foreach (TCredit tc in ti.Credits)
                     {
-                        x -= tc.TotalNettStored.ConvertBetweenExchangeRates(tc.CurrencyID, tc.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                        x -= Utils.ConvertBetweenExchangeRates(tc.TotalNettStored, tc.CurrencyID, tc.ExchangeRate, _CurrencyID, this.ExchangeRate);
                     }
                 }
 
@@ -537,7 +537,7 @@ namespace Garrora.Data
 
                 foreach (TSalesOrder tso in SalesOrders)
                 {
-                    x += tso.TotalNettStored.ConvertBetweenExchangeRates(tso.CurrencyID, tso.ExchangeRate, _CurrencyID, this.ExchangeRate);
+                    x += Utils.ConvertBetweenExchangeRates(tso.TotalNettStored, tso.CurrencyID, tso.ExchangeRate, _CurrencyID, this.ExchangeRate);
                 }
 
                 return x;

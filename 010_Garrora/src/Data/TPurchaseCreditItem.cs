@@ -910,10 +910,10 @@ namespace Garrora.Data
                 // Edits are blocked only once the parent credit is no longer a draft and the user
                 // does not have the edit privilege. A line with no parent can always be edited.
                 if (this.ParentObject != null && ParentObject.IsDraft == false && !ParentObject.HasPrivs(TConst.ePriv.CanEditPurchaseCredit))
-                    throw new Exceptions.NoRights("Cannot edit this Purchase Credit, you do not have the correct privileges");
+                    throw new Core.Exceptions.NoRights("Cannot edit this Purchase Credit, you do not have the correct privileges");
                 return true;
             }
-            catch (Exceptions.NoRights e)
+            catch (Core.Exceptions.NoRights e)
             {
                 // The parent is not null here, because NoRights is thrown only after the check for
                 // a non-null ParentObject.

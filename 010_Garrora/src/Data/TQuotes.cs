@@ -173,7 +173,7 @@ namespace Garrora.Data
             get { return this._QuoteCategoryClassificationID; }
             set
             {
-                if (propertyChangeChecks(this, MethodBase.GetCurrentMethod().Name, _QuoteCategoryClassificationID, value))
+                if (propertyChangeChecks(this, _QuoteCategoryClassificationID, value, MethodBase.GetCurrentMethod().Name))
                 {
                     _QuoteCategoryClassificationID = value;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -246,7 +246,7 @@ namespace Garrora.Data
             get { return this._QuoteStatusClassificationID; }
             set
             {
-                if (propertyChangeChecks(this, MethodBase.GetCurrentMethod().Name, _QuoteStatusClassificationID, value))
+                if (propertyChangeChecks(this, _QuoteStatusClassificationID, value, MethodBase.GetCurrentMethod().Name))
                 {
                     _QuoteStatusClassificationID = value;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);

@@ -271,7 +271,7 @@ namespace Garrora.Data
             string[] resourceList;
             resourceList = assembly.GetManifestResourceNames();
 
-            string thisDbGuid = Garrora.Util.Settings.System.Database_GUID;
+            string thisDbGuid = Settings.System.Database_GUID;
             foreach (var resourceName in resourceList)
             {
                 if (resourceName.EndsWith(".resources") && resourceName.Contains("DefaultReports"))

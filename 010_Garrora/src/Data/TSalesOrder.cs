@@ -233,7 +233,7 @@ namespace Garrora.Data
             }
         }
 
-        [PCNProperty(typeof(int), "Responsible Contact", "ResponsibleContactID", DropDownSpec = DropDownSpec.STAFF_MEMBERS_DROPDOWN)]
+        [PCNProperty(typeof(int), "Responsible Contact", "ResponsibleContactID", DropDownSpec = "STAFF_MEMBERS_DROPDOWN")]
         [PCNLookUpValue(ValueLookUpPropertyType = typeof(TContact), ValueLookUpPropertyName = "DisplayName")]
         public int ResponsibleContactID
         {
@@ -646,7 +646,7 @@ namespace Garrora.Data
         }
 
         [ObjectTree("Nett Monthly")]
-        [PCNProperty(typeof(bool), "Nett Monthly", nameof(NettMonthly), DropDownSpec = DropDownSpec.BOOLEAN_YESNO_DROPDOWN)]
+        [PCNProperty(typeof(bool), "Nett Monthly", nameof(NettMonthly), DropDownSpec = "BOOLEAN_YESNO_DROPDOWN")]
         public bool NettMonthly
         {
             get { return _NettMonthly; }
@@ -657,7 +657,7 @@ namespace Garrora.Data
         }
 
         [ObjectTree("Order Cancelled")]
-        [PCNProperty(typeof(bool), "Order Cancelled", nameof(OrderCancelled), DropDownSpec = DropDownSpec.BOOLEAN_YESNO_DROPDOWN)]
+        [PCNProperty(typeof(bool), "Order Cancelled", nameof(OrderCancelled), DropDownSpec = "BOOLEAN_YESNO_DROPDOWN")]
         public bool OrderCancelled
         {
             get { return _OrderCancelled; }
@@ -668,7 +668,7 @@ namespace Garrora.Data
         }
 
         [ObjectTree("Commissioned")]
-        [PCNProperty(typeof(bool), "Commissioned", nameof(Commissioned), DropDownSpec = DropDownSpec.BOOLEAN_YESNO_DROPDOWN)]
+        [PCNProperty(typeof(bool), "Commissioned", nameof(Commissioned), DropDownSpec = "BOOLEAN_YESNO_DROPDOWN")]
         public bool Commissioned
         {
             get { return _Commissioned; }
@@ -679,7 +679,7 @@ namespace Garrora.Data
         }
 
         [UserVisible("Sales Order Category", typeof(TClassification), true)]
-        [PCNProperty(typeof(int), "Category", nameof(CategoryClassificationID), DropDownSpec = DropDownSpec.SO_CATEGORY_DROPDOWN)]
+        [PCNProperty(typeof(int), "Category", nameof(CategoryClassificationID), DropDownSpec = "SO_CATEGORY_DROPDOWN")]
         [PCNLookUpValue(ValueLookUpPropertyType = typeof(TClassification), ValueLookUpPropertyName = "Description")]
         public int CategoryClassificationID
         {
@@ -688,7 +688,7 @@ namespace Garrora.Data
             {
                 // This overload passes the property name, unlike the other setters, so privilege
                 // and change checks know which field is changing.
-                if (propertyChangeChecks(this, GetCurrentMethod().Name, _CategoryClassificationID, value)) { _CategoryClassificationID = value; afterPropertyChanged(GetCurrentMethod().Name); }
+                if (propertyChangeChecks(this, _CategoryClassificationID, value, GetCurrentMethod().Name)) { _CategoryClassificationID = value; afterPropertyChanged(GetCurrentMethod().Name); }
             }
         }
 
@@ -791,7 +791,7 @@ namespace Garrora.Data
         }
         #endregion
 
-        [PCNProperty(typeof(int), "Company", nameof(CompanyID), DropDownSpec = DropDownSpec.CUSTOMER_SELECT_BUTTON)]
+        [PCNProperty(typeof(int), "Company", nameof(CompanyID), DropDownSpec = "CUSTOMER_SELECT_BUTTON")]
         [PCNLookUpValue(ValueLookUpPropertyType = typeof(TCompany), ValueLookUpPropertyName = "DisplayName")]
         public int CompanyID
         {
@@ -804,7 +804,7 @@ namespace Garrora.Data
             }
         }
 
-        [PCNCalculatedProperty(typeof(int), GarroraReportOptions.eDisplayFormat.None, "SO Address", nameof(SOInvoiceAddressGrouping), DropDownSpec = DropDownSpec.COMPANY_ADDRESS_SELECT_BUTTON)]
+        [PCNCalculatedProperty(typeof(int), GarroraReportOptions.eDisplayFormat.None, "SO Address", nameof(SOInvoiceAddressGrouping), DropDownSpec = "COMPANY_ADDRESS_SELECT_BUTTON")]
         [PCNLookUpValue(ValueLookUpPropertyType = typeof(TAddress), ValueLookUpPropertyName = "DescriptionAndAddressOneLine")]
         public int SOInvoiceAddressGrouping
         {
@@ -822,7 +822,7 @@ namespace Garrora.Data
             }
         }
 
-        [PCNCalculatedProperty(typeof(int), GarroraReportOptions.eDisplayFormat.None, "Delivery Address", nameof(DeliveryAddressGrouping), DropDownSpec = DropDownSpec.COMPANY_ADDRESS_SELECT_BUTTON)]
+        [PCNCalculatedProperty(typeof(int), GarroraReportOptions.eDisplayFormat.None, "Delivery Address", nameof(DeliveryAddressGrouping), DropDownSpec = "COMPANY_ADDRESS_SELECT_BUTTON")]
         [PCNLookUpValue(ValueLookUpPropertyType = typeof(TAddress), ValueLookUpPropertyName = "DescriptionAndAddressOneLine")]
         public int DeliveryAddressGrouping
         {

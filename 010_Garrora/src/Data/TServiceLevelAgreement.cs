@@ -141,7 +141,7 @@ namespace Garrora.Data
 			Project = 1
 		}
 
-		[GarroraReportOptions(GarroraReportOptions.eEditHistory.History, GarroraReportOptions.eSearchable.Search, "Type")]
+		[GarroraReportOptions(true, true, "Type")]
 		[DatabaseFieldName("Type")]
 		public eType Type
 		{
@@ -152,9 +152,9 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(GarroraReportOptions.eEditHistory.History, GarroraReportOptions.eSearchable.DoNotSearch, "SLA Start From")]
+		[GarroraReportOptions(true, false, "SLA Start From")]
 		[DatabaseFieldName("Job_StartProperty")]
-		[ObjectTree("SLA Start From", ObjectTreeAttribute.ePurpose.Office365Event
+		[ObjectTree("SLA Start From", "", ObjectTreeAttribute.ePurpose.Office365Event
 			| ObjectTreeAttribute.ePurpose.JobDetailsToInvoice
 			| ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
 		public string Job_StartProperty
@@ -221,8 +221,8 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(GarroraReportOptions.eEditHistory.History, GarroraReportOptions.eSearchable.DoNotSearch, "Exclude Weekends")]
-		[ObjectTree("Exclude Weekends", ObjectTreeAttribute.ePurpose.Office365Event
+		[GarroraReportOptions(true, false, "Exclude Weekends")]
+		[ObjectTree("Exclude Weekends", "", ObjectTreeAttribute.ePurpose.Office365Event
 		| ObjectTreeAttribute.ePurpose.JobDetailsToInvoice
 		| ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
 		public bool ExcludeWeekends
@@ -234,8 +234,8 @@ namespace Garrora.Data
 			}
 		}
 
-		[GarroraReportOptions(GarroraReportOptions.eEditHistory.History, GarroraReportOptions.eSearchable.DoNotSearch, "Hidden")]
-		[ObjectTree("Hidden", ObjectTreeAttribute.ePurpose.Office365Event
+		[GarroraReportOptions(true, false, "Hidden")]
+		[ObjectTree("Hidden", "", ObjectTreeAttribute.ePurpose.Office365Event
 			| ObjectTreeAttribute.ePurpose.JobDetailsToInvoice
 			| ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
 		public bool Hidden
@@ -268,8 +268,8 @@ namespace Garrora.Data
 		/// <summary>
 		/// Indicates under what conditions the given Job SLA should cease to be overdue, and be recorded as complete.
 		/// </summary>
-		[GarroraReportOptions(GarroraReportOptions.eEditHistory.History, GarroraReportOptions.eSearchable.DoNotSearch, "SLA End when")]
-		[ObjectTree("SLA End When", ObjectTreeAttribute.ePurpose.Office365Event
+		[GarroraReportOptions(true, false, "SLA End when")]
+		[ObjectTree("SLA End When", "", ObjectTreeAttribute.ePurpose.Office365Event
 			| ObjectTreeAttribute.ePurpose.JobDetailsToInvoice
 			| ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
 		public string JobEndTypeStatus_Display
@@ -310,8 +310,8 @@ namespace Garrora.Data
 		}
 
 
-		[GarroraReportOptions(GarroraReportOptions.eEditHistory.History, GarroraReportOptions.eSearchable.Search, "Required Response Time", GarroraReportOptions.eDisplayFormat.TimeSpan)]
-		[ObjectTree("Required Response Time", ObjectTreeAttribute.ePurpose.Office365Event
+		[GarroraReportOptions(true, true, "Required Response Time", GarroraReportOptions.eDisplayFormat.TimeSpan)]
+		[ObjectTree("Required Response Time", "", ObjectTreeAttribute.ePurpose.Office365Event
 			| ObjectTreeAttribute.ePurpose.JobDetailsToInvoice
 			| ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
 		public TimeSpan ResponseTimeSpan
@@ -321,8 +321,8 @@ namespace Garrora.Data
 			get { return TimeSpan.FromMinutes(ResponseTime); }
 		}
 
-		[GarroraReportOptions(GarroraReportOptions.eEditHistory.History, GarroraReportOptions.eSearchable.Search, "Trigger Time", GarroraReportOptions.eDisplayFormat.TimeSpan)]
-		[ObjectTree("Trigger Time", ObjectTreeAttribute.ePurpose.Office365Event
+		[GarroraReportOptions(true, true, "Trigger Time", GarroraReportOptions.eDisplayFormat.TimeSpan)]
+		[ObjectTree("Trigger Time", "", ObjectTreeAttribute.ePurpose.Office365Event
 			| ObjectTreeAttribute.ePurpose.JobDetailsToInvoice
 			| ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
 		public TimeSpan TriggerTimeSpan

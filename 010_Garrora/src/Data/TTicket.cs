@@ -139,7 +139,7 @@ namespace Garrora.Data
 			get { return _TypeClassificationID; }
 			set
 			{
-				if (propertyChangeChecks(this, MethodBase.GetCurrentMethod().Name, _TypeClassificationID, value))
+				if (propertyChangeChecks(this, _TypeClassificationID, value, MethodBase.GetCurrentMethod().Name))
 				{
 					_TypeClassificationID = value;
 					TypeClassification_CACHED = false;
@@ -154,7 +154,7 @@ namespace Garrora.Data
 			get { return _StatusClassificationID; }
 			set
 			{
-				if (propertyChangeChecks(this, MethodBase.GetCurrentMethod().Name, _StatusClassificationID, value))
+				if (propertyChangeChecks(this, _StatusClassificationID, value, MethodBase.GetCurrentMethod().Name))
 				{
 					_StatusClassificationID = value;
 					StatusClassification_CACHED = false;
@@ -186,7 +186,7 @@ namespace Garrora.Data
 			get { return _ResolutionClassificationID; }
 			set
 			{
-				if (propertyChangeChecks(this, MethodBase.GetCurrentMethod().Name, _ResolutionClassificationID, value))
+				if (propertyChangeChecks(this, _ResolutionClassificationID, value, MethodBase.GetCurrentMethod().Name))
 				{
 					_ResolutionClassificationID = value;
 					ResolutionClassification_CACHED = false;
@@ -201,7 +201,7 @@ namespace Garrora.Data
 			get { return _TeamClassificationID; }
 			set
 			{
-				if (propertyChangeChecks(this, MethodBase.GetCurrentMethod().Name, _TeamClassificationID, value))
+				if (propertyChangeChecks(this, _TeamClassificationID, value, MethodBase.GetCurrentMethod().Name))
 				{
 					_TeamClassificationID = value;
 					TeamClassification_CACHED = false;
@@ -231,7 +231,7 @@ namespace Garrora.Data
 			get { return _PriorityClassificationID; }
 			set
 			{
-				if (propertyChangeChecks(this, MethodBase.GetCurrentMethod().Name, _PriorityClassificationID, value))
+				if (propertyChangeChecks(this, _PriorityClassificationID, value, MethodBase.GetCurrentMethod().Name))
 				{
 					_PriorityClassificationID = value;
 					PriorityClassification_CACHED = false;

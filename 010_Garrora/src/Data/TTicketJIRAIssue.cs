@@ -19,8 +19,8 @@ namespace Garrora.Data
         protected override String GetObjectFriendlyName { get { return FriendlyName; } }
         protected override String GetDatabaseTableName { get { return DatabaseTableName; } }
 
-        public static String DatabaseTableName = Garrora.Util.Utilities.TConst.ObjectMetadata[typeof(TTicketJIRAIssue)].DatabaseTable;
-        public static String FriendlyName = Garrora.Util.Utilities.TConst.ObjectMetadata[typeof(TTicketJIRAIssue)].FriendlyName;
+        public static String DatabaseTableName = TConst.ObjectMetadata[typeof(TTicketJIRAIssue)].DatabaseTable;
+        public static String FriendlyName = TConst.ObjectMetadata[typeof(TTicketJIRAIssue)].FriendlyName;
 
 
         public enum eJiraStatus

@@ -19,8 +19,8 @@ namespace Garrora.Data
         protected override String GetObjectFriendlyName { get { return FriendlyName; } }
         protected override String GetDatabaseTableName { get { return DatabaseTableName; } }
 
-        public static String DatabaseTableName = Garrora.Util.Utilities.TConst.ObjectMetadata[typeof(TZendeskComment)].DatabaseTable;
-        public static String FriendlyName = Garrora.Util.Utilities.TConst.ObjectMetadata[typeof(TZendeskComment)].FriendlyName;
+        public static String DatabaseTableName = TConst.ObjectMetadata[typeof(TZendeskComment)].DatabaseTable;
+        public static String FriendlyName = TConst.ObjectMetadata[typeof(TZendeskComment)].FriendlyName;
 
         private Int64 _TicketID;
         public Int64 TicketID

@@ -24,8 +24,8 @@ namespace Garrora.Data
         /// the class is first touched. A type missing from that map fails at class load, not at
         /// first query.
         /// </summary>
-        public static String DatabaseTableName = Garrora.Util.Utilities.TConst.ObjectMetadata[typeof(TZendeskUser)].DatabaseTable;
-        public static String FriendlyName = Garrora.Util.Utilities.TConst.ObjectMetadata[typeof(TZendeskUser)].FriendlyName;
+        public static String DatabaseTableName = TConst.ObjectMetadata[typeof(TZendeskUser)].DatabaseTable;
+        public static String FriendlyName = TConst.ObjectMetadata[typeof(TZendeskUser)].FriendlyName;
 
         private long _ZId;
         public long ZId
