@@ -8,7 +8,7 @@ namespace Garrora.Accounting.Providers.Sage50
 {
     /// <summary>
     /// Implements the accounting provider on one Sage 50 Data Objects workspace, connected to the
-    /// company data at Garrora.Settings.Accounts.Sage50.Path. Each Sage release has its own Data Objects,
+    /// company data at Garrora.Settings.Accounts.SageL50.Path. Each Sage release has its own Data Objects,
     /// so the engine is the one matching the company's data version, and coded values (transaction,
     /// ledger and invoice types) are taken from that release.
     /// </summary>
@@ -57,7 +57,7 @@ namespace Garrora.Accounting.Providers.Sage50
         /// </summary>
         public SageAccountsProvider(CompanySelectDelegate companySelector)
         {
-            string path = Garrora.Settings.Accounts.Sage50.Path;
+            string path = Garrora.Settings.Accounts.SageL50.Path;
             DataVersion = GetDataVersion(path);
             if (DataVersion == 0 && companySelector != null)
             {
@@ -70,7 +70,7 @@ namespace Garrora.Accounting.Providers.Sage50
                 DataVersion = GetDataVersion(path);
                 if (DataVersion != 0)
                 {
-                    Garrora.Settings.Accounts.Sage50.Path = path;
+                    Garrora.Settings.Accounts.SageL50.Path = path;
                 }
             }
             if (DataVersion == 0)
@@ -86,7 +86,7 @@ namespace Garrora.Accounting.Providers.Sage50
 
             SDOEngine = Activator.CreateInstance(engineType);
             WorkSpace = SDOEngine.Workspaces.Add(_workspaceName);
-            if (!WorkSpace.Connect(path, Garrora.Settings.Accounts.Sage50.Username, Garrora.Settings.Accounts.Sage50.Password, _workspaceName))
+            if (!WorkSpace.Connect(path, Garrora.Settings.Accounts.SageL50.Username, Garrora.Settings.Accounts.SageL50.Password, _workspaceName))
             {
                 string reason = SDOEngine.LastError != null ? SDOEngine.LastError.Code.ToString() + " - " + SDOEngine.LastError.Text : "";
                 Dispose();

@@ -61,14 +61,14 @@ namespace Garrora.Accounting.Providers.Sage50
 					SDOHelper.Write(item, "NOMINAL_CODE",
 					                Utils.LimitChars(itm.NominalCode, 8));
 					SDOHelper.Write(item, "TAX_CODE", itm.TaxCode);
-					if (this.PaymentType == Garrora.Accounting.Interfaces.TransactionType.SalesInvoice
-					    || this.PaymentType == Garrora.Accounting.Interfaces.TransactionType.SalesCredit) {
+					if (this.PaymentType == Garrora.Accounting.TransactionType.SalesInvoice
+					    || this.PaymentType == Garrora.Accounting.TransactionType.SalesCredit) {
 						if (itm.SageProjectId.HasValue) {
 							SDOHelper.Write(item, "PROJECT_ID", itm.SageProjectId.Value);
 						}
 					}
-					else if (this.PaymentType == Garrora.Accounting.Interfaces.TransactionType.PurchaseInvoice
-					         || this.PaymentType == Garrora.Accounting.Interfaces.TransactionType.PurchaseCredit) {
+					else if (this.PaymentType == Garrora.Accounting.TransactionType.PurchaseInvoice
+					         || this.PaymentType == Garrora.Accounting.TransactionType.PurchaseCredit) {
 						// Purchase lines get a project only when a cost code is also present; if
 						// the cost code does not load, the project is still set without one.
 						if (itm.SageProjectId.HasValue && !String.IsNullOrEmpty(itm.SageProjectCostCode)) {

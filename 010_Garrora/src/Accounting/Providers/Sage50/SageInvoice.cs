@@ -112,7 +112,7 @@ namespace Garrora.Accounting.Providers.Sage50
         /// </summary>
         public static string ReducePostingText(string s)
         {
-            if (Garrora.Settings.Accounts.SageL50.PostingTextOption == Garrora.Settings.Accounts.SageL50.ePostingTextOption.OnlyFirst)
+            if (Garrora.Settings.Accounts.SageL50.PostingTextOption == Garrora.Settings.Accounts.SageL50.ePostingTextOption.FirstLine)
             {
                 // Line feeds are dropped and text is split on carriage returns, so "A\r\nB" gives
                 // "A" and text with no CR comes back whole. Split always returns at least one

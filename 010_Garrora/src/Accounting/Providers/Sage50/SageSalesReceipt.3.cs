@@ -1,8 +1,6 @@
 using System;
 using Garrora.Accounting.Interfaces;
 using Garrora.Accounting;
-using Garrora.Documents;
-using Garrora.Documents.Interfaces;
 
 
 namespace Garrora.Accounting.Providers.Sage50

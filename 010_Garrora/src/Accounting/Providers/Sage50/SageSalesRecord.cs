@@ -1,10 +1,5 @@
 using Garrora.Accounting.Interfaces;
 using Garrora.Data;
-using Garrora.Data.Enums;
-using Garrora.Data.Utils;
-using Garrora.Data.Extensions;
-using Garrora.Data.SqlBuilder;
-using Accounting.SageData;
 
 namespace Garrora.Accounting.Providers.Sage50
 {
