@@ -9,7 +9,6 @@ using Garrora.Accounting.Providers.Xero2.Extensions;
 using Garrora.Accounting.Providers.Xero2.Helpers;
 using Garrora.Accounting.Providers.Xero2.Interfaces;
 using Garrora.Accounting.Providers.Xero2.Models;
-using Garrora.Accounting.Providers.Xero2.Tools;
 using Garrora.Accounting.Providers.XeroShared;
 using Garrora.Utilities;
 using Xero.NetStandard.OAuth2.Api;
@@ -155,8 +154,8 @@ namespace Garrora.Accounting.Providers.Xero2
             if (string.IsNullOrEmpty(global::Garrora.Settings.Accounts.Xero.ClientId)) return false;
             if (string.IsNullOrEmpty(global::Garrora.Settings.Accounts.Xero.ClientSecret)) return false;
             if (string.IsNullOrEmpty(global::Garrora.Settings.Accounts.Xero.AccessToken)) return false;
-            if (string.IsNullOrEmpty(Settings.Accounts.Xero.Tenant_TenantId)) return false;
-            if (string.IsNullOrEmpty(Settings.Accounts.Xero.RefreshToken)) return false;
+            if (string.IsNullOrEmpty(global::Garrora.Settings.Accounts.Xero.Tenant_TenantId)) return false;
+            if (string.IsNullOrEmpty(global::Garrora.Settings.Accounts.Xero.RefreshToken)) return false;
             return true;
         }
 
@@ -164,7 +163,7 @@ namespace Garrora.Accounting.Providers.Xero2
         /// Production construction reads every credential from settings and allows refreshed tokens
         /// to be written back.
         /// </summary>
-        public Xero2AccountsProvider() : this(Settings.Accounts.Xero.ClientId, Settings.Accounts.Xero.ClientSecret,  Settings.Accounts.Xero.AccessToken, Settings.Accounts.Xero.Tenant_TenantId, Settings.Accounts.Xero.RefreshToken, true)
+        public Xero2AccountsProvider() : this(global::Garrora.Settings.Accounts.Xero.ClientId, global::Garrora.Settings.Accounts.Xero.ClientSecret,  global::Garrora.Settings.Accounts.Xero.AccessToken, global::Garrora.Settings.Accounts.Xero.Tenant_TenantId, global::Garrora.Settings.Accounts.Xero.RefreshToken, true)
         { }
 
         private Xero2AccountsProvider(
@@ -334,7 +333,7 @@ namespace Garrora.Accounting.Providers.Xero2
         {
             var result = _QueryHelp.GetManagedResult(() =>
                 {
-                    var xc = XeroHelp.GetXeroContactFromGarroraCompany(garroraCompany, lookupMode);
+                    var xc = XeroHelp.GetXeroContactFromGarroraCompany(garroraCompany, lookupMode, false);
                     if (xc == null) return null;
 
                     var contacts = new Contacts
@@ -349,7 +348,7 @@ namespace Garrora.Accounting.Providers.Xero2
             // feedback carries the reason, message, validation errors and warnings instead of an
             // id.
             return ApiError
-                ? new XeroPostFeedback(LastErrorReason.ToXeroPostStatus(), LastApiException.Message, LastValidationErrors, LastWarnings)
+                ? new XeroPostFeedback(LastErrorReason.ToXeroPostStatus(), LastApiException.Message, LastValidationErrors, LastWarnings, false)
                 : new XeroPostFeedback(XeroPostFeedback.eXeroPostStatus.Success) { PostedItemId = result };
         }
 
@@ -379,7 +378,7 @@ namespace Garrora.Accounting.Providers.Xero2
                 });
 
             return ApiError
-                ? new XeroPostFeedback(LastErrorReason.ToXeroPostStatus(), LastApiException.Message, LastValidationErrors, LastWarnings)
+                ? new XeroPostFeedback(LastErrorReason.ToXeroPostStatus(), LastApiException.Message, LastValidationErrors, LastWarnings, false)
                 : new XeroPostFeedback(XeroPostFeedback.eXeroPostStatus.Success) { PostedItemId = result };
         }
 
@@ -806,7 +805,7 @@ namespace Garrora.Accounting.Providers.Xero2
             {
                 // Only the first POBOX address is used. A contact without one yields no record at
                 // all, so address lists leave out such contacts even when they are active.
-                var possibleRegAddress = contact.Addresses.Find(a => a.AddressType == Address.AddressTypeEnum.POBOX); // in dummy account, xero exports indifferent address types in the pobox type :? So look at all for POBOX
+                var possibleRegAddress = contact.Addresses.Find(a => a.AddressType == global::Xero.NetStandard.OAuth2.Model.Accounting.Address.AddressTypeEnum.POBOX); // in dummy account, xero exports indifferent address types in the pobox type :? So look at all for POBOX
                 if (possibleRegAddress != null)
                 {
                     // AttentionTo becomes the first line. AddressLine3 and AddressLine4 are not
@@ -855,7 +854,7 @@ namespace Garrora.Accounting.Providers.Xero2
                         Guid = contact.ContactID,
                         Address = address,
                         ContactName = $"{contact.FirstName} {contact.LastName}".TrimEnd(),
-                        AddressType = Garrora.Accounting.Interfaces.Address.AddressType.RegisteredAddress,
+                        AddressType = Garrora.Accounting.Address.AddressType.RegisteredAddress,
                         Country = possibleRegAddress.Country,
                         CustomerRef = contact.AccountNumber,
                         Description = contact.Name, // contact.Name is what appear when you do a search for  that thing begind the per-quote searchbox thing for Xero,
@@ -892,7 +891,7 @@ namespace Garrora.Accounting.Providers.Xero2
             {
                 // Only BANK accounts map to Bank, and every other Xero type maps to Nominal. The
                 // raw Xero type is kept in NominalType.
-                var type = account.Type == AccountType.BANK ? Garrora.Accounting.Interfaces.Account.AccountType.Bank : Garrora.Accounting.Interfaces.Account.AccountType.Nominal;
+                var type = account.Type == AccountType.BANK ? Garrora.Accounting.Account.AccountType.Bank : Garrora.Accounting.Account.AccountType.Nominal;
 
                 yield return new NominalRecord
                 {
@@ -1126,7 +1125,7 @@ namespace Garrora.Accounting.Providers.Xero2
             });
         }
 
-        public List<Account> GetAccounts()
+        public List<global::Xero.NetStandard.OAuth2.Model.Accounting.Account> GetAccounts()
         {
             // This call is not wrapped by the query helper, so errors reach the caller directly.
             var accounts = XeroHelp.ReSync((at,tid) => Api.GetAccountsAsync(at, tid), false)._Accounts;

@@ -9,29 +9,26 @@ using Xero.NetStandard.OAuth2.Client;
 using Xero.NetStandard.OAuth2.Garrora;
 using Xero.NetStandard.OAuth2.Garrora.GarroraCustomisations;
 using Xero.NetStandard.OAuth2.Model.Accounting;
-using Xero.NetStandard.OAuth2.Token;
 using System.Web;
 using Newtonsoft.Json;
 using static Garrora.Data.TInvoice;
 using System.Security.Cryptography;
 using static Garrora.Settings.Accounts;
-using static Core.Errors;
 using Garrora.Accounting.Providers.Xero2.Interfaces;
 using Garrora.Accounting.Providers.Xero2.Models;
 using Garrora.Accounting.Providers.XeroShared;
 using Garrora.Accounting.Helpers;
 using Garrora.Accounting.Interfaces;
 using Garrora.Containers;
-using Garrora.Helpers;
 using Garrora.Interfaces;
-using GarroraAccounting.Helpers;
 using Garrora.Data;
 using Core.Exceptions;
-using Garrora.CommonHelpers;
 using XeroSettings = Garrora.Settings.Accounts.Xero;
 
 namespace Garrora.Accounting.Providers.Xero2.Helpers
 {
+    using Address = global::Xero.NetStandard.OAuth2.Model.Accounting.Address;
+
     public class Xero2Helper
     {
         private readonly IAccountingApi _Api;
@@ -204,7 +201,7 @@ namespace Garrora.Accounting.Providers.Xero2.Helpers
 
             // When nothing is found this returns Guid.Empty, not null. That is why the check below
             // compares against Guid.Empty.
-            Guid? contactId = (lookupMode == ContactLookupMode.ContactAccountCode) ? _SearchContactId("AccountNumber", garroraCompany.CustomerAccountCode) : _SearchContactId("Name", garroraCompany.CompanyName);
+            Guid? contactId = (lookupMode == ContactLookupMode.ByAccountRef) ? _SearchContactId("AccountNumber", garroraCompany.CustomerAccountCode) : _SearchContactId("Name", garroraCompany.CompanyName);
 
             // If an existing contact is found and updates are not allowed, this returns null so
             // that the caller does not touch the record. If the contact is not found, a new

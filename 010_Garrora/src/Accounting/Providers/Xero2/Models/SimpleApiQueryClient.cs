@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using Xero.NetStandard.OAuth2.Api;
 using Xero.NetStandard.OAuth2.Garrora;
 using Xero.NetStandard.OAuth2.Client;
-using Xero.NetStandard.OAuth2.Config;
 using Xero.NetStandard.OAuth2.Model.Accounting;
-using Xero.NetStandard.OAuth2.Token;
 
 namespace Garrora.Accounting.Providers.Xero2.Models
 {

@@ -8,16 +8,14 @@ using System.Linq;
 using Xero.NetStandard.OAuth2.Api;
 using Xero.NetStandard.OAuth2.Garrora;
 using Xero.NetStandard.OAuth2.Client;
-using Xero.NetStandard.OAuth2.Config;
 using Xero.NetStandard.OAuth2.Model.Accounting;
-using Xero.NetStandard.OAuth2.Token;
 
 namespace Garrora.Accounting.Providers.Xero2.Models
 {
     /// <summary>
     /// Credit note that is posted through the same common-field population as XeroInvoice.
     /// </summary>
-    public class XeroCreditNote : IXeroOrderDoc, IXeroCreditNote
+    public class XeroCreditNote : Garrora.Accounting.Interfaces.IInvoice, IXeroOrderDoc, IXeroCreditNote
     {
         public IAccountingApi Api { get; set; }
 

@@ -6,7 +6,6 @@ using Xero.NetStandard.OAuth2.Model.Accounting;
 
 using Xero.NetStandard.OAuth2.Api;
 using Xero.NetStandard.OAuth2.Client;
-using Xero.NetStandard.OAuth2.Token;
 
 using Garrora.Accounting.Providers.XeroShared;
 using Garrora.Accounting.Providers.Xero2.Enums;
@@ -20,7 +19,7 @@ namespace Garrora.Accounting.Providers.Xero2.Models
     /// <summary>
     /// Sales or purchase invoice; Date and Number are aliases for InvoiceDate and InvoiceNumber.
     /// </summary>
-    public class XeroInvoice : IXeroInvoice, IXeroOrderDoc
+    public class XeroInvoice : Garrora.Accounting.Interfaces.IInvoice, IXeroInvoice, IXeroOrderDoc
     {
         public IAccountingApi Api { get; set; }
 

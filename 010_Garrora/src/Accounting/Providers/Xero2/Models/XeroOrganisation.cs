@@ -4,7 +4,6 @@ using Xero.Api.Core.Model;
 
 using Garrora.Accounting.Providers.XeroShared;
 
-using XeroBC = Xero.Api.Core.Model;
 
 namespace Garrora.Accounting.Providers.Xero2.Models
 {
