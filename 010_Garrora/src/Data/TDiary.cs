@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Garrora.Interfaces;
 using DevExpress.XtraScheduler;
+using DevExpress.XtraScheduler.Compatibility;
 
 namespace Garrora.Data
 {

@@ -5,6 +5,7 @@ using System.Data.Common;
 using Garrora.Interfaces;
 using Garrora.OutlookEx;
 using Core.Exceptions;
+using DevExpress.XtraScheduler;
 
 namespace Garrora.Data
 {
@@ -556,6 +557,135 @@ namespace Garrora.Data
 				if (past.Occurences.Count > 0) ret.PreviousOccurrence = past.Occurences[past.Occurences.Count - 1].Start;
 			}
 			return ret;
+		}
+
+		/// <summary>
+		/// Puts a pattern onto a scheduler pattern appointment's recurrence: type, periodicity,
+		/// weekdays, week of the month, day, month, start and range (a diary also brings its changed
+		/// and deleted occurrences). With placeAppointment the appointment itself is set to the first
+		/// day of the range, at the pattern's times.
+		/// </summary>
+		public static void AssignReccurrenceInfo(IRecurring item, Appointment appointment, bool placeAppointment)
+		{
+			if (item is TDiary diary)
+			{
+				TDiary.AssignReccurrenceInfo(diary, appointment);
+			}
+			else
+			{
+				RecurrenceInfo info = appointment.RecurrenceInfo;
+				switch (item.RecurringType)
+				{
+					case eRecurringType.Daily:
+						info.Type = RecurrenceType.Daily;
+						if (item.RecurringDailyEveryWeekDay) info.WeekDays = WeekDays.WorkDays;
+						else info.Periodicity = item.RecurringDailyEveryNDays;
+						break;
+					case eRecurringType.Weekly:
+						info.Type = RecurrenceType.Weekly;
+						info.Periodicity = item.RecurringWeeklyEveryNWeeks;
+						WeekDays days = 0;
+						if (item.RecurringWeeklyMondays) days |= WeekDays.Monday;
+						if (item.RecurringWeeklyTuesdays) days |= WeekDays.Tuesday;
+						if (item.RecurringWeeklyWednesdays) days |= WeekDays.Wednesday;
+						if (item.RecurringWeeklyThursdays) days |= WeekDays.Thursday;
+						if (item.RecurringWeeklyFridays) days |= WeekDays.Friday;
+						if (item.RecurringWeeklySaturdays) days |= WeekDays.Saturday;
+						if (item.RecurringWeeklySundays) days |= WeekDays.Sunday;
+						info.WeekDays = days == 0 ? WeekDays.EveryDay : days;
+						break;
+					case eRecurringType.Monthly:
+						info.Type = RecurrenceType.Monthly;
+						if (item.RecurringMonthlyByDayNo)
+						{
+							info.WeekOfMonth = WeekOfMonth.None;
+							info.DayNumber = item.RecurringMonthlyByDayNoDayNo;
+							info.Periodicity = item.RecurringMonthlyByDayNoEveryNMonths;
+						}
+						else
+						{
+							info.Periodicity = item.RecurringMonthlyByDayNMonths;
+							info.WeekOfMonth = WeekOfMonthOf(item.RecurringMonthlyByDayOccurrence);
+							info.WeekDays = WeekDaysOf(item.RecurringMonthlyByDayDayName);
+						}
+						break;
+					case eRecurringType.Yearly:
+						info.Type = RecurrenceType.Yearly;
+						info.Periodicity = item.RecurringYearlyEveryNYears;
+						if (item.RecurringYearlyByDayNo)
+						{
+							info.WeekOfMonth = WeekOfMonth.None;
+							info.DayNumber = item.RecurringYearlyByDayNoDayNo;
+							info.Month = MonthOf(item.RecurringYearlyByDayNoMonthName);
+						}
+						else
+						{
+							info.WeekOfMonth = WeekOfMonthOf(item.RecurringYearlyOccurrence);
+							info.WeekDays = WeekDaysOf(item.RecurringYearlyDayName);
+							info.Month = MonthOf(item.RecurringYearlyMonthName);
+						}
+						break;
+				}
+				if (info.Periodicity <= 0) info.Periodicity = 1;
+
+				DateTime rangeStart = item.RecurringRangeStart.Date;
+				info.Start = item.AllDay ? rangeStart : rangeStart.Add(new TimeSpan(item.RecurringStartTime.Hour, item.RecurringStartTime.Minute, 0));
+				if (item.RecurringRangeEndType == eRecurringRangeType.EndBy)
+				{
+					info.Range = RecurrenceRange.EndByDate;
+					info.End = item.RecurringRangeEndBy < item.RecurringRangeStart ? info.Start : item.RecurringRangeEndBy;
+				}
+				else if (item.RecurringRangeEndType == eRecurringRangeType.EndAfterOccurences)
+				{
+					info.Range = RecurrenceRange.OccurrenceCount;
+					info.OccurrenceCount = item.RecurringRangeEndAfterNOccurrences;
+				}
+				else
+				{
+					info.Range = RecurrenceRange.NoEndDate;
+				}
+			}
+
+			if (placeAppointment)
+			{
+				appointment.Start = appointment.RecurrenceInfo.Start;
+				appointment.End = item.AllDay ? appointment.Start.AddDays(1) : appointment.Start + item.RecurringDuration;
+			}
+		}
+
+		/// <summary>"first".."fourth" or "last"; none gives the first.</summary>
+		private static WeekOfMonth WeekOfMonthOf(string occurrence)
+		{
+			switch ((occurrence ?? "first").ToLower())
+			{
+				case "second": return WeekOfMonth.Second;
+				case "third": return WeekOfMonth.Third;
+				case "fourth": return WeekOfMonth.Fourth;
+				case "last": return WeekOfMonth.Last;
+				default: return WeekOfMonth.First;
+			}
+		}
+
+		/// <summary>A weekday's name, "weekday" or "weekend day"; "day", none or a name not known gives every day.</summary>
+		private static WeekDays WeekDaysOf(string dayName)
+		{
+			string name = (dayName ?? "day").ToLower().Replace(" ", "");
+			if (name == "weekday") return WeekDays.WorkDays;
+			if (name == "weekendday") return WeekDays.WeekendDays;
+			if (Enum.TryParse(name, true, out DayOfWeek day)) return (WeekDays)(1 << (int)day);
+			return WeekDays.EveryDay;
+		}
+
+		/// <summary>A month's number from its name or three-letter form; none or not a month gives January.</summary>
+		private static int MonthOf(string monthName)
+		{
+			string name = (monthName ?? "").Trim().ToLower();
+			for (int m = 1; m <= 12; m++)
+			{
+				string full = System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName(m).ToLower();
+				if (name == full || name == full.Substring(0, 3)) return m;
+			}
+			return 1;
 		}
 
 		/// <summary>Works out the reminders of a recurring item again (when it or its links changed).</summary>
