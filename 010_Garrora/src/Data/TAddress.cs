@@ -2783,7 +2783,7 @@ namespace Garrora.Data
             base.Add(CreateDraft);
         }
 
-        public void Add_WithoutSiteRef(Boolean CreateDraft)
+        public void Add_WithoutSiteRef(Boolean CreateDraft = true)
         {
             SetDefaultValues();
             base.Add(CreateDraft);

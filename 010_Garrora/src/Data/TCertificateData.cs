@@ -370,7 +370,7 @@ namespace Garrora.Data
                 // The SyncV5 setting forces the newer path. Otherwise the product flavour decides
                 // whether the Garrora4 or the Certificates SyncV4 setting applies.
                 bool syncV5 = false;
-                if(Core.Settings.Skynet.Garrora4.SyncV5 == true)
+                if(Settings.Skynet.Garrora4.SyncV5 == true)
                 {
                     syncV5 = true;
                 }
@@ -378,11 +378,11 @@ namespace Garrora.Data
                 {
                     if (TContext.Current.ApplicationFlavour.Major == Core.eMajorFlavour.GARRORA)
                     {
-                        syncV5 = Core.Settings.Skynet.Garrora4.SyncV4;
+                        syncV5 = Settings.Skynet.Garrora4.SyncV4;
                     }
                     else
                     {
-                        syncV5 = Core.Settings.Skynet.Certificates.SyncV4;
+                        syncV5 = Settings.Skynet.Certificates.SyncV4;
                     }
                 }
 

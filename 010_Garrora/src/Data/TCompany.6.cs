@@ -639,7 +639,7 @@ namespace Garrora.Data
         /// <param name="deh"></param>
         /// <param name="preloadAddress"></param>
         /// <returns></returns>
-        public static List<TCompany> GetListSQL(string SQL, Garrora.Components.TDataEventContainer deh, bool preloadAddress)
+        public static List<TCompany> GetListSQL(string SQL, Garrora.Components.TDataEventContainer deh = null, bool preloadAddress = false)
         {
             TSuperBase.DbContainer results = new TSuperBase.DbContainer();
 

@@ -1616,7 +1616,7 @@ namespace Garrora.Data
 						}
 						else
 						{
-							if (ap is Garrora.Accounting.Providers.Xero.XeroAccountsProvider && (ap as Garrora.Accounting.Providers.Xero.XeroAccountsProvider).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.AccountNumber : Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ContactName) != null)
+							if (ap is Garrora.Accounting.Providers.Xero.XeroAccountsProvider && (ap as Garrora.Accounting.Providers.Xero.XeroAccountsProvider).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ByName) != null)
 							{
 								if (Settings.Accounts.Xero.ContactCacheMode != Garrora.Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 								{
@@ -1624,7 +1624,7 @@ namespace Garrora.Data
 								}
 								info.OK = true;
 							}
-							else if (ap is Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider && (ap as Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.AccountNumber : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ContactName) != null)
+							else if (ap is Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider && (ap as Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByName) != null)
 							{
 								if (Settings.Accounts.Xero.ContactCacheMode != Garrora.Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 								{

@@ -751,7 +751,7 @@ namespace Garrora.Data
 						else
 						{
 							if ((ap is Garrora.Accounting.Providers.Xero.XeroAccountsProvider)
-								&& (((Garrora.Accounting.Providers.Xero.XeroAccountsProvider)ap).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.AccountNumber : Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ContactName) != null))
+								&& (((Garrora.Accounting.Providers.Xero.XeroAccountsProvider)ap).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ByName) != null))
 							{
 								if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 								{
@@ -760,7 +760,7 @@ namespace Garrora.Data
 								info.OK = true;
 							}
 							else if ((ap is Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider)
-								&& (((Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider)ap).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.AccountNumber : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ContactName) != null))
+								&& (((Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider)ap).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByName) != null))
 							{
 								if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 								{

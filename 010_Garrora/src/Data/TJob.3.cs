@@ -680,9 +680,9 @@ namespace Garrora.Data
             }
             set
             {
-                // With ignoreCompare set, the checks and the code below run even when the same
+                // With valuesSupplied false, the checks and the code below run even when the same
                 // value is assigned again.
-                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _StartDate, value, ignoreCompare: true))
+                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _StartDate, value, valuesSupplied: false))
                 {
                     _StartDate = value;
 
@@ -731,7 +731,7 @@ namespace Garrora.Data
             set
             {
                 // Runs even when the value has not changed, as with StartDate.
-                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _EndDate, value, ignoreCompare: true))
+                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _EndDate, value, valuesSupplied: false))
                 {
                     _EndDate = value;
 
@@ -834,7 +834,7 @@ namespace Garrora.Data
             {
                 // Checked even when the reference is unchanged, so assigning the same text still
                 // raises the change notification.
-                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, this._OrderRef, value, ignoreCompare: true))
+                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, this._OrderRef, value, valuesSupplied: false))
                 {
                     _OrderRef = value;
 
@@ -888,9 +888,9 @@ namespace Garrora.Data
             }
             set
             {
-                // ignoreCompare is set, so assigning true to a job that is already complete runs
+                // valuesSupplied is false, so assigning true to a job that is already complete runs
                 // MarkAsComplete again.
-                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _Complete, value, ignoreCompare: true))
+                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _Complete, value, valuesSupplied: false))
                 {
                     _Complete = value;
 

@@ -519,7 +519,7 @@ namespace Garrora.Data
                 // Converts from the job's currency and stored exchange rate into the default
                 // currency at that currency's current rate. The job's own rate is not refreshed
                 // here.
-                return Utilities.Utils.ConvertBetweenExchangeRates(this.TotalTimes, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
+                return Garrora.Utils.ConvertBetweenExchangeRates(this.TotalTimes, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
             }
         }
 
@@ -551,7 +551,7 @@ namespace Garrora.Data
             get
             {
                 // Same conversion as TotalTimesNativeCurrency, applied to the materials total.
-                return Utilities.Utils.ConvertBetweenExchangeRates(this.TotalMaterials, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
+                return Garrora.Utils.ConvertBetweenExchangeRates(this.TotalMaterials, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
             }
         }
 
@@ -583,7 +583,7 @@ namespace Garrora.Data
             get
             {
                 // Same conversion as TotalTimesNativeCurrency, applied to the misc total.
-                return Utilities.Utils.ConvertBetweenExchangeRates(this.TotalExpenses, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
+                return Garrora.Utils.ConvertBetweenExchangeRates(this.TotalExpenses, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
             }
         }
 

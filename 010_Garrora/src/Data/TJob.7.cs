@@ -287,7 +287,7 @@ namespace Garrora.Data
 						if (jobItem.Contact != null
 							&& jobItem.Contact.SalesNominalCode != null
 							&& jobItem.Contact.SalesNominalCode != "" 
-							&& Settings.Accounts.Sage200.LabourNominalOption == TSageSpecific.eLabourNominalOption.TIME)
+							&& Settings.Accounts.Sage200.LabourNominalOption == Settings.Accounts.Sage200.eLabourNominalOption.Engineer)
 						{
 							timeInvItem.SageNominalCode = jobItem.Contact.SalesNominalCode;
 							timeInvItem.Sage200CostCentre = jobItem.Contact.Sage200_CC;
@@ -305,7 +305,7 @@ namespace Garrora.Data
                         if (jobItem.Contact != null
                                 && jobItem.Contact.SalesNominalCode != null
                                 && jobItem.Contact.SalesNominalCode != ""
-                                && Settings.Accounts.Xero.LabourNominalOption == TXero.eLabourNominalOption.TIME)
+                                && Settings.Accounts.Xero.LabourNominalOption == Settings.Accounts.Xero.eLabourNominalOption.Engineer)
                         {
                             timeInvItem.SageNominalCode = jobItem.Contact.SalesNominalCode;
                         }
@@ -319,7 +319,7 @@ namespace Garrora.Data
 						if (jobItem.Contact != null
 							&& jobItem.Contact.SalesNominalCode != null
 							&& jobItem.Contact.SalesNominalCode != "" 
-							&& Settings.Accounts.SageL50.LabourNominalOption == TSageSpecific.eLabourNominalOption.JOB_CONTACT)
+							&& Settings.Accounts.SageL50.LabourNominalOption == Settings.Accounts.SageL50.eLabourNominalOption.Engineer)
 						{
 							timeInvItem.SageNominalCode = jobItem.Contact.SalesNominalCode;
 						}
@@ -481,7 +481,7 @@ namespace Garrora.Data
                         if (jobItem.Contact != null
                             && jobItem.Contact.SalesNominalCode != null
                             && jobItem.Contact.SalesNominalCode != ""
-                            && Settings.Accounts.Sage200.LabourNominalOption == TSageSpecific.eLabourNominalOption.TIME)
+                            && Settings.Accounts.Sage200.LabourNominalOption == Settings.Accounts.Sage200.eLabourNominalOption.Engineer)
 						{
 							timeInvItem.SageNominalCode = jobItem.Contact.SalesNominalCode;
 							timeInvItem.Sage200CostCentre = jobItem.Contact.Sage200_CC;
@@ -499,7 +499,7 @@ namespace Garrora.Data
                         if (jobItem.Contact != null
                                 && jobItem.Contact.SalesNominalCode != null
                                 && jobItem.Contact.SalesNominalCode != ""
-                                && Settings.Accounts.Xero.LabourNominalOption == TXero.eLabourNominalOption.TIME)
+                                && Settings.Accounts.Xero.LabourNominalOption == Settings.Accounts.Xero.eLabourNominalOption.Engineer)
                         {
                             timeInvItem.SageNominalCode = jobItem.Contact.SalesNominalCode;
                         }
@@ -513,7 +513,7 @@ namespace Garrora.Data
                         if (jobItem.Contact != null
                             && jobItem.Contact.SalesNominalCode != null
                             && jobItem.Contact.SalesNominalCode != ""
-                            && Settings.Accounts.SageL50.LabourNominalOption == TSageSpecific.eLabourNominalOption.JOB_CONTACT)
+                            && Settings.Accounts.SageL50.LabourNominalOption == Settings.Accounts.SageL50.eLabourNominalOption.Engineer)
 						{
 							timeInvItem.SageNominalCode = jobItem.Contact.SalesNominalCode;
 						}

@@ -158,7 +158,7 @@ namespace Garrora.Data
                         // The contact's sales nominal is used only when it is non-empty and the
                         // Sage 200 labour option is FromContact. Otherwise the configured labour
                         // nominal, cost centre and department are used.
-                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Sage200.LabourNominalOption == Settings.LabourNominalOptions.FromContact)
+                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Sage200.LabourNominalOption == Settings.Accounts.Sage200.eLabourNominalOption.Engineer)
                         {
                             orderItem.SageNominalCode = jcItem.Contact.SalesNominalCode;
                             orderItem.Sage200CostCentre = jcItem.Contact.Sage200_CC;
@@ -178,7 +178,7 @@ namespace Garrora.Data
                         if (Settings.Accounts.Provider == AccountsProvider.Xero)
                         {
                             // Same rule for Xero, which carries no cost centre or department.
-                            if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Xero.LabourNominalOption == Settings.LabourNominalOptions.FromContact)
+                            if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Xero.LabourNominalOption == Settings.Accounts.Xero.eLabourNominalOption.Engineer)
                             {
                                 orderItem.SageNominalCode = jcItem.Contact.SalesNominalCode;
                             }
@@ -191,7 +191,7 @@ namespace Garrora.Data
                         else
                         {
                             // Same rule for Sage Line 50.
-                            if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.SageL50.LabourNominalOption == Settings.LabourNominalOptions.FromContact)
+                            if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.SageL50.LabourNominalOption == Settings.Accounts.SageL50.eLabourNominalOption.Engineer)
                             {
                                 orderItem.SageNominalCode = jcItem.Contact.SalesNominalCode;
                             }
@@ -337,7 +337,7 @@ namespace Garrora.Data
 
                     if (Settings.Accounts.EnableAccountsIntegration && Settings.Accounts.Provider == AccountsProvider.Sage200)
                     {
-                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Sage200.LabourNominalOption == Settings.LabourNominalOptions.FromContact)
+                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Sage200.LabourNominalOption == Settings.Accounts.Sage200.eLabourNominalOption.Engineer)
                         {
                             orderItem.SageNominalCode = jcItem.Contact.SalesNominalCode;
                             orderItem.Sage200CostCentre = jcItem.Contact.Sage200_CC;
@@ -355,7 +355,7 @@ namespace Garrora.Data
                     {
                         if (Settings.Accounts.Provider == AccountsProvider.Xero)
                         {
-                            if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Xero.LabourNominalOption == Settings.LabourNominalOptions.FromContact)
+                            if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Xero.LabourNominalOption == Settings.Accounts.Xero.eLabourNominalOption.Engineer)
                             {
                                 orderItem.SageNominalCode = jcItem.Contact.SalesNominalCode;
                             }
@@ -367,7 +367,7 @@ namespace Garrora.Data
                         }
                         else
                         {
-                            if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.SageL50.LabourNominalOption == Settings.LabourNominalOptions.FromContact)
+                            if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.SageL50.LabourNominalOption == Settings.Accounts.SageL50.eLabourNominalOption.Engineer)
                             {
                                 orderItem.SageNominalCode = jcItem.Contact.SalesNominalCode;
                             }

@@ -115,7 +115,7 @@ namespace Garrora.Data
 
                     if (Settings.Accounts.EnableAccountsIntegration && Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200)
                     {
-                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Sage200.LabourNominalOption == Garrora.Accounting.AccountsOverride.UseEngineer)
+                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Sage200.LabourNominalOption == Settings.Accounts.Sage200.eLabourNominalOption.Engineer)
                         {
                             _invItem2.SageNominalCode = jcItem.Contact.SalesNominalCode;
                             _invItem2.Sage200CostCentre = jcItem.Contact.Sage200_CC;
@@ -130,7 +130,7 @@ namespace Garrora.Data
                     }
                     else if (Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
                     {
-                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != ""  && Settings.Accounts.Xero.LabourNominalOption == Garrora.Accounting.AccountsOverride.UseEngineer)
+                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != ""  && Settings.Accounts.Xero.LabourNominalOption == Settings.Accounts.Xero.eLabourNominalOption.Engineer)
                         {
                             _invItem2.SageNominalCode = jcItem.Contact.SalesNominalCode;
                         }
@@ -141,7 +141,7 @@ namespace Garrora.Data
                     }
                     else
                     {
-                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.SageL50.LabourNominalOption == Garrora.Accounting.AccountsOverride.UseEngineer)
+                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.SageL50.LabourNominalOption == Settings.Accounts.SageL50.eLabourNominalOption.Engineer)
                         {
                             _invItem2.SageNominalCode = jcItem.Contact.SalesNominalCode;
                         }
@@ -258,7 +258,7 @@ namespace Garrora.Data
 
                     if (Settings.Accounts.EnableAccountsIntegration && Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200)
                     {
-                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Sage200.LabourNominalOption == Garrora.Accounting.AccountsOverride.UseEngineer)
+                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Sage200.LabourNominalOption == Settings.Accounts.Sage200.eLabourNominalOption.Engineer)
                         {
                             _invItemTime.SageNominalCode = jcItem.Contact.SalesNominalCode;
                             _invItemTime.Sage200CostCentre = jcItem.Contact.Sage200_CC;
@@ -273,7 +273,7 @@ namespace Garrora.Data
                     }
                     else if (Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
                     {
-                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Xero.LabourNominalOption == Garrora.Accounting.AccountsOverride.UseEngineer)
+                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.Xero.LabourNominalOption == Settings.Accounts.Xero.eLabourNominalOption.Engineer)
                         {
                             _invItemTime.SageNominalCode = jcItem.Contact.SalesNominalCode;
                         }
@@ -284,7 +284,7 @@ namespace Garrora.Data
                     }
                     else
                     {
-                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.SageL50.LabourNominalOption == Garrora.Accounting.AccountsOverride.UseEngineer)
+                        if (jcItem.Contact != null && jcItem.Contact.SalesNominalCode != null && jcItem.Contact.SalesNominalCode != "" && Settings.Accounts.SageL50.LabourNominalOption == Settings.Accounts.SageL50.eLabourNominalOption.Engineer)
                         {
                             _invItemTime.SageNominalCode = jcItem.Contact.SalesNominalCode;
                         }

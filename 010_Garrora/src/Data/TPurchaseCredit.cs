@@ -1146,7 +1146,7 @@ namespace Garrora.Data {
                         } else {
                             if (ap is Accounting.Providers.Xero.XeroAccountsProvider) {
                                 if ((ap as Accounting.Providers.Xero.XeroAccountsProvider).CreateCompanyAndPost(this.Company, 
-                                        Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByAccountNumber : Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByName)
+                                        Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ByName)
                                         != null) {
                                     if (Garrora.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
                                         info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.xeroDelayedContactExistenceCheck;
@@ -1156,7 +1156,7 @@ namespace Garrora.Data {
                             }
                             if (ap is Accounting.Providers.Xero2.Xero2AccountsProvider) {
                                 if ((ap as Accounting.Providers.Xero2.Xero2AccountsProvider).CreateCompanyAndPost(this.Company,
-                                            Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByAccountNumber : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByName)
+                                            Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByName)
                                             != null) {
                                     if (Garrora.Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
                                         info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.xeroDelayedContactExistenceCheck;

@@ -484,7 +484,7 @@ namespace Garrora.Data
                             _Product = new TProduct(ProductID, TBase.eReadOptions.Any_USE_WITH_CARE);
                         }
                     }
-                    catch (Exceptions.RecordNotFoundException ex)
+                    catch (Core.Exceptions.RecordNotFoundException ex)
                     {
                         // Swallow, just let the User nned to sort it out 
                     }
@@ -528,7 +528,7 @@ namespace Garrora.Data
                             // rate.
                             TaxRate = new TTaxCode(value, TBase.eReadOptions.Any_USE_WITH_CARE).TaxRate;
                         }
-                        catch (Exceptions.RecordNotFoundException ex)
+                        catch (Core.Exceptions.RecordNotFoundException ex)
                         {
                             // swallow, this just means no tax code found in db
                         }
@@ -555,7 +555,7 @@ namespace Garrora.Data
                             _TaxCode = new TTaxCode(TaxCodeID, TBase.eReadOptions.Archived);
                         }
                     }
-                    catch (Exceptions.RecordNotFoundException ex)
+                    catch (Core.Exceptions.RecordNotFoundException ex)
                     {
                         // swallow, this just means no tax code found in db
                     }

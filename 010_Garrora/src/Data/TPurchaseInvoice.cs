@@ -4548,7 +4548,7 @@ namespace Garrora.Data
 							return;
 						}
 
-						if (ap is XeroAccountsProvider && ((XeroAccountsProvider)ap).CreateCompanyAndPost(Company, ((Settings.Accounts.Xero.MatchContactByAccountNumber == true) ? ContactLookupMode.ByAccountNumber : ContactLookupMode.ByContactName)) != null)
+						if (ap is XeroAccountsProvider && ((XeroAccountsProvider)ap).CreateCompanyAndPost(Company, ((Settings.Accounts.Xero.MatchContactByAccountNumber == true) ? ContactLookupMode.ByAccountRef : ContactLookupMode.ByName)) != null)
 						{
 							if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 							{
@@ -4556,7 +4556,7 @@ namespace Garrora.Data
 							}
 							info.OK = true;	//This ensures we do post
 						}
-						else if (ap is Xero2AccountsProvider && ((Xero2AccountsProvider)ap).CreateCompanyAndPost(Company, ((Settings.Accounts.Xero.MatchContactByAccountNumber == true) ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountNumber : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByContactName)) != null)
+						else if (ap is Xero2AccountsProvider && ((Xero2AccountsProvider)ap).CreateCompanyAndPost(Company, ((Settings.Accounts.Xero.MatchContactByAccountNumber == true) ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByName)) != null)
 						{
 							if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 							{

@@ -827,7 +827,7 @@ namespace Garrora.Data
                             #region Create contact in Xero, then try to send the PO
 
                             if ((ap is Accounting.Providers.Xero.XeroAccountsProvider) && null != ((Accounting.Providers.Xero.XeroAccountsProvider)ap).CreateCompanyAndPost(Company,
-                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByAccountNumber : Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByName))
+                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero.Enums.ContactLookupMode.ByAccountRef : Accounting.Providers.Xero.Enums.ContactLookupMode.ByName))
                             { 
                                 //We don't update the cache here as this is a bulk operation, updating the cache per contact will be very slow.
                                 if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
@@ -837,7 +837,7 @@ namespace Garrora.Data
                                 info.OK = true;
                             }
                             else if ((ap is Accounting.Providers.Xero2.Xero2AccountsProvider) && null != ((Accounting.Providers.Xero2.Xero2AccountsProvider)ap).CreateCompanyAndPost(Company,
-                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByAccountNumber : Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByName))
+                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountRef : Accounting.Providers.Xero2.Enums.ContactLookupMode.ByName))
                             {
                                 //We don't update the cache here as this is a bulk operation, updating the cache per contact will be very slow.
                                 if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)

@@ -137,7 +137,7 @@ namespace Garrora.Data
                     // The contact's own nominal code is used only when the labour option is
                     // UseContact and the contact has a non-empty code. Otherwise the provider's
                     // labour defaults apply.
-                    if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && Settings.Accounts.Sage200.LabourNominalOption == Accounting.TLabourNominalOption.UseContact)
+                    if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && Settings.Accounts.Sage200.LabourNominalOption == Settings.Accounts.Sage200.eLabourNominalOption.Engineer)
                     {
                         oItem.SageNominalCode = quoteItem.Contact.SalesNominalCode;
                         oItem.Sage200CostCentre = quoteItem.Contact.Sage200_CC;
@@ -154,7 +154,7 @@ namespace Garrora.Data
                 {
                     // Xero has the same contact-or-default rule, and it carries no cost centre or
                     // department.
-                    if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && Settings.Accounts.Xero.LabourNominalOption == Accounting.TLabourNominalOption.UseContact)
+                    if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && Settings.Accounts.Xero.LabourNominalOption == Settings.Accounts.Xero.eLabourNominalOption.Engineer)
                     {
                         oItem.SageNominalCode = quoteItem.Contact.SalesNominalCode;
                     }
@@ -166,7 +166,7 @@ namespace Garrora.Data
                 else
                 {
                     // The Sage 50 fallback uses the same contact-or-default rule.
-                    if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && Settings.Accounts.SageL50.LabourNominalOption == Accounting.TLabourNominalOption.UseContact)
+                    if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && Settings.Accounts.SageL50.LabourNominalOption == Settings.Accounts.SageL50.eLabourNominalOption.Engineer)
                     {
                         oItem.SageNominalCode = quoteItem.Contact.SalesNominalCode;
                     }

@@ -162,7 +162,7 @@ namespace Garrora.Data
                         // provider's labour default is used.
                         if (Settings.Accounts.EnableAccountsIntegration && (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200))
                         {
-                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.Sage200.LabourNominalOption == eSage200LabourNominalOption.CustomersNominal))
+                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.Sage200.LabourNominalOption == Settings.Accounts.Sage200.eLabourNominalOption.Engineer))
                             {
                                 invitemNEW.SageNominalCode = quoteItem.Contact.SalesNominalCode;
                                 invitemNEW.Sage200CostCentre = quoteItem.Contact.Sage200_CC;
@@ -178,7 +178,7 @@ namespace Garrora.Data
                         else
                             if (Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
                         {
-                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.Xero.LabourNominalOption == eXeroLabourNominalOption.CustomersNominal))
+                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.Xero.LabourNominalOption == Settings.Accounts.Xero.eLabourNominalOption.Engineer))
                             {
                                 invitemNEW.SageNominalCode = quoteItem.Contact.SalesNominalCode;
                             }
@@ -190,7 +190,7 @@ namespace Garrora.Data
                         }
                         else
                         {
-                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.SageL50.LabourNominalOption == eSageL50LabourNominalOption.CustomersNominal))
+                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.SageL50.LabourNominalOption == Settings.Accounts.SageL50.eLabourNominalOption.Engineer))
                             {
                                 invitemNEW.SageNominalCode = quoteItem.Contact.SalesNominalCode;
                             }
@@ -312,7 +312,7 @@ namespace Garrora.Data
 
                         if (Settings.Accounts.EnableAccountsIntegration && (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage200))
                         {
-                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.Sage200.LabourNominalOption == eSage200LabourNominalOption.CustomersNominal))
+                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.Sage200.LabourNominalOption == Settings.Accounts.Sage200.eLabourNominalOption.Engineer))
                             {
                                 invitemNEW.SageNominalCode = quoteItem.Contact.SalesNominalCode;
                                 invitemNEW.Sage200CostCentre = quoteItem.Contact.Sage200_CC;
@@ -328,7 +328,7 @@ namespace Garrora.Data
                         else
                             if (Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
                         {
-                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.Xero.LabourNominalOption == eXeroLabourNominalOption.CustomersNominal))
+                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.Xero.LabourNominalOption == Settings.Accounts.Xero.eLabourNominalOption.Engineer))
                             {
                                 invitemNEW.SageNominalCode = quoteItem.Contact.SalesNominalCode;
                             }
@@ -340,7 +340,7 @@ namespace Garrora.Data
                         }
                         else
                         {
-                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.SageL50.LabourNominalOption == eSageL50LabourNominalOption.CustomersNominal))
+                            if ((quoteItem.Contact != null) && (quoteItem.Contact.SalesNominalCode != null) && (quoteItem.Contact.SalesNominalCode != "") && (Settings.Accounts.SageL50.LabourNominalOption == Settings.Accounts.SageL50.eLabourNominalOption.Engineer))
                             {
                                 invitemNEW.SageNominalCode = quoteItem.Contact.SalesNominalCode;
                             }

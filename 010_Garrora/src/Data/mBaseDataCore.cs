@@ -184,7 +184,7 @@ namespace Garrora.Data {
           while (db.dataReader.Read()) {
             rowCount++;
             obj = new TCurrency();
-            obj.LoadData(db.dataReader, forMatchingOnly: false);
+            obj.LoadData(db.dataReader, loadSpare1: false);
             result.Add(obj);
 
             if ((rowCount >= rowCountLimit) && (rowCountLimit >= 0)) {
@@ -506,6 +506,8 @@ namespace Garrora.Data {
 
     public TGroup() { }
 
+    public TGroup(int ItemID) : this(ItemID, eReadOptions.Archived) { }
+
     public TGroup(int ItemID, eReadOptions opt)
       : base(ItemID, opt) {
       UseLockingForThisObject = false;
@@ -767,7 +769,7 @@ namespace Garrora.Data {
           while (db.dataReader.Read()) {
             rowCount++;
             obj = new TGroup(-1, eReadOptions.Any_USE_WITH_CARE);
-            obj.LoadData(db.dataReader, forMatchingOnly: false);
+            obj.LoadData(db.dataReader, loadSpare1: false);
             result.Add(obj);
 
             if ((rowCount >= rowCountLimit) && (rowCountLimit >= 0)) {
@@ -796,7 +798,7 @@ namespace Garrora.Data {
           while (db.dataReader.Read()) {
             rowCount++;
             obj = new TGroup(-1, eReadOptions.Any_USE_WITH_CARE);
-            obj.LoadData(db.dataReader, forMatchingOnly: false);
+            obj.LoadData(db.dataReader, loadSpare1: false);
             result.Add(obj);
 
             if ((rowCount >= rowCountLimit) && (rowCountLimit >= 0)) {

@@ -330,10 +330,10 @@ namespace Garrora.Data.Views
             {
 				if (_Company != null)
 				{
-					if (_Company.Type == TCompany.eCompanyType.Personal) return _Company.FullName; 
+					if (_Company.Type == TCompany.eCompanyType.Person) return _Company.FullName; 
 					return _Company.DisplayName;
 				}
-				if (RecordType == TCompany.eCompanyType.Personal) return FullName; 
+				if (RecordType == TCompany.eCompanyType.Person) return FullName; 
                 return CompanyName;
 			}
 		}
@@ -353,10 +353,10 @@ namespace Garrora.Data.Views
 				{
 					// Personal records sort surname first, so the cached lists order people by
 					// surname and companies by company name.
-					if (_Company.Type == TCompany.eCompanyType.Personal) return _Company.FullNameSurnameFirst ?? string.Empty;
+					if (_Company.Type == TCompany.eCompanyType.Person) return _Company.FullNameSurnameFirst ?? string.Empty;
 					return _Company.DisplayName ?? string.Empty; 
 				}
-				if (RecordType == TCompany.eCompanyType.Personal) return FullNameSurnameFirst ?? string.Empty;
+				if (RecordType == TCompany.eCompanyType.Person) return FullNameSurnameFirst ?? string.Empty;
 				return CompanyName ?? string.Empty;
 			}
 		}
