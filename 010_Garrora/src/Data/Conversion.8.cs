@@ -144,7 +144,7 @@ namespace Garrora.Data
 			else
 				return 0;
 		}
-		private float? GetValueF(DbDataReader dr, string columnName)
+		private static float? GetValueF(DbDataReader dr, string columnName)
 		{
 			if (dr[columnName].Equals(System.DBNull.Value))
 				return null;
@@ -164,14 +164,14 @@ namespace Garrora.Data
 			return dr[columnName];
 		}
 
-		private string GetValue(DbDataReader dr, string columnName)
+		private static string GetValue(DbDataReader dr, string columnName)
 		{
 			return GetValue(dr, columnName, false);
 		}
 		/// <summary>
 		/// A missing column is only logged; both it and an empty value return null, never "".
 		/// </summary>
-		private string GetValue(DbDataReader dr, string columnName, bool processQuotes)
+		private static string GetValue(DbDataReader dr, string columnName, bool processQuotes)
 		{
 			string str = "";
 			try

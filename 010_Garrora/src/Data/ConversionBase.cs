@@ -728,6 +728,12 @@ namespace Garrora.Data
         /// Returns an unopened connection, or null when the connection string is empty or the type
         /// is CSV or Excel. Constructing the connection does not contact the server.
         /// </summary>
+        public enum eTarget
+        {
+            Source,
+            Destination
+        }
+
         public DbConnection SetUpConnection(eTarget target)
         {
             eConnectionType destinationConnectionType;

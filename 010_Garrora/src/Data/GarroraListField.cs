@@ -29,3 +29,12 @@ namespace Garrora
         }
     }
 }
+
+namespace Garrora
+{
+    /// <summary>Marks a class as the record class of a database table.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class GarroraDatabaseObject : Attribute
+    {
+    }
+}

@@ -3339,7 +3339,7 @@ namespace Garrora.Data
 		{
 			get
 			{
-				return TotalGrossStored.ToString(Garrora.Data.Currency.DisplayFormat);
+				return TotalGrossStored.ToString(Currency.DisplayFormat);
 			}
 		}
 
@@ -3347,7 +3347,7 @@ namespace Garrora.Data
 		{
 			get
 			{
-				return TotalNettStored.ToString(Garrora.Data.Currency.DisplayFormat);
+				return TotalNettStored.ToString(Currency.DisplayFormat);
 			}
 		}
 
@@ -3355,7 +3355,7 @@ namespace Garrora.Data
 		{
 			get
 			{
-                return TotalTaxStored.ToString(Garrora.Data.Currency.DisplayFormat);
+                return TotalTaxStored.ToString(Currency.DisplayFormat);
 			}
 		}
 
@@ -3364,7 +3364,7 @@ namespace Garrora.Data
 		{
 			get
 			{
-				return TotalDRCStored.ToString(Garrora.Data.Currency.DisplayFormat);
+				return TotalDRCStored.ToString(Currency.DisplayFormat);
 			}
 		}
 

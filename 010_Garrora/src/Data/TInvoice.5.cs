@@ -599,11 +599,11 @@ namespace Garrora.Data
 				// With CopyFromProduct, the product's current sales nominal code is preferred, and
 				// the item's code is used only when the product has none. In any other mode the
 				// nominal code is not copied.
-				if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromProduct && item.Product != null && !string.IsNullOrEmpty(item.Product.SalesNominalCode))
+				if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem && item.Product != null && !string.IsNullOrEmpty(item.Product.SalesNominalCode))
 				{
 					newItem.SageNominalCode = item.Product.SalesNominalCode;
 				}
-				else if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromProduct || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
+				else if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
 				{
 					newItem.SageNominalCode = item.SageNominalCode;
 				}

@@ -976,7 +976,7 @@ namespace Garrora.Data
         /// <returns></returns>
         /// <remarks></remarks>
         [Garrora.Attributes.PCNRecipientContactType("Company")]
-        [Garrora.Attributes.ActionRecipient("Company (Main Contact)")]
+        [Garrora.ActionRecipient("Company (Main Contact)")]
         [Garrora.Attributes.ObjectTree("Company", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2), Purpose = Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public TCompany Company
         {
@@ -1033,7 +1033,7 @@ namespace Garrora.Data
         /// SAGE 200 object.
         /// </summary>
         /// <remarks></remarks>
-        [Garrora.Attributes.ActionRecipient("Location Company (Main Contact)")]
+        [Garrora.ActionRecipient("Location Company (Main Contact)")]
         [Garrora.Attributes.ObjectTree("Location Company", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2))]
         public TCompany LocationCompany
         {
@@ -1204,7 +1204,7 @@ namespace Garrora.Data
         /// <value></value>
         /// <returns></returns>
         /// <remarks></remarks>
-        [Garrora.Attributes.ActionRecipient("Invoice Company (Main Contact)")]
+        [Garrora.ActionRecipient("Invoice Company (Main Contact)")]
         [Garrora.Attributes.ObjectTree("Invoice Company", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2))]
         public TCompany InvoiceCompany
         {
@@ -1263,7 +1263,7 @@ namespace Garrora.Data
         /// <value></value>
         /// <returns></returns>
         /// <remarks></remarks>
-        [Garrora.Attributes.ActionRecipient("Job Contact (Access/ Other)")]
+        [Garrora.ActionRecipient("Job Contact (Access/ Other)")]
         [Garrora.Attributes.ObjectTree("Job Contact (Access/ Other)", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2))]
         public TContact AddressContact
         {

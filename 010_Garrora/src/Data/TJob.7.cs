@@ -922,7 +922,7 @@ namespace Garrora.Data
             {
                 // After a successful Update the state is expected to have left Edit, so Cancel
                 // runs only on failure.
-                if (job != null && job.State == Business.eState.Edit)
+                if (job != null && job.State == eState.Edit)
                 {
                     job.Cancel();
                 }

@@ -2992,7 +2992,7 @@ namespace Garrora.Data
             Settings.Products.eSelectProductDescription sel = Settings.Products.SelectProductDescription;
             // The item description follows the product description setting: description only,
             // notes only, or both combined.
-            if (sel == Settings.Products.eSelectProductDescription.DescriptionOnly)
+            if (sel == Settings.Products.eSelectProductDescription.Description)
             {
                 _piItem.Description = p.Description;
                 _piItem.Description_Formatted = p.Description;
@@ -3246,7 +3246,7 @@ namespace Garrora.Data
             //context of the PoItem text, not Product. Would leave odd characters as different fonts (eg Arial for Product and
             //Times for PurchaseNOte as its Text Fonts are different).
             Settings.Products.eSelectProductDescription sel = Settings.Products.SelectProductDescription;
-            if (sel == Settings.Products.eSelectProductDescription.DescriptionOnly)
+            if (sel == Settings.Products.eSelectProductDescription.Description)
             {
                 _poItem.Description = p.Description;
                 _poItem.Description_Formatted = p.Description;
@@ -3541,7 +3541,7 @@ namespace Garrora.Data
                         //context of the item text, not Product. Would leave odd characters as different fonts (eg Arial for Product and
                         //Times for SalesNOte as its Text Fonts are different).
                         Settings.Products.eSelectProductDescription sel = Settings.Products.SelectProductDescription;
-                        if (sel == Settings.Products.eSelectProductDescription.DescriptionOnly)
+                        if (sel == Settings.Products.eSelectProductDescription.Description)
                         {
                             _item.Description = p.Description;
                             _item.Description_Formatted = p.Description;

@@ -2103,7 +2103,7 @@ namespace Garrora.Data {
         [NonSerialized]
         [GarroraCacheFlag]
         public bool Company_CACHED = false;
-        [Garrora.Interfaces.ActionRecipient("Company (Main Contact)")]
+        [Garrora.ActionRecipient("Company (Main Contact)")]
         [Garrora.Attributes.ObjectTree("Supplier", "", Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public TCompany Company {
             get {
@@ -2221,7 +2221,7 @@ namespace Garrora.Data {
         [GarroraCacheFlag]
         public bool DeliveryAddress_CACHED = false;
         [GarroraReportOptions(true, true, "Address (delivery)")]
-        [Garrora.Interfaces.ActionRecipient("Delivery Address Contact")]
+        [Garrora.ActionRecipient("Delivery Address Contact")]
         [Garrora.Attributes.ObjectTree("Delivery Address", "", Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public TAddress DeliveryAddress {
             get {
@@ -2607,11 +2607,11 @@ namespace Garrora.Data {
                 // The nominal copy mode decides the source. CopyFromProduct takes the product's
                 // purchase nominal, or the item's own nominal when the product has none.
                 // CopyFromItem takes the item's nominal. Any other mode leaves it blank.
-                if (Garrora.Settings.Products.CopyNominalMode == Garrora.Settings.Products.eCopyNominalMode.CopyFromProduct
+                if (Garrora.Settings.Products.CopyNominalMode == Garrora.Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem
                     && poi.Product != null && !String.IsNullOrEmpty(poi.Product.PurchaseNominalCode)) {
                     poiTo.SageNominalCode = poi.Product.PurchaseNominalCode;
                 }
-                else if (Settings.Products.CopyNominalMode == Garrora.Settings.Products.eCopyNominalMode.CopyFromProduct
+                else if (Settings.Products.CopyNominalMode == Garrora.Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem
                     || Settings.Products.CopyNominalMode == Garrora.Settings.Products.eCopyNominalMode.CopyFromItem) {
                     poiTo.SageNominalCode = poi.SageNominalCode;
                 }

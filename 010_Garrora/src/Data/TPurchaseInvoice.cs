@@ -23,7 +23,6 @@ using Garrora.Accounting.Providers.Xero2.Helpers;
 using Garrora.Accounting.Providers.QuickBooksOnline;
 using Garrora.Interfaces;
 using Garrora.Utilities;
-using Utils = Garrora.Utilities.Formatting;
 using AccountingCheckInfo = Garrora.Data.TInvoice.AccountingCheckInfo;
 
 namespace Garrora.Data
@@ -265,11 +264,11 @@ namespace Garrora.Data
 
 				// When the product has a purchase nominal it is used. Otherwise this mode falls
 				// through to the else-if below and copies the source line's nominal.
-				if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.PickupFromProductDependingOnItemType && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
+				if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
 				{
 					newItem.SageNominalCode = item.Product.PurchaseNominalCode;
 				}
-				else if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.PickupFromProductDependingOnItemType || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
+				else if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
 				{
 					newItem.SageNominalCode = item.SageNominalCode;
 				}
@@ -2010,7 +2009,7 @@ namespace Garrora.Data
 		public decimal TotalStoredNativeCurrency
 		{
 			// Converts the saved net total from the invoice rate to the default currency's rate.
-			get { return Garrora.Utilities.Formatting.ConvertBetweenExchangeRates(_TotalStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
+			get { return Garrora.Utils.ConvertBetweenExchangeRates(_TotalStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
 		}
 
 		/// <summary>
@@ -2055,7 +2054,7 @@ namespace Garrora.Data
 		[Garrora.Attributes.PCNCalculatedProperty(typeof(decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Gross (Native)", "TotalGrossNativeCurrency")]
 		public decimal TotalGrossNativeCurrency
 		{
-			get { return Garrora.Utilities.Formatting.ConvertBetweenExchangeRates(TotalGrossStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
+			get { return Garrora.Utils.ConvertBetweenExchangeRates(TotalGrossStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
 		}
 
 		[GarroraReportOptions(true, false, "Total Gross")]
@@ -2086,7 +2085,7 @@ namespace Garrora.Data
 		[Garrora.Attributes.PCNCalculatedProperty(typeof(decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Tax (Native)", "TotalTaxStoredNativeCurrency")]
 		public decimal TotalTaxStoredNativeCurrency
 		{
-			get { return Garrora.Utilities.Formatting.ConvertBetweenExchangeRates(_TotalTaxStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
+			get { return Garrora.Utils.ConvertBetweenExchangeRates(_TotalTaxStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
 		}
 
 		[GarroraReportOptions(true, false, "Total Tax")]

@@ -2145,11 +2145,11 @@ namespace Garrora.Data
                 // The nominal comes from the product when that mode is set and the product has
                 // one. Otherwise it comes from the item. In any other mode, the new item keeps its
                 // default.
-                if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.UseProducts && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
+                if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
                 {
                     newItem.SageNominalCode = item.Product.PurchaseNominalCode;
                 }
-                else if(Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.UseProducts || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
+                else if(Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
                 {
                     newItem.SageNominalCode = item.SageNominalCode;
                 }

@@ -3807,11 +3807,11 @@ namespace Garrora.Data
                     newSI.ItemDate = DateTime.Today;
                     newSI.TaxCodeID = si.TaxCodeID;
 
-                    if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromProduct && si.Product != null && !string.IsNullOrEmpty(si.Product.SalesNominalCode))
+                    if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem && si.Product != null && !string.IsNullOrEmpty(si.Product.SalesNominalCode))
                     {
                         newSI.SageNominalCode = si.Product.SalesNominalCode;
                     }
-                    else if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromProduct)
+                    else if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem)
                     {
                         newSI.SageNominalCode = si.SageNominalCode;
                     }

@@ -70,7 +70,7 @@ namespace Garrora.Data
 
 		private DateTime? _InstanceDate;
 
-		[Remote.RemoteFieldListDefinition(friendlyName: "Signature Name")]
+		[Remote.RemoteFieldListDefinition(name: "Signature Name")]
 		public string SignatureName
 		{
 			get
@@ -83,7 +83,7 @@ namespace Garrora.Data
 		}
 
 	
-		[Remote.RemoteFieldListDefinition(friendlyName: "Date")]
+		[Remote.RemoteFieldListDefinition(name: "Date")]
 		public new DateTime DateAdded
 		{
 			get { return base.DateAdded; }
@@ -120,7 +120,7 @@ namespace Garrora.Data
 		private TSignature _Signature;
 
 		[System.Runtime.Serialization.DataMember]
-		[Remote.RemoteFieldListDefinition(friendlyName: "ID")]
+		[Remote.RemoteFieldListDefinition(name: "ID")]
 		public int SignatureID
 		{
 			get { return _SignatureID; }
