@@ -38,7 +38,7 @@ namespace Garrora.Data
 					if (++counter % ModCounter == 0) //no point checking too often!
 					{
 						if (this._callback != null)
-							this._callback(counter, total, ("job link: " + this.GetValue(dr, "ID")));
+							this._callback(counter, total, ("job link: " + GetValue(dr, "ID")));
 					}
 					int v3id = GetValueI(dr, "ID");
 					int job1ID = GetValueI(dr, "Job1ID");
@@ -128,7 +128,7 @@ namespace Garrora.Data
 					if (++counter % ModCounter == 0)
 					{
 						if (this._callback != null)
-							this._callback(counter, total, ("Job Standard Faults: " + this.GetValue(dr, "ID")));
+							this._callback(counter, total, ("Job Standard Faults: " + GetValue(dr, "ID")));
 					}
 					int v3id = GetValueI(dr, "ID");
 
@@ -190,7 +190,7 @@ namespace Garrora.Data
 					if (++counter % ModCounter == 0)
 					{
 						if (this._callback != null)
-							this._callback(counter, total, ("Job Engineer: " + this.GetValue(dr, "ID")));
+							this._callback(counter, total, ("Job Engineer: " + GetValue(dr, "ID")));
 					}
 					int v3id = GetValueI(dr, "ID");
 					int jobID = GetValueI(dr, "jobid");
@@ -459,7 +459,7 @@ namespace Garrora.Data
             return Sql.ExecuteGetFirstValue("select v4ID from dataConversionlookup where oldid = " + v3id + " and oldtable = '" + "JCMain" + "' and v4table = '" + TQuote.DatabaseTableName + "' ").GetValueOrDefault();
         }
 
-        private int GetV4ProductDIDFromV3ProductID(int v3id)
+        private static int GetV4ProductDIDFromV3ProductID(int v3id)
         {
             return Sql.ExecuteGetFirstValue("select v4ID from dataConversionlookup where oldid = " + v3id + " and oldtable = '" + "Products" + "' and v4table = '" + TProduct.DatabaseTableName + "' ").GetValueOrDefault();
         }
@@ -730,7 +730,7 @@ namespace Garrora.Data
             }
             return 0;
         }
-        private int GetV4CompanyIDFromV3CustID(int v3id)
+        private static int GetV4CompanyIDFromV3CustID(int v3id)
         {
             int? macc = Sql.ExecuteGetFirstValue("select v4ID from dataConversionlookup where oldid = " + v3id + " and oldtable = '" + "cust" + "' and v4table = '" + TCompany.DatabaseTableName + "' ");
 

@@ -378,7 +378,7 @@ namespace Garrora.Data
                     int ReminderDays = GetValueI(dr, "ReminderDays");
 
 
-                    int v4CompanyID = this.GetV4CompanyIDFromV3CustID(v3CustID);
+                    int v4CompanyID = GetV4CompanyIDFromV3CustID(v3CustID);
                     int v4ContactID = this.GetV4UserIDFromV3UserID(v3UserID);
 
 

@@ -3561,6 +3561,8 @@ namespace Garrora.Data
 
 		}
 
+		public TContact(int ItemID) : this(ItemID, eReadOptions.Archived) { }
+
 		public TContact(int ItemID, eReadOptions opt) : this(ItemID, opt, null)
 		{
 

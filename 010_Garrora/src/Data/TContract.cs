@@ -1604,6 +1604,8 @@ namespace Garrora.Data
             Add();
         }
 
+        public TContract(int ItemID) : this(ItemID, eReadOptions.Archived) { }
+
         public TContract(int ItemID, eReadOptions opt)
             : base(ItemID, opt) {
             // This object keeps no change history of its own.

@@ -63,6 +63,15 @@ namespace Garrora.Data
 		/// <summary>Set on an entry that a sync has picked to send.</summary>
 		public bool SelectedForSync { get; set; }
 
+		/// <summary>Set by the job that saves or deletes its entries: the job exports to Office 365 once, itself.</summary>
+		public bool disableGraphExport = false;
+
+		/// <summary>The engineer's sync records for the job this entry books them on.</summary>
+		public List<TContactSync> ContactSyncsIncludingDeleted
+		{
+			get { return ForeignTable == TJob.DatabaseTableName && ForeignID > 0 ? TContactSync.GetListJobs(ContactID, ForeignID) : new List<TContactSync>(); }
+		}
+
 		/// <summary>Values of the foreign row's columns read with the list, by column name.</summary>
 		public Dictionary<string, string> PreLoadedDataValues { get; set; } = new Dictionary<string, string>();
 

@@ -761,6 +761,8 @@ namespace Garrora.Data
 
         #region Constructors
         public TJob() : this(-1, TBase.eReadOptions.none) { }
+        public TJob(int ItemID) : this(ItemID, eReadOptions.Archived) { }
+
         public TJob(int ItemID, TBase.eReadOptions opt)
             : base(ItemID, opt)
         {

@@ -2755,6 +2755,8 @@ namespace Garrora.Data
         /// <summary>
         /// Constructor
         /// </summary>
+        public TProduct(int ItemID) : this(ItemID, eReadOptions.Archived) { }
+
         public TProduct(int ItemID, eReadOptions opt)
             : base(ItemID, opt)
         {

@@ -2537,7 +2537,7 @@ namespace Garrora.Data
         }
 
         private static Tuple<DateTime, int, string> _cahcedPreviousUsername = null;
-        public static string GetUserName(int id, string defaultName)
+        public static string GetUserName(int id, string defaultName = "unknown")
         {
             string name = defaultName;
             bool go = true;
