@@ -119,9 +119,8 @@ namespace Garrora.Data.X
             {
                 if (Address != null)
                 {
-                    // Formats for invoices and prints the full country name rather than only its
-                    // code.
-                    return Address.ToString(eAddressFormat.SingleLine, useCountryCodeOnly: false, invoice: true);
+                    // Prints the full country name rather than only its code.
+                    return Address.ToString(eAddressFormat.SingleLine, false);
                 }
                 else
                 {

@@ -1,5 +1,4 @@
 using System;
-using Garrora.Data_Classes;
 namespace Garrora.Data.X
 {
     /// <summary>

@@ -767,7 +767,7 @@ using static Garrora.Printing.PrintEngine;
                     {
                         _EffectiveValue = ProductsInterestedInValue;
                     }
-                    else if (this.EnquiryValuationMethod == TIncidentItem.eEnquiryValuationMethod.CompanyWide)
+                    else if (this.EnquiryValuationMethod == TIncidentItem.eEnquiryValuationMethod.AllCompanyActiveQuotes)
                     {
                         // For company-wide valuation a missing incident leaves the value null
                         // rather than zero.

@@ -53,7 +53,7 @@ namespace Garrora.Data.X
                     if (SalesOrder != null && DefaultCurrency != null)
                     {
                         // Need to compensate for the fact that this cost is always recorded in the default currency...
-                        total = Garrora.CoreClasses.Utils.ConvertBetweenExchangeRates(total, DefaultCurrency.ID, DefaultCurrency.ExchangeRate, SalesOrder.CurrencyID, SalesOrder.ExchangeRate);
+                        total = Garrora.Utils.ConvertBetweenExchangeRates(total, DefaultCurrency.ID, DefaultCurrency.ExchangeRate, SalesOrder.CurrencyID, SalesOrder.ExchangeRate);
                     }
                     result += total;
                 }

@@ -200,7 +200,7 @@ namespace Garrora.Data.X
         public TServiceLevelAgreement.eSLACompleteStatus Job_EndTypeStatus => (TServiceLevelAgreement.eSLACompleteStatus)this.Job_EndType;
 
         /// <summary>
-        /// Every end type other than CompletionDate shows as "Not Selected".
+        /// Every end type other than CompleteDate shows as "Not Selected".
         /// </summary>
         public string JobEndTypeStatus_Display
         {
@@ -208,7 +208,7 @@ namespace Garrora.Data.X
             {
                 switch (Job_EndTypeStatus)
                 {
-                    case TServiceLevelAgreement.eSLACompleteStatus.CompletionDate:
+                    case TServiceLevelAgreement.eSLACompleteStatus.CompleteDate:
                         return "Complete Date";
 
                     default:

@@ -381,12 +381,12 @@ namespace Garrora.Data.X
             {
                 // Both Oracle views are dropped separately. The second drop still runs if the
                 // first one fails.
-                Sql.Execute("drop view [VPILinker1]", throwException : false);
-                Sql.Execute("drop view [VPILinker2]", throwException : false);
+                Sql.Execute("drop view [VPILinker1]", exceptionOnError: false);
+                Sql.Execute("drop view [VPILinker2]", exceptionOnError: false);
             }
             else
             {
-                Sql.Execute("drop view " + DatabaseTableName, throwException : false);
+                Sql.Execute("drop view " + DatabaseTableName, exceptionOnError: false);
             }
         }
     }

@@ -120,15 +120,13 @@ namespace Garrora.Data.SchemaManagement.Schemas {
         /// Lists all base index GUIDS created by all table schemas for Sync.
         /// </summary>
         public static List<string> allBaseGUIDS {
-            // The grouping list is added twice, so its GUID appears twice in the result. Callers
-            // that need distinct GUIDs have to remove the duplicate.
             get {
                 //these MUST all be in all sync NNT
 
                 List<string> l = new List<string>();
                 l.AddRange(baseIndexGuids_foreign_id_table_grouping);
                 l.AddRange(baseIndexGuids_foreign_id_table);
-                l.AddRange(baseIndexGuids_foreign_id_table_grouping);
+                l.AddRange(baseIndexGuids);
                 l.AddRange(baseIndexGuids_Access);
                 l.AddRange(syncGUid_GUidHistoryList);
 

@@ -31,7 +31,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions {
                     { "[Complete]", "[bit] NULL" },
                     { "[TemplateID]", "[int] NULL" },
                     { "[IsQuestion]", "[bit] NULL" },
-                    { "[Answer]", "[nvarchar] (1000) NULL"},
+                    { "[Answer]", "[nvarchar](1000) NULL"},
                     { "[LinkItemID]", "[int] NULL" },
                     { "[QuestionActionListTemplateID]", "[int] NULL" },
                     { "[CompleteDate]", "[DateTime] NULL" },

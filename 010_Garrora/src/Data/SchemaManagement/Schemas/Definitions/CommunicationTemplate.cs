@@ -30,8 +30,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                     { "[IsObjectTreeFormat]", "[bit] NULL" },
                     { "[PCNBaseType]", "[nvarchar](150) NULL" },
                     { "[PCNContext]", "[nvarchar](200) NULL" },
-                    { "[DocumentIDs]", "[nvarchar] (255) NULL" },
-                    { "[PrintTemplateIDs]", "[nvarchar] (255) NULL" }
+                    { "[DocumentIDs]", "[nvarchar](255) NULL" },
+                    { "[PrintTemplateIDs]", "[nvarchar](255) NULL" }
                 };
             }
         }

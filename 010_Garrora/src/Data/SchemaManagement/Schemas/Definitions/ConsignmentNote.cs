@@ -19,8 +19,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         /// </summary>
         public override string[,] Columns => new string[,]
                 {
-					{ "[ConsignmentCode]","[nvarchar] (50) NULL"},
-					{ "[PremisesCode]","[nvarchar] (50) NULL"},
+					{ "[ConsignmentCode]","[nvarchar](50) NULL"},
+					{ "[PremisesCode]","[nvarchar](50) NULL"},
 					{ "[EngineerID]","[int] NULL"},
 					{ "[RemovedFromCompanyID]","[int] NULL"},
 					{ "[RemovedFromLocationID]","[int] NULL"},

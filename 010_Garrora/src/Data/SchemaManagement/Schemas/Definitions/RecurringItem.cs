@@ -55,11 +55,11 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                         { "[RecurringRangeEndType]", "[int] NULL" }, 
                         { "[RecurringRangeEndAfterNOccurrences]", "[int] NULL" }, 
                         { "[RecurringRangeEndBy]", "[datetime] NULL" }, 
-                        { "[ForeignContext]", "[nvarchar] (150) NULL" }, 
+                        { "[ForeignContext]", "[nvarchar](150) NULL" }, 
                         { "[InvoiceCustomerID]", "[int] NULL" }, 
                         { "[ForeignID2]", "[int] NULL" }, 
                         { "[ForeignTable2]", "[nvarchar](100) NULL" }, 
-                        { "[ForeignContext2]", "[nvarchar] (150) NULL" }, 
+                        { "[ForeignContext2]", "[nvarchar](150) NULL" }, 
                         { "[EnableReminders]", "[bit] NULL" }, 
                         { "[ReminderDays]", "[int] NULL" }, 
                         { "[UserObjectInterestLinkContainerID]", "[int] NULL" }

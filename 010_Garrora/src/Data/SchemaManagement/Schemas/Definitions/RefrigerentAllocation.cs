@@ -41,7 +41,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                         { "[Commited]", "[bit] NULL" }, 
                         { "[EngineerID]", "[int] NULL" }, 
                         { "[LocationID]", "[int] NULL" }, 
-                        { "[LocationForeignTable]", "[nvarchar] (200) NULL" }, 
+                        { "[LocationForeignTable]", "[nvarchar](200) NULL" }, 
                         { "[RefrigerentTypeID]", "[int] NULL" }, 
                         { "[JobID]", "[int] NULL" } 
                 }; 

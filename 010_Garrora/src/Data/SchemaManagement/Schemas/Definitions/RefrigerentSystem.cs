@@ -41,7 +41,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                     { "[InitialCharge]", "[decimal](18,2) NULL" }, 
                     { "[AutomaticLeakDetection]", "[bit] NULL" }, 
                     { "[LeakTestInterval]", "[int] NULL" }, 
-                    { "[PlantLocation]", "[nvarchar] (255) NULL" }, 
+                    { "[PlantLocation]", "[nvarchar](255) NULL" }, 
                     { "[CoolingCapacity]", "[decimal](18,2) NULL" }, 
                     { "[HeatingCapacity]", "[decimal](18,2) NULL" }, 
                     { "[SystemNotes]", "[ntext] NULL" }, 

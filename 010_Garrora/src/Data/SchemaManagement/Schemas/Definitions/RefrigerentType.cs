@@ -23,10 +23,10 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
         { 
             get
             { 
-                // "[nvarchar] (100)" has a space before the length; SQL Server accepts it, but any
+                // "[nvarchar](100)" has a space before the length; SQL Server accepts it, but any
                 // text comparison against the stored type would see it as different.
                 return new string[,] {
-                    { "[Description]", "[nvarchar] (100) NULL" }, 
+                    { "[Description]", "[nvarchar](100) NULL" }, 
                     { "[ItemOrder]", "[int] NULL" }, 
                     { "[Colour]", "[int] NULL" }, 
                     { "[GWP]", "[decimal](18,2) NULL" }, 

@@ -21,7 +21,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                     { "[CompanyID]",  "[int] NULL" },
                     { "[AddressGrouping]", "[int] NULL"},
                     { "[CallerName]",  "[nvarchar](255) NULL" }, 
-                    { "[CallerContactTelephone]",  "[nvarchar] (200) NULL" }, 
+                    { "[CallerContactTelephone]",  "[nvarchar](200) NULL" }, 
                     { "[CallerID]", "[int] NULL" },
                     { "[VisitDate]", "[datetime] NULL" },
                     { "[CompleteDate]", "[datetime] NULL" },
@@ -36,8 +36,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                     { "[StatusClassificationID]", "[int] NULL" },
                     { "[IsTemplate]", "[bit] NULL" },
                     { "[PriorityClassificationID]", "[int] NULL" },
-                    { "[Title]", "[nvarchar] (200) NULL" },
-                    { "[CustReference]", "[nvarchar] (200) NULL" },
+                    { "[Title]", "[nvarchar](200) NULL" },
+                    { "[CustReference]", "[nvarchar](200) NULL" },
                 };
             }
         }

@@ -35,7 +35,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                 // breach and trigger events have been handled.
                 return new string[,] {
                     { "[ForeignID]",  "[int] NULL" },
-                    { "[ForeignTable]",  "[nvarchar] (100) NULL" },
+                    { "[ForeignTable]",  "[nvarchar](100) NULL" },
 
                     { "[ServiceLevelAgreementLinkerID]",  "[int] NULL" },
                     { "[ServiceLevelAgreementID]",  "[int] NULL" },
@@ -48,7 +48,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                     { "[LocationAddressID]", "[int] NULL" },
                     { "[IsActive]", "[bit] NULL" },
 
-                    { "[Job_StartProperty]", "[nvarchar] (100) NULL" },
+                    { "[Job_StartProperty]", "[nvarchar](100) NULL" },
                     { "[Job_EndType]", "[int] NULL" },
 
                     { "[ExcludeWeekends]", "[bit] null"},

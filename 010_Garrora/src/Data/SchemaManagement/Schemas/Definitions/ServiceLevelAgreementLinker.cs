@@ -32,7 +32,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                 return new string[,] {
                     { "[SLAID]",  "[int] NULL" },
                     { "[ForeignID]",  "[int] NULL" }, 
-                    { "[ForeignTable]",  "[nvarchar] (100) NULL" },
+                    { "[ForeignTable]",  "[nvarchar](100) NULL" },
                 };
             }
         }

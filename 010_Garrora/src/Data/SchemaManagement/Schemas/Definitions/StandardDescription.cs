@@ -17,9 +17,9 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                 // Description is ntext, so it has no length limit but is not a comparable or
                 // sortable type in SQL Server.
                 return new string[,] { 
-                    { "[Title]",  "[nvarchar] (200) NULL" },
+                    { "[Title]",  "[nvarchar](200) NULL" },
                     { "[Description]", "[ntext] NULL" }, 
-                    { "[ItemType]", "[nvarchar] (150) NULL" },
+                    { "[ItemType]", "[nvarchar](150) NULL" },
 
                 };
             }
