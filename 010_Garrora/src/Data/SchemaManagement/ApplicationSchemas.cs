@@ -30,7 +30,7 @@ namespace Garrora.Data.SchemaManagement
 
         /// <summary>
         /// Results are cached per filter string for the process lifetime; an empty or whitespace
-        /// filter caches all types of core.dll.
+        /// filter caches all types of this assembly.
         /// </summary>
         public static List<Type> GetCoreTypes(string namespaceFilter)
         {
@@ -38,9 +38,9 @@ namespace Garrora.Data.SchemaManagement
             {
                 if (NAMESPACE_TYPE_CACHE.ContainsKey(namespaceFilter)) return NAMESPACE_TYPE_CACHE[namespaceFilter];
 
-                // core.dll is loaded from the folder of the executing assembly, not from the
-                // probing path.
-                var coreDLL = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"core.dll"));
+                // The schema definitions and X views are types of the assembly that holds this
+                // class.
+                var coreDLL = typeof(ApplicationSchemas).Assembly;
                 var listofAssemblies = new List<Type>();
                 try
                 {
