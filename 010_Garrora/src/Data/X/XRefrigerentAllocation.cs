@@ -141,7 +141,7 @@ namespace Garrora.Data.X
 						// corrections that have no joined object.
 						_TransactionGroupingTypeString = string.Format("Correction ({0})", FormatEnum(CorrectionReason));
 					}
-					else if (TransactionGroupingType == Garrora.Data.SchemaManagement.Schemas.Definitions.FGas)
+					else if (TransactionGroupingType == TRefrigerentAllocation.eTransactionGroupingType.FGas)
 					{
 						_TransactionGroupingTypeString = "F-Gas Log";
 					}
