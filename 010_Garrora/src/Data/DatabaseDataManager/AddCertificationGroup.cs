@@ -1,4 +1,3 @@
-using NorvaRo.Helpers;
 using static Garrora.Data.DatabaseDataManager.DataVersionChangeRunResult;
 
 namespace Garrora.Data.DatabaseDataManager

@@ -1,8 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using Garrora.Data;
-using Garrora.Data.SchemaManagement.Schemas;
 
 namespace Garrora.Data.DatabaseDataManager
 {

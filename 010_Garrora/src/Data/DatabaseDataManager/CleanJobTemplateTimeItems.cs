@@ -1,8 +1,5 @@
-using Garrora.Data.SchemaManagement.Schemas.Definitions;
-using Core;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using static Garrora.Data.DatabaseDataManager.DataVersionChangeRunResult;
 
 namespace Garrora.Data.DatabaseDataManager

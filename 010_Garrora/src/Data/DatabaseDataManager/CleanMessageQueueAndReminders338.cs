@@ -3,7 +3,6 @@ using Garrora.Data.SchemaManagement.Schemas.Definitions;
 using Core;
 using Core.Exceptions;
 using System;
-using System.Linq;
 using System.Text;
 using System.Threading;
 using static Garrora.Data.DatabaseDataManager.DataVersionChangeRunResult;

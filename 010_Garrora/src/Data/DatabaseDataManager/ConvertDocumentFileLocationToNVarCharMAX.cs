@@ -1,5 +1,3 @@
-using Garrora.Data;
-using Garrora.Data.SchemaManagement.Schemas;
 
 namespace Garrora.Data.DatabaseDataManager
 {

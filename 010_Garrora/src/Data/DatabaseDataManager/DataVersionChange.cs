@@ -1,8 +1,5 @@
 namespace Garrora.Data.DatabaseDataManager
 {
-	using Core;
-	using static Core.Db;
-	using Core.Exceptions;
 
 	/// <summary>
 	/// A single data change, identified by a hash that is stored once it has run, so it runs only

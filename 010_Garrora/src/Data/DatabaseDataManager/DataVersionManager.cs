@@ -1,11 +1,8 @@
-using System;
 using System.Collections.Generic;
 
 namespace Garrora.Data.DatabaseDataManager
 {
-	using Garrora.Data.DatabaseDataManager.VersionInfo;
 	using Core;
-	using static Core.Db;
 
 	/// <summary>
 	/// Run a data version change, this contains all the version changes for a product.

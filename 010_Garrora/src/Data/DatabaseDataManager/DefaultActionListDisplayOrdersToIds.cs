@@ -1,6 +1,3 @@
-using System;
-using Garrora.Data;
-using Garrora.Data.SchemaManagement.Schemas;
 
 namespace Garrora.Data.DatabaseDataManager
 {

@@ -1,4 +1,3 @@
-using System;
 using static Garrora.Data.DatabaseDataManager.DataVersionChangeRunResult;
 
 namespace Garrora.Data.DatabaseDataManager

@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using static Garrora.Data.DatabaseDataManager.DataVersionChangeRunResult;
 
 namespace Garrora.Data.DatabaseDataManager

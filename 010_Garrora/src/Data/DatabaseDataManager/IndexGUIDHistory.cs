@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using Garrora.Data;
 using Garrora.Data.SchemaManagement.Schemas;
 using Garrora.Data.SchemaManagement;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Garrora.Data;
-using Garrora.Data.SchemaManagement.Schemas;
 
 namespace Garrora.Data.DatabaseDataManager
 {

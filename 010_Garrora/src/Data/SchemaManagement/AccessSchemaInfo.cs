@@ -1,8 +1,6 @@
-using Core;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using System.Data.OleDb;
 using System.Linq;
 

@@ -6,9 +6,6 @@ using System.IO;
 using Core.Exceptions;
 using Garrora.Data.X.Interfaces;
 using Garrora.Data.SchemaManagement.Schemas;
-using System.Security.Cryptography;
-using Garrora.Data.X.Attributes;
-using static Core.Db;
 using Core;
 
 namespace Garrora.Data.SchemaManagement

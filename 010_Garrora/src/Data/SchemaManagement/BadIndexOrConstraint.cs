@@ -1,10 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using Garrora.Data.SchemaManagement.Schemas;
-using Core;
-using System.Data.OleDb;
-using System.Windows.Forms;
 using Core.Exceptions;
 
 namespace Garrora.Data.SchemaManagement

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using static Garrora.Data.SchemaManagement.SchemaIssueBase;
 
 namespace Garrora.Data.SchemaManagement
 {

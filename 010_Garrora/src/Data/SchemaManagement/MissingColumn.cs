@@ -1,5 +1,3 @@
-using Garrora.Data.SchemaManagement.Schemas;
-using Core;
 using Core.Exceptions;
 
 namespace Garrora.Data.SchemaManagement

@@ -1,8 +1,4 @@
-using System;
-using System.Linq;
 using Garrora.Data.SchemaManagement.Schemas;
-using System.IO;
-using Core;
 using Core.Exceptions;
 
 namespace Garrora.Data.SchemaManagement

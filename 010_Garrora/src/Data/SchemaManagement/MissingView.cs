@@ -1,7 +1,4 @@
-using System;
 using Garrora.Data.SchemaManagement.Schemas;
-using System.IO;
-using Core;
 using Core.Exceptions;
 
 namespace Garrora.Data.SchemaManagement

@@ -1,9 +1,7 @@
-using Core;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SqlClient;
-using System.Linq;
 
 namespace Garrora.Data.SchemaManagement
 {

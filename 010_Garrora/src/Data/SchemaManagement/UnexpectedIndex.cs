@@ -1,6 +1,3 @@
-using System;
-using Garrora.Data.SchemaManagement.Schemas;
-using Core;
 
 namespace Garrora.Data.SchemaManagement
 {

@@ -1,8 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using Core;
-using Garrora.Data.X;
 
 namespace Garrora.Data.X
 {

@@ -1,10 +1,7 @@
-using Core;
 using System;
 using System.Collections;
 using System.Data.Common;
-using System.Linq;
 using System.Text;
-using System.Xml.Serialization;
 
 namespace Garrora.Data.X
 {

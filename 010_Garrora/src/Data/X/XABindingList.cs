@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Garrora.Data.X.Amalgamation;
 using System.ComponentModel;
-using System.Linq;
-using System.Linq.Expressions;
 
 namespace Garrora.Data.X
 {

@@ -1,5 +1,4 @@
 using Garrora.Search;
-using System;
 using System.Collections.Generic;
 using System.Data.Common;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data.Common;
-using Core;
 using Garrora.Search;
 
 namespace Garrora.Data.X

@@ -6,7 +6,6 @@ namespace Garrora.Data.X
 	using System.Collections.Generic;
 	using System.Data.Common;
 	using System.Text;
-	using System.Web.UI;
 	using Garrora.Search;
 	using Garrora.ReportClasses;
 using Garrora.Data.X.Interfaces;

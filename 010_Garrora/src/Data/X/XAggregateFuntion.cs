@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Garrora.Data;
 using Garrora.ReportClasses;
 
 namespace Garrora.Data.X

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Data;
-using System.Data.SqlClient;
 using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Text;
@@ -11,10 +9,8 @@ using System.Reflection;
 using Garrora.Search;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Collections.Concurrent;
 using Garrora.ReportClasses;
 using Garrora.Data.X.ResultCaching;
-using System.Transactions;
 using Garrora.Data.X.Interfaces;
 using Garrora.Data.X.Attributes;
 

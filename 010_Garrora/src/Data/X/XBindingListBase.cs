@@ -2,13 +2,8 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
-using System.Data.SqlClient;
 using System.ComponentModel;
-using Garrora.Data;
-using Garrora.Search;
 using System.Reflection;
-using System.Linq.Expressions;
 using System.Text;
 
 namespace Garrora.Data.X

@@ -1,6 +1,5 @@
 using Garrora.ReportClasses;
 using Garrora.Search;
-using Core;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,17 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Garrora.Data_Classes.X.Interfaces;
-using System.Threading.Tasks;
-using Garrora.Printing;
 using Garrora.Interfaces;
 using Garrora.Search;
 using System.Data.Common;
-using System.Web;
-using System.ServiceProcess;
-using Task = System.Threading.Tasks.Task;
-using System.Net.Http;
 using System.Data;
-using System.Windows.Forms;
 using Core;
 using Garrora.Data.SchemaManagement.Schemas.Definitions;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Garrora.Interfaces;
-using Core;
 
 namespace Garrora.Data.X
 {

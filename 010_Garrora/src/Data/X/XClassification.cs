@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Garrora.Data.SchemaManagement.Schemas;
-using Core;
 
 namespace Garrora.Data.X
 {

@@ -1,4 +1,3 @@
-using Garrora.Components;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

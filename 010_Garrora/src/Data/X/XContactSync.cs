@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.ComponentModel;
 
 namespace Garrora.Data.X{
     /// <summary>

@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Collections.Generic;
-using Garrora.Data.X;
 using Garrora.ReportClasses;
 using Garrora.Search;
 using Core;

@@ -1,7 +1,6 @@
 using System;
 using System.Data.Common;
 using System.Collections.Generic;
-using Garrora.Data;
 using Garrora.Data.X.Interfaces;
 using Garrora.Data.SchemaManagement.Schemas;
 using Core;

@@ -1,6 +1,3 @@
-using System.Data.SqlClient;
-using System.ComponentModel;
-using Garrora.Data;
 using Garrora.Search;
 using System.Collections.Generic;
 using System.Data.Common;

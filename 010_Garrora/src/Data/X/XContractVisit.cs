@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Core;
-using Garrora.ReportClasses;
 using Garrora.Search;
 using static Garrora.ReportClasses.PropertyContainer;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Linq.Expressions;
 using System.Text;
-using System.Xml.Linq;
 
 using Garrora.Interfaces;
 using Garrora.ReportClasses;

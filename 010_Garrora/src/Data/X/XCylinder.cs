@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using Garrora.Search;
 using System.Data.Common;
-using Garrora.Utilities;
 using System.Drawing;
 using Garrora.Interfaces;
 

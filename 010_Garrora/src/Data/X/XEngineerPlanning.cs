@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using System.Drawing;
 using System.Data.Common;
 using System.Collections;
-using Garrora;
 using Garrora.Search;
 using System.ComponentModel;
 using Garrora.ReportClasses;

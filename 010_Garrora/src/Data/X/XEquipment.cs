@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Search;
-using Garrora.Data;
 using Garrora.ReportClasses;
 using Garrora.Data.X.Interfaces;
 #nullable enable annotations

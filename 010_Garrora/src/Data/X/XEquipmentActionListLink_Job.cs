@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Garrora.Search;
 using Garrora.ReportClasses;
-using System.Data.Common;
 using System.Collections;
 using Core;
 

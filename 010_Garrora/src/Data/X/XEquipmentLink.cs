@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Garrora.Search;
 #nullable enable annotations
 namespace Garrora.Data.X
 {

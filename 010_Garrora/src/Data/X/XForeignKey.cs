@@ -1,5 +1,4 @@
 using System;
-using System.Data.Common;
 
 namespace Garrora.Data.X {
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]

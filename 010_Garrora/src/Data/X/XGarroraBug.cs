@@ -1,4 +1,3 @@
-using Garrora.ReportClasses;
 using Garrora.Search;
 using System;
 using System.Collections.Generic;

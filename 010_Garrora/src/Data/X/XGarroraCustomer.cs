@@ -1,4 +1,3 @@
-using Garrora.Data;
 
 namespace Garrora.Data.X
 {

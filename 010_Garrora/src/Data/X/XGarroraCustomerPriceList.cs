@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
-using Garrora.Data;
 using Garrora.Search;
 using Core;
 

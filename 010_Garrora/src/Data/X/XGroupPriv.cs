@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Data.OleDb;
 
-using Garrora;
 using Garrora.Search;
 
 namespace Garrora.Data.X

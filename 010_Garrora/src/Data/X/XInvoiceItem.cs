@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using Garrora.Data.X.Interfaces;
 using Garrora.ReportClasses;
 using Garrora.Utilities;

@@ -1,18 +1,9 @@
-using Garrora.Utilities;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Linq;
-using System.Linq.Expressions;
-using System.Resources;
 using System.Text;
-using System.Windows.Forms;
 using Garrora.ReportClasses;
 using Garrora.Interfaces;
-using System.Collections.Concurrent;
-using Garrora.Printing;
 using Garrora.Data.X.Interfaces;
-using static System.FormattableString;
 
 namespace Garrora.Data.X
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Linq.Expressions;
-using System.Web;
-using Garrora.Data.X.XGetters;
 using Garrora.Interfaces;
 using Garrora.Search;
 using Garrora.Data.X.Interfaces;

@@ -1,10 +1,6 @@
 using System;
-using System.Diagnostics;
-using System.Windows.Forms;
 using System.Drawing;
 
-using Garrora.ReportClasses;
-using static Garrora.ReportClasses.PropertyContainer;
 using Garrora.Utilities;
 using Garrora.Data.X.Interfaces;
 

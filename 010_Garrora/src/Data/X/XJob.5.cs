@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using Garrora.Data.X;
 using Garrora.ReportClasses;
 using Garrora.Data.X.Interfaces;
 

@@ -1,6 +1,4 @@
-using Garrora.Data.X;
 using Garrora.ReportClasses;
-using System.Windows.Forms;
 using Garrora.Interfaces;
 using Garrora.Data.X.Interfaces;
 

@@ -1,6 +1,4 @@
 using System;
-using System.Data.SqlClient;
-using System.Windows.Forms;
 using Garrora.ReportClasses;
 using Garrora.Data.X.Interfaces;
 

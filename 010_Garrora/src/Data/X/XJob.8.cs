@@ -1,17 +1,8 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Runtime.Serialization.Json;
 using System.Text;
-using System.Web;
-using System.Web.Services.Description;
-using System.Windows.Forms;
-using System.Xml.Serialization;
 using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Garrora.ReportClasses;
-using Garrora.Data;
 using System.Drawing;
 using Garrora.Data.X.Interfaces;
 

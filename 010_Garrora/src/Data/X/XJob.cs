@@ -1,5 +1,4 @@
 using System;
-using System.Linq.Expressions;
 using Garrora.ReportClasses;
 using Garrora.Data.X.Interfaces;
 

@@ -1,5 +1,4 @@
 using System;
-using Garrora.Data.X;
 
 namespace Garrora.Data.X
 {

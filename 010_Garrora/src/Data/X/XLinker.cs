@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Search;
-using Garrora.Utilities;
 
 namespace Garrora.Data.X
 {

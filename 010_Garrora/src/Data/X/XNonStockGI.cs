@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Garrora.Data.X;
 using Garrora.Interfaces;
 using Garrora.Search;
 

@@ -1,7 +1,4 @@
-using Core;
-using System.Collections.Generic;
 using System.Data.Common;
-using System.Xml.Serialization;
 using Garrora.Search;
 
 namespace Garrora.Data.X

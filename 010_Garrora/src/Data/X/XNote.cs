@@ -1,9 +1,7 @@
-using Garrora.Email;
 using Garrora.Search;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Linq;
 using System.Text;
 
 namespace Garrora.Data.X

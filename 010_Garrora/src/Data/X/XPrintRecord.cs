@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using System.Data.SqlClient;
-using System.Windows.Forms;
-using Garrora.Printing;
-using Garrora.Search;
 using static Garrora.Printing.PrintEngine;
 
 #pragma warning disable 1591

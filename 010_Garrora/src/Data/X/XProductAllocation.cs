@@ -1,9 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using Garrora.Data.X;
 using Garrora.Search;
 using Garrora.Stock;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using Garrora.Data.X;
-using Garrora.Search;
 
 namespace Garrora.Data.X {
 	/// <summary>

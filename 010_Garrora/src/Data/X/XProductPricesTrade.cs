@@ -1,4 +1,3 @@
-using System;
 using System.Data.Common;
 using System.Collections.Generic;
 using Garrora.Search;

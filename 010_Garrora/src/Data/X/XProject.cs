@@ -3,7 +3,6 @@
 using Garrora.Interfaces;
 using System;
 using System.Collections.Generic;
-using System.Linq.Expressions;
 using Core;
 using Garrora.ReportClasses;
 using Core.Exceptions;

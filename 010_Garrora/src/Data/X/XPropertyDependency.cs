@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Windows.Forms;
-using Garrora.Data.X.Interfaces;
 namespace Garrora.Data.X
 {
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = true)]

@@ -2,7 +2,6 @@ using Garrora.Accounting;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Linq.Expressions;
 using System.Text;
 using Garrora.Data.X.Interfaces;
 using static Garrora.Printing.PrintEngine;

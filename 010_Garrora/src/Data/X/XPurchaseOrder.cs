@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using Garrora.Data.X;
 using Garrora.ReportClasses;
 using Garrora.Search;
 using System.Collections;
 using System.Data.Common;
 using Garrora.Printing;
-using Garrora.Accounting;
 using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X

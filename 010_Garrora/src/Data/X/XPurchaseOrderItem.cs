@@ -2,7 +2,6 @@ namespace Garrora.Data.X
 {
 	using System;
 	using System.Collections.Generic;
-	using System.Collections;
 	using System.Data.Common;
 	
 	using Garrora.Search;

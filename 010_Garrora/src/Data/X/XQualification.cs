@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Search;
-using Garrora.Utilities;
 
 namespace Garrora.Data.X
 {

@@ -1,5 +1,4 @@
 using Garrora.Search;
-using Core;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

@@ -1,4 +1,3 @@
-using Garrora.Data.X;
 using Garrora.ReportClasses;
 using Garrora.Search;
 using Garrora.Utilities;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.Common;
-using System.Linq;
 using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Linq;
 using System.Text;
 using Core;
 using Garrora.Utilities;
 using Garrora.ReportClasses;
-using System.Web.UI.WebControls;
-using System.Xml.Serialization;
 
 namespace Garrora.Data.X
 {

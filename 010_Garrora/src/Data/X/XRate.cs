@@ -1,4 +1,3 @@
-using Garrora.Components;
 using Garrora.Search;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using Garrora.ReportClasses;
-using Garrora.Search;
-using static Garrora.ReportClasses.PropertyContainer;
 
 namespace Garrora.Data.X
 {

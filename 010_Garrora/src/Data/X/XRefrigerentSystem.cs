@@ -1,5 +1,4 @@
 using Garrora.ReportClasses;
-using static Garrora.ReportClasses.PropertyContainer;
 using Garrora.Search;
 using Core;
 using System;

@@ -1,13 +1,8 @@
 using Garrora.ReportClasses;
-using Garrora.Search;
 using Core;
 using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Data.Common;
-using System.Data.SqlClient;
-using System.Net.Mail;
-using System.Runtime.CompilerServices;
 
 namespace Garrora.Data.X
 {

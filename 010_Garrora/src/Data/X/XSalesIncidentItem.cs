@@ -8,7 +8,6 @@ namespace Garrora.Data.X
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using System.Data.Common;
 using static Garrora.Printing.PrintEngine;
 
     public class XSalesIncidentItem : XBase, IXPreloadNotes, IPrintable, IXProactiveCleardown

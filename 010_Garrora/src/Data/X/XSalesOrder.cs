@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
-using System.Windows.Forms;
-using Garrora.Data.X;
 using Garrora.Interfaces;
 using Garrora.ReportClasses;
 using Garrora.Search;

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Data.OleDb;
 
-using Garrora;
 using Garrora.Search;
 using Garrora.ReportClasses;
 using Garrora.SLA;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Garrora.Search;
 
 namespace Garrora.Data.X
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Core;
-using Garrora.Data;
 using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X

@@ -1,5 +1,4 @@
 using System;
-using Garrora.Data;
 
 
 namespace Garrora.Data.X

@@ -1,4 +1,3 @@
-using Garrora.Search;
 using System.Collections;
 using Garrora.ReportClasses;
 using System.Data.Common;

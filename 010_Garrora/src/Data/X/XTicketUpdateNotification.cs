@@ -1,5 +1,3 @@
-using System;
-using Garrora.Search;
 using System.Collections;
 using Garrora.ReportClasses;
 using System.Data.Common;

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 //Namespaces
 using Garrora.Search;
 
-using Garrora.Data.SchemaManagement;
-using Garrora.Data.SchemaManagement.Schemas;
 
 namespace Garrora.Data.X
 {

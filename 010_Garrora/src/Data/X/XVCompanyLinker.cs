@@ -1,5 +1,4 @@
 using Garrora.Data.SchemaManagement.Schemas;
-using Core;
 using System.Collections.Generic;
 using System.Data.Common;
 

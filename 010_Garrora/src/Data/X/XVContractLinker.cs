@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using Core;
 using Garrora.Data.SchemaManagement.Schemas;
 using Garrora.Search;
 

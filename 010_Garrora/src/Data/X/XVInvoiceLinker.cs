@@ -1,9 +1,7 @@
 namespace Garrora.Data.X
 {
-  using System;
   using System.Data.Common;
 
-  using System.Collections.Generic;
 
   using Garrora.Data;
   using Garrora.Search;

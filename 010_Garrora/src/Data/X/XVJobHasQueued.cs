@@ -1,4 +1,3 @@
-using Garrora.Data;
 using Garrora.Data.X.Interfaces;
 using System;
 using System.Collections.Generic;

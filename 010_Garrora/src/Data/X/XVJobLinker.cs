@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Linq;
-using Garrora.Data.SchemaManagement.Schemas;
 using Garrora.Data.X.Interfaces;
 using Garrora.Search;
-using Garrora.Data;
 
 namespace Garrora.Data.X
 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using Core;
 using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.Search;
 
 namespace Garrora.Data.X
 {

@@ -4,7 +4,6 @@ using System.Data.Common;
 using Core;
 using Garrora.Data.SchemaManagement.Schemas;
 using Garrora.Data.X.Interfaces;
-using Garrora.Search;
 
 namespace Garrora.Data.X
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Data.SqlClient;
-using System.Windows.Forms;
 using Garrora.Search;
-using Garrora.Data.SchemaManagement;
 using Garrora.Data.SchemaManagement.Schemas;
 using Garrora.Data.X.Interfaces;
 

@@ -6,7 +6,6 @@ namespace Garrora.Data.X
   using System.Collections.Generic;
 
   using Garrora.Data;
-  using Garrora.Search;
 
   using Garrora.Data.X.Interfaces;
   using Core;

@@ -1,11 +1,8 @@
 using Garrora.Data.SchemaManagement.Schemas;
 using Garrora.Data.X.Interfaces;
 using Garrora.Search;
-using Core;
-using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Diagnostics.CodeAnalysis;
 
 namespace Garrora.Data.X
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Garrora.Data.X.Interfaces;
-using Core.Exceptions;
 
 namespace Garrora.Data.SchemaManagement.Schemas {
 

@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using System.Collections;
 using Garrora.Data.X.Amalgamation.Search;
-using Garrora.ReportClasses;
 using Garrora.Search;
 
 namespace Garrora.Data.X.Amalgamation

@@ -2,7 +2,6 @@ using Garrora.Search;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 
 namespace Garrora.Data.X.Amalgamation
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 using Garrora.Data.X.Amalgamation.Search;
 using Garrora.Interfaces;
 using Garrora.ReportClasses;

@@ -1,11 +1,8 @@
-using Garrora.ReportClasses;
 using Garrora.Search;
 using Garrora.Data.X.Amalgamation.Search;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
-using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X.Amalgamation
 {

@@ -1,4 +1,3 @@
-using Garrora.Data.X.Amalgamation;
 using System;
 using System.Collections.Generic;
 

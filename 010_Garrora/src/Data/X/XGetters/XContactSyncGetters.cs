@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Garrora.Data.X;
 using Garrora.Search;
 
 

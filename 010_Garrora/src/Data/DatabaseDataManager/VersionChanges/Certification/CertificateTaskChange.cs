@@ -1,5 +1,3 @@
-using Garrora.Data.SchemaManagement.Schemas;
-using System;
 
 namespace Garrora.Data.DatabaseDataManager.VersionChanges.Certification
 {

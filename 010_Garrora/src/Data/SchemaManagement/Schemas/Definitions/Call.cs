@@ -1,6 +1,5 @@
 using static Garrora.Data.Sql;
 using Core;
-using System;
 using System.Collections.Generic;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

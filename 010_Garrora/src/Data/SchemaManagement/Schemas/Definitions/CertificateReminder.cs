@@ -1,5 +1,3 @@
-using System;
-using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

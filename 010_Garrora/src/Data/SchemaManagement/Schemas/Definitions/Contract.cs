@@ -1,5 +1,4 @@
 using static Garrora.Data.Sql;
-using Core;
 using System.Collections.Generic;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

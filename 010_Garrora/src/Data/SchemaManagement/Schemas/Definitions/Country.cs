@@ -1,4 +1,3 @@
-using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,7 +1,5 @@
 using static Garrora.Data.Sql;
-using Core;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,5 +1,3 @@
-using Core;
-using System;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
-	using Core;
 	public class GlobalSetting : TableSchemaBase
 	{
 		public GlobalSetting() : base(typeof(TGlobalSetting))

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Core;
 using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

@@ -1,12 +1,6 @@
-using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.Data.SchemaManagement.Schemas.Definitions;
 using Core;
-using Garrora.Data.SchemaManagement;
 using static Garrora.Data.Sql;
 using System.Collections.Generic;
-using System.Data.Common;
-using System.Data.SqlClient;
-using System.Data.SqlTypes;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,4 +1,3 @@
-using Garrora.Data.SchemaManagement.Schemas;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,4 +1,3 @@
-using static Garrora.Data.Sql;
 using System.Collections.Generic;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

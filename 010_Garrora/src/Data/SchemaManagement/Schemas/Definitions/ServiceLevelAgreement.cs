@@ -1,4 +1,3 @@
-using System;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Data;
-using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {

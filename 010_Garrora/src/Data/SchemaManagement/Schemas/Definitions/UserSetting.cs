@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Data;
-using Core;
 using static Garrora.Data.Sql;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions

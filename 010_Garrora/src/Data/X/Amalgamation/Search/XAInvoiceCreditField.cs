@@ -1,6 +1,5 @@
 using System;
 
-using System.ComponentModel;
 using Garrora.Search;
 namespace Garrora.Data.X.Amalgamation.Search {
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Garrora.Search;
 
 namespace Garrora.Data.X.Amalgamation.Search {
     /// <summary>
