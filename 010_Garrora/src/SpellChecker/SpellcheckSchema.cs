@@ -175,7 +175,7 @@ namespace Garrora.SpellChecker
               if (link.ParentClassification.ClassificationType == eClassificationType.Free ||
                   link.ParentClassification.ClassificationType == eClassificationType.FreeMulti)
               {
-                if (link.ParentClassification.FreeType == eClassificationFreeType.TEXT ||
+                if (link.ParentClassification.FreeType == eClassificationFreeType.Text ||
                     link.ParentClassification.FreeType == eClassificationFreeType.MemoText)
                 {
                   //not html

@@ -1,13 +1,11 @@
 using Garrora.Accounting.Interfaces;
 using Garrora.Accounting.Interfaces.Test;
 using Garrora.Data;
-using Garrora.Data.DataManagerQueries;
 using static Garrora.Settings.Accounts.QBO;
 using Intuit.Ipp.Core;
 using Intuit.Ipp.Data;
 using Intuit.Ipp.DataService;
 using Intuit.Ipp.Exception;
-using Intuit.Ipp.LinqExtender;
 using Intuit.Ipp.QueryFilter;
 using Intuit.Ipp.Security;
 using System;
@@ -794,7 +792,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
         public List<INominalRecord> GetNominalRecords()
         {
             ServiceContext serviceContext = GetServiceContext();
-            return ExecuteQuery<Account>(serviceContext, "select * from Account").ToList().ConvertAll(o => QBOAccount.Convert(o));
+            return ExecuteQuery<Intuit.Ipp.Data.Account>(serviceContext, "select * from Account").ToList().ConvertAll<INominalRecord>(o => QBOAccount.Convert(o));
         }
 
         public List<StockRecord> GetStockRecords()
@@ -1078,7 +1076,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
 		public bool NominalExists(string accountRef)
 		{
             ServiceContext serviceContext = GetServiceContext();
-			List<Account> results = new QueryService<Account>(serviceContext)
+			List<Intuit.Ipp.Data.Account> results = new QueryService<Intuit.Ipp.Data.Account>(serviceContext)
 									.ExecuteIdsQuery("Select * From Account Where Id='" + Escape(accountRef) + "'").ToList();
 			return results.Count > 0;
         }

@@ -28,7 +28,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
             bool expenseItemsOnlyByAccount = !isSales && Garrora.Settings.Accounts.QBO.ExpenseItemOptionOnlyByAccount;
             bool cacheEnabled = Garrora.Settings.Accounts.QBO.EnableCache;
 
-            var allowMissingProductCodeSales = isSales && Settings.Accounts.QBO.AllowMissingProductCodeSales;
+            var allowMissingProductCodeSales = isSales && Garrora.Settings.Accounts.QBO.AllowMissingProductCodeSales;
             
             foreach (Item item in con.Items)
             {

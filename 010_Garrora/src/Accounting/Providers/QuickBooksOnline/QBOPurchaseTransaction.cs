@@ -270,7 +270,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
 
                 if (!String.IsNullOrEmpty(((QBOPurchaseOrder)this).CustomField1Value))
                 {
-                    if(Garrora.Settings.Accounts.QBO.PurchaseFieldMapping1 != Garrora.Settings.Accounts.QBO.ePurchaseFieldMapping.None)
+                    if(Garrora.Settings.Accounts.QBO.PurchaseFieldMapping1 != Garrora.Settings.Accounts.QBO.eQBOPurchaseCustomFieldMapping.None)
                     {
                         CustomField cf = new CustomField();
                         cf.DefinitionId = "1";
@@ -281,7 +281,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
 
                 if (!String.IsNullOrEmpty(((QBOPurchaseOrder)this).CustomField2Value))
                 {
-                    if(Garrora.Settings.Accounts.QBO.PurchaseFieldMapping2 != Garrora.Settings.Accounts.QBO.ePurchaseFieldMapping.None)
+                    if(Garrora.Settings.Accounts.QBO.PurchaseFieldMapping2 != Garrora.Settings.Accounts.QBO.eQBOPurchaseCustomFieldMapping.None)
                     {
                         CustomField cf = new CustomField();
                         cf.DefinitionId = "2";
@@ -292,7 +292,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
 
                 if (!String.IsNullOrEmpty(((QBOPurchaseOrder)this).CustomField3Value))
                 {
-                    if(Garrora.Settings.Accounts.QBO.PurchaseFieldMapping3 != Garrora.Settings.Accounts.QBO.ePurchaseFieldMapping.None)
+                    if(Garrora.Settings.Accounts.QBO.PurchaseFieldMapping3 != Garrora.Settings.Accounts.QBO.eQBOPurchaseCustomFieldMapping.None)
                     {
                         CustomField cf = new CustomField();
                         cf.DefinitionId = "3";

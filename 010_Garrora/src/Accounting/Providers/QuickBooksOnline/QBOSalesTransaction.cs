@@ -346,7 +346,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
             // not None. DefinitionId follows the slot number.
             if (!String.IsNullOrEmpty(this.CustomField1Value))
             {
-                if(Garrora.Settings.Accounts.QBO.SalesFieldMapping1 != Garrora.Settings.Accounts.QBO.eSalesFieldMapping.None)
+                if(Garrora.Settings.Accounts.QBO.SalesFieldMapping1 != Garrora.Settings.Accounts.QBO.eQBOSalesCustomFieldMapping.None)
                 {
                     CustomField cf = new CustomField();
                     cf.DefinitionId = "1";
@@ -357,7 +357,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
 
             if (!String.IsNullOrEmpty(this.CustomField2Value))
             {
-                if(Garrora.Settings.Accounts.QBO.SalesFieldMapping2 != Garrora.Settings.Accounts.QBO.eSalesFieldMapping.None)
+                if(Garrora.Settings.Accounts.QBO.SalesFieldMapping2 != Garrora.Settings.Accounts.QBO.eQBOSalesCustomFieldMapping.None)
                 {
                     CustomField cf = new CustomField();
                     cf.DefinitionId = "2";
@@ -368,7 +368,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
 
             if (!String.IsNullOrEmpty(this.CustomField3Value))
             {
-                if(Garrora.Settings.Accounts.QBO.SalesFieldMapping3 != Garrora.Settings.Accounts.QBO.eSalesFieldMapping.None)
+                if(Garrora.Settings.Accounts.QBO.SalesFieldMapping3 != Garrora.Settings.Accounts.QBO.eQBOSalesCustomFieldMapping.None)
                 {
                     CustomField cf = new CustomField();
                     cf.DefinitionId = "3";

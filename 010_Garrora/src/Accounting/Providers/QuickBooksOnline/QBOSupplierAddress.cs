@@ -1,4 +1,3 @@
-using Garrora.Accounting.Address;
 using Garrora.Accounting.Interfaces;
 using Core;
 using Intuit.Ipp.Data;
@@ -28,7 +27,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
 
             ret.Id = c.Id;
 
-            ret.AddressType = AddressType.RegisteredAddress;
+            ret.AddressType = Address.AddressType.RegisteredAddress;
 
             if (c.TermRef != null)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Garrora.Accounting.Interfaces;
-using Garrora.Accounting.Providers.Sage200.Sage200Coordinator;
 
 
 namespace Garrora.Accounting.Providers.Sage200
@@ -296,23 +295,23 @@ namespace Garrora.Accounting.Providers.Sage200
                 // The customer lookup is chosen by the configured Sage 200 version, 16 to 20. For
                 // any other version no factory is called, customer stays null and the method
                 // returns false without posting.
-                if (Settings.Accounts.Sage200.Version == 16)
+                if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                 {
                     customer = Sage200Core16.Sage200_16_CustomerFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 17)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                 {
                     customer = Sage200Core17_r2_sp1.Sage200_17_r2_sp1_CustomerFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 18)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                 {
                     customer = Sage200Core18.Sage200_18_CustomerFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 19)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                 {
                     customer = Sage200Core19.Sage200_19_CustomerFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 20)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                 {
                     customer = Sage200Core20.Sage200_20_CustomerFactory.Fetch(AccountRef);
                 }
@@ -328,25 +327,25 @@ namespace Garrora.Accounting.Providers.Sage200
 
                     global::Sage200Core_Common.ISage200CoreInvoice invoice = null;
 
-                    if (Settings.Accounts.Sage200.Version == 16)
+                    if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                     {
                         // The shared sageApp is cast to the app type for the configured version.
                         // The instrument created here must be the one for that same version.
                         invoice = new Sage200Core16.Sage200_16_SalesInvoiceInstrument(sageApp as Sage200Core16.Sage200_16_App);
                     }
-                    else if (Settings.Accounts.Sage200.Version == 17)
+                    else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                     {
                         invoice = new Sage200Core17_r2_sp1.Sage200_17_r2_sp1_SalesInvoiceInstrument(sageApp as Sage200Core17_r2_sp1.Sage200_17_r2_sp1_App);
                     }
-                    else if (Settings.Accounts.Sage200.Version == 18)
+                    else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                     {
                         invoice = new Sage200Core18.Sage200_18_SalesInvoiceInstrument(sageApp as Sage200Core18.Sage200_18_App);
                     }
-                    else if (Settings.Accounts.Sage200.Version == 19)
+                    else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                     {
                         invoice = new Sage200Core19.Sage200_19_SalesInvoiceInstrument(sageApp as Sage200Core19.Sage200_19_App);
                     }
-                    else if (Settings.Accounts.Sage200.Version == 20)
+                    else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                     {
                         invoice = new Sage200Core20.Sage200_20_SalesInvoiceInstrument(sageApp as Sage200Core20.Sage200_20_App);
                     }
@@ -368,27 +367,27 @@ namespace Garrora.Accounting.Providers.Sage200
                     // This block runs only when Sage 200's own exchange rates are switched off. It
                     // puts ForeignRate onto the document through a currency coordinator, then
                     // copies that rate onto the document with DocumentToBaseCurrencyRateCopy.
-                    if (Settings.Accounts.Sage200.UseSage200ExchangeRates == false)
+                    if (global::Garrora.Settings.Accounts.Sage200.UseSage200ExchangeRates == false)
                     {
                         global::Sage200Core_Common.ISage200CoreCurrencyCoordinator exchangeRate = null;
 
-                        if (Settings.Accounts.Sage200.Version == 16)
+                        if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                         {
                             exchangeRate = new Sage200Core16.Sage200_16_CurrencyCoordinator((Sage200Core16.Sage200_16_SalesInvoiceInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 17)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                         {
                             exchangeRate = new Sage200Core17_r2_sp1.Sage200_17_r2_sp1_CurrencyCoordinator((Sage200Core17_r2_sp1.Sage200_17_r2_sp1_SalesInvoiceInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 18)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                         {
                             exchangeRate = new Sage200Core18.Sage200_18_CurrencyCoordinator((Sage200Core18.Sage200_18_SalesInvoiceInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 19)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                         {
                             exchangeRate = new Sage200Core19.Sage200_19_CurrencyCoordinator((Sage200Core19.Sage200_19_SalesInvoiceInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 20)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                         {
                             exchangeRate = new Sage200Core20.Sage200_20_CurrencyCoordinator((Sage200Core20.Sage200_20_SalesInvoiceInstrument)invoice);
                         }
@@ -575,23 +574,23 @@ namespace Garrora.Accounting.Providers.Sage200
             {
                 global::Sage200Core_Common.ISage200CoreCustomer customer = null;
 
-                if (Settings.Accounts.Sage200.Version == 16)
+                if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                 {
                     customer = Sage200Core16.Sage200_16_CustomerFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 17)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                 {
                     customer = Sage200Core17_r2_sp1.Sage200_17_r2_sp1_CustomerFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 18)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                 {
                     customer = Sage200Core18.Sage200_18_CustomerFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 19)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                 {
                     customer = Sage200Core19.Sage200_19_CustomerFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 20)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                 {
                     customer = Sage200Core20.Sage200_20_CustomerFactory.Fetch(AccountRef);
                 }
@@ -603,23 +602,23 @@ namespace Garrora.Accounting.Providers.Sage200
 
                     global::Sage200Core_Common.ISage200CoreCredit invoice = null;
 
-                    if (Settings.Accounts.Sage200.Version == 16)
+                    if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                     {
                         invoice = new Sage200Core16.Sage200_16_SalesCreditInstrument(sageApp as Sage200Core16.Sage200_16_App);
                     }
-                    else if (Settings.Accounts.Sage200.Version == 17)
+                    else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                     {
                         invoice = new Sage200Core17_r2_sp1.Sage200_17_r2_sp1_SalesCreditInstrument(sageApp as Sage200Core17_r2_sp1.Sage200_17_r2_sp1_App);
                     }
-                    else if (Settings.Accounts.Sage200.Version == 18)
+                    else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                     {
                         invoice = new Sage200Core18.Sage200_18_SalesCreditInstrument(sageApp as Sage200Core18.Sage200_18_App);
                     }
-                    else if (Settings.Accounts.Sage200.Version == 19)
+                    else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                     {
                         invoice = new Sage200Core19.Sage200_19_SalesCreditInstrument(sageApp as Sage200Core19.Sage200_19_App);
                     }
-                    else if (Settings.Accounts.Sage200.Version == 20)
+                    else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                     {
                         invoice = new Sage200Core20.Sage200_20_SalesCreditInstrument(sageApp as Sage200Core20.Sage200_20_App);
                     }
@@ -629,27 +628,27 @@ namespace Garrora.Accounting.Providers.Sage200
                     invoice.PostedDate = DateTime.Today;
                     invoice.InstrumentNo = InvoiceNumber;
                     
-                    if (Settings.Accounts.Sage200.UseSage200ExchangeRates == false)
+                    if (global::Garrora.Settings.Accounts.Sage200.UseSage200ExchangeRates == false)
                     {
                         global::Sage200Core_Common.ISage200CoreCurrencyCoordinator exchangeRate = null;
 
-                        if (Settings.Accounts.Sage200.Version == 16)
+                        if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                         {
                             exchangeRate = new Sage200Core16.Sage200_16_CurrencyCoordinator((Sage200Core16.Sage200_16_SalesCreditInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 17)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                         {
                             exchangeRate = new Sage200Core17_r2_sp1.Sage200_17_r2_sp1_CurrencyCoordinator((Sage200Core17_r2_sp1.Sage200_17_r2_sp1_SalesCreditInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 18)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                         {
                             exchangeRate = new Sage200Core18.Sage200_18_CurrencyCoordinator((Sage200Core18.Sage200_18_SalesCreditInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 19)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                         {
                             exchangeRate = new Sage200Core19.Sage200_19_CurrencyCoordinator((Sage200Core19.Sage200_19_SalesCreditInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 20)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                         {
                             exchangeRate = new Sage200Core20.Sage200_20_CurrencyCoordinator((Sage200Core20.Sage200_20_SalesCreditInstrument)invoice);
                         }
@@ -772,23 +771,23 @@ namespace Garrora.Accounting.Providers.Sage200
             {
                 global::Sage200Core_Common.ISage200CoreSupplier supplier = null;
 
-                if (Settings.Accounts.Sage200.Version == 16)
+                if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                 {
                     supplier = Sage200Core16.Sage200_16_SupplierFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 17)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                 {
                     supplier = Sage200Core17_r2_sp1.Sage200_17_r2_sp1_SupplierFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 18)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                 {
                     supplier = Sage200Core18.Sage200_18_SupplierFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 19)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                 {
                     supplier = Sage200Core19.Sage200_19_SupplierFactory.Fetch(AccountRef);
                 }
-                else if (Settings.Accounts.Sage200.Version == 20)
+                else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                 {
                     supplier = Sage200Core20.Sage200_20_SupplierFactory.Fetch(AccountRef);
                 }
@@ -805,46 +804,46 @@ namespace Garrora.Accounting.Providers.Sage200
                     // PurchaseCredit, for the configured version.
                     if (PaymentType == TransactionType.PurchaseCredit)
                     {
-                        if (Settings.Accounts.Sage200.Version == 16)
+                        if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                         {
                             invoice = new Sage200Core16.Sage200_16_PurchaseCreditNoteInstrument(sageApp as Sage200Core16.Sage200_16_App);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 17)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                         {
                             invoice = new Sage200Core17_r2_sp1.Sage200_17_r2_sp1_PurchaseCreditNoteInstrument(sageApp as Sage200Core17_r2_sp1.Sage200_17_r2_sp1_App);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 18)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                         {
                             invoice = new Sage200Core18.Sage200_18_PurchaseCreditNoteInstrument(sageApp as Sage200Core18.Sage200_18_App);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 19)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                         {
                             invoice = new Sage200Core19.Sage200_19_PurchaseCreditNoteInstrument(sageApp as Sage200Core19.Sage200_19_App);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 20)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                         {
                             invoice = new Sage200Core20.Sage200_20_PurchaseCreditNoteInstrument(sageApp as Sage200Core20.Sage200_20_App);
                         }
                     }
                     else if (PaymentType == TransactionType.PurchaseInvoice)
                     {
-                        if (Settings.Accounts.Sage200.Version == 16)
+                        if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                         {
                             invoice = new Sage200Core16.Sage200_16_PurchaseInvoiceInstrument(sageApp as Sage200Core16.Sage200_16_App);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 17)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                         {
                             invoice = new Sage200Core17_r2_sp1.Sage200_17_r2_sp1_PurchaseInvoiceInstrument(sageApp as Sage200Core17_r2_sp1.Sage200_17_r2_sp1_App);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 18)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                         {
                             invoice = new Sage200Core18.Sage200_18_PurchaseInvoiceInstrument(sageApp as Sage200Core18.Sage200_18_App);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 19)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                         {
                             invoice = new Sage200Core19.Sage200_19_PurchaseInvoiceInstrument(sageApp as Sage200Core19.Sage200_19_App);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 20)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                         {
                             invoice = new Sage200Core20.Sage200_20_PurchaseInvoiceInstrument(sageApp as Sage200Core20.Sage200_20_App);
                         }
@@ -855,27 +854,27 @@ namespace Garrora.Accounting.Providers.Sage200
                     invoice.PostedDate = DateTime.Today;
                     invoice.InstrumentNo = InvoiceNumber;
                     
-                    if (Settings.Accounts.Sage200.UseSage200ExchangeRates == false)
+                    if (global::Garrora.Settings.Accounts.Sage200.UseSage200ExchangeRates == false)
                     {
                         global::Sage200Core_Common.ISage200CoreCurrencyCoordinator exchangeRate = null;
 
-                        if (Settings.Accounts.Sage200.Version == 16)
+                        if (global::Garrora.Settings.Accounts.Sage200.Version == 16)
                         {
                             exchangeRate = new Sage200Core16.Sage200_16_CurrencyCoordinator((Sage200Core16.Sage200_16_PurchaseInvoiceInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 17)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 17)
                         {
                             exchangeRate = new Sage200Core17_r2_sp1.Sage200_17_r2_sp1_CurrencyCoordinator((Sage200Core17_r2_sp1.Sage200_17_r2_sp1_PurchaseInvoiceInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 18)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 18)
                         {
                             exchangeRate = new Sage200Core18.Sage200_18_CurrencyCoordinator((Sage200Core18.Sage200_18_PurchaseInvoiceInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 19)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 19)
                         {
                             exchangeRate = new Sage200Core19.Sage200_19_CurrencyCoordinator((Sage200Core19.Sage200_19_PurchaseInvoiceInstrument)invoice);
                         }
-                        else if (Settings.Accounts.Sage200.Version == 20)
+                        else if (global::Garrora.Settings.Accounts.Sage200.Version == 20)
                         {
                             exchangeRate = new Sage200Core20.Sage200_20_CurrencyCoordinator((Sage200Core20.Sage200_20_PurchaseInvoiceInstrument)invoice);
                         }

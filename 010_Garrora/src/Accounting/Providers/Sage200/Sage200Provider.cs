@@ -1,6 +1,5 @@
 using Garrora.Accounting.Interfaces;
 using Garrora.Accounting.Interfaces.Test;
-using Garrora.Core;
 using static Garrora.Settings.Accounts;
 using Sage200Core_Common;
 using System;
@@ -9,7 +8,7 @@ using System.Collections.Generic;
 
 namespace Garrora.Accounting.Providers.Sage200
 {
-    using Sage200 = Garrora.Settings.Accounts.Sage200;
+    using Sage200 = global::Garrora.Settings.Accounts.Sage200;
 
     /// <summary>
     /// Holds one connected Sage 200 session for one company; Dispose disconnects it.

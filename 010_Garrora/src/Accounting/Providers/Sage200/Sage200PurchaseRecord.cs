@@ -4,11 +4,11 @@ using System;
 
 namespace Garrora.Accounting.Providers.Sage200
 {
-    using Sage200 = Garrora.Settings.Accounts.Sage200;
+    using Sage200 = global::Garrora.Settings.Accounts.Sage200;
 
     /// <summary>
     /// Wraps a supplier account for the installed Sage 200 version chosen by
-    /// Settings.Accounts.Sage200.Version (16 to 20).
+    /// global::Garrora.Settings.Accounts.Sage200.Version (16 to 20).
     /// </summary>
     public class Sage200PurchaseRecord : IPurchaseRecord
     {
