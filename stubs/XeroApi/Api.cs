@@ -3,7 +3,7 @@
 // in-memory Xero organisation per consumer key that validates, numbers and totals what is posted
 // and answers finds, where filters and aged balances from what it holds. Accounts, tax rates,
 // items, currencies and tracking categories are what the organisation was set up with
-// (XeroOrganisation.Setup), as in Xero's own settings screens.
+// (OrganisationStore.Setup), as in Xero's own settings screens.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,6 +21,7 @@ using Xero.Api.Core.Model.Status;
 using Xero.Api.Core.Model.Types;
 using Xero.Api.Infrastructure.Exceptions;
 using Xero.Api.Infrastructure.Interfaces;
+using Xero.Api.Infrastructure;
 using Xero.Api.Infrastructure.Model;
 
 namespace Xero.Api.Infrastructure.Interfaces
@@ -60,15 +61,36 @@ namespace Xero.Api.Infrastructure.Interfaces
 
     public interface IRateLimiter
     {
+        void WaitUntilLimit();
     }
 }
 
 namespace Xero.Api.Infrastructure.OAuth
 {
+    using System.Collections.Generic;
+
     public class Token : IToken
     {
         public string ConsumerKey { get; set; }
         public string TokenKey { get; set; }
+    }
+
+    /// <summary>Keeps an application within Xero's limit of 60 calls a minute, waiting when it would go over.</summary>
+    public class RateLimiter : IRateLimiter
+    {
+        private readonly Queue<DateTime> _calls = new Queue<DateTime>();
+
+        public void WaitUntilLimit()
+        {
+            lock (_calls)
+            {
+                while (_calls.Count > 0 && DateTime.UtcNow - _calls.Peek() > TimeSpan.FromMinutes(1))
+                    _calls.Dequeue();
+                if (_calls.Count >= 60)
+                    System.Threading.Thread.Sleep(TimeSpan.FromMinutes(1) - (DateTime.UtcNow - _calls.Peek()));
+                _calls.Enqueue(DateTime.UtcNow);
+            }
+        }
     }
 
     public class Consumer : IConsumer
@@ -160,25 +182,27 @@ namespace Xero.Api.Serialization
 namespace Xero.Api.Core
 {
     using Xero.Api.Core.Endpoints;
+    using Xero.Api.Core.Endpoints.Base;
 
     public interface IXeroCoreApi
     {
         string UserAgent { get; set; }
         Organisation Organisation { get; }
-        XeroEndpoint<Contact> Contacts { get; }
-        XeroEndpoint<Invoice> Invoices { get; }
-        XeroEndpoint<CreditNote> CreditNotes { get; }
-        XeroEndpoint<PurchaseOrder> PurchaseOrders { get; }
-        XeroEndpoint<Item> Items { get; }
-        XeroEndpoint<Account> Accounts { get; }
-        XeroEndpoint<TaxRate> TaxRates { get; }
-        XeroEndpoint<Currency> Currencies { get; }
-        XeroEndpoint<TrackingCategory> TrackingCategories { get; }
+        ContactsEndpoint Contacts { get; }
+        InvoicesEndpoint Invoices { get; }
+        CreditNotesEndpoint CreditNotes { get; }
+        PurchaseOrdersEndpoint PurchaseOrders { get; }
+        ItemsEndpoint Items { get; }
+        AccountsEndpoint Accounts { get; }
+        TaxRatesEndpoint TaxRates { get; }
+        CurrenciesEndpoint Currencies { get; }
+        TrackingCategoriesEndpoint TrackingCategories { get; }
         ReportsEndpoint Reports { get; }
         Contact Create(Contact contact);
         Contact Update(Contact contact);
         Item Create(Item item);
         Item Update(Item item);
+        void SummarizeErrors(bool summarize);
     }
 
     public class XeroCoreApi : IXeroCoreApi
@@ -191,8 +215,10 @@ namespace Xero.Api.Core
             Authenticator = auth;
             Consumer = consumer;
             User = user;
+            RateLimiter = rateLimiter;
         }
 
+        public IRateLimiter RateLimiter { get; private set; }
         public string BaseUri { get; private set; }
         public IAuthenticator Authenticator { get; private set; }
         public IConsumer Consumer { get; private set; }
@@ -200,8 +226,9 @@ namespace Xero.Api.Core
         public string UserAgent { get; set; }
 
         /// <summary>Signs a call as the SDK does; an application whose signature can't be made is refused.</summary>
-        internal XeroOrganisation Call(string endpoint, string verb)
+        internal OrganisationStore Call(string endpoint, string verb)
         {
+            RateLimiter?.WaitUntilLimit();
             string signature;
             try
             {
@@ -213,22 +240,36 @@ namespace Xero.Api.Core
             }
             if (string.IsNullOrEmpty(signature))
                 throw new UnauthorizedException("signature_invalid");
-            XeroOrganisation org = XeroOrganisation.Find(Consumer?.ConsumerKey);
+            OrganisationStore org = OrganisationStore.Find(Consumer?.ConsumerKey);
             if (org == null)
                 throw new UnauthorizedException("consumer_key_unknown");
             return org;
         }
 
         public Organisation Organisation => Copy(Call("Organisation", "GET").Organisation);
-        public XeroEndpoint<Contact> Contacts => new XeroEndpoint<Contact>(this, "Contacts", o => o.Contacts, (o, c) => o.AddContact(c));
-        public XeroEndpoint<Invoice> Invoices => new XeroEndpoint<Invoice>(this, "Invoices", o => o.Invoices, (o, i) => o.AddInvoice(i));
-        public XeroEndpoint<CreditNote> CreditNotes => new XeroEndpoint<CreditNote>(this, "CreditNotes", o => o.CreditNotes, (o, c) => o.AddCreditNote(c));
-        public XeroEndpoint<PurchaseOrder> PurchaseOrders => new XeroEndpoint<PurchaseOrder>(this, "PurchaseOrders", o => o.PurchaseOrders, (o, p) => o.AddPurchaseOrder(p));
-        public XeroEndpoint<Item> Items => new XeroEndpoint<Item>(this, "Items", o => o.Items, (o, i) => o.AddItem(i));
-        public XeroEndpoint<Account> Accounts => new XeroEndpoint<Account>(this, "Accounts", o => o.Accounts, null);
-        public XeroEndpoint<TaxRate> TaxRates => new XeroEndpoint<TaxRate>(this, "TaxRates", o => o.TaxRates, null);
-        public XeroEndpoint<Currency> Currencies => new XeroEndpoint<Currency>(this, "Currencies", o => o.Currencies, null);
-        public XeroEndpoint<TrackingCategory> TrackingCategories => new XeroEndpoint<TrackingCategory>(this, "TrackingCategories", o => o.TrackingCategories, null);
+        public ContactsEndpoint Contacts => Endpoint(new ContactsEndpoint(this, "Contacts", o => o.Contacts, (o, c) => o.AddContact(c)));
+        public InvoicesEndpoint Invoices => Endpoint(new InvoicesEndpoint(this, "Invoices", o => o.Invoices, (o, i) => o.AddInvoice(i)));
+        public CreditNotesEndpoint CreditNotes => Endpoint(new CreditNotesEndpoint(this, "CreditNotes", o => o.CreditNotes, (o, c) => o.AddCreditNote(c)));
+        public PurchaseOrdersEndpoint PurchaseOrders => Endpoint(new PurchaseOrdersEndpoint(this, "PurchaseOrders", o => o.PurchaseOrders, (o, p) => o.AddPurchaseOrder(p)));
+        public ItemsEndpoint Items => Endpoint(new ItemsEndpoint(this, "Items", o => o.Items, (o, i) => o.AddItem(i)));
+        public AccountsEndpoint Accounts => Endpoint(new AccountsEndpoint(this, "Accounts", o => o.Accounts, null));
+        public TaxRatesEndpoint TaxRates => Endpoint(new TaxRatesEndpoint(this, "TaxRates", o => o.TaxRates, null));
+        public CurrenciesEndpoint Currencies => Endpoint(new CurrenciesEndpoint(this, "Currencies", o => o.Currencies, null));
+        public TrackingCategoriesEndpoint TrackingCategories => Endpoint(new TrackingCategoriesEndpoint(this, "TrackingCategories", o => o.TrackingCategories, null));
+
+        private bool _summarizeErrors = true;
+
+        /// <summary>With summarizing off, a batch carries on past an invalid document, which comes back flagged.</summary>
+        public void SummarizeErrors(bool summarize)
+        {
+            _summarizeErrors = summarize;
+        }
+
+        private T Endpoint<T>(T endpoint) where T : Xero.Api.Infrastructure.IEndpointSettings
+        {
+            endpoint.SummarizeErrors = _summarizeErrors;
+            return endpoint;
+        }
         public ReportsEndpoint Reports => new ReportsEndpoint(this);
 
         public Contact Create(Contact contact) => Contacts.Create(contact);
@@ -240,9 +281,9 @@ namespace Xero.Api.Core
     }
 
     /// <summary>One organisation: what was set up and what was posted, by consumer key.</summary>
-    public class XeroOrganisation
+    public class OrganisationStore
     {
-        private static readonly Dictionary<string, XeroOrganisation> _orgs = new Dictionary<string, XeroOrganisation>();
+        private static readonly Dictionary<string, OrganisationStore> _orgs = new Dictionary<string, OrganisationStore>();
 
         public Organisation Organisation { get; private set; }
         public List<Contact> Contacts { get; } = new List<Contact>();
@@ -255,13 +296,13 @@ namespace Xero.Api.Core
         public List<Currency> Currencies { get; } = new List<Currency>();
         public List<TrackingCategory> TrackingCategories { get; } = new List<TrackingCategory>();
 
-        public static XeroOrganisation Setup(string consumerKey, string name, string baseCurrency)
+        public static OrganisationStore Setup(string consumerKey, string name, string baseCurrency)
         {
             lock (_orgs)
             {
-                if (!_orgs.TryGetValue(consumerKey, out XeroOrganisation org))
+                if (!_orgs.TryGetValue(consumerKey, out OrganisationStore org))
                 {
-                    org = new XeroOrganisation { Organisation = new Organisation { Name = name, LegalName = name, BaseCurrency = baseCurrency, PaysTax = true, IsDemoCompany = false, CreatedDateUtc = DateTime.UtcNow, ApiKey = consumerKey } };
+                    org = new OrganisationStore { Organisation = new Organisation { Name = name, LegalName = name, BaseCurrency = baseCurrency, PaysTax = true, IsDemoCompany = false, CreatedDateUtc = DateTime.UtcNow, ApiKey = consumerKey } };
                     org.Currencies.Add(new Currency { Code = baseCurrency, Description = baseCurrency });
                     _orgs[consumerKey] = org;
                 }
@@ -269,10 +310,10 @@ namespace Xero.Api.Core
             }
         }
 
-        internal static XeroOrganisation Find(string consumerKey)
+        internal static OrganisationStore Find(string consumerKey)
         {
             lock (_orgs)
-                return consumerKey != null && _orgs.TryGetValue(consumerKey, out XeroOrganisation org) ? org : null;
+                return consumerKey != null && _orgs.TryGetValue(consumerKey, out OrganisationStore org) ? org : null;
         }
 
         private void Check(IOrderDocument doc, List<string> errors)
@@ -481,24 +522,71 @@ namespace Xero.Api.Core
     }
 }
 
-namespace Xero.Api.Core.Endpoints
+namespace Xero.Api.Infrastructure.Interfaces
+{
+    public interface IXeroResponse<T>
+    {
+        List<T> Values { get; set; }
+    }
+}
+
+namespace Xero.Api.Core.Response
+{
+
+    public class XeroResponse<T> : IXeroResponse<T>
+    {
+        public List<T> Values { get; set; } = new List<T>();
+    }
+
+    public class ContactsResponse : XeroResponse<Contact> { }
+    public class InvoicesResponse : XeroResponse<Invoice> { }
+    public class CreditNotesResponse : XeroResponse<CreditNote> { }
+    public class PurchaseOrdersResponse : XeroResponse<PurchaseOrder> { }
+    public class ItemsResponse : XeroResponse<Item> { }
+    public class AccountsResponse : XeroResponse<Account> { }
+    public class TaxRatesResponse : XeroResponse<TaxRate> { }
+    public class CurrenciesResponse : XeroResponse<Currency> { }
+    public class TrackingCategoriesResponse : XeroResponse<TrackingCategory> { }
+}
+
+namespace Xero.Api.Infrastructure
 {
     using Xero.Api.Core;
+    using Xero.Api.Infrastructure.Interfaces;
+
+    public enum ValidationStatus { Ok, Error, Warning }
+
+    public interface IEndpointSettings
+    {
+        bool SummarizeErrors { get; set; }
+    }
+
+    public interface IXeroReadEndpoint<T, TResult, TResponse>
+        where T : XeroReadEndpoint<T, TResult, TResponse>
+        where TResponse : IXeroResponse<TResult>, new()
+    {
+        T Where(string where);
+        T OrderBy(string order);
+        T Page(int page);
+        IEnumerable<TResult> Find();
+        TResult Find(Guid id);
+    }
 
     /// <summary>An endpoint with the SDK's fluent query: Where, OrderBy, Page, IncludeArchived, then Find.</summary>
-    public class XeroEndpoint<T> where T : class
+    public abstract class XeroReadEndpoint<T, TResult, TResponse> : IXeroReadEndpoint<T, TResult, TResponse>, IEndpointSettings
+        where T : XeroReadEndpoint<T, TResult, TResponse>
+        where TResponse : IXeroResponse<TResult>, new()
     {
         private readonly XeroCoreApi _api;
         private readonly string _name;
-        private readonly Func<XeroOrganisation, List<T>> _list;
-        private readonly Func<XeroOrganisation, T, T> _add;
+        private readonly Func<OrganisationStore, List<TResult>> _list;
+        private readonly Func<OrganisationStore, TResult, TResult> _add;
         private string _where;
         private string _order;
         private int? _page;
         private bool _includeArchived;
-        private bool _summarizeErrors = true;
 
-        internal XeroEndpoint(XeroCoreApi api, string name, Func<XeroOrganisation, List<T>> list, Func<XeroOrganisation, T, T> add)
+        internal XeroReadEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<TResult>> list, Func<OrganisationStore, TResult, TResult> add)
         {
             _api = api;
             _name = name;
@@ -506,58 +594,135 @@ namespace Xero.Api.Core.Endpoints
             _add = add;
         }
 
-        public XeroEndpoint<T> Where(string where) { _where = string.IsNullOrWhiteSpace(_where) ? where : $"({_where}) AND ({where})"; return this; }
-        public XeroEndpoint<T> OrderBy(string order) { _order = order; return this; }
-        public XeroEndpoint<T> Page(int page) { _page = page; return this; }
-        public XeroEndpoint<T> IncludeArchived(bool include) { _includeArchived = include; return this; }
-        public XeroEndpoint<T> SummarizeErrors(bool summarize) { _summarizeErrors = summarize; return this; }
+        public bool SummarizeErrors { get; set; } = true;
 
-        public IEnumerable<T> Find()
+        public T Where(string where) { _where = string.IsNullOrWhiteSpace(_where) ? where : $"({_where}) AND ({where})"; return (T)this; }
+        public T OrderBy(string order) { _order = order; return (T)this; }
+        public T Page(int page) { _page = page; return (T)this; }
+        public T IncludeArchived(bool include) { _includeArchived = include; return (T)this; }
+
+        public IEnumerable<TResult> Find()
         {
-            XeroOrganisation org = _api.Call(_name, "GET");
+            OrganisationStore org = _api.Call(_name, "GET");
             lock (org)
             {
-                IEnumerable<T> items = _list(org);
+                IEnumerable<TResult> items = _list(org);
                 if (!_includeArchived)
                     items = items.Where(i => !(i is Contact c) || c.ContactStatus != ContactStatus.Archived);
-                items = Query.Apply(items, _where, _order);
+                items = Xero.Api.Core.Endpoints.Query.Apply(items, _where, _order);
                 if (_page.HasValue)
                     items = items.Skip((Math.Max(_page.Value, 1) - 1) * 100).Take(100);
                 return items.Select(XeroCoreApi.Copy).ToList();
             }
         }
 
-        public T Find(Guid id)
+        public TResult Find(Guid id)
         {
-            return Find().FirstOrDefault(i => i is IHasId h && h.Id == id) ?? throw new NotFoundException($"The {_name} item {id} was not found");
+            TResult found = Find().FirstOrDefault(i => i is IHasId h && h.Id == id);
+            if (found == null)
+                throw new NotFoundException($"The {_name} item {id} was not found");
+            return found;
         }
 
-        public T Create(T item)
+        protected TResult Post(TResult item, string verb)
         {
             if (_add == null)
-                throw new NotAvailableException($"{_name} can't be created through the API");
-            XeroOrganisation org = _api.Call(_name, "PUT");
-            lock (org)
-                return XeroCoreApi.Copy(_add(org, XeroCoreApi.Copy(item)));
-        }
-
-        public IEnumerable<T> Create(IEnumerable<T> items)
-        {
-            return items.Select(Create).ToList();
-        }
-
-        public T Update(T item)
-        {
-            if (_add == null)
-                throw new NotAvailableException($"{_name} can't be updated through the API");
-            XeroOrganisation org = _api.Call(_name, "POST");
+                throw new NotAvailableException($"{_name} can't be written through the API");
+            OrganisationStore org = _api.Call(_name, verb);
             lock (org)
             {
-                if (item is IHasId h && h.Id != Guid.Empty && !_list(org).Any(i => ((IHasId)i).Id == h.Id))
+                if (verb == "POST" && item is IHasId h && h.Id != Guid.Empty && !_list(org).Any(i => ((IHasId)i).Id == h.Id))
                     throw new NotFoundException($"The {_name} item {h.Id} was not found");
-                return XeroCoreApi.Copy(_add(org, XeroCoreApi.Copy(item)));
+                try
+                {
+                    return XeroCoreApi.Copy(_add(org, XeroCoreApi.Copy(item)));
+                }
+                catch (ValidationException e) when (!SummarizeErrors && item is CoreData)
+                {
+                    // With summarizing off the document comes back flagged instead of failing the call.
+                    CoreData flagged = (CoreData)(object)XeroCoreApi.Copy(item);
+                    flagged.ValidationStatus = ValidationStatus.Error;
+                    flagged.ValidationErrors = e.ValidationErrors;
+                    flagged.Errors = e.ValidationErrors;
+                    return (TResult)(object)flagged;
+                }
             }
         }
+    }
+
+}
+
+namespace Xero.Api.Core.Endpoints.Base
+{
+    using Xero.Api.Infrastructure;
+
+    using Xero.Api.Core;
+    using Xero.Api.Core.Endpoints;
+    using Xero.Api.Core.Response;
+
+
+    public abstract class XeroCreateEndpoint<T, TResult, TResponse> : XeroReadEndpoint<T, TResult, TResponse>
+        where T : XeroReadEndpoint<T, TResult, TResponse>
+        where TResponse : IXeroResponse<TResult>, new()
+    {
+        internal XeroCreateEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<TResult>> list, Func<OrganisationStore, TResult, TResult> add) : base(api, name, list, add) { }
+
+        public TResult Create(TResult item) => Post(item, "PUT");
+        public IEnumerable<TResult> Create(IEnumerable<TResult> items) => items.Select(Create).ToList();
+        public TResult Update(TResult item) => Post(item, "POST");
+    }
+}
+
+namespace Xero.Api.Core.Endpoints
+{
+    using Xero.Api.Core;
+    using Xero.Api.Core.Endpoints.Base;
+    using Xero.Api.Core.Response;
+    using Xero.Api.Infrastructure;
+
+    public class ContactsEndpoint : XeroCreateEndpoint<ContactsEndpoint, Contact, ContactsResponse>
+    {
+        internal ContactsEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<Contact>> list, Func<OrganisationStore, Contact, Contact> add) : base(api, name, list, add) { }
+    }
+
+    public class InvoicesEndpoint : XeroCreateEndpoint<InvoicesEndpoint, Invoice, InvoicesResponse>
+    {
+        internal InvoicesEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<Invoice>> list, Func<OrganisationStore, Invoice, Invoice> add) : base(api, name, list, add) { }
+    }
+
+    public class CreditNotesEndpoint : XeroCreateEndpoint<CreditNotesEndpoint, CreditNote, CreditNotesResponse>
+    {
+        internal CreditNotesEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<CreditNote>> list, Func<OrganisationStore, CreditNote, CreditNote> add) : base(api, name, list, add) { }
+    }
+
+    public class PurchaseOrdersEndpoint : XeroCreateEndpoint<PurchaseOrdersEndpoint, PurchaseOrder, PurchaseOrdersResponse>
+    {
+        internal PurchaseOrdersEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<PurchaseOrder>> list, Func<OrganisationStore, PurchaseOrder, PurchaseOrder> add) : base(api, name, list, add) { }
+    }
+
+    public class ItemsEndpoint : XeroCreateEndpoint<ItemsEndpoint, Item, ItemsResponse>
+    {
+        internal ItemsEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<Item>> list, Func<OrganisationStore, Item, Item> add) : base(api, name, list, add) { }
+    }
+
+    public class AccountsEndpoint : XeroReadEndpoint<AccountsEndpoint, Account, AccountsResponse>
+    {
+        internal AccountsEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<Account>> list, Func<OrganisationStore, Account, Account> add) : base(api, name, list, add) { }
+    }
+
+    public class TaxRatesEndpoint : XeroReadEndpoint<TaxRatesEndpoint, TaxRate, TaxRatesResponse>
+    {
+        internal TaxRatesEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<TaxRate>> list, Func<OrganisationStore, TaxRate, TaxRate> add) : base(api, name, list, add) { }
+    }
+
+    public class CurrenciesEndpoint : XeroReadEndpoint<CurrenciesEndpoint, Currency, CurrenciesResponse>
+    {
+        internal CurrenciesEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<Currency>> list, Func<OrganisationStore, Currency, Currency> add) : base(api, name, list, add) { }
+    }
+
+    public class TrackingCategoriesEndpoint : XeroReadEndpoint<TrackingCategoriesEndpoint, TrackingCategory, TrackingCategoriesResponse>
+    {
+        internal TrackingCategoriesEndpoint(XeroCoreApi api, string name, Func<OrganisationStore, List<TrackingCategory>> list, Func<OrganisationStore, TrackingCategory, TrackingCategory> add) : base(api, name, list, add) { }
     }
 
     public class ReportsEndpoint
@@ -571,14 +736,14 @@ namespace Xero.Api.Core.Endpoints
 
         public Report AgedReceivables(Guid contact, DateTime? date = null, DateTime? from = null, DateTime? to = null)
         {
-            XeroOrganisation org = _api.Call("Reports/AgedReceivablesByContact", "GET");
+            OrganisationStore org = _api.Call("Reports/AgedReceivablesByContact", "GET");
             lock (org)
                 return org.AgedReport(contact, true, date ?? DateTime.Today);
         }
 
         public Report AgedPayables(Guid contact, DateTime? date = null, DateTime? from = null, DateTime? to = null)
         {
-            XeroOrganisation org = _api.Call("Reports/AgedPayablesByContact", "GET");
+            OrganisationStore org = _api.Call("Reports/AgedPayablesByContact", "GET");
             lock (org)
                 return org.AgedReport(contact, false, date ?? DateTime.Today);
         }

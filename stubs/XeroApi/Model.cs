@@ -66,8 +66,7 @@ namespace Xero.Api.Core.Model.Status
 namespace Xero.Api.Infrastructure.Model
 {
     using System.Collections.Generic;
-
-    public enum ValidationStatus { Ok, Error, Warning }
+    using Xero.Api.Infrastructure;
 
     public class ValidationError
     {
@@ -108,6 +107,7 @@ namespace Xero.Api.Core.Model
     using Xero.Api.Common;
     using Xero.Api.Core.Model.Status;
     using Xero.Api.Core.Model.Types;
+    using Xero.Api.Infrastructure;
     using Xero.Api.Infrastructure.Model;
 
     public class Address : IAddress
@@ -196,6 +196,9 @@ namespace Xero.Api.Core.Model
         List<LineItem> LineItems { get; set; }
         LineAmountType LineAmountTypes { get; set; }
         string Reference { get; set; }
+        ValidationStatus? ValidationStatus { get; set; }
+        List<ValidationError> Errors { get; set; }
+        List<Warning> Warnings { get; set; }
     }
 
     public class Invoice : CoreData, IHasId, IOrderDocument
@@ -226,6 +229,7 @@ namespace Xero.Api.Core.Model
         public CreditNoteType Type { get; set; }
         public Contact Contact { get; set; }
         public DateTime? Date { get; set; }
+        public DateTime? DueDate { get; set; }
         public InvoiceStatus Status { get; set; }
         public LineAmountType LineAmountTypes { get; set; }
         public List<LineItem> LineItems { get; set; }
@@ -266,6 +270,7 @@ namespace Xero.Api.Core.Model
         public decimal? UnitPrice { get; set; }
         public string AccountCode { get; set; }
         public string TaxType { get; set; }
+        public string COGSAccountCode { get; set; }
     }
 
     public class Item : CoreData, IHasId
@@ -277,7 +282,7 @@ namespace Xero.Api.Core.Model
         public string PurchaseDescription { get; set; }
         public ItemDetails SalesDetails { get; set; }
         public ItemDetails PurchaseDetails { get; set; }
-        public bool? IsTrackedAsInventory { get; set; }
+        public bool IsTrackedAsInventory { get; set; }
         public decimal? QuantityOnHand { get; set; }
         public bool? IsSold { get; set; }
         public bool? IsPurchased { get; set; }
@@ -310,6 +315,11 @@ namespace Xero.Api.Core.Model
         public TaxRateStatus Status { get; set; }
         public decimal? DisplayTaxRate { get; set; }
         public decimal? EffectiveRate { get; set; }
+        public bool? CanApplyToAssets { get; set; }
+        public bool? CanApplyToEquity { get; set; }
+        public bool? CanApplyToExpenses { get; set; }
+        public bool? CanApplyToLiabilities { get; set; }
+        public bool? CanApplyToRevenue { get; set; }
         public List<TaxComponent> TaxComponents { get; set; }
     }
 
@@ -323,6 +333,7 @@ namespace Xero.Api.Core.Model
     {
         public Guid Id { get; set; }
         public string Name { get; set; }
+        public string Status { get; set; }
     }
 
     public class TrackingCategory : IHasId
@@ -330,6 +341,7 @@ namespace Xero.Api.Core.Model
         public Guid Id { get; set; }
         public string Name { get; set; }
         public string Status { get; set; }
+        public string Option { get; set; }
         public List<Option> Options { get; set; }
     }
 

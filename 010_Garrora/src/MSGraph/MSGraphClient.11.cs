@@ -12,7 +12,7 @@ namespace Garrora.MSGraph
 {
     public partial class MSGraphClient
     {
-        public async Task<Server.MSGraphExportResult> UploadEventsAsync(List<MSGraphEventUpload> eventUploads, string calendarID, TUser user, IAccount account, bool queueIfBusy, bool skipAndDeleteAnyQueue)
+        public async Task<Server.MSGraphExportResult> UploadEventsLegacyAsync(List<MSGraphEventUpload> eventUploads, string calendarID, TUser user, IAccount account, bool queueIfBusy, bool skipAndDeleteAnyQueue)
         {
             var result = new Server.MSGraphExportResult();
             var needingRecreation = new List<MSGraphEventUpload>();
@@ -362,7 +362,7 @@ namespace Garrora.MSGraph
                     // pick them up again. The nested call may queue its own recreations into this
                     // same queue, so the loop runs until the queue is empty. Both flags are false
                     // so that call neither returns early as busy nor discards the queue.
-                    var queuedResult = await this.UploadEventsAsync(queued, calendarID, user, account, false, false);
+                    var queuedResult = await this.UploadEventsLegacyAsync(queued, calendarID, user, account, false, false);
                     result.Success.AddRange(queuedResult.Success);
                     result.Failures.AddRange(queuedResult.Failures);
                 }

@@ -1,6 +1,7 @@
 using DevExpress.XtraScheduler;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
+using static Garrora.Server;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +18,7 @@ namespace Garrora.MSGraph
         /// returns null in both cases rather than a result.
         /// </summary>
         public async Task<MSGraphExportResult> UploadEventsAsync(
-            Garrora.DataModel.TUser user,
+            Data.TUser user,
             List<MSGraphEventUpload> eventUploads,
             string calendarID,
             IAccount account,
@@ -29,7 +30,7 @@ namespace Garrora.MSGraph
             // below apply only to the newer path.
             if (Settings.MSGraph.ExportLegacyStatus == Settings.MSGraph.eExportLegacyStatus.Legacy)
             {
-                return await this.UploadEventsLegacyAsync(user, eventUploads, calendarID, account, queueIfBusy, skipAndDeleteAnyQueue);
+                return await this.UploadEventsLegacyAsync(eventUploads, calendarID, user, account, queueIfBusy, skipAndDeleteAnyQueue);
             }
 
             // An empty list is rejected outright rather than treated as a no-op.

@@ -20,7 +20,7 @@ namespace Garrora.MSGraph
         public async Task<IAccount> SignIn(bool forceCredentials = false, MSGraphClientScopes scopeFlags = MSGraphClientScopes.Standard)
         {
 
-            _audit.WriteWithTempDetails(Global.TConst.eAuditLevel.Information, "MSGraphClient: Interactive sign-in", this);
+            _audit.WriteWithTempDetails(TConst.eAuditLevel.Information, "MSGraphClient: Interactive sign-in", this);
 
             ForceLogin = forceCredentials;
 
@@ -52,7 +52,7 @@ namespace Garrora.MSGraph
 
             foreach (var sku in skus)
             {
-                _audit.WriteWithTempDetails(Global.TConst.eAuditLevel.Information, "MSGraphClient: Sign In license SKU code: " + sku.SkuPartNumber, this, @account: CurrentAccount);
+                _audit.WriteWithTempDetails(TConst.eAuditLevel.Information, "MSGraphClient: Sign In license SKU code: " + sku.SkuPartNumber, this, @account: CurrentAccount);
             }
 
             MSGraphAudit.WriteMode = oldMode;
@@ -62,14 +62,14 @@ namespace Garrora.MSGraph
 			// count in the company statistics.
 			if (skus.Count == 0)
 			{
-				Global.Metrics.Log("SKU (none)", Global.Metrics.eMetrics.Company);
+				Metrics.Log("SKU (none)", Metrics.eMetrics.Company);
 				Console.WriteLine("MSGraph account " + CurrentAccount.Username + " SKU (none)");
 			}
 			else
 			{
 				foreach (var sku in skus)
 				{
-					Global.Metrics.Log("SKU " + sku.SkuPartNumber, Global.Metrics.eMetrics.Company);
+					Metrics.Log("SKU " + sku.SkuPartNumber, Metrics.eMetrics.Company);
 					Console.WriteLine("MSGraph account " + CurrentAccount.Username + " SKU " + sku.SkuPartNumber);
 				}
 			}
@@ -94,7 +94,7 @@ namespace Garrora.MSGraph
         public async Task<IAccount> SignInShared(bool forceCredentials = false, MSGraphClientScopes scopeFlags = MSGraphClientScopes.Standard)
         {
 
-            _audit.WriteWithTempDetails(Global.TConst.eAuditLevel.Information, "MSGraphClient: Interactive sign-in (shared)", this);
+            _audit.WriteWithTempDetails(TConst.eAuditLevel.Information, "MSGraphClient: Interactive sign-in (shared)", this);
 
             ForceLogin = forceCredentials;
 
@@ -118,7 +118,7 @@ namespace Garrora.MSGraph
 
             foreach (var sku in skus)
             {
-                _audit.WriteWithTempDetails(Global.TConst.eAuditLevel.Information, "MSGraphClient: Sign In license SKU code: " + sku.SkuPartNumber, this, @account: CurrentAccount);
+                _audit.WriteWithTempDetails(TConst.eAuditLevel.Information, "MSGraphClient: Sign In license SKU code: " + sku.SkuPartNumber, this, @account: CurrentAccount);
             }
 
             MSGraphAudit.WriteMode = oldMode;

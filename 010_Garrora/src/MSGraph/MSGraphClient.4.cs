@@ -228,7 +228,7 @@ namespace Garrora.MSGraph
 
             // The GarroraModified stamp is written only below ExportOnly, using local time rather
             // than UTC.
-            if (Settings.MSGraph.ExportLegacyStatus < eExportLegacyStatus.ExportOnly)
+            if (Settings.MSGraph.ExportLegacyStatus < Settings.MSGraph.eExportLegacyStatus.MigrationOnly)
             {
                 master.SetGarroraModified(DateTime.Now.ToString(_graphDateTimeFormat));
             }
@@ -237,7 +237,7 @@ namespace Garrora.MSGraph
             // Extensions are detached before the add, either on request or above ExportOnly. They
             // are put back only in the excludeExtensionData case, so above ExportOnly the master
             // returns without them.
-            if (excludeExtensionData || Settings.MSGraph.ExportLegacyStatus > eExportLegacyStatus.ExportOnly)
+            if (excludeExtensionData || Settings.MSGraph.ExportLegacyStatus > Settings.MSGraph.eExportLegacyStatus.MigrationOnly)
             {
                 tempExtensionStore = master.Extensions;
                 master.Extensions = null;
@@ -398,7 +398,7 @@ namespace Garrora.MSGraph
             // The caller's extensions are restored whether or not they get written below.
             master.Extensions = tempExtensionStore;
 
-            if (Settings.MSGraph.ExportLegacyStatus <= eExportLegacyStatus.ExportOnly)
+            if (Settings.MSGraph.ExportLegacyStatus <= Settings.MSGraph.eExportLegacyStatus.MigrationOnly)
             {
                 if (master.Extensions != null && master.Extensions.Count > 0)
                 {

@@ -158,7 +158,7 @@ namespace Garrora.MSGraph
                 // matches only the open extension. BackwardsCompatible matches the extension or
                 // the marker category. Any other value matches only the category, and expandString
                 // is empty so no extension is expanded.
-                if (Settings.MSGraph.ExportLegacyStatus == Settings.MSGraph.eExportLegacyStatus.NewStyleOnly)
+                if (Settings.MSGraph.ExportLegacyStatus == Settings.MSGraph.eExportLegacyStatus.NoLegacySupport)
                 {
                     filterString = "Extensions/any(f:f/id eq '" + _garroraEventExtension + "')";
                     expandString = ExtensionExpansionString(_garroraEventExtension);
@@ -202,7 +202,7 @@ namespace Garrora.MSGraph
                 // The server filter is checked again on the client with the same rule. Only events
                 // that have a non-empty Garrora ID, or the marker category, as the mode allows,
                 // are deleted.
-                if (Settings.MSGraph.ExportLegacyStatus == Settings.MSGraph.eExportLegacyStatus.NewStyleOnly)
+                if (Settings.MSGraph.ExportLegacyStatus == Settings.MSGraph.eExportLegacyStatus.NoLegacySupport)
                 {
                     eventsToDelete = allEvents.FindAll(x => (EventExtension.GetGarroraID(x) ?? "") != "");
                 }

@@ -18,23 +18,15 @@ using Garrora.Accounting.Providers.Xero.Models;
 using Garrora.Accounting.Providers.Xero.Extensions;
 using Garrora.Accounting.Interfaces.Test;
 using Xero.Api.Infrastructure.OAuth;
-using Garrora.Accounting.Providers.Test;
-using Garrora.Accounting.Interfaces.LineItems;
-using Xero.Api.Examples.Applications.Private;
-using Xero.Api.Core.Response;
-using Consts = Garrora.Accounting.Providers.Xero.PublicResources.TConst;
 using Garrora.Data;
 using Garrora.Accounting.Providers.Xero.Interfaces;
 using System.ComponentModel;
 using Garrora.Utilities;
 using System.Linq.Expressions;
 using Garrora.Accounting.Providers.XeroShared;
-using Garrora.Data.Queries;
-
-
 namespace Garrora.Accounting.Providers.Xero
 {
-    public class XeroAccountsProvider : IXeroAccountsProvider
+    public class XeroAccountsProvider : IXeroAccountsProvider, IApiQueryClient
     {
         
         #region ENUMS
@@ -576,7 +568,7 @@ namespace Garrora.Accounting.Providers.Xero
             {                
                 // Only contacts with a PO box address are returned; contacts without one are
                 // dropped silently. That address is still labelled RegisteredAddress below.
-                var addr = contact.Addresses.Find(a => a.AddressType == AddressType.POBox);
+                var addr = contact.Addresses.Find(a => a.AddressType == AddressType.PoBox);
 
                 if (addr != null)
                 {

@@ -1,6 +1,4 @@
 using System;
-using Garrora.Printing.DisplayDocument.DocumentTables;
-
 namespace Garrora.Accounting.Providers.Xero.Exceptions
 {
     /// <summary>

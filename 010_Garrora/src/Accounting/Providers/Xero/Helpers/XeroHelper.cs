@@ -6,35 +6,30 @@ using System.Collections.Generic;
 using System.Linq;
 using Xero.Api.Common;
 using Xero.Api.Core;
-using static Garrora.Accounting.Providers.XeroShared.Models.XeroHelper;
-using darTypes = Xero.Api.Core.Response;
 using IInternationalCore = Xero.Api.Core.IXeroCoreApi;
 using modelTypes = Xero.Api.Core.Model;
 
 namespace Garrora.Accounting.Providers.Xero.Helpers
 {
+    using Garrora.Accounting.Helpers;
     using Garrora.Accounting.Interfaces;
+    using Garrora.Interfaces;
     using Garrora.Accounting.Providers.Xero;
     using Garrora.Accounting.Providers.Xero.Enums;
     using Garrora.Accounting.Providers.Xero.Extensions;
     using Garrora.Accounting.Providers.Xero.Interfaces;
     using Garrora.Accounting.Providers.Xero.Models;
     using Garrora.Accounting.Providers.XeroShared;
-    using Garrora.Accounting.Providers.XeroShared.Extensions;
     using Garrora.Containers;
     using Garrora.Data;
     using static Garrora.Settings.Accounts;
     using global::Core.Exceptions;
-    using global::Core.ORM;
     using System.Web;
-    using global::Xero.Api.Core.Exceptions;
     using global::Xero.Api.Core.Model;
     using global::Xero.Api.Core.Model.Status;
     using global::Xero.Api.Core.Model.Types;
-    using global::Xero.Api.Core.Request;
     using global::Xero.Api.Infrastructure;
     using global::Xero.Api.Infrastructure.Interfaces;
-    using global::Xero.Api.Json;
     using Address = global::Xero.Api.Core.Model.Address;
     using Contact = global::Xero.Api.Core.Model.Contact;
     using ContactPerson = global::Xero.Api.Core.Model.ContactPerson;
@@ -179,7 +174,7 @@ namespace Garrora.Accounting.Providers.Xero.Helpers
             modelTypes.Contact resultantContact = new modelTypes.Contact();
 
             Guid newContactGuid;
-            if (lookupMode == ContactLookupMode.AccountNumber)
+            if (lookupMode == ContactLookupMode.ByAccountRef)
             {
                 //Check to see if a contact with this account number already exists...
                 newContactGuid = _GetXeroGuid(_Api.Contacts, "AccountNumber", garroraCompany.CustomerAccountCode);
@@ -573,14 +568,14 @@ namespace Garrora.Accounting.Providers.Xero.Helpers
                                     var po = iapo.AsAccountingPO(ap);
 
                                     inb = po;
-                                    aci = iapo.CheckForAccounts(ap, po);
+                                    aci = iapo.CheckForAccounts(ap, po, null);
                                 }
                                 else
                                 {
                                     var item = iaio.AsAccountingInvoice(ap);
 
                                     inb = item;
-                                    aci = iaio.CheckForAccounts(ap, item);
+                                    aci = iaio.CheckForAccounts(ap, item, null);
                                 }
 
                                 if (aci.OK)
@@ -611,7 +606,7 @@ namespace Garrora.Accounting.Providers.Xero.Helpers
                         }
                         else
                         {
-                            _item.Comment = string.Format("Already posted.  Either enable re-posts in settings, or unpost the {0}", aoh.GetAccountingObjectDescription(iaco));
+                            _item.Comment = string.Format("Already posted.  Either enable re-posts in settings, or unpost the {0}", aoh.GetAccountingObjectDescription(iaco, true));
                             cancelledItems.Add(_item);
                         }
                     }

@@ -10,12 +10,10 @@ using Xero.Api.Infrastructure.Model;
 using Xero.Api.Infrastructure;
 using Xero.Api.Infrastructure.Interfaces;
 using Xero.Api.Infrastructure.OAuth;
-using Xero.Api.Infrastructure.Validation;
 using Garrora.Accounting.Interfaces;
 using Garrora.Accounting.Providers.Xero.Interfaces;
 using Xero.Api.Core.Model.Types;
 using Xero.Api.Infrastructure.Exceptions;
-using Garrora.Audit;
 using Garrora.Accounting.Providers.Xero.Helpers;
 using Garrora.Accounting.Providers.XeroShared;
 
