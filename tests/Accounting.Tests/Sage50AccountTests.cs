@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using Garrora.Accounting;
+using Garrora.Accounting.Providers.Sage50;
+using Xunit;
+
+namespace Accounting.Tests
+{
+    /// <summary>
+    /// Customer accounts written to a Sage 50 company through Data Objects (the stand-in keeps
+    /// the company in a temporary data folder).
+    /// </summary>
+    public class Sage50AccountTests : IDisposable
+    {
+        private readonly string _company = Path.Combine(Path.GetTempPath(), "sage50-" + Guid.NewGuid().ToString("N"));
+        private readonly dynamic _workSpace;
+
+        public Sage50AccountTests()
+        {
+            Directory.CreateDirectory(_company);
+            dynamic engine = new SageDataObject280.SDOEngine();
+            _workSpace = engine.Workspaces.Add("test");
+            Assert.True((bool)_workSpace.Connect(_company, "manager", "", "test"));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_company, true);
+        }
+
+        private SageSalesRecord NewCustomer(string reference, string name)
+        {
+            return new SageSalesRecord { WorkSpace = _workSpace, AccountReference = reference, Name = name, Department = "1", DefaultTaxCode = "1", Currency = "1" };
+        }
+
+        [Fact]
+        public void NewCustomerIsSavedOnceAndUpdatedByReference()
+        {
+            Assert.True(NewCustomer("ACME001", "Acme").SaveAsNew());
+            Assert.False(NewCustomer("ACME001", "Acme again").SaveAsNew());
+
+            SageSalesRecord renamed = NewCustomer("ACME001", "Acme Ltd");
+            renamed.Address.Line1 = "1 High Street";
+            Assert.True(renamed.Update());
+            Assert.False(NewCustomer("NOSUCH", "Nobody").Update());
+
+            dynamic record = _workSpace.CreateObject("SalesRecord");
+            SDOHelper.Write(record, "ACCOUNT_REF", "ACME001");
+            Assert.True((bool)record.Find(false));
+            SageSalesRecord read = new SageSalesRecord(record);
+            Assert.Equal("Acme Ltd", read.Name);
+            Assert.Equal("1 High Street", read.Address.Line1);
+            Assert.Equal("1", read.DefaultTaxCode);
+        }
+
+        [Fact]
+        public void UnrecognisedCodesAreRefusedBeforeAnythingIsWritten()
+        {
+            SageSalesRecord customer = NewCustomer("BAD001", "Bad codes");
+            customer.Department = "sales";
+            Assert.Throws<SageException>(() => customer.SaveAsNew());
+            Assert.False(NewCustomer("BAD001", "Bad codes").Update());
+        }
+    }
+}
