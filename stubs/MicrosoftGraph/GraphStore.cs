@@ -362,7 +362,11 @@ namespace Microsoft.Graph
             Target t = Resolve(path);
             if (t.Collection == null || t.Id != null)
                 throw ServiceException.BadRequest("Items can only be added to a collection: " + path);
-            string collection = t.Collection;
+            return AddTo(t.Collection, entity);
+        }
+
+        private Entity AddTo(string collection, Entity entity)
+        {
             Entity stored = Clone(entity);
             stored.Id = null;
             if (stored is OpenTypeExtension extension)
@@ -405,7 +409,7 @@ namespace Microsoft.Graph
                 ev.Extensions = null;
                 Put(collection, ev);
                 foreach (Extension e in extensions ?? Enumerable.Empty<Extension>())
-                    Add(collection + "/" + ev.Id + "/extensions", e);
+                    AddTo(ev.Id + "/extensions", e);
                 return Clone(ev);
             }
             if (stored is DriveItem item && Find(Owner(collection)) is DriveItem parent)
@@ -856,7 +860,7 @@ namespace Microsoft.Graph
             sent.IsDraft = false;
             sent.SentDateTime = DateTimeOffset.Now;
             if (saveToSentItems)
-                Add("me/mailFolders/" + WellKnownFolder("sentitems").Id + "/messages", sent);
+                AddTo(WellKnownFolder("sentitems").Id + "/messages", sent);
             return null;
         }
 
