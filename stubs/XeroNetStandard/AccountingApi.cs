@@ -48,12 +48,22 @@ namespace Xero.NetStandard.OAuth2.Api
             return org;
         }
 
+        /// <summary>Carries a call out; a refused call comes back as a faulted task, as an HTTP call would.</summary>
         private static Task<T> Run<T>(string accessToken, string tenantId, Func<OrganisationStore, T> work)
         {
-            OrganisationStore org = Org(accessToken, tenantId);
-            lock (org)
+            try
             {
-                return Task.FromResult(OrganisationStore.Copy(work(org)));
+                OrganisationStore org = Org(accessToken, tenantId);
+                lock (org)
+                {
+                    return Task.FromResult(OrganisationStore.Copy(work(org)));
+                }
+            }
+            catch (ApiException e)
+            {
+                TaskCompletionSource<T> failed = new TaskCompletionSource<T>();
+                failed.SetException(e);
+                return failed.Task;
             }
         }
 
