@@ -61,6 +61,8 @@ namespace Garrora.Data
         {
         }
 
+        public TCertificateData(int ItemID) : this(ItemID, eReadOptions.Archived) { }
+
         public TCertificateData(int ItemID, eReadOptions opt) : base(ItemID, opt)
         {
             // History is turned off for this type before any read.

@@ -1251,7 +1251,7 @@ namespace Garrora.Data
         /// <summary>
         /// Code smell but its the responsibility of the contract visit as we are creating a jobsheet
         /// </summary>
-        public TJob CreateJob(bool usePrivs, bool disableGraphExport)
+        public TJob CreateJob(bool usePrivs = true, bool disableGraphExport = false)
         {
             // The job is built inside try with Update in finally, so it is saved and linked to
             // this visit even when a step fails partway through.

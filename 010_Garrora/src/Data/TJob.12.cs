@@ -55,7 +55,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[PCNProperty(typeof(bool), fieldName: "SLA Breached", fieldKey: "SLABreached", DropDownSpec = "BOOLEAN_YESNO_DROPDOWN")]
+		[PCNProperty(typeof(bool), displayName: "SLA Breached", propertyName: "SLABreached", DropDownSpec = "BOOLEAN_YESNO_DROPDOWN")]
 		public bool? SLABreached
 		{
 			get
@@ -64,7 +64,7 @@ namespace Garrora.Data
 			}
 		}
 
-		[PCNProperty(typeof(bool), fieldName: "SLA Trigger Breached", fieldKey: "SLATriggerBreached", DropDownSpec = "BOOLEAN_YESNO_DROPDOWN")]
+		[PCNProperty(typeof(bool), displayName: "SLA Trigger Breached", propertyName: "SLATriggerBreached", DropDownSpec = "BOOLEAN_YESNO_DROPDOWN")]
 		public bool? SLATriggerBreached
 		{
 			get

@@ -289,6 +289,8 @@ public class TObjectPackage : TBase, IIsSyncable
     /// </summary>
     public bool IsSendToAll { get; set; } = true;
 
+    public TObjectPackage(int ItemID) : this(ItemID, eReadOptions.Archived) { }
+
     public TObjectPackage(int ItemID, eReadOptions opt)
 		: base(ItemID, opt)
 	{
