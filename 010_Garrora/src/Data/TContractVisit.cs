@@ -1251,7 +1251,7 @@ namespace Garrora.Data
         /// <summary>
         /// Code smell but its the responsibility of the contract visit as we are creating a jobsheet
         /// </summary>
-        public TJob CreateJob(bool usePrivs, bool disableGraphExport)
+        public TJob CreateJob(bool usePrivs = true, bool disableGraphExport = false)
         {
             // The job is built inside try with Update in finally, so it is saved and linked to
             // this visit even when a step fails partway through.
@@ -1861,8 +1861,8 @@ namespace Garrora.Data
 
             if (startDate != null && endDate != null)
             {
-                string startDatestr = Core.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(((DateTime)startDate));
-                string endDatestr = Core.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(((DateTime)endDate));
+                string startDatestr = Garrora.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(((DateTime)startDate));
+                string endDatestr = Garrora.TContext.Current.DbConfig.CurrDb.FormatDateAndTime(((DateTime)endDate));
 
                 listText += " AND (";
                 // The overlap test takes visits that start in the range, end in the range, or

@@ -23,7 +23,6 @@ using Garrora.Accounting.Providers.Xero2.Helpers;
 using Garrora.Accounting.Providers.QuickBooksOnline;
 using Garrora.Interfaces;
 using Garrora.Utilities;
-using Utils = Garrora.Utilities.Formatting;
 using AccountingCheckInfo = Garrora.Data.TInvoice.AccountingCheckInfo;
 
 namespace Garrora.Data
@@ -265,11 +264,11 @@ namespace Garrora.Data
 
 				// When the product has a purchase nominal it is used. Otherwise this mode falls
 				// through to the else-if below and copies the source line's nominal.
-				if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.PickupFromProductDependingOnItemType && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
+				if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
 				{
 					newItem.SageNominalCode = item.Product.PurchaseNominalCode;
 				}
-				else if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.PickupFromProductDependingOnItemType || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
+				else if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
 				{
 					newItem.SageNominalCode = item.SageNominalCode;
 				}
@@ -1060,7 +1059,7 @@ namespace Garrora.Data
 			{
 				info.ErrorCode = AccountingCheckInfo.eErrorCode.integrationNotEnabled;
 			}
-			else if (Settings.Accounts.Provider == AccountsProvider.SageLine50)
+			else if (Settings.Accounts.Provider == AccountsProvider.SageL50)
 			{
 				CheckForAccountsSageL50(info, ap, accountsInvoice, checkStuff);
 			}
@@ -1339,7 +1338,7 @@ namespace Garrora.Data
 				// When the company nominal is turned off, the single line takes the items'
 				// nominal, but only if every item with a nominal shares the same one. Otherwise it
 				// keeps the company nominal set above.
-				if (Settings.Accounts.Provider == AccountsProvider.SageLine50 && Settings.Accounts.SageL50.UseCompanyNominal == false ||
+				if (Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyNominal == false ||
 					Settings.Accounts.Provider == AccountsProvider.Xero && Settings.Accounts.Xero.UseCompanyNominal == false)
 				{
 					//NominalCode is blank from Company so try to work it out from Items
@@ -1364,7 +1363,7 @@ namespace Garrora.Data
 
 				// The department works the same way: it is used only when all items share one. A
 				// department of 0 counts as a value here.
-				if (Settings.Accounts.Provider == AccountsProvider.SageLine50 && Settings.Accounts.SageL50.UseCompanyDept == false ||
+				if (Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyDept == false ||
 					Settings.Accounts.Provider == AccountsProvider.Xero)
 				{
 					//AccountsDepartment is 0 from Company so try to work it out from Items
@@ -1399,7 +1398,7 @@ namespace Garrora.Data
 				// Sage 50 project links need data version 24 or later and the project module. A
 				// project is given to the summary line only when every item that has one shares
 				// the same project ID and cost code.
-				if (Settings.Accounts.Provider == AccountsProvider.SageLine50 && SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && !Settings.Accounts.SageL50.DisableProjectLink)
+				if (Settings.Accounts.Provider == AccountsProvider.SageL50 && SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && !Settings.Accounts.SageL50.DisableProjectLink)
 				{
 					if (((SageAccountsProvider)provider).ProjectModuleSupported())
 					{
@@ -2010,7 +2009,7 @@ namespace Garrora.Data
 		public decimal TotalStoredNativeCurrency
 		{
 			// Converts the saved net total from the invoice rate to the default currency's rate.
-			get { return Garrora.Utilities.Formatting.ConvertBetweenExchangeRates(_TotalStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
+			get { return Garrora.Utils.ConvertBetweenExchangeRates(_TotalStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
 		}
 
 		/// <summary>
@@ -2055,7 +2054,7 @@ namespace Garrora.Data
 		[Garrora.Attributes.PCNCalculatedProperty(typeof(decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Gross (Native)", "TotalGrossNativeCurrency")]
 		public decimal TotalGrossNativeCurrency
 		{
-			get { return Garrora.Utilities.Formatting.ConvertBetweenExchangeRates(TotalGrossStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
+			get { return Garrora.Utils.ConvertBetweenExchangeRates(TotalGrossStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
 		}
 
 		[GarroraReportOptions(true, false, "Total Gross")]
@@ -2086,7 +2085,7 @@ namespace Garrora.Data
 		[Garrora.Attributes.PCNCalculatedProperty(typeof(decimal), GarroraReportOptions.eDisplayFormat.Money, "Total Tax (Native)", "TotalTaxStoredNativeCurrency")]
 		public decimal TotalTaxStoredNativeCurrency
 		{
-			get { return Garrora.Utilities.Formatting.ConvertBetweenExchangeRates(_TotalTaxStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
+			get { return Garrora.Utils.ConvertBetweenExchangeRates(_TotalTaxStored, _CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate); }
 		}
 
 		[GarroraReportOptions(true, false, "Total Tax")]
@@ -2830,14 +2829,14 @@ namespace Garrora.Data
 				TContact c = new TContact(SignatureToAdd.ForeignID, eReadOptions.Active);
 				if (c.ID > 0 && TContext.Current.UserInfo.User.ContactID != c.ID && c.NotifyOnSignautreUse == true)
 				{
-					Garrora.Data.eMessageTransport e = eMessageTransport.Unknown;
+					Garrora.eMessageTransport e = eMessageTransport.Unknown;
 					// An unknown or blank transport value parses to the default and sends nothing.
-					Enum.TryParse<Garrora.Data.eMessageTransport>(c.NotifyOnSignatureUseTrasportation, out e);
+					Enum.TryParse<Garrora.eMessageTransport>(c.NotifyOnSignatureUseTrasportation, out e);
 					switch (e)
 					{
-						case Garrora.Data.eMessageTransport.Unknown:
+						case Garrora.eMessageTransport.Unknown:
 							break;
-						case Garrora.Data.eMessageTransport.SMTP:
+						case Garrora.eMessageTransport.SMTP:
 							// When Graph sending is on, the SMTP option goes through Microsoft
 							// Graph, and the message is queued without a from address.
 							if (Settings.MSGraph.SendAutomatedEmailsViaMSGraph)
@@ -2849,10 +2848,10 @@ namespace Garrora.Data
 								new Garrora.Data.TMessageQueue(e, c.EmailAddress, Settings.SMTP.FromAddress, "Your signature has just been applied to PI " + InvoiceRef + " by " + TContext.Current.UserInfo.User.DisplayName);
 							}
 							break;
-						case Garrora.Data.eMessageTransport.SMS:
+						case Garrora.eMessageTransport.SMS:
 							new Garrora.Data.TMessageQueue(eMessageTransport.SMS, c.Mobile, Settings.TextMessage.FromNumber, "Your signature has just been applied to PI " + InvoiceRef + " by " + TContext.Current.UserInfo.User.DisplayName);
 							break;
-						case Garrora.Data.eMessageTransport.Internal:
+						case Garrora.eMessageTransport.Internal:
 							if (c.User != null)
 							{
 								new Garrora.Data.TMessageQueue(eInternalMessageType.Message, "", c.User.ID, "Your signature has just been applied to PI " + InvoiceRef + " by " + TContext.Current.UserInfo.User.DisplayName, false);
@@ -4548,7 +4547,7 @@ namespace Garrora.Data
 							return;
 						}
 
-						if (ap is XeroAccountsProvider && ((XeroAccountsProvider)ap).CreateCompanyAndPost(Company, ((Settings.Accounts.Xero.MatchContactByAccountNumber == true) ? ContactLookupMode.ByAccountNumber : ContactLookupMode.ByContactName)) != null)
+						if (ap is XeroAccountsProvider && ((XeroAccountsProvider)ap).CreateCompanyAndPost(Company, ((Settings.Accounts.Xero.MatchContactByAccountNumber == true) ? ContactLookupMode.ByAccountRef : ContactLookupMode.ByName)) != null)
 						{
 							if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 							{
@@ -4556,7 +4555,7 @@ namespace Garrora.Data
 							}
 							info.OK = true;	//This ensures we do post
 						}
-						else if (ap is Xero2AccountsProvider && ((Xero2AccountsProvider)ap).CreateCompanyAndPost(Company, ((Settings.Accounts.Xero.MatchContactByAccountNumber == true) ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountNumber : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByContactName)) != null)
+						else if (ap is Xero2AccountsProvider && ((Xero2AccountsProvider)ap).CreateCompanyAndPost(Company, ((Settings.Accounts.Xero.MatchContactByAccountNumber == true) ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByName)) != null)
 						{
 							if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 							{

@@ -827,7 +827,7 @@ namespace Garrora.Data
                             #region Create contact in Xero, then try to send the PO
 
                             if ((ap is Accounting.Providers.Xero.XeroAccountsProvider) && null != ((Accounting.Providers.Xero.XeroAccountsProvider)ap).CreateCompanyAndPost(Company,
-                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByAccountNumber : Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByName))
+                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero.Enums.ContactLookupMode.ByAccountRef : Accounting.Providers.Xero.Enums.ContactLookupMode.ByName))
                             { 
                                 //We don't update the cache here as this is a bulk operation, updating the cache per contact will be very slow.
                                 if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
@@ -837,7 +837,7 @@ namespace Garrora.Data
                                 info.OK = true;
                             }
                             else if ((ap is Accounting.Providers.Xero2.Xero2AccountsProvider) && null != ((Accounting.Providers.Xero2.Xero2AccountsProvider)ap).CreateCompanyAndPost(Company,
-                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByAccountNumber : Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByName))
+                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountRef : Accounting.Providers.Xero2.Enums.ContactLookupMode.ByName))
                             {
                                 //We don't update the cache here as this is a bulk operation, updating the cache per contact will be very slow.
                                 if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
@@ -890,7 +890,7 @@ namespace Garrora.Data
             {
                 info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.integrationNotEnabled;
             }
-            else if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50)
+            else if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50)
             {
                 CheckForAccountsSageL50(info, ap, accountsPO, checkStuff);
             }
@@ -1112,7 +1112,7 @@ namespace Garrora.Data
             // "0" is the default order number. Each provider's setting decides whether this
             // system's number replaces it.
             accountsPO.OrderNumber = "0";
-            if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50)
+            if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50)
             {
                 if (Settings.Accounts.SageL50.UseGarroraNumbers)
                     accountsPO.OrderNumber = PONumber.ToString();
@@ -1247,7 +1247,7 @@ namespace Garrora.Data
                 }
                 // If company nominals are not forced, a single nominal shared by all items
                 // replaces the company's. Items with blank nominals are ignored in the comparison.
-                if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50 && Settings.Accounts.SageL50.UseCompanyNominal == false || Settings.Accounts.Provider == Accounting.AccountsProvider.Xero && Settings.Accounts.Xero.UseCompanyNominal == false)
+                if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyNominal == false || Settings.Accounts.Provider == Accounting.AccountsProvider.Xero && Settings.Accounts.Xero.UseCompanyNominal == false)
                 {
                     List<string> nominalCodes = new List<string>();
                     foreach (TPurchaseOrderItem i in Items)
@@ -1265,7 +1265,7 @@ namespace Garrora.Data
 
                 // Xero always considers the item departments. Sage 50 does so only when the
                 // company department is not forced.
-                if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50 && Settings.Accounts.SageL50.UseCompanyDept == false || Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
+                if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyDept == false || Settings.Accounts.Provider == Accounting.AccountsProvider.Xero)
                 {
                     List<int> accountDepts = new List<int>();
                     foreach (TPurchaseOrderItem i in Items)
@@ -1294,7 +1294,7 @@ namespace Garrora.Data
 
                 // Sage 50 needs a special stock code. S1 is used for a taxed line and S2 for a
                 // zero-rated one.
-                if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50)
+                if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50)
                 {
                     if (item.TaxRate > 0)
                         item.StockCode = "S1";
@@ -1302,7 +1302,7 @@ namespace Garrora.Data
                         item.StockCode = "S2";
                 }
 
-                if (Settings.Accounts.Provider == Accounting.AccountsProvider.Sage50)
+                if (Settings.Accounts.Provider == Accounting.AccountsProvider.SageL50)
                 {
                     if (Accounting.Providers.Sage50.SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && !Settings.Accounts.SageL50.DisableProjectLink && ((Accounting.Providers.Sage50.SageAccountsProvider)provider).ProjectModuleSupported())
                     {
@@ -2145,11 +2145,11 @@ namespace Garrora.Data
                 // The nominal comes from the product when that mode is set and the product has
                 // one. Otherwise it comes from the item. In any other mode, the new item keeps its
                 // default.
-                if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.UseProducts && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
+                if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
                 {
                     newItem.SageNominalCode = item.Product.PurchaseNominalCode;
                 }
-                else if(Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.UseProducts || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
+                else if(Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
                 {
                     newItem.SageNominalCode = item.SageNominalCode;
                 }

@@ -1,8 +1,5 @@
-using Garrora.Data.SchemaManagement.Schemas.Definitions;
-using Core;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using static Garrora.Data.DatabaseDataManager.DataVersionChangeRunResult;
 
 namespace Garrora.Data.DatabaseDataManager
@@ -26,7 +23,7 @@ namespace Garrora.Data.DatabaseDataManager
             }
             else
             {
-                List<int> jobItemIds = Sql.ExecuteSQLGetIntList(Sql.Format("select JobItem.ID from JobItem inner join Job on Job.ID = JobItem.JobID Where Job.IsTemplate = {true} and JobItem.ItemType = 'TIME' and JobItem.Archived = {false} and JobItem.Deleted = {false} and JobITem.[__Draft] = {false}"), returnListOfZeroWhenTableIsEmpty: false);
+                List<int> jobItemIds = Sql.ExecuteSQLGetIntList(Sql.Format("select JobItem.ID from JobItem inner join Job on Job.ID = JobItem.JobID Where Job.IsTemplate = {true} and JobItem.ItemType = 'TIME' and JobItem.Archived = {false} and JobItem.Deleted = {false} and JobITem.[__Draft] = {false}"));
 
                 // If no items match, the list is empty and no update runs.
                 if (jobItemIds.Count > 0)

@@ -1,6 +1,3 @@
-using Garrora.Data.SchemaManagement.Schemas;
-using Core;
-using System.Core.Support;
 using Core.Exceptions;
 
 namespace Garrora.Data.SchemaManagement

@@ -1,10 +1,5 @@
-using System;
-using System.Linq;
 using Garrora.Data.SchemaManagement.Schemas;
-using System.IO;
-using Core;
 using Core.Exceptions;
-using System.Core.Support;
 
 namespace Garrora.Data.SchemaManagement
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Data;
-using System.Data.SqlClient;
 using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Text;
@@ -11,10 +9,8 @@ using System.Reflection;
 using Garrora.Search;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Collections.Concurrent;
 using Garrora.ReportClasses;
 using Garrora.Data.X.ResultCaching;
-using System.Transactions;
 using Garrora.Data.X.Interfaces;
 using Garrora.Data.X.Attributes;
 
@@ -246,6 +242,16 @@ namespace Garrora.Data.X
         public static List<T> RunReport<T>(TReportTemplate report, TSearchCriteriaGroup searchCriteria, string cacheGuid, Core.eMinorFlavour minorFlavour, int customerID, int userID, int contactID, IEnumerable<int> siteGroupings) where T : XBase, new()
         {
             return _RunReport<T>(report, searchCriteria, new List<eOverridingParams>() { eOverridingParams.SearchCriteria }, cacheGuid, minorFlavour, customerID, userID, contactID, siteGroupings);
+        }
+
+        /// <summary>
+        /// Runs the template for this object's own type; the X classes override it with the typed call.
+        /// </summary>
+        public virtual IList RunReport(TReportTemplate report, string cacheGuid, Core.eMinorFlavour minorFlavour, int customerID, int userID, int contactID, IEnumerable<int> siteGroupings)
+        {
+            MethodInfo runReport = typeof(XBase).GetMethods(BindingFlags.Public | BindingFlags.Static)
+                .First(m => m.Name == nameof(RunReport) && m.IsGenericMethodDefinition && m.GetParameters().Length == 7);
+            return (IList)runReport.MakeGenericMethod(GetType()).Invoke(null, new object[] { report, cacheGuid, minorFlavour, customerID, userID, contactID, siteGroupings });
         }
 
         /// <summary>
@@ -3992,7 +3998,23 @@ namespace Garrora.Data.X
         // ===== Data Loading ===== //
         #region Data Loading
 
-        public abstract TSearch GetSearchObject();
+        /// <summary>
+        /// The search that GetList runs when the caller hands none in; by default one over this
+        /// class's own table.
+        /// </summary>
+        public virtual TSearch GetSearchObject()
+        {
+            return new XTableSearch(GetDatabaseTableName, GetTBaseType());
+        }
+
+        /// <summary>
+        /// The search field ("friendly name|(type)|table|column") that selects one object of this
+        /// type by its ID.
+        /// </summary>
+        public virtual string GetSearchIDFieldName
+        {
+            get { return "ID|(int)|" + GetDatabaseTableName.Trim('[', ']') + "|ID"; }
+        }
 
         internal abstract void BuildResultSpecific(string path, XStuff stuff);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Garrora.Interfaces;
-using Core;
 
 namespace Garrora.Data.X
 {
@@ -29,7 +28,7 @@ namespace Garrora.Data.X
         {
             // The table name comes from the metadata registered for TCertificateData, so this
             // read-only view always reads the same table as the editable class.
-            get { return Garrora.Data_Classes.TConst.ObjectMetadata[typeof(Garrora.Data_Classes.TCertificateData)].DatabaseTable; }
+            get { return TConst.ObjectMetadata[typeof(TCertificateData)].DatabaseTable; }
         }
 
         #region XForeignKeys

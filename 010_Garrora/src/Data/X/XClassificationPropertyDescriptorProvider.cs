@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
-using System.Reflection;
 using Garrora.Data.X.Interfaces;
-using Core;
 
 namespace Garrora.Data.X {
     /// <summary>
@@ -53,7 +50,7 @@ namespace Garrora.Data.X {
                     case eClassificationFreeNumberFormat.WholeNumber:
                         returnValue = $"{classificationContainerPropertyName}.{ClassificationUtils.EncodeClassification(c.ID)}.ValueInteger";
                         break;
-                    case eClassificationFreeNumberFormat.DecimalToFourDP:
+                    case eClassificationFreeNumberFormat.Decimal:
                         returnValue = $"{classificationContainerPropertyName}.{ClassificationUtils.EncodeClassification(c.ID)}.ValueDecimal";
                         break;
                     default:

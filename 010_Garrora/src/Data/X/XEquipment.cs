@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Search;
-using Garrora.Data;
 using Garrora.ReportClasses;
 using Garrora.Data.X.Interfaces;
 #nullable enable annotations
@@ -375,7 +374,7 @@ namespace Garrora.Data.X
         /// Each name here must match the property behind its foreign key; the related properties
         /// stay null or empty if the read is left out.
         /// </summary>
-        internal override void BuildResultSpecific(string path, Garrora.Data.XStuff stuff)
+        internal override void BuildResultSpecific(string path, XStuff stuff)
         {
             this.ReadList<Garrora.Data.X.XEquipment, Garrora.Data.X.XClassificationLink>(path, stuff, "ClassificationLinks");
             this.ReadSingleton<Garrora.Data.X.XEquipment, Garrora.Data.X.XRefrigerentSystem>(path, stuff, "RefrigerationSystem");

@@ -1,16 +1,12 @@
 using System;
-using System.Diagnostics;
-using System.Windows.Forms;
 using System.Drawing;
 
-using Garrora.ReportClasses;
-using static Garrora.ReportClasses.PropertyContainer;
 using Garrora.Utilities;
 using Garrora.Data.X.Interfaces;
 
 namespace Garrora.Data.X
 {
-    public partial class XJob : XBase, IXClassifications, Interfaces.IHasCloudStatus, IXPreloadNotes, Interfaces.IPrintable, Interfaces.INumberedDocument
+    public partial class XJob : XBase, IXClassifications, Garrora.Interfaces.IHasCloudStatus, IXPreloadNotes, Garrora.Interfaces.IPrintable, Garrora.Interfaces.INumberedDocument
     {
         #region Item/Activity Hours
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Garrora.Search;
-using Garrora.Utilities;
-using static Garrora.Utilities.Info;
 
 namespace Garrora.Data.X
 {

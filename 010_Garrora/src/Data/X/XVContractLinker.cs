@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using Core;
 using Garrora.Data.SchemaManagement.Schemas;
 using Garrora.Search;
 
@@ -54,7 +53,7 @@ namespace Garrora.Data.X
 		/// LEFT join: a link to a contract that is not active still yields a row, with Contract
 		/// null.
 		/// </summary>
-		[XForeignKey("Contract", "ID", "ContractID", Core.eXReadOption.Active, Core.eXJoinType.LEFT)]
+		[XForeignKey("Contract", "ID", "ContractID", eXReadOption.Active, eXJoinType.LEFT)]
 		public XContract Contract { get; private set; }
 
 		[XPropertyDependency("Contract", "ContractNumber")]

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using Core;
 using Garrora.Data.SchemaManagement.Schemas;
-using Garrora.Search;
 
 namespace Garrora.Data.X
 {
@@ -50,7 +48,7 @@ namespace Garrora.Data.X
 		/// <summary>
 		/// LEFT join, so PurchaseCreditItem is null when the linked line is not active.
 		/// </summary>
-		[XForeignKey("PurchaseCreditItem", "ID", "PCItemID", Core.eXReadOption.Active, Core.eXJoinType.LEFT)]
+		[XForeignKey("PurchaseCreditItem", "ID", "PCItemID", eXReadOption.Active, eXJoinType.LEFT)]
 		public XPurchaseCreditItem PurchaseCreditItem { get; private set; }
 
 

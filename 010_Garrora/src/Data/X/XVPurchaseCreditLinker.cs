@@ -1,5 +1,4 @@
 using Garrora.Data.SchemaManagement.Schemas;
-using Core;
 using System.Collections.Generic;
 using System.Data.Common;
 
@@ -44,7 +43,7 @@ namespace Garrora.Data.X
 		public string Reason { get; private set; }
 
 
-		[XForeignKey("PurchaseCredit", "ID", "PurchaseCreditID", Core.eXReadOption.Active, Core.eXJoinType.LEFT)]
+		[XForeignKey("PurchaseCredit", "ID", "PurchaseCreditID", eXReadOption.Active, eXJoinType.LEFT)]
 		public XPurchaseCredit PurchaseCredit { get; private set; }
 
 		[XPropertyDependency("PurchaseCredit", "TotalGrossNativeCurrency")]

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Garrora.ReportClasses;
 using Garrora.Search;
 
-using Core = Garrora.X.Core;
 
 namespace Garrora.Data.X
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 using Garrora.Data.X.Amalgamation.Search;
 using Garrora.Interfaces;
 using Garrora.ReportClasses;
@@ -1038,7 +1037,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Supplier Classification Container.
         /// </summary>
-        [XFoxyClassificationContainer(Garrora.eClassificationTableName.Company, "Supplier")]
+        [XFoxyClassificationContainer(eClassificationTableName.Company, "Supplier")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "CompanyClassificationContainer" })]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "CompanyClassificationContainer" })]
         public TClassificationContainer CompanyClassificationContainer
@@ -1067,7 +1066,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Invoice Classification Container.
         /// </summary>
-        [XFoxyClassificationContainer(Garrora.eClassificationTableName.PurchaseInvoice, "Invoice")]
+        [XFoxyClassificationContainer(eClassificationTableName.PurchaseInvoice, "Invoice")]
         [XAmalgamationDependency(typeof(XPurchaseInvoice), new String[] { "ClassificationContainer" })]
         public TClassificationContainer InvoiceClassificationContainer
         {
@@ -1093,7 +1092,7 @@ namespace Garrora.Data.X.Amalgamation
         /// <summary>
         /// Credit Classification Container.
         /// </summary>
-        [XFoxyClassificationContainer(Garrora.eClassificationTableName.PurchaseCredit, "Credit")]
+        [XFoxyClassificationContainer(eClassificationTableName.PurchaseCredit, "Credit")]
         [XAmalgamationDependency(typeof(XPurchaseCredit), new String[] { "ClassificationContainer" })]
         public TClassificationContainer CreditClassificationContainer
         {

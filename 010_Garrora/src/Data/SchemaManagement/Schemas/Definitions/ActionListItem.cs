@@ -1,4 +1,3 @@
-using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions {
     public class ActionListItem : TableSchemaBase {
@@ -31,7 +30,7 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions {
                     { "[Complete]", "[bit] NULL" },
                     { "[TemplateID]", "[int] NULL" },
                     { "[IsQuestion]", "[bit] NULL" },
-                    { "[Answer]", "[nvarchar] (1000) NULL"},
+                    { "[Answer]", "[nvarchar](1000) NULL"},
                     { "[LinkItemID]", "[int] NULL" },
                     { "[QuestionActionListTemplateID]", "[int] NULL" },
                     { "[CompleteDate]", "[DateTime] NULL" },

@@ -1,4 +1,3 @@
-using Core;
 
 namespace Garrora.Data.SchemaManagement.Schemas.Definitions
 {
@@ -30,8 +29,8 @@ namespace Garrora.Data.SchemaManagement.Schemas.Definitions
                     { "[IsObjectTreeFormat]", "[bit] NULL" },
                     { "[PCNBaseType]", "[nvarchar](150) NULL" },
                     { "[PCNContext]", "[nvarchar](200) NULL" },
-                    { "[DocumentIDs]", "[nvarchar] (255) NULL" },
-                    { "[PrintTemplateIDs]", "[nvarchar] (255) NULL" }
+                    { "[DocumentIDs]", "[nvarchar](255) NULL" },
+                    { "[PrintTemplateIDs]", "[nvarchar](255) NULL" }
                 };
             }
         }
