@@ -36,6 +36,30 @@ namespace Garrora.Data
 	/// </summary>
 	public class TPurchaseInvoice : TBase, IAccountingInvoiceObject, IHasNotes, IHasDocuments, IHasClassifications, IIsLinkable, IHasActionLists, IHasCurrency, IHasCompany, IHasUserDeliveryAddress, IHasPurchaseOrders, IObjectLinkDescription, IIsGenericSearchable, IPrintable, IHasJobSheets, IHasCalls, IHasSignatures, IHasPurchaseCredits, ISupportsPropertyChangeNotificationsV2, IHasPCNCalculatedFields
 	{
+		// Column names of the PurchaseInvoice table, for SQL built from them.
+		public const string DBFIELDNAME_AccountsDescription = "AccountsDescription";
+		public const string DBFIELDNAME_AddedUserID = "AddedUserID";
+		public const string DBFIELDNAME_AddressGrouping = "AddressGrouping";
+		public const string DBFIELDNAME_Carriage = "Carriage";
+		public const string DBFIELDNAME_CarriageTaxAmount = "CarriageTaxAmount";
+		public const string DBFIELDNAME_CarriageTaxCodeID = "CarriageTaxCodeID";
+		public const string DBFIELDNAME_CategoryClassificationID = "CategoryClassificationID";
+		public const string DBFIELDNAME_CompanyID = "CompanyID";
+		public const string DBFIELDNAME_CurrencyID = "CurrencyID";
+		public const string DBFIELDNAME_DeliveryAddressID = "DeliveryAddressID";
+		public const string DBFIELDNAME_DueDate = "DueDate";
+		public const string DBFIELDNAME_ExchangeRate = "ExchangeRate";
+		public const string DBFIELDNAME_ID = "ID";
+		public const string DBFIELDNAME_InvoiceDate = "InvoiceDate";
+		public const string DBFIELDNAME_InvoiceRef = "InvoiceRef";
+		public const string DBFIELDNAME_OurRef = "OurRef";
+		public const string DBFIELDNAME_PostedAccounts = "PostedAccounts";
+		public const string DBFIELDNAME_PostedAccountsDate = "PostedAccountsDate";
+		public const string DBFIELDNAME_RoundItemTax = "RoundItemTax";
+		public const string DBFIELDNAME_Title = "Title";
+		public const string DBFIELDNAME_TotalNett = "TotalNett";
+		public const string DBFIELDNAME_TotalTax = "TotalTax";
+
 		#region Fields
 
 		private int _DeliveryAddressID;
@@ -1036,7 +1060,7 @@ namespace Garrora.Data
 			{
 				info.ErrorCode = AccountingCheckInfo.eErrorCode.integrationNotEnabled;
 			}
-			else if (Settings.Accounts.Provider == AccountsProvider.SageLine50)
+			else if (Settings.Accounts.Provider == AccountsProvider.SageL50)
 			{
 				CheckForAccountsSageL50(info, ap, accountsInvoice, checkStuff);
 			}
@@ -1315,7 +1339,7 @@ namespace Garrora.Data
 				// When the company nominal is turned off, the single line takes the items'
 				// nominal, but only if every item with a nominal shares the same one. Otherwise it
 				// keeps the company nominal set above.
-				if (Settings.Accounts.Provider == AccountsProvider.SageLine50 && Settings.Accounts.SageL50.UseCompanyNominal == false ||
+				if (Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyNominal == false ||
 					Settings.Accounts.Provider == AccountsProvider.Xero && Settings.Accounts.Xero.UseCompanyNominal == false)
 				{
 					//NominalCode is blank from Company so try to work it out from Items
@@ -1340,7 +1364,7 @@ namespace Garrora.Data
 
 				// The department works the same way: it is used only when all items share one. A
 				// department of 0 counts as a value here.
-				if (Settings.Accounts.Provider == AccountsProvider.SageLine50 && Settings.Accounts.SageL50.UseCompanyDept == false ||
+				if (Settings.Accounts.Provider == AccountsProvider.SageL50 && Settings.Accounts.SageL50.UseCompanyDept == false ||
 					Settings.Accounts.Provider == AccountsProvider.Xero)
 				{
 					//AccountsDepartment is 0 from Company so try to work it out from Items
@@ -1375,7 +1399,7 @@ namespace Garrora.Data
 				// Sage 50 project links need data version 24 or later and the project module. A
 				// project is given to the summary line only when every item that has one shares
 				// the same project ID and cost code.
-				if (Settings.Accounts.Provider == AccountsProvider.SageLine50 && SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && !Settings.Accounts.SageL50.DisableProjectLink)
+				if (Settings.Accounts.Provider == AccountsProvider.SageL50 && SageAccountsProvider.GetDataVersion(Settings.Accounts.SageL50.Path) >= 24 && !Settings.Accounts.SageL50.DisableProjectLink)
 				{
 					if (((SageAccountsProvider)provider).ProjectModuleSupported())
 					{
