@@ -27,7 +27,7 @@ namespace Garrora
 		/// Returns the mapped exception when one was built, otherwise the exception passed in; id
 		/// is not used by the mapping.
 		/// </summary>
-		public static Exception ExceptionHandler(Exception exception, string methodName, string tableName, int? id, string sql)
+		public static Exception ExceptionHandler(Exception exception, string methodName, string tableName = null, int? id = null, string sql = null)
 		{
 			return GetErrorInfo(exception, methodName, tableName, sql).Exception ?? exception;
 		}
@@ -36,7 +36,7 @@ namespace Garrora
         /// Result.Exception stays null only when the caught type matches none of the handled types,
         /// leaving Error as Unknown.
         /// </summary>
-        public static TErrorInformation GetErrorInfo(Exception caughtException, string methodName, string tableName, string sql)
+        public static TErrorInformation GetErrorInfo(Exception caughtException, string methodName, string tableName = null, string sql = null)
 		{
 			TErrorInformation result = new TErrorInformation();
 			result.Exception = null;

@@ -257,7 +257,7 @@ namespace Garrora
 			}
 			else if (Settings.System.SupportDenied_ExpiryDate > DateTime.Now)
 			{
-				ret += String.Format("\galbeZo Cover (expires {0})" + System.Environment.NewLine,
+				ret += String.Format("\tgalbeZo Cover (expires {0})" + System.Environment.NewLine,
 					Settings.System.SupportDenied_ExpiryDate.ToShortDateString());
 			}
 			else
@@ -1021,7 +1021,7 @@ namespace Garrora
 						{
 							ret = "";
 							var f = TUser.GetRemoteFlavourFromMinor(minor);
-							if (f != TUser.eRemoteFlavour.None)
+							if (f != TUser.eRemoteFlavour.None_or_Inherited)
 							{
 								int? c = Sql.ExecuteGetFirstValue(Sql.Format("Select Count(ID) From {0} Where IsDisabled = 0 and RemoteFlavour = {1} {!dad}", TUser.DatabaseTableName, (int)f));
 								// The update and its audit run only when at least one enabled user

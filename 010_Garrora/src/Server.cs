@@ -485,7 +485,7 @@ namespace Garrora
                 #region Diary
                
 
-                if (Settings.MSGraph.ExportLegacyStatus != TConst.eMSGraphExportLegacyStatus.inactive)
+                if (Settings.MSGraph.ExportLegacyStatus != Settings.MSGraph.eExportLegacyStatus.NoLegacySupport)
                 {
                     // Delete any archived calendar uploads older than the retention period
                     DateTime yearAgo = System.DateTime.Now.AddDays(-MSGraphManager.DAYS_TO_KEEP_ARCHIVED_CALENDAR_UPLOADS);
@@ -530,7 +530,7 @@ namespace Garrora
                         {
                             try
                             {
-                                if (Settings.MSGraph.ExportLegacyStatus != TConst.eMSGraphExportLegacyStatus.inactive)
+                                if (Settings.MSGraph.ExportLegacyStatus != Settings.MSGraph.eExportLegacyStatus.NoLegacySupport)
                                 {
                                     var uploads = TMSGraphCalendarUpload.GetList(acc.Username, cal.Id);
                                     msGraphClient.DeleteRecordedEvents(cal.Id, acc.Username, uploads).GetAwaiter().GetResult();
@@ -628,7 +628,7 @@ namespace Garrora
         /// <summary>
         /// Turns items into calendar uploads for one export calendar. Deleted or archived items are
         /// always sent so that their events are removed. Items outside the contact or department
-        /// filter are sent with onlyAbleToUploadDueToDateAdded set.
+        /// filter are sent with their event marked for deletion.
         /// </summary>
         private List<MSGraphClient.MSGraphEventUpload> PrepareMSGraphEventUploads(TUser user, MSGraphClient.AccountAndCalendar aac, List<TBase> objectsToExport, Dictionary<Type, Dictionary<int, DateTime>> objectChangeDates)
         {
@@ -649,15 +649,15 @@ namespace Garrora
                     {
                         uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac)));
                     }
-                    else if (aac.ExportVacationDataFilterType == TMSGraphTokenCalendar.eDataFilter.None
+                    else if (aac.ExportVacationDataFilterType == TMSGraphTokenCalendar.eDataFilter.All
                         || (aac.ExportVacationDataFilterType == TMSGraphTokenCalendar.eDataFilter.Contact && aac.ExportVacationDataFilterID == ((TStaffVacation)item).ContactID)
                        || (aac.ExportVacationDataFilterType == TMSGraphTokenCalendar.eDataFilter.Dept && (staffDepts.ContainsKey(((TStaffVacation)item).ContactID) && (staffDepts[((TStaffVacation)item).ContactID] == aac.ExportVacationDataFilterID))))
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), objectChangeDates: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), modifiedDateOverride: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
                     }
                     else
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), onlyAbleToUploadDueToDateAdded: true));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), deleteMasterOverride: true));
                     }
                 }
                 else if (item is TStaffAbsent && aac.ExportAbsent)
@@ -666,15 +666,15 @@ namespace Garrora
                     {
                         uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac)));
                     }
-                    else if (aac.ExportAbsentDataFilterType == TMSGraphTokenCalendar.eDataFilter.None
+                    else if (aac.ExportAbsentDataFilterType == TMSGraphTokenCalendar.eDataFilter.All
                         || (aac.ExportAbsentDataFilterType == TMSGraphTokenCalendar.eDataFilter.Contact && aac.ExportAbsentDataFilterID == ((TStaffAbsent)item).ContactID)
                        || (aac.ExportAbsentDataFilterType == TMSGraphTokenCalendar.eDataFilter.Dept && (staffDepts.ContainsKey(((TStaffAbsent)item).ContactID) && (staffDepts[((TStaffAbsent)item).ContactID] == aac.ExportAbsentDataFilterID))))
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), objectChangeDates: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), modifiedDateOverride: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
                     }
                     else
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), onlyAbleToUploadDueToDateAdded: true));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), deleteMasterOverride: true));
                     }
                 }
                 else if (item is TStaffFurloughPeriod && aac.ExportFurlough)
@@ -683,15 +683,15 @@ namespace Garrora
                     {
                         uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac)));
                     }
-                    else if (aac.ExportFurloughDataFilterType == TMSGraphTokenCalendar.eDataFilter.None
+                    else if (aac.ExportFurloughDataFilterType == TMSGraphTokenCalendar.eDataFilter.All
                         || (aac.ExportFurloughDataFilterType == TMSGraphTokenCalendar.eDataFilter.Contact && ((TStaffFurloughPeriod)item).Furlough != null && aac.ExportFurloughDataFilterID == ((TStaffFurloughPeriod)item).Furlough.ContactID)
                        || (aac.ExportFurloughDataFilterType == TMSGraphTokenCalendar.eDataFilter.Dept && ((TStaffFurloughPeriod)item).Furlough != null && (staffDepts.ContainsKey(((TStaffFurloughPeriod)item).Furlough.ContactID) && (staffDepts[((TStaffFurloughPeriod)item).Furlough.ContactID] == aac.ExportFurloughDataFilterID))))
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item as TStaffFurloughPeriod, user, GetUploadOptions(item, aac), objectChangeDates: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item as TStaffFurloughPeriod, user, GetUploadOptions(item, aac), modifiedDateOverride: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
                     }
                     else
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), onlyAbleToUploadDueToDateAdded: true));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), deleteMasterOverride: true));
                     }
                 }
                 else if (item is TJob && aac.ExportJob)
@@ -700,15 +700,15 @@ namespace Garrora
                     {
                         uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac)));
                     }
-                    else if (aac.ExportJobDataFilterType == TMSGraphTokenCalendar.eDataFilter.None
+                    else if (aac.ExportJobDataFilterType == TMSGraphTokenCalendar.eDataFilter.All
                         || (aac.ExportJobDataFilterType == TMSGraphTokenCalendar.eDataFilter.Contact && ((TJob)item).EngineerPlanningsEntries.Exists(o => o.ContactID == aac.ExportJobDataFilterID))
                        || (aac.ExportJobDataFilterType == TMSGraphTokenCalendar.eDataFilter.Dept && ((TJob)item).EngineerPlanningsEntries.Exists(o => (staffDepts.ContainsKey(o.ContactID) && (staffDepts[o.ContactID] == aac.ExportJobDataFilterID)))))
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), objectChangeDates: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), modifiedDateOverride: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
                     }
                     else
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), onlyAbleToUploadDueToDateAdded: true));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), deleteMasterOverride: true));
                     }
                 }
                 else if (item is TEngineerPlanning && aac.ExportJobEngineerPlanning)
@@ -717,15 +717,15 @@ namespace Garrora
                     {
                         uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac)));
                     }
-                    else if (aac.ExportJobEngineerPlanningDataFilterType == TMSGraphTokenCalendar.eDataFilter.None
+                    else if (aac.ExportJobEngineerPlanningDataFilterType == TMSGraphTokenCalendar.eDataFilter.All
                         || (aac.ExportJobEngineerPlanningDataFilterType == TMSGraphTokenCalendar.eDataFilter.Contact && aac.ExportJobEngineerPlanningDataFilterID == ((TEngineerPlanning)item).ContactID)
                        || (aac.ExportJobEngineerPlanningDataFilterType == TMSGraphTokenCalendar.eDataFilter.Dept && (staffDepts.ContainsKey(((TEngineerPlanning)item).ContactID) && (staffDepts[((TEngineerPlanning)item).ContactID] == aac.ExportJobEngineerPlanningDataFilterID))))
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), objectChangeDates: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), modifiedDateOverride: MSGraphGetDataHelper.FindChangedDateForItem(item, objectChangeDates)));
                     }
                     else
                     {
-                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), onlyAbleToUploadDueToDateAdded: true));
+                        uploads.Add(MSGraphHelper.ToEventUpload(item, user, GetUploadOptions(item, aac), deleteMasterOverride: true));
                     }
                 }
             }

@@ -156,6 +156,19 @@ namespace Garrora
             public static int default_SyncNotify = 1;
 
             public static int default_SecondsBetweenMessageCheck = 60;
+
+            /// <summary>
+            /// Flags of a sync notify level: KeepInTouch checks the sync server for messages,
+            /// Alerted pops up when a job is sent to an engineer. The default level, 1, keeps in
+            /// touch.
+            /// </summary>
+            [Flags]
+            public enum SkynetNotificationPreferences
+            {
+                None = 0,
+                KeepInTouch = 1,
+                Alerted = 2
+            }
         }
 
         public static class Backup

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using Garrora.Interfaces;
 using Garrora.Data;
-using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Views.Grid;
 
 namespace Garrora.ReportClasses
 {

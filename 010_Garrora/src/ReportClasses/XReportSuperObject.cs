@@ -643,4 +643,14 @@ namespace Garrora.ReportClasses
             return 0;
         }
     }
+
+    /// <summary>
+    /// Base of the X-layer summary report rows. An item with several classifications of one
+    /// grouping either goes into one group under all of them together (Combine) or into a group
+    /// for each (Seperate).
+    /// </summary>
+    public abstract class XReportSuperObject : IXSummaryReport
+    {
+        public enum eMultipleClassificationGroupingMode { Combine, Seperate }
+    }
 }

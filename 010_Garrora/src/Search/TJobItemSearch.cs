@@ -38,11 +38,11 @@ namespace Garrora.Search
         protected override void GetForcedJoins(List<TSearchQueryBuilder.JoinTable> joinTables, List<string> joinOnClauses)
         {
             // forced join to the job of each item
-            if (AddINNERJoinItem(joinTables, "_JOB_", Garrora.Data.TJob.DatabaseTableName, "Job", true))
+            if (AddINNERJoinItem(joinTables, "_JOB_", Garrora.Data.TJob.DatabaseTableName.Trim('[', ']'), "Job", true))
             {
                 // The alias must match "_JOB_" plus the alias passed above, "Job"; the ON clause
                 // refers to it by name.
-                AddOnClauses(joinOnClauses, "[_JOB_JOB].[" + Data.TJob.TableColumns.ID + "]=[" + Garrora.Data.TJobItem.DatabaseTableName + "].[" + Garrora.Data.TJobItem.TableColumns.JobID + "]");
+                AddOnClauses(joinOnClauses, "[_JOB_JOB].[" + Data.TJob.TableColumns.ID + "]=[" + Garrora.Data.TJobItem.DatabaseTableName.Trim('[', ']') + "].[" + Garrora.Data.TJobItem.TableColumns.JobID + "]");
             }
         }
 
@@ -95,29 +95,29 @@ namespace Garrora.Search
                 {
                     // These joins use their own job copy under the _JOB_CLASSIFICATIONLINK_
                     // prefix, separate from the forced _JOB_JOB join.
-                    if (AddJoinItem(joinTables, "_JOB_CLASSIFICATIONLINK_", Data.TJob.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_JOB_CLASSIFICATIONLINK_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATIONLINK_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TJobItem.DatabaseTableName + "].[" + Data.TJobItem.TableColumns.JobID + "]");
+                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATIONLINK_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TJobItem.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJobItem.TableColumns.JobID + "]");
 
-                        AddJoinItem(joinTables, "_JOB_CLASSIFICATIONLINK_", Data.TClassificationLink.DatabaseTableName);
+                        AddJoinItem(joinTables, "_JOB_CLASSIFICATIONLINK_", Data.TClassificationLink.DatabaseTableName.Trim('[', ']'));
                         // The ForeignTable value 'JobSheet' restricts the links to rows owned by
                         // job sheets.
-                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATIONLINK_" + Data.TClassificationLink.DatabaseTableName + "].[ForeignTable]='JobSheet'", "[_JOB_CLASSIFICATIONLINK_" + Data.TClassificationLink.DatabaseTableName + "].[ForeignID]=[_JOB_CLASSIFICATIONLINK_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]");
+                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATIONLINK_" + Data.TClassificationLink.DatabaseTableName.Trim('[', ']') + "].[ForeignTable]='JobSheet'", "[_JOB_CLASSIFICATIONLINK_" + Data.TClassificationLink.DatabaseTableName.Trim('[', ']') + "].[ForeignID]=[_JOB_CLASSIFICATIONLINK_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]");
                     }
                 }
                 else if (criteriaItem.Field.Contains("_JOB_") && criteriaItem.Field.Contains("_CLASSIFICATION_Classification"))
                 {
                     // Joins the job copy, then the link, then the classification; each ON clause
                     // refers to the alias added just before it, so the order matters.
-                    if (AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TJob.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TJobItem.DatabaseTableName + "].[" + Data.TJobItem.TableColumns.JobID + "]");
+                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TJobItem.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJobItem.TableColumns.JobID + "]");
 
-                        AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TClassificationLink.DatabaseTableName);
-                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName + "].[ForeignTable]='JobSheet'", "[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName + "].[ForeignID]=[_JOB_CLASSIFICATION_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]");
+                        AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TClassificationLink.DatabaseTableName.Trim('[', ']'));
+                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName.Trim('[', ']') + "].[ForeignTable]='JobSheet'", "[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName.Trim('[', ']') + "].[ForeignID]=[_JOB_CLASSIFICATION_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]");
 
-                        AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TClassification.DatabaseTableName);
-                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TClassification.DatabaseTableName + "].[" + Data.TClassification.TableColumns.ID + "]=[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName + "].[ClassificationID]");
+                        AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TClassification.DatabaseTableName.Trim('[', ']'));
+                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TClassification.DatabaseTableName.Trim('[', ']') + "].[" + Data.TClassification.TableColumns.ID + "]=[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName.Trim('[', ']') + "].[ClassificationID]");
                     }
                 }
 
@@ -126,9 +126,9 @@ namespace Garrora.Search
                 {
                     // A line has at most one allocation through ProductAllocationID, so this join
                     // does not multiply rows.
-                    if (AddJoinItem(joinTables, "_PRODUCTALLOCATION_", Data.TProductAllocation.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_PRODUCTALLOCATION_", Data.TProductAllocation.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_PRODUCTALLOCATION_" + Data.TProductAllocation.DatabaseTableName + "].[" + Data.TProductAllocation.TableColumns.ID + "]=[" + Data.TJobItem.DatabaseTableName + "].[" + Data.TJobItem.TableColumns.ProductAllocationID + "]");
+                        AddOnClauses(joinOnClauses, "[_PRODUCTALLOCATION_" + Data.TProductAllocation.DatabaseTableName.Trim('[', ']') + "].[" + Data.TProductAllocation.TableColumns.ID + "]=[" + Data.TJobItem.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJobItem.TableColumns.ProductAllocationID + "]");
                     }
                 }
             }

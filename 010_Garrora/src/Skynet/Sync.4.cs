@@ -388,7 +388,7 @@ namespace Garrora.Skynet
                     reportObject.RecordType(SkynetReport.eDirection.Incoming, t);
                 }
             }
-            catch (Garrora.Core.Exceptions.GarroraKeyViolation)
+            catch (Core.Exceptions.GarroraKeyViolation)
             {
             }
             catch (NullReferenceException)

@@ -398,14 +398,14 @@ namespace Garrora.Stock
                             return 0;
                         }
                     }
-                    catch (Garrora.Core.Exceptions.GarroraLockException clex)
+                    catch (Core.Exceptions.GarroraLockException clex)
                     {
-                        if (clex.ErrorNumber == Garrora.Core.eLockExceptionType.Locked)
+                        if (clex.ErrorNumber == Core.eLockExceptionType.Locked)
                         {
                             // Another holder has the lock, so wait 100 ms before the next attempt.
                             System.Threading.Thread.Sleep(100);
                         }
-                        else if (clex.ErrorNumber == Garrora.Core.eLockExceptionType.NotFound)
+                        else if (clex.ErrorNumber == Core.eLockExceptionType.NotFound)
                         {
                             try
                             {

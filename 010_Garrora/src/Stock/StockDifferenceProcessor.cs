@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Garrora.Data;
 using Garrora.Interfaces;
+using static Garrora.Stock.Items;
 
 namespace Garrora.Stock;
 

@@ -295,7 +295,7 @@ namespace Garrora.ThingCreator
                 po.OrderDate = DateTime.Today;
                 po.CompanyID = supplier.ID;
                 po.Currency = supplier.Currency;
-                po.CreatedByContactID = Garrora.ThingCreator.Utils.GetContactIDFromUser(TBase.GetUserInfo().User);
+                po.CreatedByContactID = Garrora.Utils.GetContactIDFromUser(TBase.GetUserInfo().User);
                 po.Prefix = Settings.PurchaseOrders.Defaults.DefaultPrefix;
 
                 if (supplier.MainAddress != null)
@@ -681,7 +681,7 @@ namespace Garrora.ThingCreator
             Job.Add();
             Job.SomethingChanged = true;
 
-            Job.CreatedByContactID = Garrora.ThingCreator.Utils.GetContactIDFromUserID(TBase.GetUserInfo().UserID);
+            Job.CreatedByContactID = Garrora.Utils.GetContactIDFromUserID(TBase.GetUserInfo().UserID);
             Job.CompanyID = SelectedCompanyID;
 
             #region Do PoItems AddPoItems == true
