@@ -1,13 +1,14 @@
 namespace Garrora
 {
     /// <summary>
-    /// One product flavour: the name shown for it and its number, and the major and minor
-    /// flavour it stands for once a program runs as it.
+    /// One product flavour: the name shown for it and its number (the agent recorded on the rows
+    /// it adds and changes), and the major and minor flavour it stands for once a program runs
+    /// as it.
     /// </summary>
     public class FlavourInfo
     {
         public string DisplayName { get; set; }
-        public int ID { get; set; }
+        public int Index { get; set; }
         public Core.eMajorFlavour Major { get; set; } = Core.eMajorFlavour.NotSet;
         public Core.eMinorFlavour Minor { get; set; } = Core.eMinorFlavour.NotSet;
 
@@ -15,10 +16,10 @@ namespace Garrora
         {
         }
 
-        public FlavourInfo(string displayName, int id)
+        public FlavourInfo(string displayName, int index)
         {
             DisplayName = displayName;
-            ID = id;
+            Index = index;
         }
     }
 }

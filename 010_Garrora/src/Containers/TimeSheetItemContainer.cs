@@ -183,8 +183,8 @@ namespace Garrora.Containers
                 else if (BaseObject is Garrora.Data.TStaffAbsent)
                 {
                     Garrora.Data.TStaffAbsent sa = (Garrora.Data.TStaffAbsent)BaseObject;
-                    // Any absence type other than Reported is shown as unauthorised.
-                    if (sa.AbsentType == Garrora.Data.TStaffAbsent.eAbsentType.Reported)
+                    // Any absence type other than Authorised is shown as unauthorised.
+                    if (sa.AbsentType == Garrora.Data.TStaffAbsent.eAbsentType.Authorised)
                     {
                         if (sa.AbsentDuration == Garrora.Data.TStaffAbsent.eAbsentDuration.AM)
                             return "Absent AM (Authorised)";

@@ -851,9 +851,9 @@ namespace Garrora.Containers
                 {
                     if (TotalHours_MON.HasValue)
                     {
-                        // In Hours mode, the value is rounded for display only when cumulative
+                        // In Decimal mode, the value is rounded for display only when cumulative
                         // rounding is off. With it on, the stored total is already rounded.
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                         {
                             if (Settings.TimeSheets.AnalysisCumulativeRounding)
                             {
@@ -892,7 +892,7 @@ namespace Garrora.Containers
                     // The week total then adds these rounded values.
                     if (_TotalHours_MON.HasValue && Settings.TimeSheets.AnalysisCumulativeRounding)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                             _TotalHours_MON = Garrora.Utilities.Rounding.Round(_TotalHours_MON.Value, Settings.TimeSheets.AnalysisDecimalPlaces);
                         else
                             _TotalHours_MON = RoundToNearestMinute(_TotalHours_MON.Value);
@@ -934,7 +934,7 @@ namespace Garrora.Containers
                 {
                     if (TotalHours_TUE.HasValue)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                         {
                             if (Settings.TimeSheets.AnalysisCumulativeRounding)
                             {
@@ -970,7 +970,7 @@ namespace Garrora.Containers
                     _TotalHours_TUE = GetTotalForDate(this.MondayDate.Date.AddDays(1), true);
                     if (_TotalHours_TUE.HasValue && Settings.TimeSheets.AnalysisCumulativeRounding)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                             _TotalHours_TUE = Garrora.Utilities.Rounding.Round(_TotalHours_TUE.Value, Settings.TimeSheets.AnalysisDecimalPlaces);
                         else
                             _TotalHours_TUE = RoundToNearestMinute(_TotalHours_TUE.Value);
@@ -1012,7 +1012,7 @@ namespace Garrora.Containers
                 {
                     if (TotalHours_WED.HasValue)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                         {
                             if (Settings.TimeSheets.AnalysisCumulativeRounding)
                             {
@@ -1047,7 +1047,7 @@ namespace Garrora.Containers
                     _TotalHours_WED = GetTotalForDate(this.MondayDate.Date.AddDays(2), true);
                     if (_TotalHours_WED.HasValue && Settings.TimeSheets.AnalysisCumulativeRounding)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                             _TotalHours_WED = Garrora.Utilities.Rounding.Round(_TotalHours_WED.Value, Settings.TimeSheets.AnalysisDecimalPlaces);
                         else
                             _TotalHours_WED = RoundToNearestMinute(_TotalHours_WED.Value);
@@ -1089,7 +1089,7 @@ namespace Garrora.Containers
                 {
                     if (TotalHours_THU.HasValue)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                         {
                             if (Settings.TimeSheets.AnalysisCumulativeRounding)
                             {
@@ -1124,7 +1124,7 @@ namespace Garrora.Containers
                     _TotalHours_THU = GetTotalForDate(this.MondayDate.Date.AddDays(3), true);
                     if (_TotalHours_THU.HasValue && Settings.TimeSheets.AnalysisCumulativeRounding)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                             _TotalHours_THU = Garrora.Utilities.Rounding.Round(_TotalHours_THU.Value, Settings.TimeSheets.AnalysisDecimalPlaces);
                         else
                             _TotalHours_THU = RoundToNearestMinute(_TotalHours_THU.Value);
@@ -1166,7 +1166,7 @@ namespace Garrora.Containers
                 {
                     if (TotalHours_FRI.HasValue)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                         {
                             if (Settings.TimeSheets.AnalysisCumulativeRounding)
                             {
@@ -1201,7 +1201,7 @@ namespace Garrora.Containers
                     _TotalHours_FRI = GetTotalForDate(this.MondayDate.Date.AddDays(4), true);
                     if (_TotalHours_FRI.HasValue && Settings.TimeSheets.AnalysisCumulativeRounding)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                             _TotalHours_FRI = Garrora.Utilities.Rounding.Round(_TotalHours_FRI.Value, Settings.TimeSheets.AnalysisDecimalPlaces);
                         else
                             _TotalHours_FRI = RoundToNearestMinute(_TotalHours_FRI.Value);
@@ -1243,7 +1243,7 @@ namespace Garrora.Containers
                 {
                     if (TotalHours_SAT.HasValue)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                         {
                             if (Settings.TimeSheets.AnalysisCumulativeRounding)
                             {
@@ -1278,7 +1278,7 @@ namespace Garrora.Containers
                     _TotalHours_SAT = GetTotalForDate(this.MondayDate.Date.AddDays(5), true);
                     if (_TotalHours_SAT.HasValue && Settings.TimeSheets.AnalysisCumulativeRounding)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                             _TotalHours_SAT = Garrora.Utilities.Rounding.Round(_TotalHours_SAT.Value, Settings.TimeSheets.AnalysisDecimalPlaces);
                         else
                             _TotalHours_SAT = RoundToNearestMinute(_TotalHours_SAT.Value);
@@ -1320,7 +1320,7 @@ namespace Garrora.Containers
                 {
                     if (TotalHours_SUN.HasValue)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                         {
                             if (Settings.TimeSheets.AnalysisCumulativeRounding)
                             {
@@ -1355,7 +1355,7 @@ namespace Garrora.Containers
                     _TotalHours_SUN = GetTotalForDate(this.MondayDate.Date.AddDays(6), true);
                     if (_TotalHours_SUN.HasValue && Settings.TimeSheets.AnalysisCumulativeRounding)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                             _TotalHours_SUN = Garrora.Utilities.Rounding.Round(_TotalHours_SUN.Value, Settings.TimeSheets.AnalysisDecimalPlaces);
                         else
                             _TotalHours_SUN = RoundToNearestMinute(_TotalHours_SUN.Value);
@@ -1396,7 +1396,7 @@ namespace Garrora.Containers
                 {
                     if (TotalHours_WEEK.HasValue)
                     {
-                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                        if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                         {
                             if (Settings.TimeSheets.AnalysisCumulativeRounding)
                             {
@@ -1474,7 +1474,7 @@ namespace Garrora.Containers
                 // rounded again. For example, 7.5 + 8.25 = 15.75 stays 15.75.
                 if (valuesFound && Settings.TimeSheets.AnalysisCumulativeRounding)
                 {
-                    if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Hours)
+                    if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
                         return Garrora.Utilities.Rounding.Round(returnValue, Settings.TimeSheets.AnalysisDecimalPlaces);
                     else
                         return RoundToNearestMinute(returnValue);

@@ -101,7 +101,7 @@ namespace Garrora.Containers
             // With cumulative rounding on, the raw sum is shown. Otherwise the sum is rounded to
             // AnalysisDecimalPlaces. Any display format other than these two yields an empty
             // string.
-            if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.MinutesValue)
+            if (Settings.TimeSheets.AnalysisDisplayFormat == Settings.TimeSheets.eAnalysisDisplayFormat.Decimal)
             {
                 if (Settings.TimeSheets.AnalysisCumulativeRounding)
                     result = value.ToString();

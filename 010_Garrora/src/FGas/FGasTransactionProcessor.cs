@@ -494,7 +494,7 @@ namespace Garrora.FGas
                 trans.Amount = amount ?? 0;
                 // The cast throws if the source does not derive from TBase.
                 trans.ParentObject = (TBase)this.sourceObject;
-                trans.TransactionGroupingType = isInitialCharge ? TRefrigerentAllocation.eTransactionGroupingType.InitialCharge : TRefrigerentAllocation.eTransactionGroupingType.ThroughCylinder;
+                trans.TransactionGroupingType = isInitialCharge ? TRefrigerentAllocation.eTransactionGroupingType.InitialCharge : TRefrigerentAllocation.eTransactionGroupingType.Simple;
                 trans.TransactionType = type;
                 trans.JobID = jobID;
                 return trans;

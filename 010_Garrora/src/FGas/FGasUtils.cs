@@ -22,7 +22,7 @@ namespace Garrora.FGas
         {
             List<TCylinder> dropDownList = new List<TCylinder>();
 
-            if (allocationType == TRefrigerentAllocation.eTransactionType.Charge)
+            if (allocationType == TRefrigerentAllocation.eTransactionType.Addition)
             {
                 dropDownList = TCylinder.GetList().FindAll(o => o.ActualContentsCalculated > 0);
             }
@@ -41,7 +41,7 @@ namespace Garrora.FGas
 
             dropDownList.RemoveAll(o => o.ConsignmentNoteID > 0);
 
-            if (allocationType == TRefrigerentAllocation.eTransactionType.Charge)
+            if (allocationType == TRefrigerentAllocation.eTransactionType.Addition)
             {
                 dropDownList.RemoveAll(o => o.MixedGasses);
             }
@@ -81,7 +81,7 @@ namespace Garrora.FGas
                 allocation.DestinationTable = TCylinder.DatabaseTableName;
                 allocation.EngineerID = engineerId;
 
-                if (allocation.TransactionType == TRefrigerentAllocation.eTransactionType.Charge)
+                if (allocation.TransactionType == TRefrigerentAllocation.eTransactionType.Addition)
                 {
                     allocation.Amount = positiveAmount;
                 }
@@ -136,7 +136,7 @@ namespace Garrora.FGas
 
         public TRefrigerentAllocation GetCorrectionAllocation(IHasRefrigerentTransactions objectWithTransactions, FGasTransactionProcessor fGasProcessor, TRefrigerentAllocation.eCorrectionReason reason, int jobID = 0)
         {
-            TRefrigerentAllocation allocation = fGasProcessor.CreateNewAllocation2(TRefrigerentAllocation.eTransactionType.Charge, null, true, jobID);
+            TRefrigerentAllocation allocation = fGasProcessor.CreateNewAllocation2(TRefrigerentAllocation.eTransactionType.Addition, null, true, jobID);
 
             if (allocation != null)
             {
@@ -214,5 +214,19 @@ namespace Garrora.FGas
         }
 
         public static List<string> GetUsedCylinderSerialNumbers() => Sql.ExecuteSQLGetStringList("SELECT SerialNumber FROM Cylinder WHERE (ConsignmentNoteID <= 0 OR ConsignmentNoteID IS NULL)");
+    }
+
+    public static class FGasCylinderListExtensions
+    {
+        /// <summary>
+        /// The cylinders of the list that a leak test on the system may add from or remove into,
+        /// by the rules of FGasUtils.GetCylindersForTransaction for the user's contact.
+        /// </summary>
+        public static List<TCylinder> FilterAvailableForLeakTest(this List<TCylinder> cylinders, TRefrigerentSystem system, TUser user, TJob viaJob, TRefrigerentAllocation.eTransactionType allocationType, bool? engineerHasViewAllPriv)
+        {
+            int? engineerContactId = user == null ? (int?)null : Garrora.Utils.GetContactIDFromUser(user);
+            HashSet<int> available = new HashSet<int>(new FGasUtils().GetCylindersForTransaction(allocationType, system, engineerContactId, viaJob, engineerHasViewAllPriv).Select(o => o.ID));
+            return cylinders.FindAll(o => available.Contains(o.ID));
+        }
     }
 }

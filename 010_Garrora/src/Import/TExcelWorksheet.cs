@@ -82,7 +82,7 @@ namespace Garrora.Import
         private void LoadVersion4Fields()
         {
             _v4Fields.Clear();
-            System.Reflection.PropertyInfo[] props = Garrora.Utilities.Utils.ObjectFromTable(_V4ImportTable, -1, Data.TBase.eReadOptions.Any_USE_WITH_CARE).GetType().GetProperties();
+            System.Reflection.PropertyInfo[] props = Garrora.Utils.ObjectFromTable(_V4ImportTable, -1, Data.TBase.eReadOptions.Any_USE_WITH_CARE).GetType().GetProperties();
 
             foreach (System.Reflection.PropertyInfo p in props)
             {
@@ -103,7 +103,7 @@ namespace Garrora.Import
             try
             {
                 // get the actual property name from the source name and not the ToString() of the source object.
-                match = Garrora.Utilities.Utils.ObjectFromTable(_V4ImportTable, -1, Data.TBase.eReadOptions.Any_USE_WITH_CARE).GetType().GetProperty(sourceName).Name;
+                match = Garrora.Utils.ObjectFromTable(_V4ImportTable, -1, Data.TBase.eReadOptions.Any_USE_WITH_CARE).GetType().GetProperty(sourceName).Name;
             }
             catch(System.Exception)
             {

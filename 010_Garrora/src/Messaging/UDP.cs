@@ -194,14 +194,14 @@ namespace Garrora.Messaging
 				List<IPAddress> addresses = new List<IPAddress>();
 
 				//169.254.x.x addresses are link-local and are skipped
-				Int32 minValue = BitConverter.ToInt32(IPAddress.Parse("169.254.0.0").GetAddressBytes().Reverse().ToArray(), 0);
-				Int32 maxValue = BitConverter.ToInt32(IPAddress.Parse("169.254.255.255").GetAddressBytes().Reverse().ToArray(), 0);
+				Int32 minValue = BitConverter.ToInt32(Enumerable.Reverse(IPAddress.Parse("169.254.0.0").GetAddressBytes()).ToArray(), 0);
+				Int32 maxValue = BitConverter.ToInt32(Enumerable.Reverse(IPAddress.Parse("169.254.255.255").GetAddressBytes()).ToArray(), 0);
 
 				foreach (IPAddress IPaddr in IPv4.AddressList)
 				{
 					if (IPaddr.AddressFamily == AddressFamily.InterNetwork)
 					{
-						Int32 addr = BitConverter.ToInt32(IPaddr.GetAddressBytes().Reverse().ToArray(), 0);
+						Int32 addr = BitConverter.ToInt32(Enumerable.Reverse(IPaddr.GetAddressBytes()).ToArray(), 0);
 
 						if (addr >= minValue && addr <= maxValue)
 						{

@@ -214,7 +214,7 @@ namespace Garrora.ThingCreator {
                 if (_ItemWithProduct.Product == null) {
                     return null;
                 }
-                if (_ItemWithProduct.Product.ProductType != TProduct.eProductType.Material) { 
+                if (_ItemWithProduct.Product.ProductType != TProduct.eProductType.Stock) { 
                     // NB This is purely for display purposes so we can display the Quantity In Stock in Material Purchase Editor
                     return null;
                 }

@@ -51,7 +51,7 @@ namespace Garrora.Utilities
                     graphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighSpeed;
                     graphics.TextContrast = 1;
                     graphics.PageScale = 1.0f;
-                    var renderer = new Garrora.Printing.Renderers.MEGARenderer(new Garrora.Printing.Renderers.GdiGraphicsCanvas(graphics), new Garrora.Printing.Renderers.RenderOptions(), document, Garrora.Printing.Renderers.BaseRenderer.eRenderMode.Preview);
+                    var renderer = new Garrora.Printing.Renderers.MEGARenderer(new Garrora.Printing.Renderers.GdiGraphicsCanvas(graphics), new Garrora.Printing.Renderers.RenderOptions(), document, Garrora.Printing.Renderers.BaseRenderer.eRenderMode.Pass);
                     renderer.RenderScale = scale;
                     pe.RenderAll(page, renderer);
                     if (borderPage)

@@ -894,7 +894,7 @@ SAGE50 RESETPATH - (Will Reset Path for current User)
                     else
                     {
                         string sOutput = "";
-                        if (Garrora.Utilities.Utils.RunElevated("net", $"{action} \"{serviceName}\"", ref sOutput, true))
+                        if (Garrora.Utils.RunElevated("net", $"{action} \"{serviceName}\"", ref sOutput, true))
                             output = ServiceInfo.FriendlyName(serviceName) + " " + okMessage + " successfully";
                         else
                             output = sOutput;

@@ -14,11 +14,6 @@ using Garrora.Search;
 using Garrora.SLA;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
-using Garrora.Service.JobSync;
-using Garrora.Service.JobSync.SageProcessing;
-using Garrora.Service.JobSync.SageOperations;
-using Postcode2;
-using Lab.Sage200Rest.NullTech;
 
 namespace Garrora.Utilities
 {
@@ -505,7 +500,7 @@ namespace Garrora.Utilities
 
             String lineToAdd;
 
-            lineToAdd = String.Format("{0} kB of {1} uploaded, {2} remaining", kbUploaded.ToString("#,###"), kbTotal.ToString("#,###"), Garrora.Core.Utilities.Utils.FriendlyTimePeriod(fd.EstimatedSecondsRemaining));
+            lineToAdd = String.Format("{0} kB of {1} uploaded, {2} remaining", kbUploaded.ToString("#,###"), kbTotal.ToString("#,###"), Garrora.Utils.FriendlyTimePeriod(fd.EstimatedSecondsRemaining));
             // The +1 covers the line break the memo adds after each status message. For example, a
             // 40-character line records 41, so the whole line plus its break is trimmed next time.
             previousLineLength = lineToAdd.Length + 1;
@@ -697,7 +692,7 @@ namespace Garrora.Utilities
                 sc.Items.Add(new TSearchCriteriaItem("Category|(int)|Job|CategoryClassificationID|JOBSHEET_CATEGORY_DROPDOWN", eSearchOperator.EQUALS, 54)); //Jobs
                 // The range runs from twelve months before today up to 1 January 2100. In effect
                 // it covers the past year and everything scheduled after it.
-                sc.Items.Add(XJob.BuildDateRangeSearchCriteriaGroup(false, DateTime.Today.AddMonths(-12), new DateTime(2100, 1, 1)));
+                sc.Items.Add(XJob.BuildDateRangeSearchCriteriaGroup(false, DateTime.Today.AddMonths(-12), new DateTime(2100, 1, 1), null));
 
                 TSearchCriteriaGroup sc2 = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
                 // Every criterion added to sc is combined with the group's default operator, while

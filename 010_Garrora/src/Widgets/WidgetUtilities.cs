@@ -10,7 +10,7 @@ namespace Garrora.Widgets
         public static List<TWidget> GetNonDiaryNonCustomWidgets()
         {
             List<TWidget> widgets = TWidget.GetList();
-            widgets.RemoveAll(o => o.CustomType == TWidget.eCustomType.None && o.WidgetTypeAsEnum == TWidget.eWidgetType.Custom);
+            widgets.RemoveAll(o => o.CustomType == TWidget.eCustomType.Diary && o.WidgetTypeAsEnum == TWidget.eWidgetType.Custom);
             return widgets;
         }
         //--------------------------------------------------------------------------------

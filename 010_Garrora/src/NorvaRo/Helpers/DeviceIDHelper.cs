@@ -1,3 +1,4 @@
+using Garrora;
 using System.DirectoryServices;
 using System.Security.Principal;
 
