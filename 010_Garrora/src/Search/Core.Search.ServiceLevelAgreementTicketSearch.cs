@@ -123,6 +123,16 @@ namespace Garrora.Search
             return TServiceLevelAgreementInstance.DatabaseTableName;
         }
 
+        protected override Type GetTBaseType_For_GetList()
+        {
+            return typeof(TServiceLevelAgreementInstance);
+        }
+
+        protected override Type GetVBaseType_For_GetList()
+        {
+            return null;
+        }
+
         protected override void GetJoins(TSearchItem item, List<TSearchQueryBuilder.JoinTable> joinTables, List<string> joinOnClauses)
         {
             if (item is TSearchCriteriaGroup)

@@ -12,7 +12,7 @@ namespace Garrora.Search
 	{
 		protected override List<string> TablesShowingArchivedData()
 		{
-			return new List<string> { TAddress.DatabaseTableName, TRefrigerationSystem.DatabaseTableName };
+			return new List<string> { TAddress.DatabaseTableName, TRefrigerentSystem.DatabaseTableName };
 		}
 
 		protected override string GetPrimaryTableName()
@@ -44,14 +44,14 @@ namespace Garrora.Search
 				if (IsFieldInClass(typeof(TRefrigerentAllocationField.OriginRefrigerantSystem_DoNotUseDirectly), i.Field) || IsFieldInClass(typeof(TRefrigerentAllocationField.RefrigerantSystem), i.Field)) {
 					// Origin and destination use different aliases, so the same table can be
 					// joined twice without a clash.
-					if (AddJoinItem(joinTables, "_ORIGINREFRIGERANTSYSTEM_", TRefrigerationSystem.DatabaseTableName, true)) {
+					if (AddJoinItem(joinTables, "_ORIGINREFRIGERANTSYSTEM_", TRefrigerentSystem.DatabaseTableName.Trim('[', ']'), true)) {
 						// OriginID links to the origin system; the join is added once however many
 						// criteria use it.
 						AddOnClauses(joinOnClauses, "[_ORIGINREFRIGERANTSYSTEM_RefrigerationSystem].[ID]=[RefrigerantAllocation].[OriginID]");
 					}
 				}
 				if (IsFieldInClass(typeof(TRefrigerentAllocationField.DestinationRefrigerantSystem_DoNotUseDirectly), i.Field) || IsFieldInClass(typeof(TRefrigerentAllocationField.RefrigerantSystem), i.Field)) {
-					if (AddJoinItem(joinTables, "_DESTREFRIGERANTSYSTEM_", TRefrigerationSystem.DatabaseTableName, true)) {
+					if (AddJoinItem(joinTables, "_DESTREFRIGERANTSYSTEM_", TRefrigerentSystem.DatabaseTableName.Trim('[', ']'), true)) {
 						AddOnClauses(joinOnClauses, "[_DESTREFRIGERANTSYSTEM_RefrigerationSystem].[ID]=[RefrigerantAllocation].[DestinationID]");
 					}
 				}

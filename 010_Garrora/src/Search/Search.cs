@@ -109,7 +109,7 @@ namespace Garrora.Search
             }
             #endregion
             #region public static string BuildWhereItem(eSearchOperator searchOperator, bool isText, bool isDate, bool isNumber, string fieldName, object value, bool favourDatesRegardlessOfType) 
-            public static string BuildWhereItem(TFieldDescriptor fd, bool isText, string fieldName, object value, object value2, eSearchOperator searchOperator, bool recursive, bool beSensibleWithTheTimeParts = false)
+            public static string BuildWhereItem(Garrora.Search.TFieldDescriptor fd, bool isText, string fieldName, object value, object value2, eSearchOperator searchOperator, bool recursive, bool beSensibleWithTheTimeParts = false)
             {
                 if (searchOperator == eSearchOperator.EQUALS &&
                     value == null)
@@ -642,13 +642,13 @@ namespace Garrora.Search
         protected bool IsFieldInClass(Type t, string field)
         {
             bool found = false;
-            TFieldDescriptor fd = GetFieldDescriptor(field);
+            Garrora.Search.TFieldDescriptor fd = GetFieldDescriptor(field);
 
             foreach (MemberInfo mi in t.GetMembers())
             {
                 if (mi.MemberType == MemberTypes.Field)
                 {
-                    TFieldDescriptor fdCheck = GetFieldDescriptor(t.GetField(mi.Name).GetRawConstantValue().ToString());
+                    Garrora.Search.TFieldDescriptor fdCheck = GetFieldDescriptor(t.GetField(mi.Name).GetRawConstantValue().ToString());
 
                     if (fd.FQFieldName == fdCheck.FQFieldName)
                     {
@@ -790,10 +790,10 @@ namespace Garrora.Search
             allOnClauses.Add("(" + onClauses + ")");
         }
 
-        public static TFieldDescriptor GetFieldDescriptor(string s)
+        public static Garrora.Search.TFieldDescriptor GetFieldDescriptor(string s)
         {
             //Format: Display name | type | table alias | name
-            TFieldDescriptor fd = new TFieldDescriptor();
+            Garrora.Search.TFieldDescriptor fd = new Garrora.Search.TFieldDescriptor();
             fd.fieldSpec = s;
 
             int cellRef = 0;
@@ -1735,7 +1735,7 @@ namespace Garrora.Search
                 {
                     TSearchCriteriaItem cItem = (TSearchCriteriaItem)item;
 
-                    TFieldDescriptor fd = GetFieldDescriptor(cItem.Field);
+                    Garrora.Search.TFieldDescriptor fd = GetFieldDescriptor(cItem.Field);
                     string fieldName = fd.FQFieldName;
 
                     if (this is TCompanySearch && fieldName == "[Company].[SupplierAccountCode]" && Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.Xero)
@@ -1789,7 +1789,7 @@ namespace Garrora.Search
             return whereSQLString;
         }
 
-        private void BuildVirtual(TFieldDescriptor fd, ref string s, TSearchCriteriaItem criteriaItem)
+        private void BuildVirtual(Garrora.Search.TFieldDescriptor fd, ref string s, TSearchCriteriaItem criteriaItem)
         {
             #region INOUT
             if (fd.FQFieldName.Contains("***VIRTUAL_DIRECTION"))
@@ -1805,7 +1805,7 @@ namespace Garrora.Search
 
                 //field = Quantity|(decimal)|StockAllocation|Quantity|
 
-                TFieldDescriptor tfdq = GetFieldDescriptor("Quantity|(decimal)|StockAllocation|Quantity");
+                Garrora.Search.TFieldDescriptor tfdq = GetFieldDescriptor("Quantity|(decimal)|StockAllocation|Quantity");
 
                 if (inout == "IN")
                 {
@@ -1825,11 +1825,11 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdL1 = GetFieldDescriptor("Line 1|(string)|Address|Line1");
-                TFieldDescriptor tfdL2 = GetFieldDescriptor("Line 2|(string)|Address|Line2");
-                TFieldDescriptor tfdL3 = GetFieldDescriptor("Line 3|(string)|Address|Line3");
-                TFieldDescriptor tfdTown = GetFieldDescriptor("Town|(string)|Address|Town");
-                TFieldDescriptor tfdCounty = GetFieldDescriptor("County|(string)|Address|County");
+                Garrora.Search.TFieldDescriptor tfdL1 = GetFieldDescriptor("Line 1|(string)|Address|Line1");
+                Garrora.Search.TFieldDescriptor tfdL2 = GetFieldDescriptor("Line 2|(string)|Address|Line2");
+                Garrora.Search.TFieldDescriptor tfdL3 = GetFieldDescriptor("Line 3|(string)|Address|Line3");
+                Garrora.Search.TFieldDescriptor tfdTown = GetFieldDescriptor("Town|(string)|Address|Town");
+                Garrora.Search.TFieldDescriptor tfdCounty = GetFieldDescriptor("County|(string)|Address|County");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdL1.IsTEXT, tfdL1.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2,
@@ -1859,12 +1859,12 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdL1 = GetFieldDescriptor("Address Line 1|(string)|_ADDRESS_Address|Line1");
-                TFieldDescriptor tfdL2 = GetFieldDescriptor("Address Line 2|(string)|_ADDRESS_Address|Line2");
-                TFieldDescriptor tfdL3 = GetFieldDescriptor("Address Line 3|(string)|_ADDRESS_Address|Line3");
-                TFieldDescriptor tfdTown = GetFieldDescriptor("Address Town|(string)|_ADDRESS_Address|Town");
-                TFieldDescriptor tfdCounty = GetFieldDescriptor("Address County|(string)|_ADDRESS_Address|County");
-                TFieldDescriptor tfdPc = GetFieldDescriptor("Address Postcode|(string)|_ADDRESS_Address|Postcode");
+                Garrora.Search.TFieldDescriptor tfdL1 = GetFieldDescriptor("Address Line 1|(string)|_ADDRESS_Address|Line1");
+                Garrora.Search.TFieldDescriptor tfdL2 = GetFieldDescriptor("Address Line 2|(string)|_ADDRESS_Address|Line2");
+                Garrora.Search.TFieldDescriptor tfdL3 = GetFieldDescriptor("Address Line 3|(string)|_ADDRESS_Address|Line3");
+                Garrora.Search.TFieldDescriptor tfdTown = GetFieldDescriptor("Address Town|(string)|_ADDRESS_Address|Town");
+                Garrora.Search.TFieldDescriptor tfdCounty = GetFieldDescriptor("Address County|(string)|_ADDRESS_Address|County");
+                Garrora.Search.TFieldDescriptor tfdPc = GetFieldDescriptor("Address Postcode|(string)|_ADDRESS_Address|Postcode");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdL1.IsTEXT, tfdL1.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2,
@@ -1898,11 +1898,11 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdL1 = GetFieldDescriptor("Address Line 1|(string)|_ADDRESS_Address|Line1");
-                TFieldDescriptor tfdL2 = GetFieldDescriptor("Address Line 2|(string)|_ADDRESS_Address|Line2");
-                TFieldDescriptor tfdL3 = GetFieldDescriptor("Address Line 3|(string)|_ADDRESS_Address|Line3");
-                TFieldDescriptor tfdTown = GetFieldDescriptor("Address Town|(string)|_ADDRESS_Address|Town");
-                TFieldDescriptor tfdCounty = GetFieldDescriptor("Address County|(string)|_ADDRESS_Address|County");
+                Garrora.Search.TFieldDescriptor tfdL1 = GetFieldDescriptor("Address Line 1|(string)|_ADDRESS_Address|Line1");
+                Garrora.Search.TFieldDescriptor tfdL2 = GetFieldDescriptor("Address Line 2|(string)|_ADDRESS_Address|Line2");
+                Garrora.Search.TFieldDescriptor tfdL3 = GetFieldDescriptor("Address Line 3|(string)|_ADDRESS_Address|Line3");
+                Garrora.Search.TFieldDescriptor tfdTown = GetFieldDescriptor("Address Town|(string)|_ADDRESS_Address|Town");
+                Garrora.Search.TFieldDescriptor tfdCounty = GetFieldDescriptor("Address County|(string)|_ADDRESS_Address|County");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdL1.IsTEXT, tfdL1.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2,
@@ -1932,11 +1932,11 @@ namespace Garrora.Search
             {
                 s += " (";
                 s += "(";
-                TFieldDescriptor tfdRecType = GetFieldDescriptor("Record Type|(string)|Company|RecordType|COMPANY_RECORDTYPE_DROPDOWN");
-                TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|Company|CompanyName");
-                TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|Company|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|Company|Surname");
-                TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|Company|Salutation");
+                Garrora.Search.TFieldDescriptor tfdRecType = GetFieldDescriptor("Record Type|(string)|Company|RecordType|COMPANY_RECORDTYPE_DROPDOWN");
+                Garrora.Search.TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|Company|CompanyName");
+                Garrora.Search.TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|Company|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|Company|Surname");
+                Garrora.Search.TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|Company|Salutation");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdRecType.IsTEXT, tfdRecType.FQFieldName,
                         "COMPANY", "", eSearchOperator.EQUALS);
@@ -1966,11 +1966,11 @@ namespace Garrora.Search
             {
                 s += " (";
                 s += "(";
-                TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
-                TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
-                TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
-                TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
+                Garrora.Search.TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
+                Garrora.Search.TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
+                Garrora.Search.TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
+                Garrora.Search.TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdRecType.IsTEXT, tfdRecType.FQFieldName,
                         "COMPANY", "", eSearchOperator.EQUALS);
@@ -2000,11 +2000,11 @@ namespace Garrora.Search
             {
                 s += " (";
                 s += "(";
-                TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
-                TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
-                TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
-                TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
+                Garrora.Search.TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
+                Garrora.Search.TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
+                Garrora.Search.TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
+                Garrora.Search.TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdRecType.IsTEXT, tfdRecType.FQFieldName,
                         "COMPANY", "", eSearchOperator.EQUALS);
@@ -2034,11 +2034,11 @@ namespace Garrora.Search
             {
                 s += " (";
                 s += "(";
-                TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
-                TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
-                TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
-                TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
+                Garrora.Search.TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
+                Garrora.Search.TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
+                Garrora.Search.TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
+                Garrora.Search.TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdRecType.IsTEXT, tfdRecType.FQFieldName,
                         "COMPANY", "", eSearchOperator.EQUALS);
@@ -2068,11 +2068,11 @@ namespace Garrora.Search
             {
                 s += " (";
                 s += "(";
-                TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
-                TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
-                TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
-                TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
+                Garrora.Search.TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
+                Garrora.Search.TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
+                Garrora.Search.TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
+                Garrora.Search.TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdRecType.IsTEXT, tfdRecType.FQFieldName,
                         "COMPANY", "", eSearchOperator.EQUALS);
@@ -2102,11 +2102,11 @@ namespace Garrora.Search
             {
                 s += " (";
                 s += "(";
-                TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
-                TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
-                TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
-                TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
+                Garrora.Search.TFieldDescriptor tfdRecType = GetFieldDescriptor("RecordType|(bool)|_COMPANY_Company|RecordType");
+                Garrora.Search.TFieldDescriptor tfdComName = GetFieldDescriptor("Company Name|(string)|_COMPANY_Company|CompanyName");
+                Garrora.Search.TFieldDescriptor tfdName = GetFieldDescriptor("Company First Name|(string)|_COMPANY_Company|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Company Surname|(string)|_COMPANY_Company|Surname");
+                Garrora.Search.TFieldDescriptor tfdSalutation = GetFieldDescriptor("Company Salutation|(string)|_COMPANY_Company|Salutation");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdRecType.IsTEXT, tfdRecType.FQFieldName,
                         "COMPANY", "", eSearchOperator.EQUALS);
@@ -2136,8 +2136,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdForename = GetFieldDescriptor("Contact First Name|(string)|_CONTACT_Contact|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Contact Surname|(string)|_CONTACT_Contact|Surname");
+                Garrora.Search.TFieldDescriptor tfdForename = GetFieldDescriptor("Contact First Name|(string)|_CONTACT_Contact|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Contact Surname|(string)|_CONTACT_Contact|Surname");
                 s += TSearchQueryBuilder.BuildWhereItem(false, tfdForename.FQFieldName + "+' '+" + tfdSurname.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2, criteriaItem.Operator);
                 s += " OR ";
@@ -2154,8 +2154,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdForename = GetFieldDescriptor("Contact First Name|(string)|_CONTACT_Contact|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Contact Surname|(string)|_CONTACT_Contact|Surname");
+                Garrora.Search.TFieldDescriptor tfdForename = GetFieldDescriptor("Contact First Name|(string)|_CONTACT_Contact|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Contact Surname|(string)|_CONTACT_Contact|Surname");
                 s += TSearchQueryBuilder.BuildWhereItem(false, tfdForename.FQFieldName + "+' '+" + tfdSurname.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2, criteriaItem.Operator);
                 s += " OR ";
@@ -2172,8 +2172,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.Telephone.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2188,8 +2188,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.Email.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2204,8 +2204,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.Mobile.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2220,8 +2220,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.Fax.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2236,8 +2236,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYADDRESSCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.URL.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2252,8 +2252,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.Telephone.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2268,8 +2268,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.Email.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2284,8 +2284,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.Mobile.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2300,8 +2300,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.Fax.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2316,8 +2316,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
-                TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Contact Item Type|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|ContactType");
+                Garrora.Search.TFieldDescriptor tfdValue = GetFieldDescriptor("Contact Item Value|(string)|_COMPANYCONTACTCONTACTITEMS_ContactItem|Value");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         eContactMethod.URL.ToString(), null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2332,8 +2332,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("ForeignTable|(string)|Address|ForeignTable");
-                TFieldDescriptor tfdForeignID = GetFieldDescriptor("ForeignID|(int)|Address|ForeignID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("ForeignTable|(string)|Address|ForeignTable");
+                Garrora.Search.TFieldDescriptor tfdForeignID = GetFieldDescriptor("ForeignID|(int)|Address|ForeignID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         TCompany.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2348,8 +2348,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("ForeignTable|(string)|_ADDRESS_Address|ForeignTable");
-                TFieldDescriptor tfdForeignID = GetFieldDescriptor("ForeignID|(int)|_ADDRESS_Address|ForeignID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("ForeignTable|(string)|_ADDRESS_Address|ForeignTable");
+                Garrora.Search.TFieldDescriptor tfdForeignID = GetFieldDescriptor("ForeignID|(int)|_ADDRESS_Address|ForeignID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         TCompany.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2365,8 +2365,8 @@ namespace Garrora.Search
                 s += " (";
 
                 s += " (";
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("Type (to)|(string)|RefrigerantAllocation|OriginTable|FGAS_ORIGIN_TYPE_DROPDOWN");
-                TFieldDescriptor tfdForeignID = GetFieldDescriptor("OriginID|(int)|RefrigerantAllocation|OriginID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("Type (to)|(string)|RefrigerantAllocation|OriginTable|FGAS_ORIGIN_TYPE_DROPDOWN");
+                Garrora.Search.TFieldDescriptor tfdForeignID = GetFieldDescriptor("OriginID|(int)|RefrigerantAllocation|OriginID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         TCylinder.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2393,8 +2393,8 @@ namespace Garrora.Search
                 s += " (";
 
                 s += " (";
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("Type (to)|(string)|RefrigerantAllocation|OriginTable|FGAS_ORIGIN_TYPE_DROPDOWN");
-                TFieldDescriptor tfdForeignID = GetFieldDescriptor("OriginID|(int)|RefrigerantAllocation|OriginID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("Type (to)|(string)|RefrigerantAllocation|OriginTable|FGAS_ORIGIN_TYPE_DROPDOWN");
+                Garrora.Search.TFieldDescriptor tfdForeignID = GetFieldDescriptor("OriginID|(int)|RefrigerantAllocation|OriginID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         TRefrigerentSystem.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2421,8 +2421,8 @@ namespace Garrora.Search
                 s += " (";
 
                 s += " (";
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("Type (to)|(string)|RefrigerantAllocation|OriginTable|FGAS_ORIGIN_TYPE_DROPDOWN");
-                TFieldDescriptor tfdForeignID = GetFieldDescriptor("OriginID|(int)|RefrigerantAllocation|OriginID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("Type (to)|(string)|RefrigerantAllocation|OriginTable|FGAS_ORIGIN_TYPE_DROPDOWN");
+                Garrora.Search.TFieldDescriptor tfdForeignID = GetFieldDescriptor("OriginID|(int)|RefrigerantAllocation|OriginID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         TCompany.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2473,7 +2473,7 @@ namespace Garrora.Search
 
                 s += " (";
 
-                TFieldDescriptor tfdI;
+                Garrora.Search.TFieldDescriptor tfdI;
 
                 if (forceOrigin)
                 {
@@ -2509,7 +2509,7 @@ namespace Garrora.Search
                 s += " (";
 
                 s += " (";
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("LocationAddressID|(int)|_ORIGINREFRIGERANTSYSTEM_RefrigerationSystem|LocationAddressID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("LocationAddressID|(int)|_ORIGINREFRIGERANTSYSTEM_RefrigerationSystem|LocationAddressID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         criteriaItem.Value, null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2537,7 +2537,7 @@ namespace Garrora.Search
                 s += " (";
 
                 s += " (";
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("CompanyID|(int)|_ORIGINREFRIGERANTSYSTEM_RefrigerationSystem|CompanyID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("CompanyID|(int)|_ORIGINREFRIGERANTSYSTEM_RefrigerationSystem|CompanyID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         criteriaItem.Value, null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2564,8 +2564,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("LocationForeignTable|(string)|RefrigerantAllocation|LocationForeignTable");
-                TFieldDescriptor tfdForeignID = GetFieldDescriptor("LocationID|(int)|RefrigerantAllocation|LocationID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("LocationForeignTable|(string)|RefrigerantAllocation|LocationForeignTable");
+                Garrora.Search.TFieldDescriptor tfdForeignID = GetFieldDescriptor("LocationID|(int)|RefrigerantAllocation|LocationID");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         TVehicle.DatabaseTableName, null, eSearchOperator.EQUALS);
@@ -2581,8 +2581,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("ForeignTable|(string)|_SITE_Address|ForeignTable");
-                TFieldDescriptor tfdForeignID = GetFieldDescriptor("ForeignID|(int)|_SITE_Address|ForeignID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("ForeignTable|(string)|_SITE_Address|ForeignTable");
+                Garrora.Search.TFieldDescriptor tfdForeignID = GetFieldDescriptor("ForeignID|(int)|_SITE_Address|ForeignID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         TCompany.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2597,12 +2597,12 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdL1 = GetFieldDescriptor("Site Line 1|(string)|_SITE_Address|Line1");
-                TFieldDescriptor tfdL2 = GetFieldDescriptor("Site Line 2|(string)|_SITE_Address|Line2");
-                TFieldDescriptor tfdL3 = GetFieldDescriptor("Site Line 3|(string)|_SITE_Address|Line3");
-                TFieldDescriptor tfdTown = GetFieldDescriptor("Site Town|(string)|_SITE_Address|Town");
-                TFieldDescriptor tfdCounty = GetFieldDescriptor("Site County|(string)|_SITE_Address|County");
-                TFieldDescriptor tfdPc = GetFieldDescriptor("Site Postcode|(string)|_SITE_Address|Postcode");
+                Garrora.Search.TFieldDescriptor tfdL1 = GetFieldDescriptor("Site Line 1|(string)|_SITE_Address|Line1");
+                Garrora.Search.TFieldDescriptor tfdL2 = GetFieldDescriptor("Site Line 2|(string)|_SITE_Address|Line2");
+                Garrora.Search.TFieldDescriptor tfdL3 = GetFieldDescriptor("Site Line 3|(string)|_SITE_Address|Line3");
+                Garrora.Search.TFieldDescriptor tfdTown = GetFieldDescriptor("Site Town|(string)|_SITE_Address|Town");
+                Garrora.Search.TFieldDescriptor tfdCounty = GetFieldDescriptor("Site County|(string)|_SITE_Address|County");
+                Garrora.Search.TFieldDescriptor tfdPc = GetFieldDescriptor("Site Postcode|(string)|_SITE_Address|Postcode");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdL1.IsTEXT, tfdL1.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2,
@@ -2636,12 +2636,12 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdL1 = GetFieldDescriptor("Address Line 1|(string)|_ADDRESS_Address|Line1");
-                TFieldDescriptor tfdL2 = GetFieldDescriptor("Address Line 2|(string)|_ADDRESS_Address|Line2");
-                TFieldDescriptor tfdL3 = GetFieldDescriptor("Address Line 3|(string)|_ADDRESS_Address|Line3");
-                TFieldDescriptor tfdTown = GetFieldDescriptor("Address Town|(string)|_ADDRESS_Address|Town");
-                TFieldDescriptor tfdCounty = GetFieldDescriptor("Address County|(string)|_ADDRESS_Address|County");
-                TFieldDescriptor tfdPc = GetFieldDescriptor("Address Postcode|(string)|_ADDRESS_Address|Postcode");
+                Garrora.Search.TFieldDescriptor tfdL1 = GetFieldDescriptor("Address Line 1|(string)|_ADDRESS_Address|Line1");
+                Garrora.Search.TFieldDescriptor tfdL2 = GetFieldDescriptor("Address Line 2|(string)|_ADDRESS_Address|Line2");
+                Garrora.Search.TFieldDescriptor tfdL3 = GetFieldDescriptor("Address Line 3|(string)|_ADDRESS_Address|Line3");
+                Garrora.Search.TFieldDescriptor tfdTown = GetFieldDescriptor("Address Town|(string)|_ADDRESS_Address|Town");
+                Garrora.Search.TFieldDescriptor tfdCounty = GetFieldDescriptor("Address County|(string)|_ADDRESS_Address|County");
+                Garrora.Search.TFieldDescriptor tfdPc = GetFieldDescriptor("Address Postcode|(string)|_ADDRESS_Address|Postcode");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdL1.IsTEXT, tfdL1.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2,
@@ -2675,12 +2675,12 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdL1 = GetFieldDescriptor("Address Line 1|(string)|_ADDRESS_Address|Line1");
-                TFieldDescriptor tfdL2 = GetFieldDescriptor("Address Line 2|(string)|_ADDRESS_Address|Line2");
-                TFieldDescriptor tfdL3 = GetFieldDescriptor("Address Line 3|(string)|_ADDRESS_Address|Line3");
-                TFieldDescriptor tfdTown = GetFieldDescriptor("Address Town|(string)|_ADDRESS_Address|Town");
-                TFieldDescriptor tfdCounty = GetFieldDescriptor("Address County|(string)|_ADDRESS_Address|County");
-                TFieldDescriptor tfdPc = GetFieldDescriptor("Address Postcode|(string)|_ADDRESS_Address|Postcode");
+                Garrora.Search.TFieldDescriptor tfdL1 = GetFieldDescriptor("Address Line 1|(string)|_ADDRESS_Address|Line1");
+                Garrora.Search.TFieldDescriptor tfdL2 = GetFieldDescriptor("Address Line 2|(string)|_ADDRESS_Address|Line2");
+                Garrora.Search.TFieldDescriptor tfdL3 = GetFieldDescriptor("Address Line 3|(string)|_ADDRESS_Address|Line3");
+                Garrora.Search.TFieldDescriptor tfdTown = GetFieldDescriptor("Address Town|(string)|_ADDRESS_Address|Town");
+                Garrora.Search.TFieldDescriptor tfdCounty = GetFieldDescriptor("Address County|(string)|_ADDRESS_Address|County");
+                Garrora.Search.TFieldDescriptor tfdPc = GetFieldDescriptor("Address Postcode|(string)|_ADDRESS_Address|Postcode");
 
                 s += TSearchQueryBuilder.BuildWhereItem(tfdL1.IsTEXT, tfdL1.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2,
@@ -2714,12 +2714,12 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Type (Engineer/Supplier)|(string)|QualificationItem|ForeignTable|QUALIFICATION_ITEM_TYPE_DROPDOWN");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Type (Engineer/Supplier)|(string)|QualificationItem|ForeignTable|QUALIFICATION_ITEM_TYPE_DROPDOWN");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         TContact.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " And ";
 
-                TFieldDescriptor tfdID = GetFieldDescriptor("ForeignID|(int)|QualificationItem|ForeignID");
+                Garrora.Search.TFieldDescriptor tfdID = GetFieldDescriptor("ForeignID|(int)|QualificationItem|ForeignID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdID.IsTEXT, tfdID.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2, criteriaItem.Operator);
 
@@ -2731,12 +2731,12 @@ namespace Garrora.Search
             {
                 s += " (";
                 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Type (Engineer/Supplier)|(string)|QualificationItem|ForeignTable|QUALIFICATION_ITEM_TYPE_DROPDOWN");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Type (Engineer/Supplier)|(string)|QualificationItem|ForeignTable|QUALIFICATION_ITEM_TYPE_DROPDOWN");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         TContact.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " AND ";
 
-                TFieldDescriptor tfdNLE = GetFieldDescriptor("No Longer Employed|(bool)|_CONTACT_Contact|NoLongerEmployed");
+                Garrora.Search.TFieldDescriptor tfdNLE = GetFieldDescriptor("No Longer Employed|(bool)|_CONTACT_Contact|NoLongerEmployed");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdNLE.IsTEXT, tfdNLE.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2, criteriaItem.Operator);
 
@@ -2754,12 +2754,12 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdType = GetFieldDescriptor("Type (Engineer/Supplier)|(string)|QualificationItem|ForeignTable|QUALIFICATION_ITEM_TYPE_DROPDOWN");
+                Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Type (Engineer/Supplier)|(string)|QualificationItem|ForeignTable|QUALIFICATION_ITEM_TYPE_DROPDOWN");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         TCompany.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " AND ";
 
-                TFieldDescriptor tfdID = GetFieldDescriptor("ForeignID|(int)|QualificationItem|ForeignID");
+                Garrora.Search.TFieldDescriptor tfdID = GetFieldDescriptor("ForeignID|(int)|QualificationItem|ForeignID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdID.IsTEXT, tfdID.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2, criteriaItem.Operator);
 
@@ -2771,7 +2771,7 @@ namespace Garrora.Search
             {
                 if (criteriaItem.Value != null && criteriaItem.Value is Boolean)
                 {
-                    TFieldDescriptor tfdType = GetFieldDescriptor("Valid To|(datetime)|QualificationItem|ValidTo");
+                    Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Valid To|(datetime)|QualificationItem|ValidTo");
 
                     if ((bool)(criteriaItem.Value) == true)
                     {
@@ -2794,7 +2794,7 @@ namespace Garrora.Search
             #region * INVOICED *
             else if (fd.FQFieldName.Contains("***VIRTUAL_INVOICED"))
             {
-                TFieldDescriptor tfd = GetFieldDescriptor("Invoice No|(int)|_INVOICE_Invoice|InvoiceNumber"); //join is made in TInvoiceItemSearch so "_INVOICE_Invoice" match TQuoteItemSearch
+                Garrora.Search.TFieldDescriptor tfd = GetFieldDescriptor("Invoice No|(int)|_INVOICE_Invoice|InvoiceNumber"); //join is made in TInvoiceItemSearch so "_INVOICE_Invoice" match TQuoteItemSearch
 
                 if(criteriaItem.Value is bool)
                 {
@@ -2816,8 +2816,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdForename = GetFieldDescriptor("Contact First Name|(string)|_CONTACT_Contact|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Contact Surname|(string)|_CONTACT_Contact|Surname");
+                Garrora.Search.TFieldDescriptor tfdForename = GetFieldDescriptor("Contact First Name|(string)|_CONTACT_Contact|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Contact Surname|(string)|_CONTACT_Contact|Surname");
                 s += TSearchQueryBuilder.BuildWhereItem(false, tfdForename.FQFieldName + "+' '+" + tfdSurname.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2, criteriaItem.Operator);
                 s += " OR ";
@@ -2834,7 +2834,7 @@ namespace Garrora.Search
 
             else if (fd.FQFieldName.Contains("***VIRTUAL_ISUSED"))
             {
-                TFieldDescriptor tfd = GetFieldDescriptor("Certificate Data|(string)|CertificateData|CertificateJson"); 
+                Garrora.Search.TFieldDescriptor tfd = GetFieldDescriptor("Certificate Data|(string)|CertificateData|CertificateJson"); 
 
                 if (criteriaItem.Value is bool)
                 {
@@ -2865,8 +2865,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdForename = GetFieldDescriptor("First Name|(string)|Contact|FirstName");
-                TFieldDescriptor tfdSurname = GetFieldDescriptor("Surname|(string)|Contact|Surname");
+                Garrora.Search.TFieldDescriptor tfdForename = GetFieldDescriptor("First Name|(string)|Contact|FirstName");
+                Garrora.Search.TFieldDescriptor tfdSurname = GetFieldDescriptor("Surname|(string)|Contact|Surname");
                 s += TSearchQueryBuilder.BuildWhereItem(false, tfdForename.FQFieldName + "+' '+" + tfdSurname.FQFieldName,
                         criteriaItem.Value, criteriaItem.Value2, criteriaItem.Operator);
                 s += " OR ";
@@ -2883,8 +2883,8 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdForeignTable = GetFieldDescriptor("ForeignTable|(int)|_EQUIPMENTLINK_EquipmentLink|ForeignTable");
-                TFieldDescriptor tfdForeignID = GetFieldDescriptor("ForeignID|(int)|_EQUIPMENTLINK_EquipmentLink|ForeignID");
+                Garrora.Search.TFieldDescriptor tfdForeignTable = GetFieldDescriptor("ForeignTable|(int)|_EQUIPMENTLINK_EquipmentLink|ForeignTable");
+                Garrora.Search.TFieldDescriptor tfdForeignID = GetFieldDescriptor("ForeignID|(int)|_EQUIPMENTLINK_EquipmentLink|ForeignID");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdForeignTable.IsTEXT, tfdForeignTable.FQFieldName,
                         TContractVisit.DatabaseTableName, null, eSearchOperator.EQUALS);
                 s += " AND ";
@@ -2899,12 +2899,12 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdIsActive = GetFieldDescriptor("SLA Active|(bool)|ServiceLevelAgreementInstance|IsActive|BOOLEAN_YESNO_DROPDOWN");
+                Garrora.Search.TFieldDescriptor tfdIsActive = GetFieldDescriptor("SLA Active|(bool)|ServiceLevelAgreementInstance|IsActive|BOOLEAN_YESNO_DROPDOWN");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdIsActive.IsTEXT, tfdIsActive.FQFieldName,
                         true, null, eSearchOperator.EQUALS);
                 s += " AND ([ServiceLevelAgreementInstance].[StartDateTime] < CONVERT(datetime2, '" + DateTime.UtcNow.ToString("s", CultureInfo.InvariantCulture) + "', 126))";
                 s += " AND ";
-                TFieldDescriptor tfdTriggerTime = GetFieldDescriptor("TriggerTime|(int)|ServiceLevelAgreementInstance|TriggerTime");                
+                Garrora.Search.TFieldDescriptor tfdTriggerTime = GetFieldDescriptor("TriggerTime|(int)|ServiceLevelAgreementInstance|TriggerTime");                
                 s += TSearchQueryBuilder.BuildWhereItem(tfdTriggerTime.IsTEXT, tfdTriggerTime.FQFieldName,
                         0, null, eSearchOperator.MORE_THAN);
 
@@ -2919,12 +2919,12 @@ namespace Garrora.Search
             {
                 s += " (";
 
-                TFieldDescriptor tfdIsActive = GetFieldDescriptor("SLA Active|(bool)|ServiceLevelAgreementInstance|IsActive|BOOLEAN_YESNO_DROPDOWN");
+                Garrora.Search.TFieldDescriptor tfdIsActive = GetFieldDescriptor("SLA Active|(bool)|ServiceLevelAgreementInstance|IsActive|BOOLEAN_YESNO_DROPDOWN");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdIsActive.IsTEXT, tfdIsActive.FQFieldName,
                         true, null, eSearchOperator.EQUALS);
                 s += " AND ([ServiceLevelAgreementInstance].[StartDateTime] < CONVERT(datetime2, '" + DateTime.UtcNow.ToString("s", CultureInfo.InvariantCulture) + "', 126))";
                 s += " AND ";
-                TFieldDescriptor tfdTriggerTime = GetFieldDescriptor("TriggerTime|(int)|ServiceLevelAgreementInstance|TriggerTime");
+                Garrora.Search.TFieldDescriptor tfdTriggerTime = GetFieldDescriptor("TriggerTime|(int)|ServiceLevelAgreementInstance|TriggerTime");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdTriggerTime.IsTEXT, tfdTriggerTime.FQFieldName,
                         0, null, eSearchOperator.MORE_THAN);
 

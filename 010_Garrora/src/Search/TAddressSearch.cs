@@ -9,50 +9,50 @@ namespace Garrora.Search
     /// </summary>
     public class TAddressField : TSearchableFieldClass
     {
-        public const string addressTable = TAddress.DatabaseTableName;
+        public const string addressTable = "Address";
         [GarroraCanFilter]
-        public const string ID = TAddress.IDFriendlyName + "|(int)|" + TAddress.DatabaseTableName + "|" + TAddress.IDField;
+        public const string ID = "ID" + "|(int)|" + "Address" + "|" + "ID";
 
         [GarroraCanFilter]
-        public const string Grouping = TAddress.GroupingFriendlyName + "|(int)|" + TAddress.DatabaseTableName + "|" + TAddress.GroupingField;
+        public const string Grouping = "Grouping" + "|(int)|" + "Address" + "|" + "Grouping";
 
         [GarroraCanFilter]
-        public const string ForeignID = TAddress.ForeignIDFriendlyName + "|(int)|" + TAddress.DatabaseTableName + "|" + TAddress.ForeignIDField;
+        public const string ForeignID = "Foreign ID" + "|(int)|" + "Address" + "|" + "ForeignID";
 
         [GarroraCanFilter]
-        public const string ForeignTable = TAddress.ForeignTableFriendlyName + "|(string)|" + TAddress.DatabaseTableName + "|" + TAddress.ForeignTableField;
+        public const string ForeignTable = "Foreign Table" + "|(string)|" + "Address" + "|" + "ForeignTable";
 
         [GarroraCanFilter]
-        public const string CurrentVersion = TAddress.CurrentVersionFriendlyName + "|(bool)|" + TAddress.DatabaseTableName + "|" + TAddress.CurrentVersionField;
+        public const string CurrentVersion = "Current Version" + "|(bool)|" + "Address" + "|" + "CurrentVersion";
 
         [GarroraCanFilter]
-        public const string Description = TAddress.DescriptionFriendlyName + "|(string)|" + TAddress.DatabaseTableName + "|" + TAddress.DescriptionField;
+        public const string Description = "Description" + "|(string)|" + "Address" + "|" + "Description";
 
         [GarroraCanFilter]
-        public const string Line1 = TAddress.Line1FriendlyName + "|(string)|" + TAddress.DatabaseTableName + "|" + TAddress.Line1Field;
+        public const string Line1 = "Line 1" + "|(string)|" + "Address" + "|" + "Line1";
 
         [GarroraCanFilter]
-        public const string Line2 = TAddress.Line2FriendlyName + "|(string)|" + TAddress.DatabaseTableName + "|" + TAddress.Line2Field;
+        public const string Line2 = "Line 2" + "|(string)|" + "Address" + "|" + "Line2";
 
         [GarroraCanFilter]
-        public const string Line3 = TAddress.Line3FriendlyName + "|(string)|" + TAddress.DatabaseTableName + "|" + TAddress.Line3Field;
+        public const string Line3 = "Line 3" + "|(string)|" + "Address" + "|" + "Line3";
 
         [GarroraCanFilter]
-        public const string Town = TAddress.TownFriendlyName + "|(string)|" + TAddress.DatabaseTableName + "|" + TAddress.TownField;
+        public const string Town = "Town" + "|(string)|" + "Address" + "|" + "Town";
 
         [GarroraCanFilter]
-        public const string County = TAddress.CountyFriendlyName + "|(string)|" + TAddress.DatabaseTableName + "|" + TAddress.CountyField;
+        public const string County = "County" + "|(string)|" + "Address" + "|" + "County";
 
         [GarroraCanFilter]
-        public const string Postcode = TAddress.PostcodeFriendlyName + "|(string)|" + TAddress.DatabaseTableName + "|" + TAddress.PostcodeField;
+        public const string Postcode = "Postcode" + "|(string)|" + "Address" + "|" + "Postcode";
 
         [GarroraCanFilter]
-        public const string MainAddress = TAddress.MainAddressFriendlyName + "|(bool)|" + TAddress.DatabaseTableName + "|" + TAddress.MainAddressField;
+        public const string MainAddress = "Main Address" + "|(bool)|" + "Address" + "|" + "MainAddress";
         /// <summary>
         /// Draft has no GarroraCanFilter attribute, unlike the other fields here. The column name
         /// "__Draft" is written literally rather than taken from TAddress.
         /// </summary>
-        public const string Draft = "__Draft" + "|(bool)|" + TAddress.DatabaseTableName + "|" + "__Draft";
+        public const string Draft = "__Draft" + "|(bool)|" + "Address" + "|" + "__Draft";
     }
 
     /// <summary>

@@ -10,21 +10,21 @@ namespace Garrora.Search
     /// </summary>
     public class TBatchLocationLinkField : TSearchableFieldClass
     {
-        private const string bllTable = TBatchLocationLink.DatabaseTableName;
+        private const string bllTable = "BatchLocationLink";
         /// <summary>
         /// The "_BATCH_" prefix must equal the alias passed to AddJoinItem in
         /// TBatchLocationLinkSearch.GetJoins, or the column reference will not resolve.
         /// </summary>
-        private const string batchTable = "_BATCH_" + TBatch.DatabaseTableName;
-        private const string productTable = "_PRODUCT_" + TProduct.DatabaseTableName;
+        private const string batchTable = "_BATCH_" + "Batch";
+        private const string productTable = "_PRODUCT_" + "Product";
 
 
         [GarroraCanFilter(false, false)]
-        public const string ProductID = TProduct.FriendlyName + "|(int)|" + TBatchLocationLink.DatabaseTableName + "|" + TProduct.ForeignKeyField + "|" + "PRODUCT_SELECT_BUTTON";
+        public const string ProductID = "Product" + "|(int)|" + "BatchLocationLink" + "|" + "ProductID" + "|" + "PRODUCT_SELECT_BUTTON";
         [GarroraCanFilter(false, false)]
-        public const string ProductLocationID = "Location" + "|(int)|" + TBatchLocationLink.DatabaseTableName + "|" + TProductLocation.ForeignKeyField + "|" + "PRODUCT_LOCATION_SELECT_BUTTON";
+        public const string ProductLocationID = "Location" + "|(int)|" + "BatchLocationLink" + "|" + "ProductLocationID" + "|" + "PRODUCT_LOCATION_SELECT_BUTTON";
         [GarroraCanFilter(false, false)]
-        public const string BINRef = "BIN Ref" + "|(string)|" + TBatchLocationLink.DatabaseTableName + "|" + TProductLocation.BINRefField;
+        public const string BINRef = "BIN Ref" + "|(string)|" + "BatchLocationLink" + "|" + "BINRef";
 
         #region Batch Class
         /// <summary>
@@ -34,13 +34,13 @@ namespace Garrora.Search
         public class Batch
         {
             [GarroraCanFilter(false, false)]
-            public const string Serial = "Serial" + "|(string)|" + batchTable + "|" + TBatch.SerialNoField;
+            public const string Serial = "Serial" + "|(string)|" + batchTable + "|" + "SerialNo";
             [GarroraCanFilter(false, false)]
-            public const string BatchRef = TBatch.BatchRefFriendly + "|(string)|" + batchTable + "|" + TBatch.BatchRefField;
+            public const string BatchRef = "Batch Ref" + "|(string)|" + batchTable + "|" + "BatchRef";
             [GarroraCanFilter(false, false)]
-            public const string ExpiryDate = TBatch.ExpiryDateFriendly + "|(datetime)|" + batchTable + "|" + TBatch.ExpiryDateField;
+            public const string ExpiryDate = "Expiry Date" + "|(datetime)|" + batchTable + "|" + "ExpiryDate";
             [GarroraCanFilter(false, false)]
-            public const string ReceivedDate = TBatch.ReceivedDateFriendly + "|(datetime)|" + batchTable + "|" + TBatch.ReceivedDateField;
+            public const string ReceivedDate = "Received Date" + "|(datetime)|" + batchTable + "|" + "ReceivedDate";
         }
         #endregion
 
@@ -52,11 +52,11 @@ namespace Garrora.Search
         public class Product
         {
             [GarroraCanFilter(false, false)]
-            public const string ProductCode = "Product Code" + "|(string)|" + productTable + "|" + TProduct.ProductCodeField;
+            public const string ProductCode = "Product Code" + "|(string)|" + productTable + "|" + "ProductCode";
             [GarroraCanFilter(false, false)]
-            public const string Description = "Product Description" + "|(string)|" + productTable + "|" + TProduct.DescriptionField;
+            public const string Description = "Product Description" + "|(string)|" + productTable + "|" + "Description";
             [GarroraCanFilter(false, false)]
-            public const string CategoryID = "Product Category" + "|(int)|" + productTable + "|" + TProductCategory.ForeignKeyField + "|" + "PRODUCT_CATEGORY_DROPDOWN";
+            public const string CategoryID = "Product Category" + "|(int)|" + productTable + "|" + "ProductCategoryID" + "|" + "PRODUCT_CATEGORY_DROPDOWN";
         }
         #endregion
     }
@@ -135,17 +135,17 @@ namespace Garrora.Search
                 {
                     // ON clauses are added only when AddJoinItem returns true. The join is on the
                     // link's BatchID column.
-                    if (AddJoinItem(joinTables, "_BATCH_", TBatch.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_BATCH_", TBatch.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_BATCH_" + TBatch.DatabaseTableName + "].[ID]=[" + TBatchLocationLink.DatabaseTableName + "].[BatchID]");
+                        AddOnClauses(joinOnClauses, "[_BATCH_" + TBatch.DatabaseTableName.Trim('[', ']') + "].[ID]=[" + TBatchLocationLink.DatabaseTableName.Trim('[', ']') + "].[BatchID]");
                     }
                 }
                 // Product
                 else if (IsFieldInClass(typeof(TBatchLocationLinkField.Product), tSearchCriteriaItem.Field))
                 {
-                    if (AddJoinItem(joinTables, "_PRODUCT_", TProduct.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_PRODUCT_", TProduct.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_PRODUCT_" + TProduct.DatabaseTableName + "].[ID]=[" + TBatchLocationLink.DatabaseTableName + "].[" + TProduct.ForeignKeyField + "]");
+                        AddOnClauses(joinOnClauses, "[_PRODUCT_" + TProduct.DatabaseTableName.Trim('[', ']') + "].[ID]=[" + TBatchLocationLink.DatabaseTableName.Trim('[', ']') + "].[" + "ProductID" + "]");
                     }
                 }
             }

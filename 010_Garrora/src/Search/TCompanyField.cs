@@ -36,7 +36,7 @@ namespace Garrora.Search
         /// These table names are also written out as literals inside the descriptors below. A
         /// rename must change both the constant and every descriptor that uses the name.
         /// </summary>
-        private const string companyTable = "Company";
+        public const string companyTable = "Company";
         private const string companyAddressTable = "_ADDRESS_Address";
         private const string companyAddressContactItemsTable = "_COMPANYADDRESSCONTACTITEMS_ContactItem";
         private const string companyContactContactItemsTable = "_COMPANYCONTACTCONTACTITEMS_ContactItem";

@@ -13,7 +13,7 @@ namespace Garrora.Search
     {
         public List<VCompany> GetViewList(TSearchCriteriaItem item)
         {
-            return GetViewList(item, new VCompany.eData[] { VCompany.eData.Default });
+            return GetViewList(item, new VCompany.eData[] { VCompany.eData.CompanyName });
         }
 
         public List<VCompany> GetViewList(TSearchCriteriaItem item, VCompany.eData[] selectedData)
@@ -25,7 +25,7 @@ namespace Garrora.Search
 
         public List<VCompany> GetViewList(TSearchCriteriaGroup group)
         {
-            return GetViewList(group, new VCompany.eData[] { VCompany.eData.Default });
+            return GetViewList(group, new VCompany.eData[] { VCompany.eData.CompanyName });
         }
 
         public List<VCompany> GetViewList(TSearchCriteriaGroup group, VCompany.eData[] selectedData)

@@ -9,16 +9,16 @@ namespace Garrora.Search
 	/// </summary>
 	public class TContactItemField : TSearchableFieldClass
 	{
-		public const string contactItemTable = TContactItem.DatabaseTableName;
+		public const string contactItemTable = "ContactItem";
 
 		[GarroraCanFilter(false, true)]
-		public const string ForeignTable = TContactItem.ForeignTableFriendlyName + "|(string)|" + TContactItem.DatabaseTableName + "|" + TContactItem.ForeignTableField;
+		public const string ForeignTable = "Foreign Table" + "|(string)|" + "ContactItem" + "|" + "ForeignTable";
 
 		[GarroraCanFilter(false, true)]
-		public const string Value = TContactItem.ValueFriendlyName + "|(string)|" + TContactItem.DatabaseTableName + "|" + TContactItem.ValueField;
+		public const string Value = "Value" + "|(string)|" + "ContactItem" + "|" + "Value";
 
 		[GarroraCanFilter(false, true)]
-		public const string ContactType = TContactItem.ContactTypeFriendlyName + "|(string)|" + TContactItem.DatabaseTableName + "|" + TContactItem.ContactTypeField;
+		public const string ContactType = "Contact Type" + "|(string)|" + "ContactItem" + "|" + "ContactType";
 	}
 
 	public class TContactItemSearch : TSearch

@@ -10,14 +10,14 @@ namespace Garrora.Search
     /// </summary>
     public class TContractAddressLinkField : TSearchableFieldClass
 	{
-		public const string contractAddressLinkTable = TContractAddressLink.DatabaseTableName;
-		public const string contractTable = "_CONTRACT_" + TContract.DatabaseTableName;
+		public const string contractAddressLinkTable = "ContractAddressLink";
+		public const string contractTable = "_CONTRACT_" + "Contract";
 
 		[GarroraCanFilter(false, true)]
-		public const string ContractID = TContractAddressLink.ContractIDFriendlyName + "|(int)|" + TContractAddressLink.DatabaseTableName + "|" + TContractAddressLink.ContractIDField;
+		public const string ContractID = "Contract ID" + "|(int)|" + "ContractAddressLink" + "|" + "ContractID";
 
 		[GarroraCanFilter(false, true)]
-		public const string AddressGrouping = TContractAddressLink.AddressGroupingFriendlyName + "|(int)|" + TContractAddressLink.DatabaseTableName + "|" + TContractAddressLink.AddressGroupingField;
+		public const string AddressGrouping = "Address Grouping" + "|(int)|" + "ContractAddressLink" + "|" + "AddressGrouping";
 	}
 
 	/// <summary>
@@ -65,9 +65,9 @@ namespace Garrora.Search
 		/// </summary>
 		protected override void GetForcedJoins(List<TSearchQueryBuilder.JoinTable> joinTables, List<string> joinOnClauses)
 		{
-			if (AddINNERJoinItem(joinTables, "_CONTRACT_", TContract.DatabaseTableName, TContract.DatabaseTableName, true))
+			if (AddINNERJoinItem(joinTables, "_CONTRACT_", TContract.DatabaseTableName.Trim('[', ']'), TContract.DatabaseTableName.Trim('[', ']'), true))
 			{
-				AddOnClauses(joinOnClauses, "[_CONTRACT_" + TContract.DatabaseTableName + "].[" + TContract.IDField + "]=[" + TContractAddressLink.DatabaseTableName + "].[" + TContractAddressLink.ContractIDField + "]");
+				AddOnClauses(joinOnClauses, "[_CONTRACT_" + TContract.DatabaseTableName.Trim('[', ']') + "].[" + "ID" + "]=[" + TContractAddressLink.DatabaseTableName.Trim('[', ']') + "].[" + "ContractID" + "]");
 			}
 		}
 

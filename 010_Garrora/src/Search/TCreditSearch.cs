@@ -69,7 +69,7 @@ namespace Garrora.Search
         /// order of the checks matters: link-table aliases are tested before classification
         /// aliases, and deeper nested classes before their parents.
         /// </summary>
-        protected override void GetJoins(Garrora.SearchingFramework.TSearchItem item, List<TSearchQueryBuilder.JoinTable> joinTables, List<string> joinOnClauses)
+        protected override void GetJoins(TSearchItem item, List<TSearchQueryBuilder.JoinTable> joinTables, List<string> joinOnClauses)
         {
             if (item is TSearchCriteriaGroup)
             {
@@ -78,7 +78,7 @@ namespace Garrora.Search
                     GetJoins(searchItem, joinTables, joinOnClauses);
                 }
             }
-            else if (item is Garrora.SearchingFramework.TSearchCriteriaItem)
+            else if (item is TSearchCriteriaItem)
             {
                 TSearchCriteriaItem Table = (TSearchCriteriaItem)item;
                 // Must come before the _CLASSIFICATION_Classification check below, which would not

@@ -10,19 +10,19 @@ namespace Garrora.Search
 	/// </summary>
 	public class TDocumentSearchField : TSearchableFieldClass
 	{
-		public const string documentTable = TDocument.DatabaseTableName;
+		public const string documentTable = "Document";
 
 		[GarroraCanFilter(false, true)]
-		public const string ForeignGrouping = TDocument.ForeignGroupingFriendlyName + "|(int)|" + TDocument.DatabaseTableName + "|" + TDocument.ForeignGroupingField;
+		public const string ForeignGrouping = "Foreign Grouping" + "|(int)|" + "Document" + "|" + "ForeignGrouping";
 
 		[GarroraCanFilter(false, true)]
-		public const string ForeignID = TDocument.ForeignIDFriendlyName + "|(int)|" + TDocument.DatabaseTableName + "|" + TDocument.ForeignIDField;
+		public const string ForeignID = "Foreign ID" + "|(int)|" + "Document" + "|" + "ForeignID";
 
 		[GarroraCanFilter(false, true)]
-		public const string ForeignTable = TDocument.ForeignTableFriendlyName + "|(string)|" + TDocument.DatabaseTableName + "|" + TDocument.ForeignTableField;
+		public const string ForeignTable = "Foreign Table" + "|(string)|" + "Document" + "|" + "ForeignTable";
 
 		[GarroraCanFilter(false, true)]
-		public const string AvailableInRemote = TDocument.AvailableInRemoteFriendlyName + "|(bool)|" + TDocument.DatabaseTableName + "|" + TDocument.AvailableInRemoteField;
+		public const string AvailableInRemote = "Available In Remote" + "|(bool)|" + "Document" + "|" + "AvailableInRemote";
 	}
 
 	/// <summary>

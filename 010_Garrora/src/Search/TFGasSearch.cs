@@ -59,7 +59,7 @@ namespace Garrora.Search
         /// </summary>
         protected override void GetForcedJoins(List<TSearchQueryBuilder.JoinTable> joinTables, List<string> joinOnClauses)
         {
-            if (this.AddINNERJoinItem(joinTables, "_JOB_", "Job", forcedSelect: "Job", mandatory: true))
+            if (this.AddINNERJoinItem(joinTables, "_JOB_", "Job", "Job", true))
             {
                 this.AddOnClauses(joinOnClauses,
                     "[_JOB_Job].[ID]=[FGas].[JobID]"
@@ -67,7 +67,7 @@ namespace Garrora.Search
             }
         }
 
-        protected override void GetJoins(Garrora.SearchingFramework.TSearchItem item, List<TSearchQueryBuilder.JoinTable> joinTables, List<string> joinOnClauses)
+        protected override void GetJoins(TSearchItem item, List<TSearchQueryBuilder.JoinTable> joinTables, List<string> joinOnClauses)
         {
             if (item is TSearchCriteriaGroup)
             {
@@ -76,7 +76,7 @@ namespace Garrora.Search
                     GetJoins(searchItem, joinTables, joinOnClauses);
                 }
             }
-            else if (item is Garrora.SearchingFramework.TSearchCriteriaItem)
+            else if (item is TSearchCriteriaItem)
             {
                 TSearchCriteriaItem Table = (TSearchCriteriaItem)item;
 
@@ -115,7 +115,7 @@ namespace Garrora.Search
                 {
                     // Same alias and ON clause as the forced join. The true/false result from
                     // AddJoinItem keeps the ON clause from being added twice.
-                    if (AddJoinItem(joinTables, "_JOB_", "Job", forcedSelect: "Job", mandatory: true, forcedOuter: false))
+                    if (AddINNERJoinItem(joinTables, "_JOB_", "Job", "Job", true))
                     {
                         AddOnClauses(joinOnClauses,
                             "[_JOB_Job].[ID]=[FGas].[JobID]"
@@ -126,12 +126,12 @@ namespace Garrora.Search
                 {
                     // A second copy of the job under _JOBADDRESS_, inner-joined, so the site
                     // filter runs through the job's location address.
-                    if (AddJoinItem(joinTables, "_JOBADDRESS_", "Job", forcedSelect: "Job", mandatory: true, forcedOuter: false))
+                    if (AddINNERJoinItem(joinTables, "_JOBADDRESS_", "Job", "Job", true))
                     {
                         AddOnClauses(joinOnClauses,
                             "[_JOBADDRESS_Job].[ID]=[FGas].[JobID]"
                             );
-                        AddJoinItem(joinTables, "_JOBADDRESS_", "Address", forcedSelect: "Address");
+                        AddJoinItem(joinTables, "_JOBADDRESS_", "Address", "Address");
                         AddOnClauses(joinOnClauses,
                             "[_JOBADDRESS_Address].[ID]=[_JOBADDRESS_Job].[LocationAddressID]"
                             );

@@ -136,16 +136,16 @@ namespace Garrora.Search
                     // time, when AddJoinItem returns true, so repeated criteria do not duplicate
                     // aliases. This ON clause uses the unprefixed job table, which is not joined
                     // by this branch.
-                    if (AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TClassificationLink.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TClassificationLink.DatabaseTableName.Trim('[', ']'), true))
                     {
                         // create join from [_JOB_CLASSIFICATION_ClassificationLink] to [Job]
-                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName + "].[ForeignTable]='JobSheet'", "[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName + "].[ForeignID]=[" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]");
+                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName.Trim('[', ']') + "].[ForeignTable]='JobSheet'", "[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName.Trim('[', ']') + "].[ForeignID]=[" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]");
 
                         // create join from [_JOB_CLASSIFICATION_Classification] to [_JOB_CLASSIFICATION_ClassificationLink]
-                        AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TClassification.DatabaseTableName);
+                        AddJoinItem(joinTables, "_JOB_CLASSIFICATION_", Data.TClassification.DatabaseTableName.Trim('[', ']'));
                         // Adding the classification join is tied to the link join having been
                         // added, which keeps the pair together.
-                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TClassification.DatabaseTableName + "].[" + Data.TClassification.TableColumns.ID + "]=[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName + "].[ClassificationID]");
+                        AddOnClauses(joinOnClauses, "[_JOB_CLASSIFICATION_" + Data.TClassification.DatabaseTableName.Trim('[', ']') + "].[" + Data.TClassification.TableColumns.ID + "]=[_JOB_CLASSIFICATION_" + Data.TClassificationLink.DatabaseTableName.Trim('[', ']') + "].[ClassificationID]");
                     }
                 }
                 
@@ -154,9 +154,9 @@ namespace Garrora.Search
                 {
                     // The contact is the engineer on the booking and is joined through the
                     // booking's ContactID.
-                    if (AddJoinItem(joinTables, "_CONTACT_", Data.TContact.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_CONTACT_", Data.TContact.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_CONTACT_" + Data.TContact.DatabaseTableName + "].[" + Data.TContact.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ContactID + "]");
+                        AddOnClauses(joinOnClauses, "[_CONTACT_" + Data.TContact.DatabaseTableName.Trim('[', ']') + "].[" + Data.TContact.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ContactID + "]");
                     }
                 }
 
@@ -166,9 +166,9 @@ namespace Garrora.Search
                     // Bookings point at their owner through the ForeignTable and ForeignID pair.
                     // The ForeignTable check keeps a booking from matching a job that has the same
                     // ID as a record in another table.
-                    if (AddJoinItem(joinTables, "_JOB_", Data.TJob.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_JOB_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_JOB_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
+                        AddOnClauses(joinOnClauses, "[_JOB_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
                     }
                 }
 
@@ -178,14 +178,14 @@ namespace Garrora.Search
                     // Each branch joins its own aliased copy of the job table, such as _COMPANY_,
                     // so two branches used together do not collide on one alias but do join the
                     // job table twice.
-                    if (AddJoinItem(joinTables, "_COMPANY_", Data.TJob.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_COMPANY_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_COMPANY_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
+                        AddOnClauses(joinOnClauses, "[_COMPANY_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
 
                         // The company is joined from the _COMPANY_ job copy and not from the
                         // booking, so the job join above has to come first.
-                        AddJoinItem(joinTables, "_COMPANY_", Data.TCompany.DatabaseTableName);
-                        AddOnClauses(joinOnClauses, "[_COMPANY_" + Data.TCompany.DatabaseTableName + "].[" + Data.TCompany.TableColumns.ID + "]=[_COMPANY_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.CompanyID + "]");
+                        AddJoinItem(joinTables, "_COMPANY_", Data.TCompany.DatabaseTableName.Trim('[', ']'));
+                        AddOnClauses(joinOnClauses, "[_COMPANY_" + Data.TCompany.DatabaseTableName.Trim('[', ']') + "].[" + Data.TCompany.TableColumns.ID + "]=[_COMPANY_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.CompanyID + "]");
                     }
                 }
 
@@ -194,13 +194,13 @@ namespace Garrora.Search
                 {
                     // Job equipment also points to its owner through ForeignTable and ForeignID;
                     // the ForeignTable test restricts it to rows owned by jobs.
-                    if (AddJoinItem(joinTables, "_EQUIPMENTLINK_", Data.TJob.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_EQUIPMENTLINK_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_EQUIPMENTLINK_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
+                        AddOnClauses(joinOnClauses, "[_EQUIPMENTLINK_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
                         // A job with several equipment rows makes a booking appear once per
                         // matching row.
-                        AddJoinItem(joinTables, "_EQUIPMENTLINK_", Data.TJobEquipment.DatabaseTableName);
-                        AddOnClauses(joinOnClauses, "[_EQUIPMENTLINK_" + Data.TJobEquipment.DatabaseTableName + "].[" + Data.TJobEquipment.TableColumns.ForeignID + "]=[_EQUIPMENTLINK_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "] AND [_EQUIPMENTLINK_" + Data.TJobEquipment.DatabaseTableName + "].[" + Data.TJobEquipment.TableColumns.ForeignTable + "]='" + Data.TJob.DatabaseTableName + "' ");
+                        AddJoinItem(joinTables, "_EQUIPMENTLINK_", Data.TEquipmentLink.DatabaseTableName.Trim('[', ']'));
+                        AddOnClauses(joinOnClauses, "[_EQUIPMENTLINK_" + Data.TEquipmentLink.DatabaseTableName.Trim('[', ']') + "].[" + "ForeignID" + "]=[_EQUIPMENTLINK_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "] AND [_EQUIPMENTLINK_" + Data.TEquipmentLink.DatabaseTableName.Trim('[', ']') + "].[" + "ForeignTable" + "]='" + Data.TJob.DatabaseTableName + "' ");
                     }
                 }
 
@@ -209,11 +209,11 @@ namespace Garrora.Search
                 {
                     // The Address ID is matched against the job's LocationCompanyID, a company id
                     // and not an address id, so this branch joins on that column as written.
-                    if (AddJoinItem(joinTables, "_COMPANYADDRESS_", Data.TJob.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_COMPANYADDRESS_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_COMPANYADDRESS_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
-                        AddJoinItem(joinTables, "_COMPANYADDRESS_", Data.TAddress.DatabaseTableName);
-                        AddOnClauses(joinOnClauses, "[_COMPANYADDRESS_" + Data.TAddress.DatabaseTableName + "].[" + Data.TAddress.TableColumns.ID + "]=[_COMPANYADDRESS_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.LocationCompanyID + "]");
+                        AddOnClauses(joinOnClauses, "[_COMPANYADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
+                        AddJoinItem(joinTables, "_COMPANYADDRESS_", Data.TAddress.DatabaseTableName.Trim('[', ']'));
+                        AddOnClauses(joinOnClauses, "[_COMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[" + Data.TAddress.TableColumns.ID + "]=[_COMPANYADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.LocationCompanyID + "]");
                     }
                 }
 
@@ -222,13 +222,13 @@ namespace Garrora.Search
                 {
                     // Checked after Job.Company.Address; these are else-if branches, so a field
                     // matches only the first class test that accepts it.
-                    if (AddJoinItem(joinTables, "_LOCATIONADDRESS_", Data.TJob.DatabaseTableName, true))
+                    if (AddJoinItem(joinTables, "_LOCATIONADDRESS_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
                     {
-                        AddOnClauses(joinOnClauses, "[_LOCATIONADDRESS_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
-                        AddJoinItem(joinTables, "_LOCATIONADDRESS_", Data.TAddress.DatabaseTableName);
+                        AddOnClauses(joinOnClauses, "[_LOCATIONADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
+                        AddJoinItem(joinTables, "_LOCATIONADDRESS_", Data.TAddress.DatabaseTableName.Trim('[', ']'));
                         // Joined on the job's LocationAddressID, so this is the site address
                         // rather than the customer's address.
-                        AddOnClauses(joinOnClauses, "[_LOCATIONADDRESS_" + Data.TAddress.DatabaseTableName + "].[" + Data.TAddress.TableColumns.ID + "]=[_LOCATIONADDRESS_" + Data.TJob.DatabaseTableName + "].[" + Data.TJob.TableColumns.LocationAddressID + "]");
+                        AddOnClauses(joinOnClauses, "[_LOCATIONADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[" + Data.TAddress.TableColumns.ID + "]=[_LOCATIONADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.LocationAddressID + "]");
                     }
                 }
             }

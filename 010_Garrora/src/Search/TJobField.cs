@@ -414,7 +414,7 @@ namespace Garrora.Search
             [GarroraCanFilter(false, false)]
             public const string EquipmentID = Description_EQUIPMENT_SELECT_BUTTON
                + Seperators.PRIMARYTABLE + jobEquipmentTable
-               + Seperators.PRIMARYTABLEFIELDNAME + Garrora.Data.TJobEquipment.TableColumns.EquipmentID
+               + Seperators.PRIMARYTABLEFIELDNAME + "EquipmentID"
                + Seperators.INPUTCONTROL + EQUIPMENT_SELECT_BUTTON;
         }
 

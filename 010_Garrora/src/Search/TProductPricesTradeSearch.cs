@@ -8,13 +8,13 @@ namespace Garrora.Search
     /// </summary>
     public class TProductPricesTradeField : TSearchableFieldClass
     {
-        private const string productpricesTradeTable = TProductPricesTrade.DatabaseTableName;
+        private const string productpricesTradeTable = "ProductPricesTrade";
 
         [GarroraCanFilter(false, true)]
-        public const string DescriptionID = TProductPricesTrade.DescriptionIDFriendlyName + "|(int)|" + TProductPricesTrade.DatabaseTableName + "|" + TProductPricesTrade.DescriptionIDField;
+        public const string DescriptionID = "Description ID" + "|(int)|" + "ProductPricesTrade" + "|" + "DescriptionID";
 
         [GarroraCanFilter(false, true)]
-        public const string ProductID = TProductPricesTrade.ProductIDFriendlyName + "|(int)|" + TProductPricesTrade.DatabaseTableName + "|" + TProductPricesTrade.ProductIDField;
+        public const string ProductID = "Product ID" + "|(int)|" + "ProductPricesTrade" + "|" + "ProductID";
     }
 
     /// <summary>

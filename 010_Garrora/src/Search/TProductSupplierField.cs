@@ -10,23 +10,23 @@ namespace Garrora.Search
     /// </summary>
     public class TProductSupplierField : TSearchableFieldClass
     {
-        private const string productSupplierTable = TProductSupplier.DatabaseTableName;
-        private const string productTable = "_PRODUCT_" + TProduct.DatabaseTableName;
+        private const string productSupplierTable = "ProductSupplier";
+        private const string productTable = "_PRODUCT_" + "Product";
 
         [GarroraCanFilter]
-        public const string ProductID = TProduct.FriendlyName + "|(int)|" + TProductSupplier.DatabaseTableName + "|" + TProduct.ForeignKeyField + "|" + "PRODUCT_SELECT_BUTTON";
+        public const string ProductID = "Product" + "|(int)|" + "ProductSupplier" + "|" + "ProductID" + "|" + "PRODUCT_SELECT_BUTTON";
         [GarroraCanFilter]
-        public const string SupplierID = TSupplier.FriendlyName + "|(int)|" + TProductSupplier.DatabaseTableName + "|" + TSupplier.ForeignKeyField + "|" + "SUPPLIER_SELECT_BUTTON";
+        public const string SupplierID = "Supplier" + "|(int)|" + "ProductSupplier" + "|" + "SupplierID" + "|" + "SUPPLIER_SELECT_BUTTON";
         /// <summary>
         /// The column name "PartRef" is written literally rather than taken from a field constant.
         /// </summary>
         [GarroraCanFilter]
-        public const string PartRef = "Supplier Part Ref" + "|(string)|" + TProductSupplier.DatabaseTableName + "|" + "PartRef";
+        public const string PartRef = "Supplier Part Ref" + "|(string)|" + "ProductSupplier" + "|" + "PartRef";
 
         public class Product
         {
             [GarroraCanFilter]
-            public const string ProductCategoryID = "Product Category" + "|(int)|" + productTable + "|" + TProductCategory.ForeignKeyField + "|" + "PRODUCT_CATEGORY_DROPDOWN";
+            public const string ProductCategoryID = "Product Category" + "|(int)|" + productTable + "|" + "ProductCategoryID" + "|" + "PRODUCT_CATEGORY_DROPDOWN";
             /// <summary>
             /// TypeID is typed "(string)" and maps to the "ProductType" column, despite its ID
             /// name.
@@ -34,13 +34,13 @@ namespace Garrora.Search
             [GarroraCanFilter]
             public const string TypeID = "Product Type" + "|(string)|" + productTable + "|" + "ProductType" + "|" + "PRODUCT_TYPE_DROPDOWN";
             [GarroraCanFilter]
-            public const string ProductCode = "Product Code" + "|(string)|" + productTable + "|" + TProduct.ProductCodeField;
+            public const string ProductCode = "Product Code" + "|(string)|" + productTable + "|" + "ProductCode";
             [GarroraCanFilter]
-            public const string ProductDescription = "Product Description" + "|(string)|" + productTable + "|" + TProduct.DescriptionField;
+            public const string ProductDescription = "Product Description" + "|(string)|" + productTable + "|" + "Description";
             [GarroraCanFilter]
-            public const string ProducSupplierRef = "Product Supplier Ref" + "|(string)|" + productTable + "|" + TProduct.SupplierRefField;
+            public const string ProducSupplierRef = "Product Supplier Ref" + "|(string)|" + productTable + "|" + "SupplierRef";
             [GarroraCanFilter]
-            public const string ManufacturersRef = "Product Manufacturer's Ref" + "|(string)|" + productTable + "|" + TProduct.ManufacturersRefField;
+            public const string ManufacturersRef = "Product Manufacturer's Ref" + "|(string)|" + productTable + "|" + "ManufacturersRef";
         }
     }
 

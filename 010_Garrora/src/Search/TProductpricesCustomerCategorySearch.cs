@@ -9,10 +9,10 @@ namespace Garrora.Search
     /// </summary>
     public class TProductPricesCustomerCategoryField : TSearchableFieldClass
     {
-        private const string productpricesCustomerCategoryTable = TProductPricesCustomerCategory.DatabaseTableName;
+        private const string productpricesCustomerCategoryTable = "ProductPricesCustomerCategory";
 
         [GarroraCanFilter(false, true)]
-        public const string CustomerID = TProductPricesCustomerCategory.CustomerIDFriendlyName + "|(int)|" + TProductPricesCustomerCategory.DatabaseTableName + "|" + TProductPricesCustomerCategory.CustomerIDField;
+        public const string CustomerID = "Customer ID" + "|(int)|" + "ProductPricesCustomerCategory" + "|" + "CustomerID";
     }
 
     /// <summary>

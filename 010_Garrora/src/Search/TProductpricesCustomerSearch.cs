@@ -8,10 +8,10 @@ namespace Garrora.Search
     /// </summary>
     public class TProductPricesCustomerField : TSearchableFieldClass
     {
-        private const string productpricesCustomerTable = TProductPricesCustomer.DatabaseTableName;
+        private const string productpricesCustomerTable = "ProductPricesCustomer";
 
         [GarroraCanFilter(false, true)]
-        public const string CustomerID = TProductPricesCustomer.CustomerIDFriendlyName + "|(int)|" + TProductPricesCustomer.DatabaseTableName + "|" + TProductPricesCustomer.CustomerIDField;
+        public const string CustomerID = "Customer ID" + "|(int)|" + "ProductPricesCustomer" + "|" + "CustomerID";
     }
 
     /// <summary>

@@ -12,6 +12,10 @@ namespace Garrora.Search {
 		const string VirtualCompanyWholeaddress = "***VIRTUAL_COMPANY_WHOLEADDRESS";
 
 		const string PCTable = "PurchaseCredit";
+		public const string purchaseCreditTable = PCTable;
+		public const string creditRefField = "CreditRef";
+		public const string categoryClassificationIDField = "CategoryClassificationID";
+		public const string creditDateField = "CreditDate";
 		const string PCItemTable = "_ITEMS_PurchaseCreditItem";
 		const string PCDeliveryAddressTable = "_ADDRESS_Address";
 		/// <summary>

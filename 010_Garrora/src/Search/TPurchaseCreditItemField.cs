@@ -9,6 +9,8 @@ namespace Garrora.Search
     public class TPurchaseCreditItemField : TSearchableFieldClass
     {
         public const string pcItemTable = TSearchableFieldClass.TPurchaseCreditItemTableName;
+        public const string purchaseCreditItemTable = TSearchableFieldClass.TPurchaseCreditItemTableName;
+        public const string partReferenceField = "PartReference";
         #region tables
         /// <summary>
         /// The alias prefix "_PURCHASECREDIT_" must match the alias of whatever join supplies the

@@ -14,6 +14,12 @@ namespace Garrora.Search
 		#region - - - Quote - - -
 
 		public const string quoteTable = "Quote";
+		public const string quoteNumberField = "QuoteNumber";
+		public const string orderRefField = "CustRef";
+		public const string titleField = "Title";
+		public const string activeField = "Active";
+		public const string quoteDateField = "QuoteDate";
+		public const string statusClassificationIDField = "StatusClassificationID";
 		/// <summary>
 		/// These alias constants must match the field strings below and the aliases built in
 		/// TQuoteSearch.GetJoins. Changing one without the others breaks the join.

@@ -352,7 +352,7 @@ namespace Garrora.Search
         {
             get
             {
-                if (DateRangeType != eAlterDateType.DateRange)
+                if (DateRangeType != eAlterDateType.NONE)
                 {
                     if (_Operator == eSearchOperator.BETWEEN)
                     {
@@ -371,7 +371,7 @@ namespace Garrora.Search
             get
             {
                 // This is the end date that matches Value and follows the same rules.
-                if (DateRangeType != eAlterDateType.DateRange)
+                if (DateRangeType != eAlterDateType.NONE)
                 {
                     if (_Operator == eSearchOperator.BETWEEN)
                     {

@@ -101,13 +101,13 @@ namespace Garrora.Search
 		{
 			// Inner joins keep only contacts that have a company link whose address is current and
 			// belongs to a Company.
-			if (AddINNERJoinItem(joinTables, "_COMPANY_", TContactLink.DatabaseTableName, true)) {
+			if (AddINNERJoinItem(joinTables, "_COMPANY_", TContactLink.DatabaseTableName.Trim('[', ']'), true)) {
 				AddOnClauses(joinOnClauses, "[_COMPANY_ContactLink].[ContactID]=[Contact].[ID]");
 				// Each join uses the alias before it, so the order must stay ContactLink, Address,
 				// Company.
-				AddINNERJoinItem(joinTables, "_COMPANY_", TAddress.DatabaseTableName);
+				AddINNERJoinItem(joinTables, "_COMPANY_", TAddress.DatabaseTableName.Trim('[', ']'));
 				AddOnClauses(joinOnClauses, "[_COMPANY_Address].[Grouping]=[_COMPANY_ContactLink].[AddressGrouping] AND [_COMPANY_Address].[CurrentVersion]={true}");
-				AddINNERJoinItem(joinTables, "_COMPANY_", TCompany.DatabaseTableName);
+				AddINNERJoinItem(joinTables, "_COMPANY_", TCompany.DatabaseTableName.Trim('[', ']'));
 				// ForeignTable limits the address to company owners, so a matching ID from another
 				// owner type cannot join.
 				AddOnClauses(joinOnClauses, "([_COMPANY_Company].[ID]=[_COMPANY_Address].[ForeignID]) AND ([_COMPANY_Address].[ForeignTable]='[Company]')");
@@ -126,7 +126,7 @@ namespace Garrora.Search
 				// "_CLASSIFICATIONLINK_ClassificationLink", and "_CLASSIFICATION_Classification"
 				// is not part of that text.
 				if (i.Field.Contains("_CONTACT_") && i.Field.Contains("_CLASSIFICATIONLINK_ClassificationLink")) {
-					if (AddJoinItem(joinTables, "_CONTACT_CLASSIFICATIONLINK_", TClassificationLink.DatabaseTableName, true)) {
+					if (AddJoinItem(joinTables, "_CONTACT_CLASSIFICATIONLINK_", TClassificationLink.DatabaseTableName.Trim('[', ']'), true)) {
 						// The two ON clauses link the row to this contact only, so links owned by
 						// other tables are left out.
 						AddOnClauses(joinOnClauses, "[_CONTACT_CLASSIFICATIONLINK_ClassificationLink].[ForeignTable]='" + TContact.DatabaseTableName + "'",
@@ -135,7 +135,7 @@ namespace Garrora.Search
 				} else if (i.Field.Contains("_CONTACT_") && i.Field.Contains("_CLASSIFICATION_Classification")) {
 					// Plain classification fields get their own link alias, separate from the
 					// value-field join, so each keeps its own rows.
-					if (AddJoinItem(joinTables, "_CONTACT_CLASSIFICATION_", TClassificationLink.DatabaseTableName, true)) {
+					if (AddJoinItem(joinTables, "_CONTACT_CLASSIFICATION_", TClassificationLink.DatabaseTableName.Trim('[', ']'), true)) {
 						AddOnClauses(joinOnClauses, "[_CONTACT_CLASSIFICATION_ClassificationLink].[ForeignTable]='" + TContact.DatabaseTableName + "'",
 									 "[_CONTACT_CLASSIFICATION_ClassificationLink].[ForeignID]=[Contact].[ID]");
 						// The Classification join uses the link alias just added, so it must
@@ -144,7 +144,7 @@ namespace Garrora.Search
 						AddOnClauses(joinOnClauses, "[_CONTACT_CLASSIFICATION_Classification].[ID]=[_CONTACT_CLASSIFICATION_ClassificationLink].[ClassificationID]");
 					}
 				} else if (IsFieldInClass(typeof(TStaffContactField.Address), i.Field)) {
-					if (AddJoinItem(joinTables, "_ADDRESS_", TAddress.DatabaseTableName, true)) {
+					if (AddJoinItem(joinTables, "_ADDRESS_", TAddress.DatabaseTableName.Trim('[', ']'), true)) {
 						// Only the current address version is joined, so older versions do not
 						// repeat a contact.
 						AddOnClauses(joinOnClauses, "[_ADDRESS_Address].[ForeignID]=[Contact].[ID] AND [_ADDRESS_Address].[CurrentVersion]={true} AND [_ADDRESS_Address].[ForeignTable]='[Contact]'");
@@ -152,7 +152,7 @@ namespace Garrora.Search
 				} else if (IsFieldInClass(typeof(TStaffContactField.Vacations), i.Field)) {
 					// One row per vacation, so a contact with several matching holidays can appear
 					// more than once.
-					if (AddJoinItem(joinTables, "_VACATIONS_", TStaffVacation.DatabaseTableName, true)) {
+					if (AddJoinItem(joinTables, "_VACATIONS_", TStaffVacation.DatabaseTableName.Trim('[', ']'), true)) {
 						AddOnClauses(joinOnClauses, "[_VACATIONS_StaffVacation].[ContactID]=[Contact].[ID]");
 					}
 				}

@@ -98,11 +98,11 @@ namespace Garrora.Search
 				if (IsFieldInClass(typeof(TTaskField.User), i.Field)) {
 					// The true return shows the join was newly added; the ON clauses are added
 					// only then, so reusing a field adds no duplicate join.
-					if (AddJoinItem(joinTables, "_USER_", TContact.DatabaseTableName, true)) {
+					if (AddJoinItem(joinTables, "_USER_", TContact.DatabaseTableName.Trim('[', ']'), true)) {
 						AddOnClauses(joinOnClauses, "[_USER_Contact].[ID]=[Task].[ContactID]");
 						// The User join depends on the Contact alias, so it must follow the
 						// Contact join and its ON clause.
-						AddJoinItem(joinTables, "_USER_", TUser.DatabaseTableName);
+						AddJoinItem(joinTables, "_USER_", TUser.DatabaseTableName.Trim('[', ']'));
 						// User rows point to their owner through ForeignTable/ForeignID, so both
 						// must match to keep users of other owner types out.
 						AddOnClauses(joinOnClauses, "[_USER_User].[ForeignTable]='[Contact]' AND [_USER_User].[ForeignID]=[_USER_Contact].[ID]");

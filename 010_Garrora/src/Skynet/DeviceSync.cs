@@ -255,7 +255,7 @@ public class DeviceSync {
 
 
 public void UploadStuffMulti(List<TBase> things, int contactID, string helloData, Func<bool> ReauthenticateAction, SyncReport<TBase> report) {
-	NorvaRo.Sync lastSyncCompleteServerTimeSyncer = new NorvaRo.Sync(Sync.eSync.ELLATRACertificates);
+	Sync lastSyncCompleteServerTimeSyncer = new Sync(Sync.eSync.ELLATRACertificates);
 	string confirmedDBGUID = ConfirmDBGUID(contactID).Replace("\"","");
 	if (!string.IsNullOrEmpty(confirmedDBGUID) && confirmedDBGUID!= Settings.Certification.Device.DBGUID && Sync.IsVaildDBGuid(confirmedDBGUID)) {
 		var oldDBGUID = Settings.Certification.Device.DBGUID;

@@ -154,14 +154,14 @@ namespace Garrora.Skynet
             }
 			catch (IOException ex)
 			{
-                throw new SkynetException(eSkynetError.ConnectionFailed, "An error occurred connecting to Garrora Cloud, Please try again later\n(Error code 1)", skynetURL, ex);
+                throw new SkynetException(eSkynetError.ConnectionFailed, "An error occurred connecting to Garrora Cloud, Please try again later\n(Error code 1)" + " [" + skynetURL + "]", ex);
 			}
 			catch (WebException ex)
 			{
                 if (ex.Status == WebExceptionStatus.Timeout)
-                    throw new SkynetException(eSkynetError.Timeout, "A timeout occurred connecting to Garrora Cloud, Please try again later", skynetURL, ex);
+                    throw new SkynetException(eSkynetError.Timeout, "A timeout occurred connecting to Garrora Cloud, Please try again later" + " [" + skynetURL + "]", ex);
                 else
-                    throw new SkynetException(eSkynetError.ConnectionFailed, "An error occurred connecting to Garrora Cloud, Please try again later\n(Error code 2)", skynetURL, ex);
+                    throw new SkynetException(eSkynetError.ConnectionFailed, "An error occurred connecting to Garrora Cloud, Please try again later\n(Error code 2)" + " [" + skynetURL + "]", ex);
 			}
 			catch (Exception ex)
 			{
@@ -245,7 +245,7 @@ namespace Garrora.Skynet
             }
             catch (WebException ex)
             {
-                throw new SkynetException(eSkynetError.ConnectionFailed, "An error occurred connecting to Garrora Cloud, Please try again later\n(Error code 3)", skynetURL, ex);
+                throw new SkynetException(eSkynetError.ConnectionFailed, "An error occurred connecting to Garrora Cloud, Please try again later\n(Error code 3)" + " [" + skynetURL + "]", ex);
             }
 
             // we dont need a return result now - we go 'async'

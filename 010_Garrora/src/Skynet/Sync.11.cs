@@ -39,6 +39,7 @@ namespace Garrora.Skynet
         /// </summary>
         private enum eAction
         {
+            Undefined = -1,
             RemovedFromJob = 0,
             AddedToJob = 1,
             JobUpdated = 2,
@@ -484,10 +485,10 @@ namespace Garrora.Skynet
 
             public string Local
             {
-                get { return Garrora.Skynet.Settings.Skynet.getToken(_sync); }
+                get { return Garrora.Settings.Skynet.getToken(_sync); }
                 set
                 {
-                    Garrora.Skynet.Settings.Skynet.setToken(_sync, value);
+                    Garrora.Settings.Skynet.setToken(_sync, value);
                 }
             }
 
@@ -554,7 +555,7 @@ namespace Garrora.Skynet
             {
                 // Quote characters are stripped because the response may arrive as a quoted
                 // string.
-                return Request.doRequest(Methods.GetToken, "", Garrora.Skynet.Settings.Skynet.getSkynetGUID(sync, syncVersion)).Replace("\"", "");
+                return Request.doRequest(Methods.GetToken, "", Garrora.Settings.Skynet.getSkynetGUID(sync, syncVersion)).Replace("\"", "");
             }
 
             private static bool _setToken(eSync sync, string token, double syncVersion)
@@ -562,7 +563,7 @@ namespace Garrora.Skynet
                 string parameters = "Token=" + token;
                 // Success means only a response that reads "true", ignoring quotes and case. Any
                 // other text counts as failure.
-                return Request.doRequest(Methods.SetToken, parameters, Garrora.Skynet.Settings.Skynet.getSkynetGUID(sync, syncVersion)).Replace("\"", "").ToLower() == "true";
+                return Request.doRequest(Methods.SetToken, parameters, Garrora.Settings.Skynet.getSkynetGUID(sync, syncVersion)).Replace("\"", "").ToLower() == "true";
             }
         }
 
@@ -572,6 +573,33 @@ namespace Garrora.Skynet
         {
             public string Covername { get; set; }
             public string ProductName { get; set; }
+        }
+
+        /// <summary>
+        /// A contact and sync flavour pair, equal when both parts are, to group notifications by.
+        /// </summary>
+        class az<TContactID, TSyncFlavour>
+        {
+            public TContactID ContactID;
+            public TSyncFlavour SyncFlavour;
+
+            public az(TContactID contactID, TSyncFlavour syncFlavour)
+            {
+                this.ContactID = contactID;
+                this.SyncFlavour = syncFlavour;
+            }
+
+            public override bool Equals(object obj)
+            {
+                return obj is az<TContactID, TSyncFlavour> other
+                    && EqualityComparer<TContactID>.Default.Equals(ContactID, other.ContactID)
+                    && EqualityComparer<TSyncFlavour>.Default.Equals(SyncFlavour, other.SyncFlavour);
+            }
+
+            public override int GetHashCode()
+            {
+                return EqualityComparer<TContactID>.Default.GetHashCode(ContactID) * 31 + EqualityComparer<TSyncFlavour>.Default.GetHashCode(SyncFlavour);
+            }
         }
 
         class NotificationItem

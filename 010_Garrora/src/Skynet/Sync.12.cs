@@ -53,7 +53,7 @@ namespace Garrora.Skynet {
 			}
 			
 			if (!string.IsNullOrEmpty(dbGUID)) {
-				req.Headers.Add(string.Format("{0}: {1}", Core.TConst.REST.Header_DatabaseGUID, dbGUID));
+				req.Headers.Add(string.Format("{0}: {1}", TConst.REST.Header_DatabaseGUID, dbGUID));
 			}
 
 			req.ContentType = "application/x-www-form-urlencoded";
@@ -64,7 +64,7 @@ namespace Garrora.Skynet {
 					req.Timeout = timeOutInSeconds * 1000;
 				}
 				else {
-					req.Timeout = NorvaRo.Settings.Skynet.HttpTimeout * 1000;
+					req.Timeout = Garrora.Settings.Skynet.HttpTimeout * 1000;
 				}
 				using (System.IO.Stream stream = req.GetRequestStream()) {
 					stream.Write(data, 0, data.Length);

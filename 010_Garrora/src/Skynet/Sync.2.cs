@@ -9,6 +9,7 @@ using System.Web;
 using System.ComponentModel;
 using Newtonsoft.Json;
 using Garrora.Data;
+using Garrora.Interfaces;
 using Core.Exceptions;
 
 namespace Garrora.Skynet
@@ -388,15 +389,15 @@ namespace Garrora.Skynet
 
 			if (SyncVersion >= 5)
 			{
-				lastSync = Skynet.Settings.Skynet.Garrora4.LastSkynetSyncCompleted;
+				lastSync = Garrora.Settings.Skynet.Garrora4.LastSkynetSyncCompleted;
 			}
 			else if (_Sync == eSync.GarroraJobs)
 			{
-				lastSync = Skynet.Settings.Skynet.Garrora4.LastSkynetSyncCompleted;
+				lastSync = Garrora.Settings.Skynet.Garrora4.LastSkynetSyncCompleted;
 			}
 			else
 			{
-				lastSync = Skynet.Settings.Skynet.Certificates.LastSkynetSyncCompleted;
+				lastSync = Garrora.Settings.Skynet.Certificates.LastSkynetSyncCompleted;
 			}
 
 			int usersOnskyNet = countUsers();
@@ -964,7 +965,7 @@ namespace Garrora.Skynet
 			try
 			{
 				bool isFirstSync = false;
-				bool gotInitialListOfDevice = Skynet.Settings.Skynet.Garrora4.GotInitialListOfSkynetDevices;
+				bool gotInitialListOfDevice = Garrora.Settings.Skynet.Garrora4.GotInitialListOfSkynetDevices;
 				
 				DateTime lastSynced;
 				if (gotInitialListOfDevice == false)

@@ -1034,7 +1034,7 @@ namespace Garrora.Skynet
                         saIDs.Add
                         (
                             TSkynetAudit.Log(TSkynetAudit.eActions.InProgress,
-                              Settings.Skynet.getSkynetGUID(_Sync, this.SyncVersion), id, "Garrora4Local", typeof(TJob).ToString(), t.ID, t.SyncGUID, t.SyncVersionGUID)
+                              Settings.Skynet.getSkynetGUID(_Sync, this.SyncVersion), id, "Garrora4Local", typeof(TJob).ToString(), t.ID, t.SyncGUID, t.SyncVersionGUID, 0)
                         );
                     }
                 }

@@ -9,6 +9,7 @@ using Garrora.Data_Classes.DBModels;
 using Garrora.JobMerge;
 using Core;
 using Core.Exceptions;
+using Core.Licensing;
 using Newtonsoft.Json;
 
 namespace Garrora.Skynet
@@ -23,7 +24,7 @@ namespace Garrora.Skynet
             {
                 if (_Sync == eSync.GarroraJobs)
                 {
-                    ActivationFeatures expiredGarroraJobsService = new Activation().DecodeProductCode(TLicence.GarroraJobsProductKey).Features;
+                    Activation.ActivationFeatures expiredGarroraJobsService = new Activation().DecodeProductCode(TLicence.GarroraJobsProductKey).Features;
                     // A demo jobs licence may sync without cover; any other licence without cover
                     // is refused.
                     if (!expiredGarroraJobsService.GarroraJobsDemo)

@@ -717,7 +717,7 @@ namespace Garrora.Skynet
         /// Returns "" for an empty sequence, so callers must handle that before writing "in". The
         /// sequence is enumerated several times.
         /// </summary>
-        public string buildInStringList(IEnumerable<int> array, bool useTempTableIfBig)
+        public string buildInStringList(IEnumerable<int> array, bool useTempTableIfBig = false)
         {
             int tempTableUsageLimit = 100; // this is significantly slower for over a few hundred in some DB, maybe all...
             string inString = "";

@@ -352,7 +352,7 @@ namespace Garrora.Skynet
             bool returnValue = true;
             Sync.eSkynetResult anythingResult;
             anythingResult = AnythingToGet();
-            if (anythingResult == Sync.eSkynetResult.OK_RECEIVING || anythingResult == Sync.eSkynetResult.ERROR)
+            if (anythingResult == Sync.eSkynetResult.True || anythingResult == Sync.eSkynetResult.ERROR)
             {
                 if (anythingResult == Sync.eSkynetResult.ERROR)
                 {
@@ -706,7 +706,7 @@ namespace Garrora.Skynet
                 {
                     // Each object is pipe-terminated. The batch is sent as one concatenated base64
                     // string.
-                    base64 += this.TBaseToBase64(t, o) + "|";
+                    base64 += TBaseToBase64(t, o) + "|";
                     // IDs collects every ID across all batches for the caller. IDsInThisBatch
                     // holds only the current batch, for the SentToCloud update.
                     IDs.Add(currentID);

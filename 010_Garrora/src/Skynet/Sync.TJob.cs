@@ -10,6 +10,7 @@ using Garrora.Printing;
 using Garrora.Controls.Schedule.Core;
 using Core.Exceptions;
 using Garrora.Data;
+using Garrora.Interfaces;
 using Core;
 using Garrora.Skynet;
 
@@ -135,11 +136,11 @@ namespace Garrora.Skynet
                 ArrayList al;
                 if (SyncVersion > 1)
                 {
-                    al = GetListOfSkynetVersionGUIDswithRecipients(t, out skynetFails); // "ENG00001.00000005|4"                    
+                    al = GetListOfSkynetVersionGUIDswithRecipients(t, ref skynetFails); // "ENG00001.00000005|4"                    
                 }
                 else
                 {
-                    al = GetListOfSkynetGUIDsWithVersion(t, out skynetFails);   // "ENG00001.00000005"
+                    al = GetListOfSkynetGUIDsWithVersion(t, ref skynetFails);   // "ENG00001.00000005"
                 }
                 // Only out-of-memory aborts. Any other error value goes on with whatever list came
                 // back.
@@ -206,7 +207,7 @@ namespace Garrora.Skynet
             {
                 foreach (TJob item in getProcessedList<TJob>(sql, addTail, additionalData))
                 {
-                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID))
+                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID))
                     { 
                         l.Add(item);
                     }
@@ -257,7 +258,7 @@ namespace Garrora.Skynet
             {
                 foreach (TJobItem item in getProcessedList<TJobItem>(sql, addTail, additionalData))
                 {
-                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID))
+                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID))
                     { 
                         l.Add(item);
                     }
@@ -274,7 +275,7 @@ namespace Garrora.Skynet
             {
                 foreach (TObjectPackage item in getProcessedList<TObjectPackage>(sql, addTail, additionalData))
                 {
-                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID))
+                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID))
                     { 
                         l.Add(item);
                     }
@@ -289,7 +290,7 @@ namespace Garrora.Skynet
             {
                 foreach (TGlobalSetting item in getProcessedList<TGlobalSetting>(sql, addTail, additionalData))
                 {
-                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID))
+                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID))
                     { 
                         l.Add(item);
                     }
@@ -304,7 +305,7 @@ namespace Garrora.Skynet
             {
                 foreach (TProductAllocation item in getProcessedList<TProductAllocation>(sql, addTail, additionalData))
                 {
-                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID))
+                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID))
                     { 
                         l.Add(item);
                     }
@@ -319,7 +320,7 @@ namespace Garrora.Skynet
             {
                 foreach (TEngineerPlanning item in getProcessedList<TEngineerPlanning>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -334,7 +335,7 @@ namespace Garrora.Skynet
             {
                 foreach (TEquipment item in getProcessedList<TEquipment>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     {
                         l.Add(item);
                     }
@@ -349,7 +350,7 @@ namespace Garrora.Skynet
             {
                 foreach (TCompany item in getProcessedList<TCompany>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -364,7 +365,7 @@ namespace Garrora.Skynet
             {
                 foreach (TContact item in getProcessedList<TContact>(sql, addTail, additionalData))
                 {
-                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID))
+                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID))
                     { 
                         l.Add(item);
                     }
@@ -379,7 +380,7 @@ namespace Garrora.Skynet
             {
                 foreach (TContactItem item in getProcessedList<TContactItem>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -395,7 +396,7 @@ namespace Garrora.Skynet
                 // Currencies always ignore the caller's additionalData and request none.
                 foreach (TCurrency item in getProcessedList<TCurrency>(sql, addTail, eAdditionalData.NotIncluded))
                 {
-                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID))
+                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID))
                     { 
                         l.Add(item);
                     }
@@ -410,7 +411,7 @@ namespace Garrora.Skynet
             {
                 foreach (TProduct item in getProcessedList<TProduct>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -425,7 +426,7 @@ namespace Garrora.Skynet
             {
                 foreach (TProductCategory item in getProcessedList<TProductCategory>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -440,7 +441,7 @@ namespace Garrora.Skynet
             {
                 foreach (TClassification item in getProcessedList<TClassification>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -455,7 +456,7 @@ namespace Garrora.Skynet
             {
                 foreach (TClassificationLink item in getProcessedList<TClassificationLink>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -470,7 +471,7 @@ namespace Garrora.Skynet
             {
                 foreach (TClassificationTable item in getProcessedList<TClassificationTable>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -485,7 +486,7 @@ namespace Garrora.Skynet
             {
                 foreach (TEquipmentLink item in getProcessedList<TEquipmentLink>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -500,7 +501,7 @@ namespace Garrora.Skynet
             {
                 foreach (TContactLink item in getProcessedList<TContactLink>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -515,7 +516,7 @@ namespace Garrora.Skynet
             {
                 foreach (TAddress item in getProcessedList<TAddress>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -531,7 +532,7 @@ namespace Garrora.Skynet
             {
                 foreach (TNote item in getProcessedList<TNote>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -546,7 +547,7 @@ namespace Garrora.Skynet
             {
                 foreach (TSignature item in getProcessedList<TSignature>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -562,7 +563,7 @@ namespace Garrora.Skynet
             {
                 foreach (TSignatureInstance item in getProcessedList<TSignatureInstance>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -577,7 +578,7 @@ namespace Garrora.Skynet
             {
                 foreach (TActionList item in getProcessedList<TActionList>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -592,7 +593,7 @@ namespace Garrora.Skynet
             {
                 foreach (TActionListItem item in getProcessedList<TActionListItem>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -607,7 +608,7 @@ namespace Garrora.Skynet
             {
                 foreach (TActionListItemLink item in getProcessedList<TActionListItemLink>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -622,7 +623,7 @@ namespace Garrora.Skynet
             {
                 foreach (TUser item in getProcessedList<TUser>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -637,7 +638,7 @@ namespace Garrora.Skynet
             {
                 foreach (TGroupPriv item in getProcessedList<TGroupPriv>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -652,7 +653,7 @@ namespace Garrora.Skynet
             {
                 foreach (TUserSetting item in getProcessedList<TUserSetting>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -667,7 +668,7 @@ namespace Garrora.Skynet
             {
                 foreach (TGroup item in getProcessedList<TGroup>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -682,7 +683,7 @@ namespace Garrora.Skynet
             {
                 foreach (TUserPriv item in getProcessedList<TUserPriv>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -697,7 +698,7 @@ namespace Garrora.Skynet
             {
                 foreach (TLinker item in getProcessedList<TLinker>(sql, addTail, additionalData))
                 {
-                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID))
+                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID))
                     { 
                         l.Add(item);
                     }
@@ -712,7 +713,7 @@ namespace Garrora.Skynet
             {
                 foreach (TRefrigerentSystem item in getProcessedList<TRefrigerentSystem>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -727,7 +728,7 @@ namespace Garrora.Skynet
             {
                 foreach (TRefrigerentType item in getProcessedList<TRefrigerentType>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -742,7 +743,7 @@ namespace Garrora.Skynet
             {
                 foreach (TCylinder item in getProcessedList<TCylinder>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -757,7 +758,7 @@ namespace Garrora.Skynet
             {
                 foreach (TVehicle item in getProcessedList<TVehicle>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -772,7 +773,7 @@ namespace Garrora.Skynet
             {
                 foreach (TRefrigerentAllocation item in getProcessedList<TRefrigerentAllocation>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -787,7 +788,7 @@ namespace Garrora.Skynet
             {
                 foreach (TRefrigerentAllocationIncomming item in getProcessedList<TRefrigerentAllocationIncomming>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -802,7 +803,7 @@ namespace Garrora.Skynet
             {
                 foreach (TCertificateData item in getProcessedList<TCertificateData>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -817,7 +818,7 @@ namespace Garrora.Skynet
             {
                 foreach (TCertificateLookUp item in getProcessedList<TCertificateLookUp>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -832,7 +833,7 @@ namespace Garrora.Skynet
             {
                 foreach (TTool item in getProcessedList<TTool>(sql, addTail, additionalData))
                 {
-                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID) )
+                    if ( AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID) )
                     { 
                         l.Add(item);
                     }
@@ -847,7 +848,7 @@ namespace Garrora.Skynet
             {
                 foreach (TAuxiliaryData item in getProcessedList<TAuxiliaryData>(sql, addTail, additionalData))
                 {
-                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, out blankGUID))
+                    if (AddToTransferList(t, item, skynetRecords, skynetVersionRelatedRecipients, ref blankGUID))
                     { 
                         l.Add(item);
                     }

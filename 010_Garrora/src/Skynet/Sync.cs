@@ -98,7 +98,7 @@ namespace Garrora.Skynet
         /// secondary ID when linkOnSecondaryValue is set, otherwise on the object ID. linkIndex 2
         /// reads three integer columns, and any other value reads two.
         /// </summary>
-        public void GetDataAndAddToDictionary<T>(bool clearList, Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, List<DataToSyncInformation> IdsWithContactIDs, Sync.eSyncSource source, string sql, int linkIndex, bool storeSecondaryValue = false, bool linkOnSecondaryValue = false) where T : TBase, new()
+        public void GetDataAndAddToDictionary<T>(bool clearList, Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, List<DataToSyncInformation> IdsWithContactIDs, Sync.eSyncSource source, string sql, int linkIndex = 1, bool storeSecondaryValue = false, bool linkOnSecondaryValue = false) where T : TBase, new()
         {
             //matches back to get all of the certificates that are needed from a list of certification results or equipment.
 
@@ -209,7 +209,7 @@ namespace Garrora.Skynet
                     {
                         if (source == eSyncSource.Certificates)
                             points.Add(new DictionaryKey(contactID, Core.eSyncFlavour.Certificate, false));
-                        else if (source == Sync.eSyncSource.Job)
+                        else if (source == Sync.eSyncSource.Jobs)
                             points.Add(new DictionaryKey(contactID, Core.eSyncFlavour.Clikjobs, false));
                         else
                             points.Add(new DictionaryKey(contactID, Core.eSyncFlavour.NONE, false));

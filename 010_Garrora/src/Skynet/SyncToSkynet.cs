@@ -37,7 +37,7 @@ namespace Garrora.Skynet
 
         #region "private variable declarations"
 
-        private double _SyncVersion = TSkySync.ExpectedSyncVersion;
+        private double _SyncVersion = Settings.Skynet.ActualSyncVersion;
         private bool _SyncVersion_CACHED = false; //determine if we overwrote it for the application
 
         private SkynetReport reportObject;

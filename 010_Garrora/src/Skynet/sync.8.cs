@@ -130,7 +130,7 @@ namespace Garrora.Skynet
                     }
                     else
                     {
-                        requiredNotificationEvents.Add(new NotificationItem(engPlan.ContactID, engPlan.ForeignID, engPlan.EngineerName, engPlan.ArchivedOrDeleted ? eAction.Removed : eAction.Assigned, eSyncFlavour.SkyNet));
+                        requiredNotificationEvents.Add(new NotificationItem(engPlan.ContactID, engPlan.ForeignID, engPlan.EngineerName, engPlan.ArchivedOrDeleted ? eAction.RemovedFromJob : eAction.AddedToJob, eSyncFlavour.SkyNet));
                     }
                 }
                 #endregion
