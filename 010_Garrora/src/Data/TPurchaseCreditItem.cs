@@ -484,7 +484,7 @@ namespace Garrora.Data
                             _Product = new TProduct(ProductID, TBase.eReadOptions.Any_USE_WITH_CARE);
                         }
                     }
-                    catch (Exceptions.RecordNotFoundException ex)
+                    catch (Core.Exceptions.RecordNotFoundException ex)
                     {
                         // Swallow, just let the User nned to sort it out 
                     }
@@ -528,7 +528,7 @@ namespace Garrora.Data
                             // rate.
                             TaxRate = new TTaxCode(value, TBase.eReadOptions.Any_USE_WITH_CARE).TaxRate;
                         }
-                        catch (Exceptions.RecordNotFoundException ex)
+                        catch (Core.Exceptions.RecordNotFoundException ex)
                         {
                             // swallow, this just means no tax code found in db
                         }
@@ -555,7 +555,7 @@ namespace Garrora.Data
                             _TaxCode = new TTaxCode(TaxCodeID, TBase.eReadOptions.Archived);
                         }
                     }
-                    catch (Exceptions.RecordNotFoundException ex)
+                    catch (Core.Exceptions.RecordNotFoundException ex)
                     {
                         // swallow, this just means no tax code found in db
                     }
@@ -910,10 +910,10 @@ namespace Garrora.Data
                 // Edits are blocked only once the parent credit is no longer a draft and the user
                 // does not have the edit privilege. A line with no parent can always be edited.
                 if (this.ParentObject != null && ParentObject.IsDraft == false && !ParentObject.HasPrivs(TConst.ePriv.CanEditPurchaseCredit))
-                    throw new Exceptions.NoRights("Cannot edit this Purchase Credit, you do not have the correct privileges");
+                    throw new Core.Exceptions.NoRights("Cannot edit this Purchase Credit, you do not have the correct privileges");
                 return true;
             }
-            catch (Exceptions.NoRights e)
+            catch (Core.Exceptions.NoRights e)
             {
                 // The parent is not null here, because NoRights is thrown only after the check for
                 // a non-null ParentObject.

@@ -8,7 +8,6 @@ namespace Garrora.Data.X
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using System.Data.Common;
 using static Garrora.Printing.PrintEngine;
 
     public class XSalesIncidentItem : XBase, IXPreloadNotes, IPrintable, IXProactiveCleardown
@@ -767,7 +766,7 @@ using static Garrora.Printing.PrintEngine;
                     {
                         _EffectiveValue = ProductsInterestedInValue;
                     }
-                    else if (this.EnquiryValuationMethod == TIncidentItem.eEnquiryValuationMethod.CompanyWide)
+                    else if (this.EnquiryValuationMethod == TIncidentItem.eEnquiryValuationMethod.AllCompanyActiveQuotes)
                     {
                         // For company-wide valuation a missing incident leaves the value null
                         // rather than zero.
