@@ -1,3 +1,4 @@
+using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.MSGraph.DBHelper;
 using Microsoft.Graph;
