@@ -1,3 +1,4 @@
+using Garrora.Controls.Schedule.Core;
 using Microsoft.Graph;
 using System;
 using System.Collections.Generic;
@@ -9,6 +10,8 @@ using static Garrora.MSGraph.DBHelper.MSGraphDBHelper;
 
 namespace Garrora.MSGraph
 {
+    using TAppointment = Garrora.Controls.Schedule.Core.TAppointment;
+
     /// <summary>
     /// Extension helpers that store the application's metadata on Graph events in a single open
     /// extension, plus checksum, appointment and category helpers.
