@@ -388,7 +388,7 @@ namespace Garrora.Skynet
                     reportObject.RecordType(SkynetReport.eDirection.Incoming, t);
                 }
             }
-            catch (Garrora.Core.Exceptions.GarroraKeyViolation)
+            catch (Core.Exceptions.GarroraKeyViolation)
             {
             }
             catch (NullReferenceException)
@@ -1034,7 +1034,7 @@ namespace Garrora.Skynet
                         saIDs.Add
                         (
                             TSkynetAudit.Log(TSkynetAudit.eActions.InProgress,
-                              Settings.Skynet.getSkynetGUID(_Sync, this.SyncVersion), id, "Garrora4Local", typeof(TJob).ToString(), t.ID, t.SyncGUID, t.SyncVersionGUID)
+                              Settings.Skynet.getSkynetGUID(_Sync, this.SyncVersion), id, "Garrora4Local", typeof(TJob).ToString(), t.ID, t.SyncGUID, t.SyncVersionGUID, 0)
                         );
                     }
                 }
