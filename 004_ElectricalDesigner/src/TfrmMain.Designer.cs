@@ -70,7 +70,7 @@ namespace ElectricalDesigner
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            this.imageList1.Images.AddRange(new System.Drawing.Image[] { global::ElectricalDesigner.Properties.Resources.empty, global::ElectricalDesigner.Properties.Resources.cu, global::ElectricalDesigner.Properties.Resources.circuit_icon, global::ElectricalDesigner.Properties.Resources.supply_icon });
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "empty.png");
             this.imageList1.Images.SetKeyName(1, "cu.png");

@@ -28,6 +28,11 @@ namespace ElectricalDesigner.Properties
         internal static Bitmap db { get { return Icon(Color.FromArgb(198, 28, 75), "DB"); } }
         internal static Bitmap circuit { get { return Icon(Color.SteelBlue, "1"); } }
         internal static Bitmap _3circuit { get { return Icon(Color.SteelBlue, "3"); } }
+        // The tree's node images (imageList1): none, board, circuit, supply.
+        internal static Bitmap empty { get { return new Bitmap(16, 16); } }
+        internal static Bitmap cu { get { return db; } }
+        internal static Bitmap circuit_icon { get { return circuit; } }
+        internal static Bitmap supply_icon { get { return supply; } }
         internal static Bitmap Refresh_grey_16xMD { get { return Icon(Color.Gray, "R"); } }
         internal static Bitmap ZoomIn_16x { get { return Icon(Color.DimGray, "+"); } }
         internal static Bitmap ZoomOut_16x { get { return Icon(Color.DimGray, "-"); } }

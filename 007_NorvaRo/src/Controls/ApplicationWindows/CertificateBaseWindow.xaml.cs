@@ -50,7 +50,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 		/// Organisation mode when it is a template or archived; OverrideCertificateLockValue forces
 		/// read-only regardless of the data state.
 		/// </summary>
-		private bool IsCertificateLocked => (CertificateData != null && (CertificateData.CertificateLocked || CertificateData.Complete || CertificateData.Queued || (CertificateData.IsTemplate && ApplicationMode == ApplicationCommon.eApplicationMode.Organisation) || (CertificateData.Archived && ApplicationMode == ApplicationCommon.eApplicationMode.Organisation))) || OverrideCertificateLockValue;
+		private bool IsCertificateLocked => (CertificateData != null && (CertificateData.CertificateLocked || CertificateData.Complete || CertificateData.Queued || (CertificateData.IsTemplate && ApplicationMode == ApplicationCommon.eApplicationMode.Office) || (CertificateData.Archived && ApplicationMode == ApplicationCommon.eApplicationMode.Office))) || OverrideCertificateLockValue;
 
 		public bool HasUserSetZoom = false;
 		private WindowState LastWindowState;
@@ -84,10 +84,10 @@ namespace NorvaRo.Controls.ApplicationWindows {
 					if(CertificateFuntions.GetApplicationMode != null) {
 						return CertificateFuntions.GetApplicationMode();
 					} else {
-						return ApplicationCommon.eApplicationMode.Client;
+						return ApplicationCommon.eApplicationMode.Device;
 					}
 				} else {
-					return ApplicationCommon.eApplicationMode.Client;
+					return ApplicationCommon.eApplicationMode.Device;
 				}
 
 			}
@@ -138,7 +138,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 				}
 			}
 
-			if(ApplicationMode == ApplicationCommon.eApplicationMode.Organisation && CertificateData.Archived) {
+			if(ApplicationMode == ApplicationCommon.eApplicationMode.Office && CertificateData.Archived) {
 				Title = String.Format("{0} -[Uploaded]", Schema.Description);
 			}
 
@@ -149,9 +149,9 @@ namespace NorvaRo.Controls.ApplicationWindows {
 			// Only Client mode runs the schema upgrade, and only when the certificate is neither
 			// queued nor locked. Other modes tie the Complete button to QS mode and to the
 			// certificate not being complete.
-			if(ApplicationMode != ApplicationCommon.eApplicationMode.Client) {
+			if(ApplicationMode != ApplicationCommon.eApplicationMode.Device) {
 				btnComplete.IsEnabled = Syncable.IsQSModeEnabled && !CertificateData.Complete;
-			} else if(ApplicationMode == ApplicationCommon.eApplicationMode.Client && !CertificateData.Queued && !CertificateData.CertificateLocked) {
+			} else if(ApplicationMode == ApplicationCommon.eApplicationMode.Device && !CertificateData.Queued && !CertificateData.CertificateLocked) {
 				// can't do upgrades locked or in qs mode
 				try {
 					UpgradeCertificateProcess();
@@ -294,7 +294,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 			// Organisation mode recomputes visibility without the UnlockField check but hides the
 			// button for archived certificates. In both modes it is shown only when the
 			// certificate is complete.
-			if(CertificateFuntions.GetApplicationMode() == ApplicationCommon.eApplicationMode.Organisation) {
+			if(CertificateFuntions.GetApplicationMode() == ApplicationCommon.eApplicationMode.Office) {
 				isVisibile = TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CertificateEdit) && !CertificateData.Archived;
 			}
 
@@ -1036,7 +1036,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 
 		public void SaveCertificate() {
 			// Organisation mode always saves, even when nothing is modified.
-			if(CertificateData.State == eState.modState || ApplicationMode == ApplicationCommon.eApplicationMode.Organisation) { // forcibly make an update if in organisation mode
+			if(CertificateData.State == eState.modState || ApplicationMode == ApplicationCommon.eApplicationMode.Office) { // forcibly make an update if in organisation mode
 				EnabledAutoSave = true;
 				string tmp = PropertyMap.SerializeMap(CertificateBuilder.map);
 				bool wasDraft = false;
@@ -1262,8 +1262,8 @@ namespace NorvaRo.Controls.ApplicationWindows {
 				// Numbering is only enforced when the host supplies GetNumberingMode. Without it,
 				// completion goes ahead with no number check.
 				if(CertificateFuntions.GetNumberingMode != null) {
-					if(CertificateFuntions.GetNumberingMode() == ApplicationCommon.eNumberMode.Client) {
-						// In Client numbering mode a number is generated when none exists. It is
+					if(CertificateFuntions.GetNumberingMode() == ApplicationCommon.eNumberMode.InApp) {
+						// In InApp numbering mode a number is generated when none exists. It is
 						// also generated when the existing number is invalid and the configuration
 						// requires a number to complete.
 						if(CertificateData.CertificateNumber == null || (CertificateData.CertificateNumber != null && !CertificateData.CertificateNumber.IsValid && Certificate.Configuration.MustHaveNumberToComplete)) {
@@ -1307,7 +1307,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 							// validate the number against the server
 							CertificateValidationRequest cvr = new CertificateValidationRequest();
 							RestHelper rh = RestHelper.GetInstance(false);
-							ProductInformation pi = ProductInformationHelper.GetProductInformation(CertificateFuntions.GetApplicationMode() == ApplicationCommon.eApplicationMode.Organisation);
+							ProductInformation pi = ProductInformationHelper.GetProductInformation(CertificateFuntions.GetApplicationMode() == ApplicationCommon.eApplicationMode.Office);
 							var clientDataHash = ServerCertificateNumber.GenerateClientHash(CertificateData);
 							cvr.AccountNumber = pi.AccountNumber;
 							cvr.CompanyName = pi.CompanyName;

@@ -46,7 +46,7 @@ namespace NorvaRo.Controls.SystemWindows.Signatures
             var sNew = new TSignature();
             // In client mode the record is inserted first under a server-allocated ID and then
             // re-read, so the signature is written against that ID.
-            if (ExFuncs.GetApplicationMode() == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Client)
+            if (ExFuncs.GetApplicationMode() == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device)
             {
                 sNew.ID = NorvaRo.Helpers.DeviceIDHelper.GetNextServerID();
                 sNew.PreviouslyAllocatedID = sNew.ID;
