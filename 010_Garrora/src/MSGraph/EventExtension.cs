@@ -21,9 +21,10 @@ namespace Garrora.MSGraph
         /// <summary>
         /// Extension name used to recognise events as the application's own; GetExtension and
         /// GetExtensionData compare against this exact string, so changing it orphans data already
-        /// stored on events.
+        /// stored on events. It is the client's own name for the extension, which its queries
+        /// filter and expand on.
         /// </summary>
-        private static readonly string _garroraEventExtension = "com.cliksoftware.internal";
+        private static readonly string _garroraEventExtension = MSGraphClient._garroraEventExtension;
 
         /// <summary>
         /// Keys inside the open extension's AdditionalData; renaming one makes values already
