@@ -21,7 +21,7 @@ namespace Garrora.Data {
             // renumbered, because renumbering looks up old-to-new ID pairs in [SynchronizeData],
             // and those pairs only exist once the referenced tables have been copied too.
             foreach (KeyValuePair<Type, TConst.ObjectDescription> kvp in TConst.ObjectMetadata) {
-                if (kvp.Key.BaseType == typeof(TBase) && kvp.Value.Synchronization == TConst.eObjectSyncType.Sync) {
+                if (kvp.Key.BaseType == typeof(TBase) && kvp.Value.Synchronization == TConst.eSynchronization.Allow) {
                     BidirectionallySynchronizeObject(kvp.Key);
                 }
             }
@@ -32,7 +32,7 @@ namespace Garrora.Data {
                 // Both databases are cleaned because records can be copied in either direction.
                 // Only rows with a nonzero SyncStatus are touched, and those are the rows that
                 // were just copied in.
-                if (kvp.Key.BaseType == typeof(TBase) && kvp.Value.Synchronization == TConst.eObjectSyncType.Sync) {
+                if (kvp.Key.BaseType == typeof(TBase) && kvp.Value.Synchronization == TConst.eSynchronization.Allow) {
                     cleanForeignIDs(_sourceA, kvp.Value.DatabaseTable);
                     cleanForeignIDs(_sourceB, kvp.Value.DatabaseTable);
                 }

@@ -1717,7 +1717,7 @@ namespace Garrora.Data
 				_AddedUserIDNonSystem = GetUserInfo().UserID;
 			}
 
-			if (TContext.Current.ActivationInfo != null) _AddedAgent = TConst.GarroraFlavours[cUtils.Flavour(TContext.Current.ActivationInfo.MajorFlavour, TContext.Current.ActivationInfo.MinorFlavour)].Index;
+			if (TContext.Current.ActivationInfo != null) _AddedAgent = TConst.GarroraFlavours[cUtils.Flavour(TContext.Current.ActivationInfo.MajorFlavour, TContext.Current.ActivationInfo.MinorFlavour)].ID;
 			else _AddedAgent = 0;
 
 			// A draft add saves at once, so the row and its ID exist before editing. Add(false)
@@ -4582,7 +4582,7 @@ namespace Garrora.Data
 			columns.Add(new columnInfo("CreatedBySystem", _CreatedBySystem));
 
 			if (TContext.Current.ActivationInfo != null)
-				columns.Add(new columnInfo("ModifiedAgent", TConst.GarroraFlavours[cUtils.Flavour(TContext.Current.ActivationInfo.MajorFlavour, TContext.Current.ActivationInfo.MinorFlavour)].Index));
+				columns.Add(new columnInfo("ModifiedAgent", TConst.GarroraFlavours[cUtils.Flavour(TContext.Current.ActivationInfo.MajorFlavour, TContext.Current.ActivationInfo.MinorFlavour)].ID));
 
 			if (Core.Const.CurrentMajorFlavour == Core.eMajorFlavour.GarroraSkyNet ||
 				Core.Const.CurrentMajorFlavour == Core.eMajorFlavour.GarroraCloudSkyNet

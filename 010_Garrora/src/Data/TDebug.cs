@@ -159,7 +159,7 @@ namespace Garrora.Data
                     // we the debug table being filtered by the active databases
                     // it means the debug table does not show the archived records. if we add an archived debug record
                     // that causes another add to the debug table and so on.
-                    if (((TDbConfig.Debug.DebugOutputMethods & (int)TConst.eDebugMethods.Table)) > 0
+                    if (((TDbConfig.Debug.DebugOutputMethods & Core.Const.DebugOutputMethods.DATABASE)) > 0
                         && message.ToLower().IndexOf("[debug]") < 0 && DebugTableExisits)
                     {
                         try
@@ -181,7 +181,7 @@ namespace Garrora.Data
                             WriteToFile(message);
                         }
                     }
-                    if ((TDbConfig.Debug.DebugOutputMethods & (int)TConst.eDebugMethods.File) > 0)
+                    if ((TDbConfig.Debug.DebugOutputMethods & Core.Const.DebugOutputMethods.FILE) > 0)
                     {
                         TDebug.WriteToFile(message);
                     }

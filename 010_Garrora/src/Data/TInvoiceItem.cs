@@ -1250,7 +1250,7 @@ namespace Garrora.Data
 				// The stored _QuantityDispatched is used when there is no allocation, the product
 				// is not a Stock type, or a line with V3ID > 0 does not control stock. Otherwise
 				// the value is summed from the batches.
-				if (ProductAllocation == null || ProductAllocation.Product == null || ProductAllocation.Product.ProductType != eProductType.Stock || (V3ID > 0 && ProductAllocation.ControlsStock == false))
+				if (ProductAllocation == null || ProductAllocation.Product == null || ProductAllocation.Product.ProductType != TProduct.eProductType.Stock || (V3ID > 0 && ProductAllocation.ControlsStock == false))
 				{
 					return this._QuantityDispatched;
 				}
@@ -1264,7 +1264,7 @@ namespace Garrora.Data
 			}
 			set
 			{
-				if (ProductAllocation == null || ProductAllocation.Product == null || ProductAllocation.Product.ProductType != eProductType.Stock || (V3ID > 0 && ProductAllocation.ControlsStock == false))
+				if (ProductAllocation == null || ProductAllocation.Product == null || ProductAllocation.Product.ProductType != TProduct.eProductType.Stock || (V3ID > 0 && ProductAllocation.ControlsStock == false))
 				{
 					if (propertyChangeChecks(this, _QuantityDispatched, value))
 					{

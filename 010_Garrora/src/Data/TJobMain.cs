@@ -7,10 +7,7 @@ using System.Data;
 using System.Xml.Serialization;
 using Garrora.Interfaces;
 using Garrora.SLA;
-using SLAType = Garrora.Interfaces.SLAType;
 using Core.Exceptions;
-using Activity = Server.Activity;
-using Task = Server.Task;
 
 namespace Garrora.Data
 {

@@ -2,14 +2,13 @@ using System.Collections.Generic;
 #if OP
 using Core.Exceptions;
 #elif GARRORA
-using DSLtr = Garrora.Data.DSLtr;
-using eExpenseType = Garrora.Data.TExpense.eExpenseType;
 using eReadOptions = Garrora.Data.TBase.eReadOptions;
-using eReminderType = Garrora.Data.TReminder.eReminderType;
 using LinkReasons = Garrora.Data.TLinker.eLinkReason;
 using Garrora.Interfaces;
 using Garrora.SLA;
 #endif
+
+using Core.Exceptions;
 
 namespace Garrora.Data
 {

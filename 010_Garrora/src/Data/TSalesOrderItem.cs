@@ -971,7 +971,7 @@ namespace Garrora.Data
 			get
 			{
 				//If you have no parent link it's a grerenric product so just return teh quantity as the customer service reps can "reconsile" against their stock.
-				if (ProductAllocation == null || ProductAllocation.Product == null || ProductAllocation.Product.ProductType != Garrora.TConst.eProductType.Stock || (this.V3ID > 0 && this.ProductAllocation.ControlsStock == false))
+				if (ProductAllocation == null || ProductAllocation.Product == null || ProductAllocation.Product.ProductType != TProduct.eProductType.Stock || (this.V3ID > 0 && this.ProductAllocation.ControlsStock == false))
 					return _QuantityDispatched;
 				else
 				{
@@ -991,7 +991,7 @@ namespace Garrora.Data
 			{
 				// This condition must stay the same as the one in the getter, or a value could be
 				// written to one store and read back from the other.
-				if (ProductAllocation == null || ProductAllocation.Product == null || ProductAllocation.Product.ProductType != Garrora.TConst.eProductType.Stock || (this.V3ID > 0 && this.ProductAllocation.ControlsStock == false))
+				if (ProductAllocation == null || ProductAllocation.Product == null || ProductAllocation.Product.ProductType != TProduct.eProductType.Stock || (this.V3ID > 0 && this.ProductAllocation.ControlsStock == false))
 				{
 					if (propertyChangeChecks(this, _QuantityDispatched, value, "DispatchedStockQty"))
 					{
@@ -1765,7 +1765,7 @@ namespace Garrora.Data
 			{
 				TBase res = null;
 
-				res = TBase.FindRoot(typeof(TSalesOrder));
+				res = FindRoot(typeof(TSalesOrder));
 
 				return res;
 			}

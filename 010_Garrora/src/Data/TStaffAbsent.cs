@@ -231,7 +231,7 @@ namespace Garrora.Data
 
 
         #region IMSGraphExportable
-        public Action<MSGraphExportResult> ExportToMSGraphDone { get; set; }
+        public Action<Server.MSGraphExportResult> ExportToMSGraphDone { get; set; }
         public void ExportToMSGraph()
         {
             // Nothing is exported for an unsaved record, when Graph is not configured for this
@@ -271,7 +271,7 @@ namespace Garrora.Data
                         catch (RecordNotFoundException) { }
                         if (user != null)
                         {
-                            var server = new Server.Server();
+                            var server = new Server();
                             server.ExportItemToMSGraph(user, this.ExportToMSGraphDone, absence);
                          }
                     }

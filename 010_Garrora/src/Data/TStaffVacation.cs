@@ -226,7 +226,7 @@ namespace Garrora.Data
         #endregion
 
         #region IMSGraphExportable
-        public Action<MSGraphExportResult> ExportToMSGraphDone { get; set; }
+        public Action<Server.MSGraphExportResult> ExportToMSGraphDone { get; set; }
         /// <summary>
         /// Runs the same steps as the absence export, but only for calendars with ExportVacation
         /// set. The record is reread as Archived so that deleted holidays can still be sent.
@@ -264,7 +264,7 @@ namespace Garrora.Data
                         catch (RecordNotFoundException) { }
                         if (user != null)
                         {
-                            var server = new Server.Server();
+                            var server = new Server();
                             server.ExportItemToMSGraph(user, this.ExportToMSGraphDone, vacation);
                         }
                     }
