@@ -11,6 +11,11 @@ namespace Garrora
         public int Index { get; set; }
         public Core.eMajorFlavour Major { get; set; } = Core.eMajorFlavour.NotSet;
         public Core.eMinorFlavour Minor { get; set; } = Core.eMinorFlavour.NotSet;
+        /// <summary>
+        /// Whether running as this flavour takes a licence seat; every flavour does unless set
+        /// otherwise.
+        /// </summary>
+        public bool RequiresLicense { get; set; } = true;
 
         public FlavourInfo() : this("", 0)
         {

@@ -795,7 +795,11 @@ namespace Garrora
 
         public class RegistrationSoap
         {
-            public static string Server = "http://soap.vendor.example/";
+            /// <summary>
+            /// The appSetting "RegistrationSoapServer" points the registration calls at another
+            /// server (such as a local one).
+            /// </summary>
+            public static string Server = System.Configuration.ConfigurationManager.AppSettings["RegistrationSoapServer"] ?? "http://soap.vendor.example/";
 
             private const string _server = "http://soap.vendor.example/";
             private const string _folder = "Service/";
@@ -814,9 +818,10 @@ namespace Garrora
         {
             /// <summary>
             /// Unlike the other Server fields, this one already includes the "Service/" folder. Do
-            /// not join it with _folder again.
+            /// not join it with _folder again. The appSetting "UpdateSoapServer" points it at
+            /// another server.
             /// </summary>
-            public static string Server = "http://soap.vendor.example/Service/";
+            public static string Server = System.Configuration.ConfigurationManager.AppSettings["UpdateSoapServer"] ?? "http://soap.vendor.example/Service/";
 
             private const string _server = "http://soap.vendor.example/";
             private const string _folder = "Service/";

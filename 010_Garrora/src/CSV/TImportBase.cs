@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Garrora.Data;
+using Garrora.Interfaces;
 using Microsoft.VisualBasic.FileIO;
 
 namespace Garrora.CSV
@@ -238,6 +239,11 @@ namespace Garrora.CSV
             ImportWarnings.Add(new ImportWarning(CurrentRecord, warning, CurrentLine, actionTaken));
         }
 
+        protected void AddWarning(string warning, string actionTaken, ImportWarning.eImportWarningLevel level)
+        {
+            ImportWarnings.Add(new ImportWarning(CurrentRecord, warning, CurrentLine, actionTaken, level));
+        }
+
         /// <summary>
         /// The row's value for a column; an empty string when the row has no such column.
         /// </summary>
@@ -351,7 +357,7 @@ namespace Garrora.CSV
             return null;
         }
 
-        protected TCountry CountryForValue(string value, bool addWarning)
+        protected TCountry CountryForValue(string value, bool addWarning = true)
         {
             if (string.IsNullOrEmpty(value))
                 return null;

@@ -138,7 +138,7 @@ namespace Garrora.Notes
 						string htmlnotesone = string.Empty;
 						bool bUseFlipperText = false;
 
-						notesOne += TBase.GetPlainText( _Notes[i].Notes, _Notes[i].Notes_Formatted, out htmlnotesone, out bUseFlipperText ) + System.Environment.NewLine;
+						notesOne += TBase.GetPlainText( _Notes[i].Notes, _Notes[i].Notes_Formatted, ref htmlnotesone, ref bUseFlipperText ) + System.Environment.NewLine;
 
 						_htmlNotes += notesOne;
 

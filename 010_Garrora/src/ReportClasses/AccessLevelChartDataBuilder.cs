@@ -251,9 +251,9 @@ namespace Garrora.ReportClasses
 						// Aggregated values are read from the grouping results under the key
 						// aggregate name + "_" + property name, for example "SUM_Salary";
 						// otherwise the raw property is read by reflection.
-						if (item is XGenericSummaryReportBase && af != PropertyContainer.eAggregateFunctionType.NONE)
+						if (item is XGenericSummaryReportBase && af != PropertyContainer.eAggregateFunctionType.None)
 						{
-							XGenericSummaryReportBaseAggContainer agc = ((XGenericSummaryReportBase)item).GetAggContainer();
+							XReportSuperObjectAggregateContainerBase agc = ((XGenericSummaryReportBase)item).GetAggContainer();
 							GroupingResultListBase grl = agc.GetNonGenericResultsList();
 							value = grl.GetValue(sv.PropertyType, af.ToString() + "_" + sv.PropertyName);
 						}

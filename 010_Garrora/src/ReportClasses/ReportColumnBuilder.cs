@@ -304,7 +304,7 @@ namespace Garrora.ReportClasses {
 						UpdateColumn2(colDef, "FormatType", ColumnDef.eFormatType.Time);
 					UpdateColumn2(colDef, "Alignment", alignment);
 
-					if (pc != null && pc.GroupingOption != PropertyContainer.eGroupingOption.NoGroup) {
+					if (pc != null && pc.GroupingOption != PropertyContainer.eGroupingOption.None) {
 						switch (pc.GroupingOption) {
 							case PropertyContainer.eGroupingOption.Year:
 								UpdateColumn2(colDef, "FormatType", ColumnDef.eFormatType.YearOnly);
@@ -340,7 +340,7 @@ namespace Garrora.ReportClasses {
 				}
 
 				//-- Columns are in the selectedcolumns collection...
-				var pcs = _selectedColumns.FindAll(delegate (PropertyContainer o) { return o.ActualColumnAggFunction != PropertyContainer.eAggregateFunctionType.NA && o.PropertyName == mem.Name; });
+				var pcs = _selectedColumns.FindAll(delegate (PropertyContainer o) { return o.ActualColumnAggFunction != PropertyContainer.eAggregateFunctionType.None && o.PropertyName == mem.Name; });
 				foreach (PropertyContainer pc in pcs) {
 					//-- Get the column name
 					string colname = "AggregateProperties." + pc.ActualColumnAggFunction.ToString() + "_" + pc.PropertyName;
@@ -412,7 +412,7 @@ namespace Garrora.ReportClasses {
 							if (pc.Classification.FreeNumericFormat == Data.eClassificationFreeNumberFormat.WholeNumber) {
 								UpdateColumn2(colDef, "FieldName", subObjectPrefix + dotstr + (string.IsNullOrEmpty(pc.ClassificationPropertyPrefix) ? "" : pc.ClassificationPropertyPrefix) + ClassificationUtils.EncodeClassification(pc.Classification.ID) + ".ValueInteger");
 							}
-							else if (pc.Classification.FreeNumericFormat == Data.eClassificationFreeNumberFormat.MonetaryValue) {
+							else if (pc.Classification.FreeNumericFormat == Data.eClassificationFreeNumberFormat.Currency) {
 								UpdateColumn2(colDef, "FieldName", subObjectPrefix + dotstr + (string.IsNullOrEmpty(pc.ClassificationPropertyPrefix) ? "" : pc.ClassificationPropertyPrefix) + ClassificationUtils.EncodeClassification(pc.Classification.ID) + ".ValueDecimal");
 								colDef.FormatType = ColumnDef.eFormatType.Money;
 							}

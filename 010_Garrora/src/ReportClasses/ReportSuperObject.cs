@@ -4,6 +4,7 @@ using System.Linq;
 
 using Garrora.Data;
 using Garrora.Search;
+using Garrora.Interfaces;
 
 namespace Garrora.ReportClasses
 {

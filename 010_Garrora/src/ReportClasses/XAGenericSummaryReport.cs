@@ -247,7 +247,7 @@ namespace Garrora.ReportClasses
 					l = new List<T>();
 					// The custom builder must not return null, since its List property is read
 					// directly.
-					l.AddRange(workerInfo.CustomListBuilderAction(workerInfo.SearchCriteria, workerInfo.SelectedProperties).List);
+					l.AddRange(System.Linq.Enumerable.Cast<T>(workerInfo.CustomListBuilderAction(workerInfo.SearchCriteria, workerInfo.SelectedProperties).List));
 				}
 
 				List<XReportGroupingSpecBase> outGroups;

@@ -815,9 +815,9 @@ namespace Garrora.Scheduler
                 {
                     if (diaryItem.Recurring)
                     {
-                        // Outlook mode uses the scheduler's own recurrence engine. The other mode
+                        // OLD mode uses the scheduler's own recurrence engine. The other mode
                         // uses ReccurrenceCalculator.
-                        if (OutlookEx.ReccurrenceCalculator.CalculationMode == Garrora.OutlookEx.ReccurrenceCalculator.eCalculationMode.Outlook)
+                        if (OutlookEx.ReccurrenceCalculator.CalculationMode == Garrora.OutlookEx.ReccurrenceCalculator.eReccurrenceCalculatorRevisionMode.OLD)
                         {
                             var ote = new Garrora.Data.TDiary.OccurrenceInfoClass();
 

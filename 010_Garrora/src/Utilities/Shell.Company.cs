@@ -117,15 +117,15 @@ namespace Garrora.Utilities
                         OutputMessage += string.Format("On server: {0}", pool) + Environment.NewLine;
 
                         bool isCertification = false;
-                        Garrora.Update update = new Update();  
+                        Garrora.Update update = new Garrora.Update();  
                         // The 1 is a cast to the flavour enum whose latest version is compared
                         // against.
                         String latestGarroraVersion = update.LastestVersion((Core.eMajorFlavour)1).ToString();                      
                         String garroraVersion = FindCustomerGarroraVersion(list[0].SkyNet_DatabaseGUID, out isCertification);
                         String syncVersion = FindCustomerSyncVersion(list[0].SkyNet_DatabaseGUID);
 
-                        Update.VersionInfo customerVersion = new Update.VersionInfo(garroraVersion);
-                        Update.VersionInfo latestVersion = new Update.VersionInfo(latestGarroraVersion);
+                        Garrora.Update.VersionInfo customerVersion = new Garrora.Update.VersionInfo(garroraVersion);
+                        Garrora.Update.VersionInfo latestVersion = new Garrora.Update.VersionInfo(latestGarroraVersion);
 
                         bool oldMessage = false;
 

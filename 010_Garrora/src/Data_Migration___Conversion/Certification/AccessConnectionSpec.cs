@@ -113,7 +113,7 @@ namespace Garrora.Data_Migration___Conversion.Certification
             OnPropertyChanged("ConnectionString");
         }
 
-        public override Garrora.Data.TDbConfig DatabaseConfig
+        public override Garrora.TDbConfig DatabaseConfig
         {
             get
             {
