@@ -1,5 +1,6 @@
 using Garrora.Data;
 using Garrora.Skynet;
+using Garrora.Interfaces;
 using System;
 using System.Collections.Generic;
 

@@ -123,7 +123,7 @@ namespace Garrora.Incidents
             }
 
             baseObject = Call;
-            _CreatedFrom = (Call.CallType == TConst.CallType.Call) ? "Call" : "Call Back";
+            _CreatedFrom = (Call.CallType == TCall.eCallType.Call) ? "Call" : "Call Back";
         }
 
         public TIncidentActivityItem(TNote Note)

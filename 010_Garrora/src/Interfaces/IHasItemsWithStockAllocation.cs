@@ -1,5 +1,6 @@
 using Garrora.Data;
 using Garrora.Stock;
+using static Garrora.Stock.StockDifferenceProcessor;
 using System.Collections.Generic;
 
 namespace Garrora.Interfaces

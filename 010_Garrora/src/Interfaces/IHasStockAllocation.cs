@@ -1,6 +1,7 @@
 using Garrora.Data;
 using System.Collections.Generic;
 using Garrora.Stock;
+using static Garrora.Stock.Items;
 
 namespace Garrora.Interfaces
 {

@@ -22,7 +22,7 @@ namespace Garrora.Notes
                 // character outside ASCII reaches the loader as '?'.
                 using (MemoryStream stream = new MemoryStream(Encoding.ASCII.GetBytes(html)))
                 {
-                    richEditDocumentServer.LoadDocument(stream, DocumentFormat.Html);
+                    richEditDocumentServer.LoadDocument(stream, DevExpress.XtraRichEdit.DocumentFormat.Html);
                 }
                 var visitor = new FlipperTextVisitor(richEditDocumentServer.Document);
                 // The buffer is cleared so that the text holds only this document's content.
@@ -358,7 +358,7 @@ namespace Garrora.Notes
         public static readonly DevExpress.XtraRichEdit.DocumentFormat Id = new DevExpress.XtraRichEdit.DocumentFormat(444);
     }
 
-    public class FlipperTextDocumentImporter : IImporter<DocumentFormat, bool>
+    public class FlipperTextDocumentImporter : IImporter<DevExpress.XtraRichEdit.DocumentFormat, bool>
     {
         internal static readonly FileDialogFilter filter = new FileDialogFilter("FipperText", "ftxt");
 
@@ -369,7 +369,7 @@ namespace Garrora.Notes
                 return filter;
             }
         }
-        public DocumentFormat Format
+        public DevExpress.XtraRichEdit.DocumentFormat Format
         {
             get
             {

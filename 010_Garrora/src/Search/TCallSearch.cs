@@ -182,12 +182,12 @@ namespace Garrora.Search
 				else if(sci.Field.Contains("_CONTACT_") && sci.Field.Contains("_CLASSIFICATIONLINK_ClassificationLink")){
 					// DisplayName becomes part of a SQL alias, so it must contain nothing but
 					// characters valid inside square brackets.
-					TFieldDescriptor descriptor = GetFieldDescriptor(sci.Field);
+					Garrora.Search.TFieldDescriptor descriptor = GetFieldDescriptor(sci.Field);
 					if(AddJoinItem(joinTables, "_CONTACT_" + descriptor.DisplayName + "_CLASSIFICATIONLINK_", "ClassificationLink", true)){
 						AddOnClauses(joinOnClauses, new string[]{"[_CONTACT_" + descriptor.DisplayName + "_CLASSIFICATIONLINK_ClassificationLink].[ForeignTable]='Contact'","[_CONTACT_" + descriptor.DisplayName + "_CLASSIFICATIONLINK_ClassificationLink].[ForeignID]=[Call].[ContactID]"});
 					}
 				}else if(sci.Field.Contains("_CONTACT_") && sci.Field.Contains("_CLASSIFICATION_Classification")){
-					TFieldDescriptor descriptor = GetFieldDescriptor(sci.Field);
+					Garrora.Search.TFieldDescriptor descriptor = GetFieldDescriptor(sci.Field);
 					// The link alias uses the _CLASSIFICATION_ prefix, which keeps it separate
 					// from the value-filter link join above.
 					if(AddJoinItem(joinTables, "_CONTACT_" + descriptor.DisplayName + "_CLASSIFICATION_", "ClassificationLink", true)){

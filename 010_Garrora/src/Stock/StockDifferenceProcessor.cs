@@ -76,7 +76,7 @@ public class StockDifferenceProcessor
 				// its old product.
 				if (newSnap.Find((StockDifferenceProcessor.DifferenceContainer o) => o.Item.ID == beforePA.Item.ID) == null)
 				{
-					StockRoutines.DeAllocateAll(beforePA.ProductAllocation.StockControl_GetAllocatedQtyForProductID(beforePA.PA_ProductID), beforePA.StockAllocations, TConst.ObjectMetadata[beforePA.Item.GetType()].DatabaseTable, beforePA.Item.ID, beforePA.Item.ParentObject._databaseTableName, beforePA.Item.ParentObject.ID, transactionId, new int?(beforePA.ProductAllocation.ID), true);
+					StockRoutines.DeAllocateAll(beforePA.ProductAllocation.StockControl_GetAllocatedQtyForProductID(beforePA.PA_ProductID), beforePA.StockAllocations, TConst.ObjectMetadata[beforePA.Item.GetType()].DatabaseTable, beforePA.Item.ID, beforePA.Item.ParentObject._databaseTableName, beforePA.Item.ParentObject.ID, transactionId, beforePA.ProductAllocation.ID, true);
 				}
 			}
 		}
@@ -149,7 +149,7 @@ public class StockDifferenceProcessor
 					{
 						// The product changed, so the old product's stock is released in full
 						// before the new product is considered.
-						StockRoutines.DeAllocateAll(oldPA.ProductAllocation.StockControl_GetAllocatedQtyForProductID(oldPA.PA_ProductID), oldPA.StockAllocations, TConst.ObjectMetadata[oldPA.Item.GetType()].DatabaseTable, oldPA.Item.ID, oldPA.Item.ParentObject._databaseTableName, oldPA.Item.ParentObject.ID, transactionId, new int?(oldPA.ProductAllocation.ID), true);
+						StockRoutines.DeAllocateAll(oldPA.ProductAllocation.StockControl_GetAllocatedQtyForProductID(oldPA.PA_ProductID), oldPA.StockAllocations, TConst.ObjectMetadata[oldPA.Item.GetType()].DatabaseTable, oldPA.Item.ID, oldPA.Item.ParentObject._databaseTableName, oldPA.Item.ParentObject.ID, transactionId, oldPA.ProductAllocation.ID, true);
 						if (AUTO || currentPA.Item.PerformAllocationDeallocationOnSave)
 						{
 							if (currentPA.Item.PreferredBatchInfo != null)

@@ -33,7 +33,7 @@ namespace Garrora.Utilities
             // update throws, so queued changes are processed at most once.
             lock (wrappers)
             {
-                double sv = Garrora.Data.Settings.Skynet.ActualSyncVersion;
+                double sv = Garrora.Settings.Skynet.ActualSyncVersion;
                 try
                 {
                     // Below sync version 4 nothing is cleared and the queued entries are simply
@@ -239,7 +239,7 @@ namespace Garrora.Utilities
         /// </summary>
         public static void ClearSyncStatus<T>(bool onlyWhenSentToAll = false) where T : TBase, new()
         {
-            double sv = Garrora.Data.Settings.Skynet.ActualSyncVersion;
+            double sv = Garrora.Settings.Skynet.ActualSyncVersion;
             T instance = new T();
             string sql;
             if (sv >= 6)
@@ -268,7 +268,7 @@ namespace Garrora.Utilities
         /// </summary>
         public static void ClearSyncStatus(string dbTableName, int id, bool idIsGrouping = false)
         {
-            double sv = Garrora.Data.Settings.Skynet.ActualSyncVersion;
+            double sv = Garrora.Settings.Skynet.ActualSyncVersion;
             string sql = "";
 
             if (!idIsGrouping)
@@ -294,7 +294,7 @@ namespace Garrora.Utilities
         /// </summary>
         public static void ClearSyncStatus(string dbTableName, string sqlWhere)
         {
-            double sv = Garrora.Data.Settings.Skynet.ActualSyncVersion;
+            double sv = Garrora.Settings.Skynet.ActualSyncVersion;
             string sql = "";
 
             if (sv >= 6)

@@ -1,4 +1,5 @@
 using System;
+using Core;
 using Garrora.Skynet;
 using Garrora.Data;
 using System.IO;

@@ -923,7 +923,7 @@ SAGE50 RESETPATH - (Will Reset Path for current User)
 
 
 
-                Postman postie = new Postman(false);
+                Garrora.Postman postie = new Garrora.Postman(false);
                 bool serviceInstalledLocally = ServiceInfo.ServiceInstalledLocally(serviceName);
 
                 output = output + ServiceInfo.FriendlyName(serviceName) + " installed on THIS PC: " + (serviceInstalledLocally ? "Yes" : "No") + "\n";

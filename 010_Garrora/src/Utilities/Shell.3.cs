@@ -1,4 +1,5 @@
 using System;
+using Core;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -711,7 +712,7 @@ namespace Garrora.Utilities
                                 if (!enabledV4)
                                 {
                                     // Clean up the contact sync table before we reset it
-                                    Garrora.Skynet.ContactSyncHelpers.ClearArchivedContactSyncInBatches();
+                                    Garrora.Utilities.ContactSyncHelpers.ClearArchivedContactSyncInBatches();
                                     OutputMessage += "\nArchived contact syncs cleaned up";
                                 }
 

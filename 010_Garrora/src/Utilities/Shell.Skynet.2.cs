@@ -58,7 +58,7 @@ namespace Garrora.Utilities
                 {
                     theNextSync = "never";
                 }
-                Postman postman = new Postman(false);
+                Garrora.Postman postman = new Garrora.Postman(false);
                 string skynetURL = new Url().SkynetURL;
                 // The eleventh argument fills {6}, the line after "Next sync due"; it is blank
                 // when auto-unsync of complete jobs is off. The argument order must match the
@@ -118,7 +118,7 @@ namespace Garrora.Utilities
                 {
                     theNextSync = "never";
                 }
-                Postman postman = new Postman(false);
+                Garrora.Postman postman = new Garrora.Postman(false);
                 string skynetURL = new Url().SkynetURL;
                 DateTime lastSkynetSyncCompleted = Garrora.Settings.Skynet.Garrora4.SyncV5 ? Garrora.Settings.Skynet.Garrora4.LastSkynetSyncCompleted : Garrora.Settings.Skynet.Certificates.LastSkynetSyncCompleted;
                 return string.Format("\r\nStatus:\r\n\r\nAutomatic syncing: {0}\r\nCurrently running: {1}\r\nPostman PC: {2}\r\nSkynet Sync GUID (for Certification): {3}\r\n\r\nLast time sync completed: {4}\r\nNext sync due: {5}\r\nStart of day sync: {6}\r\nEnd of day sync: {7}\r\n\r\nSkynet URL: {8}\r\n\r\n\r\n", new object[] { theSchedule, Garrora.Settings.Skynet.SkynetSyncInProgress ? "Yes" : "No", postman.WhoIsPostmanPC(), Garrora.Settings.Skynet.getSkynetGUID(Garrora.Skynet.Sync.eSync.ELLATRACertificates, Settings.Skynet.ActualSyncVersion), lastSkynetSyncCompleted, theNextSync, Garrora.Settings.Skynet.StartOfDay ? "On" : "Off", Garrora.Settings.Skynet.EndOfDay ? "On" : "Off", skynetURL });
