@@ -52,7 +52,7 @@ namespace Garrora
                     cList.AddRange(TClassification.GetChildList("Callout Classification 5155deef-ce22-48a6-9872-30637da3b690"));
 
                     List<TClassification> foundList = new List<TClassification>();
-                    _RateLinks = TRateLink.GetListByForeignID("__DEFAULT", -1);
+                    _RateLinks = TRateLink.GetListByForeignID("__DEFAULT", -1, null);
                     _RateLinks.RemoveAll(o => o.Classification == null || o.Classification.Deleted || o.Classification.Archived);
                     foreach (TRateLink rl in _RateLinks)
                     {

@@ -495,7 +495,7 @@ namespace Garrora.Documents
                         // upload. New uploads start as Uploaded, and the upload function may later
                         // upgrade that to UploadedSharingLink.
                         doc.CloudStorageStatus = V365Options.treatFilenameAsExistingSharepointUrl ? TDocument.eCloudStorageStatus.UploadedSharingLink : TDocument.eCloudStorageStatus.Uploaded;
-                        doc.CloudStorageOrigin = V365Options.treatFilenameAsExistingSharepointUrl ? TDocument.eCloudStorageOrigin.ExistingSharepointUrl : TDocument.eCloudStorageOrigin.UploadedViaGarroraJobs;
+                        doc.CloudStorageOrigin = V365Options.treatFilenameAsExistingSharepointUrl ? TDocument.eCloudStorageOrigin.ExistingItem : TDocument.eCloudStorageOrigin.UploadedViaGarroraJobs;
                     }
 
                     if (ObjectWithDocuments != null)
@@ -614,7 +614,7 @@ namespace Garrora.Documents
         public Func<Task<Tuple<string, string>>> GetUploadFunction(MSGraphClient client
             , int docID
             ,string cloudStorageFolderPath
-            ,DBHelper.AuditModel auditModel
+            ,Garrora.MSGraph.DBHelper.AuditModel auditModel
             ,TContext.TContextInfo context
             ,bool isConversion
             , TDocument.eCloudStorageOrigin? conversionOriginOnSuccess = null)

@@ -1,3 +1,4 @@
+using Garrora;
 using Garrora.Data;
 using Core;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@ namespace Garrora.Utilities
     using System.ComponentModel;
     using System.Linq;
     using System.Text;
-    using static Garrora.Data.TConst;
+    using static Garrora.TConst;
     using static GarroraReportOptions;
 
     public static class PropertyChangeUtilsV2
@@ -1063,7 +1063,7 @@ namespace Garrora.Utilities
             {
                 // The queue entry is created and not referenced again.
                 var message = new TMessageQueue(
-                    eMessageTransport.MSTeams, recipient.MSTeamsWebHookID, "", messageString, subjectString, fh: true)
+                    eMessageTransport.MSTeams, recipient.MSTeamsWebHookID, "", messageString, subjectString, usingFormattedText: true)
                 {
                     InternalMessageType = eInternalMessageType.PropertyChangeNotification
                 };
@@ -1108,7 +1108,7 @@ namespace Garrora.Utilities
             {
                 var message = new TMessageQueue(
                     propertyAction.IncludeGarroraCert, propertyAction.PrintTemplateID, address, smtpMessage.FromAddress,
-                    smtpMessage.Message, smtpMessage.Subject, baseObject, fh: true);
+                    smtpMessage.Message, smtpMessage.Subject, baseObject, usingFormattedText: true);
             }
 
             if (smtpMessage.Recipients.Count > 0 && (baseObject is IHasCalls))
@@ -1169,7 +1169,7 @@ namespace Garrora.Utilities
                     preferredFormat = mobile;
 
                     var textMessage = new TMessageQueue(
-                        eMessageTransport.SMS, preferredFormat, fromNumber, message, "Garrora4 Property Change", fh: true);
+                        eMessageTransport.SMS, preferredFormat, fromNumber, message, "Garrora4 Property Change", usingFormattedText: true);
                 }
 
                 // After each recipient, this stores the last number that recipient resolved to. It
@@ -1292,7 +1292,7 @@ namespace Garrora.Utilities
             // e-mail paths. It uses the action's formatted text unchanged, without the Teams
             // markdown conversion.
             var msgString = new TagReplacement.TagReplacer(baseObject, tOrangeFormattedString, '[', ']', '.', true, true, false).FormattedString;
-            new TMessageQueue(eInternalMessageType.PropertyChangeNotification, "", userID, msgString, baseObject.ID, baseObject._databaseTableName, fh: true);
+            new TMessageQueue(eInternalMessageType.PropertyChangeNotification, "", userID, msgString, baseObject.ID, baseObject._databaseTableName, usingFormattedText: true);
         }
 
         private static void CheckClassification(int propertyValue, TBase baseObject, TPropertyChange propertyChange)

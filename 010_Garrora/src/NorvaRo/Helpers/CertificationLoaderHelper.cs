@@ -1,3 +1,4 @@
+using Garrora;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -54,7 +54,7 @@ namespace NorvaRo.Helpers
                         // and the next privilege is tried.
                         if (!user.HasPrivilege(t))
                         {
-                            var newPriv = new TUserPriv(user.ID, t.ToString());
+                            var newPriv = new TUserPriv(user.ID, t.ToString(), false);
                             newPriv.TurnOffAllSlowingDownStuffForImportingCSVFilesIntoGarrora();
 
                             newPriv.Add();
@@ -92,7 +92,7 @@ namespace NorvaRo.Helpers
                     {
                         if (!user.HasPrivilege(t))
                         {
-                            var newPriv = new TUserPriv(user.ID, t.ToString());
+                            var newPriv = new TUserPriv(user.ID, t.ToString(), false);
                             newPriv.TurnOffAllSlowingDownStuffForImportingCSVFilesIntoGarrora();
 
                             newPriv.Add();

@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using static Garrora.Printing.Shared.Entities.OpportunityEntity;
 
 namespace Garrora.Print.Binders
 {

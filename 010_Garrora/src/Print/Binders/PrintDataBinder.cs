@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using Garrora.Printing.Shared;
 using Garrora.Printing.Shared.Entities;
-using static Garrora.Printing.Shared.Entities.OpportunityEntity;
 
 
 namespace Garrora.Print.Binders
