@@ -83,7 +83,7 @@ namespace Garrora.CSV
             }
             else
             {
-                addr = new TAddress(job.LocationAddressID);
+                addr = new TAddress(job.LocationAddressID, TBase.eReadOptions.Archived);
             }
 
             string country = "";
@@ -260,7 +260,7 @@ namespace Garrora.CSV
             // mode creates a company or person when no match is found.
             if (ImportOptions.LinkBy.Equals("Account Code") && AccCode != "")
             {
-                companyID = TCompany.GetIDForAccountCode(AccCode);
+                companyID = TCompany.GetIDForAccountCode(AccCode, true, false);
             }
             else if (ImportOptions.LinkBy.Equals("Customer") && customer != "")
             {
@@ -626,7 +626,7 @@ namespace Garrora.CSV
             if (CheckDictionaryForNotNullKey(dictionary, "Location Account Code"))
             {
                 accCode = ValueForKey(dictionary, "Location Account Code", true);
-                cid = TCompany.GetIDForAccountCode(accCode);
+                cid = TCompany.GetIDForAccountCode(accCode, true, false);
             }
             else if (CheckDictionaryForNotNullKey(dictionary, "Location Company"))
             {
@@ -662,7 +662,7 @@ namespace Garrora.CSV
             if (CheckDictionaryForNotNullKey(dictionary, "Invoice Account Code"))
             {
                 accCode = ValueForKey(dictionary, "Invoice Account Code", true);
-                cid = TCompany.GetIDForAccountCode(accCode);
+                cid = TCompany.GetIDForAccountCode(accCode, true, false);
                 if (cid > 0)
                 {
                     c = new TCompany(cid, TBase.eReadOptions.Active);
@@ -763,7 +763,7 @@ namespace Garrora.CSV
             {
                 if (list_addr.Count == 1)
                 {
-                    TAddress addr = new TAddress(job.LocationAddressID);
+                    TAddress addr = new TAddress(job.LocationAddressID, TBase.eReadOptions.Archived);
                     eID = TEquipment.GetIDForSerialAndAddressGrouping(eSerial, addr.Grouping);
                     if (eID > 0)
                     {

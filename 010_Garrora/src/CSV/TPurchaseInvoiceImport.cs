@@ -182,7 +182,7 @@ namespace Garrora.CSV
                 return null;
             }
 
-            return new TPurchaseOrder(purchaseOrderID);
+            return new TPurchaseOrder(purchaseOrderID, TBase.eReadOptions.Archived);
         }
 
         private TPurchaseInvoice PurchaseInvoiceForDictionary(Dictionary<string, string> dictionary)

@@ -298,7 +298,7 @@ namespace Garrora.CSV
                             {
                                 AddWarning($"Product with Product Code '{ value }' found in database!", "Using Product information from database.");
                                 TProduct product = new TProduct(productID, TBase.eReadOptions.Archived);
-                                TProduct.SelectProduct(item, product);
+                                TProduct.SelectProduct(item, product, null);
                             }
                             else
                             {
@@ -422,7 +422,7 @@ namespace Garrora.CSV
             int companyID = 0;
             if (this.ImportOptions.LinkBy.Equals("Account Code") && !String.IsNullOrWhiteSpace(accountCode))
             {
-                companyID = TCompany.GetIDForAccountCode(accountCode);
+                companyID = TCompany.GetIDForAccountCode(accountCode, true, false);
                 if (companyID <= 0)
                 {
                     quote = new TQuote();

@@ -7,6 +7,7 @@ using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.MSGraph;
 using Microsoft.Graph;
+using Microsoft.Identity.Client;
 using static Garrora.MSGraph.MSGraphClient;
 
 namespace Garrora.Scheduler
@@ -290,7 +291,7 @@ namespace Garrora.Scheduler
         public List<TAppointment> BuildMSGraphAppointments(DateTime startDate, DateTime endDate, Font defaultFont, int defaultResourceID, int outlookAppearanceID, Action<List<TAppointment>> updateSchedulerAction)
         //Builds list of appointments and Launch MSGraph API calls, and Actions if it gets any results back
         {
-            MSGraphAudit.Write(TConst.eAuditLevel.Information, $"MSGraphSchedulerHelper: commence building MSGraph appointments", userID: TContext.Current.UserInfo.User);
+            MSGraphAudit.Write(TConst.eAuditLevel.Information, $"MSGraphSchedulerHelper: commence building MSGraph appointments", user: TContext.Current.UserInfo.User);
             if (!_isInitialized) Initialize();
             List<TAppointment> appointments = new List<TAppointment>();
             List<TAppointment> appointmentsForAction = new List<TAppointment>();
@@ -318,7 +319,7 @@ namespace Garrora.Scheduler
 
                     // TryLocalRefresh returns a task that has not been started, or null when there
                     // is nothing to do. It is only started later, inside NextApiTask.
-                    ApiTask = view.TryLocalRefresh(firstNew: false); //Sorts out "pending" appointments or resources that are not shown
+                    ApiTask = view.TryLocalRefresh(alwaysGetLiveRefreshTask: false); //Sorts out "pending" appointments or resources that are not shown
                     if (ApiTask != null)
                         threadedTasks.Add(ApiTask);
 

@@ -499,7 +499,7 @@ namespace Garrora.Scheduler
             {
                 XTaskHelper XTaskHelper = new XTaskHelper();
                 List<XTask> list = new List<XTask>(XTaskHelper.BuildTasks(userOrGroup, startDate, dateTime).Tasks);
-                result.AddRange(XTaskHelper.BuildAppointments(allTasks:list, defaultFont: defaultFont, defaultApperanceId: appLib.FixedAppearance[eAppearanceKey.Task].ID, defaultResourceID: defaultResourceID));
+                result.AddRange(XTaskHelper.BuildAppointments(xTasks: list, defaultFont: defaultFont, defaultAppearenceID: appLib.FixedAppearance[eAppearanceKey.Task].ID, defaultResourceID: defaultResourceID));
             }
 
             if (itemTypes.Contains(eScheduleItemTypes.Diary))
@@ -555,7 +555,7 @@ namespace Garrora.Scheduler
                 TUser tUser = userOrGroup as TUser;
                 // Contract planning is limited to the user's own contact only for engineer users
                 // on the web; everyone else sees all contracts.
-                if (tUser != null && tUser.Contact != null && tUser.RemoteFlavour == TUser.eRemoteFlavour.Engineer && Controls.Utils.isWeb())
+                if (tUser != null && tUser.Contact != null && tUser.RemoteFlavour == TUser.eRemoteFlavour.Engineer && Garrora.Utils.isWeb())
                 {
                     optionalEngineerContactId = tUser.Contact.ID;
                 }

@@ -416,7 +416,7 @@ namespace Garrora.Scheduler
 
 
 
-        public static List<Controls.Schedule.Core.TAppointment> GetNonWork(DateTime startDate, DateTime endDate, int? contactid, Font defaultFont, int appearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs)
+        public static List<Controls.Schedule.Core.TAppointment> GetNonWork(DateTime startDate, DateTime endDate, int? contactid, Font defaultFont, int appearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs = null)
         {
             List<Controls.Schedule.Core.TAppointment> apps = new List<Controls.Schedule.Core.TAppointment>();
 
@@ -451,7 +451,7 @@ namespace Garrora.Scheduler
 
 
 
-        public static List<Controls.Schedule.Core.TAppointment> GetStaffFurlough(int? contactID, DateTime startDate, DateTime endDate, Font defaultFont, int furloughappearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs)
+        public static List<Controls.Schedule.Core.TAppointment> GetStaffFurlough(int? contactID, DateTime startDate, DateTime endDate, Font defaultFont, int furloughappearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs = null)
         {
             List<Controls.Schedule.Core.TAppointment> apps = new List<Controls.Schedule.Core.TAppointment>();
 
@@ -519,7 +519,7 @@ namespace Garrora.Scheduler
 
 
 
-        public static List<Controls.Schedule.Core.TAppointment> GetStaffAbset(int? contactID, DateTime startDate, DateTime endDate, Font defaultFont, int authappearanceID, int notauthappearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs)
+        public static List<Controls.Schedule.Core.TAppointment> GetStaffAbset(int? contactID, DateTime startDate, DateTime endDate, Font defaultFont, int authappearanceID, int notauthappearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs = null)
         {
             List<Controls.Schedule.Core.TAppointment> apps = new List<Controls.Schedule.Core.TAppointment>();
 
@@ -645,7 +645,7 @@ namespace Garrora.Scheduler
 
 
 
-        public static List<Controls.Schedule.Core.TAppointment> GetHolidays(int? contactid, DateTime startDate, DateTime endDate, Font defaultFont, int alldayappearanceid, int AMappearanceid, int PMappearanceid, int resourceID, Dictionary<int,int> engineerResourceIDs)
+        public static List<Controls.Schedule.Core.TAppointment> GetHolidays(int? contactid, DateTime startDate, DateTime endDate, Font defaultFont, int alldayappearanceid, int AMappearanceid, int PMappearanceid, int resourceID, Dictionary<int,int> engineerResourceIDs = null)
         {
             List<Controls.Schedule.Core.TAppointment> apps = new List<Controls.Schedule.Core.TAppointment>();
 

@@ -284,7 +284,7 @@ namespace Garrora.Scheduler {
 		/// Turns bookings into appointments placed on each engineer's resource row. Each
 		/// appointment is added to the list before its fields are set.
 		/// </summary>
-		public List<TAppointment> BuildEngineerAppointments(Dictionary<int, int> engineerResourceIDs, int defaultResourceID, AppearanceLibrary appLib, List<XEngineerPlanning> xJobPlanningItems, string[] displayFields, Font defaultFont, TApperanceItem defaultAppearence, Dictionary<string, TApperanceItem> defaultItems, bool defaultResource = false) {
+		public List<TAppointment> BuildEngineerAppointments(Dictionary<int, int> engineerResourceIDs, int defaultResourceID, AppearanceLibrary appLib, List<XEngineerPlanning> xJobPlanningItems, string[] displayFields, Font defaultFont, TApperanceItem defaultAppearence, Dictionary<string, TApperanceItem> defaultItems, bool defaultResource = false, bool useJobStatus = true) {
 			var appointments = new List<TAppointment>();
 			if(xJobPlanningItems == null) return appointments;
 			var scheme = Settings.Scheduler.JobStatusColouringField;
@@ -311,7 +311,7 @@ namespace Garrora.Scheduler {
 				}
 
 				#region Manage Reacting for Setting Colouring / Appearencd / "used to filter" here
-				if(UseJobCOlouring) switch(scheme) {
+				if(UseJobCOlouring && useJobStatus) switch(scheme) {
 						case "Job Status":
 							if(appLib.JobAppearance.ContainsKey(xEngineerPlanningItem.JobStatus)) {
 								appointment.ApperanceID = appLib.JobAppearance[xEngineerPlanningItem.JobStatus].ID;

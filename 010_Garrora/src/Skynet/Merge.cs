@@ -1064,7 +1064,7 @@ namespace Garrora.Skynet
                                 item.ParentObject = OriginalJob;
                                 // SelectProduct reprices the item against the job it now belongs
                                 // to. SomethingChanged is forced so the repriced values are saved.
-                                TProduct.SelectProduct(item, allocation.Product);
+                                TProduct.SelectProduct(item, allocation.Product, null);
                                 if (!item.SomethingChanged)
                                 {
                                     item.SomethingChanged = true;

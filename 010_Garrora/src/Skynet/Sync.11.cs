@@ -89,6 +89,17 @@ namespace Garrora.Skynet
             DEVELOPMENT
         }
 
+        /// <summary>
+        /// How the rows a query finds are linked to the engineers to send them to; passed as
+        /// GetDataAndAddToDictionary's linkIndex (UpdateInsert reads a third column).
+        /// </summary>
+        public enum eDataToSendType
+        {
+            Insert = 0,
+            Update = 1,
+            UpdateInsert = 2
+        }
+
         public enum eSyncSource
         {
             Jobs,

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using GarroraUser = Garrora.Data.TUser;
-namespace Garrora.Sylatro {
+namespace Garrora.Skynet {
     public partial class Sync {
 
         #region Methods
@@ -14,7 +14,7 @@ namespace Garrora.Sylatro {
         /// Queues the privilege data for the given users. Each entry's ObjectID is matched against
         /// UserID and its SecondaryID against group IDs, so the caller must fill both.
         /// </summary>
-        public void GetPrivsToSend(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, List<DataToSyncInformation> userIDsWithContactIDs, eSyncSource source) {
+        public void GetPrivsToSend(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, List<DataToSyncInformation> userIDsWithContactIDs, eSyncSource source) {
             var SQL = "";
 
             int[] iDsWithContactIDs = userIDsWithContactIDs.Select(j => j.ObjectID).ToArray();
@@ -49,7 +49,7 @@ namespace Garrora.Sylatro {
             GetDataAndAddToDictionary<TUserSetting>(true, dataToSendDictioanry, userIDsWithContactIDs, source, SQL, (int)eDataToSendType.Update, true);
         }
 
-        public void GetVehiclesToSend(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, List<DataToSyncInformation> userIDsWithContactIDs, eSyncSource source) {
+        public void GetVehiclesToSend(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, List<DataToSyncInformation> userIDsWithContactIDs, eSyncSource source) {
             int[] iDsWithContactIDs = userIDsWithContactIDs.Select(j => j.ObjectID).ToArray();
             string inIDString = buildInStringList(iDsWithContactIDs);
 
@@ -64,7 +64,7 @@ namespace Garrora.Sylatro {
         /// product allocation step, and the planning step before the notifications, because each
         /// later step reads what the earlier one added to the dictionary.
         /// </summary>
-        private void GetJobDataToSync(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, List<DataToSyncInformation> jobIdsWithContactIDs, eSyncSource source) {
+        private void GetJobDataToSync(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, List<DataToSyncInformation> jobIdsWithContactIDs, eSyncSource source) {
             var jobIdsWithContactIdsArray = jobIdsWithContactIDs.Select(j => j.ObjectID).ToArray();
             string jobs = buildInStringList(jobIdsWithContactIdsArray, true);
 
@@ -159,7 +159,7 @@ namespace Garrora.Sylatro {
         /// classification link, company or package) is already queued. This method must therefore
         /// run after those have been collected.
         /// </summary>
-        private void GetClassificationData(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, eSyncSource source) {
+        private void GetClassificationData(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, eSyncSource source) {
             bool equipmentChanged = dataToSendDictioanry.ContainsKey(new TypeWrapper(typeof(TEquipment)));
             bool JobSheetChanged = dataToSendDictioanry.ContainsKey(new TypeWrapper(typeof(TJob)));
             bool classLinksChanged = dataToSendDictioanry.ContainsKey(new TypeWrapper(typeof(TClassificationLink)));
@@ -265,10 +265,10 @@ namespace Garrora.Sylatro {
             }
         }
 
-        private void GetCertificateDataToSync(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, List<DataToSyncInformation> certificateIDsWithContactIDs, eSyncSource source) {
+        private void GetCertificateDataToSync(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, List<DataToSyncInformation> certificateIDsWithContactIDs, eSyncSource source) {
         }
 
-        private void GetAddressDataToSync(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, List<DataToSyncInformation> addressGroupingsWithContactIDs, eSyncSource source) {
+        private void GetAddressDataToSync(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, List<DataToSyncInformation> addressGroupingsWithContactIDs, eSyncSource source) {
             // For addresses, the SecondaryID carries the address grouping. Duplicates are removed
             // because several entries can share one grouping.
             var addressGroupingsWithContactIdsArray = addressGroupingsWithContactIDs.Select(j => j.SecondaryID).Distinct().ToArray();
@@ -287,7 +287,7 @@ namespace Garrora.Sylatro {
         /// Contact links must be queued before contacts, and contacts before their items, since
         /// each step checks the dictionary entry made by the previous one.
         /// </summary>
-        private void GetSecondaryAddressData(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, eSyncSource source, string sql) {
+        private void GetSecondaryAddressData(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, eSyncSource source, string sql) {
             if (dataToSendDictioanry.ContainsKey(new TypeWrapper(typeof(TAddress)))) {
                 var groupStr = buildInStringList(
                            dataToSendDictioanry[new TypeWrapper(typeof(TAddress))].SecondaryData.Distinct(), true
@@ -335,7 +335,7 @@ namespace Garrora.Sylatro {
         /// dictionary entries from the per-contact ones, and none of these lookups filter on
         /// SentToCloud.
         /// </summary>
-        public void GetSecondaryAddressData_SendToAll(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, int AddressGrouping) {
+        public void GetSecondaryAddressData_SendToAll(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, int AddressGrouping) {
 
             if (dataToSendDictioanry.ContainsKey(new TypeWrapper(typeof(TAddress), true))) {
                 var contactIdAndLinkIds = Garrora.Data.Sql.ExecuteSQLGetTuples<int, int>(TContext.Current, "Select ID, ContactID From " + TContactLink.DatabaseTableName + " where AddressGrouping = " + AddressGrouping + "");
@@ -365,7 +365,7 @@ namespace Garrora.Sylatro {
             }
         }
 
-        private void GetSecondaryCompanyData(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, int[] companysIds, eSyncSource source) {
+        private void GetSecondaryCompanyData(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, int[] companysIds, eSyncSource source) {
             string sql = "";
 
             // An empty array skips the query. Otherwise the TCompany entry is read for its sync
@@ -378,7 +378,7 @@ namespace Garrora.Sylatro {
             }
         }
 
-        private void GetEquipmentData(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, eSyncSource source) {
+        private void GetEquipmentData(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, eSyncSource source) {
             string sql = "";
             if (dataToSendDictioanry.ContainsKey(new TypeWrapper(typeof(TEquipment)))) {
                 string equipment = buildInStringList(dataToSendDictioanry[new TypeWrapper(typeof(TEquipment))].DataIDs, true);
@@ -396,7 +396,7 @@ namespace Garrora.Sylatro {
             }
         }
 
-        private void GetEquipmentData_SendToAll(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry) {
+        private void GetEquipmentData_SendToAll(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry) {
             if (dataToSendDictioanry.ContainsKey(new TypeWrapper(typeof(TEquipment), true))) {
                 string equipment = buildInStringList(dataToSendDictioanry[new TypeWrapper(typeof(TEquipment), true)].DataIDs, true);
                 GetSendToAllDataToSync<TClassificationLink>(false, dataToSendDictioanry, eSyncSource.SendToAll, $"where ForeignTable = '{eClassificationTableName.Equipment}' and ForeignID in {equipment}");
@@ -404,7 +404,7 @@ namespace Garrora.Sylatro {
             }
         }
 
-        private void GetProductDataToSync(Dictionary<TypeWrapper, ObjectToSylatroBase> dataToSendDictioanry, List<DataToSyncInformation> productIDsWithContactIDs, eSyncSource source) {
+        private void GetProductDataToSync(Dictionary<TypeWrapper, ObjectToSkynetBase> dataToSendDictioanry, List<DataToSyncInformation> productIDsWithContactIDs, eSyncSource source) {
             int[] productIdsWithContactIdsArray = productIDsWithContactIDs.Select(j => j.ObjectID).ToArray();
             string inString = buildInStringList(productIdsWithContactIdsArray, true);
 
