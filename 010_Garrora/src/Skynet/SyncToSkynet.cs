@@ -536,7 +536,7 @@ namespace Garrora.Skynet
 					{
 
 						GetSendToAllDataToSync<TCertificateLookUp>(false, dictToSendToSkynet, eSyncSource.Certificates,
-							where: Sql.Format(escapeFalse:false, "where [IsEditable] = {true}"));
+							SQLtail: Sql.Format(false, "where [IsEditable] = {true}"));
 					}
 					else
 					{
@@ -573,7 +573,7 @@ namespace Garrora.Skynet
 				{
 					log2((string)string.Format("Uploading {0} Data types to Skynet", dictToSendToSkynet.Keys.Count), "Syncing Data");
 
-					sendOkay = SendDataToSkynet(dictToSendToSkynet);
+					sendOkay = SendDataToSkynet(dictToSendToSkynet, false);
 					swLog("UPLOAD: Done");
 				}
 				else
@@ -582,7 +582,7 @@ namespace Garrora.Skynet
 				}
 				// syncFinished(true) is called even when there was nothing to upload or the upload
 				// failed.
-				syncFinished(true);
+				syncFinished(true, true);
 			}
 			finally
 			{

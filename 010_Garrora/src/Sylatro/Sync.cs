@@ -96,7 +96,7 @@ namespace Garrora.Skynet {
                     string userFullName = (!string.IsNullOrEmpty(eps.EPFirstName) ? eps.EPFirstName + " " : string.Empty) + " " + (!string.IsNullOrEmpty(eps.EPSurname) ? eps.EPSurname + " " : string.Empty).Trim();
 
                     requiredNotificationEvents.Add(new NotificationItem(eps.ContactID, eps.ForeignID,
-                        userFullName, isArchived ? eAction.Deleted : eAction.Updated,
+                        userFullName, isArchived ? eAction.RemovedFromJob : eAction.JobUpdated,
                         Core.eSyncFlavour.GarroraJobsExternal));
                 }
             }
