@@ -416,7 +416,7 @@ namespace Garrora.Scheduler
 
 
 
-        public static List<Controls.Schedule.Core.TAppointment> GetNonWork(DateTime startDate, DateTime endDate, int? contactid, Font defaultFont, int appearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs)
+        public static List<Controls.Schedule.Core.TAppointment> GetNonWork(DateTime startDate, DateTime endDate, int? contactid, Font defaultFont, int appearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs = null)
         {
             List<Controls.Schedule.Core.TAppointment> apps = new List<Controls.Schedule.Core.TAppointment>();
 
@@ -451,7 +451,7 @@ namespace Garrora.Scheduler
 
 
 
-        public static List<Controls.Schedule.Core.TAppointment> GetStaffFurlough(int? contactID, DateTime startDate, DateTime endDate, Font defaultFont, int furloughappearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs)
+        public static List<Controls.Schedule.Core.TAppointment> GetStaffFurlough(int? contactID, DateTime startDate, DateTime endDate, Font defaultFont, int furloughappearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs = null)
         {
             List<Controls.Schedule.Core.TAppointment> apps = new List<Controls.Schedule.Core.TAppointment>();
 
@@ -519,7 +519,7 @@ namespace Garrora.Scheduler
 
 
 
-        public static List<Controls.Schedule.Core.TAppointment> GetStaffAbset(int? contactID, DateTime startDate, DateTime endDate, Font defaultFont, int authappearanceID, int notauthappearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs)
+        public static List<Controls.Schedule.Core.TAppointment> GetStaffAbset(int? contactID, DateTime startDate, DateTime endDate, Font defaultFont, int authappearanceID, int notauthappearanceID, int resourceID, Dictionary<int,int> engineerResourceIDs = null)
         {
             List<Controls.Schedule.Core.TAppointment> apps = new List<Controls.Schedule.Core.TAppointment>();
 
@@ -645,7 +645,7 @@ namespace Garrora.Scheduler
 
 
 
-        public static List<Controls.Schedule.Core.TAppointment> GetHolidays(int? contactid, DateTime startDate, DateTime endDate, Font defaultFont, int alldayappearanceid, int AMappearanceid, int PMappearanceid, int resourceID, Dictionary<int,int> engineerResourceIDs)
+        public static List<Controls.Schedule.Core.TAppointment> GetHolidays(int? contactid, DateTime startDate, DateTime endDate, Font defaultFont, int alldayappearanceid, int AMappearanceid, int PMappearanceid, int resourceID, Dictionary<int,int> engineerResourceIDs = null)
         {
             List<Controls.Schedule.Core.TAppointment> apps = new List<Controls.Schedule.Core.TAppointment>();
 
@@ -815,9 +815,9 @@ namespace Garrora.Scheduler
                 {
                     if (diaryItem.Recurring)
                     {
-                        // Outlook mode uses the scheduler's own recurrence engine. The other mode
+                        // OLD mode uses the scheduler's own recurrence engine. The other mode
                         // uses ReccurrenceCalculator.
-                        if (OutlookEx.ReccurrenceCalculator.CalculationMode == Garrora.OutlookEx.ReccurrenceCalculator.eCalculationMode.Outlook)
+                        if (OutlookEx.ReccurrenceCalculator.CalculationMode == Garrora.OutlookEx.ReccurrenceCalculator.eReccurrenceCalculatorRevisionMode.OLD)
                         {
                             var ote = new Garrora.Data.TDiary.OccurrenceInfoClass();
 
