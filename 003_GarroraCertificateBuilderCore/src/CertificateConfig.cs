@@ -10,6 +10,11 @@ namespace Garrora.CertificateBuilder.Core
     {
         public string Type { get; set; }
         public string ConfigGUID { get; set; }
+        public List<ColourValues> ColourValues { get; set; } = new List<ColourValues>();
+        /// <summary>
+        /// A certificate can't be completed without a valid number.
+        /// </summary>
+        public bool MustHaveNumberToComplete { get; set; }
         public string BaseColour { get; set; }
         public string PrintTemplateFilename { get; set; }
         public bool SupportsCustomNumbers { get; set; }
@@ -53,8 +58,9 @@ namespace Garrora.CertificateBuilder.Core.Print
     {
         public enum ePrintMode
         {
+            Draft,
             Complete,
-            Blank,
+            Stamped,
             Both
         }
 
@@ -99,9 +105,36 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
     /// </summary>
     public class LookupStep
     {
+        public string Title { get; set; }
         public string DisplayName { get; set; }
         public string QueryKey { get; set; }
         public List<DbPropertyToCertPropertyMapper> Map { get; set; } = new List<DbPropertyToCertPropertyMapper>();
+        /// <summary>
+        /// Certificate properties whose values the query takes (the first one filters it).
+        /// </summary>
+        public List<LookupParam> InputParams { get; set; } = new List<LookupParam>();
+        /// <summary>
+        /// The result grid's columns; none shows the mapped ones.
+        /// </summary>
+        public List<DbGridViewProperty> VisibleColumns { get; set; } = new List<DbGridViewProperty>();
+
+        /// <summary>
+        /// Identifies the step's query and mapping (the key under which its grid layout is kept).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        [Newtonsoft.Json.JsonIgnore]
+        public string Hash
+        {
+            get
+            {
+                System.Text.StringBuilder sb = new System.Text.StringBuilder(QueryKey + "|" + DisplayName);
+                foreach (var m in Map)
+                {
+                    sb.Append("|" + m.DBProperty + ">" + m.CertProperty);
+                }
+                return sb.ToString();
+            }
+        }
     }
 
     /// <summary>
@@ -119,15 +152,6 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
         public bool AutoMap { get; set; }
         public bool CertsOfSameType { get; set; }
         public List<FieldMap> Fields { get; set; } = new List<FieldMap>();
-    }
-
-    /// <summary>
-    /// The description and short code the user gives a new library item.
-    /// </summary>
-    public class AuxillaryItemAdderModel
-    {
-        public string Description { get; set; }
-        public string ShortCode { get; set; }
     }
 
     /// <summary>
@@ -202,5 +226,17 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
                 (component as GarroraListRow)?.SetPropertyValue(Name, value, true);
             }
         }
+    }
+}
+
+namespace Garrora.CertificateBuilder.Core.Helpers
+{
+    /// <summary>
+    /// The description and short code the user gives a new library item.
+    /// </summary>
+    public class AuxillaryItemAdderModel
+    {
+        public string Description { get; set; }
+        public string ShortCode { get; set; }
     }
 }

@@ -30,6 +30,7 @@ namespace Garrora.CertificateBuilder.Core.Calculation
     /// Works a value out of the properties of a certificate; Type names the concrete class when
     /// stored.
     /// </summary>
+    [Newtonsoft.Json.JsonConverter(typeof(Serialisation.CalculatorConverter))]
     public abstract class CalculatorBase
     {
         public string Type

@@ -64,9 +64,17 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
             return Value == null || Value.ToString().Length == 0;
         }
 
-        public void RevertToOriginalValue()
+        public void RevertToOriginalValue(bool raiseChange = true)
         {
-            setValue(OriginalValue, true);
+            setValue(OriginalValue, raiseChange);
+        }
+
+        /// <summary>
+        /// Tells the listeners that the value changed in place (a list row added or edited).
+        /// </summary>
+        public void RaisePropertyChanged()
+        {
+            OnPropertyChanged?.Invoke(this);
         }
 
         public void Dispose()

@@ -86,6 +86,39 @@ namespace Garrora.CertificateBuilder.Core.Controls
 
         public virtual bool Visible { get; set; } = true;
 
+        /// <summary>
+        /// Editable while the certificate is locked (completed).
+        /// </summary>
+        public bool IsUnlockable { get; set; }
+
+        /// <summary>
+        /// Pixel position in the parent's canvas (the window builders nest a canvas per section).
+        /// </summary>
+        [XmlIgnore]
+        [JsonIgnore]
+        public float RenderLocationX { get { return LocationX * RenderOptions.Application_GridSize * RenderOptions.DPI; } }
+
+        [XmlIgnore]
+        [JsonIgnore]
+        public float RenderLocationY { get { return LocationY * RenderOptions.Application_GridSize * RenderOptions.DPI; } }
+
+        /// <summary>
+        /// This control's descendants of type T, depth first.
+        /// </summary>
+        public List<T> FindAll<T>() where T : BaseControl
+        {
+            List<T> result = new List<T>();
+            foreach (var c in Controls)
+            {
+                if (c is T)
+                {
+                    result.Add((T)c);
+                }
+                result.AddRange(c.FindAll<T>());
+            }
+            return result;
+        }
+
         public TabletDimensions TabletDimensions { get; set; } = new TabletDimensions();
         public BaseControlSetting SettingsTablet { get; set; } = new BaseControlSetting();
 
@@ -234,6 +267,11 @@ namespace Garrora.CertificateBuilder.Core.Controls
     public class LabelControl : BaseControl
     {
         public string Text { get; set; }
+        public string ForeColourRef { get; set; }
+        public bool AutoSize { get; set; } = true;
+        public string FontName { get; set; } = "Arial";
+        public float FontSize { get; set; } = 8;
+        public FontStyle FontStyle { get; set; } = FontStyle.Regular;
 
         public override void Draw(WireframeRenderer renderer, RenderOptions options)
         {
@@ -245,6 +283,15 @@ namespace Garrora.CertificateBuilder.Core.Controls
 
     public class TextBoxControl : BaseControl
     {
+        public bool IsEditable { get; set; } = true;
+        public bool MultiLine { get; set; }
+        public bool ForceUppercase { get; set; }
+        public string ToolTip { get; set; }
+        /// <summary>
+        /// A date box that takes several dates.
+        /// </summary>
+        public bool DateEditAllowMulti { get; set; }
+
         public override void Draw(WireframeRenderer renderer, RenderOptions options)
         {
             DrawBox(renderer, options, Color.DimGray, Binding?.PropertyName);
@@ -255,6 +302,11 @@ namespace Garrora.CertificateBuilder.Core.Controls
     public class GarroraTickBox : BaseControl
     {
         public string Caption { get; set; }
+        /// <summary>
+        /// Tick boxes of one group act as options: ticking one clears the others.
+        /// </summary>
+        public string Group { get; set; }
+        public bool LeftToRight { get; set; } = true;
 
         public override void Draw(WireframeRenderer renderer, RenderOptions options)
         {
@@ -270,6 +322,14 @@ namespace Garrora.CertificateBuilder.Core.Controls
     {
         public List<string> States { get; set; } = new List<string>();
         public string LookupDataSource { get; set; }
+        public int InitialStateIndex { get; set; }
+        public bool AllowRightClickMenu { get; set; } = true;
+        /// <summary>
+        /// A master button sets its value on every property named in GroupProperties.
+        /// </summary>
+        public bool IsMasterButton { get; set; }
+        public List<string> GroupProperties { get; set; } = new List<string>();
+        public List<TypeAdder> TypeAdderActions { get; set; } = new List<TypeAdder>();
 
         public override void Draw(WireframeRenderer renderer, RenderOptions options)
         {
@@ -284,6 +344,12 @@ namespace Garrora.CertificateBuilder.Core.Controls
     public class PredefiedDropdownControl : BaseControl
     {
         public List<string> Items { get; set; } = new List<string>();
+        public List<PredefiedDropdownControlValue> Values { get; set; } = new List<PredefiedDropdownControlValue>();
+        /// <summary>
+        /// Name of the lookup list the values come from, when they are not in Values.
+        /// </summary>
+        public string LookupDataSource { get; set; }
+        public bool AllowFreeInput { get; set; }
 
         public override void Draw(WireframeRenderer renderer, RenderOptions options)
         {
@@ -301,6 +367,12 @@ namespace Garrora.CertificateBuilder.Core.Controls
         public string ColumnHeader { get; set; }
         public bool Visible { get; set; } = true;
         public float Width { get; set; } = 80;
+        /// <summary>
+        /// The cell editor: empty for the data type's own, "MSB" for a multi-state button over the
+        /// lookup list LookupListValueName.
+        /// </summary>
+        public string EditorType { get; set; }
+        public string LookupListValueName { get; set; }
     }
 
     /// <summary>
@@ -322,6 +394,26 @@ namespace Garrora.CertificateBuilder.Core.Controls
 
         public string Caption { get; set; }
         public eActionType ActionType { get; set; }
+        public string Title { get; set; }
+        /// <summary>
+        /// Names the helper window that carries the action out.
+        /// </summary>
+        public string Description { get; set; }
+        /// <summary>
+        /// Not offered once the certificate is complete (locked).
+        /// </summary>
+        public bool LockOnComplete { get; set; }
+
+        /// <summary>
+        /// What the action works on (rows, library type, property map), set when it runs.
+        /// </summary>
+        [XmlIgnore]
+        [JsonIgnore]
+        public object SourceData { get; set; }
+
+        [XmlIgnore]
+        [JsonIgnore]
+        public object CallingControl { get; set; }
     }
 
     /// <summary>
@@ -332,6 +424,7 @@ namespace Garrora.CertificateBuilder.Core.Controls
         public List<TableColumn> Columns { get; set; } = new List<TableColumn>();
         public List<TableAction> Actions { get; set; } = new List<TableAction>();
         public string AuxillaryEditView { get; set; }
+        public List<TypeAdder> TypeAdderActions { get; set; } = new List<TypeAdder>();
 
         [XmlIgnore]
         [JsonIgnore]
@@ -360,9 +453,23 @@ namespace Garrora.CertificateBuilder.Core.Controls
     /// </summary>
     public class TypeAdderDefinition
     {
+        public string TypeAdderID { get; set; } = Guid.NewGuid().ToString();
         public string Name { get; set; }
         public string TypeName { get; set; }
         public string TargetProperty { get; set; }
+        /// <summary>
+        /// The list type (CertificateType.TypeName) whose row it adds.
+        /// </summary>
+        public string Type { get; set; }
+        /// <summary>
+        /// The certificate property (a list) the new row goes to.
+        /// </summary>
+        public string CertificateProperty { get; set; }
+        /// <summary>
+        /// The certificate window (GarroraWindow name) the row is edited in.
+        /// </summary>
+        public string AuxView { get; set; }
+        public string WindowTitle { get; set; }
     }
 
     /// <summary>

@@ -34,7 +34,8 @@ namespace Garrora.CertificateBuilder.Core.Renderers
             NONE,
             Desktop,
             Phone,
-            Tablet
+            Tablet,
+            Preview
         }
 
         
