@@ -1616,7 +1616,7 @@ namespace Garrora.Data
 						}
 						else
 						{
-							if (ap is Garrora.Accounting.Providers.Xero.XeroAccountsProvider && (ap as Garrora.Accounting.Providers.Xero.XeroAccountsProvider).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.AccountNumber : Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ContactName) != null)
+							if (ap is Garrora.Accounting.Providers.Xero.XeroAccountsProvider && (ap as Garrora.Accounting.Providers.Xero.XeroAccountsProvider).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero.Enums.ContactLookupMode.ByName) != null)
 							{
 								if (Settings.Accounts.Xero.ContactCacheMode != Garrora.Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 								{
@@ -1624,7 +1624,7 @@ namespace Garrora.Data
 								}
 								info.OK = true;
 							}
-							else if (ap is Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider && (ap as Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.AccountNumber : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ContactName) != null)
+							else if (ap is Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider && (ap as Garrora.Accounting.Providers.Xero2.Xero2AccountsProvider).CreateCompanyAndPost(Company, Settings.Accounts.Xero.MatchContactByAccountNumber ? Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountRef : Garrora.Accounting.Providers.Xero2.Enums.ContactLookupMode.ByName) != null)
 							{
 								if (Settings.Accounts.Xero.ContactCacheMode != Garrora.Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
 								{
@@ -3339,7 +3339,7 @@ namespace Garrora.Data
 		{
 			get
 			{
-				return TotalGrossStored.ToString(Garrora.Data.Currency.DisplayFormat);
+				return TotalGrossStored.ToString(Currency.DisplayFormat);
 			}
 		}
 
@@ -3347,7 +3347,7 @@ namespace Garrora.Data
 		{
 			get
 			{
-				return TotalNettStored.ToString(Garrora.Data.Currency.DisplayFormat);
+				return TotalNettStored.ToString(Currency.DisplayFormat);
 			}
 		}
 
@@ -3355,7 +3355,7 @@ namespace Garrora.Data
 		{
 			get
 			{
-                return TotalTaxStored.ToString(Garrora.Data.Currency.DisplayFormat);
+                return TotalTaxStored.ToString(Currency.DisplayFormat);
 			}
 		}
 
@@ -3364,7 +3364,7 @@ namespace Garrora.Data
 		{
 			get
 			{
-				return TotalDRCStored.ToString(Garrora.Data.Currency.DisplayFormat);
+				return TotalDRCStored.ToString(Currency.DisplayFormat);
 			}
 		}
 
@@ -3725,7 +3725,7 @@ namespace Garrora.Data
 		public override void Add()
 		{
 			if (HasPrivs(TConst.ePriv.CanCreateCredits) == false)
-				throw new Exceptions.NoRights("Cannot create Credit, you do not have the correct privileges");
+				throw new Core.Exceptions.NoRights("Cannot create Credit, you do not have the correct privileges");
 
 			base.Add();
 			// Defaults are applied after base.Add, so they pass through the property setters with
@@ -3738,7 +3738,7 @@ namespace Garrora.Data
 		public override void Add(bool CreateDraft)
 		{
 			if (HasPrivs(TConst.ePriv.CanCreateCredits) == false)
-				throw new Exceptions.NoRights("Cannot create Credit, you do not have the correct privileges");
+				throw new Core.Exceptions.NoRights("Cannot create Credit, you do not have the correct privileges");
 
 			base.Add(CreateDraft);
 			SetDefaultValues();
@@ -3753,12 +3753,12 @@ namespace Garrora.Data
 				// refusal is handled and reported as false rather than thrown.
 				if(IsDraft == false && HasPrivs(TConst.ePriv.CanEditCredits) == false)
                     {
-					throw new Exceptions.NoRights("Cannot edit Credit, you do not have the correct privileges");
+					throw new Core.Exceptions.NoRights("Cannot edit Credit, you do not have the correct privileges");
 				}
 
 				return true;
 			}
-			catch (Exceptions.NoRights ex)
+			catch (Core.Exceptions.NoRights ex)
 			{
 				HandlePrivilgeError(ex);
 				return false;
@@ -3773,7 +3773,7 @@ namespace Garrora.Data
 		public override void Delete()
 		{
 			if (HasPrivs(TConst.ePriv.CanDeleteCredits) == false)
-				throw new Exceptions.NoRights("Cannot delete Credit, you do not have the correct privileges");
+				throw new Core.Exceptions.NoRights("Cannot delete Credit, you do not have the correct privileges");
 
 			base.Delete();
 		}

@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace Garrora.Data
 {
-    public partial class TJob : Garrora.Data.TBase, Garrora.Interfaces.IHasNotes, Garrora.Interfaces.IHasDocuments, Garrora.Interfaces.IHasClassifications, Garrora.Interfaces.IIsLinkable, Garrora.Interfaces.IHasCompulsoryActionLists, Garrora.Interfaces.IHasActionLists, Garrora.Interfaces.IBase, Garrora.Interfaces.IHasItemsWithStockAllocation, Garrora.Interfaces.IHasRates, Garrora.Interfaces.IHasCostRates, Garrora.Interfaces.IHasItems, Garrora.Interfaces.IHasMaterialItems, Garrora.Interfaces.IHasTimeItems, Garrora.Interfaces.IHasMiscItems, Garrora.Interfaces.IHasCurrency, Garrora.Interfaces.IHasEngineerPlanning, Garrora.Interfaces.IHasSignatures, Garrora.Interfaces.IHasProjects, Garrora.Interfaces.IHasCompany, Garrora.Interfaces.IHasInvoices, Garrora.Interfaces.IPrintable, Garrora.Interfaces.IHasEquipmentLinks, Garrora.Interfaces.IHasEquipment, Garrora.Interfaces.IHasSLA, Garrora.Interfaces.IHasLocationAddress, Garrora.Interfaces.IHasUserLocationAddress, Garrora.Interfaces.IObjectLinkDescription, Garrora.Interfaces.IHasHistory, Garrora.Interfaces.IHasSalesOrders, Garrora.Interfaces.IHasPurchaseOrders, Garrora.Interfaces.IHasQuotes, INetworkNotifyOnChange, INetworkNotifyOnCreate, INetworkNotifyOnDelete, Garrora.Interfaces.IHasCalloutCharge, Garrora.Interfaces.IIsGenericSearchable, Garrora.Interfaces.IHasOutlookEntries, Garrora.Interfaces.IHasDefaultDate, Garrora.Interfaces.IHasServiceIncidents, Garrora.Interfaces.IHasJobSheets, Garrora.Interfaces.IHasGroupedItems, Garrora.Interfaces.ISiteHistoryItem, Garrora.Interfaces.ISignatureUseItem, Garrora.Interfaces.IHasPurchaseInvoices, Garrora.Interfaces.IHasCalls, Garrora.Interfaces.IGenericReferenceNumber, Garrora.Interfaces.ILinkedContractVisit, Garrora.Interfaces.IHasRefrigerantSystems, Garrora.Interfaces.IRemoteCustomerIsolation, Garrora.SLA.IObjectWithSLA, Garrora.SLA.IObjectWithSLAInstance, Garrora.Interfaces.IQueuedJobList, IChksum, Garrora.Interfaces.IHasItemNumber, IIsSyncable, Garrora.Interfaces.IHasEquipmentActionLists, Garrora.Interfaces.IHasEquipmentActionListTemplateLinks, Garrora.MSGraph.IMSGraphExportable, Garrora.Interfaces.ISupportsPropertyChangeNotificationsV2, Garrora.Interfaces.IHasPCNCalculatedFields, Garrora.Interfaces.IAudit, Garrora.Interfaces.IHasTemplates, Garrora.Interfaces.IHasCertificates, Garrora.Interfaces.IHasPrintTemplateFromTemplate, Garrora.Interfaces.ISupportsOldPCN, Garrora.Interfaces.IMergeableParentObject
+    public partial class TJob : Garrora.Data.TBase, Garrora.IHasNotes, Garrora.IHasDocuments, Garrora.Interfaces.IHasClassifications, Garrora.Interfaces.IIsLinkable, Garrora.Interfaces.IHasCompulsoryActionLists, Garrora.IHasActionLists, Garrora.Interfaces.IBase, Garrora.Interfaces.IHasItemsWithStockAllocation, Garrora.Interfaces.IHasRates, Garrora.Interfaces.IHasCostRates, Garrora.Interfaces.IHasItems, Garrora.Interfaces.IHasMaterialItems, Garrora.Interfaces.IHasTimeItems, Garrora.Interfaces.IHasMiscItems, Garrora.Interfaces.IHasCurrency, Garrora.Interfaces.IHasEngineerPlanning, Garrora.Interfaces.IHasSignatures, Garrora.Interfaces.IHasProjects, Garrora.Interfaces.IHasCompany, Garrora.Interfaces.IHasInvoices, Garrora.Interfaces.IPrintable, Garrora.Interfaces.IHasEquipmentLinks, Garrora.Interfaces.IHasEquipment, Garrora.Interfaces.IHasSLA, Garrora.Interfaces.IHasLocationAddress, Garrora.Interfaces.IHasUserLocationAddress, Garrora.Interfaces.IObjectLinkDescription, Garrora.Interfaces.IHasHistory, Garrora.Interfaces.IHasSalesOrders, Garrora.Interfaces.IHasPurchaseOrders, Garrora.Interfaces.IHasQuotes, INetworkNotifyOnChange, INetworkNotifyOnCreate, INetworkNotifyOnDelete, Garrora.Interfaces.IHasCalloutCharge, Garrora.Interfaces.IIsGenericSearchable, Garrora.Interfaces.IHasOutlookEntries, Garrora.Interfaces.IHasDefaultDate, Garrora.Interfaces.IHasServiceIncidents, Garrora.Interfaces.IHasJobSheets, Garrora.Interfaces.IHasGroupedItems, Garrora.Interfaces.ISiteHistoryItem, Garrora.Interfaces.ISignatureUseItem, Garrora.Interfaces.IHasPurchaseInvoices, Garrora.Interfaces.IHasCalls, Garrora.Interfaces.IGenericReferenceNumber, Garrora.Interfaces.ILinkedContractVisit, Garrora.Interfaces.IHasRefrigerantSystems, Garrora.Interfaces.IRemoteCustomerIsolation, Garrora.SLA.IObjectWithSLA, Garrora.SLA.IObjectWithSLAInstance, Garrora.Interfaces.IQueuedJobList, IChksum, Garrora.Interfaces.IHasItemNumber, IIsSyncable, Garrora.Interfaces.IHasEquipmentActionLists, Garrora.Interfaces.IHasEquipmentActionListTemplateLinks, Garrora.MSGraph.IMSGraphExportable, Garrora.Interfaces.ISupportsPropertyChangeNotificationsV2, Garrora.Interfaces.IHasPCNCalculatedFields, Garrora.Interfaces.IAudit, Garrora.Interfaces.IHasTemplates, Garrora.Interfaces.IHasCertificates, Garrora.Interfaces.IHasPrintTemplateFromTemplate, Garrora.Interfaces.ISupportsOldPCN, Garrora.Interfaces.IMergeableParentObject
     {
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace Garrora.Data
                 // Converts from the job's currency and stored exchange rate into the default
                 // currency at that currency's current rate. The job's own rate is not refreshed
                 // here.
-                return Utilities.Utils.ConvertBetweenExchangeRates(this.TotalTimes, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
+                return Garrora.Utils.ConvertBetweenExchangeRates(this.TotalTimes, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
             }
         }
 
@@ -551,7 +551,7 @@ namespace Garrora.Data
             get
             {
                 // Same conversion as TotalTimesNativeCurrency, applied to the materials total.
-                return Utilities.Utils.ConvertBetweenExchangeRates(this.TotalMaterials, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
+                return Garrora.Utils.ConvertBetweenExchangeRates(this.TotalMaterials, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
             }
         }
 
@@ -583,7 +583,7 @@ namespace Garrora.Data
             get
             {
                 // Same conversion as TotalTimesNativeCurrency, applied to the misc total.
-                return Utilities.Utils.ConvertBetweenExchangeRates(this.TotalExpenses, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
+                return Garrora.Utils.ConvertBetweenExchangeRates(this.TotalExpenses, this._CurrencyID, this.ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
             }
         }
 
@@ -976,7 +976,7 @@ namespace Garrora.Data
         /// <returns></returns>
         /// <remarks></remarks>
         [Garrora.Attributes.PCNRecipientContactType("Company")]
-        [Garrora.Attributes.ActionRecipient("Company (Main Contact)")]
+        [Garrora.ActionRecipient("Company (Main Contact)")]
         [Garrora.Attributes.ObjectTree("Company", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2), Purpose = Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
         public TCompany Company
         {
@@ -1033,7 +1033,7 @@ namespace Garrora.Data
         /// SAGE 200 object.
         /// </summary>
         /// <remarks></remarks>
-        [Garrora.Attributes.ActionRecipient("Location Company (Main Contact)")]
+        [Garrora.ActionRecipient("Location Company (Main Contact)")]
         [Garrora.Attributes.ObjectTree("Location Company", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2))]
         public TCompany LocationCompany
         {
@@ -1204,7 +1204,7 @@ namespace Garrora.Data
         /// <value></value>
         /// <returns></returns>
         /// <remarks></remarks>
-        [Garrora.Attributes.ActionRecipient("Invoice Company (Main Contact)")]
+        [Garrora.ActionRecipient("Invoice Company (Main Contact)")]
         [Garrora.Attributes.ObjectTree("Invoice Company", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2))]
         public TCompany InvoiceCompany
         {
@@ -1263,7 +1263,7 @@ namespace Garrora.Data
         /// <value></value>
         /// <returns></returns>
         /// <remarks></remarks>
-        [Garrora.Attributes.ActionRecipient("Job Contact (Access/ Other)")]
+        [Garrora.ActionRecipient("Job Contact (Access/ Other)")]
         [Garrora.Attributes.ObjectTree("Job Contact (Access/ Other)", "", (Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2))]
         public TContact AddressContact
         {

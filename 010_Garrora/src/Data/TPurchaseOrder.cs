@@ -827,7 +827,7 @@ namespace Garrora.Data
                             #region Create contact in Xero, then try to send the PO
 
                             if ((ap is Accounting.Providers.Xero.XeroAccountsProvider) && null != ((Accounting.Providers.Xero.XeroAccountsProvider)ap).CreateCompanyAndPost(Company,
-                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByAccountNumber : Accounting.Providers.Xero.Enums.ContactLookupMode.LookupByName))
+                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero.Enums.ContactLookupMode.ByAccountRef : Accounting.Providers.Xero.Enums.ContactLookupMode.ByName))
                             { 
                                 //We don't update the cache here as this is a bulk operation, updating the cache per contact will be very slow.
                                 if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
@@ -837,7 +837,7 @@ namespace Garrora.Data
                                 info.OK = true;
                             }
                             else if ((ap is Accounting.Providers.Xero2.Xero2AccountsProvider) && null != ((Accounting.Providers.Xero2.Xero2AccountsProvider)ap).CreateCompanyAndPost(Company,
-                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByAccountNumber : Accounting.Providers.Xero2.Enums.ContactLookupMode.LookupByName))
+                                    Settings.Accounts.Xero.MatchContactByAccountNumber ? Accounting.Providers.Xero2.Enums.ContactLookupMode.ByAccountRef : Accounting.Providers.Xero2.Enums.ContactLookupMode.ByName))
                             {
                                 //We don't update the cache here as this is a bulk operation, updating the cache per contact will be very slow.
                                 if (Settings.Accounts.Xero.ContactCacheMode != Settings.Accounts.Xero.eContactCacheMode.DoNotCache)
@@ -2145,11 +2145,11 @@ namespace Garrora.Data
                 // The nominal comes from the product when that mode is set and the product has
                 // one. Otherwise it comes from the item. In any other mode, the new item keeps its
                 // default.
-                if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.UseProducts && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
+                if (Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem && item.Product != null && !String.IsNullOrEmpty(item.Product.PurchaseNominalCode))
                 {
                     newItem.SageNominalCode = item.Product.PurchaseNominalCode;
                 }
-                else if(Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.UseProducts || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
+                else if(Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyLatestFromProductOrCopyFromItem || Settings.Products.CopyNominalMode == Settings.Products.eCopyNominalMode.CopyFromItem)
                 {
                     newItem.SageNominalCode = item.SageNominalCode;
                 }
