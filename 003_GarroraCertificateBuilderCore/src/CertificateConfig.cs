@@ -52,6 +52,19 @@ namespace Garrora.CertificateBuilder.Core
 namespace Garrora.CertificateBuilder.Core.Print
 {
     /// <summary>
+    /// Where a certificate is output: printer, preview window, on-screen copy, PDF file, or the
+    /// printer in the read-only (completed) form.
+    /// </summary>
+    public enum eOutputMode
+    {
+        Print,
+        Preview,
+        WYSIWYG,
+        PDF,
+        ROM_Print
+    }
+
+    /// <summary>
     /// One way a certificate may be printed (e.g. complete or blank form), named for the user.
     /// </summary>
     public class CertificatePrintMode

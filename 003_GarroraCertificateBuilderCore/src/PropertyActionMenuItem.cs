@@ -40,6 +40,7 @@ namespace Garrora.CertificateBuilder.Core
             PopulateFields,
             GeneratePDF,
             ShowMaxZs,
+            ApplyDefinition,
         }
     }
 }

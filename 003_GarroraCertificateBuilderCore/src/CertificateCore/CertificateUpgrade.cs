@@ -47,6 +47,23 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
             map.SchemaVersion = schemaVersion;
         }
 
+        /// <summary>
+        /// Brings one property (from a library item, say) up to the certificate's template: its
+        /// rows get the columns their type has. A property the template lacks is left alone.
+        /// </summary>
+        public void VerifiyItem(GarroraProperty property)
+        {
+            if (property == null || certificate == null)
+            {
+                return;
+            }
+            CertificateProperty cp = certificate.GetAllSchemaProperties(true).Find(o => o.PropertyName == property.PropertyName);
+            if (cp != null)
+            {
+                UpgradeRows(property, cp.ListType);
+            }
+        }
+
         private void UpgradeRows(GarroraProperty property, string listType)
         {
             List<GarroraListRow> rows = property?.getValue() as List<GarroraListRow>;

@@ -320,7 +320,7 @@ namespace Garrora.CertificateBuilder.Core.Controls
     /// </summary>
     public class MultiStateButton : BaseControl
     {
-        public List<string> States { get; set; } = new List<string>();
+        public List<PredefiedDropdownControlValue> States { get; set; } = new List<PredefiedDropdownControlValue>();
         public string LookupDataSource { get; set; }
         public int InitialStateIndex { get; set; }
         public bool AllowRightClickMenu { get; set; } = true;
@@ -333,7 +333,7 @@ namespace Garrora.CertificateBuilder.Core.Controls
 
         public override void Draw(WireframeRenderer renderer, RenderOptions options)
         {
-            DrawBox(renderer, options, Color.DimGray, string.Join("/", States));
+            DrawBox(renderer, options, Color.DimGray, string.Join("/", States.ConvertAll(o => o.Display)));
             base.Draw(renderer, options);
         }
     }

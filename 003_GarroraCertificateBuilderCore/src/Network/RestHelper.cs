@@ -68,6 +68,19 @@ namespace Garrora.CertificateBuilder.Core.Network
             return Execute<ServerShareData>(request)?.Location;
         }
 
+        /// <summary>
+        /// Asks the number service whether a certificate number it issued belongs to this
+        /// certificate; null when the service does not know the number.
+        /// </summary>
+        public CertificateValidationResponse ValidateServerCertificateNumber(CertificateValidationRequest request)
+        {
+            RestRequest restRequest = new RestRequest("certificates/validatenumber", Method.POST);
+            restRequest.JsonSerializer = new RestSerialisation();
+            restRequest.AddJsonBody(request);
+
+            return Execute<CertificateValidationResponse>(restRequest);
+        }
+
         private T Execute<T>(RestRequest request) where T : class
         {
             if (string.IsNullOrWhiteSpace(_serviceUrl))
@@ -88,5 +101,32 @@ namespace Garrora.CertificateBuilder.Core.Network
 
             return JsonConvert.DeserializeObject<T>(response.Content);
         }
+    }
+
+    /// <summary>
+    /// A certificate number issued by the number service, with what identifies the certificate
+    /// and the customer it was issued to.
+    /// </summary>
+    public class CertificateValidationRequest
+    {
+        public string AccountNumber { get; set; }
+        public string CompanyName { get; set; }
+        public string ProductCode { get; set; }
+        public int CertificateNumber { get; set; }
+        public int ServerId { get; set; }
+        public string ClientDataHash { get; set; }
+        public global::Core.eMinorFlavour ApplicationFlavour { get; set; }
+    }
+
+    public class CertificateValidationResponse
+    {
+        public enum eState
+        {
+            Unknown,
+            IsValid,
+            IsInvalid
+        }
+
+        public eState State { get; set; }
     }
 }

@@ -234,7 +234,7 @@ namespace NorvaRo.Controls
                                 var b = reqProp.isEmpty();
                                 if (!b)
                                 {
-                                    b = Common.MSBSetAllButtonsOverwrite;
+                                    b = Garrora.Settings.Certification.Common.MSBSetAllButtonsOverwrite;
                                 }
 
                                 if (b)

@@ -31,6 +31,17 @@ namespace NorvaRo.Controls
             Remove
         }
 
+        /// <summary>
+        /// What a table hands the library item window: the item type (SourceData), the action it
+        /// came from and what adds each chosen item to the table.
+        /// </summary>
+        public class LookupSourceObject
+        {
+            public object SourceData { get; set; }
+            public TableAction TableAction { get; set; }
+            public Action<TableAction, object> AddAction { get; set; }
+        }
+
         public delegate void RowAddedHandler(string TableName, CertTable source);
         public delegate void PingRegisteredTablesHandler(string TableName, CertTable IgnoreTable);
         public delegate void RowChangedHandler(CertTable sender, CertTableRow selectedRow);

@@ -1,4 +1,3 @@
-using NorvaRo.BusinessObjects;
 
 namespace NorvaRo.Support
 {

@@ -1,5 +1,4 @@
 using Garrora.ControlLibrary.Window;
-using NorvaRo.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -150,7 +150,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 			// queued nor locked. Other modes tie the Complete button to QS mode and to the
 			// certificate not being complete.
 			if(ApplicationMode != ApplicationCommon.eApplicationMode.Device) {
-				btnComplete.IsEnabled = Syncable.IsQSModeEnabled && !CertificateData.Complete;
+				btnComplete.IsEnabled = Settings.Syncable.IsQSModeEnabled && !CertificateData.Complete;
 			} else if(ApplicationMode == ApplicationCommon.eApplicationMode.Device && !CertificateData.Queued && !CertificateData.CertificateLocked) {
 				// can't do upgrades locked or in qs mode
 				try {
@@ -601,7 +601,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 			MenuItem mic = sender as MenuItem;
 			if(mic != null && mic.Tag is PropertyActionMenuItem actionItem) {
 				switch(actionItem.ActionType) {
-					case PropertyActionMenuItem.ePropertyActionType.ApplyValue:
+					case PropertyActionMenuItem.ePropertyActionType.PopulateFields:
 						bool okToContinue = true;
 						if(actionItem.RequestUserConfirmation) {
 							if(MessageBox.Show(String.Format("Are you sure you would like to perform the {0} action?", actionItem.Title), "Action", MessageBoxButton.YesNoCancel, MessageBoxImage.Question) != MessageBoxResult.Yes) {
@@ -616,7 +616,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 						break;
 					case PropertyActionMenuItem.ePropertyActionType.ApplyDefinition:
 						break;
-					case PropertyActionMenuItem.ePropertyActionType.ShowForm:
+					case PropertyActionMenuItem.ePropertyActionType.ShowMaxZs:
 						object res = new object();
 						CertificateBuilder_OnRequestApplicationForm(new TableAction { Description = "MaxZsTables" }, ref res);
 						break;

@@ -8,7 +8,6 @@ using Garrora.Data;
 using System.Windows.Shapes;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using NorvaRo.BuildCertificate;
-using NorvaRo.Controls.HelperWindow;
 
 namespace NorvaRo.Controls.ApplicationWindows
 {
