@@ -9,17 +9,18 @@ namespace NorvaRo.Properties
     /// </summary>
     internal static class Resources
     {
-        private static string Read(string name)
+        private static byte[] Read(string name)
         {
             using (Stream s = typeof(Resources).Assembly.GetManifestResourceStream("NorvaRo.Resources." + name + ".xml"))
-            using (StreamReader r = new StreamReader(s))
+            using (MemoryStream ms = new MemoryStream())
             {
-                return r.ReadToEnd();
+                s.CopyTo(ms);
+                return ms.ToArray();
             }
         }
 
-        internal static string DBBoardMap { get { return Read("DBBoardMap"); } }
-        internal static string CircuitDetailsMap { get { return Read("CircuitDetailsMap"); } }
-        internal static string ObservationTypesMap { get { return Read("ObservationTypesMap"); } }
+        internal static byte[] DBBoardMap { get { return Read("DBBoardMap"); } }
+        internal static byte[] CircuitDetailsMap { get { return Read("CircuitDetailsMap"); } }
+        internal static byte[] ObservationTypesMap { get { return Read("ObservationTypesMap"); } }
     }
 }

@@ -21,8 +21,8 @@ namespace NorvaRo.HelperWindow.Search
             // Matching Customer true OR false keeps any company whose Customer flag is set either
             // way.
             TSearchCriteriaGroup customerSearch = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
-            customerSearch.Items.Add(new TSearchCriteriaItem("Customer|(bool)|Company|Customer|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.eEquals, true));
-            customerSearch.Items.Add(new TSearchCriteriaItem("Customer|(bool)|Company|Customer|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.eEquals, false));
+            customerSearch.Items.Add(new TSearchCriteriaItem("Customer|(bool)|Company|Customer|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.EQUALS, true));
+            customerSearch.Items.Add(new TSearchCriteriaItem("Customer|(bool)|Company|Customer|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.EQUALS, false));
             SearchData companyLookupSearch = new SearchData() { SearchGroup = customerSearch };
             companyLookupSearch.SearchType = typeof(XCompany);
             companyLookupSearch.PrimaryDataField = "DisplayName";
@@ -36,10 +36,10 @@ namespace NorvaRo.HelperWindow.Search
             TSearchCriteriaGroup currentAddress = new TSearchCriteriaGroup();
             TSearchCriteriaGroup param1 = new TSearchCriteriaGroup();
             // The 0 is overwritten by setSearchParam before these criteria are used.
-            param1.Items.Add(new TSearchCriteriaItem("ForeignID|(int)|Address|ForeignID", eSearchOperator.eEquals, 0));
-            param1.Items.Add(new TSearchCriteriaItem("ForeignTable|(string)|Address|ForeignTable", eSearchOperator.eEquals, TCompany.DatabaseTableName));
+            param1.Items.Add(new TSearchCriteriaItem("ForeignID|(int)|Address|ForeignID", eSearchOperator.EQUALS, 0));
+            param1.Items.Add(new TSearchCriteriaItem("ForeignTable|(string)|Address|ForeignTable", eSearchOperator.EQUALS, TCompany.DatabaseTableName));
 
-            currentAddress.Items.Add(new TSearchCriteriaItem("CurrentVersion|(bool)|Address|CurrentVersion", eSearchOperator.eEquals, true));
+            currentAddress.Items.Add(new TSearchCriteriaItem("CurrentVersion|(bool)|Address|CurrentVersion", eSearchOperator.EQUALS, true));
 
 
             SearchData searchData = new SearchData() { SearchGroup = currentAddress, SearchGroupParams = param1 };
@@ -54,7 +54,7 @@ namespace NorvaRo.HelperWindow.Search
             TSearchCriteriaGroup ownerCompanySearch = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
             // TOwnerCompany.GetID() is evaluated once here, so later changes to the owner company
             // are not seen by this search.
-            ownerCompanySearch.Items.Add(new TSearchCriteriaItem("ID|(int)|Company|ID", eSearchOperator.eEquals, TOwnerCompany.GetID()));
+            ownerCompanySearch.Items.Add(new TSearchCriteriaItem("ID|(int)|Company|ID", eSearchOperator.EQUALS, TOwnerCompany.GetID()));
             SearchData ownerCompany = new SearchData() { SearchGroup = ownerCompanySearch };
             ownerCompany.SearchType = typeof(XCompany);
             ownerCompany.PrimaryDataField = "DisplayName";

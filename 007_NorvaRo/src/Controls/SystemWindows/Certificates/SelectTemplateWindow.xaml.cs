@@ -75,12 +75,12 @@ namespace NorvaRo.Controls.SystemWindows.Certificates
             //Filter Template only
             TSearchCriteriaGroup newCriteria = new TSearchCriteriaGroup();
             // Only records flagged as templates are listed.
-            newCriteria.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.eValue, true));
+            newCriteria.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, true));
             
             // A null, empty or whitespace short code lists templates of every certificate type.
             if (!string.IsNullOrWhiteSpace(filterShortCode))
             {
-                newCriteria.Items.Add(new TSearchCriteriaItem("Certificate Type|(string)|CertificateData|ShortCode", eSearchOperator.eValue, filterShortCode));
+                newCriteria.Items.Add(new TSearchCriteriaItem("Certificate Type|(string)|CertificateData|ShortCode", eSearchOperator.EQUALS, filterShortCode));
             }
 
             CertList = _dataItem.GetList<XCertificateData>(displayProps, newCriteria);
