@@ -129,11 +129,12 @@ namespace Garrora.NRtfTree
 					//colour tags need to come after the id has been referenced already - depends on RTF format.
 					{
 						startOfTextFound = true;
-						// Colour index is checked against entries collected so far, so the colour
-						// table must come before its use.
-						if (param >= 0 && param < this.colors.Count)
+						// Colour 0 is the colour table's leading automatic entry, which has no
+						// colour words and so is not collected; colour n is the n-th collected one.
+						// The colour table must come before its use.
+						if (param >= 1 && param - 1 < this.colors.Count)
 						{
-							this.doc += "<FONT color = \"" + this.colors[param] + "\">";
+							this.doc += "<FONT color = \"" + this.colors[param - 1] + "\">";
 						}
 						break;
 					}
