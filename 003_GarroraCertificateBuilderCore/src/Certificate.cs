@@ -412,9 +412,7 @@ namespace Garrora.CertificateBuilder.Core
             JsonSerializerSettings settings = new JsonSerializerSettings();
             settings.MissingMemberHandling = Newtonsoft.Json.MissingMemberHandling.Ignore;
             settings.Error = SerialiserError;
-            // The serializer is built without the settings above, so they do not apply to this
-            // deserialisation.
-            JsonSerializer s = new JsonSerializer();
+            JsonSerializer s = JsonSerializer.Create(settings);
             using (StringReader stringReader = new StringReader(json))
             {
                 using (JsonReader sr = new JsonTextReader(stringReader))

@@ -55,8 +55,23 @@ namespace Garrora.CertificateBuilder.Core.Controls
     [XmlInclude(typeof(GarroraTickBox))]
     [XmlInclude(typeof(MultiStateButton))]
     [XmlInclude(typeof(PredefiedDropdownControl))]
-    public class BaseControl
+    [XmlInclude(typeof(TypedDropdownControl))]
+    [XmlInclude(typeof(DBLookupControl))]
+    [XmlInclude(typeof(ImageViewControl))]
+    [XmlInclude(typeof(GarroraRadioButton))]
+    [XmlInclude(typeof(GarroraButton))]
+    [JsonConverter(typeof(Serialisation.BaseControlCOnverter))]
+    public abstract class BaseControl
     {
+        /// <summary>
+        /// The concrete class, stored in the JSON form so the control is read back as what it is.
+        /// </summary>
+        [XmlIgnore]
+        public string ControlType
+        {
+            get { return GetType().AssemblyQualifiedName; }
+        }
+
         private BaseControl _parent;
 
         public string ID { get; set; } = Guid.NewGuid().ToString();
