@@ -21,7 +21,7 @@ namespace NorvaRo.Models
         {
             get
             {
-                return Garrora.TContext.Current.UserInfo.User.HasPrivilege(Garrora.TConst.ePriv.staff_admin);
+                return Garrora.TContext.Current.UserInfo.User.HasPrivilege(Garrora.TConst.ePriv.ManagePrivileges);
             }
         }
 

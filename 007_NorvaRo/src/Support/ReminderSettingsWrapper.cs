@@ -31,13 +31,13 @@ namespace NorvaRo.Support
                 AdditionalControlType = "CREATEREMINDER", ReminderSettingVersion = ReminderVersionNumber, OrderIndex = 1
             },
             new CertificateReminderSetting() { Property = "DefaultTitle", GUID = DefaultTitleGUID, DefaultValue = "Certificate Reminder",Description = "Title",ValueType = "STRING", ReminderSettingVersion = ReminderVersionNumber, OrderIndex = 1 },
-            new CertificateReminderSetting() { Property = "DefaultReminderDate", GUID = DefaultReminderDateGUID, DefaultValue = Garrora.eReminderDatePeriod.Days.ToString(),Description = "Due Date",ValueType = "LIST", SecondaryValue= "365",
+            new CertificateReminderSetting() { Property = "DefaultReminderDate", GUID = DefaultReminderDateGUID, DefaultValue = eReminderDatePeriod.Days.ToString(),Description = "Due Date",ValueType = "LIST", SecondaryValue= "365",
                 AdditionalControlType = "REMINDERDATE", ReminderSettingVersion = ReminderVersionNumber, OrderIndex = 2
             },
             new CertificateReminderSetting() { Property = "DefaultRemindMeXDays", GUID = DefaultRemindMeXDaysGUID, DefaultValue = "30",Description = "Period",ValueType = "INTEGER",
                 AdditionalControlType = "REMINDERPERIOD", ReminderSettingVersion = ReminderVersionNumber, OrderIndex = 3
             },
-            new CertificateReminderSetting() { Property = "DefaultReminderType", GUID = DefaultReminderTypeGUID, DefaultValue = Garrora.eCertificateReminderType.User.ToString(),Description = "Type",ValueType = "LIST",
+            new CertificateReminderSetting() { Property = "DefaultReminderType", GUID = DefaultReminderTypeGUID, DefaultValue = Garrora.eCertificateReminderType.CertificateRenewal.ToString(),Description = "Type",ValueType = "LIST",
                 AdditionalControlType = "REMINDERTYPE", ReminderSettingVersion = ReminderVersionNumber , OrderIndex = 4
             },
             new CertificateReminderSetting() { Property = "DefaultUserIDs", GUID = "be4e870e-21a0-4938-89bb-edebf88792bf", DefaultValue = "",Description = "Users To Assign",ValueType = "STRING",

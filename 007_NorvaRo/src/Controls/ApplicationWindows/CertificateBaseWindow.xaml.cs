@@ -288,14 +288,14 @@ namespace NorvaRo.Controls.ApplicationWindows {
 		/// this function showing a manual override for unlocking field sets
 		/// </summary>
 		private void canViewEditButton() {
-			bool isVisibile = TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CertificateEdit) && CertificateFuntions.UnlockField != null;
+			bool isVisibile = TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CanEditCompleteCertificates) && CertificateFuntions.UnlockField != null;
 
 
 			// Organisation mode recomputes visibility without the UnlockField check but hides the
 			// button for archived certificates. In both modes it is shown only when the
 			// certificate is complete.
 			if(CertificateFuntions.GetApplicationMode() == ApplicationCommon.eApplicationMode.Office) {
-				isVisibile = TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CertificateEdit) && !CertificateData.Archived;
+				isVisibile = TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CanEditCompleteCertificates) && !CertificateData.Archived;
 			}
 
 			pnlEditCompleteCertificate.Visibility = isVisibile && CertificateData.Complete ? Visibility.Visible : Visibility.Collapsed;
@@ -406,7 +406,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 					btnActions.Items.Add(s);
 				}
 
-				if(TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CertificateCreateTemplate)) {
+				if(TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CanCreateCertificateTemplates)) {
 					mi = new MenuItem();
 					mi.Header = "Create Template";
 					mi.Tag = "Template";
@@ -421,7 +421,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 				mi.IsEnabled = !IsCertificateLocked;
 				btnActions.Items.Add(mi);
 
-				if(TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CertificateManageNumbers) && TContext.Current.ApplicationFlavour.Major == Core.eMajorFlavour.CertRunnerCentral) {
+				if(TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CanAssignCertificateNumbers) && TContext.Current.ApplicationFlavour.Major == Core.eMajorFlavour.CertRunnerCentral) {
 					Separator s = new Separator();
 					btnActions.Items.Add(s);
 					// Only one of Apply and Remove is offered, depending on whether a number is
@@ -520,7 +520,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 
 
 		private void BuildPrintMenu() {
-			bool hasPriv = TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CertificatePrint);
+			bool hasPriv = TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CanOutputCertificates);
 
 			if(Certificate != null) {
 				// When print modes exist, the single Print button is swapped for a menu. A
@@ -580,7 +580,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 		private void MiCreateTemplate_Click(object sender, RoutedEventArgs e) {
 			bool okToContinue = true;
 
-			if(CertificateData.State == eState.modState) {
+			if(CertificateData.State == eState.Edit) {
 				if(MessageBox.Show("You need to save your changes before creating a template, would you like to save your changes now?", "Save Changes", MessageBoxButton.YesNoCancel, MessageBoxImage.Question) != MessageBoxResult.Yes) {
 					okToContinue = false;
 				} else {
@@ -663,7 +663,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 
 		protected override void OnClosing(CancelEventArgs e) {
 			// Drafts also prompt, because a draft that was never saved would otherwise be lost.
-			if(CertificateData.State == eState.modState || CertificateData.IsDraft) {
+			if(CertificateData.State == eState.Edit || CertificateData.IsDraft) {
 				MessageBoxResult mbr = MessageBox.Show("Would you like to save your changes before closing?", "Save", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
 				if(mbr == MessageBoxResult.Yes) {
 					btnSave_Click(null, null);
@@ -718,7 +718,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 			if(sender is TCertificateData) {
 				isDraft = ((TCertificateData)sender).IsDraft;
 			}
-			btnSave.IsEnabled = state == eState.modState | isDraft;
+			btnSave.IsEnabled = state == eState.Edit | isDraft;
 		}
 
 		public override void CertificateClosing() {
@@ -1036,7 +1036,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 
 		public void SaveCertificate() {
 			// Organisation mode always saves, even when nothing is modified.
-			if(CertificateData.State == eState.modState || ApplicationMode == ApplicationCommon.eApplicationMode.Office) { // forcibly make an update if in organisation mode
+			if(CertificateData.State == eState.Edit || ApplicationMode == ApplicationCommon.eApplicationMode.Office) { // forcibly make an update if in organisation mode
 				EnabledAutoSave = true;
 				string tmp = PropertyMap.SerializeMap(CertificateBuilder.map);
 				bool wasDraft = false;
@@ -1246,12 +1246,12 @@ namespace NorvaRo.Controls.ApplicationWindows {
 			// The host's CheckPriv is preferred. Without it, the privilege is checked here and a
 			// message is shown.
 			if(CertificateFuntions.CheckPriv != null) {
-				if(!CertificateFuntions.CheckPriv(TConst.ePriv.CertificateComplete)) {
+				if(!CertificateFuntions.CheckPriv(TConst.ePriv.CanCompleteCertificates)) {
 					return;
 				}
 			} else {
 				// this function is being called where check priv isn't being provided, so we check it here anyway
-				if(!TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CertificateComplete)) {
+				if(!TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.CanCompleteCertificates)) {
 					MessageBox.Show("You do not have the correct privilege to complete certificates, Please get your system admin to assign you the correct privilege", "Privilege", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					return;
 				}

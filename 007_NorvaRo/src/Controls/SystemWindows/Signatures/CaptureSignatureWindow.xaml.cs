@@ -1,7 +1,6 @@
 using Garrora.ControlLibrary.Window;
 using Garrora.Data;
 using NorvaRo.Controls.ApplicationWindows;
-using NorvaRo.DataExtensions;
 using NorvaRo.HelperWindow.Lookup;
 using System.Collections.Generic;
 using System.Windows;
