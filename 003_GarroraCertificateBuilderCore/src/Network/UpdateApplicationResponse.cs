@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using Garrora.Data;
-using Garrora.Data.DatabaseDataManager;
+using VersionInfo = Garrora.Data.DatabaseDataManager.VersionInfo;
 
 namespace Garrora.CertificateBuilder.Core.Network
 {
