@@ -83,7 +83,7 @@ namespace Garrora
 
             Garrora.RedemptionHelpers.RedemptionLoader.DllLocation64Bit = startupPath + "\\DLLs\\redemption64.dll";
             Garrora.RedemptionHelpers.RedemptionLoader.DllLocation32Bit = startupPath + "\\DLLs\\redemption.dll";
-            Garrora.RedemptionHelpers.RedemptionLoader.BitnessOption = RedemptionLoader.eBitnessOption.useApplicationBitness;
+            Garrora.RedemptionHelpers.RedemptionLoader.BitnessOption = Garrora.RedemptionHelpers.RedemptionLoader.eBitnessOption.useApplicationBitness;
         }
 
         public void Init()

@@ -2356,7 +2356,7 @@ public class TOutlookSynchroniser : TBase
   {
     // create all garrora appointments
 
-    Redemption.RDOAppointmentItems appItems = RDO.GetAppointments(this.StoreEntryID, this.CalendarFolderEntryID, DateTime.Today.AddMonths(-1 * Settings.Outlook.MonthsBack), DateTime.Today.AddMonths(Settings.Outlook.MonthsForward));
+    List<Redemption.RDOAppointmentItem> appItems = RDO.GetAppointments(this.StoreEntryID, this.CalendarFolderEntryID, DateTime.Today.AddMonths(-1 * Settings.Outlook.MonthsBack), DateTime.Today.AddMonths(Settings.Outlook.MonthsForward));
     foreach (Object item in appItems)
     {
       Redemption.RDOAppointmentItem outlookAppointment = (Redemption.RDOAppointmentItem)item;
