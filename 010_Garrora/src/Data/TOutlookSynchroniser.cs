@@ -997,7 +997,7 @@ public class TOutlookSynchroniser : TBase
   private void SyncStaffVacationDATESToOutlook(TStaffVacation garroraVacationItem, ref Boolean changed, Redemption.RDOAppointmentItem outlookAppointment)
   {
 
-    if (garroraVacationItem.VacationDuration == TStaffVacation.eVacationDuration.FULL)
+    if (garroraVacationItem.VacationDuration == TStaffVacation.eVacationDuration.AllDay)
     {
       DateTime outlookDateStart = new DateTime(outlookAppointment.Start.Year, outlookAppointment.Start.Month, outlookAppointment.Start.Day, 0, 0, 0);
       DateTime outlookDateEnd = new DateTime(outlookAppointment.End.Year, outlookAppointment.End.Month, outlookAppointment.End.Day, 0, 0, 0);
@@ -1451,11 +1451,11 @@ public class TOutlookSynchroniser : TBase
 
 
 
-    // Only Synced and OFF touch the reminder flag. Any other setting leaves whatever the user set
+    // Only ON and OFF touch the reminder flag. Any other setting leaves whatever the user set
     // in Outlook.
-    if (item.ReminderSetting == TOutlookSynchroniserItem.eReminderSetting.Synced || item.ReminderSetting == TOutlookSynchroniserItem.eReminderSetting.OFF)
+    if (item.ReminderSetting == TOutlookSynchroniserItem.eReminderSetting.ON || item.ReminderSetting == TOutlookSynchroniserItem.eReminderSetting.OFF)
     {
-      if (item.ReminderSetting == TOutlookSynchroniserItem.eReminderSetting.Synced)
+      if (item.ReminderSetting == TOutlookSynchroniserItem.eReminderSetting.ON)
       {
         if (outlookAppointment.ReminderSet == false)
         {
@@ -1564,11 +1564,11 @@ public class TOutlookSynchroniser : TBase
             garroraDiaryItem.RecurringDailyEveryNDays = rp.Interval;
           }
         }
-        if (garroraDiaryItem.RecurringType != TDiary.eRecurringType.Daily)
+        if (garroraDiaryItem.RecurringType != TRecurringItem.eRecurringType.Daily)
         {
           if (garroraDiaryItem.Lock(false) == true)
           {
-            garroraDiaryItem.RecurringType = TDiary.eRecurringType.Daily;
+            garroraDiaryItem.RecurringType = TRecurringItem.eRecurringType.Daily;
           }
         }
       }
@@ -1726,21 +1726,21 @@ public class TOutlookSynchroniser : TBase
             }
           }
         }
-        if (garroraDiaryItem.RecurringType != TDiary.eRecurringType.Weekly)
+        if (garroraDiaryItem.RecurringType != TRecurringItem.eRecurringType.Weekly)
         {
           if (garroraDiaryItem.Lock(false) == true)
           {
-            garroraDiaryItem.RecurringType = TDiary.eRecurringType.Weekly;
+            garroraDiaryItem.RecurringType = TRecurringItem.eRecurringType.Weekly;
           }
         }
       }
       else if (rp.RecurrenceType == Redemption.rdoRecurrenceType.olRecursMonthly || rp.RecurrenceType == Redemption.rdoRecurrenceType.olRecursMonthNth)
       {
-        if (garroraDiaryItem.RecurringType != TDiary.eRecurringType.Monthly)
+        if (garroraDiaryItem.RecurringType != TRecurringItem.eRecurringType.Monthly)
         {
           if (garroraDiaryItem.Lock(false) == true)
           {
-            garroraDiaryItem.RecurringType = TDiary.eRecurringType.Monthly;
+            garroraDiaryItem.RecurringType = TRecurringItem.eRecurringType.Monthly;
           }
         }
 
@@ -1843,11 +1843,11 @@ public class TOutlookSynchroniser : TBase
       }
       else if (rp.RecurrenceType == Redemption.rdoRecurrenceType.olRecursYearly || rp.RecurrenceType == Redemption.rdoRecurrenceType.olRecursYearNth)
       {
-        if (garroraDiaryItem.RecurringType != TDiary.eRecurringType.Yearly)
+        if (garroraDiaryItem.RecurringType != TRecurringItem.eRecurringType.Yearly)
         {
           if (garroraDiaryItem.Lock(false) == true)
           {
-            garroraDiaryItem.RecurringType = TDiary.eRecurringType.Yearly;
+            garroraDiaryItem.RecurringType = TRecurringItem.eRecurringType.Yearly;
           }
         }
 
@@ -2062,11 +2062,11 @@ public class TOutlookSynchroniser : TBase
 
       if (rp.PatternEndKind == Redemption.rdoRecurrenceEndKind.rekEndAfterOccurrences)
       {
-        if (garroraDiaryItem.RecurringRangeEndType != TDiary.eRecurringRangeType.EndAfterOccurences)
+        if (garroraDiaryItem.RecurringRangeEndType != TRecurringItem.eRecurringRangeType.EndAfterOccurences)
         {
           if (garroraDiaryItem.Lock(false) == true)
           {
-            garroraDiaryItem.RecurringRangeEndType = TDiary.eRecurringRangeType.EndAfterOccurences;
+            garroraDiaryItem.RecurringRangeEndType = TRecurringItem.eRecurringRangeType.EndAfterOccurences;
           }
         }
         if (garroraDiaryItem.RecurringRangeEndBy != rp.PatternEndDate)
@@ -2086,11 +2086,11 @@ public class TOutlookSynchroniser : TBase
       }
       else if (rp.PatternEndKind == Redemption.rdoRecurrenceEndKind.rekEndByDate)
       {
-        if (garroraDiaryItem.RecurringRangeEndType != TDiary.eRecurringRangeType.EndBy)
+        if (garroraDiaryItem.RecurringRangeEndType != TRecurringItem.eRecurringRangeType.EndBy)
         {
           if (garroraDiaryItem.Lock(false) == true)
           {
-            garroraDiaryItem.RecurringRangeEndType = TDiary.eRecurringRangeType.EndBy;
+            garroraDiaryItem.RecurringRangeEndType = TRecurringItem.eRecurringRangeType.EndBy;
           }
         }
         if (garroraDiaryItem.RecurringRangeEndAfterNOccurrences != rp.Occurrences)
@@ -2110,11 +2110,11 @@ public class TOutlookSynchroniser : TBase
       }
       else if (rp.PatternEndKind == Redemption.rdoRecurrenceEndKind.rekEndNever)
       {
-        if (garroraDiaryItem.RecurringRangeEndType != TDiary.eRecurringRangeType.NoEndDate)
+        if (garroraDiaryItem.RecurringRangeEndType != TRecurringItem.eRecurringRangeType.NoEndDate)
         {
           if (garroraDiaryItem.Lock(false) == true)
           {
-            garroraDiaryItem.RecurringRangeEndType = TDiary.eRecurringRangeType.NoEndDate;
+            garroraDiaryItem.RecurringRangeEndType = TRecurringItem.eRecurringRangeType.NoEndDate;
           }
         }
       }
@@ -2277,8 +2277,8 @@ public class TOutlookSynchroniser : TBase
       // held in the database.
       garroraDiaryItem.Update();
 
-      // Only items still active after saving are counted.
-      if (garroraDiaryItem.State == eState.Active)
+      // Only items back in the view state after saving (a completed save) are counted.
+      if (garroraDiaryItem.State == eState.View)
       {
         successCount = successCount + 1;
       }
