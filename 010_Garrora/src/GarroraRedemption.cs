@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using System.Net.Mail;
-using System.Windows.Forms;
 
 namespace Garrora
 {
