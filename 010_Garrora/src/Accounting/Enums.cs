@@ -141,6 +141,10 @@ namespace Garrora.Accounting
         /// <summary>
         /// The invoice and the ledger entry was posted
         /// </summary>
-        InvoiceAndLedger
+        InvoiceAndLedger,
+        /// <summary>
+        /// The invoice was saved as pending, not yet posted to the ledger
+        /// </summary>
+        Save
     }
 }

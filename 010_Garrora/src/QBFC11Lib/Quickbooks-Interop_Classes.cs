@@ -317,4 +317,354 @@ namespace QBFC11Lib
     /// </summary>
     [DispId(6)] int GetValue ();
   }
+
+  // The declarations below complete the interop with the members that the accounts provider calls.
+  // They carry no COM identity: the session manager beside this file is a local stand-in for the
+  // QuickBooks desktop host, and these are answered by its managed objects.
+
+  /// <summary>
+  /// The base of every QBFC object.
+  /// </summary>
+  public interface IQBBase
+  {
+  }
+  /// <summary>
+  /// The base of every single-value datatype.
+  /// </summary>
+  public interface IBasicPropertyType : IQBBase
+  {
+  }
+  /// <summary>
+  /// A datatype representing a string.
+  /// </summary>
+  public interface IQBStringType : IBasicPropertyType
+  {
+    void SetValue(string val);
+    string GetValue();
+  }
+  /// <summary>
+  /// A datatype representing a quantity.
+  /// </summary>
+  public interface IQBQuanType : IBasicPropertyType
+  {
+    void SetValue(double val);
+  }
+  /// <summary>
+  /// A datatype representing a price, read through GetValue on the value itself.
+  /// </summary>
+  public interface IQBPriceType : IBasicPropertyType
+  {
+  }
+  /// <summary>
+  /// A datatype representing a percentage, read through GetValue on the value itself.
+  /// </summary>
+  public interface IQBPercentType : IBasicPropertyType
+  {
+  }
+  /// <summary>
+  /// A list of strings, such as the elements a query asks to be returned.
+  /// </summary>
+  public interface IBSTRList
+  {
+    void Add(string val);
+  }
+  /// <summary>
+  /// What happens to the rest of a request set when one request fails.
+  /// </summary>
+  public enum ENRqOnError
+  {
+    roeStop,
+    roeContinue
+  }
+  /// <summary>
+  /// How a session opens the company file.
+  /// </summary>
+  public enum ENOpenMode
+  {
+    omDontCare
+  }
+  /// <summary>
+  /// The kind of a response, one for each kind of request.
+  /// </summary>
+  public enum ENResponseType
+  {
+    rtAccountQueryRs,
+    rtCurrencyQueryRs,
+    rtCustomerAddRs,
+    rtCustomerQueryRs,
+    rtInvoiceAddRs,
+    rtInvoiceQueryRs,
+    rtItemQueryRs,
+    rtItemSalesTaxQueryRs,
+    rtSalesTaxCodeQueryRs,
+    rtVendorAddRs,
+    rtVendorQueryRs
+  }
+  /// <summary>
+  /// The type of an account.
+  /// </summary>
+  public enum ENAccountType
+  {
+    atBank
+  }
+  /// <summary>
+  /// The attributes of a request set.
+  /// </summary>
+  public interface IAttributesRqSet
+  {
+    ENRqOnError OnError { get; set; }
+  }
+  /// <summary>
+  /// The list of responses of a request set, one for each request, in the order sent.
+  /// </summary>
+  public interface IResponseList
+  {
+    IResponse GetAt(int index);
+    int Count { get; }
+  }
+  /// <summary>
+  /// One response. Detail holds the returned object or list (null when nothing is returned); a
+  /// status code of 0 is success, a positive one a warning or error named by StatusSeverity.
+  /// </summary>
+  public interface IResponse
+  {
+    object Detail { get; }
+    IQBIntType Type { get; }
+    int StatusCode { get; }
+    string StatusSeverity { get; }
+    string StatusMessage { get; }
+  }
+  /// <summary>
+  /// A postal address as sent in an add request.
+  /// </summary>
+  public interface IAddress : IQBBase
+  {
+    IQBStringType Addr1 { get; }
+    IQBStringType Addr2 { get; }
+    IQBStringType Addr3 { get; }
+    IQBStringType Addr4 { get; }
+    IQBStringType PostalCode { get; }
+  }
+  /// <summary>
+  /// A postal address as returned, formatted as five lines.
+  /// </summary>
+  public interface IAddressBlock : IQBBase
+  {
+    IQBStringType Addr1 { get; }
+    IQBStringType Addr2 { get; }
+    IQBStringType Addr3 { get; }
+    IQBStringType Addr4 { get; }
+    IQBStringType Addr5 { get; }
+  }
+  public interface IVendorQuery : IQBBase
+  {
+  }
+  public interface ICurrencyQuery : IQBBase
+  {
+  }
+  public interface IAccountQuery : IQBBase
+  {
+  }
+  public interface IItemSalesTaxQuery : IQBBase
+  {
+  }
+  public interface ICustomerQuery : IQBBase
+  {
+  }
+  public interface ISalesTaxCodeQuery : IQBBase
+  {
+  }
+  public interface IItemQuery : IQBBase
+  {
+  }
+  /// <summary>
+  /// An invoice query request.
+  /// </summary>
+  public interface IInvoiceQuery : IQBBase
+  {
+    IQBBoolType IncludeLineItems { get; }
+    IQBBoolType IncludeLinkedTxns { get; }
+    IBSTRList IncludeRetElementList { get; }
+    IORInvoiceQuery ORInvoiceQuery { get; }
+  }
+  public interface IInvoiceFilter : IQBBase
+  {
+    IORDateRangeFilter ORDateRangeFilter { get; }
+  }
+  public interface ITxnDateRangeFilter : IQBBase
+  {
+    IORTxnDateRangeFilter ORTxnDateRangeFilter { get; }
+  }
+  /// <summary>
+  /// Transactions dated up to ToTxnDate.
+  /// </summary>
+  public interface ITxnDateFilter : IQBBase
+  {
+    IQBDateType ToTxnDate { get; }
+  }
+  /// <summary>
+  /// An invoice add request.
+  /// </summary>
+  public interface IInvoiceAdd : IQBBase
+  {
+    IQBBaseRef CustomerRef { get; }
+    IQBDateType TxnDate { get; }
+    IQBStringType RefNumber { get; }
+    IAddress BillAddress { get; }
+    IAddress ShipAddress { get; }
+    IQBBoolType IsPending { get; }
+    IQBStringType PONumber { get; }
+    IQBStringType Memo { get; }
+    IQBFloatType ExchangeRate { get; }
+    IORInvoiceLineAddList ORInvoiceLineAddList { get; }
+  }
+  public interface IInvoiceLineAdd : IQBBase
+  {
+    IQBBaseRef ItemRef { get; }
+    IQBStringType Desc { get; }
+    IQBQuanType Quantity { get; }
+    IQBAmountType Amount { get; }
+    IQBStringType Other1 { get; }
+    IQBStringType Other2 { get; }
+  }
+  public interface IInvoiceRet : IQBBase
+  {
+    IQBStringType RefNumber { get; }
+    IQBDateType TimeCreated { get; }
+  }
+  public interface IInvoiceRetList : IQBBase
+  {
+    IInvoiceRet GetAt(int index);
+    int Count { get; }
+  }
+  /// <summary>
+  /// A customer add request.
+  /// </summary>
+  public interface ICustomerAdd : IQBBase
+  {
+    IQBStringType Name { get; }
+    IAddress BillAddress { get; }
+    IAddress ShipAddress { get; }
+    IQBStringType Phone { get; }
+    IQBStringType Fax { get; }
+    IQBStringType Contact { get; }
+    IQBBoolType IsActive { get; }
+    IQBStringType TaxRegistrationNumber { get; }
+  }
+  /// <summary>
+  /// A customer return. Fields the company file does not hold are null.
+  /// </summary>
+  public interface ICustomerRet : IQBBase
+  {
+    IQBIDType ListID { get; }
+    IQBStringType Name { get; }
+    IQBBaseRef ParentRef { get; }
+    IQBIntType Sublevel { get; }
+    IQBStringType Salutation { get; }
+    IQBStringType FirstName { get; }
+    IQBStringType LastName { get; }
+    IAddressBlock BillAddressBlock { get; }
+    IQBStringType Phone { get; }
+    IQBStringType AltPhone { get; }
+    IQBStringType Fax { get; }
+    IQBStringType Email { get; }
+    IQBStringType Contact { get; }
+    IQBAmountType TotalBalance { get; }
+    IQBBaseRef SalesTaxCodeRef { get; }
+    IQBBaseRef ItemSalesTaxRef { get; }
+    IQBStringType Notes { get; }
+  }
+  public interface ICustomerRetList : IQBBase
+  {
+    ICustomerRet GetAt(int index);
+    int Count { get; }
+  }
+  /// <summary>
+  /// A vendor (supplier) add request.
+  /// </summary>
+  public interface IVendorAdd : IQBBase
+  {
+    IQBStringType Name { get; }
+    IAddress VendorAddress { get; }
+    IQBStringType Phone { get; }
+    IQBStringType Fax { get; }
+    IQBStringType Contact { get; }
+    IQBBoolType IsActive { get; }
+    IQBStringType TaxRegistrationNumber { get; }
+  }
+  public interface IVendorRet : IQBBase
+  {
+    IQBIDType ListID { get; }
+    IQBStringType Name { get; }
+    IAddressBlock VendorAddressBlock { get; }
+    IQBStringType Phone { get; }
+    IQBStringType Fax { get; }
+    IQBStringType Contact { get; }
+    IQBStringType TaxRegistrationNumber { get; }
+  }
+  public interface IVendorRetList : IQBBase
+  {
+    IVendorRet GetAt(int index);
+    int Count { get; }
+  }
+  public interface IAccountRet : IQBBase
+  {
+    IQBStringType Name { get; }
+    IQBStringType AccountNumber { get; }
+    IQBENAccountTypeType AccountType { get; }
+  }
+  public interface IAccountRetList : IQBBase
+  {
+    IAccountRet GetAt(int index);
+    int Count { get; }
+  }
+  public interface ICurrencyRet : IQBBase
+  {
+    IQBIDType ListID { get; }
+    IQBStringType Name { get; }
+    IQBStringType CurrencyCode { get; }
+  }
+  public interface ICurrencyRetList : IQBBase
+  {
+    ICurrencyRet GetAt(int index);
+    int Count { get; }
+  }
+  /// <summary>
+  /// One item of an item query; only the member for the item's own type is set.
+  /// </summary>
+  public interface IORItemRet : IQBBase
+  {
+    IItemServiceRet ItemServiceRet { get; }
+    IItemInventoryRet ItemInventoryRet { get; }
+  }
+  public interface IItemServiceRet : IQBBase
+  {
+    IQBIDType ListID { get; }
+    IQBStringType Name { get; }
+    IQBStringType FullName { get; }
+    IQBBoolType IsActive { get; }
+    IQBBaseRef UnitOfMeasureSetRef { get; }
+    IQBBaseRef SalesTaxCodeRef { get; }
+    IORSalesPurchase ORSalesPurchase { get; }
+  }
+  public interface IItemInventoryRet : IQBBase
+  {
+    IQBIDType ListID { get; }
+    IQBStringType Name { get; }
+    IQBBaseRef UnitOfMeasureSetRef { get; }
+    IQBBaseRef SalesTaxCodeRef { get; }
+    IQBPriceType SalesPrice { get; }
+    IQBBaseRef IncomeAccountRef { get; }
+    IQBQuanType QuantityOnHand { get; }
+    IQBQuanType QuantityOnSalesOrder { get; }
+  }
+  public interface ISalesOrPurchase : IQBBase
+  {
+    IQBStringType Desc { get; }
+    IORPrice ORPrice { get; }
+    IQBBaseRef AccountRef { get; }
+  }
+  public interface ISalesAndPurchase : IQBBase
+  {
+  }
 }

@@ -85,7 +85,7 @@ namespace Garrora.Accounting.Providers.QuickBooks.Test
         /// Each entry in the item list holds only one item type. Only service and inventory items
         /// become records, and every other type is skipped.
         /// </summary>
-        private List<StockRecord> WalkOR(IORItemRetList ORList)
+        internal static List<StockRecord> WalkOR(IORItemRetList ORList)
         {
             List<StockRecord> results = new List<StockRecord>();
 
