@@ -28,7 +28,8 @@ namespace Garrora
                     Line3,
                     Town,
                     County,
-                    Postcode
+                    Postcode,
+                    Nothing
                 }
                 public static Accounts.SageL50.eGarroraAddressField AddressMapping_SageLine4
                 {

@@ -30,7 +30,7 @@ namespace Garrora.MSGraph
             // below apply only to the newer path.
             if (Settings.MSGraph.ExportLegacyStatus == Settings.MSGraph.eExportLegacyStatus.Legacy)
             {
-                return await this.UploadEventsLegacyAsync(eventUploads, calendarID, user, account, queueIfBusy, skipAndDeleteAnyQueue);
+                return await this.UploadEventsLegacyAsync(user, eventUploads, calendarID, account, queueIfBusy, skipAndDeleteAnyQueue);
             }
 
             // An empty list is rejected outright rather than treated as a no-op.
@@ -142,7 +142,7 @@ namespace Garrora.MSGraph
 
                     // Database records are narrowed to those whose destination and record ID match
                     // an item in this batch. Items without an original Garrora item never match.
-                    List<Garrora.Data.TMSGraphCalendarUpload> oldDBUploads = Garrora.Data.TMSGraphCalendarUpload.GetList(account1.Username, calendarID).FindAll(x => eventUploads.Exists(y => y.OriginalGarroraItem != null && x.DestinationDesc == y.OriginalGarroraItem.MSGraphDestinationDesc && x.RecordID == y.OriginalGarroraItem.MSGraphRecordID));
+                    List<Garrora.Data.TMSGraphCalendarUpload> oldDBUploads = Garrora.Data.TMSGraphCalendarUpload.GetList(account1.Username, calendarID).FindAll(x => eventUploads.Exists(y => y.OriginalGarroraItem != null && x.ForeignTable == y.OriginalGarroraItem.DatabaseTable && x.ForeignID == y.OriginalGarroraItem.ID));
                     List<Microsoft.Graph.Event> uploads = await GetEventsForUploadComparisonNew(DateTime.Today.AddMonths(-Settings.MSGraph.ExportMonthsBack).AddDays(-1), account1, calendarID, true, false);
 
                     _audit.Write(TConst.eAuditLevel.Information, $"MSGraphClient: Existing upload count (new): {uploads.Count}");
@@ -203,7 +203,7 @@ namespace Garrora.MSGraph
                             // Matching order: first the event ID stored in the database record,
                             // then a direct lookup of that ID, then the legacy ID and table match.
                             // Each later step runs only if the earlier ones found nothing.
-                            List<Garrora.Data.TMSGraphCalendarUpload> matchingDBUploads = oldDBUploads.FindAll(x => x.DestinationDesc == eventUpload.OriginalGarroraItem.MSGraphDestinationDesc && x.RecordID == eventUpload.OriginalGarroraItem.MSGraphRecordID);
+                            List<Garrora.Data.TMSGraphCalendarUpload> matchingDBUploads = oldDBUploads.FindAll(x => x.ForeignTable == eventUpload.OriginalGarroraItem.DatabaseTable && x.ForeignID == eventUpload.OriginalGarroraItem.ID);
                             if (matchingDBUploads.Count > 0)
                             {
                                 dbUploadRecord = matchingDBUploads.First();

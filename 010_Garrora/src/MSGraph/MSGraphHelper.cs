@@ -13,6 +13,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Task = System.Threading.Tasks.Task;
 using DayOfWeek = Microsoft.Graph.DayOfWeek;
+using RecurrenceRange = Microsoft.Graph.RecurrenceRange;
 
 namespace Garrora.MSGraph
 {
@@ -111,7 +112,7 @@ namespace Garrora.MSGraph
 
             evu.Master.SetGarroraVersion(TContext.Current.ApplicationVersion);
 
-            if (Settings.MSGraph.ExportLegacyStatus == TMSGraphTokenCalendar.eSetLegacyStatus.AddMarker)
+            if (Settings.MSGraph.ExportLegacyStatus != Settings.MSGraph.eExportLegacyStatus.NoLegacySupport)
             {
                 evu.Master.AddCategory(MSGraphClient._garroraEventMarkerCategory);
             }
@@ -359,7 +360,7 @@ namespace Garrora.MSGraph
                     {
                         // https://docs.microsoft.com/en-us/graph/api/resources/recurrencerange?view=graph-rest-1.0
                         // https://docs.microsoft.com/en-au/graph/api/resources/datetimeoffset?view=graph-rest-1.0
-                        Type = rec.RecurringRangeEndType == TRecurringItem.eRecurringRangeType.NeverEnds ? RecurrenceRangeType.NoEnd :
+                        Type = rec.RecurringRangeEndType == TRecurringItem.eRecurringRangeType.NoEndDate ? RecurrenceRangeType.NoEnd :
                             rec.RecurringRangeEndType == TRecurringItem.eRecurringRangeType.EndBy ? RecurrenceRangeType.EndDate :
                             rec.RecurringRangeEndType == TRecurringItem.eRecurringRangeType.EndAfterOccurences ? RecurrenceRangeType.Numbered :
                             RecurrenceRangeType.NoEnd,
@@ -957,7 +958,7 @@ namespace Garrora.MSGraph
                 else
                 {
                     subject = $"Absence - {absent.Contact.DisplayName}"; ;
-                    body = absent.AbsentType == TStaffAbsent.eAbsentType.Authorized ? "Authorised" : "Unauthorised";
+                    body = absent.AbsentType == TStaffAbsent.eAbsentType.Authorised ? "Authorised" : "Unauthorised";
                 }
 
                 switch (absent.AbsentDuration)
@@ -1043,6 +1044,11 @@ namespace Garrora.MSGraph
         {
             // Returns every value of the Graph DayOfWeek enum, which means all seven days.
             return (DayOfWeek[])Enum.GetValues(typeof(DayOfWeek));
+        }
+
+        private static DayOfWeek[] GetWeekdays()
+        {
+            return new DayOfWeek[] { DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday, DayOfWeek.Thursday, DayOfWeek.Friday };
         }
 
         private static DayOfWeek[] GetWeekendDays()

@@ -28,6 +28,7 @@ using XeroSettings = Garrora.Settings.Accounts.Xero;
 namespace Garrora.Accounting.Providers.Xero2.Helpers
 {
     using Address = global::Xero.NetStandard.OAuth2.Model.Accounting.Address;
+    using ValidationError = global::Xero.NetStandard.OAuth2.Model.Accounting.ValidationError;
 
     public class Xero2Helper
     {
