@@ -112,10 +112,10 @@ namespace Garrora.MSGraph
 
             evu.Master.SetGarroraVersion(TContext.Current.ApplicationVersion);
 
-            if (Settings.MSGraph.ExportLegacyStatus != Settings.MSGraph.eExportLegacyStatus.NoLegacySupport)
-            {
-                evu.Master.AddCategory(MSGraphClient._garroraEventMarkerCategory);
-            }
+            // The marker category is how the exported events are found again: the upload
+            // comparison filters on it outside Legacy mode, the calendar clear outside
+            // NoLegacySupport. So each event carries it.
+            evu.Master.AddCategory(MSGraphClient._garroraEventMarkerCategory);
 
             if (modifiedDateOverride != null)
             {
