@@ -28,7 +28,9 @@ namespace Garrora
                     Line3,
                     Town,
                     County,
-                    Postcode
+                    Postcode,
+                    /// <summary>The line is left empty.</summary>
+                    Nothing
                 }
                 public static Accounts.SageL50.eGarroraAddressField AddressMapping_SageLine4
                 {

@@ -60,7 +60,7 @@ namespace Garrora.Data
                     int V4DiaryId = GetV4DiaryIDFromV3DiaryID(GetValueI(xdbr, "DiaryID"));
                     // A diary item with no interest links gives an empty list, so its message row
                     // creates nothing.
-                    List<TUserObjectInterestLink> UserObjectInterestLinks = TUserObjectInterestLink.GetList(V4DiaryId, TDiary.DatabaseTableName);
+                    List<TUserObjectInterestLink> UserObjectInterestLinks = TUserObjectInterestLink.GetList(V4DiaryId, TDiary.DatabaseTableName, null);
 
                     foreach (TUserObjectInterestLink UserObjectInterestLink in UserObjectInterestLinks)
                     {

@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Collections;
 using Garrora;
 using Garrora.Data;
-using Process = Garrora.Base.Process;
 using Garrora.Interfaces;
 
 namespace Garrora.Data

@@ -195,4 +195,13 @@ namespace Garrora.Data
             this.VersionNumber = versionNumber;
         }
     }
+
+    /// <summary>
+    /// The kind of training a record totals, stored by its name in the TrainingType column;
+    /// Unknown stands for a name that is not one of these.
+    /// </summary>
+    public enum eGarroraCustomerTrainingType
+    {
+        Unknown
+    }
 }

@@ -277,7 +277,7 @@ namespace Garrora.Data
             get
             {
                 // Debug hook that runs before the cache check on every read.
-                Core.Data.Utils.DebugGetter(ClassificationContainer_CACHED, _ID, "TRepair.ClassificationContainer");
+                Utils.DebugGetter(ClassificationContainer_CACHED, _ID, "TRepair.ClassificationContainer");
 
                 if (ClassificationContainer_CACHED)
                     return _ClassificationContainer;

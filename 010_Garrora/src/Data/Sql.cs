@@ -1218,6 +1218,11 @@ SELECT CASE ServerProperty('EngineEdition')
             return Format(ci.DbConfig, true, SQL, false, "", objects);
         }
 
+        public static string Format(TContext.TContextInfo ci, bool prependIsolationLevel, string SQL, params object[] objects)
+        {
+            return Format(ci.DbConfig, prependIsolationLevel, SQL, false, "", objects);
+        }
+
         public static string Format(TDbConfig dbConfig, string SQL, params object[] objects)
         {
             return Format(dbConfig, true, SQL, false, "", objects);

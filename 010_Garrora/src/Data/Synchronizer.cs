@@ -197,7 +197,7 @@ namespace Garrora.Data {
 
                 Sql.Execute(Sql.Format("update [SynchronizeData] set [NewGrouping] = [OldGrouping] + {0} where TableName = '{1}' ", max, tableName));
 
-                List<int> groupings = Sql.ExecuteSQLGetInts(Sql.Format("select [grouping] from {0} where [grouping] is not null and SyncStatus > 0 ", tableName));
+                int[] groupings = Sql.ExecuteSQLGetInts(Sql.Format("select [grouping] from {0} where [grouping] is not null and SyncStatus > 0 ", tableName));
 
                 foreach (int g in groupings) {
 
@@ -232,7 +232,7 @@ namespace Garrora.Data {
             Console.WriteLine("Need to sort out IDs for: " + tableName);
             string sql = "";
 
-            List<string> columns = Sql.GetListOfColumns(tableName);
+            string[] columns = Sql.GetListOfColumns(tableName);
             foreach (string column in columns) {
                 ForeignLinkyStuff i = GetForeignInfo(tableName, column);
 
@@ -271,7 +271,7 @@ namespace Garrora.Data {
                         sql = Sql.Format(sql, i.Table, i.Column);
 
 
-                        List<int> idList = Sql.ExecuteSQLGetInts(sql);
+                        int[] idList = Sql.ExecuteSQLGetInts(sql);
                         foreach (int id in idList) {
                             tableAndIDs.Add(new TableAndID(id, i.ForeignTable, false));
                         }

@@ -220,6 +220,12 @@ namespace Garrora.Data
         protected bool _IsSalesProcess;
         public bool IsSalesProcess { get => _IsSalesProcess; }
 
+        /// <summary>Whether every item of the list is done (CompletePercent reaches 100).</summary>
+        public bool Complete
+        {
+            get { return CompletePercent >= 100; }
+        }
+
         [Garrora.Attributes.PCNCalculatedProperty(typeof(TActionList), GarroraReportOptions.eDisplayFormat.None, "CompletePercent", "CompletePercent")]
         public int CompletePercent
         {

@@ -479,7 +479,7 @@ namespace Garrora.Data
             }
             set
             {
-                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _UserValueNumber, value))
+                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _UserValueNumber, value, true))
                 {
                     _UserValueNumber = value;
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
@@ -496,7 +496,7 @@ namespace Garrora.Data
             }
             set
             {
-                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _UserValueDateTime, value))
+                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _UserValueDateTime, value, true))
                 {
                     _UserValueDateTime = value;
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
@@ -513,7 +513,7 @@ namespace Garrora.Data
             }
             set
             {
-                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _UserValueMemo, value))
+                if (propertyChangeChecks(this, System.Reflection.MethodBase.GetCurrentMethod().Name, _UserValueMemo, value, true))
                 {
                     _UserValueMemo = value;
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);

@@ -261,7 +261,7 @@ namespace Garrora.Data
         /// Finds or, when create is true, makes the link for the pair. An ID of 0 means nothing was
         /// found or created, and then nothing is read.
         /// </summary>
-        public TActionListItemLink(int actionListID, int actionListItemID, int order, bool create)
+        public TActionListItemLink(int actionListID, int actionListItemID, int order, bool create = false)
             : this(-1, eReadOptions.Archived)
         {
             ID = GetID(actionListID, actionListItemID, order, create);
@@ -319,7 +319,7 @@ namespace Garrora.Data
         #endregion
         #region GetList
 
-        public static List<TActionListItemLink> GetListPerActionList(int actionListID, bool includeDeleted)
+        public static List<TActionListItemLink> GetListPerActionList(int actionListID, bool includeDeleted = false)
         {
             String sql;
 

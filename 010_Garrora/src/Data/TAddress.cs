@@ -83,6 +83,8 @@ namespace Garrora.Data
 		{
 		}
 
+		public TAddress(Int32 itemID) : this(itemID, eReadOptions.Archived) { }
+
 		public TAddress(Int32 itemID, eReadOptions opt) : base(itemID, opt)
 		{
 			// History keeping is copied from the static setting at construction, so changing the
@@ -272,7 +274,7 @@ namespace Garrora.Data
 		{
 			get
 			{
-				if (_CompanyType == TCompany.eCompanyType.Contact)
+				if (_CompanyType == TCompany.eCompanyType.Person)
 					return FullNameSurnameFirst;
 				else
 					return CompanyName;
@@ -669,6 +671,26 @@ namespace Garrora.Data
 						.MethodBase.GetCurrentMethod().Name );
 				}
             }
+        }
+
+        /// <summary>
+        /// The stored latitude while its geocode is younger than TConst.GoogleMaps.GeocodeExpiryDays,
+        /// else the text "null" (for the map script), as for a blank one.
+        /// </summary>
+        public string NonExpiredLat()
+        {
+            return GeocodeExpired() || string.IsNullOrWhiteSpace(Lat) ? "null" : Lat;
+        }
+
+        /// <summary>The stored longitude while its geocode has not expired, else "null" (see NonExpiredLat).</summary>
+        public string NonExpiredLng()
+        {
+            return GeocodeExpired() || string.IsNullOrWhiteSpace(Lng) ? "null" : Lng;
+        }
+
+        private bool GeocodeExpired()
+        {
+            return !LatLngLastModified.HasValue || LatLngLastModified.Value.AddDays(TConst.GoogleMaps.GeocodeExpiryDays) < DateTime.Now;
         }
 
         [DataMember]
@@ -3308,6 +3330,19 @@ namespace Garrora.Data
 		public void ClearCallCachedFlag()
 		{
 			this.Calls_CACHED = false;
+		}
+
+		/// <summary>Creates a call of this kind stamped now, for this address and its company, and adds it.</summary>
+		public TCall CreateCall(TCall.eCallType callType)
+		{
+			Calls_CACHED = false;
+			var call = new TCall(callType);
+			call.CallDateAndTime = DateTime.Now;
+			call.CompanyID = CompanyID ?? 0;
+			call.ForeignID = ID;
+			call.ForeignTable = DatabaseTableName;
+			call.Add();
+			return call;
 		}
 		#endregion
 

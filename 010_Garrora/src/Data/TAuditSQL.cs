@@ -150,7 +150,7 @@ namespace Garrora.Data
 			int maxRecordsToGet = -1;
 			try
 			{
-				dbc = TSuperBase.GetListStart(sqlText, delegate (string f) { return; });
+				dbc = TSuperBase.GetListStart(sqlText, delegate (TGetListArgs f) { return; });
 
 				if (dbc.dataReader == null) return lst;
 

@@ -212,6 +212,8 @@ namespace Garrora.Data
 
 		#region Public consts
 		public const TBase.eReadOptions DefaultReadOption = eReadOptions.Archived;
+		/// <summary>The ID a record holds between Add and its first Update (see Add).</summary>
+		protected const int DB_NEW_RECORD = -1;
 		#endregion
 
 		#region Private variables
@@ -1661,7 +1663,7 @@ namespace Garrora.Data
 			}
 		}
 
-		protected void SaveItem<T>(T _SaveItem, Action<T> PropertyFiller, Action<T> UndeleteAction = null) where T : TBase
+		protected void SaveItem<T>(T _SaveItem, Action<T> PropertyFiller = null, Action<T> UndeleteAction = null) where T : TBase
 		{
 			if(_SaveItem != null)
 			{
@@ -1717,7 +1719,7 @@ namespace Garrora.Data
 				_AddedUserIDNonSystem = GetUserInfo().UserID;
 			}
 
-			if (TContext.Current.ActivationInfo != null) _AddedAgent = TConst.GarroraFlavours[cUtils.Flavour(TContext.Current.ActivationInfo.MajorFlavour, TContext.Current.ActivationInfo.MinorFlavour)].ID;
+			if (TContext.Current.ActivationInfo != null) _AddedAgent = TConst.GarroraFlavours[cUtils.Flavour(TContext.Current.ActivationInfo.MajorFlavour, TContext.Current.ActivationInfo.MinorFlavour)].Index;
 			else _AddedAgent = 0;
 
 			// A draft add saves at once, so the row and its ID exist before editing. Add(false)
@@ -4582,7 +4584,7 @@ namespace Garrora.Data
 			columns.Add(new columnInfo("CreatedBySystem", _CreatedBySystem));
 
 			if (TContext.Current.ActivationInfo != null)
-				columns.Add(new columnInfo("ModifiedAgent", TConst.GarroraFlavours[cUtils.Flavour(TContext.Current.ActivationInfo.MajorFlavour, TContext.Current.ActivationInfo.MinorFlavour)].ID));
+				columns.Add(new columnInfo("ModifiedAgent", TConst.GarroraFlavours[cUtils.Flavour(TContext.Current.ActivationInfo.MajorFlavour, TContext.Current.ActivationInfo.MinorFlavour)].Index));
 
 			if (Core.Const.CurrentMajorFlavour == Core.eMajorFlavour.GarroraSkyNet ||
 				Core.Const.CurrentMajorFlavour == Core.eMajorFlavour.GarroraCloudSkyNet

@@ -1204,8 +1204,7 @@ namespace Garrora.Data
 
         void Interfaces.ICalculateReminders.RecalculateReminders()
         {
-            TReminder.CalculateCallBackReminders(userID: null, defaultMinutes: Settings.General.GeneralPopupRemindersInterval_Including_Buffer,
-              objectID: this.ID,  onlyForCallbackID: true);            
+            TReminder.CalculateCallBackReminders(null, Settings.General.GeneralPopupRemindersInterval_Including_Buffer, this.ID, true);            
 
         }
       

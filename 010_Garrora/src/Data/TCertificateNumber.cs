@@ -190,7 +190,7 @@ namespace Garrora.Data
             {
                 this.CertDataID = 0;
                 this.Used = false;
-                if (! TBase.IsInDB(typeof(Garrora.Data.TCertificateNumber), this.ID))
+                if (! IsInDB(typeof(Garrora.Data.TCertificateNumber), this.ID))
                 {
                     this.Add();
                 }

@@ -403,7 +403,7 @@ namespace Garrora.Data
 
         public static void RecalculateReminders(int ID)
         {
-            TReminder.CalculateCertificateReminders(interval: Settings.General.GeneralPopupRemindersInterval_Including_Buffer, forCertificateReminderID: ID, wholeProcessInTransaction: true);
+            TReminder.CalculateCertificateReminders(null, Settings.General.GeneralPopupRemindersInterval_Including_Buffer, ID, true);
         }
 
         public override void Cancel()

@@ -13,7 +13,7 @@ using System.Reflection;
 namespace Garrora.Data {
     [DataContract]
     [Serializable()]
-    public class TClassification : TBase, Core.Sync.IIsSyncable {
+    public class TClassification : TBase, Garrora.Interfaces.IIsSyncable {
         /// <summary>The names of this table's columns, for SQL built from them.</summary>
         public static class TableColumns
         {
@@ -1126,6 +1126,23 @@ namespace Garrora.Data {
                     _DefaultValue = value;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The type of the value a link of this classification holds, by its free type: DateTime?,
+        /// decimal, bool, or string for text and memo text (the types property-change rules test).
+        /// </summary>
+        public Type GetTypeFromFreeType() {
+            switch (FreeType) {
+                case eClassificationFreeType.DateTime:
+                    return typeof(DateTime?);
+                case eClassificationFreeType.Number:
+                    return typeof(decimal);
+                case eClassificationFreeType.YesNo:
+                    return typeof(bool);
+                default:
+                    return typeof(string);
             }
         }
 

@@ -286,7 +286,7 @@ namespace Garrora.Data
             }
             catch (IndexOutOfRangeException e)
             {
-                TSuperBase.MissingColumnError(DatabaseTableName, e.Message);
+                MissingColumnError(DatabaseTableName, e.Message);
             }
         }
     }

@@ -150,7 +150,7 @@ namespace Garrora.Data
 				// ServiceIncidents_CACHED.
 				if (!ServiceIncidents_CACHED)
 				{
-					_ServiceIncidents = TServiceIncident.GetList(ID, read: eReadOptions.Active);
+					_ServiceIncidents = TServiceIncident.GetList(ID, null, null, eReadOptions.Active);
 					ServiceIncidents_CACHED = true;
 				}
 				return _ServiceIncidents;

@@ -867,7 +867,7 @@ namespace Garrora.Data
                                     // Customer and supplier codes are checked against their own
                                     // ledgers, so the same code can exist once as a customer and
                                     // once as a supplier.
-                                    while (accProv._CustomerExists(finalString))
+                                    while (accProv.CustomerExists(finalString))
                                     {
                                         increment++;
                                         if (Settings.Accounts.UseSageCodeStyling)

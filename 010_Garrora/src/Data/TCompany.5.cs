@@ -724,7 +724,7 @@ namespace Garrora.Data
         /// <summary>
         /// This is the reverse of GetRecordTypeFromString. Any other enum value maps to UNKNOWN.
         /// </summary>
-        protected string GetRecordTypeString(eCompanyType type)
+        protected static string GetRecordTypeString(eCompanyType type)
         {
             string retval = "";
             switch (type)

@@ -460,8 +460,6 @@ namespace Garrora.Data
         }
 
         [Obsolete("Now using - Garrora.Settings.Certification.ELLATRA.AccountNumber")]
-
-        [Obsolete("Now using - Garrora.Settings.Certification.ELLATRA.AccountNumber")]
         public TClassificationLink ELLATRAAccountNumberClassification
         {
             get

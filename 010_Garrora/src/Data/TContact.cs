@@ -1559,7 +1559,7 @@ namespace Garrora.Data
 			// days gives 3.5 taken; with an entitlement of 25 that leaves 21.5.
 			foreach (TStaffVacation v in l)
 			{
-				if (v.VacationDuration == TStaffVacation.eVacationDuration.Day)
+				if (v.VacationDuration == TStaffVacation.eVacationDuration.AllDay)
 				{
 					takenDays += 1;
 				}
@@ -2242,7 +2242,7 @@ namespace Garrora.Data
 					// tooMuch = 2, so the surname becomes "Smith, Jones". Empty parts from double
 					// spaces are skipped.
 					int tooMuch = split.Count() - 2;
-					var remAry = split.Reverse().Take(tooMuch).Reverse().ToArray();
+					var remAry = Enumerable.Reverse(split).Take(tooMuch).Reverse().ToArray();
 					string tmpsurname = "";
 					foreach (var item in remAry)
 					{

@@ -1497,7 +1497,7 @@ namespace Garrora.Data
                 sla.ContractID = ID;
                 sla.Add();
             }
-            else if (slaType == TSLA.eSLAInternalType.Job) {
+            else if (slaType == TSLA.eSLAInternalType.JobResponse) {
                 sla = new TSLAJobCompleteTimeSpan();
                 sla.ContractID = ID;
                 sla.Add();

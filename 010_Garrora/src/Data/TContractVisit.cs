@@ -706,7 +706,7 @@ namespace Garrora.Data
 
         public string preloadCompanyName { get; set; }//NOCOPY
         private bool _CompanyPreloaded = false;//NOCOPY
-        private TCompany.eCompanyType _preloadCompanyRecordType = TCompany.eCompanyType.unknown;//NOCOPY
+        private TCompany.eCompanyType _preloadCompanyRecordType = TCompany.eCompanyType.Unknown;//NOCOPY
         public TCompany.eCompanyType preloadCompanyRecordType//NOCOPY
         {//NOCOPY
             get { return this._preloadCompanyRecordType; }//NOCOPY
@@ -726,7 +726,7 @@ namespace Garrora.Data
                 // For a person the name reads surname, first name, salutation, joined by ", " and
                 // skipping empty parts. For example, Smith, John, Mr. Any other company type uses
                 // the company name.
-                if (preloadCompanyRecordType == TCompany.eCompanyType.person)//NOCOPY
+                if (preloadCompanyRecordType == TCompany.eCompanyType.Person)//NOCOPY
                 {//NOCOPY
                     if (preloadCompanySurname != "")//NOCOPY
                     {//NOCOPY

@@ -524,7 +524,7 @@ namespace Garrora.Data
 
 					if (provider is Garrora.Accounting.Providers.Sage50.SageAccountsProvider)
 					{
-						if (Settings.Accounts.SageL50.InternalRefOption == Garrora.Settings.Accounts.SageL50.eInternalRefOption.ItemOrder) { accountsInvoiceItem.ExtOrderRef = "1"; }
+						if (Settings.Accounts.SageL50.InternalRefOption == Garrora.Settings.Accounts.SageL50.eInternalRefOption.ItemNumber) { accountsInvoiceItem.ExtOrderRef = "1"; }
 						else if (Settings.Accounts.SageL50.InternalRefOption == Garrora.Settings.Accounts.SageL50.eInternalRefOption.CustomerRef) { if(InvoiceReference == null) { accountsInvoiceItem.ExtOrderRef = ""; } else { accountsInvoiceItem.ExtOrderRef = InvoiceReference.ToString(); } }
 						else if (Settings.Accounts.SageL50.InternalRefOption == Garrora.Settings.Accounts.SageL50.eInternalRefOption.OurRef) { if (OrderReference == null) { accountsInvoiceItem.ExtOrderRef = ""; } else { accountsInvoiceItem.ExtOrderRef = OrderReference.ToString(); } }
 					}
@@ -718,7 +718,7 @@ namespace Garrora.Data
 
 						if (provider is Garrora.Accounting.Providers.Sage50.SageAccountsProvider)
 						{
-							if (Settings.Accounts.SageL50.InternalRefOption == Garrora.Settings.Accounts.SageL50.eInternalRefOption.ItemOrder) { accountsInvoiceItem.ExtOrderRef = item.ItemOrder.ToString(); }
+							if (Settings.Accounts.SageL50.InternalRefOption == Garrora.Settings.Accounts.SageL50.eInternalRefOption.ItemNumber) { accountsInvoiceItem.ExtOrderRef = item.ItemOrder.ToString(); }
 							else if (Settings.Accounts.SageL50.InternalRefOption == Garrora.Settings.Accounts.SageL50.eInternalRefOption.CustomerRef) { accountsInvoiceItem.ExtOrderRef = InvoiceReference == null ? "" : InvoiceReference.ToString(); }
 							else if (Settings.Accounts.SageL50.InternalRefOption == Garrora.Settings.Accounts.SageL50.eInternalRefOption.OurRef) { accountsInvoiceItem.ExtOrderRef = OrderReference == null ? "" : OrderReference.ToString(); }
 						}
@@ -3884,7 +3884,7 @@ namespace Garrora.Data
 						VersionNumber = versionNumber;
 						ID = cID;
 					}
-					catch (Exceptions.GarroraKeyViolation ex)
+					catch (Core.Exceptions.GarroraKeyViolation ex)
 					{
 						if (!isDraft) { throw ex; }
 

@@ -658,7 +658,7 @@ namespace Garrora.Data
                     // criterion matches the origin-type dropdown value against the table name.
                     topSrchGrp.Items.Add(
                         new TSearchCriteriaItem(
-                            $"Type (to)|(string)|RefrigerantAllocation|OriginTable|{nameof(TConst.eDropDown.FGAS_ORIGIN_TYPE_DROPDOWN)}",
+                            $"Type (to)|(string)|RefrigerantAllocation|OriginTable|{nameof(Garrora.Search.TSearchableFieldClass.FGAS_ORIGIN_TYPE_DROPDOWN)}",
                             eSearchOperator.EQUALS, _databaseTableName));
                     topSrchGrp.Items.Add(new TSearchCriteriaItem($"OriginID|(int)|RefrigerantAllocation|OriginID", eSearchOperator.EQUALS, ID));
 

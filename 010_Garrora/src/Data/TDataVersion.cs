@@ -92,7 +92,7 @@ namespace Garrora.Data
       {
         // A unique-key error from the object update falls back to a plain SQL update. When no
         // existing id was found, that fallback writes nothing and the error is swallowed.
-        if (e.Error == Errors.UniqueError)
+        if (e.Error == Core.Db.Errors.unique_violation)
         {
           insertIntoDatabaseDirectly = true;
         }
@@ -122,7 +122,7 @@ namespace Garrora.Data
       int? id = default(int?);
       try
       {
-        id = Sql.ExecuteGetFirstValue(TContext.Current, sql: sql, useUAC: true);
+        id = Sql.ExecuteGetFirstValue(TContext.Current, sql, alwaysThrowIfError: true);
         // A query that returns no row gives 0 here, not null, so callers see null only when the
         // query threw.
         id = id.GetValueOrDefault(); //get value converts nulls to 0

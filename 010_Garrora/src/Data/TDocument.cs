@@ -1087,7 +1087,7 @@ namespace Garrora.Data
          {
             if (_AllColumnsExceptData == null)
             {
-               List<string> AllDBColumns = Sql.GetListOfColumns(DatabaseTableName);
+               string[] AllDBColumns = Sql.GetListOfColumns(DatabaseTableName);
                foreach (string columnName in AllDBColumns)
                {
                   if (columnName.ToLower() != "data")

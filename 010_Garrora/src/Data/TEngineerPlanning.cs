@@ -72,6 +72,16 @@ namespace Garrora.Data
 			get { return ForeignTable == TJob.DatabaseTableName && ForeignID > 0 ? TContactSync.GetListJobs(ContactID, ForeignID) : new List<TContactSync>(); }
 		}
 
+		/// <summary>The engineer's sync record for the job this entry books them on; null when there is none.</summary>
+		public TContactSync JobContactSync
+		{
+			get
+			{
+				List<TContactSync> syncs = ContactSyncsIncludingDeleted;
+				return syncs.Count > 0 ? syncs[0] : null;
+			}
+		}
+
 		/// <summary>Values of the foreign row's columns read with the list, by column name.</summary>
 		public Dictionary<string, string> PreLoadedDataValues { get; set; } = new Dictionary<string, string>();
 

@@ -70,15 +70,15 @@ namespace Garrora.Data
             {
                 // Each of the three custom fields is written only when its mapping is set.
                 // NoMapping leaves the field at its default.
-                if (Settings.Accounts.QBO.SalesFieldMapping1 !=Settings.Accounts.QBO.eSalesFieldMapping.NoMapping)
+                if (Settings.Accounts.QBO.SalesFieldMapping1 !=Settings.Accounts.QBO.eQBOSalesCustomFieldMapping.None)
                 {
                     ((QBOSalesTransaction)retVal).CustomField1Value = QBOAccountsProvider.GetInvoiceSalesCustomFieldValue(Settings.Accounts.QBO.SalesFieldMapping1, this);
                 }
-                if (Settings.Accounts.QBO.SalesFieldMapping2 != Settings.Accounts.QBO.eSalesFieldMapping.NoMapping)
+                if (Settings.Accounts.QBO.SalesFieldMapping2 != Settings.Accounts.QBO.eQBOSalesCustomFieldMapping.None)
                 {
                     ((QBOSalesTransaction)retVal).CustomField2Value = QBOAccountsProvider.GetInvoiceSalesCustomFieldValue(Settings.Accounts.QBO.SalesFieldMapping2, this);
                 }
-                if (Settings.Accounts.QBO.SalesFieldMapping3 != Settings.Accounts.QBO.eSalesFieldMapping.NoMapping)
+                if (Settings.Accounts.QBO.SalesFieldMapping3 != Settings.Accounts.QBO.eQBOSalesCustomFieldMapping.None)
                 {
                     ((QBOSalesTransaction)retVal).CustomField3Value = QBOAccountsProvider.GetInvoiceSalesCustomFieldValue(Settings.Accounts.QBO.SalesFieldMapping3, this);
                 }

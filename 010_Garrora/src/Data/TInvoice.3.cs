@@ -64,7 +64,7 @@ namespace Garrora.Data
 
 			if (provider is Garrora.Accounting.Providers.Sage50.SageAccountsProvider)
 			{
-				if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.None)
+				if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.ItemNumber)
 					item.ExtOrderRef = "1";
 				else if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.CustomerRef)
 				{

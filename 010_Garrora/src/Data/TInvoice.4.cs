@@ -522,7 +522,7 @@ namespace Garrora.Data
 
                         if (provider is Garrora.Accounting.Providers.Sage50.SageAccountsProvider)
 						{
-							if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.Off)
+							if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.ItemNumber)
 							{
 								aci.ExtOrderRef = invoiceItem.ItemOrder.ToString();
 							}

@@ -192,7 +192,7 @@ namespace Garrora.Data
         /// </summary>
         public void OnCustomProcessQuotes()
         {
-            TContext context = TContext.Current;
+            TContext.TContextInfo context = TContext.Current;
             if (context.IsCompanyGarrora() && !this.IsTemplate)
             {
                 List<int> relevantInvoiceCategories = IDsFromString(Settings.GarroraServiceDesk.ProcessInvoiceCategoryIDs);

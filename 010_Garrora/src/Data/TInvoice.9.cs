@@ -308,7 +308,7 @@ namespace Garrora.Data
                 StockRoutines.DeAllocateAll(
                     pc.ProductAllocation.StockControl_GetAllocatedQtyForProductID(pc.PA_ProductID), pc.StockAllocations,
                     TConst.ObjectMetadata[pc.Item.GetType()].DatabaseTable, pc.Item.ID,
-                    TInvoice.DatabaseTableName, ((TInvoiceItem)pc.Item).InvoiceID, uniqueIdentifier, pc.ProductAllocation.ID, deAllocateThisInvoiceItem: true);
+                    TInvoice.DatabaseTableName, ((TInvoiceItem)pc.Item).InvoiceID, uniqueIdentifier, pc.ProductAllocation.ID, true);
             }
 
             // The allocations are released before the base delete runs. DeleteMethod returns

@@ -230,7 +230,7 @@ namespace Garrora.Data
             set
             {
                 _Condition = value;
-                SerialisedCondition = Utils.BasicSerilizer.Serilize(_Condition);
+                SerialisedCondition = Utils.BasicSerilizer.Serilize<TPropertyCriteriaGroup>(_Condition);
                 _Condition_CACHED = true;
             }
         }

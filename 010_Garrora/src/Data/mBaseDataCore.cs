@@ -126,7 +126,7 @@ namespace Garrora.Data {
         result = new TCurrency();
         // Add is called before the fields are set, so the property setters run against an added
         // record.
-        result.Add(createAsDraft: false);
+        result.Add(CreateDraft: false);
         // The rate is set before RateDate so RateDate keeps the explicit value.
         result.ExchangeRate = 1m;
         result.RateDate = DateTime.Today;
@@ -735,11 +735,10 @@ namespace Garrora.Data {
     public void AddPrivilege(TConst.ePriv privToAdd, bool checkPrivsOnUpdate = true, bool notify = true) {
       // Zero is treated as no privilege and nothing is added.
       if (privToAdd != 0) {//Null privilege
-        new TGroupPriv(GroupID: ID,
-                       PrivName: privToAdd.ToString(), //for some reason, older versions just added name not class
-                       createAsDraft: true,
-                       requestLockInMemory: false,
-                       checkPrivsOnUpdate: checkPrivsOnUpdate,
+        new TGroupPriv(groupID: ID,
+                       privName: privToAdd.ToString(), //for some reason, older versions just added name not class
+                       createIfNotFound: true,
+                       checkPrivOnUpdate: checkPrivsOnUpdate,
                        notify: notify);
       }
     }

@@ -9,6 +9,8 @@ namespace Garrora.Interfaces
     /// </summary>
     public interface ISalesInvoiceOrCredit : IHasClassifications
     {
+        int ID { get; }
+
         [GarroraReportOptions(true, false, "Emailed")]
         bool IsEmailed { get; }
 

@@ -43,6 +43,10 @@ namespace Garrora.Search
         NOT_IN,
         HAS_CHANGED,
         HAS_INCREASED,
-        HAS_DECREASED
+        HAS_DECREASED,
+        /// <summary>
+        /// No operator chosen; below the stored values so it matches none of them.
+        /// </summary>
+        NONE = -1
     }
 }

@@ -69,7 +69,7 @@ namespace Garrora.SqlUpgrade
                     try
                     {
                         //delete hash version so we don't try to do this twice
-                        var addProcess = new DatabaseDataManager.AddCertLoginPrivToAdmin();
+                        var addProcess = new Garrora.Data.DatabaseDataManager.AddCertLoginPrivToAdmin();
 
                         using (DbCommand command = new SqlCommand(string.Format("delete from {0} where VersionHash = @VersionHash",
                              TDataVersionHash.DatabaseTableName), destinationConnection as SqlConnection))

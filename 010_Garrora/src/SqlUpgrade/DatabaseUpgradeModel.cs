@@ -224,7 +224,7 @@ namespace Garrora.SqlUpgrade
             else
             {
                 SetStatusMessage("Error - " + clearDBTask);
-                SetStatusMessage("Error - " + Core.Db.ErrorMessage);
+                SetStatusMessage("Error - " + Garrora.Db.ErrorMessage);
             }
         }
 

@@ -141,7 +141,7 @@ namespace Garrora.Data.X
 						// corrections that have no joined object.
 						_TransactionGroupingTypeString = string.Format("Correction ({0})", FormatEnum(CorrectionReason));
 					}
-					else if (TransactionGroupingType == TRefrigerentAllocation.eTransactionGroupingType.FGas)
+					else if (TransactionGroupingType == TRefrigerentAllocation.eTransactionGroupingType.Simple)
 					{
 						_TransactionGroupingTypeString = "F-Gas Log";
 					}
