@@ -60,12 +60,12 @@ namespace Garrora.Data
                     int StaffId = Conversion.GetValueI(dr, "StaffID");
                     int v4ContactId = GetV4ContactIDFromV3StaffID(StaffId);
 
-                    decimal Quantity = Conversion.GetValueDec(dr, "Qty");
+                    decimal Quantity = GetValueDec(dr, "Qty");
 
                     b = new Conversion.Builder(dr, "JobItem");
                     int v4taxCodeId = 0;
                     // A missing customer leaves TaxCodeID at 0.
-                    int? custId = Conversion.GetValueINull(dr, "__JOB_CUSTID");
+                    int? custId = GetValueINull(dr, "__JOB_CUSTID");
                     
 
                     if(custId.HasValue)

@@ -1060,7 +1060,7 @@ namespace Garrora.Data {
 					builder.AddValue("AssignedUserID", v4UserID);
 					// The assigned contact is set to the v4 user ID.
 					builder.AddValue("AssignedContactID", v4UserID);
-					builder.AddValue("InternalCallType", (int)TCall.eInternalCallType.InternalCall);
+					builder.AddValue("InternalCallType", (int)TCall.eCallType.CallBack);
 					builder.AddValue("TypeClassificationID", iCallType);
 					builder.AddValue("CompanyID", companyID);
 

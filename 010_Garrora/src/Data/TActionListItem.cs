@@ -63,7 +63,7 @@ namespace Garrora.Data
             get { return _Answer; }
             set
             {
-                if (propertyChangeChecks(this, "Answer", _Answer, value))
+                if (propertyChangeChecks(this, "Answer", _Answer, value, true))
                 {
                     _Answer = value;
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
@@ -276,7 +276,7 @@ namespace Garrora.Data
             {
                 // Setting Complete forces the percentage to 100 or 0, so a partial percentage such
                 // as 40 is lost when Complete is set to false.
-                if (propertyChangeChecks(this, "Complete", _Complete, value))
+                if (propertyChangeChecks(this, "Complete", _Complete, value, true))
                 {
                     _Complete = value;
                     if (_Complete == true)

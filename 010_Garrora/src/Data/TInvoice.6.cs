@@ -144,7 +144,7 @@ namespace Garrora.Data
             {
                 // This setter passes its arguments in a different order from the other setters in
                 // this class (object, name, old, new).
-                if (propertyChangeChecks(this, "Paid", _Paid, value))
+                if (propertyChangeChecks(this, "Paid", _Paid, value, true))
                 {
                     _Paid = value;
 
