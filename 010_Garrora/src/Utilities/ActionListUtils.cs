@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Garrora.Data;
 
 namespace Garrora.Utilities
@@ -10,9 +11,10 @@ namespace Garrora.Utilities
         /// <summary>
         /// Adds to target (or to source when no target is given) a new action list made from
         /// actionList, which is a template or a list made from one: its description, short code,
-        /// category, notes and compulsory settings are copied and its template is recorded. A list
-        /// that is no template gets the template's items up to the first question, in the
-        /// template's order, as when an equipment action list is applied. With lockOwner the
+        /// category, notes and compulsory settings are copied and its template is recorded. Unless
+        /// the record is itself a template (asTemplate), the list gets the template's items up to
+        /// the first question, in the template's order, as when an equipment action list is
+        /// applied; a template record's list only names its template. With lockOwner the
         /// record is locked first, and nothing is added if it cannot be locked. The new list is
         /// saved and added to the record's action lists, and returned (null when nothing is added).
         /// </summary>
@@ -26,13 +28,14 @@ namespace Garrora.Utilities
                 return null;
 
             int templateID = actionList.IsTemplate ? actionList.ID : actionList.TemplateID;
-            IHasActionLists ownerLists = owner as IHasActionLists;
+            // The record's lists are read before the copy exists, so the copy is added to them once.
+            List<TActionList> ownerLists = (owner as IHasActionLists)?.ActionLists;
 
             // Added first (as a draft) so that the list has its ID before its items are made.
             TActionList copy = new TActionList();
             copy.Add();
             copy.ParentObject = owner;
-            copy.IsTemplate = asTemplate;
+            copy.IsTemplate = false;
             copy.Description = actionList.Description;
             copy.ShortCode = actionList.ShortCode;
             copy.Category = actionList.Category;
@@ -42,7 +45,7 @@ namespace Garrora.Utilities
             copy.TemplateID = templateID;
             copy.ForeignTable = owner.DatabaseTable;
             copy.ForeignID = owner.ID;
-            copy.DisplayOrder = ownerLists == null ? 0 : ownerLists.ActionLists.Count;
+            copy.DisplayOrder = ownerLists == null ? 0 : ownerLists.Count;
 
             if (!asTemplate && templateID > 0)
             {
@@ -56,7 +59,7 @@ namespace Garrora.Utilities
             copy.Update();
 
             if (ownerLists != null)
-                ownerLists.ActionLists.Add(copy);
+                ownerLists.Add(copy);
 
             return copy;
         }
