@@ -3884,7 +3884,7 @@ namespace Garrora.Data
 						VersionNumber = versionNumber;
 						ID = cID;
 					}
-					catch (Exceptions.GarroraKeyViolation ex)
+					catch (Core.Exceptions.GarroraKeyViolation ex)
 					{
 						if (!isDraft) { throw ex; }
 

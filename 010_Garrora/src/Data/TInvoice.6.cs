@@ -144,7 +144,7 @@ namespace Garrora.Data
             {
                 // This setter passes its arguments in a different order from the other setters in
                 // this class (object, name, old, new).
-                if (propertyChangeChecks(this, "Paid", _Paid, value))
+                if (propertyChangeChecks(this, "Paid", _Paid, value, true))
                 {
                     _Paid = value;
 
@@ -192,7 +192,7 @@ namespace Garrora.Data
         /// </summary>
         public void OnCustomProcessQuotes()
         {
-            TContext context = TContext.Current;
+            TContext.TContextInfo context = TContext.Current;
             if (context.IsCompanyGarrora() && !this.IsTemplate)
             {
                 List<int> relevantInvoiceCategories = IDsFromString(Settings.GarroraServiceDesk.ProcessInvoiceCategoryIDs);
