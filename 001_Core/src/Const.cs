@@ -6,6 +6,13 @@ namespace Core
     {
         public static eMajorFlavour CurrentMajorFlavour = eMajorFlavour.NotSet;
 
+        /// <summary>
+        /// The major and minor version of this build (its assembly version), which new update
+        /// packages take by default.
+        /// </summary>
+        public static readonly int cExportVersion = typeof(Const).Assembly.GetName().Version.Major;
+        public static readonly int cMinor = typeof(Const).Assembly.GetName().Version.Minor;
+
         public const int DEFAULT_COMMAND_TIMEOUT = 30;
         public const int DEFAULT_CONNECTION_TIMEOUT = 15;
         public const int DEFAULT_MAXPOOLSIZE = 100;

@@ -100,6 +100,11 @@ namespace Core
         Undefined,
         UNKNOWN,
         Unknown,
-        VanSales
+        VanSales,
+        Garrora_Database,
+        ContactManager,
+        One_Click_Order_Processing,
+        One_Click_Requestor,
+        One_Click_Deliveries
     }
 }

@@ -132,6 +132,18 @@ namespace Core
         UNITED_KINGDOM_WI_ENGLAND_CUMBRIA,
         UNITED_KINGDOM_WI_ENGLAND_NORTH,
         UNITED_KINGDOM_WI_ENGLAND_SOUTH,
-        unknown
+        unknown,
+        Garrora_4__For_Visual_Studio_,
+        ContactManager_LITE_32_bit,
+        One_Click_Order_Processing__QuickBooks__Local,
+        One_Click_Order_Processing__QuickBooks__Online,
+        One_Click_Order_Processing__SAGE_PEACHTREE,
+        One_Click_Order_Processing__SAGE_50_,
+        One_Click_Order_Processing__SAGE_200,
+        One_Click_Order_Processing__SAGE_200_EXTRA,
+        One_Click_Requestor__SAGE_ACCT_ONLSUPP,
+        One_Click_Requestor__SAGE_200__non_UK_Zenratra__SUPP_,
+        One_Click_Requestor__SAGE_200_EXTRA,
+        One_Click_Deliveries__Deliveries
     }
 }

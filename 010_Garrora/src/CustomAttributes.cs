@@ -254,6 +254,19 @@ namespace Garrora
 		public bool ShowByDefault { get; set; }
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="GarroraMailMerge"/> class for the property it
+		/// marks, under the given display name.
+		/// </summary>
+		/// <param name="displayName">The display name.</param>
+		/// <param name="showByDefault">if set to <c>true</c> [show by default].</param>
+		public GarroraMailMerge(string displayName, bool showByDefault)
+		{
+			DisplayName = displayName;
+			ShowByDefault = showByDefault;
+			IsListProperty = false;
+		}
+
+		/// <summary>
 		/// Initializes a new instance of the <see cref="GarroraMailMerge"/> class.
 		/// </summary>
 		/// <param name="propertyName">Name of the property.</param>

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Reflection;
 using System.Reflection.Emit;
+using static Core.eMajorFlavour;
+using static Core.eMinorFlavour;
 
 namespace Garrora.Data
 {

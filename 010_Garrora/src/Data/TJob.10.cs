@@ -8,7 +8,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using Garrora.SLA;
 using Garrora.MSGraph;
-using Settings = Garrora.Data.Configuration.Settings;
+using Settings = Garrora.Settings;
 using System.Security;
 
 namespace Garrora.Data {
@@ -39,7 +39,7 @@ namespace Garrora.Data {
             string sql = "select id from Job where jobNumber = {0}";
             if (!includeDeleted) { sql += " {!dad}"; }
             sql = Sql.Format(sql, jobNumber);
-            return Sql.ExecuteGetFirstValue<int?>(sql);
+            return Sql.ExecuteGetFirstValue(sql);
         }
 
         public static List<TJob> SyncGetList() {
@@ -67,8 +67,8 @@ namespace Garrora.Data {
             return GetListSQL(Sql.Format("select * from {0} where [Job].[Complete] = {false} {!dad}", DatabaseTableName));
         }
 
-        public static decimal GetList(int equipmentID) {
-            return -1;
+        public static List<TJob> GetList(int companyID) {
+            return GetList(companyID, null);
         }
 
         public static List<TJob> GetList(int? companyID, int? addressID) {

@@ -449,7 +449,7 @@ namespace Garrora.Data
         }
 
 
-        public bool AddEngineer(DateTime fromDate, DateTime toDate, DateTime fromTime, DateTime toTime, bool allDay, TContact engineer, TCompany subContractorCo)
+        public bool AddEngineer(DateTime fromDate, DateTime toDate, DateTime fromTime, DateTime toTime, bool allDay, TContact engineer, TCompany subContractorCo = null)
         {
 
             // The empty string is passed as newValue. It is never parsed, because only the
@@ -507,7 +507,7 @@ namespace Garrora.Data
                     eng.ForeignTable = DatabaseTableName;
                     eng.ForeignID = ID;
                     eng.ParentObject = this;
-                    eng.SelectedForSync = (Garrora.GlobalSettings.Settings.Skynet.ShowUI && engineer.SyncToSkynetByDefault);
+                    eng.SelectedForSync = (Garrora.Settings.Skynet.ShowUI && engineer.SyncToSkynetByDefault);
 
                     if (subContractorCo != null)
                     {
@@ -549,7 +549,7 @@ namespace Garrora.Data
             // released.
             foreach (TJobItem item in TJobItem.GetList(this.ID, eItemType.Material))
             {
-                if (item.ProductAllocation != null && item.ControlsStock && item.Product.ProductType == TStockEnums.eProductType.Inventory && item.AllocatedQuantity > 0)
+                if (item.ProductAllocation != null && item.ControlsStock && item.Product.ProductType == TProduct.eProductType.Stock && item.AllocatedQuantity > 0)
                 {
                     differences.Add(new StockDifferenceProcessor.DifferenceContainer(item));
                 }

@@ -836,6 +836,19 @@ namespace Garrora.Data
             Calls_CACHED = false;
         }
 
+        /// <summary>Creates a call of this kind stamped now, for this job and its company, and adds it.</summary>
+        public TCall CreateCall(TCall.eCallType callType)
+        {
+            Calls_CACHED = false;
+            var call = new TCall(callType);
+            call.CallDateAndTime = DateTime.Now;
+            call.CompanyID = CompanyID;
+            call.ForeignID = ID;
+            call.ForeignTable = DatabaseTableName;
+            call.Add();
+            return call;
+        }
+
         #endregion
 
         #region Job IGenericJobSheet

@@ -64,7 +64,7 @@ namespace Garrora.Data
 
                     // This must run before the dispatch loop below, because Stock items take their
                     // dispatched quantity from the allocated quantity that this call may change.
-                    StockDifferenceProcessor.ProcessStockChanges<IHasStockAllocation>(this.AutoAllocateStock, items, this.ProductAllocationsSnapshot);
+                    StockDifferenceProcessor.ProcessStockChanges(this.AutoAllocateStock, items, this.ProductAllocationsSnapshot);
 
                     if (this.AutoDespatch)
                     {

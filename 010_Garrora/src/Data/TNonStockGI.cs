@@ -535,7 +535,7 @@ namespace Garrora.Data
 			int maxRecordsToGet = -1;
 			try
 			{
-				dbc = TSuperBase.GetListStart(sqlText, delegate (string f) { return; });
+				dbc = TSuperBase.GetListStart(sqlText, delegate (TGetListArgs f) { return; });
 
 				// A null reader gives an empty list instead of an exception.
 				if (dbc.dataReader == null) return lst;

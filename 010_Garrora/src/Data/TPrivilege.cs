@@ -437,8 +437,8 @@ namespace Garrora.Data
                     }
                 }
 
-                // ePriv.none is an exception.. if its not found, thats cool.
-                if (!exists && priv != TConst.ePriv.none)
+                // ePriv.UNDEFINED is an exception.. if its not found, thats cool.
+                if (!exists && priv != TConst.ePriv.UNDEFINED)
                 {
                     // Demo databases accept missing defaults; any other database type stops with a
                     // developer error naming the missing enum value.

@@ -1836,9 +1836,9 @@ namespace Garrora.Data
             {
                 if (CustomerCategoryPriceOverride != null)
                 {
-                    // The Markup price type applies the markup to the base price; any other type
+                    // The CalcFromBase price type applies the markup to the base price; any other type
                     // applies it to the sell price. For example, base 50 with markup 10 gives 55.
-                    if (CustomerCategoryPriceOverride.PriceType == TProductPricesCustomerCategory.ePriceType.Markup)
+                    if (CustomerCategoryPriceOverride.PriceType == TProductPricesCustomerCategory.ePriceType.CalcFromBase)
                         return Garrora.Utilities.Rounding.Round(BasePrice + (BasePrice * CustomerCategoryPriceOverride.Markup) / 100, Settings.Products.RoundingCalculatedSellPriceDecimalPlaces);
                     else
                         return Garrora.Utilities.Rounding.Round(SellPrice + (SellPrice * CustomerCategoryPriceOverride.Markup) / 100, Settings.Products.RoundingCalculatedSellPriceDecimalPlaces);
@@ -3774,7 +3774,7 @@ namespace Garrora.Data
                     }
                     else if (p.CustomerCategoryPriceOverride != null)
                     {
-                        if (p.CustomerCategoryPriceOverride.PriceType == TProductPricesCustomerCategory.ePriceType.Markup)
+                        if (p.CustomerCategoryPriceOverride.PriceType == TProductPricesCustomerCategory.ePriceType.CalcFromBase)
                         {
                             tempMarkup = p.CustomerCategoryPriceOverride.Markup;
                             tempCostPrice = p.BasePrice;

@@ -14,8 +14,8 @@ namespace Garrora.Data
         IHasUserLocationAddress, IObjectLinkDescription, IIsGenericSearchable, IHasHistory, IHasActionLists, IBase, IHasJobSheets, IHasInvoices, IHasSalesOrders, IHasPurchaseOrders, IHasGroupedItems, IPrintable, ISiteHistoryItem,
         IHasClassifications, IHasQuotes, IHasCalls, ICalculateReminders, IObjectWithSLA, IObjectWithSLAInstance, ISupportsPropertyChangeNotificationsV2, ISupportsOldPCN
     {
-        public static string DatabaseTableName = GARRORA.Metadata.TConst.ObjectMetadata[typeof(TProject)].DatabaseTable;
-        public static string FriendlyName = GARRORA.Metadata.TConst.ObjectMetadata[typeof(TProject)].FriendlyName;
+        public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TProject)].DatabaseTable;
+        public static string FriendlyName = TConst.ObjectMetadata[typeof(TProject)].FriendlyName;
 
         #region Public Methods 
         /// <summary>

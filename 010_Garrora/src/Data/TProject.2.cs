@@ -555,7 +555,7 @@ namespace Garrora.Data
 
 
 
-        [Garrora.Attributes.PCNCalculatedPropertyAttribute(typeof(System.Int32), GarroraReportOptions.eDisplayFormat.None, "Location Address", "LocationAddressGrouping", DropDownSpec="COMPANY_ADDRESS_SELECT_BUTTON")]
+        [Garrora.Attributes.PCNCalculatedProperty(typeof(System.Int32), GarroraReportOptions.eDisplayFormat.None, "Location Address", "LocationAddressGrouping", DropDownSpec="COMPANY_ADDRESS_SELECT_BUTTON")]
         [Garrora.Attributes.PCNLookUpValue(ValueLookUpPropertyType = typeof(TAddress), ValueLookUpPropertyName = "DescriptionAndAddressOneLine")]
         public int LocationAddressGrouping { get {return LocationAddress?.Grouping??0;} }
 

@@ -482,7 +482,7 @@ namespace Garrora.Data
 					ProjectNumber = this.GetNextProjectNumber();
 				}
 
-				var csv = new List<columnInfo>();
+				var csv = new System.Collections.ArrayList();
 
 				var newV = VersionNumber;
 				var id = 0;
@@ -953,7 +953,7 @@ namespace Garrora.Data
 		/// </summary>
 		public static int? GetOriginalCostSettingUsageCount()
 		{
-			return Sql.ExecuteGetFirstValue(Sql.Format("select Count([ID]) FROM [Project] where [CostSetting] = '" + ((int)CalculationMode.Original).ToString() + "' {!dad}"));
+			return Sql.ExecuteGetFirstValue(Sql.Format("select Count([ID]) FROM [Project] where [CostSetting] = '" + ((int)Settings.Projects.eProjectCostMode.Original).ToString() + "' {!dad}"));
 		}
 
 		public int GetNextProjectNumber()

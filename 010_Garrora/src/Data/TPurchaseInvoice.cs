@@ -551,7 +551,7 @@ namespace Garrora.Data
 			}
 			catch (NoRights ex)
 			{
-				TBase.HandlePrivilgeError(ex);
+				HandlePrivilgeError(ex);
 				return false;
 			}
 		}

@@ -176,9 +176,9 @@ namespace Garrora.Data
             }
             if (QBOProvider != null)
             {
-                if (Settings.Accounts.QBO.PurchaseFieldMapping1 != Garrora.Accounting.Providers.QuickBooksOnline.QBOAccountsProvider.ePOCustomFieldMapping.None) ((Accounting.Providers.QuickBooksOnline.QBOPurchaseOrder)accountsPO).CustomField1Value = Accounting.Providers.QuickBooksOnline.QBOAccountsProvider.GetPOCustomFieldValue(Settings.Accounts.QBO.PurchaseFieldMapping1, this);
-                if (Settings.Accounts.QBO.PurchaseFieldMapping2 != Garrora.Accounting.Providers.QuickBooksOnline.QBOAccountsProvider.ePOCustomFieldMapping.None) ((Accounting.Providers.QuickBooksOnline.QBOPurchaseOrder)accountsPO).CustomField2Value = Accounting.Providers.QuickBooksOnline.QBOAccountsProvider.GetPOCustomFieldValue(Settings.Accounts.QBO.PurchaseFieldMapping2, this);
-                if (Settings.Accounts.QBO.PurchaseFieldMapping3 != Garrora.Accounting.Providers.QuickBooksOnline.QBOAccountsProvider.ePOCustomFieldMapping.None) ((Accounting.Providers.QuickBooksOnline.QBOPurchaseOrder)accountsPO).CustomField3Value = Accounting.Providers.QuickBooksOnline.QBOAccountsProvider.GetPOCustomFieldValue(Settings.Accounts.QBO.PurchaseFieldMapping3, this);
+                if (Settings.Accounts.QBO.PurchaseFieldMapping1 != Garrora.Settings.Accounts.QBO.eQBOPurchaseCustomFieldMapping.None) ((Accounting.Providers.QuickBooksOnline.QBOPurchaseOrder)accountsPO).CustomField1Value = Accounting.Providers.QuickBooksOnline.QBOAccountsProvider.GetPOCustomFieldValue(Settings.Accounts.QBO.PurchaseFieldMapping1, this);
+                if (Settings.Accounts.QBO.PurchaseFieldMapping2 != Garrora.Settings.Accounts.QBO.eQBOPurchaseCustomFieldMapping.None) ((Accounting.Providers.QuickBooksOnline.QBOPurchaseOrder)accountsPO).CustomField2Value = Accounting.Providers.QuickBooksOnline.QBOAccountsProvider.GetPOCustomFieldValue(Settings.Accounts.QBO.PurchaseFieldMapping2, this);
+                if (Settings.Accounts.QBO.PurchaseFieldMapping3 != Garrora.Settings.Accounts.QBO.eQBOPurchaseCustomFieldMapping.None) ((Accounting.Providers.QuickBooksOnline.QBOPurchaseOrder)accountsPO).CustomField3Value = Accounting.Providers.QuickBooksOnline.QBOAccountsProvider.GetPOCustomFieldValue(Settings.Accounts.QBO.PurchaseFieldMapping3, this);
             }
 
             accountsPO.ForeignCurrencyCode = Currency.ISOCODEA;

@@ -153,7 +153,7 @@ namespace Garrora.Data {
 			newJob.OrderRef = CustRef;
 			newJob.Title = Title;
 			newJob.StartDate = DateTime.Today;
-			newJob.CreatedByContactID = Utils.GetContactIDFromUserID(TSuperBase.GetUserInfo().UserID);
+			newJob.CreatedByContactID = Garrora.Utils.GetContactIDFromUserID(TBase.GetUserInfo().UserID);
 			newJob.ApplyCompanyJobNotes(false, null);
 			newJob.ApplyLocationAddressJobNotes(false, null);
 

@@ -5,7 +5,7 @@ using System.Linq;
 using Garrora.Interfaces;
 using Garrora.Print;
 using Core.Exceptions;
-using TConst = Garrora.Data.GarroraGlobals.GalbeZoGlobalsConstants;
+using TConst = Garrora.TConst;
 
 namespace Garrora.Data {
 	/// <summary>

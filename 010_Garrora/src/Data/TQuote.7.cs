@@ -781,7 +781,7 @@ namespace Garrora.Data
             }
             else
             {
-                int taxCodeToUse = so?.Company?.MaterialsVATCode ?? Garrora.Globalisation.Settings.Tax.MaterialsTaxCode;
+                int taxCodeToUse = so?.Company?.MaterialsVATCode ?? Garrora.Settings.Tax.MaterialsTaxCode;
                 // The fallback is looked up by Code and its ID stored. If no tax code matches,
                 // TaxCodeID is left as the new line had it.
                 TTaxCode defaultTaxCode = TTaxCode.GetList().Find(o => o.Code == taxCodeToUse);

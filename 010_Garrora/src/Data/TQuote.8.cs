@@ -639,102 +639,10 @@ namespace Garrora.Data
                 groupIDMap.Add(group.ID, newGroup.ID);
             }
 
+            // Items that are deleted in memory are skipped.
             foreach (TQuoteItem item in Items_IncludingDeleted.FindAll(o => o.InMemoryDeleted == false))
             {
-                // Make a new item of the same type in the new quote
-                var newItem = new TQuoteItem();
-                // Fields are copied only when AddItem succeeds. Items that are deleted in memory
-                // are skipped.
-                var success = newQuote.AddItem(newItem, item.ItemType);
-
-                if (success)
-                {
-                    newItem.ItemOrder = item.ItemOrder;
-                    if (item.GroupID > 0 && groupIDMap.ContainsKey(item.GroupID))
-                    {
-                        newItem.GroupID = groupIDMap[item.GroupID];
-                    }
-
-                    // Copy across common cost details
-                    newItem.ItemDate = System.DateTime.Today;
-                    newItem.TaxCodeID = item.TaxCodeID;
-                    newItem.ItemType = item.ItemType;
-                    newItem.ItemDate = System.DateTime.Today.Date;
-                    newItem.Quantity = item.Quantity;
-                    newItem.ContactID = item.ContactID;
-                    newItem.ContactCompanyID = item.ContactCompanyID;
-                    newItem.Price = item.Price;
-                    newItem.CostEach = item.CostEach;
-                    newItem.Markup = item.Markup;
-                    newItem.PartRef = item.PartRef;
-                    newItem.SupplierID = item.SupplierID;
-                    newItem.TaxAmount = item.TaxAmount;
-                    newItem.TaxAmountNotRounded = item.TaxAmountNotRounded;
-
-                    // Copy across labour details
-                    newItem.Mileage = item.Mileage;
-                    newItem.MileageChargeOutRate_Description = item.MileageChargeOutRate_Description;
-                    newItem.MileageChargeOutRate_FirstX = item.MileageChargeOutRate_FirstX;
-                    newItem.MileageChargeOutRate_FirstXRate = item.MileageChargeOutRate_FirstXRate;
-                    newItem.MileageChargeOutRate_Rate = item.MileageChargeOutRate_Rate;
-                    newItem.MileageCostRate_Description = item.MileageCostRate_Description;
-                    newItem.MileageCostRate_FirstX = item.MileageCostRate_FirstX;
-                    newItem.MileageCostRate_FirstXRate = item.MileageCostRate_FirstXRate;
-                    newItem.MileageCostRate_Rate = item.MileageCostRate_Rate;
-                    newItem.ChargeOutRate_Description = item.ChargeOutRate_Description;
-                    newItem.ChargeOutRate_FirstX = item.ChargeOutRate_FirstX;
-                    newItem.ChargeOutRate_FirstXAsHours = item.ChargeOutRate_FirstXAsHours;
-                    newItem.ChargeOutRate_FirstXRate = item.ChargeOutRate_FirstXRate;
-                    newItem.ChargeOutRate_Rate = item.ChargeOutRate_Rate;
-                    newItem.CostRate = item.CostRate;
-                    newItem.CostRate_Description = item.CostRate_Description;
-                    newItem.CostRate_FirstX = item.CostRate_FirstX;
-                    newItem.CostRate_FirstXAsHours = item.CostRate_FirstXAsHours;
-                    newItem.CostRate_FirstXRate = item.CostRate_FirstXRate;
-                    newItem.CostRate_Rate = item.CostRate_Rate;
-                    newItem.TravelAtWorkRates = item.TravelAtWorkRates;
-                    newItem.TravelChargeOutRate_Description = item.TravelChargeOutRate_Description;
-                    newItem.TravelChargeOutRate_FirstX = item.TravelChargeOutRate_FirstX;
-                    newItem.TravelChargeOutRate_FirstXAsHours = item.TravelChargeOutRate_FirstXAsHours;
-                    newItem.TravelChargeOutRate_FirstXRate = item.TravelChargeOutRate_FirstXRate;
-                    newItem.TravelChargeOutRate_Rate = item.TravelChargeOutRate_Rate;
-                    newItem.TravelCostRate_Description = item.TravelCostRate_Description;
-                    newItem.TravelCostRate_FirstX = item.TravelCostRate_FirstX;
-                    newItem.TravelCostRate_FirstXAsHours = item.TravelCostRate_FirstXAsHours;
-                    newItem.TravelCostRate_FirstXRate = item.TravelCostRate_FirstXRate;
-                    newItem.TravelCostRate_Rate = item.TravelCostRate_Rate;
-
-                    // copy item (clock on) times?
-                    if (Settings.Quotes.Defaults.CopyLabourItemTimes)
-                    {
-                        newItem.StartTime = item.StartTime;
-                        newItem.EndTime = item.EndTime;
-                        newItem.HoursDurationDecimal = item.HoursDurationDecimal;
-                    }
-                    else
-                    {
-                        newItem.StartTime = DateTime.Now;
-                        newItem.EndTime = DateTime.Now;
-                    }
-
-                    // copy travel times?
-                    if (Settings.Quotes.Defaults.CopyTravelTimes)
-                    {
-                        newItem.OutwardTravelStartTime = item.OutwardTravelStartTime;
-                        newItem.OutwardTravelEndTime = item.OutwardTravelEndTime;
-                        newItem.ReturnTravelStartTime = item.ReturnTravelStartTime;
-                        newItem.ReturnTravelEndTime = item.ReturnTravelEndTime;
-                        newItem.TravelTimeDecimal = item.TravelTimeDecimal;
-                    }
-
-                    // Copy other details
-                    newItem.Description = item.Description;
-                    newItem.Description_Formatted = item.Description_Formatted;
-                    newItem.UnitOfSale = item.UnitOfSale;
-                    newItem.CostFromPOItems = item.CostFromPOItems;
-                    newItem.ProductID = item.ProductID;
-                    newItem.CommissionRate = item.CommissionRate;
-                }
+                newQuote.CreateItemFromItem(item, groupIDMap);
             }
 
             newQuote.Update();
@@ -748,6 +656,110 @@ namespace Garrora.Data
             }
 
             return newQuote;
+        }
+
+        /// <summary>
+        /// Adds to this quote a new item of the same type as the given one, with its cost, labour,
+        /// travel and other details, in the group that groupIDMap maps its group to, dated today.
+        /// Returns the new item, or null when it could not be added.
+        /// </summary>
+        public TQuoteItem CreateItemFromItem(TQuoteItem item, Dictionary<int, int> groupIDMap)
+        {
+            // Make a new item of the same type in this quote
+            var newItem = new TQuoteItem();
+            // Fields are copied only when AddItem succeeds.
+            var success = AddItem(newItem, item.ItemType);
+
+            if (success)
+            {
+                newItem.ItemOrder = item.ItemOrder;
+                if (item.GroupID > 0 && groupIDMap.ContainsKey(item.GroupID))
+                {
+                    newItem.GroupID = groupIDMap[item.GroupID];
+                }
+
+                // Copy across common cost details
+                newItem.ItemDate = System.DateTime.Today;
+                newItem.TaxCodeID = item.TaxCodeID;
+                newItem.ItemType = item.ItemType;
+                newItem.ItemDate = System.DateTime.Today.Date;
+                newItem.Quantity = item.Quantity;
+                newItem.ContactID = item.ContactID;
+                newItem.ContactCompanyID = item.ContactCompanyID;
+                newItem.Price = item.Price;
+                newItem.CostEach = item.CostEach;
+                newItem.Markup = item.Markup;
+                newItem.PartRef = item.PartRef;
+                newItem.SupplierID = item.SupplierID;
+                newItem.TaxAmount = item.TaxAmount;
+                newItem.TaxAmountNotRounded = item.TaxAmountNotRounded;
+
+                // Copy across labour details
+                newItem.Mileage = item.Mileage;
+                newItem.MileageChargeOutRate_Description = item.MileageChargeOutRate_Description;
+                newItem.MileageChargeOutRate_FirstX = item.MileageChargeOutRate_FirstX;
+                newItem.MileageChargeOutRate_FirstXRate = item.MileageChargeOutRate_FirstXRate;
+                newItem.MileageChargeOutRate_Rate = item.MileageChargeOutRate_Rate;
+                newItem.MileageCostRate_Description = item.MileageCostRate_Description;
+                newItem.MileageCostRate_FirstX = item.MileageCostRate_FirstX;
+                newItem.MileageCostRate_FirstXRate = item.MileageCostRate_FirstXRate;
+                newItem.MileageCostRate_Rate = item.MileageCostRate_Rate;
+                newItem.ChargeOutRate_Description = item.ChargeOutRate_Description;
+                newItem.ChargeOutRate_FirstX = item.ChargeOutRate_FirstX;
+                newItem.ChargeOutRate_FirstXAsHours = item.ChargeOutRate_FirstXAsHours;
+                newItem.ChargeOutRate_FirstXRate = item.ChargeOutRate_FirstXRate;
+                newItem.ChargeOutRate_Rate = item.ChargeOutRate_Rate;
+                newItem.CostRate = item.CostRate;
+                newItem.CostRate_Description = item.CostRate_Description;
+                newItem.CostRate_FirstX = item.CostRate_FirstX;
+                newItem.CostRate_FirstXAsHours = item.CostRate_FirstXAsHours;
+                newItem.CostRate_FirstXRate = item.CostRate_FirstXRate;
+                newItem.CostRate_Rate = item.CostRate_Rate;
+                newItem.TravelAtWorkRates = item.TravelAtWorkRates;
+                newItem.TravelChargeOutRate_Description = item.TravelChargeOutRate_Description;
+                newItem.TravelChargeOutRate_FirstX = item.TravelChargeOutRate_FirstX;
+                newItem.TravelChargeOutRate_FirstXAsHours = item.TravelChargeOutRate_FirstXAsHours;
+                newItem.TravelChargeOutRate_FirstXRate = item.TravelChargeOutRate_FirstXRate;
+                newItem.TravelChargeOutRate_Rate = item.TravelChargeOutRate_Rate;
+                newItem.TravelCostRate_Description = item.TravelCostRate_Description;
+                newItem.TravelCostRate_FirstX = item.TravelCostRate_FirstX;
+                newItem.TravelCostRate_FirstXAsHours = item.TravelCostRate_FirstXAsHours;
+                newItem.TravelCostRate_FirstXRate = item.TravelCostRate_FirstXRate;
+                newItem.TravelCostRate_Rate = item.TravelCostRate_Rate;
+
+                // copy item (clock on) times?
+                if (Settings.Quotes.Defaults.CopyLabourItemTimes)
+                {
+                    newItem.StartTime = item.StartTime;
+                    newItem.EndTime = item.EndTime;
+                    newItem.HoursDurationDecimal = item.HoursDurationDecimal;
+                }
+                else
+                {
+                    newItem.StartTime = DateTime.Now;
+                    newItem.EndTime = DateTime.Now;
+                }
+
+                // copy travel times?
+                if (Settings.Quotes.Defaults.CopyTravelTimes)
+                {
+                    newItem.OutwardTravelStartTime = item.OutwardTravelStartTime;
+                    newItem.OutwardTravelEndTime = item.OutwardTravelEndTime;
+                    newItem.ReturnTravelStartTime = item.ReturnTravelStartTime;
+                    newItem.ReturnTravelEndTime = item.ReturnTravelEndTime;
+                    newItem.TravelTimeDecimal = item.TravelTimeDecimal;
+                }
+
+                // Copy other details
+                newItem.Description = item.Description;
+                newItem.Description_Formatted = item.Description_Formatted;
+                newItem.UnitOfSale = item.UnitOfSale;
+                newItem.CostFromPOItems = item.CostFromPOItems;
+                newItem.ProductID = item.ProductID;
+                newItem.CommissionRate = item.CommissionRate;
+            }
+
+            return success ? newItem : null;
         }
 
 	    #region Create quote/template methods
@@ -766,157 +778,7 @@ namespace Garrora.Data
                 node = new TQuote();
                 node.AddAsTemplate();
 
-                node.Title = sourceQuote.Title;
-                
-                node.QuoteDate = DateTime.Today;
-
-                node.CompanyID = sourceQuote.CompanyID;
-                node.LocationAddressID = sourceQuote.LocationAddressID;
-                node.QuoteAddressID = sourceQuote.QuoteAddressID;
-                node.OurRef = sourceQuote.OurRef;
-                node.CustRef = sourceQuote.CustRef;
-                node.Prefix = sourceQuote.Prefix;
-                node.Terms = sourceQuote.Terms;
-                node.NettMonthly = sourceQuote.NettMonthly;
-                node.QuoteCategoryClassificationID = sourceQuote.QuoteCategoryClassificationID;
-                node.QuoteStatusClassificationID = sourceQuote.QuoteStatusClassificationID;
-                node.Notes = sourceQuote.Notes;
-                node.Notes_Formatted = sourceQuote.Notes_Formatted;
-                node.Currency = sourceQuote.Currency;
-                node.RoundItemTax = sourceQuote.RoundItemTax;
-                node.Carriage = sourceQuote.Carriage;
-                node.CarriageTaxCodeID = sourceQuote.CarriageTaxCodeID;
-                node.Commissioned = sourceQuote.Commissioned;
-
-                var tDocuments = sourceQuote.Documents;
-                foreach (TDocument source in tDocuments)
-                {
-                    TDocument document = new TDocument();
-                    document.Add();
-                    document.ForeignTable = source.ForeignTable;
-                    // Copied children take the new template's ID. That ID has to exist already, so
-                    // AddAsTemplate runs before these copies are made.
-                    document.ForeignID = node.ID;
-                    document.Filename = source.Filename;
-                    document.FileLocation = source.FileLocation;
-                    document.Description = source.Description;
-                    document.Data = source.Data;
-                    document.EmbeddedFileSize = source.EmbeddedFileSize;
-                    document.IsDefault = source.IsDefault;
-                    document.IsFolder = source.IsFolder;
-                    document.Update();
-                    node.DocumentsIncludingDeleted.Add(document);
-                }
-
-                node.GroupedView = sourceQuote.GroupedView;
-                
-                // Duplicate Groups
-                Dictionary<int, int> groupIDMap = new Dictionary<int, int>();
-                foreach (var group in sourceQuote.ItemGroups)
-                {
-                    var newGroup = node.AddItemGroup();
-                    newGroup.Qty = group.Qty;
-                    newGroup.Description = group.Description;
-                    groupIDMap.Add(group.ID, newGroup.ID);
-                }
-
-                var sourceItems = sourceQuote.Items_IncludingDeleted;
-                // The source item list is sorted by ItemOrder in place, so the copies are created
-                // in display order.
-                sourceItems.Sort((TQuoteItem a, TQuoteItem b) => a.ItemOrder.CompareTo(b.ItemOrder));
-
-                foreach (TQuoteItem source in sourceItems)
-                {
-                    node.CreateItemFromItem(source, groupIDMap);
-                }
-
-                // Carriage and callout tax figures are copied as stored and are not recalculated.
-                node.CarriageTaxCodeID = sourceQuote.CarriageTaxCodeID;
-                node.Carriage = sourceQuote.Carriage;
-                node.CarriageTaxAmount = sourceQuote.CarriageTaxAmount;
-                node.CarriageTaxAmountNotRounded = sourceQuote.CarriageTaxAmountNotRounded;
-                node.CarriageTaxRate = sourceQuote.CarriageTaxRate;
-                node.CalloutTaxCodeID = sourceQuote.CalloutTaxCodeID;
-                node.Callout = sourceQuote.Callout;
-                node.CalloutTaxAmount = sourceQuote.CalloutTaxAmount;
-                node.CalloutTaxAmountNotRounded = sourceQuote.CalloutTaxAmountNotRounded;
-                node.CalloutTaxRate = sourceQuote.CalloutTaxRate;
-                TRate.ApplyRates(sourceQuote, node, false);
-
-                foreach (TClassificationLink classification in sourceQuote.ClassificationContainer.Classifications)
-                {
-                    TClassificationLink link = new TClassificationLink();
-                    link.Add();
-
-                    link.ClassificationID = classification.ClassificationID;
-                    link.ForeignTable = classification.ForeignTable;
-                    link.ForeignID = node.ID;
-
-                    // copy types too...
-                    if (link.ParentClassification.ClassificationType == eClassificationType.Free ||
-                        link.ParentClassification.ClassificationType == eClassificationType.FreeMulti)
-                    {
-                        if (link.ParentClassification.FreeType == eClassificationFreeType.DateTime)
-                        {
-                            link.UserValueDateTime = classification.UserValueDateTime;
-                        }
-                        else if (link.ParentClassification.FreeType == eClassificationFreeType.MemoText)
-                        {
-                            link.UserValueMemo = classification.UserValueMemo;
-                        }
-                        else if (link.ParentClassification.FreeType == eClassificationFreeType.Number)
-                        {
-                            link.UserValueNumber = classification.UserValueNumber;
-                        }
-                        else if (link.ParentClassification.FreeType == eClassificationFreeType.Text)
-                        {
-                            link.UserValueText = classification.UserValueText;
-                        }
-                        else if (link.ParentClassification.FreeType == eClassificationFreeType.YesNo)
-                        {
-                            link.UserValueYesNo = classification.UserValueYesNo;
-                        }
-                    }
-
-                    link.Update();
-                    node.ClassificationContainer.ClassificationsIncludingDefaults.Add(link);
-                }
-
-                foreach (TActionList actionList in sourceQuote.ActionLists)
-                {
-                    // An action list whose template record cannot be found is skipped, and the
-                    // rest of the copy carries on.
-                    try
-                    {
-                        // The new list is built from the action list's template, not from the
-                        // quote's list, so progress on the source quote is not carried over.
-                        TActionList templateList = new TActionList(actionList.TemplateID, eReadOptions.Active);
-
-                        TActionList newActionList = new TActionList();
-                        newActionList.Add();
-                        newActionList.ParentObject = node;
-                        newActionList.IsTemplate = false;
-                        newActionList.Description = templateList.Description;
-                        newActionList.ShortCode = templateList.ShortCode;
-                        newActionList.Category = templateList.Category;
-                        newActionList.Notes = templateList.Notes;
-                        newActionList.TemplateID = templateList.ID;
-                        node.ActionLists.Add(newActionList);
-                    }
-                    catch (RecordNotFoundException)
-                    {
-                    }
-                }
-
-                foreach (TEquipmentLink equipmentLink in sourceQuote.EquipmentLinks)
-                {
-                    TEquipmentLink newEquipmentLink = new TEquipmentLink();
-                    newEquipmentLink.Add();
-                    newEquipmentLink.ForeignID = node.ID;
-                    newEquipmentLink.ForeignTable = node._databaseTableName;
-                    newEquipmentLink.EquipmentID = equipmentLink.EquipmentID;
-                    newEquipmentLink.Update();
-                }
+                node.ApplyTemplate(sourceQuote, true, true);
 
                 node.Update();
                 newTemplate = node;
@@ -929,6 +791,167 @@ namespace Garrora.Data
                 }
             }
             return newTemplate;
+        }
+
+        /// <summary>
+        /// Copies onto this quote the header, groups, items, charges, rates, classifications and
+        /// equipment of the given quote or template, with its documents and action lists when asked.
+        /// This quote must have been added, so the copied children can take its ID.
+        /// </summary>
+        public void ApplyTemplate(TQuote template, bool includeDocuments, bool includeActionLists)
+        {
+            this.Title = template.Title;
+            
+            this.QuoteDate = DateTime.Today;
+
+            this.CompanyID = template.CompanyID;
+            this.LocationAddressID = template.LocationAddressID;
+            this.QuoteAddressID = template.QuoteAddressID;
+            this.OurRef = template.OurRef;
+            this.CustRef = template.CustRef;
+            this.Prefix = template.Prefix;
+            this.Terms = template.Terms;
+            this.NettMonthly = template.NettMonthly;
+            this.QuoteCategoryClassificationID = template.QuoteCategoryClassificationID;
+            this.QuoteStatusClassificationID = template.QuoteStatusClassificationID;
+            this.Notes = template.Notes;
+            this.Notes_Formatted = template.Notes_Formatted;
+            this.Currency = template.Currency;
+            this.RoundItemTax = template.RoundItemTax;
+            this.Carriage = template.Carriage;
+            this.CarriageTaxCodeID = template.CarriageTaxCodeID;
+            this.Commissioned = template.Commissioned;
+
+            var tDocuments = includeDocuments ? template.Documents : new List<TDocument>();
+            foreach (TDocument source in tDocuments)
+            {
+                TDocument document = new TDocument();
+                document.Add();
+                document.ForeignTable = source.ForeignTable;
+                // Copied children take the new template's ID. That ID has to exist already, so
+                // AddAsTemplate runs before these copies are made.
+                document.ForeignID = this.ID;
+                document.Filename = source.Filename;
+                document.FileLocation = source.FileLocation;
+                document.Description = source.Description;
+                document.Data = source.Data;
+                document.EmbeddedFileSize = source.EmbeddedFileSize;
+                document.IsDefault = source.IsDefault;
+                document.IsFolder = source.IsFolder;
+                document.Update();
+                this.DocumentsIncludingDeleted.Add(document);
+            }
+
+            this.GroupedView = template.GroupedView;
+            
+            // Duplicate Groups
+            Dictionary<int, int> groupIDMap = new Dictionary<int, int>();
+            foreach (var group in template.ItemGroups)
+            {
+                var newGroup = this.AddItemGroup();
+                newGroup.Qty = group.Qty;
+                newGroup.Description = group.Description;
+                groupIDMap.Add(group.ID, newGroup.ID);
+            }
+
+            var sourceItems = template.Items_IncludingDeleted;
+            // The source item list is sorted by ItemOrder in place, so the copies are created
+            // in display order.
+            sourceItems.Sort((TQuoteItem a, TQuoteItem b) => a.ItemOrder.CompareTo(b.ItemOrder));
+
+            foreach (TQuoteItem source in sourceItems)
+            {
+                this.CreateItemFromItem(source, groupIDMap);
+            }
+
+            // Carriage and callout tax figures are copied as stored and are not recalculated.
+            this.CarriageTaxCodeID = template.CarriageTaxCodeID;
+            this.Carriage = template.Carriage;
+            this.CarriageTaxAmount = template.CarriageTaxAmount;
+            this.CarriageTaxAmountNotRounded = template.CarriageTaxAmountNotRounded;
+            this.CarriageTaxRate = template.CarriageTaxRate;
+            this.CalloutTaxCodeID = template.CalloutTaxCodeID;
+            this.Callout = template.Callout;
+            this.CalloutTaxAmount = template.CalloutTaxAmount;
+            this.CalloutTaxAmountNotRounded = template.CalloutTaxAmountNotRounded;
+            this.CalloutTaxRate = template.CalloutTaxRate;
+            TRate.ApplyRates(template, this, false);
+
+            foreach (TClassificationLink classification in template.ClassificationContainer.Classifications)
+            {
+                TClassificationLink link = new TClassificationLink();
+                link.Add();
+
+                link.ClassificationID = classification.ClassificationID;
+                link.ForeignTable = classification.ForeignTable;
+                link.ForeignID = this.ID;
+
+                // copy types too...
+                if (link.ParentClassification.ClassificationType == eClassificationType.Free ||
+                    link.ParentClassification.ClassificationType == eClassificationType.FreeMulti)
+                {
+                    if (link.ParentClassification.FreeType == eClassificationFreeType.DateTime)
+                    {
+                        link.UserValueDateTime = classification.UserValueDateTime;
+                    }
+                    else if (link.ParentClassification.FreeType == eClassificationFreeType.MemoText)
+                    {
+                        link.UserValueMemo = classification.UserValueMemo;
+                    }
+                    else if (link.ParentClassification.FreeType == eClassificationFreeType.Number)
+                    {
+                        link.UserValueNumber = classification.UserValueNumber;
+                    }
+                    else if (link.ParentClassification.FreeType == eClassificationFreeType.Text)
+                    {
+                        link.UserValueText = classification.UserValueText;
+                    }
+                    else if (link.ParentClassification.FreeType == eClassificationFreeType.YesNo)
+                    {
+                        link.UserValueYesNo = classification.UserValueYesNo;
+                    }
+                }
+
+                link.Update();
+                this.ClassificationContainer.ClassificationsIncludingDefaults.Add(link);
+            }
+
+            foreach (TActionList actionList in includeActionLists ? template.ActionLists : new List<TActionList>())
+            {
+                // An action list whose template record cannot be found is skipped, and the
+                // rest of the copy carries on.
+                try
+                {
+                    // The new list is built from the action list's template, not from the
+                    // quote's list, so progress on the source quote is not carried over.
+                    TActionList templateList = new TActionList(actionList.TemplateID, eReadOptions.Active);
+
+                    TActionList newActionList = new TActionList();
+                    newActionList.Add();
+                    newActionList.ParentObject = this;
+                    newActionList.IsTemplate = false;
+                    newActionList.Description = templateList.Description;
+                    newActionList.ShortCode = templateList.ShortCode;
+                    newActionList.Category = templateList.Category;
+                    newActionList.Notes = templateList.Notes;
+                    newActionList.TemplateID = templateList.ID;
+                    this.ActionLists.Add(newActionList);
+                }
+                catch (RecordNotFoundException)
+                {
+                }
+            }
+
+            foreach (TEquipmentLink equipmentLink in template.EquipmentLinks)
+            {
+                TEquipmentLink newEquipmentLink = new TEquipmentLink();
+                newEquipmentLink.Add();
+                newEquipmentLink.ForeignID = this.ID;
+                newEquipmentLink.ForeignTable = this._databaseTableName;
+                newEquipmentLink.EquipmentID = equipmentLink.EquipmentID;
+                newEquipmentLink.Update();
+            }
+
         }
 
         /// <summary>

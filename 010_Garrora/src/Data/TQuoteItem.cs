@@ -23,7 +23,7 @@ namespace Garrora.Data
         private decimal _Total;
         private int _UnitOfSale;
         private decimal _ItemOrder;
-        private TBase.eItemType _ItemType;
+        private eItemType _ItemType;
         private string _PartRef;
         private string _Description;
         private DateTime _ItemDate;

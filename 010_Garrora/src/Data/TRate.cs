@@ -498,11 +498,11 @@ namespace Garrora.Data
 
             // Nothing is changed unless the target can be locked for editing; failing to get the
             // lock returns quietly.
-            if (targetObject.Lock(false))
+            if (((TBase)targetObject).Lock(false))
             {
                 // An unchanged source drops its cached rate links so the match below reads the
                 // stored links. A source with unsaved edits keeps its links in memory.
-                if (sourceObject is TBase && (sourceObject as TBase).State == StateObject.Unchanged)
+                if (sourceObject is TBase && (sourceObject as TBase).State == eState.View)
                 {
                     sourceObject.ClearRateLinksCacheFlag();
                 }
@@ -647,11 +647,11 @@ namespace Garrora.Data
         {
             // A null or unlockable object is left unchanged. A null company is not checked and
             // fails below.
-            if (objectWithRates != null && objectWithRates.Lock(false))
+            if (objectWithRates != null && ((TBase)objectWithRates).Lock(false))
             {
                 // Like ApplyRates, an unchanged company has its rate links reloaded, while a
                 // company with unsaved edits keeps its links in memory.
-                if ((company as TBase).State == StateObject.Unchanged)
+                if ((company as TBase).State == eState.View)
                 {
                     company.RateLinks_CACHED = false;
                 }

@@ -1402,7 +1402,7 @@ namespace Garrora.Data
             }
             get
             {
-                Garrora.Utils.Utils.DebugGetter(Documents_CACHED, _ID, "TRefrigerationSystem.DocumentsIncludingDeleted");
+                Garrora.Utils.DebugGetter(Documents_CACHED, _ID, "TRefrigerationSystem.DocumentsIncludingDeleted");
                 if (Documents_CACHED)
                 {
                     return _DocumentsIncludingDeleted;
@@ -1667,11 +1667,11 @@ namespace Garrora.Data
         {
             if (leaktest)
             {
-                TReminder.CalculateFGasSystemLeakTestReminders(null, Settings.General.GeneralPopupRemindersInterval_Including_Buffer, ID);
+                TReminder.CalculateFGasSystemLeakTestReminders(null, Settings.General.GeneralPopupRemindersInterval_Including_Buffer, ID, true);
             }
             if (warranty)
             {
-                TReminder.CalculateFGasSystemWarrentyReminders(null, Settings.General.GeneralPopupRemindersInterval_Including_Buffer, ID);
+                TReminder.CalculateFGasSystemWarrentyReminders(null, Settings.General.GeneralPopupRemindersInterval_Including_Buffer, ID, true);
             }
         }
 

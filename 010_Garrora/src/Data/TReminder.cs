@@ -779,7 +779,7 @@ namespace Garrora.Data
                     {
                         switch (cert.ReminderType)
                         {
-                            case TCertificateReminder.CertificateReminderType.Renewal:
+                            case eCertificateReminderType.CertificateRenewal:
                                 s = "Renewal";
                                 break;
                             default:
@@ -871,7 +871,7 @@ namespace Garrora.Data
                     {
                         switch (cert.ReminderType)
                         {
-                            case TCertificateReminder.CertificateReminderType.Renewal:
+                            case eCertificateReminderType.CertificateRenewal:
                                 s = "Renewal";
                                 break;
                             default:
@@ -2762,7 +2762,7 @@ namespace Garrora.Data
 
                     if (rn.NotificationType == eReminderNotificationType.EMAIL)
                     {
-                        m.Transport = Settings.MSGraph.SendAutomatedEmailsViaMSGraph ? eMessageTransport.MS_Graph : eMessageTransport.SMTP;
+                        m.Transport = Settings.MSGraph.SendAutomatedEmailsViaMSGraph ? eMessageTransport.MSGraph : eMessageTransport.SMTP;
                         m.SMTPHTML = true;
                     }
                     else if (rn.NotificationType == eReminderNotificationType.TEXT_MESSAGE)

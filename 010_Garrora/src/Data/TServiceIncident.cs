@@ -174,7 +174,7 @@ namespace Garrora.Data {
                 }
                 // Loaded without file content; the full list is cached separately under
                 // DocumentsIncludingDeleted.
-                _DocumentsNoDataIncludingDeleted = TDocument.GetList(ID, _databaseTableName, this, getData: false);
+                _DocumentsNoDataIncludingDeleted = TDocument.GetList(ID, _databaseTableName, this, loadDataColumn: false);
                 Documents_No_Data_CACHED = true;
                 return _DocumentsNoDataIncludingDeleted;
             }

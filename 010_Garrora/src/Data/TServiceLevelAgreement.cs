@@ -300,6 +300,7 @@ namespace Garrora.Data
 			CompleteDate = 0,
 			FirstStartTimeOnJobsheet = 1,
 			FirstEndTimeOnJobsheet = 2,
+			none = 3,
 		}
 
 		public eSLACompleteStatus JobEndTypeStatus

@@ -1213,8 +1213,8 @@ namespace Garrora.Data
                     this.TicketNumber = GetNextTicketNumber();
 
                     // if we got this far then an broken InvoiceNumber resolution has taken place
-                    Garrora.DebugTools.TDebug.Write("Non-unique InvoiceNumber Exception");
-                    Garrora.DebugTools.TDebug.Write("   TicketNumber was: [" + original + "], trying [" + this.TicketNumber.ToString() + "].");
+                    TDebug.Write("Non-unique InvoiceNumber Exception");
+                    TDebug.Write("   TicketNumber was: [" + original + "], trying [" + this.TicketNumber.ToString() + "].");
                 }
 
             }

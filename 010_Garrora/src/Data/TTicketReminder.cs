@@ -86,7 +86,7 @@ namespace Garrora.Data
             get { return _Description; }
             set
             {
-                if (TBase.propertyChangeChecks(this,_Description,value,nameof(Description)))
+                if (propertyChangeChecks(this,_Description,value,nameof(Description)))
                 {
                     _Description = value;
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);

@@ -10,8 +10,6 @@ using Garrora.Interfaces;
 using Garrora.OutlookEx;
 using Core;
 using Core.Exceptions;
-using TSuperBase = TBaseChild;
-using TSQLBuilderHelper = Core.TSQLBuilderHelper;
 
 #endregion
 
@@ -1461,7 +1459,7 @@ namespace Garrora.Data
 
                 // DoUpdate returns the row ID and the new version number. Both replace the values
                 // held on this object.
-                ID = DoUpdate(Params, out v, isDraft);
+                ID = DoUpdate(Params, ref v, isDraft);
                 VersionNumber = v;
             }
             // The flag is cleared before the recalculation, so a nested save cannot start it a

@@ -49,13 +49,13 @@ namespace Garrora.Data
         /// <summary>
         /// New packages default to the current export major and minor version.
         /// </summary>
-        private int _PackageMajor = Core.cExportVersion;
+        private int _PackageMajor = Core.Const.cExportVersion;
         /// <summary>
         /// The package's major version number
         /// </summary>
         public int PackageMajor { get { return _PackageMajor; } set { if (propertyChangeChecks(this, _PackageMajor, value, "PackageMajor")) { _PackageMajor = value; afterPropertyChangedCMN("PackageMajor"); } } }
 
-        private int _PackageMinor = cMinor;
+        private int _PackageMinor = Core.Const.cMinor;
         /// <summary>
         /// The package's minor version number
         /// </summary>
@@ -245,7 +245,7 @@ namespace Garrora.Data
                 }
                 catch
                 {
-                    _AssemblyStability = BuildInfo.AssemblyStability.ProductionRelease;
+                    _AssemblyStability = BuildInfo.AssemblyStability.Release;
                 }
 
                 // An unreadable or missing CPU type falls back to anyCPU.

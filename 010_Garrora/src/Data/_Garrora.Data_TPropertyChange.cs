@@ -1089,8 +1089,8 @@ namespace Garrora.Data
         public enum ePropertyChangeRestriction
         {
             CompanyRestriction,
-            dd
-
+            dd,
+            None
         }
     }
 }

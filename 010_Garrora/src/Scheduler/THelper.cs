@@ -596,7 +596,7 @@ namespace Garrora.Scheduler
             }
             else
             {
-                visits = Garrora.Data.TContractVisit.GetList(startDate, endDate);
+                visits = Garrora.Data.TContractVisit.GetList(startDate, endDate, null);
             }
             foreach (Garrora.Data.TContractVisit visit in visits)
             {

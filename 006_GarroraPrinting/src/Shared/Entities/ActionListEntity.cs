@@ -63,6 +63,12 @@ namespace Garrora.Printing.Shared.Entities
             EquipmentGroupAnswer,//We are grouped by answer and each group has a list of equipment against each group
             [DescriptionAttribute("Multi Answer Layout")]
             GroupAnswer,//We group by all available answers as columns
+            [DescriptionAttribute("Equipment Grouped Layout")]
+            Grouped,//Rows are the template's items, a column per equipment
+            [DescriptionAttribute("Equipment Stacked Layout")]
+            Stacked,//Rows are the equipment, a column per template item
+            [DescriptionAttribute("Equipment Tabulated Layout")]
+            Tabulated,//Rows are the template's items, a column per question text
         }
 
         public enum eActionListType
