@@ -828,8 +828,8 @@ namespace Garrora.Data
                 TDocument document = new TDocument();
                 document.Add();
                 document.ForeignTable = source.ForeignTable;
-                // Copied children take the new template's ID. That ID has to exist already, so
-                // AddAsTemplate runs before these copies are made.
+                // Copied children take this quote's ID. That ID has to exist already, so the
+                // quote is added (AddAsTemplate or Add) before these copies are made.
                 document.ForeignID = this.ID;
                 document.Filename = source.Filename;
                 document.FileLocation = source.FileLocation;
