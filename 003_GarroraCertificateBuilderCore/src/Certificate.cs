@@ -794,13 +794,13 @@ namespace Garrora.CertificateBuilder.Core
         }
 
         /// <summary>
-        /// Copies the record without its JSON first. It then rebuilds the copied values against the
+        /// Copies the record first, deleted or not. It then rebuilds the copied values against the
         /// current template, upgrading the map and making new signature instances. If the template,
         /// schema or map is missing, the copy is returned as saved.
         /// </summary>
         public static TCertificateData CreateCertificateCopy(int certIDToCopy, bool isTemplate=false,string templateName="", string templateCategory="")
         {
-            var copy = TCertificateData.CreateCopyOfCertificateAndSave(new TCertificateData(certIDToCopy, TCertificateData.eReadOptions.eExcludeCertificateJson),isTemplate, templateName, templateCategory, true);
+            var copy = TCertificateData.CreateCopyOfCertificateAndSave(new TCertificateData(certIDToCopy, TCertificateData.eReadOptions.AnyButDraft),isTemplate, templateName, templateCategory, true);
             var template = TVerifiedTemplate.GetTemplate(copy.SchemaGUID, true);
             if (template != null)
             {

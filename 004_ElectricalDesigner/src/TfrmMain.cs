@@ -905,7 +905,7 @@ namespace ElectricalDesigner
                 bool isnew = false;
                 if (OpenMode.OpeningID > 0)
                 {
-                    d = new TAuxiliaryData(OpenMode.OpeningID, TBase.eReadOptions.ReadNormal);
+                    d = new TAuxiliaryData(OpenMode.OpeningID, TBase.eReadOptions.Archived);
                 }
                 else
                 {
@@ -953,7 +953,7 @@ namespace ElectricalDesigner
             }
             else
             {
-                TCertificateData d = new TCertificateData(id, TBase.eReadOptions.ReadNormal);
+                TCertificateData d = new TCertificateData(id, TBase.eReadOptions.Archived);
 
                 try
                 {
@@ -1027,7 +1027,7 @@ namespace ElectricalDesigner
         {
             if (OpenMode.CertificateMap !=null)
             {
-                TCertificateData d = new TCertificateData(id, TBase.eReadOptions.ReadNormal);
+                TCertificateData d = new TCertificateData(id, TBase.eReadOptions.Archived);
                 JSystem jsys = new JSystem();
                 jsys.LoadFromMap(OpenMode.CertificateMap);
                 project = new Project();
@@ -1045,7 +1045,7 @@ namespace ElectricalDesigner
 
 
 
-            TCertificateData d2 = new TCertificateData(id, TBase.eReadOptions.ReadNormal);
+            TCertificateData d2 = new TCertificateData(id, TBase.eReadOptions.Archived);
             PropertyMap m = PropertyMap.DeserializePropertyMap(d2.CertificateJson);
 
             JSystem jsys2 = new JSystem();
@@ -1090,7 +1090,7 @@ namespace ElectricalDesigner
                 
                 if (id > 0)
                 {
-                    TAuxiliaryData d = new TAuxiliaryData(id, TBase.eReadOptions.ReadNormal);
+                    TAuxiliaryData d = new TAuxiliaryData(id, TBase.eReadOptions.Archived);
 
                     if (d.DataType == TAuxiliaryData.eAuxiliaryDataType.CertificateMap)
                     {

@@ -37,7 +37,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
         {
             try
             {
-                TCertificateData certDbObject = new TCertificateData(CertID, TBase.eReadOptions.IncludeDeleted);
+                TCertificateData certDbObject = new TCertificateData(CertID, TBase.eReadOptions.AnyButDraft);
                 TVerifiedTemplate templatedb = TVerifiedTemplate.GetTemplate(certDbObject.SchemaGUID, true);
 
                 Certificate cert = Certificate.LoadFromJSON(templatedb.SchemaDataString);
@@ -75,7 +75,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
                     {
                         if (dbProp.GarroraID > 0 && dbProp.GarroraClassType == typeof(TSignatureInstance).Name)
                         {
-                            TSignatureInstance signature = new TSignatureInstance(dbProp.GarroraID, TBase.eReadOptions.IncludeDeleted);
+                            TSignatureInstance signature = new TSignatureInstance(dbProp.GarroraID, TBase.eReadOptions.AnyButDraft);
                             CertificateSignature exportSignature = new CertificateSignature()
                             {
                                 ImageData = signature?.Signature.SignatureData,
@@ -301,14 +301,14 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
 
             if (companyID > 0)
             {
-                TCompany comp = new TCompany(companyID, TBase.eReadOptions.IncludeDeleted);
+                TCompany comp = new TCompany(companyID, TBase.eReadOptions.AnyButDraft);
                 objRet.CompanyName = comp.CompanyName;
                 objRet.OriginalCompanyID = companyID;
             }
 
             if (addressID > 0)
             {
-                TAddress addr = new TAddress(addressID, TBase.eReadOptions.IncludeDeleted);
+                TAddress addr = new TAddress(addressID, TBase.eReadOptions.AnyButDraft);
                 objRet.Description = addr.Description;
 
                 objRet.Add1 = addr.Line1;

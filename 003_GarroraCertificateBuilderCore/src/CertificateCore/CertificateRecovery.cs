@@ -26,7 +26,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
         {
             Certificate = cert;
             this.CertID = CertID;
-            GUID = Garrora.Data.TContext.Current.UserInfo.User.UserName;
+            GUID = Garrora.TContext.Current.UserInfo.User.UserName;
             this.FolderLocation = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Garrora Software", "Cert Recovery");
             this.Filename = GetFilename();
         }

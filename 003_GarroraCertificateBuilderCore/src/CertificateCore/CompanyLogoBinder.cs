@@ -23,7 +23,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
                 {
                     try
                     {
-                        TDocument td = new TDocument(Settings.Certification.Common.CompanyLogoDocumentIDPointer, TBase.eReadOptions.IncludeDeletedCached);
+                        TDocument td = new TDocument(Settings.Certification.Common.CompanyLogoDocumentIDPointer, TBase.eReadOptions.AnyButDraft);
                         CACHED_DATA = td.Data;
                         return CACHED_DATA;
                     }

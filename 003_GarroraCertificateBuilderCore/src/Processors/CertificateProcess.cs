@@ -18,7 +18,7 @@ namespace Garrora.CertificateBuilder.Core.Processors
                 {
                     return;
                 }
-                TSignatureInstance original = new TSignatureInstance(dbProp.GarroraID, TBase.eReadOptions.IncludeDeleted);
+                TSignatureInstance original = new TSignatureInstance(dbProp.GarroraID, TBase.eReadOptions.AnyButDraft);
                 TSignatureInstance instance = new TSignatureInstance();
                 instance.SignatureID = original.SignatureID;
                 instance.Add();

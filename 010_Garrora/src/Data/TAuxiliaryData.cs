@@ -27,6 +27,8 @@ namespace Garrora.Data
             TemplateMap, //1.3.36.0
             CsvImportMapping, //1.3.39.0
             CertPrintSetting, // 1.3.30.0 - (obsolete now) print options for column sizing, row merging, visibility, etc
+            DistributionBoardElectricalDesigner, // ElectricalDesigner projects saved to the library (Data = Project.Save)
+            CertificateMap = TemplateMap, // the template maps under the name their callers use
         }
 
         public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TAuxiliaryData)].DatabaseTable;
