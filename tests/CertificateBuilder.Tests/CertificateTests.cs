@@ -43,7 +43,8 @@ namespace CertificateBuilder.Tests
         {
             PropertyMap map = new PropertyMap();
             map.PropertiesValues.Add(new GarroraProperty("ClientName", "ACME Ltd"));
-            CertificateExport export = new CertificateExport() { SchemaGuid = "5d1e7f0a", Properties = map };
+            // LoadExportData carries the certificate's map as its JSON; ImportData reads it back from there.
+            CertificateExport export = new CertificateExport() { SchemaGuid = "5d1e7f0a", CertificateJson = PropertyMap.SerializeMap(map) };
             export.Addresses.Add(new CertificateAddress() { PropertyName = "InstallationAddress", Postcode = "AB1 2CD" });
             string file = Path.GetTempFileName();
             try
@@ -53,7 +54,7 @@ namespace CertificateBuilder.Tests
 
                 CertificateExport loaded = CertificateExport.Load(file);
                 Assert.Equal("5d1e7f0a", loaded.SchemaGuid);
-                Assert.Equal("ACME Ltd", loaded.Properties.FindProperty("ClientName").getValue());
+                Assert.Equal("ACME Ltd", PropertyMap.DeserializePropertyMap(loaded.CertificateJson).FindProperty("ClientName").getValue());
                 Assert.Equal("AB1 2CD", loaded.Addresses[0].Postcode);
             }
             finally

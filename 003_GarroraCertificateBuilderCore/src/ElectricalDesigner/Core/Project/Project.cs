@@ -42,7 +42,7 @@ namespace ElectricalDesigner.Core.Project
         public Dictionary<int, List<BaseNode>> ProcessedBoardsAtLevel { get; } = new Dictionary<int, List<BaseNode>>();
 
         /// <summary>
-        /// True until the project is saved, and again after any change to its nodes.
+        /// True until the project is saved or loaded, and again after any change to its nodes.
         /// </summary>
         [XmlIgnore]
         [JsonIgnore]
@@ -145,6 +145,8 @@ namespace ElectricalDesigner.Core.Project
             {
                 board.RestoreParents();
             }
+            // A project just read from a file or library item holds what was saved.
+            MarkSaved();
         }
 
         #region XML
