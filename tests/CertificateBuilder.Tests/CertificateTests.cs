@@ -84,5 +84,48 @@ namespace CertificateBuilder.Tests
             numbers.ResetAutoNumbers();
             Assert.Equal(new object[] { 1, 2 }, rows.ConvertAll(r => r.GetPropertyValue("CircuitNo")).ToArray());
         }
+
+        private static GarroraListRow Board(string name, int[] groups, int spareIndex)
+        {
+            List<GarroraListRow> circuits = new List<GarroraListRow>();
+            for (int i = 0; i < groups.Length; i++)
+            {
+                GarroraListRow circuit = new GarroraListRow();
+                circuit.RowProperties.Add(new GarroraProperty("Group", groups[i]));
+                circuit.RowProperties.Add(new GarroraProperty("CircuitType", i == spareIndex ? "S" : "B"));
+                circuits.Add(circuit);
+            }
+            GarroraListRow board = new GarroraListRow();
+            board.RowProperties.Add(new GarroraProperty("Designation", name));
+            board.RowProperties.Add(new GarroraProperty("CircuitDetails", circuits));
+            board.SetDisplayField("Designation");
+            return board;
+        }
+
+        [Fact]
+        public void BoardReportCsvCountsWaysSparesAndPhasesWithTotals()
+        {
+            // The builder's RunReport action: a report over the DistributionBoards property.
+            List<GarroraListRow> boards = new List<GarroraListRow>() { Board("DB1", new[] { 1, 1, 1, 2, 3 }, 3), Board("DB2", new[] { 4, 5 }, -1) };
+            NICBoardReport report = new NICBoardReport(new GarroraProperty("DistributionBoards", boards));
+            report.Process();
+            string file = Path.GetTempFileName();
+            try
+            {
+                report.GetReport().ExportResults(file);
+
+                Assert.Equal(new[]
+                {
+                    "\"Name\",\"Ways on Board\",\"Spare Ways\",\"3 Phase\",\"1 Phase\"",
+                    "DB1,5,1,1,2",
+                    "DB2,2,0,0,2",
+                    ",7,1,1,4"
+                }, File.ReadAllLines(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
