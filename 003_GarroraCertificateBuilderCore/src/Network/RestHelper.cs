@@ -81,6 +81,18 @@ namespace Garrora.CertificateBuilder.Core.Network
             return Execute<CertificateValidationResponse>(restRequest);
         }
 
+        /// <summary>
+        /// The notifications the vendor publishes (software updates, news, messages) with a server
+        /// ID above minID; none when the service has none.
+        /// </summary>
+        public System.Collections.Generic.List<NotificationItemModel> GetNotifications(int minID)
+        {
+            RestRequest request = new RestRequest("notifications/{minid}", Method.GET);
+            request.AddUrlSegment("minid", minID);
+
+            return Execute<System.Collections.Generic.List<NotificationItemModel>>(request) ?? new System.Collections.Generic.List<NotificationItemModel>();
+        }
+
         private T Execute<T>(RestRequest request) where T : class
         {
             if (string.IsNullOrWhiteSpace(_serviceUrl))
