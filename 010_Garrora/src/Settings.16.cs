@@ -29,6 +29,7 @@ namespace Garrora
                     Town,
                     County,
                     Postcode,
+                    /// <summary>The line is left empty.</summary>
                     Nothing
                 }
                 public static Accounts.SageL50.eGarroraAddressField AddressMapping_SageLine4
