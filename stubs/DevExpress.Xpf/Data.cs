@@ -1,4 +1,4 @@
-// Stand-in for DevExpress's WPF controls: the sort and summary enums that the grid stand-in uses.
+// Stand-in for DevExpress's WPF controls: the sort, summary and unbound column enums that the grid stand-in uses.
 namespace DevExpress.Data
 {
     public enum ColumnSortOrder
@@ -6,6 +6,20 @@ namespace DevExpress.Data
         None,
         Ascending,
         Descending
+    }
+
+    /// <summary>
+    /// Bound: a column shows its field; otherwise the host hands in its values.
+    /// </summary>
+    public enum UnboundColumnType
+    {
+        Bound,
+        Integer,
+        Decimal,
+        DateTime,
+        String,
+        Boolean,
+        Object
     }
 
     public enum SummaryItemType

@@ -1,5 +1,5 @@
 // Stand-in for DevExpress's WPF grid: the grid's SelectedItemChanged event, raised when the
-// DataGrid's selected item changes.
+// DataGrid's selected item changes (the view's FocusedRowChanged follows it).
 using System.Windows;
 using System.Windows.Controls;
 
@@ -33,7 +33,9 @@ namespace DevExpress.Xpf.Grid
                 var args = new SelectedItemChangedEventArgs(lastSelectedItem, SelectedItem);
                 lastSelectedItem = SelectedItem;
                 SelectedItemChanged?.Invoke(this, args);
+                View?.RaiseFocusedRowChanged(args.OldItem, args.NewItem);
             }
+            SyncSelectedItems();
         }
     }
 }

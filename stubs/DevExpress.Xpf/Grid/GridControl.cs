@@ -136,18 +136,19 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
-        /// Shows only the rows that pass the view's search text.
+        /// Shows only the rows that pass the filter criteria and the view's search text.
         /// </summary>
         internal void ApplyFilter()
         {
             string search = view?.SearchString;
-            if (string.IsNullOrEmpty(search))
+            if (string.IsNullOrEmpty(search) && FilterCriteria == null)
             {
                 Items.Filter = null;
             }
             else
             {
-                Items.Filter = row => ShownColumns().Any(c => Contains(GetCellValue(row, c.FieldName), search));
+                Items.Filter = row => PassesFilterCriteria(row)
+                    && (string.IsNullOrEmpty(search) || ShownColumns().Any(c => Contains(GetCellValue(row, c.FieldName), search)));
             }
         }
 
@@ -173,6 +174,10 @@ namespace DevExpress.Xpf.Grid
                 return;
             }
             IsReadOnly = !view.AllowEditing;
+            if (view is TableView table && table.AutoWidth)
+            {
+                ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star);
+            }
             var items = view.ColumnMenuCustomizations
                 .Select((item, index) => new { item, index })
                 .OrderBy(o => BarItemLinkActionBase.GetItemLinkIndex(o.item) < 0 ? int.MaxValue : BarItemLinkActionBase.GetItemLinkIndex(o.item))
