@@ -12,9 +12,7 @@ using DevExpress.Data;
 using DevExpress.Xpf.Grid;
 using Microsoft.VisualBasic;
 using Newtonsoft.Json;
-using WelviMex.Controls.SidePanel;
 using WelviMex.Controls_and_Objects;
-using WelviMex.Controls_and_Objects.MergeService;
 using WelviMex.Controls_and_Objects.Services;
 using WelviMex.Models;
 using NorvaRo.Controls.SystemWindows.Certificates;
@@ -26,7 +24,6 @@ using Garrora.Data;
 using Garrora.Data.X;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.RichEdit.Model;
 using DevExpress.Xpf.WindowsUI;
 using System;
 using System.Collections.Generic;
@@ -43,7 +40,6 @@ using DevExpress.Utils;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
 using Garrora.CertificateBuilder.Core.CertificateCore;
-using Garrora.Extensions;
 
 namespace WelviMex.Views
 {
@@ -93,7 +89,7 @@ namespace WelviMex.Views
 
             #region Template
 
-            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.TemplatingCreateTemplate))
+            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanCreateCertificateTemplates))
             {
                 var item = new CertificateListMenuItem("Create Template", eMenuItemType.CreateTemplate, modeFlags_localResults | eCertListMode.SentTo, () => { CreateTemplate(); });
                 menuItems.Add(item);
@@ -103,13 +99,13 @@ namespace WelviMex.Views
 
             #region Mark as void
 
-            if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(Garrora.TConst.ePriv.VOIDCERT))
+            if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(Garrora.TConst.ePriv.CanVoidCertificates))
             {
                 var item = new CertificateListMenuItem("Mark as Void", eMenuItemType.MarkAsVoid, modeFlags_localResults, () => { MarkAsVoid(); }, true);
                 menuItems.Add(item);
             }
 
-            if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(Garrora.TConst.ePriv.UNVOIDCERT))
+            if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(Garrora.TConst.ePriv.CanUnvoidCertificates))
             {
                 var item = new CertificateListMenuItem("Unvoid Cert", eMenuItemType.UnmarkAsVoid, modeFlags_localResults, () => { UnmarkAsVoid(); }, true);
                 menuItems.Add(item);
@@ -142,7 +138,7 @@ namespace WelviMex.Views
 
             #region 'Email as & Save as' & 'Print'
 
-            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.PRINT)) // Hide if the user doesn't have access to print.
+            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanOutputCertificates)) // Hide if the user doesn't have access to print.
             {
                 var emailItem = new CertificateListMenuItem("Email as", eMenuItemType.Email, modeFlags_localResults, null, true);
 
@@ -185,7 +181,7 @@ namespace WelviMex.Views
 
             #region Create Copy
 
-            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CREATECERTCOPIES))
+            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanCreateCertificates))
             {
                 // Uses the SyncInfo type, so TableView_ContextMenuOpening treats it like Sync
                 // Info. The FieldModeUploaded mode is the only thing that keeps it apart.
@@ -313,7 +309,7 @@ namespace WelviMex.Views
             if (xCert != null)
             {
                 // The full record is loaded by ID because the grid row is only a list projection.
-                TCertificateData cert = new TCertificateData(xCert.ID, TBase.eReadOptions.IncludePDFByteArray);
+                TCertificateData cert = new TCertificateData(xCert.ID, TBase.eReadOptions.Archived);
                 ToggleComplete(cert, false);
                 this.OnRefreshRequest?.Invoke();
             }
@@ -391,7 +387,7 @@ namespace WelviMex.Views
 
                         // The full record is loaded only to build the suggested file name from the
                         // certificate's details.
-                        TCertificateData cert = new TCertificateData(selectedCertificates.Last().ID, TBase.eReadOptions.IncludePDFByteArray);
+                        TCertificateData cert = new TCertificateData(selectedCertificates.Last().ID, TBase.eReadOptions.Archived);
                         dialog.FileName = PrintService.GetFilename(cert, Garrora.Settings.Certification.Common.SaveAsFilenameFormat, false);
                         if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
@@ -424,7 +420,7 @@ namespace WelviMex.Views
                            
                             foreach (var certToUpdate in report.Value)
                             {
-                                TCertificateData theUpdateableCert = new TCertificateData(certToUpdate.ObjectID, TBase.eReadOptions.IncludePDFByteArray);
+                                TCertificateData theUpdateableCert = new TCertificateData(certToUpdate.ObjectID, TBase.eReadOptions.Archived);
                                 //write to see it its a pdf/zip & write print type.
 
                                 if (certToUpdate.Path.EndsWith(".pdf"))
@@ -538,7 +534,7 @@ namespace WelviMex.Views
                 {
                     try
                     {
-                        var instance = Activator.CreateInstance(item.ObjectType, item.ObjectID, TBase.eReadOptions.IncludePDFByteArray) as TBase;
+                        var instance = Activator.CreateInstance(item.ObjectType, item.ObjectID, TBase.eReadOptions.Archived) as TBase;
                         objectToLookForContactsIn.Add(instance);
                     }
                     catch (Core.Exceptions.RecordNotFoundException) { }
@@ -628,7 +624,7 @@ namespace WelviMex.Views
 
         private void PrintCertificate()
         {
-            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.PRINT))
+            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanOutputCertificates))
             {
                 // For multi-selection, certificates that cannot be populated (no template) are
                 // reported together. The rest are still sent to OutputBatch. The list refreshes
@@ -644,7 +640,7 @@ namespace WelviMex.Views
                     List<ProgressInformation> failed = new List<ProgressInformation>();
                     foreach (XCertificateData xcert in GC_CertificateList.SelectedItems.Cast<XCertificateData>())
                     {
-                        var cert = new TCertificateData(xcert.ID, TBase.eReadOptions.IncludePDFByteArray);
+                        var cert = new TCertificateData(xcert.ID, TBase.eReadOptions.Archived);
                         var cert2 = CertificateServices.PopulateCertificate(cert, false);
                         if (cert2 != null)
                         {
@@ -690,7 +686,7 @@ namespace WelviMex.Views
                     {
                         Application.Current.MainWindow.Cursor = Cursors.Wait;
 
-                        TCertificateData cert = new TCertificateData(xcert.ID, TBase.eReadOptions.IncludePDFByteArray);
+                        TCertificateData cert = new TCertificateData(xcert.ID, TBase.eReadOptions.Archived);
                         // The template is fetched before PopulateCertificate. Its return value is
                         // not used here.
                         TVerifiedTemplate.GetTemplate(cert.SchemaGUID, true);
@@ -717,7 +713,7 @@ namespace WelviMex.Views
                 }
             }
             else
-                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.PRINT, "https://redirect.example/37/");
+                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.CanOutputCertificates, "https://redirect.example/37/");
         }
 
         private void SetColumnVisible(string name, bool visible)
@@ -741,7 +737,7 @@ namespace WelviMex.Views
 
         private void MergeCertificate()
         {
-            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.ACCEPTCERTIFICATE))
+            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanMergeCertificates))
             {
                 var selectedCerts = GC_CertificateList.SelectedItems.Cast<IXCertificateData>().ToList();
                 // The merge uses the whole selection. OnFinshedMerging runs when the service
@@ -749,7 +745,7 @@ namespace WelviMex.Views
                 App.ApplicationContainer.MergeService.MergeCertificates(selectedCerts, new OnMergeFinished(OnFinshedMerging));
             }
             else
-                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.ACCEPTCERTIFICATE, "https://redirect.example/37/");
+                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.CanMergeCertificates, "https://redirect.example/37/");
         }
 
         private void OnFinshedMerging(SyncReport<CertificateMergeData> MergeReport)
@@ -786,8 +782,8 @@ namespace WelviMex.Views
 
             void LogVoidHistory(string voidNotes, TCertificateData dbCertificate)
             {
-                CertHistoryVoid void_history = new CertHistoryVoid(CertHistoryVoid.eVoidAction.MarkAsVoid, voidNotes);
-                TCertificateHistory.Write(dbCertificate.ID, JsonConvert.SerializeObject(void_history), TCertificateHistory.eCertificateHistoryType.VoidUnvoid);
+                CertHistoryVoid void_history = new CertHistoryVoid(CertHistoryVoid.eVoidAction.Void, voidNotes);
+                TCertificateHistory.Write(dbCertificate.ID, JsonConvert.SerializeObject(void_history), TCertificateHistory.eCertificateHistoryType.Void);
             }
             
             // Several rows need a confirmation first. A single row goes straight to the reason
@@ -802,7 +798,7 @@ namespace WelviMex.Views
 
                     foreach (var item in GC_CertificateList.SelectedItems)
                     {
-                        TCertificateData cert = new TCertificateData(((IXCertificateData)item).ID, TBase.eReadOptions.IncludePDFByteArray);
+                        TCertificateData cert = new TCertificateData(((IXCertificateData)item).ID, TBase.eReadOptions.Archived);
                         // Certificates that cannot be locked are skipped without a message, so
                         // some of a batch may stay unvoided.
                         if (cert.Lock(true))
@@ -824,7 +820,7 @@ namespace WelviMex.Views
                 {
                     string voidNotes = PromptForVoidReason();
 
-                    TCertificateData cert = new TCertificateData(dbCert.ID, TBase.eReadOptions.IncludePDFByteArray);
+                    TCertificateData cert = new TCertificateData(dbCert.ID, TBase.eReadOptions.Archived);
 
                     if (cert.Lock(true))
                     {
@@ -845,7 +841,7 @@ namespace WelviMex.Views
                 // The unvoid entry quotes the reason from the most recent VoidUnvoid history
                 // record, ordered by DateAdded. If there is no history, a plain "Unvoided" entry
                 // is written.
-                List<TCertificateHistory> last_void_history = TCertificateHistory.GetList(dbCertificate.ID, TCertificateHistory.eCertificateHistoryType.VoidUnvoid);
+                List<TCertificateHistory> last_void_history = TCertificateHistory.GetList(dbCertificate.ID, TCertificateHistory.eCertificateHistoryType.Void);
 
                 if (last_void_history.Count > 0)
                 {
@@ -853,13 +849,13 @@ namespace WelviMex.Views
                     // unvoid. In that case its notes, not a void reason, are quoted.
                     CertHistoryVoid void_history = JsonConvert.DeserializeObject<CertHistoryVoid>(last_void_history.OrderBy(o => o.DateAdded).LastOrDefault().HistoryData);
                     string unvoidNotes = String.Format("Void reason prior to unvoid: \"{0}\"", void_history.VoidNotes);
-                    CertHistoryVoid unvoid_history = new CertHistoryVoid(CertHistoryVoid.eVoidAction.MarkAsUnvoid, unvoidNotes);
-                    TCertificateHistory.Write(dbCertificate.ID, JsonConvert.SerializeObject(unvoid_history), TCertificateHistory.eCertificateHistoryType.VoidUnvoid);
+                    CertHistoryVoid unvoid_history = new CertHistoryVoid(CertHistoryVoid.eVoidAction.Unvoid, unvoidNotes);
+                    TCertificateHistory.Write(dbCertificate.ID, JsonConvert.SerializeObject(unvoid_history), TCertificateHistory.eCertificateHistoryType.Void);
                 }
                 else
                 {
-                    CertHistoryVoid void_history = new CertHistoryVoid(CertHistoryVoid.eVoidAction.MarkAsUnvoid, "Unvoided");
-                    TCertificateHistory.Write(dbCertificate.ID, JsonConvert.SerializeObject(void_history), TCertificateHistory.eCertificateHistoryType.VoidUnvoid);
+                    CertHistoryVoid void_history = new CertHistoryVoid(CertHistoryVoid.eVoidAction.Unvoid, "Unvoided");
+                    TCertificateHistory.Write(dbCertificate.ID, JsonConvert.SerializeObject(void_history), TCertificateHistory.eCertificateHistoryType.Void);
                 }
             }
 
@@ -869,7 +865,7 @@ namespace WelviMex.Views
                 {
                     foreach (var item in GC_CertificateList.SelectedItems)
                     {
-                        TCertificateData cert = new TCertificateData(((IXCertificateData)item).ID, TBase.eReadOptions.IncludePDFByteArray);
+                        TCertificateData cert = new TCertificateData(((IXCertificateData)item).ID, TBase.eReadOptions.Archived);
                         if (cert.Lock(true))
                         {
                             cert.Void = false;
@@ -887,7 +883,7 @@ namespace WelviMex.Views
 
                 if (dbCert != null)
                 {
-                    TCertificateData cert = new TCertificateData(dbCert.ID, TBase.eReadOptions.IncludePDFByteArray);
+                    TCertificateData cert = new TCertificateData(dbCert.ID, TBase.eReadOptions.Archived);
 
                     if (cert.Lock(true))
                     {
@@ -972,7 +968,7 @@ namespace WelviMex.Views
                 {
                     foreach (var item in GC_CertificateList.SelectedItems)
                     {
-                        TCertificateData cert = new TCertificateData(((IXCertificateData)item).ID, TBase.eReadOptions.IncludePDFByteArray);
+                        TCertificateData cert = new TCertificateData(((IXCertificateData)item).ID, TBase.eReadOptions.Archived);
                         ToggleComplete(cert, true);
                     }
                     OnRefreshRequest?.Invoke();
@@ -984,7 +980,7 @@ namespace WelviMex.Views
 
                 if (xCert != null)
                 {
-                    TCertificateData cert = new TCertificateData(xCert.ID, TBase.eReadOptions.IncludePDFByteArray);
+                    TCertificateData cert = new TCertificateData(xCert.ID, TBase.eReadOptions.Archived);
                     ToggleComplete(cert, true);
                     OnRefreshRequest?.Invoke();
                 }
@@ -1013,7 +1009,7 @@ namespace WelviMex.Views
 
             if (cert != null)
             {
-                reminder.LinkedCertificates.Add(new TCertificateData(cert.ID, TBase.eReadOptions.IncludePDFByteArray));
+                reminder.LinkedCertificates.Add(new TCertificateData(cert.ID, TBase.eReadOptions.Archived));
                 // A certificate with no company gives CompanyID 0.
                 reminder.CompanyID = cert.Company == null ? 0 : cert.Company.ID; 
             }
@@ -1071,7 +1067,7 @@ namespace WelviMex.Views
 
         private void CreateTemplate()
         {
-            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.TemplatingCreateTemplate))
+            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanCreateCertificateTemplates))
             {
                 var cert = this.GC_CertificateList.SelectedItem as IXCertificateData;
 
@@ -1086,7 +1082,7 @@ namespace WelviMex.Views
                 }
             }
             else
-                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.TemplatingCreateTemplate);
+                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.CanCreateCertificateTemplates);
         }
 
         private void SendToEngineer_ItemClick(object sender, EventArgs e)
@@ -1103,7 +1099,7 @@ namespace WelviMex.Views
 
                     if (selectedCertificate != null)
                     {
-                        TCertificateData cert = new TCertificateData(selectedCertificate.ID, TBase.eReadOptions.IncludePDFByteArray);
+                        TCertificateData cert = new TCertificateData(selectedCertificate.ID, TBase.eReadOptions.Archived);
 
                         // Locked and completed certificates are both refused. The message only
                         // mentions locking, though it also covers completed ones.
@@ -1115,7 +1111,7 @@ namespace WelviMex.Views
                             App.ApplicationContainer.SyncronisationService.CreateSyncronisationItem(cert, contact);
                             cert.SetSomethingChanged();
                             cert.Update();
-                            TCertificateHistory.Write(cert.ID, string.Format("Sent to {0}, awaiting sync.", contact.DisplayName), TCertificateHistory.eCertificateHistoryType.SentToContact);
+                            TCertificateHistory.Write(cert.ID, string.Format("Sent to {0}, awaiting sync.", contact.DisplayName), TCertificateHistory.eCertificateHistoryType.SentToEngineer);
                             OnRefreshRequest?.Invoke();
                         }
                         else
@@ -1306,9 +1302,9 @@ namespace WelviMex.Views
 
             if (cert != null)
             {
-                // The row is marked CURRENT in memory before the listener is told, so the merge
+                // The row is marked Open in memory before the listener is told, so the merge
                 // status column reflects it once the row redraws.
-                cert.MergeStatus = TCertificateData.eMergingStatus.CURRENT;
+                cert.MergeStatus = TCertificateData.eMergingStatus.Open;
                 
                 this.OnCertificateDoubleclicked?.Invoke(cert);
             }

@@ -1,6 +1,5 @@
 using WelviMex.Controls_and_Objects.Interfaces;
 using WelviMex.Controls_and_Objects.Models.CertificateTools;
-using WelviMex.Utilities.MessageBoxes;
 using WelviMex.Views.CertificateTools;
 using System;
 using System.Collections.Generic;

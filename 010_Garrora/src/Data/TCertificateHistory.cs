@@ -38,6 +38,22 @@ namespace Garrora.Data
 			SyncedIn = 8,
 			[Description("Accepted")]
 			Accepted = 9,
+			[Description("Missing data")]
+			MissingData = 10,
+			[Description("Created")]
+			CreateNew = 11,
+			[Description("Created as a copy")]
+			CreateCopy = 12,
+			[Description("Marked as approved")]
+			MarkedAsApproved = 13,
+			[Description("Marked as complete")]
+			MarkedAsComplete = 14,
+			[Description("Marked to pass")]
+			MarkedToPass = 15,
+			[Description("Marked to fail")]
+			MarkedToFail = 16,
+			[Description("Error")]
+			Error = 17,
 		}
 
 		private int _CertificateID;

@@ -175,7 +175,7 @@ namespace WelviMex.Views.Auxillary
                 {
                     // A failure in the local audit write is swallowed so that the remote write is
                     // still attempted.
-                    TAudit.Write(Garrora.TConst.eAuditLevel.Web, Garrora.TConst.AuditType.RoutedException, _ex.ToString());
+                    TAudit.Write(Garrora.TConst.eAuditLevel.Error, Garrora.TConst.AuditType.General, _ex.ToString());
 
                 }
                 catch

@@ -124,14 +124,14 @@ namespace WelviMex.Views.CertificateTools
                 case eCertificateLookUpType.ProtectiveDevice:
                     new_item = TCertificateLookUp.CreateProtectiveDevice("New Protetive Device", "", "", false, true);
                     break;
-                case eCertificateLookUpType.WiringSystem:
+                case eCertificateLookUpType.TypesOfWiring:
                     new_item = TCertificateLookUp.CreateNewTypeOfWiring("New Type Of Wiring", "O", true);
                     break;
-                case eCertificateLookUpType.Observation:
+                case eCertificateLookUpType.Observations:
                     new_item = TCertificateLookUp.CreateObservation("", "New Observation", "", true);
                     break;
 
-                case eCertificateLookUpType.ReferenceMethod:
+                case eCertificateLookUpType.ReferenceMethods:
                     new_item = TCertificateLookUp.CreateReferenceMethod("New Protective Device", "", true);
                     break;
                 default:

@@ -32,12 +32,12 @@ namespace WelviMex.Views.CertificateTools
         {
             // The grid is passed so the model can place the new entry in this page's list, tagged
             // with the lookup type.
-            Model.CreateNewTool(GC_OvercurrentProtectiveDevices, eCertificateLookUpType.OvercurrentProtective);
+            Model.CreateNewTool(GC_OvercurrentProtectiveDevices, eCertificateLookUpType.ProtectiveDevice);
         }
 
         public void LoadSettings()
         {
-            Model.LoadTools(eCertificateLookUpType.OvercurrentProtective);
+            Model.LoadTools(eCertificateLookUpType.ProtectiveDevice);
         }
 
         public bool SaveSettings()

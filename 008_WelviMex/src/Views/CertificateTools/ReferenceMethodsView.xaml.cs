@@ -30,13 +30,13 @@ namespace WelviMex.Views.CertificateTools
 
         private void btn_CreateNew_Click(object sender, RoutedEventArgs e)
         {
-            Model.CreateNewTool(GC_ReferenceMethods, eCertificateLookUpType.ReferenceMethod);
+            Model.CreateNewTool(GC_ReferenceMethods, eCertificateLookUpType.ReferenceMethods);
         }
 
         public void LoadSettings()
         {
             // Loads only the ReferenceMethod entries into this page's model.
-            Model.LoadTools(eCertificateLookUpType.ReferenceMethod);
+            Model.LoadTools(eCertificateLookUpType.ReferenceMethods);
         }
 
         public bool SaveSettings()

@@ -30,13 +30,13 @@ namespace WelviMex.Views.CertificateTools
 
         private void btn_CreateNew_Click(object sender, RoutedEventArgs e)
         {
-            Model.CreateNewTool(GC_TypesOfWiring, eCertificateLookUpType.TypeOfWiring);
+            Model.CreateNewTool(GC_TypesOfWiring, eCertificateLookUpType.TypesOfWiring);
         }
 
         public void LoadSettings()
         {
             // Loads only the TypeOfWiring entries into this page's model.
-            Model.LoadTools(eCertificateLookUpType.TypeOfWiring);
+            Model.LoadTools(eCertificateLookUpType.TypesOfWiring);
         }
 
         public bool SaveSettings()

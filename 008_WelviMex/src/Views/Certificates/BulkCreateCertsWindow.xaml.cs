@@ -1,6 +1,5 @@
 using Garrora.ControlLibrary.Window;
 using Core;
-using Core.Entity;
 using System;
 using System.Windows;
 

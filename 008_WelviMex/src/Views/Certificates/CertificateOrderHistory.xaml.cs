@@ -1,9 +1,4 @@
 using WelviMex.Controls;
-using WelviMex.DataModels.Certificates;
-using WelviMex.Views.Configurations;
-using WelviMex.Views.Customer;
-using Core.Company;
-using Core.GenericSoftwareConfiguration;
 using System.ComponentModel;
 
 namespace WelviMex.Views.Certificates

@@ -3,7 +3,6 @@ using Garrora.Utilities;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using WelviMex.DesktopObjects;
 using Garrora.Data;
 using Garrora.Skynet;
 
@@ -73,12 +72,12 @@ namespace WelviMex.Views.Certificates
 
         private void btnSync_Click(object sender, RoutedEventArgs e)
         {
-            Garrora.Skynet.Sync sync = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.SYNC_D2U);
+            Garrora.Skynet.Sync sync = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates);
             sync.SyncUsers = true;
             // Completion shows a message and reloads the queue, so the list shows only what is
             // still waiting.
             sync.QuickSyncComplete += Sync_QuickSyncComplete;
-            sync.QuickSync(Garrora.Skynet.Sync.eSyncType.SYNC, Garrora.Utilities.TVersionInfo.Detail());
+            sync.QuickSync(Garrora.Skynet.Sync.eSyncType.UserInitiated, Garrora.Utilities.TVersionInfo.Detail());
         }
 
         private void Sync_QuickSyncComplete(object sender, bool completeWithNoErrors, SkynetReport report)
@@ -98,11 +97,11 @@ namespace WelviMex.Views.Certificates
 
                 foreach (var cert in selected)
                 {
-                    Merge.eUnqueueResult unqueueResult = Merge.eUnqueueResult.Banana;
+                    Merge.eUnqueueResult unqueueResult = Merge.eUnqueueResult.Unknown;
                     mm.Unqueue<TCertificateData>(cert.ID, ref unqueueResult, null, false, null);
-                    // Only certificates whose result is RetryOnline stay listed; every other
+                    // Only certificates whose result is Error stay listed; every other
                     // outcome takes the certificate out of the view.
-                    if (unqueueResult != Merge.eUnqueueResult.RetryOnline)
+                    if (unqueueResult != Merge.eUnqueueResult.Error)
                     {
                         CertificateList.Remove(cert);
                     }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using DevExpress.Xpf.LayoutControl;
 using WelviMex.Controls_and_Objects.Models;
 namespace WelviMex.Views.Filter
 {

@@ -1,5 +1,4 @@
 using WelviMex.Controls_and_Objects.Models;
-using WelviMex.Controls_and_Objects.Source.EditorLineItems;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -3,8 +3,6 @@ using Garrora.ControlLibrary.Buttons;
 using Garrora.Data;
 using WelviMex.Controls_and_Objects;
 using WelviMex.Controls_and_Objects.Models;
-using WelviMex.Controls_and_Objects.Source;
-using WelviMex.Controls_and_Objects.Source.EditorLineItems;
 using WelviMex.Views.DBDesigner;
 using System.Windows;
 using System.Windows.Controls;

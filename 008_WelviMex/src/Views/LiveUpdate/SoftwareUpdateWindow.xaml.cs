@@ -10,15 +10,11 @@ using Garrora.ControlLibrary.Buttons;
 using WelviMex.Controls_and_Objects.Services.Sync;
 using Garrora;
 using Garrora.CertificateBuilder.Core.Network;
-using WelviMex.Controls_and_Objects.Animations;
 using DevExpress.XtraRichEdit.Model;
 using WelviMex.Helpers;
 using Garrora.CertificateBuilder.Core.Application;
 using System.Windows.Threading;
 using Garrora.Data;
-using Garrora.CertificateBuilder.Core.Users;
-using WelviMex.Services.Long_Running_Sync;
-using WelviMex.Controls_and_Objects.Bools;
 using Garrora.ControlLibrary.Window;
 using Garrora.Utilities;
 using Core.Exceptions;
@@ -158,9 +154,9 @@ namespace WelviMex.Views.LiveUpdate
                     case eUpdateStage.Check:
                         RestHelper rest = RestHelper.GetInstance(false);
                         string licence = TContext.Current.ActivationInfo.ActivationCode;
-                        if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Network)
+                        if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Office)
                         {
-                            licence = Settings.Syncable.RegisteredLicence;
+                            licence = Garrora.Settings.Syncable.RegisteredLicence;
                         }
                         info.UpdateInfo = rest.CheckForUpdates(licence, ApplicationUpdateHelper.ProcessApplicationUpdateFeatureset);
                         info.Stage = eUpdateStage.CheckComplete;
@@ -337,7 +333,7 @@ namespace WelviMex.Views.LiveUpdate
         {
             bool UpdateRan = false;
 
-            Settings.System.GarroraVersionPreUpdate = TContext.Current.ApplicationVersion.ToString();
+            Garrora.Settings.System.GarroraVersionPreUpdate = TContext.Current.ApplicationVersion.ToString();
             try
             {
                 int delay = 5; //seconds

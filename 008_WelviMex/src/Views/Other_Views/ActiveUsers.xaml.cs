@@ -5,7 +5,6 @@ using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.WindowsUI;
 using WelviMex.Controls_and_Objects.Models;
 using System.Windows.Threading;
-using Garrora.DataFunctions;
 
 namespace WelviMex.Views.Other_Views
 {
@@ -61,7 +60,7 @@ namespace WelviMex.Views.Other_Views
                         var SessionId = licence.SessionID;
                         // On Yes, the only step is constructing a TMessageQueue with
                         // KillApplication and the session ID. The instance is not kept.
-                        var cm = new Garrora.Data.TMessageQueue(Garrora.eInternalMessageType.KillApplication, SessionId);
+                        var cm = new Garrora.Data.TMessageQueue(Garrora.eInternalMessageType.ShutdownImmediately, SessionId);
                     }
                 }
         }

@@ -1,7 +1,6 @@
 using System.Windows;
 using Garrora.DatabaseRetry;
 using Garrora.Data;
-using Garrora.DataFunctions;
 
 namespace WelviMex.Views.Other_Views
 {

@@ -4,14 +4,10 @@ using Garrora.Data;
 using System.Windows;
 using Garrora.Print;
 using Core;
-using Garrora.Data.Reporting;
-using Garrora.TemplatesAndQuotes.Logic;
 using Garrora.Documents;
-using DevExpress.Mvvm.Native;
 using WelviMex.Views.Other_Views.Login;
 using System.Windows.Media;
 using DevExpress.Xpf.WindowsUI;
-using Garrora.DataFunctions;
 
 namespace WelviMex.Views.Other_Views
 {
@@ -62,9 +58,9 @@ namespace WelviMex.Views.Other_Views
                 InitializeComponent();
                 RefreshPassword(LoggedInUser);
 
-                // UserInfo users get no employment or address sections and a 160-high window. All
+                // Users with no company or contact get no employment or address sections and a 160-high window. All
                 // other types get 350.
-                if (LoggedInUser.UserType == TUser.eUserTypes.UserInfo)
+                if (LoggedInUser.UserType == TUser.eUserTypes.None)
                 {
                     gb_EmploymentHolder.Visibility = Visibility.Collapsed;
                     gb_AddressHolder.Visibility = Visibility.Collapsed;
@@ -105,7 +101,7 @@ namespace WelviMex.Views.Other_Views
         private void btnChangePassword_Click(object sender, RoutedEventArgs e)
         {
             // The minimum strength from settings is passed to the change dialog.
-            ChangePasswordWindow window = new ChangePasswordWindow(Settings.Users.MinimumPasswordStrength);
+            ChangePasswordWindow window = new ChangePasswordWindow(Garrora.Settings.Users.MinimumPasswordStrength);
             var result = window.ShowDialog();
             if (result == true)
             {

@@ -1,6 +1,4 @@
 using WelviMex.Controls_and_Objects.Models;
-using WelviMex.Utilities.Convert_data_to.Excel;
-using WelviMex.Utilities.Convert_data_to.PDF;
 using WelviMex.Utilities.ProgressBar;
 using WelviMex.Utilities.ProgressBar.ProgressTasks;
 using System.ComponentModel;

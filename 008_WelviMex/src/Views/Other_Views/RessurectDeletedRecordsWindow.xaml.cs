@@ -125,8 +125,8 @@ namespace WelviMex.Views.Other_Views
             // AuxDataMap; a type missing from this list gets a null LibType.
             ItemTypes = new List<LibraryItemType>()
             {
-                new LibraryItemType() {Description = "Distribution Boards", Type = TAuxiliaryData.eAuxiliaryDataType.AUXILIARY_BOARD, BindingProperty = "DistributionBoards"},
-                new LibraryItemType() {Description = "Circuits", Type = TAuxiliaryData.eAuxiliaryDataType.CIRCUIT_DATA, BindingProperty = "CircuitDetails"}
+                new LibraryItemType() {Description = "Distribution Boards", Type = TAuxiliaryData.eAuxiliaryDataType.DBBoard, BindingProperty = "DistributionBoards"},
+                new LibraryItemType() {Description = "Circuits", Type = TAuxiliaryData.eAuxiliaryDataType.Circuit, BindingProperty = "CircuitDetails"}
             };
 
             // The XAML binds the collections, SelectedBoard and SelectedCircuit against this
@@ -204,7 +204,7 @@ namespace WelviMex.Views.Other_Views
             if (!_TypesOfWiringCached)
             {
                 TypesOfWiring.Clear();
-                foreach (TCertificateLookUp item in TCertificateLookUp.GetArchivedAndDeleted(eCertificateLookUpType.WIRING_WORKED))
+                foreach (TCertificateLookUp item in TCertificateLookUp.GetArchivedAndDeleted(eCertificateLookUpType.TypesOfWiring))
                 {
                     TypesOfWiring.Add(item);
                 }
@@ -216,7 +216,7 @@ namespace WelviMex.Views.Other_Views
             if (!_ProtectiveDevicesCached)
             {
                 ProtectiveDevices.Clear();
-                foreach (TCertificateLookUp item in TCertificateLookUp.GetArchivedAndDeleted(eCertificateLookUpType.PROTECTIVE_DEVICES))
+                foreach (TCertificateLookUp item in TCertificateLookUp.GetArchivedAndDeleted(eCertificateLookUpType.ProtectiveDevice))
                 {
                     ProtectiveDevices.Add(item);
                 }
@@ -228,7 +228,7 @@ namespace WelviMex.Views.Other_Views
             if (!_ReferenceMethodsCached)
             {
                 ReferenceMethods.Clear();
-                foreach (TCertificateLookUp item in TCertificateLookUp.GetArchivedAndDeleted(eCertificateLookUpType.METHOD_STATEMENTS))
+                foreach (TCertificateLookUp item in TCertificateLookUp.GetArchivedAndDeleted(eCertificateLookUpType.ReferenceMethods))
                 {
                     ReferenceMethods.Add(item);
                 }
@@ -240,7 +240,7 @@ namespace WelviMex.Views.Other_Views
             if (!_ObservationsCached)
             {
                 Observations.Clear();
-                foreach (TCertificateLookUp item in TCertificateLookUp.GetArchivedAndDeleted(eCertificateLookUpType.OBSERVATIONS))
+                foreach (TCertificateLookUp item in TCertificateLookUp.GetArchivedAndDeleted(eCertificateLookUpType.Observations))
                 {
                     Observations.Add(item);
                 }
@@ -252,7 +252,7 @@ namespace WelviMex.Views.Other_Views
             if (!_BoardsCached)
             {
                 Boards.Clear();
-                foreach (TAuxiliaryData item in TAuxiliaryData.GetArchivedAndDeleted(TAuxiliaryData.eAuxiliaryDataType.AUXILIARY_BOARD))
+                foreach (TAuxiliaryData item in TAuxiliaryData.GetArchivedAndDeleted(TAuxiliaryData.eAuxiliaryDataType.DBBoard))
                 {
                     Boards.Add(item);
                 }
@@ -264,7 +264,7 @@ namespace WelviMex.Views.Other_Views
             if (!_CircuitsCached)
             {
                 Circuits.Clear();
-                foreach (TAuxiliaryData item in TAuxiliaryData.GetArchivedAndDeleted(TAuxiliaryData.eAuxiliaryDataType.CIRCUIT_DATA))
+                foreach (TAuxiliaryData item in TAuxiliaryData.GetArchivedAndDeleted(TAuxiliaryData.eAuxiliaryDataType.Circuit))
                 {
                     Circuits.Add(item);
                 }
@@ -534,12 +534,12 @@ namespace WelviMex.Views.Other_Views
 
             switch (type)
             {
-                case TAuxiliaryData.eAuxiliaryDataType.AUXILIARY_BOARD:
+                case TAuxiliaryData.eAuxiliaryDataType.DBBoard:
                     // The layout is deserialized from the resource on every call; nothing keeps
                     // it.
                     container = GetTypeFromXMLString(NorvaRo.Properties.Resources.DBBoardMap);
                     break;
-                case TAuxiliaryData.eAuxiliaryDataType.CIRCUIT_DATA:
+                case TAuxiliaryData.eAuxiliaryDataType.Circuit:
                     container = GetTypeFromXMLString(NorvaRo.Properties.Resources.CircuitDetailsMap);
                     break;
                 // Any other type returns before Columns.Clear, leaving the previous columns in

@@ -1,7 +1,6 @@
 using Garrora;
 using Garrora.Containers;
 using Garrora.Data;
-using WelviMex.Views.Other_Views.SelectWindows;
 using DevExpress.Data.Extensions;
 using DevExpress.Xpf.Grid;
 using System.Collections.Generic;
@@ -49,9 +48,9 @@ namespace WelviMex.Views.Other_Views {
         }
 
         private void FetchEngineers() {
-            // Only engineers with a linked user holding the IE_TABLET privilege are listed. The
+            // Only engineers with a linked user holding the CertCanUseTablet privilege are listed. The
             // null checks drop contacts that have no engineer or user record.
-            var unOrderedEngineers = from o in TContact.GetListOfEngineers() where o.Engineer != null && o.Engineer.User != null && o.Engineer.User.HasPrivilege(TConst.ePriv.IE_TABLET) == true select o;
+            var unOrderedEngineers = from o in TContact.GetListOfEngineers() where o.Engineer != null && o.Engineer.User != null && o.Engineer.User.HasPrivilege(TConst.ePriv.CertCanUseTablet) == true select o;
             // Assigning a new collection raises PropertyChanged, so the engineer grid rebinds to
             // the surname-ordered list.
             this.Engineers = new System.Collections.ObjectModel.ObservableCollection<EngineerContainer>(unOrderedEngineers.OrderBy(o => o.Engineer.Surname).ToList());

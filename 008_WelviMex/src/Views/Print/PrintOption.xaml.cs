@@ -9,7 +9,6 @@ using Garrora.Printing;
 using Garrora.Printing.Shared.Entities;
 using Garrora.Printing.PrintEngine;
 using WelviMex.Views.Print;
-using NorvaRo.Data;
 using Garrora;
 using Garrora.Data;
 using Newtonsoft.Json;
@@ -42,7 +41,7 @@ namespace WelviMex.Views.Print
             this.DataContext = package;
             foreach (PageEntity page in package.Document.Pages)
             {
-                if (page.RequiredmentType != PageEntity.ePageRequirmentType.required)
+                if (page.RequiredmentType != PageEntity.ePageRequirmentType.Required)
                 {
                     TextBlock tb = new TextBlock() { Text = page.Title, TextWrapping = TextWrapping.Wrap, HorizontalAlignment = HorizontalAlignment.Left };
                     CheckBox cb = new CheckBox()

@@ -184,9 +184,9 @@ namespace WelviMex.Views.Search
             // number.
             if (certNumber > 0)
             {
-                var lst = new TSearchCriteriaGroup(eSearchLogicOperator.Or);
-                lst.Items.Add(new TSearchCriteriaItem("Number|(int)|_CERTIFICATENUMBER_CertificateNumber|Number", eSearchOperator.Equals, certNumber));
-                lst.Items.Add(new TSearchCriteriaItem("Server Certificate Number|(int)|CertificateData|ServerCertificateNumber", eSearchOperator.Equals, certNumber));
+                var lst = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
+                lst.Items.Add(new TSearchCriteriaItem("Number|(int)|_CERTIFICATENUMBER_CertificateNumber|Number", eSearchOperator.EQUALS, certNumber));
+                lst.Items.Add(new TSearchCriteriaItem("Server Certificate Number|(int)|CertificateData|ServerCertificateNumber", eSearchOperator.EQUALS, certNumber));
                 grp.Items.Add(lst);
 
             }
@@ -194,32 +194,32 @@ namespace WelviMex.Views.Search
             // matching satisfies this group.
             if (!string.IsNullOrWhiteSpace(companyName))
             {
-                var lst = new TSearchCriteriaGroup(eSearchLogicOperator.Or);
-                lst.Items.Add(new TSearchCriteriaItem("Company Name|(string)|_COMPANY_Company|CompanyName", eSearchOperator.Contains, companyName));
-                lst.Items.Add(new TSearchCriteriaItem("First Name|(string)|_COMPANY_Company|FirstName", eSearchOperator.Contains, companyName));
-                lst.Items.Add(new TSearchCriteriaItem("Surname|(string)|_COMPANY_Company|Surname", eSearchOperator.Contains, companyName));
+                var lst = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
+                lst.Items.Add(new TSearchCriteriaItem("Company Name|(string)|_COMPANY_Company|CompanyName", eSearchOperator.LIKE, companyName));
+                lst.Items.Add(new TSearchCriteriaItem("First Name|(string)|_COMPANY_Company|FirstName", eSearchOperator.LIKE, companyName));
+                lst.Items.Add(new TSearchCriteriaItem("Surname|(string)|_COMPANY_Company|Surname", eSearchOperator.LIKE, companyName));
                 grp.Items.Add(lst);
             }
 
             if (!string.IsNullOrWhiteSpace(this.PartP))
             {
-                grp.Items.Add(new TSearchCriteriaItem("Internal Reference|(string)|CertificateData|InternalRef", eSearchOperator.Contains, this.PartP));
+                grp.Items.Add(new TSearchCriteriaItem("Internal Reference|(string)|CertificateData|InternalRef", eSearchOperator.LIKE, this.PartP));
             }
 
 
             if (!string.IsNullOrWhiteSpace(postcode))
             {
-                grp.Items.Add(new TSearchCriteriaItem("Address Postcode|(string)|_ADDRESS_Address|Postcode", eSearchOperator.Contains, postcode));
+                grp.Items.Add(new TSearchCriteriaItem("Address Postcode|(string)|_ADDRESS_Address|Postcode", eSearchOperator.LIKE, postcode));
             }
             if (!string.IsNullOrWhiteSpace(this.ContractorRef))
             {
-                grp.Items.Add(new TSearchCriteriaItem("Contractor Reference|(string)|CertificateData|ContractorReference", eSearchOperator.Contains, this.ContractorRef));
+                grp.Items.Add(new TSearchCriteriaItem("Contractor Reference|(string)|CertificateData|ContractorReference", eSearchOperator.LIKE, this.ContractorRef));
             }
 
             // Template name is only used in template mode, where its panel is visible.
             if (this.SearchType == eSearchType.Template && !string.IsNullOrWhiteSpace(templateName))
             {
-                grp.Items.Add(new TSearchCriteriaItem("Template Name|(string)|CertificateData|TemplateName", eSearchOperator.Contains, templateName));
+                grp.Items.Add(new TSearchCriteriaItem("Template Name|(string)|CertificateData|TemplateName", eSearchOperator.LIKE, templateName));
             }
 
 
@@ -229,11 +229,11 @@ namespace WelviMex.Views.Search
             {
                 if (this.SearchType == eSearchType.Certificate)
                 {
-                    grp.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.Equals, false));
+                    grp.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, false));
                 }
                 else if (this.SearchType == eSearchType.Template)
                 {
-                    grp.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.Equals, true));
+                    grp.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, true));
                 }
        
                 XCertificateData cert = new XCertificateData();

@@ -1,5 +1,3 @@
-using NorvaRo.Controls.Utils;
-using WelviMex.Models.Debug;
 using WelviMex.Models.Shell;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,5 +1,4 @@
 using Garrora.Data;
-using Garrora.ExtLib.DevEx;
 using NorvaRo.Controls;
 using NorvaRo.Signatures;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using DevExpress.Xpf.Core;
-using Garrora.Helpers;
 
 namespace WelviMex.Views.Signatures
 {
@@ -61,7 +59,7 @@ namespace WelviMex.Views.Signatures
                     return SignaturePadInstance.PenThickness;
                 }
 
-                return SignaturePad.ePenThickness._2;
+                return SignaturePad.ePenThickness.Biro;
             }
             set
             {
@@ -106,10 +104,10 @@ namespace WelviMex.Views.Signatures
             SignaturePadInstance = pad;
 
             PenThickensses = new List<SignaturePad.ePenThickness>() {
-                 SignaturePad.ePenThickness._1
-                ,SignaturePad.ePenThickness._2
-                ,SignaturePad.ePenThickness._3
-                ,SignaturePad.ePenThickness._4
+                 SignaturePad.ePenThickness.Fine
+                ,SignaturePad.ePenThickness.Biro
+                ,SignaturePad.ePenThickness.Feltip
+                ,SignaturePad.ePenThickness.Marker
             };
 
             UserSignature = TSignature.GetSignatureForContact(TContext.Current.UserInfo.User.Contact.ID);
@@ -145,7 +143,7 @@ namespace WelviMex.Views.Signatures
                 // skipped. When there is no user the id stays -1, so nothing is skipped.
                 if (s.ForeignTable == TContact.DatabaseTableName && s.ForeignID != userContactId)
                 {
-                    var c = new TContact(s.ForeignID, TBase.eReadOptions.ReadOnly);
+                    var c = new TContact(s.ForeignID, TBase.eReadOptions.Archived);
                     if (c != null)
                     {
                         var sc = new SharedContactContainer(c, userContactId);
@@ -257,7 +255,7 @@ namespace WelviMex.Views.Signatures
             Contact = c;
             CurrentLoggedInContactID = currentLoggedInContactID;
 
-            Linker = TLinker.GetLinker(TContact.DatabaseTableName, currentLoggedInContactID, TContact.DatabaseTableName, c.ID, TLinker.eLinkReason.SignatureSharing);
+            Linker = TLinker.GetLinker(TContact.DatabaseTableName, currentLoggedInContactID, TContact.DatabaseTableName, c.ID, TLinker.eLinkReason.SignatureToUser);
             // Sets the field directly so the setter does not run here: the initial tick only
             // reflects whether a sharing link already exists, and nothing is created or deleted.
             _selected = Linker != null; 
@@ -276,7 +274,7 @@ namespace WelviMex.Views.Signatures
             {
                 if (Linker == null)
                 {
-                    Linker = new TLinker(TContact.DatabaseTableName, CurrentLoggedInContactID, TContact.DatabaseTableName, this.Contact.ID, TLinker.eLinkReason.SignatureSharing);
+                    Linker = new TLinker(TContact.DatabaseTableName, CurrentLoggedInContactID, TContact.DatabaseTableName, this.Contact.ID, TLinker.eLinkReason.SignatureToUser);
                     _selected = true;
                 }
             }

@@ -22,7 +22,7 @@ namespace WelviMex.Views.Signatures
             this.Contact = c;
             this.CurrentLoggedInContactID = currentLoggedInContactID;
             // The share link is looked up once, here, and DeleteLinker acts on that same instance.
-            Linker = TLinker.GetLinker(TContact.DatabaseTableName, c.ID, TContact.DatabaseTableName, currentLoggedInContactID, TLinker.eLinkReason.ShareSignature);
+            Linker = TLinker.GetLinker(TContact.DatabaseTableName, c.ID, TContact.DatabaseTableName, currentLoggedInContactID, TLinker.eLinkReason.SignatureToUser);
         }
 
         public void DeleteLinker()

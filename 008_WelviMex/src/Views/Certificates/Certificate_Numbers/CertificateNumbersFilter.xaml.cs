@@ -1,5 +1,4 @@
 using WelviMex.Models;
-using WelviMex.Views.Certificates.Dialog;
 using System.Windows;
 
 namespace WelviMex.Views.Certificates.Certificate_Numbers

@@ -1,10 +1,7 @@
 using Garrora.ControlLibrary.Window;
 using Garrora.Data;
 using Garrora.Interfaces;
-using Garrora.ServiceProvider;
-using Garrora.UserHistory;
 using WelviMex.Views.Certificates.History;
-using DevExpress.Xpf.Editors.Helpers;
 using DevExpress.Xpf.Grid;
 using System;
 using System.Linq;

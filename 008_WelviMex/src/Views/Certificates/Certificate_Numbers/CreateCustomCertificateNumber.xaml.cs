@@ -5,12 +5,7 @@ using System.Runtime.CompilerServices;
 
 using Garrora.Data;
 using Garrora.Data_Classes.DBModels;
-using Garrora.ControlLibrary.Buttons.Base;
-using Garrora.ControlLibrary.Helpers;
 using Garrora.ControlLibrary.Window;
-using Garrora.ControlLibrary.Brushes;
-using Garrora.ControlLibrary.Popups;
-using Garrora.ControlLibrary.DatabaseControls;
 
 namespace WelviMex.Views.Certificates.Certificate_Numbers
 {

@@ -1,8 +1,5 @@
-using Garrora.ControlLibrary.Converters;
 using Garrora.ControlLibrary.Window;
 using Garrora.Data;
-using Garrora.ServiceProvider;
-using WelviMex.Views.History;
 using DevExpress.Xpf.Grid;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -75,9 +72,9 @@ namespace WelviMex.Views.Certificates.History
             var result = new List<HistoryItemModel>();
             
             // Load Cert Data
-            CertificateData = new TCertificateData(CertificateID, TBase.eReadOptions.eIncludeCleanup);
-            UserCreated = new TUser(CertificateData.AddedUserID, TBase.eReadOptions.eIncludeCleanup);
-            UserModified = new TUser(CertificateData.ModifiedUserID, TBase.eReadOptions.eIncludeCleanup);
+            CertificateData = new TCertificateData(CertificateID, TBase.eReadOptions.Any_USE_WITH_CARE);
+            UserCreated = new TUser(CertificateData.AddedUserID, TBase.eReadOptions.Any_USE_WITH_CARE);
+            UserModified = new TUser(CertificateData.ModifiedUserID, TBase.eReadOptions.Any_USE_WITH_CARE);
 
             var histories = TCertificateHistory.GetList(CertificateID);
 
@@ -89,26 +86,26 @@ namespace WelviMex.Views.Certificates.History
             {
                 switch (history.HistoryType)
                 {
-                    case TCertificateHistory.eCertificateHistoryType.eVoid:
+                    case TCertificateHistory.eCertificateHistoryType.Void:
                         // Void entries keep their action and notes as JSON in HistoryData.
                         var voidHistory = JsonConvert.DeserializeObject<CertHistoryVoid>(history.HistoryData);
                         result.Add(new HistoryItemModel(voidHistory.VoidAction.GetDescription(), history.AddedUser, history.DateAdded.ToString("G"), voidHistory.VoidNotes, history.MachineName));
                         break;
                     
-                    case TCertificateHistory.eCertificateHistoryType.eMissingData:
+                    case TCertificateHistory.eCertificateHistoryType.MissingData:
                         var missingDataRow = JsonConvert.DeserializeObject<GarroraListRow>(history.HistoryData);
                         // Only the first row property is shown; an empty RowProperties list throws
                         // and fails the whole load.
                         result.Add(new HistoryItemModel(history.HistoryType.GetDescription(), history.AddedUser, history.DateAdded.ToString("G"), (string)missingDataRow.RowProperties[0].Value, history.MachineName));                        
                         break;
                    
-                    case TCertificateHistory.eCertificateHistoryType.eCreateNew:
-                    case TCertificateHistory.eCertificateHistoryType.eCreateCopy:
-                    case TCertificateHistory.eCertificateHistoryType.eMarkedAsApproved:
-                    case TCertificateHistory.eCertificateHistoryType.eMarkedAsComplete:
-                    case TCertificateHistory.eCertificateHistoryType.eMarkedToPass:
-                    case TCertificateHistory.eCertificateHistoryType.eMarkedToFail:
-                    case TCertificateHistory.eCertificateHistoryType.eError:
+                    case TCertificateHistory.eCertificateHistoryType.CreateNew:
+                    case TCertificateHistory.eCertificateHistoryType.CreateCopy:
+                    case TCertificateHistory.eCertificateHistoryType.MarkedAsApproved:
+                    case TCertificateHistory.eCertificateHistoryType.MarkedAsComplete:
+                    case TCertificateHistory.eCertificateHistoryType.MarkedToPass:
+                    case TCertificateHistory.eCertificateHistoryType.MarkedToFail:
+                    case TCertificateHistory.eCertificateHistoryType.Error:
                         // These types show HistoryData as it is stored, as plain text. History
                         // types not listed here are left out of the list.
                         result.Add(new HistoryItemModel(history.HistoryType.GetDescription(), history.AddedUser, history.DateAdded.ToString("G"), history.HistoryData, history.MachineName));                        

@@ -1,10 +1,8 @@
 using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.Calculation;
 using Garrora.CertificateBuilder.Core.Calculation.Calculators;
-using Garrora.ControlLibrary.Dialogs;
 using WelviMex.Controls_and_Objects;
 using WelviMex.Models;
-using WelviMex.Views.PDFReader;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -4,7 +4,6 @@ using Garrora;
 using Garrora.Data;
 using Garrora.Messaging;
 using Garrora.CertificateBuilder.Core.Network;
-using Garrora.Common.Extensions;
 
 namespace WelviMex.Views.Other_Views.Email
 {

@@ -75,7 +75,7 @@ namespace WelviMex.Views.Other_Views.Login
 				if (string.IsNullOrEmpty(this.NewPassword))
 				{
 					this.OnPropertyChanged("PasswordsMatch");
-					return Garrora.TPasswordPolicy.ePasswordStrength.WEAK;
+					return Garrora.TPasswordPolicy.ePasswordStrength.Weak;
 				}
 				return Garrora.TPasswordPolicy.PasswordStrength(this.NewPassword);
 			}
@@ -140,11 +140,11 @@ namespace WelviMex.Views.Other_Views.Login
 				// NONE, VERY_WEAK and WEAK are red, MEDIUM uses the ARGB (235,108,0,255) brush,
 				// and anything stronger is green. An empty password reads as WEAK, so it shows
 				// red.
-				if (newPasswordStrength != Garrora.TPasswordPolicy.ePasswordStrength.NONE && newPasswordStrength != Garrora.TPasswordPolicy.ePasswordStrength.VERY_WEAK)
+				if (newPasswordStrength != Garrora.TPasswordPolicy.ePasswordStrength.Unknowable && newPasswordStrength != Garrora.TPasswordPolicy.ePasswordStrength.VeryWeak)
 				{
-					if (newPasswordStrength != Garrora.TPasswordPolicy.ePasswordStrength.WEAK)
+					if (newPasswordStrength != Garrora.TPasswordPolicy.ePasswordStrength.Weak)
 					{
-						if (newPasswordStrength != Garrora.TPasswordPolicy.ePasswordStrength.MEDIUM)
+						if (newPasswordStrength != Garrora.TPasswordPolicy.ePasswordStrength.Medium)
 						{
 							result = System.Windows.Media.Brushes.Green;
 						}
@@ -240,32 +240,32 @@ namespace WelviMex.Views.Other_Views.Login
 					Garrora.TPasswordPolicy.ePasswordStrength ePasswordStrength = Garrora.TPasswordPolicy.PasswordStrength(this.pb_newPassword.Password);
 					switch (ePasswordStrength)
 					{
-					case Garrora.TPasswordPolicy.ePasswordStrength.VERY_WEAK:
+					case Garrora.TPasswordPolicy.ePasswordStrength.VeryWeak:
 						this.tbPasswordStrength.Text = "Password strength : Very Weak";
 						break;
-					case Garrora.TPasswordPolicy.ePasswordStrength.WEAK:
+					case Garrora.TPasswordPolicy.ePasswordStrength.Weak:
 						this.tbPasswordStrength.Text = "Password strength : Weak";
 						break;
-					case Garrora.TPasswordPolicy.ePasswordStrength.MEDIUM:
+					case Garrora.TPasswordPolicy.ePasswordStrength.Medium:
 						this.tbPasswordStrength.Text = "Password strength : Medium";
 						break;
-					case Garrora.TPasswordPolicy.ePasswordStrength.STRONG:
+					case Garrora.TPasswordPolicy.ePasswordStrength.Strong:
 						this.tbPasswordStrength.Text = "Password strength : Strong";
 						break;
-					case Garrora.TPasswordPolicy.ePasswordStrength.STRONGEST:
+					case Garrora.TPasswordPolicy.ePasswordStrength.Strongest:
 						this.tbPasswordStrength.Text = "Password strength : Strongest";
 						break;
 					default:
 						this.tbPasswordStrength.Text = "Password strength : ";
 						break;
 					}
-					if (ePasswordStrength == Garrora.TPasswordPolicy.ePasswordStrength.VERY_WEAK || ePasswordStrength == Garrora.TPasswordPolicy.ePasswordStrength.WEAK)
+					if (ePasswordStrength == Garrora.TPasswordPolicy.ePasswordStrength.VeryWeak || ePasswordStrength == Garrora.TPasswordPolicy.ePasswordStrength.Weak)
 					{
 						this.tbPasswordStrength.Foreground = System.Windows.Media.Brushes.Red;
 					}
 					else
 					{
-						if (ePasswordStrength == Garrora.TPasswordPolicy.ePasswordStrength.MEDIUM)
+						if (ePasswordStrength == Garrora.TPasswordPolicy.ePasswordStrength.Medium)
 						{
 							this.tbPasswordStrength.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(235, 108, 0, 255));
 						}

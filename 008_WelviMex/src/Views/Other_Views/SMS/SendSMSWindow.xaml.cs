@@ -65,7 +65,7 @@ namespace WelviMex.Views.Other_Views.SMS
             btnAdd.Items.Clear();
             // Contacts are offered only to users holding these privileges; anyone else gets an
             // empty menu and the button is disabled below.
-            if (TContext.Current.UserInfo.User.HasPrivileges(Garrora.TConst.ePriv.eLocationAddEditCompanyContacts, Garrora.TConst.ePriv.eViewAndPrintContactDetails))
+            if (TContext.Current.UserInfo.User.HasPrivileges(Garrora.TConst.ePriv.CanEditAddresses, Garrora.TConst.ePriv.CanViewAddresses))
             {
                 //add all the contacts
                 var oCompany = new TOwnerCompany();
@@ -77,7 +77,7 @@ namespace WelviMex.Views.Other_Views.SMS
                         {
                             // Only telephone and mobile entries are listed; the other contact
                             // methods are skipped.
-                            if (oContactItem.ContactType == eContactMethod.TelephoneNumber || oContactItem.ContactType == eContactMethod.MobileNumber)
+                            if (oContactItem.ContactType == eContactMethod.Telephone || oContactItem.ContactType == eContactMethod.Mobile)
                             {
                                 //add an item to the dispatch items
 

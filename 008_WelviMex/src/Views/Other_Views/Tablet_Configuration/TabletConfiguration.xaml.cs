@@ -1,12 +1,6 @@
-using NorvaRo.Models.Enums;
-using WelviMex.Controls_and_Objects.Converters;
 using WelviMex.Controls_and_Objects.Models;
 using WelviMex.Models;
-using WelviMex.Models.Abstracts;
 using WelviMex.Properties;
-using WelviMex.Styles;
-using WelviMex.Views.Other_Views.SelectWindows;
-using WelviMex.Windows;
 using DevExpress.Xpf.Grid;
 using System;
 using System.Collections.Generic;
@@ -18,16 +12,10 @@ using System.Windows.Controls;
 using Garrora.Data;
 using Garrora.ControlLibrary.Buttons;
 using Garrora.Data.X;
-using Garrora.Data.X.Getters.Types;
 using Garrora;
 using Core;
-using DevExpress.Data.Async.Helpers;
-using WelviMex.Dialogs;
-using WelviMex.Enums;
 using System.Data.OleDb;
 using System.Windows.Input;
-using WelviMex.Dialogs.Certificates;
-using Garrora.OfflineGarrora.Garrora4AppData;
 
 namespace WelviMex.Views.Other_Views.Tablet_Configuration
 {
@@ -57,7 +45,7 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
             InitializeComponent();
 
             // The Refresh buttons are shown only for Access databases.
-            if (Garrora.TContext.Current.DbConfig.DatabaseType != eDatabaseType.access)
+            if (Garrora.TContext.Current.DbConfig.DatabaseType != eDatabaseType.Access)
             {
                 btnRefreshAddress.Visibility = btnRefreshCert.Visibility = btnRefreshTempalte.Visibility = Visibility.Collapsed;
             }
@@ -115,7 +103,7 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
                     }
                 }
             }
-            if (Garrora.TContext.Current.DbConfig.DatabaseType == eDatabaseType.access)
+            if (Garrora.TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
             {
                 // With an Access database the shared connection is dropped, then the thread waits
                 // three seconds and forces a collection so the file handle is released before
@@ -137,7 +125,7 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
                 {
                     try
                     {
-                        TBase cs = new TContactSync(item.ID, TBase.eReadOptions.ReadNoLock);
+                        TBase cs = new TContactSync(item.ID, TBase.eReadOptions.Archived);
                         // Locking is off because the row was read with ReadNoLock and is deleted
                         // straight away.
                         cs.UseLockingForThisObject = false;
@@ -150,7 +138,7 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
                     }
                 }
             }
-            if (Garrora.TContext.Current.DbConfig.DatabaseType == eDatabaseType.access)
+            if (Garrora.TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access)
             {
                 TSuperBase.accessConnection = null; Thread.Sleep(ACCESS_THREAD_DELAY_MILLISECONDS); GC.Collect();
             }

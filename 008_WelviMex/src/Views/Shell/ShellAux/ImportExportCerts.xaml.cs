@@ -1,5 +1,4 @@
 using Garrora.CertificateBuilder.Core.CertificateCore;
-using Garrora.CertificateBuilder.Shared.File_Classes;
 using Garrora.ControlLibrary.Window;
 using Garrora.Data;
 using Garrora.Data_Classes.X.Interfaces;
@@ -39,9 +38,9 @@ namespace WelviMex.Views.Shell.ShellAux
 
             // All three conditions are joined by AND, so the grid lists only certificates not
             // exported, not queued and not templates.
-            grp.Items.Add(new TSearchCriteriaItem("Exported|(bool)|CertificateData|Exported", eSearchOperator.isEqual, false));
-            grp.Items.Add(new TSearchCriteriaItem("Queued|(bool)|CertificateData|Queued", eSearchOperator.isEqual, false));
-            grp.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.isEqual, false));
+            grp.Items.Add(new TSearchCriteriaItem("Exported|(bool)|CertificateData|Exported", eSearchOperator.EQUALS, false));
+            grp.Items.Add(new TSearchCriteriaItem("Queued|(bool)|CertificateData|Queued", eSearchOperator.EQUALS, false));
+            grp.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, false));
             // Only the grid's visible fields are loaded, so a column added to the grid also needs
             // its field to be fetched.
             List<IXCertificateData> certData = new List<IXCertificateData>(new Garrora.Data.X.XCertificateData().GetList<Garrora.Data.X.XCertificateData>(grdCerts.VisibleFieldNames(), grp));
@@ -146,7 +145,7 @@ namespace WelviMex.Views.Shell.ShellAux
                     // try.
                     if(cExport.Save(Path.Combine(package.ExportLocation, $"{cert.ID}_{cert.ShortCode}_cert.exml")))
                     {
-                        TCertificateData tdata = new TCertificateData(cert.ID, TCertificateData.eReadOptions.ReadOnly);
+                        TCertificateData tdata = new TCertificateData(cert.ID, TCertificateData.eReadOptions.Archived);
                         byte[] bytes = CertificateRecovery.GetEncryptedBytes(tdata.CertificateJson);
                         // The stored JSON is replaced by the encrypted bytes read back as ASCII,
                         // so any byte above 127 becomes '?' in the stored text.
