@@ -33,3 +33,24 @@ namespace DevExpress.XtraGrid
         Custom
     }
 }
+
+namespace DevExpress.Data.Extensions
+{
+    public static class EnumerableExtensions
+    {
+        /// <summary>
+        /// The position of the first item the predicate accepts, or -1 when none does.
+        /// </summary>
+        public static int FindIndex<T>(this System.Collections.Generic.IEnumerable<T> source, System.Func<T, bool> predicate)
+        {
+            int index = 0;
+            foreach (T item in source)
+            {
+                if (predicate(item))
+                    return index;
+                index++;
+            }
+            return -1;
+        }
+    }
+}

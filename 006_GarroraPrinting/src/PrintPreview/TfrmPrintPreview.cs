@@ -434,7 +434,7 @@ namespace Garrora.Printing.PrintPreview
                 _PageStatesChanges = value;
             }
         }
-        class DocumentPageHolder
+        public class DocumentPageHolder
         {
             public DocumentOutline Document { get; set; }
             public PageEntity Page { get; set; }

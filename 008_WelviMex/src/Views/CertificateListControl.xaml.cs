@@ -1082,7 +1082,7 @@ namespace WelviMex.Views
                 }
             }
             else
-                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.CanCreateCertificateTemplates);
+                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.CanCreateCertificateTemplates, "https://redirect.example/37/");
         }
 
         private void SendToEngineer_ItemClick(object sender, EventArgs e)

@@ -1,12 +1,12 @@
 using Garrora.Bits;
 using Garrora.Data;
 using Garrora.Utilities;
-using Core.Exceptions;
 using System;
 using System.Linq;
 using System.IO;
 using System.Windows;
 using System.Threading;
+using Garrora;
 using static Garrora.TConst;
 
 namespace WelviMex.Views.LiveUpdate

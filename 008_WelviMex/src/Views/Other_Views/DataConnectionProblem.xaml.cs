@@ -1,5 +1,5 @@
 using System.Windows;
-using Garrora.DatabaseRetry;
+using static Garrora.DatabaseRetry;
 using Garrora.Data;
 
 namespace WelviMex.Views.Other_Views

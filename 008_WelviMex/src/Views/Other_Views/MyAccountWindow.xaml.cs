@@ -80,7 +80,7 @@ namespace WelviMex.Views.Other_Views
         {
             // Strength is judged on the decrypted stored password. Only VeryWeak gets a spaced
             // label; other values use the enum name.
-            var passwordstrength = TPasswordPolicy.PasswordStrength(TCrypt.DecryptText(user.Password));
+            var passwordstrength = TPasswordPolicy.PasswordStrength(TCrypt.DecryptText(user.Password, TCrypt.ePurpose.user));
             if (passwordstrength == TPasswordPolicy.ePasswordStrength.VeryWeak)
                 lbPasswordStrength.Text = "Very Weak";
             else

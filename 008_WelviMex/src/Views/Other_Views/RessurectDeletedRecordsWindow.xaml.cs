@@ -10,7 +10,7 @@ using System.IO;
 using DevExpress.Xpf.WindowsUI;
 using DevExpress.Xpf.Grid;
 using Garrora.Data;
-using NorvaRo.Controls.SystemWindows.AuxillaryItemManager;
+using static NorvaRo.Controls.SystemWindows.AuxillaryItemManager;
 using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using NorvaRo.Properties;

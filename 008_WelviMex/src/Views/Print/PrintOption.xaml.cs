@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using WPFHelper;
-using BLLogic;
 using Garrora.Printing;
 using Garrora.Printing.Shared.Entities;
-using Garrora.Printing.PrintEngine;
+using static Garrora.Printing.PrintEngine;
+using static Garrora.Printing.PrintPreview.TfrmPrintPreview;
 using WelviMex.Views.Print;
 using Garrora;
 using Garrora.Data;
@@ -74,7 +73,7 @@ namespace WelviMex.Views.Print
                 var verifiedTemplate = TVerifiedTemplate.GetList().FirstOrDefault(o => o.ShortCode == package.Document.Type);
                 if (verifiedTemplate != null)
                 {
-                    printSettingsAux = TAuxiliaryData.GetByUserAndSchema((TAuxiliaryData.eAuxiliaryDataType)AuxDataType.PrintSettings, TContext.Current.UserInfo.UserID, verifiedTemplate.SchemaGUID);
+                    printSettingsAux = TAuxiliaryData.GetByUserAndSchema(TAuxiliaryData.eAuxiliaryDataType.CertPrintSetting, TContext.Current.UserInfo.UserID, verifiedTemplate.SchemaGUID);
 
                     var modeBinders = package.Binder.GetBinders<Garrora.CertificateBuilder.Core.CertificateCore.ModeBinder>();
                     // Settings only work when a mode binder carries a mode. Without one,
@@ -117,7 +116,7 @@ namespace WelviMex.Views.Print
                             // No record exists yet for this user and template, so one is created
                             // holding the new setting and then saved.
                             printSettingsAux = new TAuxiliaryData();
-                            printSettingsAux.DataType = (TAuxiliaryData.eAuxiliaryDataType)AuxDataType.PrintSettings;
+                            printSettingsAux.DataType = TAuxiliaryData.eAuxiliaryDataType.CertPrintSetting;
                             printSettingsAux.Data = JsonConvert.SerializeObject(certPrintSettings);
                             printSettingsAux.SchemaGuid = verifiedTemplate.SchemaGUID;
                             printSettingsAux.Add();

@@ -195,31 +195,31 @@ namespace WelviMex.Views.Search
             if (!string.IsNullOrWhiteSpace(companyName))
             {
                 var lst = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
-                lst.Items.Add(new TSearchCriteriaItem("Company Name|(string)|_COMPANY_Company|CompanyName", eSearchOperator.LIKE, companyName));
-                lst.Items.Add(new TSearchCriteriaItem("First Name|(string)|_COMPANY_Company|FirstName", eSearchOperator.LIKE, companyName));
-                lst.Items.Add(new TSearchCriteriaItem("Surname|(string)|_COMPANY_Company|Surname", eSearchOperator.LIKE, companyName));
+                lst.Items.Add(new TSearchCriteriaItem("Company Name|(string)|_COMPANY_Company|CompanyName", eSearchOperator.LIKE, "%" + companyName + "%"));
+                lst.Items.Add(new TSearchCriteriaItem("First Name|(string)|_COMPANY_Company|FirstName", eSearchOperator.LIKE, "%" + companyName + "%"));
+                lst.Items.Add(new TSearchCriteriaItem("Surname|(string)|_COMPANY_Company|Surname", eSearchOperator.LIKE, "%" + companyName + "%"));
                 grp.Items.Add(lst);
             }
 
             if (!string.IsNullOrWhiteSpace(this.PartP))
             {
-                grp.Items.Add(new TSearchCriteriaItem("Internal Reference|(string)|CertificateData|InternalRef", eSearchOperator.LIKE, this.PartP));
+                grp.Items.Add(new TSearchCriteriaItem("Internal Reference|(string)|CertificateData|InternalRef", eSearchOperator.LIKE, "%" + this.PartP + "%"));
             }
 
 
             if (!string.IsNullOrWhiteSpace(postcode))
             {
-                grp.Items.Add(new TSearchCriteriaItem("Address Postcode|(string)|_ADDRESS_Address|Postcode", eSearchOperator.LIKE, postcode));
+                grp.Items.Add(new TSearchCriteriaItem("Address Postcode|(string)|_ADDRESS_Address|Postcode", eSearchOperator.LIKE, "%" + postcode + "%"));
             }
             if (!string.IsNullOrWhiteSpace(this.ContractorRef))
             {
-                grp.Items.Add(new TSearchCriteriaItem("Contractor Reference|(string)|CertificateData|ContractorReference", eSearchOperator.LIKE, this.ContractorRef));
+                grp.Items.Add(new TSearchCriteriaItem("Contractor Reference|(string)|CertificateData|ContractorReference", eSearchOperator.LIKE, "%" + this.ContractorRef + "%"));
             }
 
             // Template name is only used in template mode, where its panel is visible.
             if (this.SearchType == eSearchType.Template && !string.IsNullOrWhiteSpace(templateName))
             {
-                grp.Items.Add(new TSearchCriteriaItem("Template Name|(string)|CertificateData|TemplateName", eSearchOperator.LIKE, templateName));
+                grp.Items.Add(new TSearchCriteriaItem("Template Name|(string)|CertificateData|TemplateName", eSearchOperator.LIKE, "%" + templateName + "%"));
             }
 
 

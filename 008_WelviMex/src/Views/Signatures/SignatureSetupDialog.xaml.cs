@@ -1,3 +1,4 @@
+using Garrora;
 using Garrora.Data;
 using NorvaRo.Controls;
 using NorvaRo.Signatures;

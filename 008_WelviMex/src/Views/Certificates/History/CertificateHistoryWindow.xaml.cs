@@ -1,4 +1,5 @@
 using Garrora.ControlLibrary.Window;
+using Core;
 using Garrora.Data;
 using DevExpress.Xpf.Grid;
 using Microsoft.Win32;
