@@ -48,7 +48,7 @@ namespace WelviMex.Views.Other_Views
 
         void btnSelectConnection_Click(object sender, RoutedEventArgs e)
         {
-            WindowResult = eDatabaseRetryOptions.SelectNewConnection;
+            WindowResult = eDatabaseRetryOptions.ChangeConnection;
             DialogResult = true;
         }
 

@@ -71,7 +71,7 @@ namespace WelviMex.Views.Other_Views.Email
             smtp.Message += "No of Office licences: " + TContext.Current.ActivationInfo.Licences.ToString() +"<br/>";
 
 
-            Garrora.Activation prodActivation = new Activation();
+            Core.Licensing.Activation prodActivation = new Core.Licensing.Activation();
 
             int tabletLicences = 0;
             // An invalid or empty tablet code throws when decoded; this is treated as zero field

@@ -150,7 +150,7 @@ namespace WelviMex.Views.Other_Views.Registration
 
                 DemoKey = rh.GetDemoProductKey(dr);
 
-                Garrora.Activation activation = new Garrora.Activation(companyName, DemoKey);
+                Core.Licensing.Activation activation = new Core.Licensing.Activation(companyName, DemoKey);
                 // If the key's flavour does not match, nothing is written and DemoKey stays unset,
                 // so the caller treats the request as failed.
                 if (demoFlavourCheck(activation.MinorFlavour))
@@ -171,7 +171,7 @@ namespace WelviMex.Views.Other_Views.Registration
             return result;
         }
 
-        private void WriteData(Garrora.Activation activation, string contact, string email, string tel)
+        private void WriteData(Core.Licensing.Activation activation, string contact, string email, string tel)
         {
             // Order is XML config file, then the registration settings, then the current
             // activation context.
