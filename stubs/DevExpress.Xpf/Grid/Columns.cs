@@ -113,6 +113,14 @@ namespace DevExpress.Xpf.Grid
 
     public partial class GridColumn : ColumnBase
     {
+        /// <summary>
+        /// Whether the column's cells are read only.
+        /// </summary>
+        public bool ReadOnly
+        {
+            get { return IsReadOnly; }
+            set { IsReadOnly = value; }
+        }
     }
 
     public partial class GridColumnCollection : ObservableCollection<GridColumn>

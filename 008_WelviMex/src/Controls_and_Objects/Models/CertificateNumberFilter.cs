@@ -1,5 +1,4 @@
 using Garrora.Search;
-using WelviMex.Context;
 using System.ComponentModel;
 
 namespace WelviMex.Controls_and_Objects.Models

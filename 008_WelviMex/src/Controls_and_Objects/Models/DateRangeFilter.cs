@@ -1,4 +1,3 @@
-using WelviMex.Context;
 using Core;
 using DevExpress.Xpf.Grid;
 using System;

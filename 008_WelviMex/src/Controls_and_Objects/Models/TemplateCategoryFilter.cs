@@ -1,6 +1,5 @@
 using Garrora.Data;
 using Garrora.Search;
-using WelviMex.Context;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml.Serialization;

@@ -1,8 +1,6 @@
 using Garrora;
 using Garrora.Data;
 using Garrora.Search;
-using WelviMex.Context;
-using WelviMex.Controls_and_Objects.Resources;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

@@ -1,5 +1,4 @@
 using Garrora.Search;
-using WelviMex.Context;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml.Serialization;

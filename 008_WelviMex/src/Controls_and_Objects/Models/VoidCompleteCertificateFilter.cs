@@ -1,4 +1,3 @@
-using WelviMex.Context;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Garrora.Search;

@@ -15,7 +15,6 @@ using WelviMex.Views.Certificates;
 using WelviMex.Views.Users.ContactPages;
 using WelviMex.Views.Users;
 using System.Windows.Media.Animation;
-using WelviMex.Extensions;
 
 namespace WelviMex.Controls_and_Objects.Services
 {

@@ -5,15 +5,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Garrora.Data;
 using Garrora;
-using WelviMex.Dialogs;
 using WelviMex.Models;
 using Garrora.ControlLibrary.Buttons;
 using System.ComponentModel;
-using WelviMex.Styles;
 using System.Printing;
 using Garrora.ControlLibrary.Info;
 using Garrora.ControlLibrary.Views;
-using WelviMex.ViewModels;
 using WelviMex.Helpers;
 
 namespace WelviMex.Views.Address_Book

@@ -1,6 +1,5 @@
 using Garrora.Data;
 using WelviMex.DesktopObjects;
-using WelviMex.DesktopObjects.Data;
 using Core;
 using DevExpress.Data;
 using DevExpress.Xpf.Data;

@@ -1,7 +1,6 @@
 using Garrora;
 using Garrora.Data.X;
 using Garrora.Search;
-using WelviMex.DesktopObjects.Data;
 using Core;
 using DevExpress.Xpf.Grid;
 using System;

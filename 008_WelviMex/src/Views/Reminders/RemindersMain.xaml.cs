@@ -1,5 +1,4 @@
 using Garrora.Data.X;
-using WelviMex.Controllers;
 using WelviMex.Controls_and_Objects.Models.FilterModels;
 using WelviMex.Models;
 using WelviMex.Views.Filter;
