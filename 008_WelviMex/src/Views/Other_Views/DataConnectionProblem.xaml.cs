@@ -1,7 +1,6 @@
 using System.Windows;
-using Garrora.DatabaseRetry;
+using static Garrora.DatabaseRetry;
 using Garrora.Data;
-using Garrora.DataFunctions;
 
 namespace WelviMex.Views.Other_Views
 {
@@ -49,7 +48,7 @@ namespace WelviMex.Views.Other_Views
 
         void btnSelectConnection_Click(object sender, RoutedEventArgs e)
         {
-            WindowResult = eDatabaseRetryOptions.SelectNewConnection;
+            WindowResult = eDatabaseRetryOptions.ChangeConnection;
             DialogResult = true;
         }
 
