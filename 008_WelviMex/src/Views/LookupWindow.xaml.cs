@@ -8,7 +8,7 @@ namespace WelviMex.Views
 
     using Garrora;
     using Garrora.CertificateBuilder.Core.Controls;
-    using NorvaRo.BuildCertificate.Builder;
+    using static NorvaRo.BuildCertificate.Builder;
     using NorvaRo.HelperWindow.Lookup;
     using NorvaRo.HelperWindow.ResultContainers;
     using NorvaRo.HelperWindow.Search;

@@ -9,7 +9,7 @@ using Garrora.ControlLibrary.Buttons;
 using Garrora.ControlLibrary.Panels;
 using Garrora.ControlLibrary.ProgressBars;
 using Garrora.ControlLibrary.Window;
-using Garrora.Settings;
+using static Garrora.Settings;
 using DevExpress.Xpf.Grid;
 using System;
 using System.Collections.Generic;

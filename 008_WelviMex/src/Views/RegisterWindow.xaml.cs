@@ -2,7 +2,7 @@ using Garrora;
 using Garrora.CertificateBuilder.Core.Network;
 using Garrora.ControlLibrary.Buttons;
 using Garrora.ControlLibrary.Window;
-using Garrora.Settings.Certification;
+using static Garrora.Settings.Certification;
 using Garrora.Utilities;
 using WelviMex.Controls;
 using WelviMex.Controls_and_Objects.Models;

@@ -6,7 +6,7 @@ using Garrora;
 using Garrora.TCtxUi.View;
 using Garrora.ControlLibrary.Window;
 using Garrora.CertificateBuilder.Resources;
-using Garrora.Settings;
+using static Garrora.Settings;
 using WelviMex.Controls_and_Objects.Models;
 using Garrora.CertificateBuilder.Core.Application;
 using Garrora.TCtxUi.Controllers;

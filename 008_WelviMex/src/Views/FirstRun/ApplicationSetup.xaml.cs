@@ -1,4 +1,4 @@
-using Garrora.Settings.Certification;
+using static Garrora.Settings.Certification;
 using WelviMex.Views.FirstRun.AppSetupPages;
 using System.Collections.Generic;
 using System.Windows;

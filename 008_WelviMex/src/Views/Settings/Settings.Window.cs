@@ -8,7 +8,7 @@ using WelviMex.Controls_and_Objects.Models;
 using WelviMex.Views.Settings.Controls;
 using Garrora.CertificateBuilder.Core.Application;
 using NorvaRo;
-using Garrora.Settings.Certification;
+using static Garrora.Settings.Certification;
 
 namespace WelviMex.Views.Settings
 {

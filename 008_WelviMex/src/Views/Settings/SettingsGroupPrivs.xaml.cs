@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Garrora.Data;
 using DevExpress.Xpf.Grid;
-using WelviMex.Views.UserAndGroup.PrivsControl;
+using static WelviMex.Views.UserAndGroup.PrivsControl;
 
 namespace WelviMex.Views.Settings
 {

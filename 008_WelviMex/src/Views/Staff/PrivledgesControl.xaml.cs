@@ -101,7 +101,7 @@ namespace WelviMex.Views.Staff
                 // the permission comes from the current user's setting.
                 if (Contact.User.ID != TContext.Current.UserInfo.UserID)
                 {
-                    CanChangePasswords = Settings.Certification.Common.ReadCanChangePasswords(Garrora.TContext.Current.UserInfo.UserID);
+                    CanChangePasswords = Garrora.Settings.Certification.Common.ReadCanChangePasswords(Garrora.TContext.Current.UserInfo.UserID);
                 }
                 else
                 {
@@ -181,7 +181,7 @@ namespace WelviMex.Views.Staff
             try
             {
                 var activate = new Activation();
-                var asnwer = activate.DecodeProductCode(Settings.Certification.ELLATRA.TabletLicense);
+                var asnwer = activate.DecodeProductCode(Garrora.Settings.Certification.ELLATRA.TabletLicense);
 
                 // The stored tablet licence code is decoded again after activation. For example, a
                 // count of 3 gives "We found 3."
@@ -214,7 +214,7 @@ namespace WelviMex.Views.Staff
         private void LicenceWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             //Check the server for new Licences
-            var tempActivationResponse = RestHelper.GetInstance(false).CheckForNewLicences(TContext.Current.ActivationInfo.CompanyName, TContext.Current.ActivationInfo.ActivationCode, Settings.Certification.ELLATRA.TabletLicense, Core.eMinorFlavour.ELLATRA_Tablet);
+            var tempActivationResponse = RestHelper.GetInstance(false).CheckForNewLicences(TContext.Current.ActivationInfo.CompanyName, TContext.Current.ActivationInfo.ActivationCode, Garrora.Settings.Certification.ELLATRA.TabletLicense, Core.eMinorFlavour.ELLATRA_Tablet);
             ActvationHelper.ActivateProduct(tempActivationResponse);
         }
 
@@ -232,7 +232,7 @@ namespace WelviMex.Views.Staff
         {
             if (Contact.HasUser)
             {
-                var changePasswordWindow = new ChangePasswordWindow(Settings.Users.MinimumPasswordStrength);
+                var changePasswordWindow = new ChangePasswordWindow(Garrora.Settings.Users.MinimumPasswordStrength);
                 var result = changePasswordWindow.ShowDialog();
 
                 if (result == true)

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Garrora.Skynet.Merge;
+using static Garrora.Skynet.Merge;
 using Garrora.ControlLibrary.Controls;
 using WelviMex.Controls_and_Objects.MergeService;
 using Garrora.ControlLibrary.Buttons;

@@ -6,7 +6,7 @@ using WelviMex.Controls_and_Objects.MergeService;
 using WelviMex.Controls_and_Objects.Models;
 using DevExpress.Xpf.Grid;
 using System.Collections.Generic;
-using Garrora.Skynet.Merge;
+using static Garrora.Skynet.Merge;
 using NorvaRo;
 using Garrora.Data;
 

@@ -12,7 +12,7 @@ using Garrora.Data;
 using WelviMex.Controls_and_Objects;
 using Core;
 using WelviMex.Controls_and_Objects.Services.Sync;
-using Garrora.Settings.Certification;
+using static Garrora.Settings.Certification;
 using Garrora;
 
 #endregion

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using Garrora;
 using Garrora.Admin;
 using Garrora.Data;
-using Garrora.TConst;
+using static Garrora.TConst;
 using WelviMex.Models;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
