@@ -299,7 +299,7 @@ namespace WelviMex.Views
                     {
                         RequestingApplicationFlavour = TContext.Current.ApplicationFlavour.Minor,
                         Base64Data = Base64Data,
-                        ClientID = Skynet.getSkynetGUID(Garrora.Skynet.Sync.eSync.Certificates, Skynet.ActualSyncVersion),
+                        ClientID = Skynet.getSkynetGUID(Garrora.Skynet.Sync.eSync.ELLATRACertificates, Skynet.ActualSyncVersion),
                         CompanyName = productInformation.CompanyName,
                         ProductCode = productInformation.ProductCode
                     });

@@ -139,7 +139,7 @@ namespace WelviMex.Views
         private string GeneratePIN()
         {
             // eSync_Force is passed to every Sync instance created in this window.
-            return new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.eSync_Force).GeneratePair();
+            return new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates).GeneratePair();
         }
 
         private void displayPIN(string pairCode)
@@ -188,7 +188,7 @@ namespace WelviMex.Views
 
         private Tuple<string, string> GetExistingPIN()
         {
-            var sync = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.eSync_Force);
+            var sync = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates);
             string sCurrentPairCode = sync.GetCurrentPairCode();
             string currentPairCodeExpiry = sync.GetCurrentPairCodeExpiry();
             // An empty or null current code is replaced with "00000" and does not set
@@ -238,7 +238,7 @@ namespace WelviMex.Views
 
         private void BkWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            var sync = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.eSync_Force);
+            var sync = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates);
             e.Result = sync.SendUsers(true, true);
         }
 

@@ -179,7 +179,7 @@ namespace WelviMex.Views.DBDesigner
             // Save through SelectedDataItem_OnStateChange.
             if (e.PropertyName == "PROPERTY_MAP_VISTUAL_PROPERTY")
             {
-                SelectedDataItem?.AuxData.ChangeState(eState.msUpdate);
+                SelectedDataItem?.AuxData.ChangeState(eState.Edit);
             }
             // Every canvas property change, Zoom included, is passed on as a change of this
             // window.
@@ -277,8 +277,8 @@ namespace WelviMex.Views.DBDesigner
             {
                 if (item != null)
                 {
-                    btnSave.IsEnabled = item.State == eState.msUpdate;
-                    btnNewLibraryItem.IsEnabled = item.State == eState.msBrowse;
+                    btnSave.IsEnabled = item.State == eState.Edit;
+                    btnNewLibraryItem.IsEnabled = item.State == eState.View;
                     btnNewBoard.IsEnabled = true;
                 }
                 else
@@ -604,7 +604,7 @@ namespace WelviMex.Views.DBDesigner
         /// </summary>
         private void GvAuxData_FocusedRowHandleChanging(object sender, FocusedRowHandleChangingEventArgs e)
         {
-            if (SelectedDataItem != null && SelectedDataItem.AuxData.State == eState.msUpdate)
+            if (SelectedDataItem != null && SelectedDataItem.AuxData.State == eState.Edit)
             {
                 if (MessageBox.Show("Would you like to save the changes to the current distribution board designer?", "Save Changes", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {

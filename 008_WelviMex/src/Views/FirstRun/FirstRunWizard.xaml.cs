@@ -74,9 +74,9 @@ namespace WelviMex.Views.FirstRun
 
             WizardPages.Add(fts);
 
-            // The device sync pages are added only in SERVERLESS mode; otherwise the wizard ends
+            // The device sync pages are added only in Device mode; otherwise the wizard ends
             // after the template pages.
-            if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.SERVERLESS)
+            if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Device)
             {
                 FirstDeviceSyncQuestion fdsq = new FirstDeviceSyncQuestion();
                 fdsq.Init(Model);

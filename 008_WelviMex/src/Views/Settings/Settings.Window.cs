@@ -112,8 +112,8 @@ namespace WelviMex.Views.Settings
                 action.Selected = true;
             };
 
-            // Any mode other than Certification gets the Database page alone.
-            if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Certification)
+            // Any mode other than Office gets the Database page alone.
+            if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Office)
             {
                 SettingsModels.Add(new SettingsMenuItemModel(OnGarroraAction)
                 {

@@ -111,8 +111,8 @@ namespace WelviMex.Views.Settings
             }
 
             // Both SQL upgrade buttons appear only for a SQL Server database in Admin mode.
-            btnSQLUpgradeInstall.Visibility = (Garrora.TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer && App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Admin ? Visibility.Visible : Visibility.Collapsed);
-            btnSQLUpgradeChoose.Visibility = (Garrora.TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer && App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Admin ? Visibility.Visible : Visibility.Collapsed);
+            btnSQLUpgradeInstall.Visibility = (Garrora.TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer && App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office ? Visibility.Visible : Visibility.Collapsed);
+            btnSQLUpgradeChoose.Visibility = (Garrora.TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer && App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office ? Visibility.Visible : Visibility.Collapsed);
         }
 
         public void CancelSettings()
@@ -217,7 +217,7 @@ namespace WelviMex.Views.Settings
 
             LastBackupDateTime = Garrora.Settings.Backup.LastDatabaseBackup?.ToString("g") ?? "Never";
             NextBackupDateTime = Garrora.Settings.Backup.NextDatabaseBackupDue?.ToString("g") ?? "Never";
-            if (b.BackupResult == Garrora.Backup.eBackupResult.OK)
+            if (b.BackupResult == Garrora.Backup.eBackupResult.Okay)
             {
                 // The folder shown combines the chosen location with the backup subpath.
                 System.Windows.MessageBox.Show("Backup complete.\n\r\n\rPlease check in " + Core.cUtils.ToPath(ServerBackUpLocation, Garrora.Backup.GetBackUpPath) + " to confirm successful database backup.", "Backup");

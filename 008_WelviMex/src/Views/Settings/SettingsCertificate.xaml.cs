@@ -52,9 +52,9 @@ namespace WelviMex.Views.Settings
         public SettingsCertificate()
         {
             InitializeComponent();
-            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Remote)
+            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device)
             {
-                // Selecting a card collapses this tab again in Remote mode.
+                // Selecting a card collapses this tab again in Device mode.
                 tiReminders2.Visibility = Visibility.Hidden;
             }
 
@@ -172,7 +172,7 @@ namespace WelviMex.Views.Settings
                     {
                         SelectedWrapper.OnDataChanged = new CertSettingwrapper.HasDataChangedHandler(OnSettingsChanged);
                     }
-                    if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Remote)
+                    if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device)
                     {
                         this.tiReminders2.Visibility = Visibility.Collapsed;
                         this.tiCertificateSettings.Visibility = Visibility.Visible;

@@ -67,7 +67,7 @@ namespace WelviMex.Views.Settings
         {
             // A fresh company is read without a lock on every load. Assigning the field raises no
             // OwnerCompany change, and the handler is attached to each new instance.
-            this._OwnerCompany = new Garrora.Data.TCompany(Garrora.Data.TOwnerCompany.GetID(), Garrora.Data.TBase.eReadOptions.NoLock);
+            this._OwnerCompany = new Garrora.Data.TCompany(Garrora.Data.TOwnerCompany.GetID(), Garrora.Data.TBase.DefaultReadOption);
             this._OwnerCompany.UseINotifyPropertyChanged = true;
             this._OwnerCompany.PropertyChanged += new PropertyChangedEventHandler(OwnerCompany_PropertyChanged);
             LogoManager.LoadLogoFromDB();

@@ -114,7 +114,7 @@ namespace WelviMex.Views.Settings
             try
             {
 
-                Garrora.Skynet.Sync sk = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.SEND_USERS);
+                Garrora.Skynet.Sync sk = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates);
 
                 e.Result = sk.SendUsers(true, true);
             }

@@ -170,7 +170,7 @@ namespace WelviMex.Views.Staff
 
             newItem.ContactID = _Contact.ID;
             newItem.AbsentDate = DateTime.Now;
-            newItem.AbsentDuration = TStaffAbsent.eAbsentDuration.FullDay;
+            newItem.AbsentDuration = TStaffAbsent.eAbsentDuration.AllDay;
 
             newItem.Add();
             // The new absence is added to the view's list before the dialog opens, so it is

@@ -169,7 +169,7 @@ namespace WelviMex.Views.Staff
 
             newItem.ContactID = _Contact.ID;
             newItem.VacationDate = DateTime.Now;
-            newItem.VacationDuration = TStaffVacation.eVacationDuration.FullDay;
+            newItem.VacationDuration = TStaffVacation.eVacationDuration.AllDay;
 
             newItem.Add();
             // The holiday is placed in the view's list before the dialog opens. A false dialog

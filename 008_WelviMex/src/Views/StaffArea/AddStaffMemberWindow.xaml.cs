@@ -136,7 +136,7 @@ namespace WelviMex.Views.StaffArea
                 }
                 else
                 {
-                    PasswordStrength = TPasswordPolicy.ePasswordStrength.Empty;
+                    PasswordStrength = TPasswordPolicy.ePasswordStrength.Unknowable;
                 }
                 // The text and Ok properties are computed, so they are raised by hand after the
                 // strength changes.
@@ -153,7 +153,7 @@ namespace WelviMex.Views.StaffArea
             {
                 get
                 {
-                    if (this._PWStrength == TPasswordPolicy.ePasswordStrength.Undefined)
+                    if (this._PWStrength == TPasswordPolicy.ePasswordStrength.Unknowable)
                     {
                         this._PWStrength = Garrora.Settings.Users.MinimumPasswordStrength;
                     }
@@ -166,7 +166,7 @@ namespace WelviMex.Views.StaffArea
             {
                 get
                 {
-                    if (this._PWStrength == TPasswordPolicy.ePasswordStrength.Undefined)
+                    if (this._PWStrength == TPasswordPolicy.ePasswordStrength.Unknowable)
                     {
                         this._PWStrength = Garrora.Settings.Users.MinimumPasswordStrength;
                     }

@@ -1,9 +1,6 @@
 namespace WelviMex.Views.StaffArea {
 	using Garrora.Data;
-	using Garrora.Interface;
 	using WelviMex.Models;
-	using WelviMex.ViewModels;
-	using Licensing;
 	using System;
 	using System.Collections.Generic;
 	using System.ComponentModel;
@@ -99,7 +96,7 @@ namespace WelviMex.Views.StaffArea {
 			// This sets the message for the starting selection. The metric is logged only if that
 			// selection is already over the allowance.
 			this.OnSyncStatusChanged();
-			if(!this.LicenceFixed) Garrora.Metrics.Log("TABLET_LICENCE_EXCEEDED",Garrora.Metrics.eMetrics.WARNING,"");
+			if(!this.LicenceFixed) Garrora.Metrics.Log("TABLET_LICENCE_EXCEEDED",Garrora.Metrics.eMetrics.Company,"");
 		}
 		/*<summary>Handle a licence being toggled</summary>*/
 		private void OnSyncStatusChanged() {

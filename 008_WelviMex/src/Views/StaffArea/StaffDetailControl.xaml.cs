@@ -95,9 +95,9 @@ namespace WelviMex.Views.StaffArea
                         staffNotes = new GarroraWPFNotesControl();
                     }
 
-                    // Notes can be edited only in Training application mode; in every other mode
+                    // Notes can be edited only in Office application mode; in every other mode
                     // they are read-only.
-                    staffNotes.IsEnabled = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Training;
+                    staffNotes.IsEnabled = App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office;
 
                     staffNotes.SetDataBinding(StaffModel.Contact, "Notes");
 

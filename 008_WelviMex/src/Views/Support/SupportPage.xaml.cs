@@ -65,8 +65,8 @@ namespace WelviMex.Views.Support
             HideScriptErrors(this.WebBrowser, true);
 
 
-            // The shop button appears only in client mode.
-            bool isClientBuild = ( App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Client );
+            // The shop button appears only in Office mode.
+            bool isClientBuild = ( App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office );
 
             btnBuy.Visibility = isClientBuild ? Visibility.Visible : Visibility.Collapsed;
 

@@ -15,7 +15,7 @@ namespace WelviMex.Views.Sync
 
         public static readonly DependencyProperty MergeStatusProperty =
             DependencyProperty.Register("MergeStatus", typeof(Garrora.Data.TCertificateData.eMergingStatus), typeof(ListStatusControl),
-            new FrameworkPropertyMetadata(Garrora.Data.TCertificateData.eMergingStatus.eMergingStatusNone, new PropertyChangedCallback(DPPropertychanged)));
+            new FrameworkPropertyMetadata(Garrora.Data.TCertificateData.eMergingStatus.None, new PropertyChangedCallback(DPPropertychanged)));
 
         /// <summary>
         /// The registered name must match the CertificateColour property so XAML can bind to it;
@@ -82,25 +82,25 @@ namespace WelviMex.Views.Sync
         {
             switch (ms)
             {
-                case Garrora.Data.TCertificateData.eMergingStatus.EMergingUpdatedFromSync:
+                case Garrora.Data.TCertificateData.eMergingStatus.Complete:
                     // TryFindResource returns null when the key is not found, which leaves the
                     // icon empty rather than throwing.
                     StatusGeometry = TryFindResource("MergeTick") as PathGeometry;
                     setControlVisible(canvasIcon.Name);
                     break;
-                case Garrora.Data.TCertificateData.eMergingStatus.eMergingNoChange:
+                case Garrora.Data.TCertificateData.eMergingStatus.Error:
                     StatusGeometry = TryFindResource("MergeCross") as PathGeometry;
                     setControlVisible(canvasIcon.Name);
                     break;
                 // StatusGeometry is left unchanged here because the progress ring replaces the
                 // icon.
-                case Garrora.Data.TCertificateData.eMergingStatus.eMergingProcessing:
+                case Garrora.Data.TCertificateData.eMergingStatus.Working:
                     setControlVisible(pbMain.Name);
                     break;
-                case Garrora.Data.TCertificateData.eMergingStatus.eMergingchangedlocaly:
+                case Garrora.Data.TCertificateData.eMergingStatus.Open:
                     setControlVisible(open.Name);
                     break;
-                // This covers None, NotStarted and any other status.
+                // This covers None and any other status.
                 default:
                     setControlVisible(blob.Name);
                     break;
@@ -128,7 +128,7 @@ namespace WelviMex.Views.Sync
             DataContext = this;
             // Setting the default value raises no change callback, so this call is what hides all
             // but one child at start.
-            setStatusGeom(Garrora.Data.TCertificateData.eMergingStatus.eMergingStateNotStarted);
+            setStatusGeom(Garrora.Data.TCertificateData.eMergingStatus.None);
         }
     }
 }

@@ -57,11 +57,8 @@ namespace WelviMex.Views.Sync
 
                 if (queueID > 0)
                 {
-                    // we specify we want to READ ONLY, as we are making changes. We need those changes committed
-                    // via the application
                     // hydrate the actual DB item, and not simply a previously allocated object
-                    this.DBItem = (T)Activator.CreateInstance(mergeItem.DBObjectType, queueID, TBase.eReadOptions.READ_ONLY |
-                                                                                           TBase.eReadOptions.READ_QUIET);
+                    this.DBItem = (T)Activator.CreateInstance(mergeItem.DBObjectType, queueID, TBase.DefaultReadOption);
                     // Only types that implement IDuplicateCheck can report duplicates; for any
                     // other type DBItem is loaded but both lists stay empty.
                     if (this.DBItem != null && this.DBItem is Garrora.Data.IDuplicateCheck<T>)

@@ -150,9 +150,9 @@ namespace WelviMex.Views.Sync
         private void DuplicateCheckWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             List<TCompany> PreloadedCompanies = new List<TCompany>();
-            // Companies are only preloaded for MsCompact or SQL major version below 10. Otherwise
+            // Companies are only preloaded for Access or SQL major version below 10. Otherwise
             // the checker gets an empty list.
-            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.MsCompact ||
+            if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.Access ||
                 Sql.GetSQLMajorVersion() < 10)
             {
                 PreloadedCompanies = TCompany.GetList(false);

@@ -74,10 +74,10 @@ namespace WelviMex.Views.Sync
                             // The record is re-read by ID, ignoring rights. If it is missing,
                             // RecordNotFoundException is caught below and the failure message is
                             // shown.
-                            userInfo = new TUser(userInfo.ID, TBase.eReadOptions.eIgnoreRights);
+                            userInfo = new TUser(userInfo.ID, TBase.DefaultReadOption);
                             userInfo.UseLockingForThisObject = false;
                             userInfo.Queued = false;
-                            userInfo.UserType = TUser.eUserTypes.operative;
+                            userInfo.ForeignTable = TContact.DatabaseTableName;
                             userInfo.UserName = userName;
                             userInfo.Password = passWord;
                             userInfo.Update();
