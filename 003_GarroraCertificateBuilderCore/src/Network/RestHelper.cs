@@ -81,6 +81,39 @@ namespace Garrora.CertificateBuilder.Core.Network
             return Execute<CertificateValidationResponse>(restRequest);
         }
 
+        /// <summary>
+        /// Hands the local numbers to the number service; its reply holds the numbers it took
+        /// (CreatedOnServer) and whether cloud numbering is on.
+        /// </summary>
+        public CertificateNumberUpload UploadClientCertificatesForConversion(CertificateNumberUpload upload)
+        {
+            RestRequest request = new RestRequest("certificates/uploadnumbers", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(upload);
+
+            return Execute<CertificateNumberUpload>(request);
+        }
+
+        public class ShellAccessData
+        {
+            public string AccessCode { get; set; }
+            public bool Granted { get; set; }
+        }
+
+        /// <summary>
+        /// Asks the support service whether the access code opens the support shell; only a
+        /// reply that grants it does.
+        /// </summary>
+        public bool CheckShellAccess(string accessCode)
+        {
+            RestRequest request = new RestRequest("support/shellaccess", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(new ShellAccessData { AccessCode = accessCode });
+
+            ShellAccessData reply = Execute<ShellAccessData>(request);
+            return reply != null && reply.Granted;
+        }
+
         private T Execute<T>(RestRequest request) where T : class
         {
             if (string.IsNullOrWhiteSpace(_serviceUrl))

@@ -294,7 +294,7 @@ namespace WelviMex.Views
             // with a full company, address and contact set, not just the values for this step.
             if (address != null && this.ParentControl.DBObjectType == "TAddress")
             {
-                TAddress addy = new TAddress(address.ID);
+                TAddress addy = new TAddress(address.ID, TBase.DefaultReadOption);
                 AddSiteResult addSiteResults = new AddSiteResult
                 {
                     Company = addy.Company,

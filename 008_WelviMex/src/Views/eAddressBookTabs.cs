@@ -4,7 +4,6 @@ using WelviMex.Controls_and_Objects;
 using System.Windows;
 using WelviMex.Models;
 using Garrora.Search;
-using Garrora.Data.Logging.Views.CertificationWatchdog;
 
 namespace WelviMex.Views
 {

@@ -43,5 +43,26 @@ namespace Garrora.Messaging
                 return false;
             }
         }
+
+        /// <summary>
+        /// The account's credits as the gateway counts them; -1 when the gateway could not be
+        /// asked (ErrorMessage says why).
+        /// </summary>
+        public int RemainingSMSCredits(string userName, string password)
+        {
+            try
+            {
+                TSOAPUser user = new TSOAPUser { username = userName, password = password };
+                using (TSMSSOAPService service = new TSMSSOAPService())
+                {
+                    return service.checkSMS(user);
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage = ex.Message;
+                return -1;
+            }
+        }
     }
 }

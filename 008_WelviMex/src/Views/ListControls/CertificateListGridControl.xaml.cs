@@ -85,6 +85,13 @@ namespace WelviMex.Views.ListControls
                 }
             }
         }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void RaisePropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         #region Grid Events
         public delegate void OnRowDoubleClickedHandler(IXCertificateData selectedCert);
         public event OnRowDoubleClickedHandler OnRowDoubleClicked;

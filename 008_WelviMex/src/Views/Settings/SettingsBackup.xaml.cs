@@ -240,7 +240,7 @@ namespace WelviMex.Views.Settings
 
         private void btn_DatabaseConnections_Click(object sender, RoutedEventArgs e)
         {
-            Views.Other_Views.DatabaseConnection.DBConfig _dbc = new Other_Views.DatabaseConnection.DBConfig();
+            WelviMex.DatabaseConnection.SelectDatabaseConnection _dbc = new WelviMex.DatabaseConnection.SelectDatabaseConnection(Garrora.TDbConfig.KnownConnectionSpecs(true));
             _dbc.Show();
         }
 

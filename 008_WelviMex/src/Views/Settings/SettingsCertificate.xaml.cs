@@ -92,7 +92,7 @@ namespace WelviMex.Views.Settings
             // SchemaGuid. Later records for the same schema are deserialized into the existing
             // wrapper.
             records.AddRange(TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.CertificateSetting));
-            records.AddRange(TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.ReminderSettings));
+            records.AddRange(TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.CertReminderSettings));
 
             List<CertSettingwrapper> list = new List<CertSettingwrapper>();
             try

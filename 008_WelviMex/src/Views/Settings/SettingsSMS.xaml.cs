@@ -71,11 +71,11 @@ namespace WelviMex.Views.Settings
                 {
                     SMS s = new SMS();
                     int credits = s.RemainingSMSCredits(UserName, Password);
-                    // -1 from the service marks a failed lookup. LastError is written to the
+                    // -1 from the service marks a failed lookup. ErrorMessage is written to the
                     // console and the -1 is still returned as the displayed text.
                     if (credits == -1)
                     {
-                        System.Console.WriteLine("An error occured, error was: " + s.LastError);
+                        System.Console.WriteLine("An error occured, error was: " + s.ErrorMessage);
                     }
                     else
                     {

@@ -1,13 +1,9 @@
 using Garrora.ControlLibrary.Window;
-using Garrora.BUtils;
 using NorvaRo;
-using DevExpress.Xpf.RichEdit;
 using Garrora.Data;
 using System.Windows;
-using Garrora.ControlLibrary.Controls;
 using DevExpress.Xpf.Grid;
 using Garrora.Skynet;
-using WelviMex.Controls_and_Objects.MergeService;
 using System.Windows.Controls;
 
 namespace WelviMex.Views.Sync

@@ -98,15 +98,15 @@ namespace WelviMex.Views.Staff.Windows {
 		/// </summary>
 		public void ApplyDates() {
 			switch(this.Holiday.VacationDuration) {
-				case TStaffVacation.eVacationDuration.FULL_DAY:
+				case TStaffVacation.eVacationDuration.AllDay:
 					this.Holiday.StartTime = new DateTime(this.StartDate.Year,this.StartDate.Month,this.StartDate.Day,this._Contact.WorkStartTime.Hour,this._Contact.WorkStartTime.Minute,0);
 					this.Holiday.EndTime = new DateTime(this.EndDate.Year,this.EndDate.Month,this.EndDate.Day,this._Contact.WorkEndTime.Hour,this._Contact.WorkEndTime.Minute,0);
 					break;
-				case TStaffVacation.eVacationDuration.MORNING:
+				case TStaffVacation.eVacationDuration.AM:
 					this.Holiday.StartTime = new DateTime(this.StartDate.Year,this.StartDate.Month,this.StartDate.Day,this._Contact.WorkStartTime.Hour,this._Contact.WorkStartTime.Minute,0);
 					this.Holiday.EndTime = new DateTime(this.EndDate.Year,this.EndDate.Month,this.EndDate.Day,this._Contact.LunchStartTime.Hour,this._Contact.LunchStartTime.Minute,0);
 					break;
-				case TStaffVacation.eVacationDuration.AFTERNOON:
+				case TStaffVacation.eVacationDuration.PM:
 					this.Holiday.StartTime = new DateTime(this.StartDate.Year,this.StartDate.Month,this.StartDate.Day,this._Contact.LunchEndTime.Hour,this._Contact.LunchEndTime.Minute,0);
 					this.Holiday.EndTime = new DateTime(this.EndDate.Year,this.EndDate.Month,this.EndDate.Day,this._Contact.WorkEndTime.Hour,this._Contact.WorkEndTime.Minute,0);
 					break;
