@@ -8,7 +8,7 @@ using WelviMex.Controls_and_Objects.Models;
 using WelviMex.Views.Settings.Controls;
 using Garrora.CertificateBuilder.Core.Application;
 using NorvaRo;
-using Garrora.Settings.Certification;
+using static Garrora.Settings.Certification;
 
 namespace WelviMex.Views.Settings
 {
@@ -112,8 +112,8 @@ namespace WelviMex.Views.Settings
                 action.Selected = true;
             };
 
-            // Any mode other than Certification gets the Database page alone.
-            if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Certification)
+            // Any mode other than Office gets the Database page alone.
+            if (App.ApplicationContainer.ApplicationMode == ApplicationCommon.eApplicationMode.Office)
             {
                 SettingsModels.Add(new SettingsMenuItemModel(OnGarroraAction)
                 {

@@ -52,9 +52,9 @@ namespace WelviMex.Views.Settings
         public SettingsCertificate()
         {
             InitializeComponent();
-            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Remote)
+            if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device)
             {
-                // Selecting a card collapses this tab again in Remote mode.
+                // Selecting a card collapses this tab again in Device mode.
                 tiReminders2.Visibility = Visibility.Hidden;
             }
 
@@ -92,7 +92,7 @@ namespace WelviMex.Views.Settings
             // SchemaGuid. Later records for the same schema are deserialized into the existing
             // wrapper.
             records.AddRange(TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.CertificateSetting));
-            records.AddRange(TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.ReminderSettings));
+            records.AddRange(TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.CertReminderSettings));
 
             List<CertSettingwrapper> list = new List<CertSettingwrapper>();
             try
@@ -172,7 +172,7 @@ namespace WelviMex.Views.Settings
                     {
                         SelectedWrapper.OnDataChanged = new CertSettingwrapper.HasDataChangedHandler(OnSettingsChanged);
                     }
-                    if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Remote)
+                    if (App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Device)
                     {
                         this.tiReminders2.Visibility = Visibility.Collapsed;
                         this.tiCertificateSettings.Visibility = Visibility.Visible;
