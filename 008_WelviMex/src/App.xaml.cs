@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Threading;
 
-using CertificateBuilder.Core.Helpers;
 
 using NorvaRo;
 using NorvaRo.Helpers;
@@ -19,9 +18,7 @@ using Garrora.ControlLibrary;
 using Garrora.Data;
 using Garrora.Data.X;
 using Garrora.Data_Classes.X.Interfaces;
-using Garrora.Data.Databases;
 using Garrora.Skynet;
-using NorvaRo.Controls.Core;
 using System.Dynamic;
 using NorvaRo.GeneralControls.Design;
 using WelviMex.Controls_and_Objects.Models;
@@ -231,7 +228,7 @@ namespace WelviMex
 			{
 				try
 				{
-					TAudit.Write(Garrora.TConst.eAuditLevel.Fatal, Garrora.TConst.AuditType.Internal, "App.xaml.cs::App_DispatcherUnhandledException (catch), ex1=" + e.Exception.Message + " ex2=" + exd.Message);
+					TAudit.Write(Garrora.TConst.eAuditLevel.Error, Garrora.TConst.AuditType.General, "App.xaml.cs::App_DispatcherUnhandledException (catch), ex1=" + e.Exception.Message + " ex2=" + exd.Message);
 				}
 				catch { }
 
@@ -243,7 +240,7 @@ namespace WelviMex
 			{
 				try
 				{
-					TAudit.Write(Garrora.TConst.eAuditLevel.Fatal, Garrora.TConst.AuditType.Internal, "Error occured in UIThreadException. User selected Abort. Garrora Certification closing. ex=" + e.Exception.Message);
+					TAudit.Write(Garrora.TConst.eAuditLevel.Error, Garrora.TConst.AuditType.General, "Error occured in UIThreadException. User selected Abort. Garrora Certification closing. ex=" + e.Exception.Message);
 				}
 				catch { }
 
@@ -254,7 +251,7 @@ namespace WelviMex
 			{
 				try
 				{
-					TAudit.Write(Garrora.TConst.eAuditLevel.Fatal, Garrora.TConst.AuditType.Internal, "Error occured in UIThreadException. User selected Ignore. ex=" + e.Exception.Message);
+					TAudit.Write(Garrora.TConst.eAuditLevel.Error, Garrora.TConst.AuditType.General, "Error occured in UIThreadException. User selected Ignore. ex=" + e.Exception.Message);
 				}
 				catch { }
 
@@ -342,7 +339,7 @@ namespace WelviMex
 			{
 				if (bOject != null)
 				{
-					if (bOject.IdentityInsertMode != TBase.eIdentityInsertMode.IdentityInsert)
+					if (bOject.IdentityInsertMode != TBase.eIdentityInsertMode.On)
 					{
 						if (bOject.PreviouslyAllocatedID == 0 || bOject.PreviouslyAllocatedID == -1)
 						{

@@ -7,6 +7,7 @@ using System.Windows;
 using WelviMex.Loader;
 using WelviMex.Utilities;
 using Garrora;
+using Core.Licensing;
 using GarroraDataObjects = Garrora.Data;
 using NorvaRo.Helpers;
 
@@ -1227,7 +1228,7 @@ namespace WelviMex
                         }
                         catch
                         {
-                            Garrora.Data.TAudit.Write(Garrora.TConst.AuditType.DatabaseUpdate, "Failed to clean up data defaults for " + table);
+                            Garrora.Data.TAudit.Write(Garrora.TConst.AuditType.Initialization, "Failed to clean up data defaults for " + table);
                         }
                     }
                 }

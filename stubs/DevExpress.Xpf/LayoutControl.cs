@@ -47,10 +47,16 @@ namespace DevExpress.Xpf.LayoutControl
     {
     }
 
-    public class DockLayoutControl : DockPanel
+    /// <summary>
+    /// A panel (not a DockPanel, whose own SetDock would make the attached Dock ambiguous to XAML)
+    /// that docks its children in order: Left/Top/Right/Bottom take that side of what is left,
+    /// Client (and None) children fill what is left after all the docked ones.
+    /// </summary>
+    public class DockLayoutControl : Panel
     {
         public static readonly DependencyProperty DockProperty =
-            DependencyProperty.RegisterAttached("Dock", typeof(Dock), typeof(DockLayoutControl), new PropertyMetadata(Dock.None, OnDockChanged));
+            DependencyProperty.RegisterAttached("Dock", typeof(Dock), typeof(DockLayoutControl),
+                new FrameworkPropertyMetadata(Dock.None, FrameworkPropertyMetadataOptions.AffectsParentMeasure));
 
         public static Dock GetDock(UIElement element)
         {
@@ -62,35 +68,88 @@ namespace DevExpress.Xpf.LayoutControl
             element.SetValue(DockProperty, value);
         }
 
-        /// <summary>
-        /// Left/Top/Right/Bottom dock the child to that side; Client (and None) fill: the DockPanel
-        /// gives the last child what is left, so a Client child is moved to the end.
-        /// </summary>
-        private static void OnDockChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        protected override Size MeasureOverride(Size availableSize)
         {
-            switch ((Dock)e.NewValue)
+            double usedWidth = 0, usedHeight = 0, maxWidth = 0, maxHeight = 0;
+            foreach (UIElement child in OrderedChildren())
             {
-                case Dock.Left: d.SetValue(DockPanel.DockProperty, System.Windows.Controls.Dock.Left); break;
-                case Dock.Top: d.SetValue(DockPanel.DockProperty, System.Windows.Controls.Dock.Top); break;
-                case Dock.Right: d.SetValue(DockPanel.DockProperty, System.Windows.Controls.Dock.Right); break;
-                case Dock.Bottom: d.SetValue(DockPanel.DockProperty, System.Windows.Controls.Dock.Bottom); break;
-                default: d.ClearValue(DockPanel.DockProperty); break;
-            }
-        }
-
-        protected override void OnInitialized(System.EventArgs e)
-        {
-            base.OnInitialized(e);
-            for (int i = 0; i < Children.Count - 1; i++)
-            {
-                UIElement child = Children[i];
-                if (GetDock(child) == Dock.Client)
+                Size left = new Size(System.Math.Max(0, availableSize.Width - usedWidth), System.Math.Max(0, availableSize.Height - usedHeight));
+                child.Measure(left);
+                Size wanted = child.DesiredSize;
+                switch (GetDock(child))
                 {
-                    Children.RemoveAt(i);
-                    Children.Add(child);
-                    break;
+                    case Dock.Left:
+                    case Dock.Right:
+                        maxHeight = System.Math.Max(maxHeight, usedHeight + wanted.Height);
+                        usedWidth += wanted.Width;
+                        break;
+                    case Dock.Top:
+                    case Dock.Bottom:
+                        maxWidth = System.Math.Max(maxWidth, usedWidth + wanted.Width);
+                        usedHeight += wanted.Height;
+                        break;
+                    default:
+                        maxWidth = System.Math.Max(maxWidth, usedWidth + wanted.Width);
+                        maxHeight = System.Math.Max(maxHeight, usedHeight + wanted.Height);
+                        break;
                 }
             }
+            return new Size(System.Math.Max(maxWidth, usedWidth), System.Math.Max(maxHeight, usedHeight));
+        }
+
+        protected override Size ArrangeOverride(Size finalSize)
+        {
+            Rect rest = new Rect(finalSize);
+            foreach (UIElement child in OrderedChildren())
+            {
+                Size wanted = child.DesiredSize;
+                switch (GetDock(child))
+                {
+                    case Dock.Left:
+                        double lw = System.Math.Min(wanted.Width, rest.Width);
+                        child.Arrange(new Rect(rest.X, rest.Y, lw, rest.Height));
+                        rest = new Rect(rest.X + lw, rest.Y, rest.Width - lw, rest.Height);
+                        break;
+                    case Dock.Right:
+                        double rw = System.Math.Min(wanted.Width, rest.Width);
+                        child.Arrange(new Rect(rest.Right - rw, rest.Y, rw, rest.Height));
+                        rest = new Rect(rest.X, rest.Y, rest.Width - rw, rest.Height);
+                        break;
+                    case Dock.Top:
+                        double th = System.Math.Min(wanted.Height, rest.Height);
+                        child.Arrange(new Rect(rest.X, rest.Y, rest.Width, th));
+                        rest = new Rect(rest.X, rest.Y + th, rest.Width, rest.Height - th);
+                        break;
+                    case Dock.Bottom:
+                        double bh = System.Math.Min(wanted.Height, rest.Height);
+                        child.Arrange(new Rect(rest.X, rest.Bottom - bh, rest.Width, bh));
+                        rest = new Rect(rest.X, rest.Y, rest.Width, rest.Height - bh);
+                        break;
+                    default:
+                        child.Arrange(rest);
+                        break;
+                }
+            }
+            return finalSize;
+        }
+
+        /// <summary>
+        /// The docked children in their order, then the filling ones.
+        /// </summary>
+        private System.Collections.Generic.List<UIElement> OrderedChildren()
+        {
+            var docked = new System.Collections.Generic.List<UIElement>();
+            var filling = new System.Collections.Generic.List<UIElement>();
+            foreach (UIElement child in InternalChildren)
+            {
+                Dock dock = GetDock(child);
+                if (dock == Dock.Client || dock == Dock.None)
+                    filling.Add(child);
+                else
+                    docked.Add(child);
+            }
+            docked.AddRange(filling);
+            return docked;
         }
     }
 }

@@ -1,4 +1,4 @@
-using Garrora.DatabaseRetry;
+using static Garrora.DatabaseRetry;
 using WelviMex.Views;
 using WelviMex.Views.Other_Views;
 using System.Windows;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Garrora.Data;
+using Core.Licensing;
 using Garrora.Data.SchemaManagement;
 using Errors = Core.Db.Errors;
 

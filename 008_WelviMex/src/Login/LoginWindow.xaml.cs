@@ -88,7 +88,7 @@ namespace WelviMex.Login
 
         /// <summary>
         /// Lists only users who are not suspended, are not Service users and have
-        /// CERTIFICATION_ACCESS. An existing collection is cleared instead of replaced, which keeps
+        /// CertCanUseOffice. An existing collection is cleared instead of replaced, which keeps
         /// the instance the combo box is bound to.
         /// </summary>
         private void RefreshUsers()
@@ -102,7 +102,7 @@ namespace WelviMex.Login
             var newList = new List<TUser>();
             foreach (var item in userList)
             {
-                if (item.HasPrivilege(TConst.ePriv.CERTIFICATION_ACCESS))
+                if (item.HasPrivilege(TConst.ePriv.CertCanUseOffice))
                 {
                     // A user whose Link is not a TContact is listed, because employment can only
                     // be checked through a contact.

@@ -44,6 +44,11 @@ namespace Garrora.Data
             public string Message { get; private set; }
             public Errors Error { get; private set; }
 
+            /// <summary>
+            /// The data version change (its hash) the result is about; empty for schema results.
+            /// </summary>
+            public string DataVersionReferingTo { get; set; } = string.Empty;
+
             public RestructureSingleResult(eRestructureResultType resultType, string message, Errors error)
             {
                 ResultType = resultType;

@@ -1675,6 +1675,8 @@ namespace Garrora.Data
             None = 0,
             Company = 1,
             Contact = 2,
+            // A service account that runs the program's own tasks; log-in lists leave it out.
+            Service = 3,
         }
 
         

@@ -17,7 +17,7 @@ namespace WelviMex.Utilities.SplashScreen
         {
             this.Loader = Loader;
             InitializeComponent();
-            cbUsers.ItemsSource = TUser.GetList().FindAll(o => !o.IsSuspended && o.UserType != TUser.eUserTypes.Service && o.HasPrivilege(TConst.ePriv.CERTIFICATION_ACCESS) && !((o.Link as TContact)?.NoLongerEmployed ?? false));
+            cbUsers.ItemsSource = TUser.GetList().FindAll(o => !o.IsSuspended && o.UserType != TUser.eUserTypes.Service && o.HasPrivilege(TConst.ePriv.CertCanUseOffice) && !((o.Link as TContact)?.NoLongerEmployed ?? false));
         }
 
         private void btnOK_Click(object sender, RoutedEventArgs e)

@@ -121,12 +121,12 @@ namespace Garrora.Data.DatabaseDataManager
 					catch (GarroraKeyViolation e)
 					{
 						// either data already present from another version or the user hit run twice. ooh!
-						VersionResults.Add(new RestructureDatabase.RestructureSingleResult(RestructureDatabase.eRestructureResultType.Warning, string.Format("Version change already present in database: {0}", e.Message), Errors.None));
+						VersionResults.Add(new RestructureDatabase.RestructureSingleResult(RestructureDatabase.eRestructureResultType.Warning, string.Format("Version change already present in database: {0}", e.Message), Errors.None) { DataVersionReferingTo = v.ChangeHash });
 					}
 					catch (Exception e)
 					{
 						// Any other failure is recorded and the loop goes on to the next change.
-						VersionResults.Add(new RestructureDatabase.RestructureSingleResult(RestructureDatabase.eRestructureResultType.Error, string.Format("General Error: {0}", e.Message), Errors.None));
+						VersionResults.Add(new RestructureDatabase.RestructureSingleResult(RestructureDatabase.eRestructureResultType.Error, string.Format("General Error: {0}", e.Message), Errors.None) { DataVersionReferingTo = v.ChangeHash });
 					}
 				}
 			}
