@@ -126,6 +126,32 @@ namespace Garrora.CertificateBuilder.Core.Network
             return reply != null && reply.Granted;
         }
 
+        /// <summary>
+        /// Asks the registration service whether more (or fewer) licences were bought for the
+        /// codes held. A failed call answers NetworkOrProxyFail.
+        /// </summary>
+        public GetLicencesResponse CheckForNewLicences(string companyName, string desktopLicenceCode, string tabletLicenceCode, global::Core.eMinorFlavour minorFlavour)
+        {
+            RestRequest request = new RestRequest("licences/check", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(new GetLicencesRequest
+            {
+                CompanyName = companyName,
+                DesktopLicenceCode = desktopLicenceCode,
+                TabletLicenceCode = tabletLicenceCode,
+                MinorFlavour = minorFlavour
+            });
+
+            try
+            {
+                return Execute<GetLicencesResponse>(request) ?? new GetLicencesResponse { Report = eGetLicenceReport.UnableToLocateMachine, CompanyName = companyName };
+            }
+            catch (Exception)
+            {
+                return new GetLicencesResponse { Report = eGetLicenceReport.NetworkOrProxyFail, CompanyName = companyName };
+            }
+        }
+
         private T Execute<T>(RestRequest request) where T : class
         {
             if (string.IsNullOrWhiteSpace(_serviceUrl))

@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+
+namespace Garrora.CertificateBuilder.Core.Network
+{
+    /// <summary>
+    /// What the registration service answers to a check for new licences.
+    /// </summary>
+    public enum eGetLicenceReport
+    {
+        ReturnedNewLicences,
+        NoNewLicecnes,
+        UnableToLocateMachine,
+        NetworkOrProxyFail
+    }
+
+    /// <summary>
+    /// A product code the registration service issued in place of one held: the licences it
+    /// gave before and gives now.
+    /// </summary>
+    public class NewLicenceCode
+    {
+        public global::Core.eMajorFlavour Major { get; set; }
+        public global::Core.eMinorFlavour Minor { get; set; }
+        public string LicenceCode { get; set; }
+        public int PreviousNumberOfLicences { get; set; }
+        public int NewNumberOfLicences { get; set; }
+    }
+
+    public class GetLicencesRequest
+    {
+        public string CompanyName { get; set; }
+        public string DesktopLicenceCode { get; set; }
+        public string TabletLicenceCode { get; set; }
+        public global::Core.eMinorFlavour MinorFlavour { get; set; }
+    }
+
+    public class GetLicencesResponse
+    {
+        public eGetLicenceReport Report { get; set; }
+        public string CompanyName { get; set; }
+        public List<NewLicenceCode> NewLicenceCodes { get; set; } = new List<NewLicenceCode>();
+    }
+}
