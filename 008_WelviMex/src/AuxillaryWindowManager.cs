@@ -44,7 +44,7 @@ namespace WelviMex
         /// The construction parameters and close action are only used when a new window is created;
         /// an existing window just gets shown again.
         /// </summary>
-        public void ShowOrCreate(Type windowType, Action CloseAction, object[] constructionParams = null)
+        public void ShowOrCreate(Type windowType, Action CloseAction, params object[] constructionParams)
         {
             if (Registeredwindows.ContainsKey(windowType))
             {

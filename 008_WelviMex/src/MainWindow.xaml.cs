@@ -396,7 +396,7 @@ namespace WelviMex
                         {
                             user.UseLockingForThisObject = false;
                             user.Delete();
-                            App.ApplicationContainer.SyncronisationService.CreateDeviceUser(username,password, deviceUserId);
+                            App.ApplicationContainer.SyncronisationService.CreateDeviceUser(username,password, deviceUserId, false);
                         }
 
                         Settings.Certification.ELLATRA.DeviceUserIDResolved = true;
@@ -909,7 +909,7 @@ namespace WelviMex
                 var assemblyStatbility = CertificationCore.BuildInfo.LeastStableAssemblyStability(CertificationCore.eMajorFlavour.CertificationSoftware, null);
                 if (assemblyStatbility != CertificationCore.BuildInfo.AssemblyStability.Unknown)
                 {
-                    if (assemblyStatbility == CertificationCore.BuildInfo.AssemblyStability.ReleaseCandidate)
+                    if (assemblyStatbility == CertificationCore.BuildInfo.AssemblyStability.RC)
                     {
                         standard = " Release Candidate";
                     }
@@ -1089,7 +1089,7 @@ namespace WelviMex
                 s.TimersLastRun = _TimersLastRun;
             }
 
-            s.DoDesktopTasks(TVersionInfo.Detail(), doPostmanTasks, doOutlookSync, doCalculateAllReminders, false);
+            s.DoDesktopTasks(TVersionInfo.Detail(), doPostmanTasks, doOutlookSync, doCalculateAllReminders, false, UpdateScreenStatusBar, UpdateScreenStatusBar);
         }
 
         private bool _needReminderRecalculate = false;
@@ -1265,7 +1265,7 @@ namespace WelviMex
         private void mnuTestContactItem_Click(object sender, RoutedEventArgs e)
         {
             // Create the object...
-            var ci = new TContactItem(12);
+            var ci = new TContactItem(12, TBase.eReadOptions.none);
 
             if (ci != null)
             {
@@ -1520,7 +1520,7 @@ namespace WelviMex
         {
             var sync = new XContactSync();
             var sc = new TSearchCriteriaGroup();
-            sc.Items.Add(new TSearchCriteriaItem("Contact Name|(string)|_CONTACT_Contact|***VIRTUAL_CONTACTSYNC_CONTACT_NAME", eSearchOperator.like, "%Sam%"));
+            sc.Items.Add(new TSearchCriteriaItem("Contact Name|(string)|_CONTACT_Contact|***VIRTUAL_CONTACTSYNC_CONTACT_NAME", eSearchOperator.LIKE, "%Sam%"));
             sync.GetList<XContactSync>(new List<string> { "ContactID" }, sc);
         }
 
@@ -1594,7 +1594,7 @@ namespace WelviMex
                             AddressBook ab = removedTab.Content as AddressBook;
                             if (ab != null)
                             {
-                                if (ab.AddressModel.SelectedCompany?.CompanyT?.State == eState.Changed)
+                                if (ab.AddressModel.SelectedCompany?.CompanyT?.State == eState.Edit)
                                 {
                                     MessageBoxResult? r = ab.CheckForUserSaveAndContinue(ab.AddressModel.SelectedCompany.CompanyT);
                                     if (r == MessageBoxResult.Cancel)
@@ -1738,7 +1738,7 @@ namespace WelviMex
                 {
                     if (item.ForeignObject.GetType() == typeof(TMessageQueue))
                     {
-                        if (((TMessageQueue)item.ForeignObject).InternalMessageType == eInternalMessageType.Close)
+                        if (((TMessageQueue)item.ForeignObject).InternalMessageType == eInternalMessageType.Shutdown)
                         {
                             item.DoDisplayed();
                             item.DoDismiss();
@@ -2346,12 +2346,12 @@ namespace WelviMex
                 System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                 if (certificateNumberID > 0)
                 {
-                        var number = new TCertificateNumber(certificateNumberID);
+                        var number = new TCertificateNumber(certificateNumberID, TBase.eReadOptions.none);
                         if (number != null)
                         {
                             if (number.Used == true && number.CertDataID > 0)
                             {
-                                App.ApplicationContainer.CertificateServices.OpenCertificate(number.CertDataID, new CertificateWindowCloseEventHandler(RefreshCertificateList));
+                                App.ApplicationContainer.CertificateServices.OpenCertificate(number.CertDataID, new CertificateWindowCloseEventHandler(RefreshCertificateList), eCertStatus.Existing);
                             }
                             else if (number.SchemaGUID != null)
                             {

@@ -32,7 +32,9 @@ namespace Garrora
         Cylinder = 17,
         RecurringInvoice = 18,
 		Certificate = 19,
-		Ticket = 20
+		Ticket = 20,
+		// Reminders the vendor's server sends about this copy (warranty, subscription).
+		ServerActivationModel = 21
 	}
 
 

@@ -21,7 +21,15 @@ namespace Garrora
 
         Sound,
 
-        Off
+        Off,
+
+        // The vendor's reminders about this copy: certificate warranty expiry notices (five days,
+        // four weeks, one day ahead) and product subscription renewal.
+        Fiveday,
+        CertificateWarranty,
+        FourWeek,
+        OneDay,
+        ProductSubscription
     }
 
 }
