@@ -9,12 +9,13 @@ using Core;
 using WelviMex.DatabaseConnection;
 using Garrora.Data;
 using Garrora;
-using Core.Db;
-using Core.Licensing.Exceptions;
-using Garrora.Data.RestructureDatabase;
+using static Core.Db;
+using Core.Licensing;
+using static Core.Licensing.Exceptions;
+using static Garrora.Data.RestructureDatabase;
 using Core.Exceptions;
 using System.Web;
-using Core.Res;
+using Messages = Core.Res.Messages;
 using System.Globalization;
 
 namespace WelviMex
@@ -117,7 +118,7 @@ namespace WelviMex
                 Garrora.DodgyProductCodes prodCheck = new Garrora.DodgyProductCodes();
                 prodCheck.CheckAndDeactivate();
                 Settings.System.NewsURL = "http://news.example";
-                TAudit.Memory("Load()");
+                TAudit.Memory("Load()", false);
             }
             return (!abortLoad);
         }
@@ -285,7 +286,7 @@ namespace WelviMex
             }
             else
             {
-                if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.none)
+                if (TContext.Current.DbConfig.DatabaseType != eDatabaseType.None)
                 {
                     loggedIn = ShowLoginScreen();
                 }
@@ -338,17 +339,17 @@ namespace WelviMex
         {
             TDbConfig.ConnectionSpecToRestore = TContext.Current.DbConfig.CurrentConnectionSpec;
             TDbConfig.RestoreMode = true;
-            Errors result = Db.CreateTempAccessDb("$$$GARRORA$$$");
+            Errors result = Garrora.Db.CreateTempAccessDb("$$$GARRORA$$$");
             if (result == Errors.NoError)
             {
-                TContext.Current.DbConfig.DatabaseType = eDatabaseType.none;
+                TContext.Current.DbConfig.DatabaseType = eDatabaseType.None;
             }
             return result;
         }
 
         private static Errors CreateSqlDatabase(String saPassword, bool createDemoData)
         {
-            return Db.CreateDb(eDatabaseTypeRequired.As2003Required, default(eMajorFlavour), eMinorFlavour.Normal, TContext.Current.DbConfig.CurrentConnectionSpec, "sa", saPassword, false, true, createDemoData, false, new TBase.FeedbackDelegate(StatusMessage));
+            return Garrora.Db.CreateDb(eDatabaseTypeRequired.StandardApplication, default(eMajorFlavour), eMinorFlavour.Normal, TContext.Current.DbConfig.CurrentConnectionSpec, "sa", saPassword, false, true, createDemoData, false, new TBase.FeedbackDelegate(StatusMessage));
         }
 
         public static void StatusMessage(String s)
@@ -490,13 +491,13 @@ namespace WelviMex
                 {
                     dbStatus = Errors.DbDoesntExist;
                 }
-                else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.none)
+                else if (TContext.Current.DbConfig.DatabaseType == eDatabaseType.None)
                 {
                     dbStatus = Errors.NoError;
                 }
                 else
                 {
-                    dbStatus = Db.Exsists(connectionSpecToUse);
+                    dbStatus = Garrora.Db.Exsists(connectionSpecToUse);
                 }
 
                 if (dbStatus == Errors.NoError)
@@ -521,13 +522,13 @@ namespace WelviMex
 
                         case Errors.AccessOLEDatabaseNotInstalled:
                             String newErrorMessage;
-                            if (String.IsNullOrEmpty(Db.ErrorMessage))
+                            if (String.IsNullOrEmpty(Garrora.Db.ErrorMessage))
                             {
                                 newErrorMessage = "An unknown Access database error has occured.";
                             }
                             else
                             {
-                                newErrorMessage = String.Format("An unexpected Access database error has occured:\n\n{0}", Db.ErrorMessage);
+                                newErrorMessage = String.Format("An unexpected Access database error has occured:\n\n{0}", Garrora.Db.ErrorMessage);
                             }
                             MessageBox.Show(newErrorMessage);
                             break;
@@ -580,7 +581,7 @@ namespace WelviMex
                                         {
                                             //check if it is a v3 or v4 database
                                             Errors status = Errors.NoError;
-                                            status = Db.IsGarroraDb(TContext.Current.DbConfig.CurrentConnectionSpec, status);
+                                            status = Garrora.Db.IsGarroraDb(TContext.Current.DbConfig.CurrentConnectionSpec, status);
                                             if (status == Errors.NotAGarroraDatabase)
                                             {
                                                 MessageBox.Show("The connection you selected is a valid database, but the database doesn't appear to be a v4 database.\n\r\n\rThis can sometimes happen if the database create process was interrupted.\n\r\n\rPlease contact your administrator, or drop the database and try again.");
@@ -628,11 +629,11 @@ namespace WelviMex
                                                         }
                                                         else if (result2 == Errors.DatabasePermissionCheckFailed)
                                                         {
-                                                            MessageBox.Show("Unable to create Database tables.\n\r\n\rUser does not have permission.\n\r\n\r" + Db.ErrorMessage);
+                                                            MessageBox.Show("Unable to create Database tables.\n\r\n\rUser does not have permission.\n\r\n\r" + Garrora.Db.ErrorMessage);
                                                         }
                                                         else if (result2 == Errors.NoPermissionToCreateDatabase)
                                                         {
-                                                            MessageBox.Show("User doesn't have permission to create database.\n\r\n\r" + Db.ErrorMessage);
+                                                            MessageBox.Show("User doesn't have permission to create database.\n\r\n\r" + Garrora.Db.ErrorMessage);
                                                         }
                                                         else if (result2 == Errors.SqlKeyViolationOnCreate)
                                                         {
@@ -681,7 +682,7 @@ namespace WelviMex
                                 {
                                     tryConnectAgain = true;
                                 }
-                                if (retryResult == DatabaseRetry.eDatabaseRetryOptions.Select)
+                                if (retryResult == DatabaseRetry.eDatabaseRetryOptions.ChangeConnection)
                                 {
                                     SelectDatabaseConnection sdc = new SelectDatabaseConnection(TDbConfig.KnownConnectionSpecs(true));
                                     if (sdc.ShowDialog() == true)
@@ -752,7 +753,7 @@ namespace WelviMex
                     TBase.SetUserInfo(new TUserInfo());
                     int bits = new TVersionInfo().Bits;
 
-                    Init.Initalize(activation, CertificationMajorFlavour, CertificationMinorFlavour, eDatabaseTypeRequired.As2003Required, certificationVersion, bits, InitMessages, RestructureFeedBackForm, null, false, false, null, true);
+                    Init.Initalize(activation, CertificationMajorFlavour, CertificationMinorFlavour, eDatabaseTypeRequired.StandardApplication, certificationVersion, bits, InitMessages, RestructureFeedBackForm, null, false, false, null, true);
                 }
 #if !APP_SETUP
                 catch (NoFreeLicences)
