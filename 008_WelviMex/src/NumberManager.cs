@@ -5,7 +5,7 @@ using Garrora.CertificateBuilder.Core.Application;
 using Core.Exceptions;
 using Garrora.CertificateBuilder.Core.Network;
 using Garrora.Data;
-using Garrora.Settings.Certification;
+using static Garrora.Settings.Certification;
 using Garrora.Utilities;
 using System;
 using System.Windows;
@@ -60,7 +60,7 @@ namespace WelviMex
 
                     // The product code and company name identify the account to the service. If
                     // the config file is missing or failed to read, no request is sent.
-                    ConfigFile.XMLProduct readCompanyFromXMLConfigFile = ConfigFile.ReadProductFromXMLConfigFile();
+                    ConfigFile.XMLProduct readCompanyFromXMLConfigFile = ConfigFile.ReadProductFromXMLConfigFile(false);
                     if (readCompanyFromXMLConfigFile != null && !readCompanyFromXMLConfigFile.ExceptionOccuredReadingFile)
                     {
                         string accountNumber = ELLATRA.AccountNumber;
@@ -157,12 +157,12 @@ namespace WelviMex
                                         if (superWindow.UserControlView._Model.SelectedNumber is XCertificateNumberWrapper)// this is an actual number
                                         {
                                             XCertificateNumberWrapper wrap = (XCertificateNumberWrapper)superWindow.UserControlView._Model.SelectedNumber;
-                                            certNumber = new TCertificateNumber(wrap.ID);
+                                            certNumber = new TCertificateNumber(wrap.ID, TBase.eReadOptions.none);
                                         }
                                         else if (superWindow.UserControlView._Model.SelectedNumber is MCertificateNumberAndTemplate)
                                         {
                                             MCertificateNumberAndTemplate wrap = (MCertificateNumberAndTemplate)superWindow.UserControlView._Model.SelectedNumber;
-                                            certNumber = new TCertificateNumber(wrap.ID);
+                                            certNumber = new TCertificateNumber(wrap.ID, TBase.eReadOptions.none);
                                         }
                                         else if (superWindow.UserControlView._Model.SelectedNumber is MCertificateNumberAndTemplateLight)
                                         {
@@ -180,7 +180,7 @@ namespace WelviMex
                                             }
                                             else if (numberselection.Item1 > 0)
                                             {
-                                                certNumber = new TCertificateNumber(numberselection.Item1);
+                                                certNumber = new TCertificateNumber(numberselection.Item1, TBase.eReadOptions.none);
                                             }
                                             else
                                             {
@@ -252,7 +252,7 @@ namespace WelviMex
                     {
                         var restHelper = RestHelper.GetInstance();
 
-                        ConfigFile.XMLProduct readCompanyFromXMLConfigFile = ConfigFile.ReadProductFromXMLConfigFile();
+                        ConfigFile.XMLProduct readCompanyFromXMLConfigFile = ConfigFile.ReadProductFromXMLConfigFile(false);
                         if (readCompanyFromXMLConfigFile != null && !readCompanyFromXMLConfigFile.ExceptionOccuredReadingFile)
                         {
                             string accountNumber = ELLATRA.AccountNumber;
