@@ -1265,7 +1265,7 @@ namespace WelviMex
         private void mnuTestContactItem_Click(object sender, RoutedEventArgs e)
         {
             // Create the object...
-            var ci = new TContactItem(12, TBase.eReadOptions.none);
+            var ci = new TContactItem(12, TBase.DefaultReadOption);
 
             if (ci != null)
             {
@@ -2346,7 +2346,7 @@ namespace WelviMex
                 System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                 if (certificateNumberID > 0)
                 {
-                        var number = new TCertificateNumber(certificateNumberID, TBase.eReadOptions.none);
+                        var number = new TCertificateNumber(certificateNumberID, TBase.DefaultReadOption);
                         if (number != null)
                         {
                             if (number.Used == true && number.CertDataID > 0)

@@ -157,12 +157,12 @@ namespace WelviMex
                                         if (superWindow.UserControlView._Model.SelectedNumber is XCertificateNumberWrapper)// this is an actual number
                                         {
                                             XCertificateNumberWrapper wrap = (XCertificateNumberWrapper)superWindow.UserControlView._Model.SelectedNumber;
-                                            certNumber = new TCertificateNumber(wrap.ID, TBase.eReadOptions.none);
+                                            certNumber = new TCertificateNumber(wrap.ID, TBase.DefaultReadOption);
                                         }
                                         else if (superWindow.UserControlView._Model.SelectedNumber is MCertificateNumberAndTemplate)
                                         {
                                             MCertificateNumberAndTemplate wrap = (MCertificateNumberAndTemplate)superWindow.UserControlView._Model.SelectedNumber;
-                                            certNumber = new TCertificateNumber(wrap.ID, TBase.eReadOptions.none);
+                                            certNumber = new TCertificateNumber(wrap.ID, TBase.DefaultReadOption);
                                         }
                                         else if (superWindow.UserControlView._Model.SelectedNumber is MCertificateNumberAndTemplateLight)
                                         {
@@ -180,7 +180,7 @@ namespace WelviMex
                                             }
                                             else if (numberselection.Item1 > 0)
                                             {
-                                                certNumber = new TCertificateNumber(numberselection.Item1, TBase.eReadOptions.none);
+                                                certNumber = new TCertificateNumber(numberselection.Item1, TBase.DefaultReadOption);
                                             }
                                             else
                                             {

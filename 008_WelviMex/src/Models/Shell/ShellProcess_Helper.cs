@@ -2,13 +2,13 @@ using System;
 
 namespace WelviMex.Models.Shell
 {
-    public class ShellProcess_Helper
+    public static class ShellProcess_Helper
     {
         /// <summary>
         /// Any failure yields default(T). With {"run","5"} and T int, index 1 gives 5, while index
         /// 2 or a value of "abc" gives 0. The array itself must not be null.
         /// </summary>
-        public static T GetIntFromParam<T>(string[] paramaters, int param)
+        public static T GetIntFromParam<T>(this string[] paramaters, int param)
         {
             T value = default(T);
             //Check its worth running command
