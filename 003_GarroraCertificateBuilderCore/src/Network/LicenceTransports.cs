@@ -41,3 +41,22 @@ namespace Garrora.CertificateBuilder.Core.Network
         public List<NewLicenceCode> NewLicenceCodes { get; set; } = new List<NewLicenceCode>();
     }
 }
+
+namespace Garrora.CertificateBuilder.Core.Network
+{
+    /// <summary>
+    /// A request to the registration service for a demo product code for this machine.
+    /// </summary>
+    public class DemoCodeRequest
+    {
+        public string CompanyName { get; set; }
+        public global::Core.eMajorFlavour Major { get; set; }
+        public global::Core.eMinorFlavour Minor { get; set; }
+        public string Contact { get; set; }
+        public string Telephone { get; set; }
+        public string Email { get; set; }
+        public int Licences { get; set; }
+        public string IP { get; set; }
+        public string MachineName { get; set; }
+    }
+}

@@ -152,6 +152,24 @@ namespace Garrora.CertificateBuilder.Core.Network
             }
         }
 
+        public class DemoCodeData
+        {
+            public string ProductCode { get; set; }
+        }
+
+        /// <summary>
+        /// Asks the registration service for a demo product code; null when it issues none. The
+        /// code is checked by Core.Licensing.Activation like any other.
+        /// </summary>
+        public string GetDemoProductKey(DemoCodeRequest request)
+        {
+            RestRequest restRequest = new RestRequest("registration/democode", Method.POST);
+            restRequest.JsonSerializer = new RestSerialisation();
+            restRequest.AddJsonBody(request);
+
+            return Execute<DemoCodeData>(restRequest)?.ProductCode;
+        }
+
         private T Execute<T>(RestRequest request) where T : class
         {
             if (string.IsNullOrWhiteSpace(_serviceUrl))

@@ -385,7 +385,7 @@ namespace WelviMex.Models
 		}
 
 		/// <summary>
-		/// Reading assumes a LicFieldUser container exists whenever the contact has a user.
+		/// Reading assumes a CertCanUseTablet container exists whenever the contact has a user.
 		/// </summary>
 		public bool IsFieldModeUser
 		{
@@ -393,7 +393,7 @@ namespace WelviMex.Models
 			{
 				if (_UnderlyingContact.HasUser)
 				{
-				   return _UnderlyingContact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.LicFieldUser).Grant;
+				   return _UnderlyingContact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.CertCanUseTablet).Grant;
 				}
 				return false;
 			}
@@ -409,7 +409,7 @@ namespace WelviMex.Models
 					ValidateUserAccount();
 				}
 
-				var privContainer = _UnderlyingContact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.LicFieldUser);
+				var privContainer = _UnderlyingContact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.CertCanUseTablet);
 
 				// Make sure the sign-in password is set
 				_UnderlyingContact.User.SetLogin(TUser.eUserDeviceLoginType.eUDLoginAndPassword, value);
@@ -431,7 +431,7 @@ namespace WelviMex.Models
 			{
 				if (_UnderlyingContact.HasUser)
 				{
-					return _UnderlyingContact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.LicOfficeUser).Grant;
+					return _UnderlyingContact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.CertCanUseOffice).Grant;
 				}
 				return false;
 			}
@@ -442,7 +442,7 @@ namespace WelviMex.Models
 					ValidateUserAccount();
 				}
 
-				var privContainer = _UnderlyingContact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.LicOfficeUser);
+				var privContainer = _UnderlyingContact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.CertCanUseOffice);
 				privContainer.Grant = value;
 				RaisePropertyChanged("IsOfficeModeUser");
 				PropertyChanged?.Invoke(privContainer, new System.ComponentModel.PropertyChangedEventArgs("Grant"));

@@ -52,7 +52,7 @@ namespace WelviMex.Controls_and_Objects.Services
         private List<TContact> GetSyncContacts()
         {
             List<TContact> contacts = new List<TContact>();
-            TPrivilege privilege = TPrivilege.GetList().Find(o => o.Enum == TConst.ePriv.LicFieldUser);
+            TPrivilege privilege = TPrivilege.GetList().Find(o => o.Enum == TConst.ePriv.CertCanUseTablet);
             if (privilege == null)
                 return contacts;
 
