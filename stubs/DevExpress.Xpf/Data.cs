@@ -1,4 +1,4 @@
-// Stand-in for DevExpress's WPF controls: the sort and summary enums that the grid stand-in uses.
+// Stand-in for DevExpress's WPF controls: the sort, summary and unbound column enums that the grid stand-in uses.
 namespace DevExpress.Data
 {
     public enum ColumnSortOrder
@@ -6,6 +6,20 @@ namespace DevExpress.Data
         None,
         Ascending,
         Descending
+    }
+
+    /// <summary>
+    /// Bound: a column shows its field; otherwise the host hands in its values.
+    /// </summary>
+    public enum UnboundColumnType
+    {
+        Bound,
+        Integer,
+        Decimal,
+        DateTime,
+        String,
+        Boolean,
+        Object
     }
 
     public enum SummaryItemType
@@ -31,5 +45,26 @@ namespace DevExpress.XtraGrid
         Value,
         DisplayText,
         Custom
+    }
+}
+
+namespace DevExpress.Data.Extensions
+{
+    public static class EnumerableExtensions
+    {
+        /// <summary>
+        /// The position of the first item the predicate accepts, or -1 when none does.
+        /// </summary>
+        public static int FindIndex<T>(this System.Collections.Generic.IEnumerable<T> source, System.Func<T, bool> predicate)
+        {
+            int index = 0;
+            foreach (T item in source)
+            {
+                if (predicate(item))
+                    return index;
+                index++;
+            }
+            return -1;
+        }
     }
 }

@@ -81,6 +81,95 @@ namespace Garrora.CertificateBuilder.Core.Network
             return Execute<CertificateValidationResponse>(restRequest);
         }
 
+        /// <summary>
+        /// The notifications the vendor publishes (software updates, news, messages) with a server
+        /// ID above minID; none when the service has none.
+        /// </summary>
+        public System.Collections.Generic.List<NotificationItemModel> GetNotifications(int minID)
+        {
+            RestRequest request = new RestRequest("notifications/{minid}", Method.GET);
+            request.AddUrlSegment("minid", minID);
+
+            return Execute<System.Collections.Generic.List<NotificationItemModel>>(request) ?? new System.Collections.Generic.List<NotificationItemModel>();
+        }
+
+        /// <summary>
+        /// Hands the local numbers to the number service; its reply holds the numbers it took
+        /// (CreatedOnServer) and whether cloud numbering is on.
+        /// </summary>
+        public CertificateNumberUpload UploadClientCertificatesForConversion(CertificateNumberUpload upload)
+        {
+            RestRequest request = new RestRequest("certificates/uploadnumbers", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(upload);
+
+            return Execute<CertificateNumberUpload>(request);
+        }
+
+        public class ShellAccessData
+        {
+            public string AccessCode { get; set; }
+            public bool Granted { get; set; }
+        }
+
+        /// <summary>
+        /// Asks the support service whether the access code opens the support shell; only a
+        /// reply that grants it does.
+        /// </summary>
+        public bool CheckShellAccess(string accessCode)
+        {
+            RestRequest request = new RestRequest("support/shellaccess", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(new ShellAccessData { AccessCode = accessCode });
+
+            ShellAccessData reply = Execute<ShellAccessData>(request);
+            return reply != null && reply.Granted;
+        }
+
+        /// <summary>
+        /// Asks the registration service whether more (or fewer) licences were bought for the
+        /// codes held. A failed call answers NetworkOrProxyFail.
+        /// </summary>
+        public GetLicencesResponse CheckForNewLicences(string companyName, string desktopLicenceCode, string tabletLicenceCode, global::Core.eMinorFlavour minorFlavour)
+        {
+            RestRequest request = new RestRequest("licences/check", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(new GetLicencesRequest
+            {
+                CompanyName = companyName,
+                DesktopLicenceCode = desktopLicenceCode,
+                TabletLicenceCode = tabletLicenceCode,
+                MinorFlavour = minorFlavour
+            });
+
+            try
+            {
+                return Execute<GetLicencesResponse>(request) ?? new GetLicencesResponse { Report = eGetLicenceReport.UnableToLocateMachine, CompanyName = companyName };
+            }
+            catch (Exception)
+            {
+                return new GetLicencesResponse { Report = eGetLicenceReport.NetworkOrProxyFail, CompanyName = companyName };
+            }
+        }
+
+        public class DemoCodeData
+        {
+            public string ProductCode { get; set; }
+        }
+
+        /// <summary>
+        /// Asks the registration service for a demo product code; null when it issues none. The
+        /// code is checked by Core.Licensing.Activation like any other.
+        /// </summary>
+        public string GetDemoProductKey(DemoCodeRequest request)
+        {
+            RestRequest restRequest = new RestRequest("registration/democode", Method.POST);
+            restRequest.JsonSerializer = new RestSerialisation();
+            restRequest.AddJsonBody(request);
+
+            return Execute<DemoCodeData>(restRequest)?.ProductCode;
+        }
+
         private T Execute<T>(RestRequest request) where T : class
         {
             if (string.IsNullOrWhiteSpace(_serviceUrl))
