@@ -49,7 +49,7 @@ namespace NorvaRo
 
 						// The recovery key is quoted in the audit entry so the state before the
 						// template can be found again.
-						PropertyMap template = PropertyMap.DeserializePropertyMap(new Garrora.Data.TCertificateData(temp.ID, TBase.eReadOptions.IncludeCertificateJson).CertificateJson);
+						PropertyMap template = PropertyMap.DeserializePropertyMap(new Garrora.Data.TCertificateData(temp.ID, TBase.eReadOptions.Archived).CertificateJson);
 						// The template is upgraded against this certificate before anything is
 						// replaced, so a failure here leaves the old properties in place.
 						template.UpgradeProperyMap(Certificate, certData, CertificateProcess.SignatureInstances.CreateNewSignatureInstancesFromDbProperty);
@@ -72,12 +72,12 @@ namespace NorvaRo
 
 						// The audit and history notes are written only after the replace, upgrade
 						// and refresh have all returned.
-						Garrora.Data.TAudit.Write(Garrora.TConst.AuditType.CertificateApplyTemplate,
+						Garrora.Data.TAudit.Write(Garrora.TConst.AuditType.Update,
 							$"User Applied Template to certificate {certData.ShortCode} with ID [{certData.ID}], template ID was [{temp.ID}] a backup was made here {recoveryKey}");
 
 						string historyNoteText = $"User applied template \"{temp.TemplateName}\" to certificate and confirmed overwriting all previous work done.";
 
-						TCertificateHistory.Write(certData.ID, historyNoteText, TCertificateHistory.eCertificateHistoryType.ApplyTemplate);
+						TCertificateHistory.Write(certData.ID, historyNoteText, TCertificateHistory.eCertificateHistoryType.TemplateApplied);
 					}
 				}
 			}

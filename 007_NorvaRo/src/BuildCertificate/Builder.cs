@@ -953,7 +953,7 @@ namespace NorvaRo.BuildCertificate
 
         private void Table_OnManageLinker(LookupValue lookup, CertTable.TempValueStorage original, TableRowObjectLinker linker, CertTable.eTableRowLinkerAction action)
         {
-            // Linkers join this certificate to row records for CertToActionItem. The link is found
+            // Linkers join this certificate to row records (ObjectToCertificate). The link is found
             // by the original value and then either created or retargeted to the new lookup value.
             if (action == CertTable.eTableRowLinkerAction.Add)
             {
@@ -964,14 +964,14 @@ namespace NorvaRo.BuildCertificate
                 {
                     // BuildingCertData must be set with SetBuildingCertificateData before any
                     // linker change, because its ID is read without a null check.
-                    TLinker tlinker = TLinker.GetLinker(TCertificateData.DatabaseTableName, this.BuildingCertData.ID, linker.RowKeyTable, origID, TLinker.eLinkReason.CertToActionItem);
+                    TLinker tlinker = TLinker.GetLinker(TCertificateData.DatabaseTableName, this.BuildingCertData.ID, linker.RowKeyTable, origID, TLinker.eLinkReason.ObjectToCertificate);
                     if (tlinker == null)
                     {
                         //needs creating
                         int linkerTarget = -1;
                         if (int.TryParse(lookup.Value.ToString(), out linkerTarget))
                         {
-                            TLinker rl = new TLinker(TCertificateData.DatabaseTableName, this.BuildingCertData.ID, linker.RowKeyTable, linkerTarget, TLinker.eLinkReason.CertToActionItem);
+                            TLinker rl = new TLinker(TCertificateData.DatabaseTableName, this.BuildingCertData.ID, linker.RowKeyTable, linkerTarget, TLinker.eLinkReason.ObjectToCertificate);
                         }
                     }
                     else
@@ -994,7 +994,7 @@ namespace NorvaRo.BuildCertificate
                 int origID = -1;
                 if (int.TryParse(original.Value.ToString(), out origID))
                 {
-                    TLinker tlinker = TLinker.GetLinker(TCertificateData.DatabaseTableName, this.BuildingCertData.ID, linker.RowKeyTable, origID, TLinker.eLinkReason.CertToActionItem);
+                    TLinker tlinker = TLinker.GetLinker(TCertificateData.DatabaseTableName, this.BuildingCertData.ID, linker.RowKeyTable, origID, TLinker.eLinkReason.ObjectToCertificate);
                     if (tlinker != null)
                     {
                         tlinker.Delete();
@@ -1042,8 +1042,8 @@ namespace NorvaRo.BuildCertificate
             // Queued certificates store IDs as they were allocated on the originating database.
             // Both the instance ID and the signature ID are translated through that database's
             // GUID before loading.
-            TSignatureInstance _data = new TSignatureInstance(TBase.GetIDForPreviouslyAllocatedID(property.GarroraID, TSignatureInstance.DatabaseTableName, this.BuildingCertData.OriginatorDBGUID));
-            Data.TSignature si = new Data.TSignature(TBase.GetIDForPreviouslyAllocatedID(_data.SignatureID, Data.TSignature.DatabaseTableName, this.BuildingCertData.OriginatorDBGUID));
+            TSignatureInstance _data = new TSignatureInstance(TBase.GetIDForPreviouslyAllocatedID(property.GarroraID, TSignatureInstance.DatabaseTableName, this.BuildingCertData.OriginatorDBGUID), TBase.eReadOptions.Archived);
+            Data.TSignature si = new Data.TSignature(TBase.GetIDForPreviouslyAllocatedID(_data.SignatureID, Data.TSignature.DatabaseTableName, this.BuildingCertData.OriginatorDBGUID), TBase.eReadOptions.Archived);
             return ImageFromData(si);
         }
 
@@ -1065,10 +1065,10 @@ namespace NorvaRo.BuildCertificate
                             }
                             else
                             {
-                                TSignatureInstance _data = new TSignatureInstance(Property.GarroraID);
+                                TSignatureInstance _data = new TSignatureInstance(Property.GarroraID, TBase.eReadOptions.Archived);
                                 if (TSignature.RecordExists(Data.TSignature.DatabaseTableName, _data.SignatureID))
                                 {
-                                    Data.TSignature _sig = new Data.TSignature(_data.SignatureID);
+                                    Data.TSignature _sig = new Data.TSignature(_data.SignatureID, TBase.eReadOptions.Archived);
                                     return ImageFromData(_sig);
                                 }
                                 else
@@ -1265,9 +1265,9 @@ namespace NorvaRo.BuildCertificate
                     _inst.ID = DeviceIDHelper.GetNextServerID();
                     _inst.PreviouslyAllocatedID = _inst.ID;
                     _inst.OriginatorDBGUID = Garrora.Settings.Certification.Device.ClientDBGUID;
-                    _inst.Add(true, TBase.eIdentityInsertMode.ForceOn);
+                    _inst.Add(true, TBase.eIdentityInsertMode.On);
                     _inst.SetSomethingChanged();
-                    _inst = new Data.TSignatureInstance(_inst.ID);
+                    _inst = new Data.TSignatureInstance(_inst.ID, TBase.eReadOptions.Archived);
                     _inst.SignatureID = ((Data.TSignature)stateObject).ID;
                     _inst.ForeignTable = Data.TCertificateData.DatabaseTableName;
                     // A certificate with no ID is linked as foreign ID 0.

@@ -270,7 +270,7 @@ namespace NorvaRo.Controls
                         // The previous signature record is deleted before the property takes the
                         // new ID. Any failure, including a record that no longer exists, is
                         // swallowed so the new ID is still stored.
-                        new TSignatureInstance(this.Property.GarroraID, TSignatureInstance.eReadOptions.FastLoadWithoutChildData).Delete();
+                        new TSignatureInstance(this.Property.GarroraID, TSignatureInstance.eReadOptions.Any_USE_WITH_CARE).Delete();
                     }
                     catch
                     {
@@ -301,7 +301,7 @@ namespace NorvaRo.Controls
                     {
                         try
                         {
-                            this.SignatureData = new TSignatureInstance(this.Property.GarroraID, TSignatureInstance.eReadOptions.FastLoadWithChildData);
+                            this.SignatureData = new TSignatureInstance(this.Property.GarroraID, TSignatureInstance.eReadOptions.Active);
                             using (MemoryStream ms = new MemoryStream())
                             {
                                 if (this.SignatureData != null && this.SignatureData.Signature != null)

@@ -38,6 +38,8 @@ namespace Garrora.Data
 			SyncedIn = 8,
 			[Description("Accepted")]
 			Accepted = 9,
+			[Description("Removed list item")]
+			RemoveHeaderRow = 10,
 		}
 
 		private int _CertificateID;

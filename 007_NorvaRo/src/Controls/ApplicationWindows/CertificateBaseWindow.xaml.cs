@@ -196,7 +196,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 		}
 
 		private void CheckForReminders() {
-			var linkList = TLinker.GetList(CertificateData, TLinker.eLinkReason.CertLinkedToReminder);
+			var linkList = TLinker.GetList(CertificateData, TLinker.eLinkReason.CertificateReminderToCertificate);
 			if(linkList.Count > 0) {
 				lbHasReminder.Inlines.Add(new TextBlock() { Text = String.Format("This certificate has {0} reminder(s)", linkList.Count) });
 				// The link opens only the first linked reminder, even when the text reports more
@@ -681,7 +681,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 						}
 					}
 					CertificateData.Cancel();
-					TCertificateHistory.Write(CertificateData.ID, "User chose not to save changes when closing cert.", TCertificateHistory.eCertificateHistoryType.Modified);
+					TCertificateHistory.Write(CertificateData.ID, "User chose not to save changes when closing cert.", TCertificateHistory.eCertificateHistoryType.DidNotSave);
 				}
 			}
 			base.OnClosing(e);
@@ -1326,7 +1326,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 								if(res != null && res.State == CertificateValidationResponse.eState.IsInvalid) {
 									MessageBox.Show("Cannot complete the certificate. The certificate number cannot be validated", "Invalid Number", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 								}
-								TAudit.Write(TConst.AuditType.Error, string.Format("Could not validate certificate number {0}, reason : {1}", CertificateData.CertNo, res?.State));
+								TAudit.Write(TConst.eAuditLevel.Error, TConst.AuditType.General, string.Format("Could not validate certificate number {0}, reason : {1}", CertificateData.CertNo, res?.State));
 								return;
 							}
 						}

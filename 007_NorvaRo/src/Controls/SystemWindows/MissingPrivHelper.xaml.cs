@@ -38,9 +38,9 @@ namespace NorvaRo.Controls.SystemWindows
             {
                 try
                 {
-                    // Reload the user with Refresh so the privilege list is current before it is
+                    // Reload the active user so the privilege list is current before it is
                     // locked and changed.
-                    var user = new TUser(Garrora.TContext.Current.UserInfo.UserID, TBase.eReadOptions.Refresh);
+                    var user = new TUser(Garrora.TContext.Current.UserInfo.UserID, TBase.eReadOptions.Active);
                     if (user.Lock(false))
                     {
                         var item = user.PrivContainers.Find(o => o.Privilege.Enum == Model.MissingPriv);

@@ -244,7 +244,7 @@ namespace NorvaRo.HelperWindow.Lookup
             XAddress address = record as XAddress;
             if (address != null && this.ParentControl.DBObjectType == "TAddress")
             {
-                TAddress TAdd = new TAddress(address.ID, TBase.eReadOptions.All);
+                TAddress TAdd = new TAddress(address.ID, TBase.eReadOptions.Any_USE_WITH_CARE);
                 
                 AddSiteResult results = new AddSiteResult()
                 {

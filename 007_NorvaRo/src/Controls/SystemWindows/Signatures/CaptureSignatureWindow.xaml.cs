@@ -50,12 +50,12 @@ namespace NorvaRo.Controls.SystemWindows.Signatures
                 sNew.ID = NorvaRo.Helpers.DeviceIDHelper.GetNextServerID();
                 sNew.PreviouslyAllocatedID = sNew.ID;
                 sNew.OriginatorDBGUID = Garrora.Settings.Certification.Device.ClientDBGUID;
-                // ForceInsert keeps the allocated ID instead of letting the database assign one.
-                sNew.Add(true, TBase.eIdentityInsertMode.ForceInsert);
+                // Identity insert On keeps the allocated ID instead of letting the database assign one.
+                sNew.Add(true, TBase.eIdentityInsertMode.On);
                 sNew.SetSomethingChanged();
                 // Re-reads the inserted record in full by ID, so the next Update applies to the
                 // stored row.
-                sNew = new TSignature(sNew.ID, TBase.eReadOptions.Full);
+                sNew = new TSignature(sNew.ID, TBase.eReadOptions.Any_USE_WITH_CARE);
                 sNew.SignatureData = icSignature.GetBitmap();
                 sNew.SignatureName = tbName.Text;
                 sNew.Update();
