@@ -1,6 +1,6 @@
 // Stand-in for DevExpress's WPF layout controls: a layout group lays its items out in a row or a
 // column under an optional header; the dock layout control docks its children by an attached
-// Dock value, the Client child filling what is left.
+// Dock value, the Client children filling what is left.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -47,10 +47,11 @@ namespace DevExpress.Xpf.LayoutControl
     {
     }
 
-    public class DockLayoutControl : DockPanel
+    public class DockLayoutControl : Panel
     {
         public static readonly DependencyProperty DockProperty =
-            DependencyProperty.RegisterAttached("Dock", typeof(Dock), typeof(DockLayoutControl), new PropertyMetadata(Dock.None, OnDockChanged));
+            DependencyProperty.RegisterAttached("Dock", typeof(Dock), typeof(DockLayoutControl),
+                new FrameworkPropertyMetadata(Dock.None, FrameworkPropertyMetadataOptions.AffectsParentMeasure));
 
         public static Dock GetDock(UIElement element)
         {
@@ -63,34 +64,75 @@ namespace DevExpress.Xpf.LayoutControl
         }
 
         /// <summary>
-        /// Left/Top/Right/Bottom dock the child to that side; Client (and None) fill: the DockPanel
-        /// gives the last child what is left, so a Client child is moved to the end.
+        /// The docked children in their order, each taking its side of what is left; the Client
+        /// children (and those with no Dock) share the rest.
         /// </summary>
-        private static void OnDockChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        protected override Size MeasureOverride(Size constraint)
         {
-            switch ((Dock)e.NewValue)
+            double usedWidth = 0, usedHeight = 0, maxWidth = 0, maxHeight = 0;
+            foreach (UIElement child in InternalChildren)
             {
-                case Dock.Left: d.SetValue(DockPanel.DockProperty, System.Windows.Controls.Dock.Left); break;
-                case Dock.Top: d.SetValue(DockPanel.DockProperty, System.Windows.Controls.Dock.Top); break;
-                case Dock.Right: d.SetValue(DockPanel.DockProperty, System.Windows.Controls.Dock.Right); break;
-                case Dock.Bottom: d.SetValue(DockPanel.DockProperty, System.Windows.Controls.Dock.Bottom); break;
-                default: d.ClearValue(DockPanel.DockProperty); break;
-            }
-        }
-
-        protected override void OnInitialized(System.EventArgs e)
-        {
-            base.OnInitialized(e);
-            for (int i = 0; i < Children.Count - 1; i++)
-            {
-                UIElement child = Children[i];
-                if (GetDock(child) == Dock.Client)
+                child.Measure(new Size(System.Math.Max(0, constraint.Width - usedWidth), System.Math.Max(0, constraint.Height - usedHeight)));
+                Size desired = child.DesiredSize;
+                switch (GetDock(child))
                 {
-                    Children.RemoveAt(i);
-                    Children.Add(child);
-                    break;
+                    case Dock.Left:
+                    case Dock.Right:
+                        maxHeight = System.Math.Max(maxHeight, usedHeight + desired.Height);
+                        usedWidth += desired.Width;
+                        break;
+                    case Dock.Top:
+                    case Dock.Bottom:
+                        maxWidth = System.Math.Max(maxWidth, usedWidth + desired.Width);
+                        usedHeight += desired.Height;
+                        break;
+                    default:
+                        maxWidth = System.Math.Max(maxWidth, usedWidth + desired.Width);
+                        maxHeight = System.Math.Max(maxHeight, usedHeight + desired.Height);
+                        break;
                 }
             }
+            return new Size(System.Math.Max(maxWidth, usedWidth), System.Math.Max(maxHeight, usedHeight));
+        }
+
+        protected override Size ArrangeOverride(Size arrangeSize)
+        {
+            double left = 0, top = 0, right = 0, bottom = 0;
+            foreach (UIElement child in InternalChildren)
+            {
+                Size desired = child.DesiredSize;
+                double width = System.Math.Max(0, arrangeSize.Width - left - right);
+                double height = System.Math.Max(0, arrangeSize.Height - top - bottom);
+                switch (GetDock(child))
+                {
+                    case Dock.Left:
+                        child.Arrange(new Rect(left, top, System.Math.Min(desired.Width, width), height));
+                        left += System.Math.Min(desired.Width, width);
+                        break;
+                    case Dock.Right:
+                        child.Arrange(new Rect(arrangeSize.Width - right - System.Math.Min(desired.Width, width), top, System.Math.Min(desired.Width, width), height));
+                        right += System.Math.Min(desired.Width, width);
+                        break;
+                    case Dock.Top:
+                        child.Arrange(new Rect(left, top, width, System.Math.Min(desired.Height, height)));
+                        top += System.Math.Min(desired.Height, height);
+                        break;
+                    case Dock.Bottom:
+                        child.Arrange(new Rect(left, arrangeSize.Height - bottom - System.Math.Min(desired.Height, height), width, System.Math.Min(desired.Height, height)));
+                        bottom += System.Math.Min(desired.Height, height);
+                        break;
+                }
+            }
+            Rect client = new Rect(left, top, System.Math.Max(0, arrangeSize.Width - left - right), System.Math.Max(0, arrangeSize.Height - top - bottom));
+            foreach (UIElement child in InternalChildren)
+            {
+                Dock dock = GetDock(child);
+                if (dock == Dock.Client || dock == Dock.None)
+                {
+                    child.Arrange(client);
+                }
+            }
+            return arrangeSize;
         }
     }
 }

@@ -32,7 +32,9 @@ namespace NorvaRo.Controls
         {
             get
             {
-                return this.DropDown.LibrayLookupType;
+                // The template names the library type by the enum member's name.
+                TAuxiliaryData.eAuxiliaryDataType type;
+                return System.Enum.TryParse(this.DropDown.LibrayLookupType, out type) ? type : TAuxiliaryData.eAuxiliaryDataType.Unknown;
             }
         }
 

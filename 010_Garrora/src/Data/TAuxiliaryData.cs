@@ -28,6 +28,7 @@ namespace Garrora.Data
             CsvImportMapping, //1.3.39.0
             CertPrintSetting, // 1.3.30.0 - (obsolete now) print options for column sizing, row merging, visibility, etc
             DistributionBoardElectricalDesigner, // ElectricalDesigner projects saved to the library (Data = Project.Save)
+            Observation, // observation types kept in the certificate library (NorvaRo's library windows)
             CertificateMap = TemplateMap, // the template maps under the name their callers use
         }
 

@@ -81,7 +81,7 @@ namespace NorvaRo.Controls.SystemWindows
             {
                 // Only the three list types read rows from the property map. Any other type leaves
                 // MapRows null, so its grid shows no rows.
-                if (AuxData.DataType == TAuxiliaryData.eAuxiliaryDataType.Data || AuxData.DataType == TAuxiliaryData.eAuxiliaryDataType.Observation || AuxData.DataType == TAuxiliaryData.eAuxiliaryDataType.DBBoard)
+                if (AuxData.DataType == TAuxiliaryData.eAuxiliaryDataType.Circuit || AuxData.DataType == TAuxiliaryData.eAuxiliaryDataType.Observation || AuxData.DataType == TAuxiliaryData.eAuxiliaryDataType.DBBoard)
                 {
                     GetFromPM(Map, LibType);
                     OperatingMode = eMode.Map;
@@ -168,7 +168,7 @@ namespace NorvaRo.Controls.SystemWindows
                     case TAuxiliaryData.eAuxiliaryDataType.DBBoard:
                         certType = GetTypeFromXMLString(NorvaRo.Properties.Resources.DBBoardMap);
                         break;
-                    case TAuxiliaryData.eAuxiliaryDataType.Data:
+                    case TAuxiliaryData.eAuxiliaryDataType.Circuit:
                         certType = GetTypeFromXMLString(NorvaRo.Properties.Resources.CircuitDetailsMap);
                         break;
                     case TAuxiliaryData.eAuxiliaryDataType.Observation:
@@ -256,7 +256,7 @@ namespace NorvaRo.Controls.SystemWindows
                 new LibraryItemType()
                 {
                     Description="Circuits",
-                    Type = TAuxiliaryData.eAuxiliaryDataType.Data,
+                    Type = TAuxiliaryData.eAuxiliaryDataType.Circuit,
                     BindingProperty="CircuitDetails"
                 },
                 new LibraryItemType()
@@ -312,7 +312,7 @@ namespace NorvaRo.Controls.SystemWindows
             AuxData =new ObservableCollection<TAuxiliaryData>(TAuxiliaryData.GetList(new TAuxiliaryData.eAuxiliaryDataType[]
             {
                 TAuxiliaryData.eAuxiliaryDataType.DBBoard,
-                TAuxiliaryData.eAuxiliaryDataType.Data,
+                TAuxiliaryData.eAuxiliaryDataType.Circuit,
                 TAuxiliaryData.eAuxiliaryDataType.Observation
             }));
         }
@@ -433,7 +433,7 @@ namespace NorvaRo.Controls.SystemWindows
                 case TAuxiliaryData.eAuxiliaryDataType.DBBoard:
                     certType = GetTypeFromXMLString(NorvaRo.Properties.Resources.DBBoardMap);
                     break;
-                case TAuxiliaryData.eAuxiliaryDataType.Data:
+                case TAuxiliaryData.eAuxiliaryDataType.Circuit:
                     certType = GetTypeFromXMLString(NorvaRo.Properties.Resources.CircuitDetailsMap);
                     break;
                 case TAuxiliaryData.eAuxiliaryDataType.Observation:

@@ -50,9 +50,9 @@ namespace NorvaRo.Controls.SystemWindows
 
         private List<AuxillaryItemManager.LibraryItemType> ItemTypes = new List<AuxillaryItemManager.LibraryItemType>()
         {
-            new AuxillaryItemManager.LibraryItemType(){ Description = "Distribution Boards",Type= Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DistributionBoard,BindingProperty="DistributionBoards"},
+            new AuxillaryItemManager.LibraryItemType(){ Description = "Distribution Boards",Type= Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DBBoard,BindingProperty="DistributionBoards"},
             new AuxillaryItemManager.LibraryItemType(){ Description = "Distribution Boards",Type= Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DistributionBoardElectricalDesigner,BindingProperty="DistributionBoards"},
-            new AuxillaryItemManager.LibraryItemType(){ Description = "Circuits",Type= Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.CircuitDetails,BindingProperty="CircuitDetails"},
+            new AuxillaryItemManager.LibraryItemType(){ Description = "Circuits",Type= Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.Circuit,BindingProperty="CircuitDetails"},
             new AuxillaryItemManager.LibraryItemType(){ Description = "Observations",Type= Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.Observation,BindingProperty="Observations"},
         } ;
 
@@ -115,7 +115,7 @@ namespace NorvaRo.Controls.SystemWindows
             srcTypes.Add(sourceType);
 
             //When loading distribution boards, add electrical designer boards in too
-            if (sourceType == Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DistributionBoard)
+            if (sourceType == Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DBBoard)
             {
                 srcTypes.Add(Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DistributionBoardElectricalDesigner);
             }
@@ -176,14 +176,14 @@ namespace NorvaRo.Controls.SystemWindows
             bool stringListMode = false;
             switch (type)
             {
-                case Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DistributionBoard:
-                    mapType = GetTypeFromXMLString(Resources.DBBoardMap);
+                case Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DBBoard:
+                    mapType = GetTypeFromXMLString(NorvaRo.Properties.Resources.DBBoardMap);
                     break;
-                case Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.CircuitDetails:
-                    mapType = GetTypeFromXMLString(Resources.CircuitDetailsMap);
+                case Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.Circuit:
+                    mapType = GetTypeFromXMLString(NorvaRo.Properties.Resources.CircuitDetailsMap);
                     break;
                 case Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.Observation:
-                    mapType = GetTypeFromXMLString(Resources.ObservationTypesMap);
+                    mapType = GetTypeFromXMLString(NorvaRo.Properties.Resources.ObservationTypesMap);
                     break;
                 // Types with no map resource fall back to a plain list of description, short code
                 // and date added.
