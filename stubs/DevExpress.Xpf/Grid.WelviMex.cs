@@ -33,6 +33,7 @@ namespace DevExpress.Xpf.Grid
                 var args = new SelectedItemChangedEventArgs(lastSelectedItem, SelectedItem);
                 lastSelectedItem = SelectedItem;
                 SelectedItemChanged?.Invoke(this, args);
+                View?.RaiseFocusedRowChanged(args.OldItem, args.NewItem);
             }
         }
     }

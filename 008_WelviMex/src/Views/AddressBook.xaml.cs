@@ -90,15 +90,15 @@ namespace WelviMex.Views
 
                 List<XCertificateData> fetchedCertificates = new List<XCertificateData>();
 
-                TSearchCriteriaGroup criteriaGroup = new TSearchCriteriaGroup(Garrora.Search.eSearchLogicOperator.eslAnd);
+                TSearchCriteriaGroup criteriaGroup = new TSearchCriteriaGroup(Garrora.Search.eSearchLogicOperator.AND);
                 // Requires a selected company; the ID is read without a null check.
-                criteriaGroup.Items.Add(new TSearchCriteriaItem("Company|(int)|CertificateData|CompanyID|CUSTOMER_SELECT_BUTTON",Garrora.Search.eSearchOperator.esoEqualTo, AddressModel.SelectedCompany.ID));
+                criteriaGroup.Items.Add(new TSearchCriteriaItem("Company|(int)|CertificateData|CompanyID|CUSTOMER_SELECT_BUTTON",Garrora.Search.eSearchOperator.EQUALS, AddressModel.SelectedCompany.ID));
 
                 // Templates are excluded, but certificates whose IsTemplate is null are kept,
                 // hence the OR of false and null. This group is ANDed with the company filter.
-                TSearchCriteriaGroup childCriteriaGroup = new TSearchCriteriaGroup(Garrora.Search.eSearchLogicOperator.eslOr);
-                childCriteriaGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate",Garrora.Search.eSearchOperator.esoEqualTo, false));
-                childCriteriaGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate",Garrora.Search.eSearchOperator.esoEqualTo, null));
+                TSearchCriteriaGroup childCriteriaGroup = new TSearchCriteriaGroup(Garrora.Search.eSearchLogicOperator.OR);
+                childCriteriaGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate",Garrora.Search.eSearchOperator.EQUALS, false));
+                childCriteriaGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate",Garrora.Search.eSearchOperator.EQUALS, null));
 
                 criteriaGroup.Items.Add(childCriteriaGroup);
 
@@ -372,7 +372,7 @@ namespace WelviMex.Views
                     TSearchCriteriaGroup AndGroup = new TSearchCriteriaGroup();
                     // A prefix match, because "%" is only appended; crmSearchField decides whether
                     // name or account code is searched.
-                    AndGroup.Items.Add(new TSearchCriteriaItem(crmSearchField, Garrora.Search.eSearchOperator.esoLike, sSearch+"%"));
+                    AndGroup.Items.Add(new TSearchCriteriaItem(crmSearchField, Garrora.Search.eSearchOperator.LIKE, sSearch+"%"));
 
                     TCompanySearch SearchCompany = new TCompanySearch();
                     List<XCompany> foundCompanies = this.SearchObject.GetList<XCompany>(new List<string> { "DisplayName"}, AndGroup, "");

@@ -173,6 +173,10 @@ namespace DevExpress.Xpf.Grid
                 return;
             }
             IsReadOnly = !view.AllowEditing;
+            if ((view as GridViewBase)?.AutoWidth == true)
+            {
+                ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star);
+            }
             var items = view.ColumnMenuCustomizations
                 .Select((item, index) => new { item, index })
                 .OrderBy(o => BarItemLinkActionBase.GetItemLinkIndex(o.item) < 0 ? int.MaxValue : BarItemLinkActionBase.GetItemLinkIndex(o.item))

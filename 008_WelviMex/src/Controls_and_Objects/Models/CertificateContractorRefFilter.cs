@@ -37,12 +37,12 @@ namespace WelviMex.Controls_and_Objects.Models
         /// </summary>
         public override Garrora.Search.TSearchCriteriaGroup GetGarroraSearchGroup()
         {
-            var rGroup = new Garrora.Search.TSearchCriteriaGroup(Garrora.Search.eSearchLogicOperator.and);
+            var rGroup = new Garrora.Search.TSearchCriteriaGroup(Garrora.Search.eSearchLogicOperator.AND);
 
-            // The match is a substring match (stringContains), which is why the description says
+            // The match is a substring match (LIKE), which is why the description says
             // "is like".
             if (!string.IsNullOrEmpty(ContractorRef))
-                rGroup.Items.Add(new Garrora.Search.TSearchCriteriaItem("Contractor Reference|(string)|CertificateData|ContractorReference", Garrora.Search.eSearchOperator.stringContains, ContractorRef));
+                rGroup.Items.Add(new Garrora.Search.TSearchCriteriaItem("Contractor Reference|(string)|CertificateData|ContractorReference", Garrora.Search.eSearchOperator.LIKE, ContractorRef));
 
             return rGroup;
         }

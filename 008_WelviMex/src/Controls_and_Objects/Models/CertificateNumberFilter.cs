@@ -29,13 +29,13 @@ namespace WelviMex.Controls_and_Objects.Models
 
         public override TSearchCriteriaGroup GetGarroraSearchGroup()
         {
-            TSearchCriteriaGroup Slist = new TSearchCriteriaGroup(eSearchLogicOperator.And);
+            TSearchCriteriaGroup Slist = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
             if (StartNumber > 0 || EndNumber > 0)
             {
 
                 // Both bounds are inclusive and always added together.
-                Slist.Items.Add(new TSearchCriteriaItem("Number|(int)|CertificateNumber|Number", eSearchOperator.IsGreaterThanOrEqual, StartNumber));
-                Slist.Items.Add(new TSearchCriteriaItem("Number|(int)|CertificateNumber|Number", eSearchOperator.IsLessThanOrEqual, EndNumber));
+                Slist.Items.Add(new TSearchCriteriaItem("Number|(int)|CertificateNumber|Number", eSearchOperator.MORE_THAN_EQUAL_TO, StartNumber));
+                Slist.Items.Add(new TSearchCriteriaItem("Number|(int)|CertificateNumber|Number", eSearchOperator.LESS_THAN_EQUAL_TO, EndNumber));
 
             }
             return Slist;

@@ -13,7 +13,7 @@ namespace WelviMex.Controls_and_Objects.Models
         {
             get
             {
-                // Contains does a substring match, so the description says "like" rather than
+                // LIKE does a substring match, so the description says "like" rather than
                 // "is".
                 if (string.IsNullOrEmpty(OrderRef) == false)
                 {
@@ -25,10 +25,10 @@ namespace WelviMex.Controls_and_Objects.Models
 
         public override TSearchCriteriaGroup GetGarroraSearchGroup()
         {
-            TSearchCriteriaGroup Slist = new TSearchCriteriaGroup(eSearchLogicOperator.And);
+            TSearchCriteriaGroup Slist = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
             if (string.IsNullOrEmpty(OrderRef) == false)
             {
-                Slist.Items.Add(new TSearchCriteriaItem("CreatedFromOrderNumber|(string)|CertificateNumber|CreatedFromOrderNumber", eSearchOperator.Contains, OrderRef));
+                Slist.Items.Add(new TSearchCriteriaItem("CreatedFromOrderNumber|(string)|CertificateNumber|CreatedFromOrderNumber", eSearchOperator.LIKE, OrderRef));
             }
             return Slist;
 

@@ -97,9 +97,9 @@ namespace WelviMex.Controls_and_Objects.Models
             // ShowAllString.
             if (!string.IsNullOrEmpty(this.Type) && this.Type != ShowAllString)
             {
-                var group = new TSearchCriteriaGroup(eSearchLogicOperator.and)
+                var group = new TSearchCriteriaGroup(eSearchLogicOperator.AND)
                 {
-                    Items = {new TSearchCriteriaItem("Short Code|(string)|_VERIFIEDTEMPLATE_VerifiedTemplate|ShortCode", eSearchOperator.isEqualTo, this.Type)}
+                    Items = {new TSearchCriteriaItem("Short Code|(string)|_VERIFIEDTEMPLATE_VerifiedTemplate|ShortCode", eSearchOperator.EQUALS, this.Type)}
                 };
 
                 return group;

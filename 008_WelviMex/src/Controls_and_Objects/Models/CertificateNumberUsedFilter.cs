@@ -70,16 +70,16 @@ namespace WelviMex.Controls_and_Objects.Models
 
         public override TSearchCriteriaGroup GetGarroraSearchGroup()
         {
-            var rGroup = new TSearchCriteriaGroup(eSearchLogicOperator.and);
+            var rGroup = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
 
             // The == comparison is case-sensitive, so "used" adds no condition.
             if (this.Type == "Used")
             {
-                rGroup.Items.Add(new TSearchCriteriaItem("Used|(bool)|CertificateNumber|Used",eSearchOperator.isEqualTo,true));
+                rGroup.Items.Add(new TSearchCriteriaItem("Used|(bool)|CertificateNumber|Used",eSearchOperator.EQUALS,true));
             }
             else if (this.Type == "Unused")
             {
-                rGroup.Items.Add(new TSearchCriteriaItem("Used|(bool)|CertificateNumber|Used", eSearchOperator.isEqualTo, false));
+                rGroup.Items.Add(new TSearchCriteriaItem("Used|(bool)|CertificateNumber|Used", eSearchOperator.EQUALS, false));
             } // else do nothing all included.
          
             return rGroup;

@@ -77,16 +77,16 @@ namespace WelviMex.Controls_and_Objects.Models
                 DateTime start = new DateTime(Start.Year, Start.Month, Start.Day, 0, 0, 0);
                 DateTime end = new DateTime(End.Year, End.Month, End.Day, 0, 0, 0);
 
-                Garrora.Search.TSearchCriteriaGroup listboxItems = new Garrora.Search.TSearchCriteriaGroup(Garrora.Search.eSearchLogicOperator.And);
+                Garrora.Search.TSearchCriteriaGroup listboxItems = new Garrora.Search.TSearchCriteriaGroup(Garrora.Search.eSearchLogicOperator.AND);
 
-                listboxItems.Items.Add(new Garrora.Search.TSearchCriteriaItem(FilterField, Garrora.Search.eSearchOperator.Between, start, end));
+                listboxItems.Items.Add(new Garrora.Search.TSearchCriteriaItem(FilterField, Garrora.Search.eSearchOperator.BETWEEN, start, end));
 
                 if (IncludeNullDates == true)
                 {
                     // With null dates included, the group changes to Or so it matches rows in the
                     // range or rows with no date.
-                    listboxItems.LogicOperator = Garrora.Search.eSearchLogicOperator.Or;
-                    listboxItems.Items.Add(new Garrora.Search.TSearchCriteriaItem(FilterField, Garrora.Search.eSearchOperator.IsNull, null));
+                    listboxItems.LogicOperator = Garrora.Search.eSearchLogicOperator.OR;
+                    listboxItems.Items.Add(new Garrora.Search.TSearchCriteriaItem(FilterField, Garrora.Search.eSearchOperator.IS, null));
                 }
                 return listboxItems;
             }

@@ -53,7 +53,7 @@ namespace WelviMex.Controls_and_Objects.Models
             // returns null.
             if (string.IsNullOrEmpty(Category) == false && Category != ShowAllString)
             {
-                return new TSearchCriteriaGroup(eSearchLogicOperator.And) { Items = { new TSearchCriteriaItem("Template Category|(string)|CertificateData|TemplateCategory", eSearchOperator.IsEqualTo, Category), } };
+                return new TSearchCriteriaGroup(eSearchLogicOperator.AND) { Items = { new TSearchCriteriaItem("Template Category|(string)|CertificateData|TemplateCategory", eSearchOperator.EQUALS, Category), } };
             }
             else
             {

@@ -69,7 +69,7 @@ namespace WelviMex.Controls_and_Objects.Models
             // null.
             if (string.IsNullOrEmpty(Type) == false && Type != ShowAllString)
             {
-                return new TSearchCriteriaGroup(eSearchLogicOperator.And) { Items = { new TSearchCriteriaItem("Certificate Type|(string)|CertificateData|ShortCode", eSearchOperator.IsEqualTo, Type), } };
+                return new TSearchCriteriaGroup(eSearchLogicOperator.AND) { Items = { new TSearchCriteriaItem("Certificate Type|(string)|CertificateData|ShortCode", eSearchOperator.EQUALS, Type), } };
             }
             else
             {

@@ -34,20 +34,20 @@ namespace WelviMex.Controls_and_Objects.Models
         /// </summary>
         public override TSearchCriteriaGroup GetGarroraSearchGroup()
         {
-            TSearchCriteriaGroup Slist = new TSearchCriteriaGroup(eSearchLogicOperator.And);
+            TSearchCriteriaGroup Slist = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
             if (Type == "Used" || Type == "All")
             {
-                Slist.Items.Add(new TSearchCriteriaItem("Certificate Used|(bool)|CertificateData|***VIRTUAL_ISUSED|CERTIFICATE_USED_DROPDOWN", eSearchOperator.IsEqualTo, true));
+                Slist.Items.Add(new TSearchCriteriaItem("Certificate Used|(bool)|CertificateData|***VIRTUAL_ISUSED|CERTIFICATE_USED_DROPDOWN", eSearchOperator.EQUALS, true));
             }
             if (Type == "Not Used" || Type == "All")
             {
-                Slist.Items.Add(new TSearchCriteriaItem("Certificate Used|(bool)|CertificateData|***VIRTUAL_ISUSED|CERTIFICATE_USED_DROPDOWN", eSearchOperator.IsEqualTo, false));
+                Slist.Items.Add(new TSearchCriteriaItem("Certificate Used|(bool)|CertificateData|***VIRTUAL_ISUSED|CERTIFICATE_USED_DROPDOWN", eSearchOperator.EQUALS, false));
             }
             // "All" adds both true and false, and switching to Or makes them match every row
             // rather than none.
             if (Type == "All")
             {
-                Slist.LogicOperator = eSearchLogicOperator.Or;
+                Slist.LogicOperator = eSearchLogicOperator.OR;
             }
             return Slist;
         }

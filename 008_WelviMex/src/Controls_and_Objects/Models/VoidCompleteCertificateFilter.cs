@@ -106,19 +106,19 @@ namespace WelviMex.Controls_and_Objects.Models
 
         public override TSearchCriteriaGroup GetGarroraSearchGroup()
         {
-            TSearchCriteriaGroup Slist = new TSearchCriteriaGroup(eSearchLogicOperator.And);
+            TSearchCriteriaGroup Slist = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
             // Verified and Void are always added as criteria. With both unticked this limits
             // results to rows that are neither verified nor void, so it is never "any" for these
             // two.
-            Slist.Items.Add(new TSearchCriteriaItem("Verified|(bool)|CertificateData|Verified|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.IsEqualTo, IsVerified));
-            Slist.Items.Add(new TSearchCriteriaItem("Void|(bool)|CertificateData|Void|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.IsEqualTo, IsVoid));
+            Slist.Items.Add(new TSearchCriteriaItem("Verified|(bool)|CertificateData|Verified|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.EQUALS, IsVerified));
+            Slist.Items.Add(new TSearchCriteriaItem("Void|(bool)|CertificateData|Void|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.EQUALS, IsVoid));
             if (SelectedCompleteValue == "Complete")
             {
-                Slist.Items.Add(new TSearchCriteriaItem("Complete|(bool)|CertificateData|Complete|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.IsEqualTo, true));
+                Slist.Items.Add(new TSearchCriteriaItem("Complete|(bool)|CertificateData|Complete|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.EQUALS, true));
             }
             else if (SelectedCompleteValue == "Uncomplete")
             {
-                Slist.Items.Add(new TSearchCriteriaItem("Complete|(bool)|CertificateData|Complete|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.IsEqualTo, false));
+                Slist.Items.Add(new TSearchCriteriaItem("Complete|(bool)|CertificateData|Complete|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.EQUALS, false));
             }
             return Slist;
         }

@@ -299,10 +299,10 @@ namespace WelviMex.Views.Address
             {
                 TSearchCriteriaGroup _criteria = new TSearchCriteriaGroup();
 
-                _criteria.Items.Add(new TSearchCriteriaItem("Description|(string)|Address|Description", eSearchOperator.eLike, _searchCriteria.Query));
-                _criteria.Items.Add(new TSearchCriteriaItem("ForeignTable|(string)|Address|ForeignTable", eSearchOperator.eEqual, TCompany.DatabaseTableName));
-                _criteria.Items.Add(new TSearchCriteriaItem("ForeignID|(int)|Address|ForeignID", eSearchOperator.eEqual, Company.ID));
-                _criteria.Items.Add(new TSearchCriteriaItem("CurrentVersion|(bool)|Address|CurrentVersion", eSearchOperator.eEqual, true));
+                _criteria.Items.Add(new TSearchCriteriaItem("Description|(string)|Address|Description", eSearchOperator.LIKE, _searchCriteria.Query));
+                _criteria.Items.Add(new TSearchCriteriaItem("ForeignTable|(string)|Address|ForeignTable", eSearchOperator.EQUALS, TCompany.DatabaseTableName));
+                _criteria.Items.Add(new TSearchCriteriaItem("ForeignID|(int)|Address|ForeignID", eSearchOperator.EQUALS, Company.ID));
+                _criteria.Items.Add(new TSearchCriteriaItem("CurrentVersion|(bool)|Address|CurrentVersion", eSearchOperator.EQUALS, true));
 
                 List<XAddress> foundLocations = new XAddress().GetList<XAddress>(new List<string>() { "ID" }, _criteria, "", null);
                 if (foundLocations.Count > 0)

@@ -119,7 +119,7 @@ namespace WelviMex.Views.Address_Book
 
                 // first we search crm
                 TSearchCriteriaGroup group = new TSearchCriteriaGroup();
-                group.Items.Add(new TSearchCriteriaItem(crmSearchField, eSearchOperator.Like, searchString + "%" ));
+                group.Items.Add(new TSearchCriteriaItem(crmSearchField, eSearchOperator.LIKE, searchString + "%" ));
 
                 TSearch s = new TCompanySearch();
                 List<XCompany> foundCompanies = SearchObject.GetList<XCompany>(new List<string>() { nameof(XCompany.DisplayName) }, group, "");

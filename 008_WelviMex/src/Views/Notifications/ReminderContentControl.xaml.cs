@@ -1,4 +1,3 @@
-using NorvaRo.ReminderServiceLibrary.Models;
 using Garrora.ControlLibrary.Panels;
 using WelviMex.Controls_and_Objects;
 using WelviMex.Controls_and_Objects.Interfaces;

@@ -66,11 +66,11 @@ namespace WelviMex.Views.Reminders
 			List<string> fields = GC_CertificateList.Columns.ToList().FindAll(col => col.Visible).Select(col => col.FieldName).ToList();
 			fields.Add("BaseColourHex");
 
-			TSearchCriteriaGroup searchGroup = new TSearchCriteriaGroup(eSearchLogicOperator.or);
-			TSearchCriteriaGroup sub_SerachGroup = new TSearchCriteriaGroup(eSearchLogicOperator.and);
+			TSearchCriteriaGroup searchGroup = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
+			TSearchCriteriaGroup sub_SerachGroup = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
 
-			sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.equal, false));
-			sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.equal, null));
+			sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, false));
+			sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, null));
 			searchGroup.Items.Add(sub_SerachGroup);
 
 			Dictionary<int, XCertificateData> certs = xCert.GetDictionary<XCertificateData>(fields, searchGroup);
