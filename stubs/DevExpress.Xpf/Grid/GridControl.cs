@@ -174,7 +174,7 @@ namespace DevExpress.Xpf.Grid
                 return;
             }
             IsReadOnly = !view.AllowEditing;
-            if (view is TableView table && table.AutoWidth)
+            if ((view as GridViewBase)?.AutoWidth == true)
             {
                 ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star);
             }

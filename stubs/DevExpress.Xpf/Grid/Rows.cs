@@ -45,20 +45,6 @@ namespace DevExpress.Xpf.Grid
 
     public delegate void GridColumnDataEventHandler(object sender, GridColumnDataEventArgs e);
 
-    public class FocusedRowChangedEventArgs : RoutedEventArgs
-    {
-        public FocusedRowChangedEventArgs(object oldRow, object newRow)
-        {
-            OldRow = oldRow;
-            NewRow = newRow;
-        }
-
-        public object OldRow { get; }
-        public object NewRow { get; }
-    }
-
-    public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
-
     public class FilterPopupEventArgs : RoutedEventArgs
     {
         public FilterPopupEventArgs(ColumnBase column, ComboBoxEdit comboBoxEdit)
@@ -96,12 +82,6 @@ namespace DevExpress.Xpf.Grid
         /// hands in each value.
         /// </summary>
         public UnboundColumnType UnboundType { get; set; }
-
-        public bool ReadOnly
-        {
-            get { return IsReadOnly; }
-            set { IsReadOnly = value; }
-        }
 
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
         {
@@ -220,8 +200,6 @@ namespace DevExpress.Xpf.Grid
 
     public partial class DataViewBase
     {
-        public event FocusedRowChangedEventHandler FocusedRowChanged;
-
         /// <summary>
         /// Raised by the grid's filter drop-down; the stand-in grid shows no filter drop-down.
         /// </summary>
@@ -242,27 +220,6 @@ namespace DevExpress.Xpf.Grid
             }
         }
 
-        internal void RaiseFocusedRowChanged(object oldRow, object newRow)
-        {
-            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(oldRow, newRow));
-        }
     }
 
-    public partial class TableView
-    {
-        private bool autoWidth;
-
-        /// <summary>
-        /// The columns share the grid's width instead of sizing to their content.
-        /// </summary>
-        public bool AutoWidth
-        {
-            get { return autoWidth; }
-            set
-            {
-                autoWidth = value;
-                Grid?.ApplyView();
-            }
-        }
-    }
 }
