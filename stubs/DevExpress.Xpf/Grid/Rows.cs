@@ -181,7 +181,7 @@ namespace DevExpress.Xpf.Grid
         internal void SyncSelectedItems()
         {
             IList target = (IList)GetValue(SelectedItemsProperty);
-            if (target == null || target == base.SelectedItems || target.IsReadOnly || target.IsFixedSize)
+            if (target == null || target == base.SelectedItems || target.IsReadOnly || target.IsFixedSize || IsSelectionLocked)
             {
                 return;
             }
