@@ -1,12 +1,42 @@
 // Stand-in for DevExpress's WPF grid: rows named by handle. A row's handle is its position among
-// the rows the grid shows (after sorting and filtering); InvalidRowHandle names no row.
+// the rows the grid shows (after sorting and filtering); InvalidRowHandle names no row. The
+// selection mode says whether one row or many can be selected.
 using System.Linq;
+using System.Windows.Controls;
 
 namespace DevExpress.Xpf.Grid
 {
+    public enum MultiSelectMode
+    {
+        None,
+        Row,
+        MultipleRow,
+        Cell
+    }
+
     public partial class GridControl
     {
         public const int InvalidRowHandle = int.MinValue;
+
+        /// <summary>
+        /// None: one row at a time; Row and MultipleRow: many rows; Cell: many cells.
+        /// </summary>
+        public new MultiSelectMode SelectionMode
+        {
+            get
+            {
+                if (SelectionUnit == DataGridSelectionUnit.Cell)
+                {
+                    return MultiSelectMode.Cell;
+                }
+                return base.SelectionMode == DataGridSelectionMode.Single ? MultiSelectMode.None : MultiSelectMode.Row;
+            }
+            set
+            {
+                base.SelectionMode = value == MultiSelectMode.None ? DataGridSelectionMode.Single : DataGridSelectionMode.Extended;
+                SelectionUnit = value == MultiSelectMode.Cell ? DataGridSelectionUnit.Cell : DataGridSelectionUnit.FullRow;
+            }
+        }
 
         /// <summary>
         /// The row shown under the handle, or null.
@@ -52,6 +82,15 @@ namespace DevExpress.Xpf.Grid
 
     public partial class DataViewBase
     {
+        /// <summary>
+        /// The focused row; setting it selects that row and brings it into view.
+        /// </summary>
+        public object FocusedRow
+        {
+            get { return Grid?.GetFocusedRow(); }
+            set { FocusedRowHandle = Grid == null ? GridControl.InvalidRowHandle : Grid.FindRow(value); }
+        }
+
         /// <summary>
         /// The handle of the focused row; setting it selects that row and brings it into view.
         /// </summary>
