@@ -83,15 +83,6 @@ namespace DevExpress.Xpf.Grid
     public partial class DataViewBase
     {
         /// <summary>
-        /// The focused row; setting it selects that row and brings it into view.
-        /// </summary>
-        public object FocusedRow
-        {
-            get { return Grid?.GetFocusedRow(); }
-            set { FocusedRowHandle = Grid == null ? GridControl.InvalidRowHandle : Grid.FindRow(value); }
-        }
-
-        /// <summary>
         /// The handle of the focused row; setting it selects that row and brings it into view.
         /// </summary>
         public int FocusedRowHandle
