@@ -196,7 +196,7 @@ namespace WelviMex.Views
                 }
 
                 // Editing the details pane depends on the add/edit privilege; browsing does not.
-                EnableDisableControls(App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.AddressBook_CustomerDetail_Add_Edit));
+                EnableDisableControls(App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanEditAddresses));
             }
 
             

@@ -5,12 +5,10 @@ using WelviMex.Controls_and_Objects.Services;
 using WelviMex.Models;
 using WelviMex.Views.LiveUpdate;
 using WelviMex.Views.Reminders;
-using DevExpress.Xpf.Core.Native;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using static Garrora.Settings;
-using static Core.ApplicationCommon;
 
 namespace WelviMex.Controls_and_Objects.Services
 {
@@ -40,7 +38,7 @@ ReminderAcknowledgement _reminderAcknowledgements;
 
         public void UpdateReminders()
         {
-            UpdateReminders(TReminder.GetMyDueReminders(TContext.Current.UserInfo.UserID).FindAll(o => o.ReminderSource == eReminderSource.CertificateBuilderReminder));
+            UpdateReminders(TReminder.GetMyDueReminders(TContext.Current.UserInfo.UserID).FindAll(o => o.ReminderSource == eReminderSource.Certificate));
         }
         /// <summary>
         /// Subscribers get a copy, so later changes to the caller's list do not alter the active
@@ -128,7 +126,7 @@ ReminderAcknowledgement _reminderAcknowledgements;
 
         public void OpenReminder(int id)
         {
-            var win = new ReminderWindow(new CertificateReminderModel(new Garrora.Data.TCertificateReminder(id)));
+            var win = new ReminderWindow(new CertificateReminderModel(new Garrora.Data.TCertificateReminder(id, TBase.DefaultReadOption)));
             win.ShowDialog();
         }
     }

@@ -1,19 +1,14 @@
 using System.Windows;
+using WelviMex.Views.FeatureHelper;
 using System.Windows.Media;
 using System.Collections.Generic;
 using System.Linq;
-using Garrora.ControlLibrary.FeatureHelper;
 using System.Windows.Documents;
-using WelviMex.Views.TipsAndTricks;
-using WelviMex.Views.Main.Tabview;
 using System.Windows.Controls;
-using WelviMex.Views.CertificateTemplates;
 using WelviMex.Controls_and_Objects.Models;
 using System;
 using DevExpress.Xpf.Grid;
 using WelviMex.Views.Certificates;
-using WelviMex.Views.Users.ContactPages;
-using WelviMex.Views.Users;
 using System.Windows.Media.Animation;
 
 namespace WelviMex.Controls_and_Objects.Services
@@ -45,7 +40,7 @@ namespace WelviMex.Controls_and_Objects.Services
 
         public WindowOverlayAdorner EnableTips(UIElement adornedElement, Visual root, Window mainWindow)
         {
-            var windowOverlay = new WindowOverlayAdorner(adornedElement, null, mainWindow, this);
+            var windowOverlay = new WindowOverlayAdorner(adornedElement, null);
             windowOverlay.SetTip(GetTip(), root);
             // Assumes the element has an adorner layer; without one this call fails on null.
             AdornerLayer.GetAdornerLayer(adornedElement).Add(windowOverlay);

@@ -24,7 +24,7 @@ namespace WelviMex.Views.Reminders
 
             // The delete item is built only when the user holds DELETE_REMINDERS; without it the
             // list stays empty and the context menu opens with no items.
-            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.DELETE_REMINDERS))
+            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanDeleteRemindersCertificate))
             {
                 var mnuDeleteReminder = new MenuItem()
                 {
@@ -53,7 +53,7 @@ namespace WelviMex.Views.Reminders
         {
             try
             {
-                if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.MODIFY_REMINDERS))
+                if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanEditRemindersCertificate))
                 {
                     var gc = sender as GridControl;
                     var selectedReminder = gc.SelectedItem as XCertificateReminder;
@@ -76,7 +76,7 @@ namespace WelviMex.Views.Reminders
                 }
                 else
                 {
-                    App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.MODIFY_REMINDERS, "https://redirect.example/37/");
+                    App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.CanEditRemindersCertificate, "https://redirect.example/37/");
                 }
             }
             catch

@@ -125,7 +125,7 @@ namespace WelviMex.Views.Reminders
         //Opens a new reminder window and passes a new reminder model to begin editing
         private void btnCreate_Click(object sender, RoutedEventArgs e)
         {
-            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.itemCreate_Reminders))
+            if (App.ApplicationContainer.HasPriv(Garrora.TConst.ePriv.CanCreateRemindersCertificate))
             {
                 var _Reminder = new Garrora.Data.TCertificateReminder();
                 // A reminder created now falls due on the same date next year.
@@ -152,7 +152,7 @@ namespace WelviMex.Views.Reminders
             }
             else
             {
-                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.itemCreate_Reminders, "https://redirect.vendor.example/37/");
+                App.ApplicationContainer.PrivilegeBox(Garrora.TConst.ePriv.CanCreateRemindersCertificate, "https://redirect.vendor.example/37/");
             }
         }
 
