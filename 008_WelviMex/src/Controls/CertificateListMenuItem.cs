@@ -1,4 +1,3 @@
-using DevExpress.Mvvm.DataAnnotations;
 using System;
 using System.Windows.Controls;
 
@@ -10,7 +9,7 @@ namespace WelviMex.Controls
     /// </summary>
     public class CertificateListMenuItem : MenuItem
     {
-        public static readonly System.Windows.DependencyProperty MenuItemTypeProperty = System.Windows.DependencyProperty.Register("MenuItemType", typeof(eMenuItemType), typeof(CertificateListMenuItem), new System.Windows.PropertyMetadata(null));
+        public static readonly System.Windows.DependencyProperty MenuItemTypeProperty = System.Windows.DependencyProperty.Register("MenuItemType", typeof(eMenuItemType), typeof(CertificateListMenuItem), new System.Windows.PropertyMetadata(eMenuItemType.NONE));
 
         public eMenuItemType MenuItemType
         {

@@ -170,7 +170,7 @@ namespace WelviMex.Controls_and_Objects.Models
 
         public static TAuxiliaryData Find(string filtername)
         {
-            return TAuxiliaryData.Get(TAuxiliaryData.eAuxiliaryDataType.FilterModelObject, TContext.Current.UserInfo.UserID, filtername);
+            return TAuxiliaryData.Get(TAuxiliaryData.eAuxiliaryDataType.Filter, TContext.Current.UserInfo.UserID, filtername);
         }
 
     }

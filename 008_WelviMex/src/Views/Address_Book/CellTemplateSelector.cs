@@ -2,7 +2,6 @@ using Garrora.Data;
 using WelviMex.DesktopObjects;
 using Core;
 using DevExpress.Data;
-using DevExpress.Xpf.Data;
 using DevExpress.Xpf.Grid;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,9 +1,8 @@
 using Garrora;
-using Garrora.Classification;
+using Garrora.Interfaces;
 using Garrora.Data;
 using Garrora.Search;
 using WelviMex.DesktopObjects;
-using DevExpress.Xpf.Data;
 using DevExpress.Xpf.Grid;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,6 @@
 using Garrora;
 using Garrora.Data;
-using Garrora.Settings.Certification;
+using static Garrora.Settings.Certification;
 using WelviMex.Helpers;
 using DevExpress.Xpf.Grid;
 using System.Collections.ObjectModel;

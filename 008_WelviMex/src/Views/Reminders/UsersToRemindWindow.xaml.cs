@@ -12,7 +12,6 @@ using DevExpress.Xpf.WindowsUI;
 using System.Windows.Documents;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
-using static Garrora.Data.DatabaseConstants;
 
 namespace WelviMex.Views.Reminders
 {
