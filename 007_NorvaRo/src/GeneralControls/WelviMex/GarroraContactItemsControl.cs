@@ -1,27 +1,38 @@
+using Garrora.Data;
+using Garrora.Interfaces;
 using System.Windows.Controls;
 using System.Windows.Data;
 
 namespace WelviMex.Controls
 {
     /// <summary>
-    /// The contact items (telephone, email, web...) of an address, company or contact: one row
-    /// per item, its type or description and its value. Init (GarroraContactItemsControl.Data.cs)
-    /// names the record.
+    /// Lists the contact items (telephone, email...) of a company, address or contact, with
+    /// their values editable.
     /// </summary>
-    public partial class GarroraContactItemsControl : UserControl
+    public class GarroraContactItemsControl : UserControl
     {
-        private readonly DataGrid dgItems = new DataGrid();
+        private readonly DataGrid itemsGrid = new DataGrid
+        {
+            AutoGenerateColumns = false,
+            CanUserAddRows = false,
+            CanUserDeleteRows = false
+        };
 
         public GarroraContactItemsControl()
         {
-            dgItems.AutoGenerateColumns = false;
-            dgItems.IsReadOnly = true;
-            dgItems.CanUserAddRows = false;
-            dgItems.HeadersVisibility = DataGridHeadersVisibility.Column;
-            // The type column shows the item's description, or its contact method's name.
-            dgItems.Columns.Add(new DataGridTextColumn { Header = "Type", Binding = new Binding(".") });
-            dgItems.Columns.Add(new DataGridTextColumn { Header = "Value", Binding = new Binding("Value"), Width = new DataGridLength(1, DataGridLengthUnitType.Star) });
-            Content = dgItems;
+            itemsGrid.Columns.Add(new DataGridTextColumn { Header = "Type", Binding = new Binding("ContactType") { Mode = BindingMode.OneWay }, IsReadOnly = true });
+            itemsGrid.Columns.Add(new DataGridTextColumn { Header = "Description", Binding = new Binding("Description") });
+            itemsGrid.Columns.Add(new DataGridTextColumn { Header = "Value", Binding = new Binding("Value") });
+            itemsGrid.Columns.Add(new DataGridCheckBoxColumn { Header = "Default", Binding = new Binding("Default") });
+            Content = itemsGrid;
+        }
+
+        /// <summary>
+        /// Shows the contact items of the parent; a null parent shows none.
+        /// </summary>
+        public void Init(IHasContactItems parent)
+        {
+            itemsGrid.ItemsSource = parent?.ContactItems;
         }
     }
 }
