@@ -240,6 +240,11 @@ namespace DevExpress.Xpf.Grid
 
         protected override void OnSorting(DataGridSortingEventArgs eventArgs)
         {
+            if (view != null && !view.RaiseBeforeLayoutRefresh())
+            {
+                eventArgs.Handled = true;
+                return;
+            }
             base.OnSorting(eventArgs);
             if (eventArgs.Column is ColumnBase column && view != null)
             {

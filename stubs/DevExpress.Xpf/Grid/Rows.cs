@@ -107,12 +107,18 @@ namespace DevExpress.Xpf.Grid
         public event GridColumnDataEventHandler CustomUnboundColumnData;
 
         /// <summary>
-        /// The rows; any list or sequence.
+        /// The rows; any list or sequence. A BeforeLayoutRefresh handler of the view can keep the old rows.
         /// </summary>
         public new object ItemsSource
         {
             get { return base.ItemsSource; }
-            set { base.ItemsSource = (IEnumerable)value; }
+            set
+            {
+                if (View == null || View.RaiseBeforeLayoutRefresh())
+                {
+                    base.ItemsSource = (IEnumerable)value;
+                }
+            }
         }
 
         /// <summary>
