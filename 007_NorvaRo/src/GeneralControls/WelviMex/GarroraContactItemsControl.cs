@@ -1,5 +1,3 @@
-using Garrora.Data;
-using Garrora.Interfaces;
 using System.Windows.Controls;
 using System.Windows.Data;
 
@@ -7,9 +5,9 @@ namespace WelviMex.Controls
 {
     /// <summary>
     /// Lists the contact items (telephone, email...) of a company, address or contact, with
-    /// their values editable.
+    /// their values editable. Init (GarroraContactItemsControl.Data.cs) names the parent.
     /// </summary>
-    public class GarroraContactItemsControl : UserControl
+    public partial class GarroraContactItemsControl : UserControl
     {
         private readonly DataGrid itemsGrid = new DataGrid
         {
@@ -25,14 +23,6 @@ namespace WelviMex.Controls
             itemsGrid.Columns.Add(new DataGridTextColumn { Header = "Value", Binding = new Binding("Value") });
             itemsGrid.Columns.Add(new DataGridCheckBoxColumn { Header = "Default", Binding = new Binding("Default") });
             Content = itemsGrid;
-        }
-
-        /// <summary>
-        /// Shows the contact items of the parent; a null parent shows none.
-        /// </summary>
-        public void Init(IHasContactItems parent)
-        {
-            itemsGrid.ItemsSource = parent?.ContactItems;
         }
     }
 }
