@@ -1,12 +1,16 @@
 // Stand-in for DevExpress's WPF grid: the view's export of the grid as shown (the shown columns
-// in their order, the shown rows after sorting and filtering) to CSV, and to .xls as an Excel
-// XML spreadsheet (the plain workbook form that Excel opens under that name).
+// in their order, the shown rows after sorting and filtering) to CSV, to .xlsx (an Open XML
+// workbook) and to .xls as an Excel XML spreadsheet (the plain workbook form that Excel opens
+// under that name).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security;
 using System.Text;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
 
 namespace DevExpress.Xpf.Grid
 {
@@ -39,6 +43,30 @@ namespace DevExpress.Xpf.Grid
             }
             xml.AppendLine("</Table></Worksheet></Workbook>");
             File.WriteAllText(filePath, xml.ToString(), Encoding.UTF8);
+        }
+
+        public void ExportToXlsx(string filePath)
+        {
+            using (SpreadsheetDocument document = SpreadsheetDocument.Create(filePath, SpreadsheetDocumentType.Workbook))
+            {
+                WorkbookPart workbookPart = document.AddWorkbookPart();
+                workbookPart.Workbook = new Workbook();
+                WorksheetPart worksheetPart = workbookPart.AddNewPart<WorksheetPart>();
+                var sheetData = new SheetData();
+                foreach (List<string> line in ExportLines())
+                {
+                    var row = new Row();
+                    foreach (string field in line)
+                    {
+                        row.Append(new Cell { DataType = CellValues.InlineString, InlineString = new InlineString(new Text(field)) });
+                    }
+                    sheetData.Append(row);
+                }
+                worksheetPart.Worksheet = new Worksheet(sheetData);
+                Sheets sheets = workbookPart.Workbook.AppendChild(new Sheets());
+                sheets.Append(new Sheet { Id = workbookPart.GetIdOfPart(worksheetPart), SheetId = 1, Name = "Sheet1" });
+                workbookPart.Workbook.Save();
+            }
         }
 
         /// <summary>
