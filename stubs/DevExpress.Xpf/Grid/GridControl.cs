@@ -31,8 +31,8 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
-        /// The grid's columns; the DataGrid shows the same columns. Columns are generated from
-        /// the rows only while this holds none.
+        /// The grid's columns; the DataGrid shows the same columns. Which columns are generated
+        /// from the rows besides these follows AutoGenerateColumns.
         /// </summary>
         public new GridColumnCollection Columns { get; }
 
@@ -224,7 +224,7 @@ namespace DevExpress.Xpf.Grid
 
         protected override void OnAutoGeneratingColumn(DataGridAutoGeneratingColumnEventArgs e)
         {
-            if (Columns.Count > 0)
+            if (!KeepsGeneratedColumn(e.PropertyName))
             {
                 e.Cancel = true;
             }
