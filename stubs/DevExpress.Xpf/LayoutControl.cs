@@ -1,6 +1,7 @@
 // Stand-in for DevExpress's WPF layout controls: a layout group lays its items out in a row or a
 // column under an optional header; the dock layout control docks its children by an attached
 // Dock value, the Client child filling what is left.
+// Dock value, the Client children filling what is left.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -76,6 +77,14 @@ namespace DevExpress.Xpf.LayoutControl
                 Size left = new Size(System.Math.Max(0, availableSize.Width - usedWidth), System.Math.Max(0, availableSize.Height - usedHeight));
                 child.Measure(left);
                 Size wanted = child.DesiredSize;
+        /// <summary>
+        /// The docked children in their order, each taking its side of what is left; the Client
+        /// children (and those with no Dock) share the rest.
+        /// </summary>
+        protected override Size MeasureOverride(Size constraint)
+            foreach (UIElement child in InternalChildren)
+                child.Measure(new Size(System.Math.Max(0, constraint.Width - usedWidth), System.Math.Max(0, constraint.Height - usedHeight)));
+                Size desired = child.DesiredSize;
                 switch (GetDock(child))
                 {
                     case Dock.Left:
@@ -91,6 +100,10 @@ namespace DevExpress.Xpf.LayoutControl
                     default:
                         maxWidth = System.Math.Max(maxWidth, usedWidth + wanted.Width);
                         maxHeight = System.Math.Max(maxHeight, usedHeight + wanted.Height);
+                        maxHeight = System.Math.Max(maxHeight, usedHeight + desired.Height);
+                        usedWidth += desired.Width;
+                        maxWidth = System.Math.Max(maxWidth, usedWidth + desired.Width);
+                        usedHeight += desired.Height;
                         break;
                 }
             }
@@ -140,6 +153,21 @@ namespace DevExpress.Xpf.LayoutControl
         {
             var docked = new System.Collections.Generic.List<UIElement>();
             var filling = new System.Collections.Generic.List<UIElement>();
+        protected override Size ArrangeOverride(Size arrangeSize)
+            double left = 0, top = 0, right = 0, bottom = 0;
+            foreach (UIElement child in InternalChildren)
+                Size desired = child.DesiredSize;
+                double width = System.Math.Max(0, arrangeSize.Width - left - right);
+                double height = System.Math.Max(0, arrangeSize.Height - top - bottom);
+                        child.Arrange(new Rect(left, top, System.Math.Min(desired.Width, width), height));
+                        left += System.Math.Min(desired.Width, width);
+                        child.Arrange(new Rect(arrangeSize.Width - right - System.Math.Min(desired.Width, width), top, System.Math.Min(desired.Width, width), height));
+                        right += System.Math.Min(desired.Width, width);
+                        child.Arrange(new Rect(left, top, width, System.Math.Min(desired.Height, height)));
+                        top += System.Math.Min(desired.Height, height);
+                        child.Arrange(new Rect(left, arrangeSize.Height - bottom - System.Math.Min(desired.Height, height), width, System.Math.Min(desired.Height, height)));
+                        bottom += System.Math.Min(desired.Height, height);
+            Rect client = new Rect(left, top, System.Math.Max(0, arrangeSize.Width - left - right), System.Math.Max(0, arrangeSize.Height - top - bottom));
             foreach (UIElement child in InternalChildren)
             {
                 Dock dock = GetDock(child);
@@ -150,6 +178,10 @@ namespace DevExpress.Xpf.LayoutControl
             }
             docked.AddRange(filling);
             return docked;
+                {
+                    child.Arrange(client);
+                }
+            return arrangeSize;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using Garrora.Data;
+using System.ComponentModel;
 
 namespace Garrora.CertificateBuilder.Core.Network
 {
@@ -50,10 +51,33 @@ namespace Garrora.CertificateBuilder.Core.Network
 
         /// <summary>
         /// Tells the listeners that the pop-up showing this notification closes.
+    /// What a notification's action is handed: the notification and its data.
+    /// A notification shown to the user (in the list and as a pop-up), made here or read from a
+    /// stored or server notification; its action runs when the user takes it up.
+    public class NotificationItemModel : INotifyPropertyChanged
+        public event PropertyChangedEventHandler PropertyChanged;
+        private string _Title;
+        private string _Message;
+        public string Title
+        {
+            get { return _Title; }
+            set { _Title = value; OnPropertyChanged("Title"); }
+        }
+        public string Message
+            get { return _Message; }
+            set { _Message = value; OnPropertyChanged("Message"); }
+        /// Oldest program version that shows the notification (null: every version).
+        public bool AllowClose { get; set; }
+        /// Tells the listeners that the pop-up (parent) showing this notification closes.
         /// </summary>
         public void CloseNotification(object parent)
         {
             OnClosingPopup?.Invoke(this, parent);
+        }
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

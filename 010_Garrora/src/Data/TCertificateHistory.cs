@@ -54,6 +54,8 @@ namespace Garrora.Data
 			MarkedToFail = 16,
 			[Description("Error")]
 			Error = 17,
+			[Description("Removed list item")]
+			RemoveHeaderRow = 10,
 		}
 
 		private int _CertificateID;

@@ -31,8 +31,8 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
-        /// The grid's columns; the DataGrid shows the same columns. Columns are generated from
-        /// the rows only while this holds none.
+        /// The grid's columns; the DataGrid shows the same columns. Which columns are generated
+        /// from the rows besides these follows AutoGenerateColumns.
         /// </summary>
         public new GridColumnCollection Columns { get; }
 
@@ -174,7 +174,7 @@ namespace DevExpress.Xpf.Grid
                 return;
             }
             IsReadOnly = !view.AllowEditing;
-            if (view is TableView table && table.AutoWidth)
+            if ((view as GridViewBase)?.AutoWidth == true)
             {
                 ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star);
             }
@@ -224,7 +224,7 @@ namespace DevExpress.Xpf.Grid
 
         protected override void OnAutoGeneratingColumn(DataGridAutoGeneratingColumnEventArgs e)
         {
-            if (Columns.Count > 0)
+            if (!KeepsGeneratedColumn(e.PropertyName))
             {
                 e.Cancel = true;
             }
@@ -240,6 +240,11 @@ namespace DevExpress.Xpf.Grid
 
         protected override void OnSorting(DataGridSortingEventArgs eventArgs)
         {
+            if (view != null && !view.RaiseBeforeLayoutRefresh())
+            {
+                eventArgs.Handled = true;
+                return;
+            }
             base.OnSorting(eventArgs);
             if (eventArgs.Column is ColumnBase column && view != null)
             {

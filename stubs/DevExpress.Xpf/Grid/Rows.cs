@@ -45,20 +45,6 @@ namespace DevExpress.Xpf.Grid
 
     public delegate void GridColumnDataEventHandler(object sender, GridColumnDataEventArgs e);
 
-    public class FocusedRowChangedEventArgs : RoutedEventArgs
-    {
-        public FocusedRowChangedEventArgs(object oldRow, object newRow)
-        {
-            OldRow = oldRow;
-            NewRow = newRow;
-        }
-
-        public object OldRow { get; }
-        public object NewRow { get; }
-    }
-
-    public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
-
     public class FilterPopupEventArgs : RoutedEventArgs
     {
         public FilterPopupEventArgs(ColumnBase column, ComboBoxEdit comboBoxEdit)
@@ -97,12 +83,6 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         public UnboundColumnType UnboundType { get; set; }
 
-        public bool ReadOnly
-        {
-            get { return IsReadOnly; }
-            set { IsReadOnly = value; }
-        }
-
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
         {
             if (CellTemplate != null)
@@ -127,12 +107,18 @@ namespace DevExpress.Xpf.Grid
         public event GridColumnDataEventHandler CustomUnboundColumnData;
 
         /// <summary>
-        /// The rows; any list or sequence.
+        /// The rows; any list or sequence. A BeforeLayoutRefresh handler of the view can keep the old rows.
         /// </summary>
         public new object ItemsSource
         {
             get { return base.ItemsSource; }
-            set { base.ItemsSource = (IEnumerable)value; }
+            set
+            {
+                if (View == null || View.RaiseBeforeLayoutRefresh())
+                {
+                    base.ItemsSource = (IEnumerable)value;
+                }
+            }
         }
 
         /// <summary>
@@ -201,7 +187,7 @@ namespace DevExpress.Xpf.Grid
         internal void SyncSelectedItems()
         {
             IList target = (IList)GetValue(SelectedItemsProperty);
-            if (target == null || target == base.SelectedItems || target.IsReadOnly || target.IsFixedSize)
+            if (target == null || target == base.SelectedItems || target.IsReadOnly || target.IsFixedSize || IsSelectionLocked)
             {
                 return;
             }
@@ -220,8 +206,6 @@ namespace DevExpress.Xpf.Grid
 
     public partial class DataViewBase
     {
-        public event FocusedRowChangedEventHandler FocusedRowChanged;
-
         /// <summary>
         /// Raised by the grid's filter drop-down; the stand-in grid shows no filter drop-down.
         /// </summary>
@@ -242,27 +226,6 @@ namespace DevExpress.Xpf.Grid
             }
         }
 
-        internal void RaiseFocusedRowChanged(object oldRow, object newRow)
-        {
-            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(oldRow, newRow));
-        }
     }
 
-    public partial class TableView
-    {
-        private bool autoWidth;
-
-        /// <summary>
-        /// The columns share the grid's width instead of sizing to their content.
-        /// </summary>
-        public bool AutoWidth
-        {
-            get { return autoWidth; }
-            set
-            {
-                autoWidth = value;
-                Grid?.ApplyView();
-            }
-        }
-    }
 }
