@@ -1,5 +1,6 @@
 using WelviMex.Controls_and_Objects.Interfaces;
 using WelviMex.Controls_and_Objects.Models.CertificateTools;
+using WelviMex.Utilities.MessageBoxes;
 using WelviMex.Views.CertificateTools;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using WelviMex.Utilities.ProgressBar.ProgressTasks;
 
 namespace WelviMex.Utilities.ProgressBar
 {

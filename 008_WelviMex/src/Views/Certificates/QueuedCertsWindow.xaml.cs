@@ -3,6 +3,7 @@ using Garrora.Utilities;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using WelviMex.DesktopObjects;
 using Garrora.Data;
 using Garrora.Skynet;
 

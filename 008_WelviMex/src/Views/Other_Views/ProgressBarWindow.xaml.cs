@@ -1,6 +1,5 @@
 using WelviMex.Controls_and_Objects.Models;
 using WelviMex.Utilities.ProgressBar;
-using WelviMex.Utilities.ProgressBar.ProgressTasks;
 using System.ComponentModel;
 using System.Windows;
 

@@ -8,7 +8,7 @@ using System.IO;
 using System.Linq;
 using WelviMex.Controls_and_Objects.Services;
 
-namespace WelviMex.Utilities.ProgressBar.ProgressTasks
+namespace WelviMex.Utilities.ProgressBar
 {
     /// <summary>
     /// Makes a PDF of each certificate through PrintService.GeneratePDFFile. With compressed the

@@ -1,4 +1,4 @@
-namespace WelviMex.Utilities.ProgressBar.ProgressTasks
+namespace WelviMex.Utilities.ProgressBar
 {
     /// <summary>
     /// A piece of work that a progress window runs on a background thread. Run does the work and
