@@ -58,9 +58,9 @@ namespace WelviMex.Views.Other_Views
                     if (result == MessageBoxResult.Yes)
                     {
                         var SessionId = licence.SessionID;
-                        // On Yes, the only step is constructing a TMessageQueue with
-                        // KillApplication and the session ID. The instance is not kept.
-                        var cm = new Garrora.Data.TMessageQueue(Garrora.eInternalMessageType.ShutdownImmediately, SessionId);
+                        // On Yes, a shutdown message is queued for that licence's session
+                        // alone; constructing the TMessageQueue writes it.
+                        var cm = new Garrora.Data.TMessageQueue(Garrora.eInternalMessageType.ShutdownImmediately, SessionId, string.Empty);
                     }
                 }
         }
