@@ -1,9 +1,6 @@
-using WelviMex.Controls_and_Objects.Events;
-using WelviMex.Controls_and_Objects.Events.EventArgObj;
 using WelviMex.Controls_and_Objects.Interfaces;
 using WelviMex.Controls_and_Objects.Models;
 using WelviMex.Utilities.MessageBoxes;
-using WelviMex.Utilities.OldProgressBar;
 using WelviMex.Views.Settings;
 using DevExpress.Data;
 using System;

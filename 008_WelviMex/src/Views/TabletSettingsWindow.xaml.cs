@@ -138,7 +138,7 @@ namespace WelviMex.Views
 
         private string GeneratePIN()
         {
-            // eSync_Force is passed to every Sync instance created in this window.
+            // ELLATRACertificates is passed to every Sync instance created in this window.
             return new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates).GeneratePair();
         }
 
