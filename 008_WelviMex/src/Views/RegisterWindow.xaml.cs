@@ -200,21 +200,21 @@ namespace WelviMex.Views
                                     case Registration.eActivateResult.Expired:
                                         GarroraWinUIMessageBox.Show(this, "Your activation code has expired.  Please contact Garrora", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                         break;
-                                    case Registration.eActivateResult.OK:
+                                    case Registration.eActivateResult.ThankYouForActivating:
                                         GarroraWinUIMessageBox.Show(this, "Thank you for activating", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                         break;
-                                    case Registration.eActivateResult.TabletOK:
+                                    case Registration.eActivateResult.ThankYouForPurchasing:
                                         GarroraWinUIMessageBox.Show(this, "Thank you for purchasing", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                         break;
-                                    case Registration.eActivateResult.AlreadyActivated:
+                                    case Registration.eActivateResult.ActivatedUntil:
                                         // The expiry date comes from the current activation info,
                                         // which ActivateProduct may have updated just before.
                                         GarroraWinUIMessageBox.Show(this, string.Format("Certification Software has been activated until {0}", TContext.Current.ActivationInfo.Date.ToString("d")), "Activation", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                         break;
-                                    case Registration.eActivateResult.Invalid:
+                                    case Registration.eActivateResult.Error:
                                         GarroraWinUIMessageBox.Show(this, "Please ensure you have entered your Company Name and Activation key correctly", "Invalid activation key", MessageBoxButton.OK, MessageBoxImage.Warning);
                                         break;
-                                    case Registration.eActivateResult.TimedOut:
+                                    case Registration.eActivateResult.CannotConnect:
                                         GarroraWinUIMessageBox.Show(this, "Sorry, you are unable to register at this time. Please try again later", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                         break;
                                 }
@@ -229,25 +229,23 @@ namespace WelviMex.Views
 
                             break;
 
-                        // The server result names and the messages shown for them are paired as
-                        // they stand; change the text and the enum together.
-                        case eRegistrationResult.MajorFlavorNotMatched:
+                        case eRegistrationResult.CantFindEllatraDetails:
                             err = "Sorry, we couldn't find you based on the email address and ELLATRA number you supplied.";
                             break;
 
-                        case eRegistrationResult.NotFound:
+                        case eRegistrationResult.CantFindOrderDetails:
                             err = "Although we found your ELLATRA details, we couldn't find a software order matching the order ref you supplied";
                             break;
 
-                        case eRegistrationResult.InvalidData:
+                        case eRegistrationResult.BlankEllatraDetailsSupplied:
                             err = "Please enter valid details";
                             break;
 
-                        case eRegistrationResult.AccountMisMatch:
+                        case eRegistrationResult.NotSupportUserMatch:
                             err = "Your Account number does not match our records";
                             break;
 
-                        case eRegistrationResult.NoValidLicense:
+                        case eRegistrationResult.NoValidSupport:
                             err = "No valid ELLATRA Cover, please contact Garrora to renew";
                             break;
                         default:
