@@ -81,6 +81,73 @@ namespace Garrora.CertificateBuilder.Core.Network
             return Execute<CertificateValidationResponse>(restRequest);
         }
 
+        /// <summary>
+        /// Hands the local numbers to the number service; its reply holds the numbers it took
+        /// (CreatedOnServer) and whether cloud numbering is on.
+        /// </summary>
+        public CertificateNumberUpload UploadClientCertificatesForConversion(CertificateNumberUpload upload)
+        {
+            RestRequest request = new RestRequest("certificates/uploadnumbers", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(upload);
+
+            return Execute<CertificateNumberUpload>(request);
+        }
+
+        public class ShellAccessData
+        {
+            public string AccessCode { get; set; }
+            public bool Granted { get; set; }
+        }
+
+        /// <summary>
+        /// Asks the support service whether the access code opens the support shell; only a
+        /// reply that grants it does.
+        /// </summary>
+        public bool CheckShellAccess(string accessCode)
+        {
+            RestRequest request = new RestRequest("support/shellaccess", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(new ShellAccessData { AccessCode = accessCode });
+
+            ShellAccessData reply = Execute<ShellAccessData>(request);
+            return reply != null && reply.Granted;
+        }
+
+        /// <summary>
+        /// Registers a new customer from its order details; null when the service has no answer.
+        /// </summary>
+        public RegistationResult RegisterUsingNICOrder(RegistrationViaOrderDetails details)
+        {
+            return PostRegistration("registration/order", details);
+        }
+
+        /// <summary>
+        /// Registers an existing customer from its licence code and account number.
+        /// </summary>
+        public RegistationResult GetRegistrationDetails(ActivationData data)
+        {
+            return PostRegistration("registration/details", data);
+        }
+
+        /// <summary>
+        /// Registers a customer from its licence code for the flavour named in the data, with no
+        /// account number.
+        /// </summary>
+        public RegistationResult GetRegistrationDetails_Generic(ActivationData data)
+        {
+            return PostRegistration("registration/generic", data);
+        }
+
+        private RegistationResult PostRegistration(string resource, object body)
+        {
+            RestRequest request = new RestRequest(resource, Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(body);
+
+            return Execute<RegistationResult>(request);
+        }
+
         private T Execute<T>(RestRequest request) where T : class
         {
             if (string.IsNullOrWhiteSpace(_serviceUrl))

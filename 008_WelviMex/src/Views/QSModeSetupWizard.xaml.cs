@@ -9,7 +9,7 @@ using Garrora.ControlLibrary.Buttons;
 using Garrora.ControlLibrary.Panels;
 using Garrora.ControlLibrary.ProgressBars;
 using Garrora.ControlLibrary.Window;
-using Garrora.Settings;
+using static Garrora.Settings;
 using DevExpress.Xpf.Grid;
 using System;
 using System.Collections.Generic;
@@ -299,7 +299,7 @@ namespace WelviMex.Views
                     {
                         RequestingApplicationFlavour = TContext.Current.ApplicationFlavour.Minor,
                         Base64Data = Base64Data,
-                        ClientID = Skynet.getSkynetGUID(Garrora.Skynet.Sync.eSync.Certificates, Skynet.ActualSyncVersion),
+                        ClientID = Skynet.getSkynetGUID(Garrora.Skynet.Sync.eSync.ELLATRACertificates, Skynet.ActualSyncVersion),
                         CompanyName = productInformation.CompanyName,
                         ProductCode = productInformation.ProductCode
                     });
