@@ -10,7 +10,7 @@ namespace Garrora.CertificateBuilder.Core.Network
     /// Calls the vendor REST service. Its address comes from the GarroraRestService setting
     /// (appSettings of the program's .config file); nothing is called while it is blank.
     /// </summary>
-    public class RestHelper
+    public partial class RestHelper
     {
         public const string SERVICE_SETTING = "GarroraRestService";
 

@@ -1,0 +1,124 @@
+using System.ComponentModel;
+using RestSharp;
+
+namespace Garrora.CertificateBuilder.Core.Network
+{
+    /// <summary>
+    /// The vendor service's requests from the registration and feedback windows: a demo key, a
+    /// request for the registration details by e-mail, and beta feedback.
+    /// </summary>
+    public partial class RestHelper
+    {
+        public class DemoKeyData
+        {
+            public string ProductCode { get; set; }
+        }
+
+        public class RequestAccepted
+        {
+            public bool Success { get; set; }
+        }
+
+        /// <summary>
+        /// The demo product code the service issues for the company; empty when it issues none.
+        /// </summary>
+        public string GetDemoProductKey(DemoCodeRequest demoRequest)
+        {
+            RestRequest request = new RestRequest("registration/demokey", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(demoRequest);
+
+            return Execute<DemoKeyData>(request)?.ProductCode ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Asks the service to e-mail the customer's registration details; true when it took the
+        /// request.
+        /// </summary>
+        public bool RequestRegistrationDetails(RegistrationRequestDetailModel details)
+        {
+            return PostAccepted("registration/requestdetails", details);
+        }
+
+        /// <summary>
+        /// Sends beta feedback; true when the service took it.
+        /// </summary>
+        public bool PostBetaFeeedback(BetaFeedbackModel feedback)
+        {
+            return PostAccepted("support/betafeedback", feedback);
+        }
+
+        private bool PostAccepted(string resource, object body)
+        {
+            RestRequest request = new RestRequest(resource, Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(body);
+
+            RequestAccepted reply = Execute<RequestAccepted>(request);
+            return reply != null && reply.Success;
+        }
+    }
+
+    /// <summary>
+    /// Who asks for a demo key and for which product.
+    /// </summary>
+    public class DemoCodeRequest
+    {
+        public string CompanyName { get; set; }
+        public global::Core.eMajorFlavour Major { get; set; }
+        public global::Core.eMinorFlavour Minor { get; set; }
+        public string Contact { get; set; }
+        public string Telephone { get; set; }
+        public string Email { get; set; }
+        public int Licences { get; set; }
+        public string IP { get; set; }
+        public string MachineName { get; set; }
+    }
+
+    /// <summary>
+    /// The customer whose registration details are asked for.
+    /// </summary>
+    public class RegistrationRequestDetailModel
+    {
+        public string CompanyName { get; set; }
+        public string ELLATRANumber { get; set; }
+        public string EmailAddress { get; set; }
+        public string AddressLineOne { get; set; }
+        public string AddressPostcode { get; set; }
+        public string ContactName { get; set; }
+    }
+
+    /// <summary>
+    /// A beta feedback report; the feedback window binds to it and clears the summary and
+    /// description once it is sent.
+    /// </summary>
+    public class BetaFeedbackModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private string _Summary;
+        private string _Description;
+        private string _Email;
+
+        public string SoftwareVersion { get; set; }
+        public string ProductCode { get; set; }
+
+        public string Summary
+        {
+            get { return _Summary; }
+            set { _Summary = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Summary))); }
+        }
+
+        public string Description
+        {
+            get { return _Description; }
+            set { _Description = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Description))); }
+        }
+
+        public string Email
+        {
+            get { return _Email; }
+            set { _Email = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Email))); }
+        }
+    }
+}
