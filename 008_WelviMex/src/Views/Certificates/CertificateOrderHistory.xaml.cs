@@ -1,4 +1,5 @@
 using WelviMex.Controls;
+using WelviMex.DataModels.Certificates;
 using System.ComponentModel;
 
 namespace WelviMex.Views.Certificates
