@@ -113,5 +113,30 @@ namespace Garrora.Printing
             if (GlobalFontSettings.FontResolver == null)
                 GlobalFontSettings.FontResolver = new InstalledFontResolver();
         }
+
+        /// <summary>
+        /// The optional pages the user has unticked, out of their documents until ticked again.
+        /// </summary>
+        public List<Garrora.Printing.Shared.Entities.PageEntity> RemovedPages { get; } = new List<Garrora.Printing.Shared.Entities.PageEntity>();
+
+        /// <summary>
+        /// An unticked page leaves its document for RemovedPages; a ticked one goes back to the
+        /// end of its document's pages, as the WinForms preview does.
+        /// </summary>
+        public void PageVisiblilityChanged(PrintPreview.TfrmPrintPreview.DocumentPageHolder holder, bool visible)
+        {
+            if (holder == null)
+                return;
+            if (visible)
+            {
+                if (RemovedPages.Remove(holder.Page))
+                    holder.Document.Pages.Add(holder.Page);
+            }
+            else if (!RemovedPages.Contains(holder.Page))
+            {
+                RemovedPages.Add(holder.Page);
+                holder.Document.Pages.Remove(holder.Page);
+            }
+        }
     }
 }
