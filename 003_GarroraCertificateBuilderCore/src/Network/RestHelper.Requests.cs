@@ -1,11 +1,13 @@
+using System;
 using System.ComponentModel;
 using RestSharp;
 
 namespace Garrora.CertificateBuilder.Core.Network
 {
     /// <summary>
-    /// The vendor service's requests from the registration and feedback windows: a demo key, a
-    /// request for the registration details by e-mail, and beta feedback.
+    /// The vendor service's requests from the registration, update and feedback windows: a demo
+    /// key, a request for the registration details by e-mail, the update check, and beta
+    /// feedback.
     /// </summary>
     public partial class RestHelper
     {
@@ -46,6 +48,21 @@ namespace Garrora.CertificateBuilder.Core.Network
         public bool PostBetaFeeedback(BetaFeedbackModel feedback)
         {
             return PostAccepted("support/betafeedback", feedback);
+        }
+
+        /// <summary>
+        /// Asks the service whether an update is out for the product code; the reply's feature
+        /// set is handed to processFeatureSet (also when there is no reply) before it is returned.
+        /// </summary>
+        public UpdateApplicationResponse CheckForUpdates(string productCode, Action<UpdateApplicationResponse> processFeatureSet)
+        {
+            RestRequest request = new RestRequest("updates/check", Method.POST);
+            request.JsonSerializer = new RestSerialisation();
+            request.AddJsonBody(new UpdatesStatusRequest { ProductCode = productCode, RequestID = Guid.NewGuid().ToString() });
+
+            UpdateApplicationResponse response = Execute<UpdateApplicationResponse>(request);
+            processFeatureSet?.Invoke(response);
+            return response;
         }
 
         private bool PostAccepted(string resource, object body)
