@@ -37,7 +37,7 @@ namespace WelviMex.Controls_and_Objects.Models
             StringBuilder info = new StringBuilder();
             try
             {
-                TContext context = TContext.Current;
+                TContext.TContextInfo context = TContext.Current;
                 info.AppendLine("Version: " + context.ApplicationVersion);
                 if (context.ActivationInfo != null)
                 {
