@@ -38,22 +38,24 @@ namespace Garrora.Data
 			SyncedIn = 8,
 			[Description("Accepted")]
 			Accepted = 9,
+			[Description("Removed list item")]
+			RemoveHeaderRow = 10,
 			[Description("Missing data")]
-			MissingData = 10,
+			MissingData = 11,
 			[Description("Created")]
-			CreateNew = 11,
+			CreateNew = 12,
 			[Description("Created as a copy")]
-			CreateCopy = 12,
+			CreateCopy = 13,
 			[Description("Marked as approved")]
-			MarkedAsApproved = 13,
+			MarkedAsApproved = 14,
 			[Description("Marked as complete")]
-			MarkedAsComplete = 14,
+			MarkedAsComplete = 15,
 			[Description("Marked to pass")]
-			MarkedToPass = 15,
+			MarkedToPass = 16,
 			[Description("Marked to fail")]
-			MarkedToFail = 16,
+			MarkedToFail = 17,
 			[Description("Error")]
-			Error = 17,
+			Error = 18,
 		}
 
 		private int _CertificateID;
