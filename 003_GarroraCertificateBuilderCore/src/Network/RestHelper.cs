@@ -10,7 +10,7 @@ namespace Garrora.CertificateBuilder.Core.Network
     /// Calls the vendor REST service. Its address comes from the GarroraRestService setting
     /// (appSettings of the program's .config file); nothing is called while it is blank.
     /// </summary>
-    public class RestHelper
+    public partial class RestHelper
     {
         public const string SERVICE_SETTING = "GarroraRestService";
 
@@ -168,6 +168,20 @@ namespace Garrora.CertificateBuilder.Core.Network
             restRequest.AddJsonBody(request);
 
             return Execute<DemoCodeData>(restRequest)?.ProductCode;
+        /// Registers a new customer from its order details; null when the service has no answer.
+        public RegistationResult RegisterUsingNICOrder(RegistrationViaOrderDetails details)
+            return PostRegistration("registration/order", details);
+        /// Registers an existing customer from its licence code and account number.
+        public RegistationResult GetRegistrationDetails(ActivationData data)
+            return PostRegistration("registration/details", data);
+        /// Registers a customer from its licence code for the flavour named in the data, with no
+        /// account number.
+        public RegistationResult GetRegistrationDetails_Generic(ActivationData data)
+            return PostRegistration("registration/generic", data);
+        private RegistationResult PostRegistration(string resource, object body)
+            RestRequest request = new RestRequest(resource, Method.POST);
+            request.AddJsonBody(body);
+            return Execute<RegistationResult>(request);
         }
 
         private T Execute<T>(RestRequest request) where T : class

@@ -56,6 +56,14 @@ namespace Garrora.Data
 			Error = 17,
 			[Description("Removed list item")]
 			RemoveHeaderRow = 10,
+			MissingData = 11,
+			CreateNew = 12,
+			CreateCopy = 13,
+			MarkedAsApproved = 14,
+			MarkedAsComplete = 15,
+			MarkedToPass = 16,
+			MarkedToFail = 17,
+			Error = 18,
 		}
 
 		private int _CertificateID;
