@@ -3,21 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Garrora;
-using Garrora.TCtxUi.View;
 using Garrora.ControlLibrary.Window;
-using Garrora.CertificateBuilder.Resources;
 using static Garrora.Settings;
 using WelviMex.Controls_and_Objects.Models;
 using Garrora.CertificateBuilder.Core.Application;
-using Garrora.TCtxUi.Controllers;
-using Garrora.Exceptions;
 using Garrora.Data;
 using WelviMex.Controls_and_Objects.Services;
-using Garrora.TBus;
-using DevExpress.Xpf.DocumentViewer;
-using Garrora.TCtxUi.Controls;
-using Garrora.TCtxUi.Navigation;
-using Garrora.CertificateBuilder.Controls.NavigationData;
 
 namespace WelviMex.Views
 {

@@ -1,11 +1,9 @@
-using Garrora.ControlLibrary.Dialogs;
 using Garrora.Data;
 using WelviMex.Controls_and_Objects.Interfaces;
 using DevExpress.Xpf.Grid;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
-using TextBox = Garrora.ControlLibrary.TextBoxes.TextBox;
 
 namespace WelviMex.Views.Settings
 {
