@@ -1,7 +1,6 @@
 using Garrora;
 using Garrora.Data.X;
 using Garrora.Search;
-using WelviMex.DesktopObjects.Data;
 using Core;
 using DevExpress.Xpf.Grid;
 using System;
@@ -120,7 +119,7 @@ namespace WelviMex.Views.Address_Book
 
                 // first we search crm
                 TSearchCriteriaGroup group = new TSearchCriteriaGroup();
-                group.Items.Add(new TSearchCriteriaItem(crmSearchField, eSearchOperator.Like, searchString + "%" ));
+                group.Items.Add(new TSearchCriteriaItem(crmSearchField, eSearchOperator.LIKE, searchString + "%" ));
 
                 TSearch s = new TCompanySearch();
                 List<XCompany> foundCompanies = SearchObject.GetList<XCompany>(new List<string>() { nameof(XCompany.DisplayName) }, group, "");
