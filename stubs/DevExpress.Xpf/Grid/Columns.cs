@@ -97,15 +97,6 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
-        /// Whether the column's cells are kept from editing.
-        /// </summary>
-        public bool ReadOnly
-        {
-            get { return IsReadOnly; }
-            set { IsReadOnly = value; }
-        }
-
-        /// <summary>
         /// Order of this column among the grouped columns (-1: not grouped); setting it regroups
         /// the grid that holds the column.
         /// </summary>
