@@ -1,6 +1,10 @@
 // Stand-in for DevExpress's WPF grid: the view's FocusedRowChanged event, raised when the row
-// selected in its grid changes, and AutoWidth (the columns share the grid's width).
+// selected in its grid changes, AutoWidth (the columns share the grid's width) and the check box
+// selector (a check box in each row's header, checked while the row is selected).
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 
 namespace DevExpress.Xpf.Grid
 {
@@ -34,5 +38,37 @@ namespace DevExpress.Xpf.Grid
         /// Whether the columns are stretched to share the grid's width.
         /// </summary>
         public bool AutoWidth { get; set; }
+    }
+
+    public partial class TableView
+    {
+        private bool showCheckBoxSelectorColumn;
+
+        public bool ShowCheckBoxSelectorColumn
+        {
+            get { return showCheckBoxSelectorColumn; }
+            set
+            {
+                showCheckBoxSelectorColumn = value;
+                if (Grid == null)
+                {
+                    return;
+                }
+                if (value)
+                {
+                    var checkBox = new FrameworkElementFactory(typeof(CheckBox));
+                    checkBox.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsSelected")
+                    {
+                        RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGridRow), 1),
+                        Mode = BindingMode.TwoWay
+                    });
+                    Grid.RowHeaderTemplate = new DataTemplate { VisualTree = checkBox };
+                }
+                else
+                {
+                    Grid.RowHeaderTemplate = null;
+                }
+            }
+        }
     }
 }

@@ -5,13 +5,11 @@ using Garrora.Data;
 using Garrora.CertificateBuilder.Core.Network;
 using Garrora.CertificateBuilder.Core.Application;
 using WelviMex.Views.Other_Views.Email;
-using Garrora.Update;
+using static Garrora.Update;
 using System.Windows;
 using static Garrora.Settings;
 using WelviMex.Helpers;
 using WelviMex.Views.LiveUpdate;
-using DevExpress.Xpf.Core.Native;
-using Garrora.ControlLibrary.Extensions;
 using WelviMex.Controls_and_Objects.Models;
 
 namespace WelviMex.Controls_and_Objects.Services
@@ -95,7 +93,7 @@ namespace WelviMex.Controls_and_Objects.Services
         {
             return new NotificationItemModel()
             {
-                Type = eNotificationType.SoftwareUpdate,
+                Type = eNotificationType.SystemUpdate,
                 Title = "Click here to run a Software Update",
                 Message = $"Version {newversion.Version} is ready to download.",
                 Data = newversion.Version,

@@ -9,8 +9,6 @@ using WelviMex.Models;
 using Garrora.ControlLibrary.Buttons;
 using System.ComponentModel;
 using System.Printing;
-using Garrora.ControlLibrary.Info;
-using Garrora.ControlLibrary.Views;
 using WelviMex.Helpers;
 
 namespace WelviMex.Views.Address_Book
@@ -103,7 +101,7 @@ namespace WelviMex.Views.Address_Book
 			{
                 contact.UseINotifyPropertyChanged = true;
                 // The first argument is true only when the selected company is the owner company.
-                contactDetails.Init(Model.SelectedCompany.CompanyT.ID == TOwnerCompany.GetID(), Model.SelectedCompany.CompanyT, contact);
+                contactDetails.Init(Model.SelectedCompany.CompanyT.ID == TOwnerCompany.GetID(), Model.SelectedCompany.CompanyT, contact, false);
                 if (contactDetails.ShowDialog() == true)
                 {
                     // The binding is OneWay, so edits made in the dialog appear only after an
