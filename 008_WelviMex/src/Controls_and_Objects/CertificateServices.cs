@@ -5,7 +5,7 @@ namespace WelviMex.Controls_and_Objects
     using System.Windows;
     using Garrora;
     using Garrora.CertificateBuilder.Core;
-    using Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
+    using static Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
     using Garrora.CertificateBuilder.Core.Calculation.Calculators;
     using Garrora.CertificateBuilder.Core.CertificateCore;
     using Garrora.CertificateBuilder.Core.Controls;
@@ -14,7 +14,7 @@ namespace WelviMex.Controls_and_Objects
     using Garrora.CertificateBuilder.Core.Print;
     using NorvaRo.Helpers;
     using NorvaRo.BuildCertificate;
-    using NorvaRo.CertificateWindowBootstrap;
+    using static NorvaRo.CertificateWindowBootstrap;
     using NorvaRo.Controls;
     using NorvaRo.Controls.ApplicationWindows;
     using NorvaRo.Controls.SystemWindows;

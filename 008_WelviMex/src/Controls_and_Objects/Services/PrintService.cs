@@ -1,9 +1,9 @@
 using Garrora;
 using Garrora.CertificateBuilder.Core;
-using Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
+using static Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
 using Garrora.CertificateBuilder.Core.Print;
 using Garrora.Data;
-using Garrora.Printing.PrintEngine;
+using static Garrora.Printing.PrintEngine;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-using Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
+using static Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
 using Garrora.ControlLibrary.Window;
 using Garrora.Data;
 using Garrora.Data.X;

@@ -1,5 +1,5 @@
 using Garrora;
-using Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
+using static Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
 using Garrora.CertificateBuilder.Core.Network;
 using Garrora.Data;
 using Garrora.DB;
