@@ -28,7 +28,7 @@ namespace WelviMex.Controls_and_Objects
     using WelviMex.Views.Certificates.MaxZs;
     using WelviMex.Views.Equipment;
     using WelviMex.Views.Sync;
-    using CertMaps = Garrora.CertificateBuilder.Core.CertificateCore.Mapping;
+    using CertMaps = Garrora.CertificateBuilder.Core.CertificateCore;
     using GarroraData = Garrora.Data;
     using CertificateCore = Garrora.CertificateBuilder.Core.CertificateCore;
     using CertificateBuilder = Garrora.CertificateBuilder;
