@@ -408,7 +408,7 @@ namespace WelviMex.Controls_and_Objects
         }
 
         public Garrora.Data.TUser CreateDeviceUser(string username, string password, int userID, bool isNew) {
-            var theUser = new Garrora.Data.TUser(userID);
+            var theUser = new Garrora.Data.TUser(userID, Garrora.Data.TBase.DefaultReadOption);
             // The contact ID is stored before the user is updated, while the client ID and user ID
             // are read after Update so they reflect the saved record.
             Garrora.Settings.Certification.Device.SKYNET_CONTACT_ID = theUser.ContactID;

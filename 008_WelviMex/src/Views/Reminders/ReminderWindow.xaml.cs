@@ -209,7 +209,7 @@ namespace WelviMex.Views.Reminders
 
                     // The ID is assigned in memory; the link is only written when the reminder is
                     // saved.
-                    userInterestLink.Add(bInMemoryAddID: true);
+                    userInterestLink.Add(CreateDraft: true);
 
                     ReminderModel.Reminder.UserObjectInterestLinkContainer.UserObjectInterestLinks.Add(userInterestLink);
 
