@@ -141,8 +141,8 @@ namespace WelviMex.Views
         private void EnableDisableButtons(eState state)
         {
             // Save and Undo are only meaningful while the company has unsaved amendments.
-            btnUndoCustomer.IsEnabled = state == eState.sAmended;
-            btnSaveCustomer.IsEnabled = state == eState.sAmended;
+            btnUndoCustomer.IsEnabled = state == eState.Edit;
+            btnSaveCustomer.IsEnabled = state == eState.Edit;
         }
 
         private void EnableDisableControls(bool enable)
@@ -413,7 +413,7 @@ namespace WelviMex.Views
             // Returns null without prompting unless there are unsaved changes. Yes saves, No
             // discards through DoCancel, and Cancel is passed back so the caller can veto the
             // switch.
-            if (c.State == eState.sAmended)
+            if (c.State == eState.Edit)
             {
                 retVal = SelectionChangedWarning.Show($"You have unsaved changes for {c.DisplayName}, What would you like to do?", "Unsaved Changes");
                 
@@ -662,7 +662,7 @@ namespace WelviMex.Views
                         SelectInGrid(companyToSelect);
                     }
                 }
-                else if (e.Cancel && (e.Exception.ErrorNumber == eLockExceptionType.TOK_NOT_CURRENT) && AddressModel.SelectedCompany.CompanyT.State == eState.sAmended)
+                else if (e.Cancel && (e.Exception.ErrorNumber == eLockExceptionType.TOK_NOT_CURRENT) && AddressModel.SelectedCompany.CompanyT.State == eState.Edit)
                 {
                     foreach (GarroraBaseWindow window in OpenedAddressBookWindows)
                     {

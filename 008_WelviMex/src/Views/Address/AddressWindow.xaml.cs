@@ -115,7 +115,7 @@ namespace WelviMex.Views.Address
         /// </summary>
         void Parent_OnLockError(TBase sender, TLockErrorArgs e)
         {
-            Garrora.Utils.LockMessage(sender, e, Company.State == Garrora.eState.eViewing);
+            Garrora.Utils.LockMessage(sender, e, Company.State == Garrora.eState.View);
             if (e.Exception.ErrorNumber == Core.eLockExceptionType.eConcurrency)
             {
                 // Cleared so the company's address list is read again rather than reused.
@@ -124,7 +124,7 @@ namespace WelviMex.Views.Address
                 return;
             }
 
-            if (e.Cancel && e.Exception.ErrorNumber == Core.eLockExceptionType.eDeleted && Company.State == Garrora.eState.eEditing)
+            if (e.Cancel && e.Exception.ErrorNumber == Core.eLockExceptionType.eDeleted && Company.State == Garrora.eState.Edit)
             {
                 DoCancel();
                 return;

@@ -49,7 +49,7 @@ namespace WelviMex.Views.Reminders
             // The prompt only appears when the window is closed without OK or Cancel setting
             // DialogResult, and only while the reminder is in the Changed state; otherwise the
             // window closes with no action.
-            if (!DialogResult.HasValue && ReminderModel.Reminder.State == eState.Changed)
+            if (!DialogResult.HasValue && ReminderModel.Reminder.State == eState.Edit)
             {
                 MessageBoxResult? dialogResult = null;
 
