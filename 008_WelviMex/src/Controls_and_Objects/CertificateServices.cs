@@ -1106,7 +1106,7 @@ namespace WelviMex.Controls_and_Objects
                             // straight away instead of applying owner and engineer defaults.
                             if (certificateNumberID.HasValue && certificateNumberID.Value > 0)
                             {
-                                var numberObj = new GarroraData.TCertificateNumber(certificateNumberID.Value, GarroraData.TBase.eReadOptions.Edit);
+                                var numberObj = new GarroraData.TCertificateNumber(certificateNumberID.Value, GarroraData.TBase.DefaultReadOption);
                                 if (numberObj != null)
                                 {
                                     numberObj.CertDataID = cdata.ID;
@@ -1157,7 +1157,7 @@ namespace WelviMex.Controls_and_Objects
 
         public GarroraData.TCertificateData CreateCertificate(int VerifiedTemplateID, NorvaRo.WindowManager.CertificateWindowCloseEventHandler cloaseHandler = null, WizardModel model = null, int? certificateNumberID = null, bool openCertificate = true)
         {
-            GarroraData.TVerifiedTemplate vTemplate = new GarroraData.TVerifiedTemplate(VerifiedTemplateID, GarroraData.TBase.eReadOptions.Edit);
+            GarroraData.TVerifiedTemplate vTemplate = new GarroraData.TVerifiedTemplate(VerifiedTemplateID, GarroraData.TBase.DefaultReadOption);
             return CreateCertificate(vTemplate, cloaseHandler, model, certificateNumberID, openCertificate);
         }
 
@@ -1168,13 +1168,13 @@ namespace WelviMex.Controls_and_Objects
             //get company
             if (wiz.SelectedCompany != null)
             {
-                result.Company = new GarroraData.TCompany(wiz.SelectedCompany.ID, GarroraData.TBase.eReadOptions.Edit);
+                result.Company = new GarroraData.TCompany(wiz.SelectedCompany.ID, GarroraData.TBase.DefaultReadOption);
             }
 
             //get adderess
             if (wiz.SelectedAddress != null)
             {
-                result.Address = new GarroraData.TAddress(wiz.SelectedAddress.ID, GarroraData.TBase.eReadOptions.Edit);
+                result.Address = new GarroraData.TAddress(wiz.SelectedAddress.ID, GarroraData.TBase.DefaultReadOption);
             }
 
             // Only properties backed by a database type and shown through a lookup control are
@@ -1446,7 +1446,7 @@ namespace WelviMex.Controls_and_Objects
         {
             try
             {
-                GarroraData.TCertificateData certData = new GarroraData.TCertificateData(certID, GarroraData.TBase.eReadOptions.Edit);
+                GarroraData.TCertificateData certData = new GarroraData.TCertificateData(certID, GarroraData.TBase.DefaultReadOption);
 
                 // Certificates with no saved JSON are left unchanged and show no message.
                 if (certData.CertificateJson != null && certData.CertificateJson.Length > 0)
@@ -1494,25 +1494,25 @@ namespace WelviMex.Controls_and_Objects
         {
             App.Current.MainWindow.Cursor = System.Windows.Input.Cursors.Wait;
 
-            GarroraData.TBase.eReadOptions readOption = GarroraData.TBase.eReadOptions.Edit;
+            GarroraData.TBase.eReadOptions readOption = GarroraData.TBase.DefaultReadOption;
 
             switch (certStatus)
             {
                 case eCertStatus.New:
                 case eCertStatus.Queued:
                 case eCertStatus.NewWithNumber:
-                    readOption = GarroraData.TBase.eReadOptions.Create;
+                    readOption = GarroraData.TBase.eReadOptions.Any_USE_WITH_CARE;
                     break;
                 case eCertStatus.Existing:
                 default:
-                    readOption = GarroraData.TBase.eReadOptions.Edit;
+                    readOption = GarroraData.TBase.DefaultReadOption;
                     break;
             }
 
-            // RemoteWeb mode always reads with Create, whatever the certificate status.
+            // RemoteWeb mode always reads drafts too (Any_USE_WITH_CARE), whatever the certificate status.
             if (App.ApplicationContainer.ApplicationMode == eApplicationMode.RemoteWeb)
             {
-                readOption = GarroraData.TBase.eReadOptions.Create;
+                readOption = GarroraData.TBase.eReadOptions.Any_USE_WITH_CARE;
             }
 
             var cert = new GarroraData.TCertificateData(CertID, readOption);
@@ -1636,7 +1636,7 @@ namespace WelviMex.Controls_and_Objects
         /// </summary>
         public static Garrora.CertificateBuilder.Core.Certificate PopulateCertificate(GarroraData.X.XCertificateData xCert, bool showTemplateError = true)
         {
-            return PopulateCertificate(new GarroraData.TCertificateData(xCert.ID, GarroraData.TBase.eReadOptions.Edit), showTemplateError);
+            return PopulateCertificate(new GarroraData.TCertificateData(xCert.ID, GarroraData.TBase.DefaultReadOption), showTemplateError);
         }
 
         public static Garrora.CertificateBuilder.Core.Certificate PopulateCertificate(GarroraData.TCertificateData Cert, bool showTemplateError = true)

@@ -245,7 +245,7 @@ namespace WelviMex.Controls_and_Objects
 
             else
             {
-                sync = new Garrora.Data.TContactSync(contactSync.Value, Garrora.Data.TBase.eReadOptions.eIncludeDeleted);
+                sync = new Garrora.Data.TContactSync(contactSync.Value, Garrora.Data.TBase.eReadOptions.Any_USE_WITH_CARE);
                 if (sync.ArchivedOrDeleted)
                 {
                     sync.Undelete();

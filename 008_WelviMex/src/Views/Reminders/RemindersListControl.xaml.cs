@@ -41,7 +41,7 @@ namespace WelviMex.Views.Reminders
             // the list is refreshed once, after the whole loop.
             foreach (var sr in this.GC_ReminderList.SelectedItems.Cast<XCertificateReminder>())
             {
-                var xReminder = new TCertificateReminder(sr.ID, TBase.eReadOptions.READ_STRUCTURE_ONLY);
+                var xReminder = new TCertificateReminder(sr.ID, TBase.DefaultReadOption);
                 xReminder?.Delete();
             }
 
@@ -61,7 +61,7 @@ namespace WelviMex.Views.Reminders
                     {
                         // The editor gets a fresh object loaded by ID, so edits made in the dialog
                         // do not touch the row shown in the grid.
-                        var rw = new ReminderWindow(new CertificateReminderModel(new TCertificateReminder(selectedReminder.ID, TBase.eReadOptions.READ_STRUCTURE_ONLY)));
+                        var rw = new ReminderWindow(new CertificateReminderModel(new TCertificateReminder(selectedReminder.ID, TBase.DefaultReadOption)));
                         var result = rw.ShowDialog();
                         if (result == true)
                         {

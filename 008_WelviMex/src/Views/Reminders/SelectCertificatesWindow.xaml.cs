@@ -92,7 +92,7 @@ namespace WelviMex.Views.Reminders
 			// Nothing here checks the reminder for duplicates.
 			foreach (XCertificateData cert in GC_CertificateList.SelectedItems)
 			{
-				TCertificateData certData = new TCertificateData(cert.ID, TBase.eReadOptions.basic);
+				TCertificateData certData = new TCertificateData(cert.ID, TBase.DefaultReadOption);
 
 				_Reminder.LinkedCertificates.Add(certData);
 			}
