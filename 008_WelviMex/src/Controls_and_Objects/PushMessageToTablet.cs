@@ -245,7 +245,7 @@ namespace WelviMex.Controls_and_Objects
 
             else
             {
-                sync = new Garrora.Data.TContactSync(contactSync.Value, Garrora.Data.TBase.eReadOptions.eIncludeDeleted);
+                sync = new Garrora.Data.TContactSync(contactSync.Value, Garrora.Data.TBase.eReadOptions.Any_USE_WITH_CARE);
                 if (sync.ArchivedOrDeleted)
                 {
                     sync.Undelete();
@@ -408,7 +408,7 @@ namespace WelviMex.Controls_and_Objects
         }
 
         public Garrora.Data.TUser CreateDeviceUser(string username, string password, int userID, bool isNew) {
-            var theUser = new Garrora.Data.TUser(userID);
+            var theUser = new Garrora.Data.TUser(userID, Garrora.Data.TBase.DefaultReadOption);
             // The contact ID is stored before the user is updated, while the client ID and user ID
             // are read after Update so they reflect the saved record.
             Garrora.Settings.Certification.Device.SKYNET_CONTACT_ID = theUser.ContactID;

@@ -1,10 +1,8 @@
 using Garrora;
-using NorvaRo.WindowManager;
+using static NorvaRo.WindowManager;
 using Garrora.ControlLibrary.Window;
 using Garrora.Data;
 using Garrora.Data.X;
-using Garrora.Data.X.Locking;
-using Garrora.Reports.DB;
 using Garrora.Search;
 using Garrora.Data_Classes.X;
 using Garrora.Data_Classes.X.Interfaces;
@@ -20,7 +18,6 @@ using DevExpress.Data.Extensions;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.WindowsUI;
 using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,12 +28,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using NorvaRo.GeneralControls.Design;
 using WelviMex.Controls_and_Objects;
-using WelviMex.Factories.DataObjects;
-using WelviMex.Models.DataObjects;
 using WelviMex.Utilities.Locking;
 using WelviMex.Views.Address_Book;
-using WelviMex.Views.Certifications;
-using WelviMex.Views.Controls;
 using WelviMex.Views.Documents;
 using WelviMex.Views.ListControls;
 using WelviMex.Views.Reminders;
@@ -148,8 +141,8 @@ namespace WelviMex.Views
         private void EnableDisableButtons(eState state)
         {
             // Save and Undo are only meaningful while the company has unsaved amendments.
-            btnUndoCustomer.IsEnabled = state == eState.sAmended;
-            btnSaveCustomer.IsEnabled = state == eState.sAmended;
+            btnUndoCustomer.IsEnabled = state == eState.Edit;
+            btnSaveCustomer.IsEnabled = state == eState.Edit;
         }
 
         private void EnableDisableControls(bool enable)
@@ -420,7 +413,7 @@ namespace WelviMex.Views
             // Returns null without prompting unless there are unsaved changes. Yes saves, No
             // discards through DoCancel, and Cancel is passed back so the caller can veto the
             // switch.
-            if (c.State == eState.sAmended)
+            if (c.State == eState.Edit)
             {
                 retVal = SelectionChangedWarning.Show($"You have unsaved changes for {c.DisplayName}, What would you like to do?", "Unsaved Changes");
                 
@@ -669,7 +662,7 @@ namespace WelviMex.Views
                         SelectInGrid(companyToSelect);
                     }
                 }
-                else if (e.Cancel && (e.Exception.ErrorNumber == eLockExceptionType.TOK_NOT_CURRENT) && AddressModel.SelectedCompany.CompanyT.State == eState.sAmended)
+                else if (e.Cancel && (e.Exception.ErrorNumber == eLockExceptionType.TOK_NOT_CURRENT) && AddressModel.SelectedCompany.CompanyT.State == eState.Edit)
                 {
                     foreach (GarroraBaseWindow window in OpenedAddressBookWindows)
                     {

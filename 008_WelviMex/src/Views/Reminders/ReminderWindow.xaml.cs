@@ -49,7 +49,7 @@ namespace WelviMex.Views.Reminders
             // The prompt only appears when the window is closed without OK or Cancel setting
             // DialogResult, and only while the reminder is in the Changed state; otherwise the
             // window closes with no action.
-            if (!DialogResult.HasValue && ReminderModel.Reminder.State == eState.Changed)
+            if (!DialogResult.HasValue && ReminderModel.Reminder.State == eState.Edit)
             {
                 MessageBoxResult? dialogResult = null;
 
@@ -209,7 +209,7 @@ namespace WelviMex.Views.Reminders
 
                     // The ID is assigned in memory; the link is only written when the reminder is
                     // saved.
-                    userInterestLink.Add(bInMemoryAddID: true);
+                    userInterestLink.Add(CreateDraft: true);
 
                     ReminderModel.Reminder.UserObjectInterestLinkContainer.UserObjectInterestLinks.Add(userInterestLink);
 
