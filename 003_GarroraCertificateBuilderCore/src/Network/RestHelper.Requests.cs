@@ -11,26 +11,9 @@ namespace Garrora.CertificateBuilder.Core.Network
     /// </summary>
     public partial class RestHelper
     {
-        public class DemoKeyData
-        {
-            public string ProductCode { get; set; }
-        }
-
         public class RequestAccepted
         {
             public bool Success { get; set; }
-        }
-
-        /// <summary>
-        /// The demo product code the service issues for the company; empty when it issues none.
-        /// </summary>
-        public string GetDemoProductKey(DemoCodeRequest demoRequest)
-        {
-            RestRequest request = new RestRequest("registration/demokey", Method.POST);
-            request.JsonSerializer = new RestSerialisation();
-            request.AddJsonBody(demoRequest);
-
-            return Execute<DemoKeyData>(request)?.ProductCode ?? string.Empty;
         }
 
         /// <summary>
@@ -76,21 +59,6 @@ namespace Garrora.CertificateBuilder.Core.Network
         }
     }
 
-    /// <summary>
-    /// Who asks for a demo key and for which product.
-    /// </summary>
-    public class DemoCodeRequest
-    {
-        public string CompanyName { get; set; }
-        public global::Core.eMajorFlavour Major { get; set; }
-        public global::Core.eMinorFlavour Minor { get; set; }
-        public string Contact { get; set; }
-        public string Telephone { get; set; }
-        public string Email { get; set; }
-        public int Licences { get; set; }
-        public string IP { get; set; }
-        public string MachineName { get; set; }
-    }
 
     /// <summary>
     /// The customer whose registration details are asked for.

@@ -168,19 +168,39 @@ namespace Garrora.CertificateBuilder.Core.Network
             restRequest.AddJsonBody(request);
 
             return Execute<DemoCodeData>(restRequest)?.ProductCode;
+        }
+
+        /// <summary>
         /// Registers a new customer from its order details; null when the service has no answer.
+        /// </summary>
         public RegistationResult RegisterUsingNICOrder(RegistrationViaOrderDetails details)
+        {
             return PostRegistration("registration/order", details);
+        }
+
+        /// <summary>
         /// Registers an existing customer from its licence code and account number.
+        /// </summary>
         public RegistationResult GetRegistrationDetails(ActivationData data)
+        {
             return PostRegistration("registration/details", data);
+        }
+
+        /// <summary>
         /// Registers a customer from its licence code for the flavour named in the data, with no
         /// account number.
+        /// </summary>
         public RegistationResult GetRegistrationDetails_Generic(ActivationData data)
+        {
             return PostRegistration("registration/generic", data);
+        }
+
         private RegistationResult PostRegistration(string resource, object body)
+        {
             RestRequest request = new RestRequest(resource, Method.POST);
+            request.JsonSerializer = new RestSerialisation();
             request.AddJsonBody(body);
+
             return Execute<RegistationResult>(request);
         }
 

@@ -38,31 +38,23 @@ namespace Garrora.Data
 			SyncedIn = 8,
 			[Description("Accepted")]
 			Accepted = 9,
-			[Description("Missing data")]
-			MissingData = 10,
-			[Description("Created")]
-			CreateNew = 11,
-			[Description("Created as a copy")]
-			CreateCopy = 12,
-			[Description("Marked as approved")]
-			MarkedAsApproved = 13,
-			[Description("Marked as complete")]
-			MarkedAsComplete = 14,
-			[Description("Marked to pass")]
-			MarkedToPass = 15,
-			[Description("Marked to fail")]
-			MarkedToFail = 16,
-			[Description("Error")]
-			Error = 17,
 			[Description("Removed list item")]
 			RemoveHeaderRow = 10,
+			[Description("Missing data")]
 			MissingData = 11,
+			[Description("Created")]
 			CreateNew = 12,
+			[Description("Created as a copy")]
 			CreateCopy = 13,
+			[Description("Marked as approved")]
 			MarkedAsApproved = 14,
+			[Description("Marked as complete")]
 			MarkedAsComplete = 15,
+			[Description("Marked to pass")]
 			MarkedToPass = 16,
+			[Description("Marked to fail")]
 			MarkedToFail = 17,
+			[Description("Error")]
 			Error = 18,
 		}
 
