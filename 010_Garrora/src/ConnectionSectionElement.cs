@@ -171,8 +171,8 @@ namespace Garrora
         /// The configuration system converts the string default to eDatabaseType. String defaults
         /// such as "true" on the bool properties below are converted the same way.
         /// </summary>
-        [ConfigurationProperty("DatabaseType", IsRequired = false, DefaultValue = "SQL")]
-        [DefaultSettingValue("SQL")]
+        [ConfigurationProperty("DatabaseType", IsRequired = false, DefaultValue = "SQLServer")]
+        [DefaultSettingValue("SQLServer")]
         public eDatabaseType DatabaseType
         {
             get { return (eDatabaseType)this["DatabaseType"]; }

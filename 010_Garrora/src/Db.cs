@@ -381,6 +381,9 @@ namespace Garrora
           res = Core.Db.Errors.UnknownDatabaseType;
           break;
       }
+      // CreateSqlDb and CreateAccessDb report success as None.
+      if (res == Core.Db.Errors.None)
+        res = Core.Db.Errors.NoErrors;
       if (res == Core.Db.Errors.NoErrors)
       {
         // The context is fetched again after creation so that it picks up the new database.

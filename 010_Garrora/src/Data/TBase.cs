@@ -472,7 +472,7 @@ namespace Garrora.Data
 					{
 						// Schema errors are shown and creation carries on; trigger errors are
 						// ignored.
-						System.Windows.MessageBox.Show(e.ToString());
+						System.Windows.Forms.MessageBox.Show(e.ToString());
 					}
 
 					try
