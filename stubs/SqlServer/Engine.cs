@@ -94,6 +94,7 @@ namespace SqlServerStandIn
             if (conn != null)
                 conn.Dispose();
             conn = c;
+            catalogKey = null;
             Database = Databases.Clean(database);
         }
 

@@ -416,7 +416,32 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Fills the catalog tables from SQLite's schema, just before a statement that reads them.</summary>
+        string catalogKey;
+
         void FillCatalog()
+        {
+            // The catalog is built again only when the schema, the modules or the databases have
+            // changed since it was last built on this connection.
+            object[] modules = RawRows("SELECT count(*), max(created), group_concat(name) FROM __mssql_modules")[0];
+            string key = RawRows("PRAGMA schema_version")[0][0] + "|" + string.Join("|", modules) + "|" + string.Join(",", Databases.List());
+            if (key == catalogKey)
+                return;
+            Run(conn, "SAVEPOINT fill_catalog");
+            try
+            {
+                FillCatalogTables();
+                Run(conn, "RELEASE fill_catalog");
+                catalogKey = key;
+            }
+            catch
+            {
+                Run(conn, "ROLLBACK TO fill_catalog");
+                Run(conn, "RELEASE fill_catalog");
+                throw;
+            }
+        }
+
+        void FillCatalogTables()
         {
             foreach (string t in new[] { "mssql_sysobjects", "mssql_columns", "mssql_indexes", "mssql_index_columns", "mssql_databases", "mssql_schemas", "mssql_information_schema_tables", "mssql_information_schema_columns" })
                 RunSql("DELETE FROM " + t, false);

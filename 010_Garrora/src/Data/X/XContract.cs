@@ -206,10 +206,10 @@ namespace Garrora.Data.X
 
         public void CreateView(string connectionSpec, eMajorFlavour majorFlavour)
         {
-            // SQL Server gets two separate one-sided views, one per link direction, instead of the
-            // single UNION view built below for every other database type. Callers reading this
+            // Access (no UNION in its CREATE VIEW) gets two separate one-sided views, one per link direction, instead of the
+            // single UNION view built below for SQL Server. Callers reading this
             // linker there must combine both views themselves.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -243,7 +243,7 @@ namespace Garrora.Data.X
         {
             // The drop must follow the same database-type split as CreateView, so it removes
             // whichever view names that branch created.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 String strSQl1 = "drop view [VContractVisitLinker1]";
                 Sql.Execute(strSQl1, false);
@@ -377,9 +377,9 @@ namespace Garrora.Data.X
 
         public void CreateView(string connectionSpec, eMajorFlavour majorFlavour)
         {
-            // As with the other linkers, SQL Server uses two one-sided views. All other database
-            // types use one UNION view under the mapped table name.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            // As with the other linkers, Access uses two one-sided views. SQL Server
+            // uses one UNION view under the mapped table name.
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -409,7 +409,7 @@ namespace Garrora.Data.X
 
         public void DropView(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 String strSQl1 = "drop view [VInvoiceItemLinker1]";
                 Sql.Execute(strSQl1, false);
@@ -519,9 +519,9 @@ namespace Garrora.Data.X
 
         public void CreateView(string connectionSpec, eMajorFlavour majorFlavour)
         {
-            // SQL Server receives one view per link direction. Every other database type receives
+            // Access receives one view per link direction. SQL Server receives
             // a single UNION view named by DatabaseTableName.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -550,7 +550,7 @@ namespace Garrora.Data.X
 
         public void DropView(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 String strSQl1 = "drop view [VJobItemLinker1]";
                 Sql.Execute(strSQl1, false);
@@ -672,7 +672,7 @@ namespace Garrora.Data.X
 
         public void CreateView(string connectionSpec, eMajorFlavour majorFlavour)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -702,7 +702,7 @@ namespace Garrora.Data.X
 
         public void DropView(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 String strSQl1 = "drop view [VIncidentItemLinker1]";
                 Sql.Execute(strSQl1, false);
@@ -832,9 +832,9 @@ namespace Garrora.Data.X
 
         public void CreateView(string connectionSpec, eMajorFlavour majorFlavour)
         {
-            // SQL Server receives two one-sided views. Other database types get one UNION view
+            // Access receives two one-sided views. SQL Server gets one UNION view
             // named by DatabaseTableName.
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 CreateView1(connectionSpec, majorFlavour);
                 CreateView2(connectionSpec, majorFlavour);
@@ -863,7 +863,7 @@ namespace Garrora.Data.X
 
         public void DropView(string connectionSpec)
         {
-            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+            if (TContext.FindByConnectionSpecName(connectionSpec).DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 String strSQl1 = "drop view [VSILinker1]";
                 Sql.Execute(strSQl1, false);
