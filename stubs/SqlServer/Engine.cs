@@ -104,6 +104,7 @@ namespace SqlServerStandIn
         {
             Run(c, "PRAGMA busy_timeout = 60000");
             Run(c, "CREATE TABLE IF NOT EXISTS __mssql_modules (name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, definition TEXT, created TEXT)");
+            Run(c, "CREATE TABLE IF NOT EXISTS __mssql_index_includes (name TEXT PRIMARY KEY COLLATE NOCASE, columns TEXT)");
             // A word in double quotes is a name, never a string, as in SQL Server.
             int ignored;
             SQLitePCL.raw.sqlite3_db_config(c.Handle, 1013 /* SQLITE_DBCONFIG_DQS_DML */, 0, out ignored);

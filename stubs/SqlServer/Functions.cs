@@ -528,7 +528,8 @@ namespace SqlServerStandIn
                         continue;
                     List<string> columns = RawRows("SELECT name FROM pragma_index_info(" + Literal((string)ix[0]) + ") ORDER BY seqno").Select(r => (string)r[0]).ToList();
                     bool unique = Convert.ToInt64(ix[1]) == 1;
-                    rows.Add(new object[] { ix[0], string.Join(", ", columns), null, unique ? "Nonclustered unique index" : "Nonclustered index", unique ? "Unique" : "Not unique", "dbo." + t.Name, "Table" });
+                    string included = RawRows("SELECT columns FROM __mssql_index_includes WHERE name = " + Literal((string)ix[0])).Select(r => r[0] as string).FirstOrDefault();
+                    rows.Add(new object[] { ix[0], string.Join(", ", columns), string.IsNullOrEmpty(included) ? null : included, unique ? "Nonclustered unique index" : "Nonclustered index", unique ? "Unique" : "Not unique", "dbo." + t.Name, "Table" });
                 }
             }
             set.Rows.AddRange(rows.OrderBy(r => (string)r[0], StringComparer.OrdinalIgnoreCase));

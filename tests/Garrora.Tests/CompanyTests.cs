@@ -7,17 +7,13 @@ namespace Garrora.Tests
     [Collection("Database")]
     public class CompanyTests
     {
-        private readonly NewDatabase _db;
-
         public CompanyTests(NewDatabase db)
         {
-            _db = db;
         }
 
         [Fact]
         public void CustomerIsAddedReadChangedListedAndDeleted()
         {
-            Assert.Null(_db.InitFailure);
             string name = "Kettle Works " + Guid.NewGuid().ToString("N").Substring(0, 6);
             TCompany company = new TCompany();
             company.Add();

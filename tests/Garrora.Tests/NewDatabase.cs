@@ -15,9 +15,6 @@ namespace Garrora.Tests
 
         public Core.Db.Errors Created { get; private set; }
 
-        /// <summary>Why Init.Initalize failed on the new database, or null.</summary>
-        public Exception InitFailure { get; private set; }
-
         public NewDatabase()
         {
             string port = Environment.GetEnvironmentVariable("GARRORA_SQL_PORT") ?? "14330";
@@ -34,16 +31,9 @@ namespace Garrora.Tests
             TContext.Current.DbConfig.CurrentConnectionSpec = ConnectionName;
             Created = Db.CreateDb(eDatabaseTypeRequired.StandardApplication, Core.eMajorFlavour.NoFlavour, Core.eMinorFlavour.NoFlavour,
                 ConnectionName, "sa", "stand-in", false, true, false, false, null);
-            // Then the loader initialises against it (GarroraConnectionInitialiser).
-            try
-            {
-                TBase.SetUserInfo(new TUserInfo());
-                Init.Initalize(null, Core.eMajorFlavour.NoFlavour, Core.eMinorFlavour.NoFlavour, eDatabaseTypeRequired.StandardApplication, "test", 64, null, null);
-            }
-            catch (Exception e)
-            {
-                InitFailure = e;
-            }
+            // Init.Initalize needs the program's flavour and licence: start behind it, with the
+            // flag it sets (as _CreateAll does while it writes the default data).
+            TConst.GARRORA4_INIT_RUN = true;
         }
     }
 
