@@ -38,4 +38,11 @@ namespace DevExpress.Xpf.Grid
             SyncSelectedItems();
         }
     }
+
+    /// <summary>
+    /// The arguments of a master row's expanding event (ManualMergeWindow's handler takes it).
+    /// </summary>
+    public class RowAllowEventArgs : RoutedEventArgs
+    {
+    }
 }

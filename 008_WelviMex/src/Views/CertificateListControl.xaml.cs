@@ -20,6 +20,7 @@ using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.Application;
 using Garrora.CertificateBuilder.Core.Print;
 using NorvaRo;
+using WelviMex.Controls_and_Objects.MergeService;
 using Garrora.Data;
 using Garrora.Data.X;
 using DevExpress.Xpf.Core;

@@ -29,7 +29,8 @@ namespace Garrora.Skynet
             OkayOverWritten,
             OkayNothingToDo,
             OkayAdded,
-            Archived
+            Archived,
+            Rejected
         }
 
         public class MergeObjectPreAddOptions

@@ -1,4 +1,5 @@
 using System.Windows;
+using WelviMex.Controls_and_Objects.MergeService;
 
 namespace WelviMex.Controls_and_Objects.Models
 {
@@ -16,6 +17,21 @@ namespace WelviMex.Controls_and_Objects.Models
                 if (_SyncronisationService == null)
                     _SyncronisationService = new SyncronisationService();
                 return _SyncronisationService;
+            }
+        }
+
+        private CertificateMergeService _MergeService;
+
+        /// <summary>
+        /// Accepts certificates received from devices (merges the queued copies).
+        /// </summary>
+        public CertificateMergeService MergeService
+        {
+            get
+            {
+                if (_MergeService == null)
+                    _MergeService = new CertificateMergeService();
+                return _MergeService;
             }
         }
 

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using static Garrora.Skynet.Merge;
-using Garrora.ControlLibrary.Controls;
 using WelviMex.Controls_and_Objects.MergeService;
 using Garrora.ControlLibrary.Buttons;
 using NorvaRo;
