@@ -187,9 +187,12 @@ namespace WelviMex.Views.Sync
             if (IsReadyForNextStep)
             {
                 // The order per item is process merge items, then merge the certificate, then
-                // finalise, each step building on the one before.
+                // finalise, each step building on the one before. Items with no conflicts were
+                // merged and reported by the duplicate check already.
                 foreach (CertificateMergeData item in Model.ProcessItems)
                 {
+                    if (item.Conflicts == 0)
+                        continue;
                     item.ProcessMergeItems();
                     item.MergeCertificate();
                     item.FinaliseTopLevelMergeData();

@@ -222,7 +222,10 @@ namespace WelviMex.Views.Sync
                 {
                     // Each parent applies the item choices, then merges the certificate, then
                     // finalises the top-level data before it is reported. An error on one parent
-                    // does not stop the rest from being committed.
+                    // does not stop the rest from being committed. Parents with no conflicts
+                    // were merged and reported by the duplicate check already.
+                    if (mergeParent.Conflicts == 0)
+                        continue;
                     mergeParent.ProcessMergeItems();
                     mergeParent.MergeCertificate();
                     mergeParent.FinaliseTopLevelMergeData();
