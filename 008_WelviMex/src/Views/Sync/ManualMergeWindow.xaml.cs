@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using static Garrora.Skynet.Merge;
-using Garrora.ControlLibrary.Controls;
 using WelviMex.Controls_and_Objects.MergeService;
 using Garrora.ControlLibrary.Buttons;
 using NorvaRo;
@@ -188,9 +187,12 @@ namespace WelviMex.Views.Sync
             if (IsReadyForNextStep)
             {
                 // The order per item is process merge items, then merge the certificate, then
-                // finalise, each step building on the one before.
+                // finalise, each step building on the one before. Items with no conflicts were
+                // merged and reported by the duplicate check already.
                 foreach (CertificateMergeData item in Model.ProcessItems)
                 {
+                    if (item.Conflicts == 0)
+                        continue;
                     item.ProcessMergeItems();
                     item.MergeCertificate();
                     item.FinaliseTopLevelMergeData();
