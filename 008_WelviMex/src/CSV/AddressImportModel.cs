@@ -133,7 +133,7 @@ namespace WelviMex.CSV
                 if (cancellationTokenSource != null)
                 {
                     // Cancel the task
-                    cancellationTokenSource.Cancel(argument: true);
+                    cancellationTokenSource.Cancel(true);
                 }
             }
             // Handle when the saving task is in a bad way
@@ -143,7 +143,7 @@ namespace WelviMex.CSV
                 if (cancellationTokenSource != null)
                 {
                     // Cancel the task
-                    cancellationTokenSource.Cancel(argument: true);
+                    cancellationTokenSource.Cancel(true);
                 }
 
             }

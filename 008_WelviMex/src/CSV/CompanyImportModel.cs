@@ -1,12 +1,8 @@
-using Garrora.Attachments;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.Controls;
-using Garrora.Controls.Helpers;
 using Garrora.CSV;
 using Garrora.Data;
-using Core.BaseData;
 using Core.Exceptions;
-using Core.Helpers.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,4 @@
 using Garrora.Controls;
-using Garrora.Controls.Controls;
 using Garrora.ControlLibrary.Panels;
 using Garrora.ControlLibrary.Wizard;
 using Garrora.CSV;

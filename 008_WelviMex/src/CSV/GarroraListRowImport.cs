@@ -3,7 +3,6 @@ using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.CSV;
 using Garrora.Data;
-using Garrora.Settings;
 using Microsoft.VisualBasic.FileIO;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Core.BaseData;
 
 namespace WelviMex.CSV
 {

@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Runtime.CompilerServices;
+using static Garrora.Data.ConversionBase;
 
 namespace WelviMex.DataConversion
 {
@@ -88,7 +89,7 @@ namespace WelviMex.DataConversion
 		}
 
 		/// <summary>
-		/// Returns null for an empty connection string and for connection types other than OLEDB
+		/// Returns null for an empty connection string and for connection types other than Access
 		/// and SQL, so callers must be prepared for null.
 		/// </summary>
 		public DbConnection SetUpConnection(eTarget target)
@@ -105,7 +106,7 @@ namespace WelviMex.DataConversion
 			{
 				// Any target other than Source gets an empty string, so the method always returns
 				// null for it.
-				connectionType = eConnectionType.OLEDB;
+				connectionType = eConnectionType.Access;
 				connectionString = "";
 			}
 
@@ -115,14 +116,10 @@ namespace WelviMex.DataConversion
 				{
 					switch (connectionType)
 					{
-						case eConnectionType.OLEDB:
+						case eConnectionType.Access:
 							return new OleDbConnection(connectionString);
 						case eConnectionType.SQL:
 							return new SqlConnection(connectionString);
-						case eConnectionType.DualEngines:
-							return null;
-						case eConnectionType.ODBC:
-							return null;
 						default:
 							return null;
 					}

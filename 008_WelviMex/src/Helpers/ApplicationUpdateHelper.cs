@@ -1,5 +1,4 @@
 using Garrora.CertificateBuilder.Core.Network;
-using Garrora.Data;
 using WelviMex.Models;
 using System.Linq;
 
@@ -61,12 +60,12 @@ namespace WelviMex.Helpers
         }
 
         /// <summary>
-        /// Severity is not recorded. Every message becomes a System audit entry prefixed "REMOTE
+        /// Severity is not recorded. Every message becomes a General audit entry prefixed "REMOTE
         /// FEATURE: ".
         /// </summary>
         private static void WriteFeatureLog(string message, Models.Shell.eShellLogSeverity level)
         {
-            Garrora.Data.TAudit.Write(Garrora.TConst.AuditType.System, string.Format("REMOTE FEATURE: {0}", message));
+            Garrora.Data.TAudit.Write(Garrora.TConst.AuditType.General, string.Format("REMOTE FEATURE: {0}", message));
         }
     }
 }

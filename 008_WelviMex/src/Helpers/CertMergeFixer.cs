@@ -1,4 +1,5 @@
 using Garrora.CertificateBuilder.Core;
+using CertificateCore = Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.Data;
 using WelviMex.Models.Shell;
 using System;
@@ -96,7 +97,7 @@ namespace WelviMex.Helpers
 				{
 					// Inserts a queued copy with a new version GUID; the source row is left
 					// unchanged.
-					var ntcd = new TCertificateData(CertData.CopyRow(true), TBase.eReadOptions.LeaveAnyChangesInObject);
+					var ntcd = new TCertificateData(CertData.CopyRow(true), TBase.eReadOptions.Archived);
 					ntcd.Queued = true;
 					ntcd.SyncVersionGUID = Guid.NewGuid().ToString();
 					ntcd.AddKeyGUIDOnUpdate = true;

@@ -2,7 +2,7 @@ using Garrora.CertificateBuilder.Core;
 using Garrora.Data;
 using Garrora.Data.X;
 using Garrora.Data_Classes.X.Interfaces;
-using Garrora.TConst;
+using static Garrora.TConst;
 using WelviMex.Controls_and_Objects;
 using WelviMex.Controls_and_Objects.Models;
 using WelviMex.Models;
@@ -82,7 +82,7 @@ namespace WelviMex.Helpers
             {
                 foreach (var item in Certificates)
                 {
-                    var noun = new TCertificateData(item.ID, TBase.eReadOptions.ROComplete);
+                    var noun = new TCertificateData(item.ID, TBase.eReadOptions.Archived);
                     // A certificate that cannot be locked is skipped with no message, so a batch
                     // can be partly voided.
                     if (noun.Lock())
@@ -113,7 +113,7 @@ namespace WelviMex.Helpers
             {
                 foreach (var item in Certificates)
                 {
-                    var noun = new TCertificateData(item.ID, TBase.eReadOptions.ROComplete);
+                    var noun = new TCertificateData(item.ID, TBase.eReadOptions.Archived);
                     if (noun.Lock())
                     {
                         noun.Void = false;
@@ -133,7 +133,7 @@ namespace WelviMex.Helpers
             noun.Add();
             try
             {
-                var ass = new TCertificateData(Certificate.ID, TBase.eReadOptions.ROComplete);
+                var ass = new TCertificateData(Certificate.ID, TBase.eReadOptions.Archived);
                 noun.LinkedCertificates.Add(ass);
                 // A certificate without a company gives a company ID of 0.
                 noun.CompanyID = ass.Company?.ID ?? 0;
@@ -208,7 +208,7 @@ namespace WelviMex.Helpers
                 {
                     try
                     {
-                        var obj = Activator.CreateInstance(attachment.ObjectType, new object[] { attachment.ObjectID, TBase.eReadOptions.ROComplete }) as TBase;
+                        var obj = Activator.CreateInstance(attachment.ObjectType, new object[] { attachment.ObjectID, TBase.eReadOptions.Archived }) as TBase;
                         objects.Add(obj);
                     }
                     catch (RecordNotFoundException)
@@ -367,7 +367,7 @@ namespace WelviMex.Helpers
 
                     foreach (var cert in CertsToPrint)
                     {
-                        var certificate = new TCertificateData(cert.ID, TBase.eReadOptions.ROComplete);
+                        var certificate = new TCertificateData(cert.ID, TBase.eReadOptions.Archived);
                         Certificate populatedCert = CertificateServices.PopulateCertificate(certificate, false);
                         
                         if (populatedCert != null)
@@ -408,14 +408,14 @@ namespace WelviMex.Helpers
 
                     Application.Current.MainWindow.Cursor = Cursors.Wait;
 
-                    var certificate = new TCertificateData(cert.ID, TBase.eReadOptions.ROComplete);
+                    var certificate = new TCertificateData(cert.ID, TBase.eReadOptions.Archived);
                     var template = TVerifiedTemplate.GetTemplate(certificate.SchemaGUID, true);
                     // Only the Output call is guarded; an exception from loading or populating
                     // escapes without the error box.
                     Certificate populatedCert = CertificateServices.PopulateCertificate(cert, false);
                     try
                     {
-                        App.ApplicationContainer.OutputService.Output(populatedCert, certificate, Print.eOutputMode.ROM_Print, string.Format("{0}-{1}.pdf", certificate.ShortCode, certificate.CertNo));
+                        App.ApplicationContainer.OutputService.Output(populatedCert, certificate, eOutputMode.ROM_Print, string.Format("{0}-{1}.pdf", certificate.ShortCode, certificate.CertNo));
                     }
                     catch (Exception)
                     {
@@ -495,7 +495,7 @@ namespace WelviMex.Helpers
                     var data = GetCertData.Invoke();
                     if (data != null)
                     {
-                        var noun = new TCertificateData(data.ID, TBase.eReadOptions.ROComplete);
+                        var noun = new TCertificateData(data.ID, TBase.eReadOptions.Archived);
                         // A completed certificate gets the same "locked" message as a locked one.
                         if (!noun.IsLocked && !noun.Complete)
                         {

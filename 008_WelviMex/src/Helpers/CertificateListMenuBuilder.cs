@@ -1,7 +1,7 @@
 using Garrora.Data;
 using Garrora.Data.X;
 using Garrora.Data_Classes.X.Interfaces;
-using Garrora.TConst;
+using static Garrora.TConst;
 using WelviMex.Controls;
 using WelviMex.Controls_and_Objects;
 using WelviMex.Controls_and_Objects.Models;
@@ -36,7 +36,7 @@ namespace WelviMex.Helpers
 
             if (App.ApplicationContainer.HasPriv(ePriv.CB_CreateTemplate))
             {
-                var createTemplateItem = new CertificateListMenuItem("Create Template", eMenuItemType.CreateTemplate,  eCertListMode.Local | eCertListMode.SearchResults | eCertListMode.SentTo, () => { certificateActions.CreateTemplate(certificateActions.GetCertData.Invoke()); }, blocked: false);
+                var createTemplateItem = new CertificateListMenuItem("Create Template", eMenuItemType.CreateTemplate,  eCertListMode.Local | eCertListMode.SearchResults | eCertListMode.SentTo, () => { certificateActions.CreateTemplate(certificateActions.GetCertData.Invoke()); }, supportMultipleCerts: false);
                 menuItems.Add(createTemplateItem);
             }
 
@@ -48,23 +48,23 @@ namespace WelviMex.Helpers
 
             if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(ePriv.CB_MarkCertAsVoid))
             {
-              marksVoidItem = new CertificateListMenuItem("Mark as Void", eMenuItemType.MarkAsVoid, blockGetCertListActions, () => { certificateActions.MarkAsVoid(certificateActions.GetCertData_List.Invoke()); }, blocked: true);
+              marksVoidItem = new CertificateListMenuItem("Mark as Void", eMenuItemType.MarkAsVoid, blockGetCertListActions, () => { certificateActions.MarkAsVoid(certificateActions.GetCertData_List.Invoke()); }, supportMultipleCerts: true);
                 menuItems.Add(marksVoidItem);
             }
 
             if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(ePriv.CB_MarkCertAsUnVoid))
             {
-                var markUnvoidItem = new CertificateListMenuItem("Unvoid Cert", eMenuItemType.UnmarkAsVoid, blockGetCertListActions, () => { certificateActions.UnMarkAsVoid(certificateActions.GetCertData_List.Invoke()); }, blocked: true);
+                var markUnvoidItem = new CertificateListMenuItem("Unvoid Cert", eMenuItemType.UnmarkAsVoid, blockGetCertListActions, () => { certificateActions.UnMarkAsVoid(certificateActions.GetCertData_List.Invoke()); }, supportMultipleCerts: true);
                 menuItems.Add(markUnvoidItem);
             }
 
             //Create Reminder 
 
-            var remindersItem = new CertificateListMenuItem("Create Reminder", eMenuItemType.CreateReminder, blockGetCertListActions, () => { certificateActions.CreateReminder(certificateActions.GetCertData.Invoke()); }, blocked: false);
+            var remindersItem = new CertificateListMenuItem("Create Reminder", eMenuItemType.CreateReminder, blockGetCertListActions, () => { certificateActions.CreateReminder(certificateActions.GetCertData.Invoke()); }, supportMultipleCerts: false);
             menuItems.Add(remindersItem);
 
             //Send To
-            var sendToEngineerItem = new CertificateListMenuItem("Send To..", eMenuItemType.SendToEngineer, blockGetCertListActions,  blocked: App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Client);
+            var sendToEngineerItem = new CertificateListMenuItem("Send To..", eMenuItemType.SendToEngineer, blockGetCertListActions,  supportMultipleCerts: App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office);
             // The empty child makes the item show a submenu arrow; the contact entries themselves
             // come from GenerateSendMutipleToMenuItem.
             sendToEngineerItem.Items.Add(new MenuItem() {  });
@@ -76,39 +76,39 @@ namespace WelviMex.Helpers
             if (App.ApplicationContainer.HasPriv(ePriv.CB_PrintCert))
             {
                 //Email As
-                var emailAsItemParent = new CertificateListMenuItem("Email as", eMenuItemType.Email, blockGetCertListActions, blocked: true);
-                var pdfItem = new CertificateListMenuItem("PDF", eMenuItemType.Email, blockGetCertListActions, () => { certificateActions.GenerateEmail(certificateActions.GetCertData_List.Invoke(), false); }, blocked: true);
+                var emailAsItemParent = new CertificateListMenuItem("Email as", eMenuItemType.Email, blockGetCertListActions, supportMultipleCerts: true);
+                var pdfItem = new CertificateListMenuItem("PDF", eMenuItemType.Email, blockGetCertListActions, () => { certificateActions.GenerateEmail(certificateActions.GetCertData_List.Invoke(), false); }, supportMultipleCerts: true);
                 emailAsItemParent.Items.Add(pdfItem);
                 // Submenu items get Item_Click here because the final loop only walks the
                 // top-level items.
                 pdfItem.Click += this.Item_Click;
-                var zipItem = new CertificateListMenuItem("Zip", eMenuItemType.Email, blockGetCertListActions, () => { certificateActions.GenerateEmail(certificateActions.GetCertData_List.Invoke(), true); }, blocked: true);
+                var zipItem = new CertificateListMenuItem("Zip", eMenuItemType.Email, blockGetCertListActions, () => { certificateActions.GenerateEmail(certificateActions.GetCertData_List.Invoke(), true); }, supportMultipleCerts: true);
                 zipItem.Click += this.Item_Click;
                 emailAsItemParent.Items.Add(zipItem);
                 menuItems.Add(emailAsItemParent);
 
 
-                var saveAsItem = new CertificateListMenuItem("Save as", eMenuItemType.PDF, blockGetCertListActions, blocked: true);
-                var saveAsPdfItem = new CertificateListMenuItem("PDF", eMenuItemType.PDF, blockGetCertListActions, () => { certificateActions.GeneratePDF(certificateActions.GetCertData_List.Invoke(), false); }, blocked: true);
+                var saveAsItem = new CertificateListMenuItem("Save as", eMenuItemType.PDF, blockGetCertListActions, supportMultipleCerts: true);
+                var saveAsPdfItem = new CertificateListMenuItem("PDF", eMenuItemType.PDF, blockGetCertListActions, () => { certificateActions.GeneratePDF(certificateActions.GetCertData_List.Invoke(), false); }, supportMultipleCerts: true);
                 saveAsPdfItem.Click += this.Item_Click;
                 saveAsItem.Items.Add(saveAsPdfItem);
-                var saveAsZipItem = new CertificateListMenuItem("Zip", eMenuItemType.PDF, blockGetCertListActions, () => { certificateActions.GeneratePDF(certificateActions.GetCertData_List.Invoke(), true); }, blocked: true);
+                var saveAsZipItem = new CertificateListMenuItem("Zip", eMenuItemType.PDF, blockGetCertListActions, () => { certificateActions.GeneratePDF(certificateActions.GetCertData_List.Invoke(), true); }, supportMultipleCerts: true);
                 saveAsZipItem.Click += this.Item_Click;
                 saveAsItem.Items.Add(saveAsZipItem);
                 menuItems.Add(saveAsItem);
 
 
                 //Print
-                var PrintItem = new CertificateListMenuItem("Print", eMenuItemType.Print, blockGetCertListActions, () => { certificateActions.PrintCertificate(certificateActions.GetCertData_List.Invoke()); }, blocked: true);
+                var PrintItem = new CertificateListMenuItem("Print", eMenuItemType.Print, blockGetCertListActions, () => { certificateActions.PrintCertificate(certificateActions.GetCertData_List.Invoke()); }, supportMultipleCerts: true);
                 menuItems.Add(PrintItem);
             }
 
 
-            var syncItem = new CertificateListMenuItem("Sync Info", eMenuItemType.SyncInfo, blockGetCertDataAction, () => { certificateActions.OpenSyncInfo(certificateActions.GetCertData.Invoke()); }, blocked: false);
+            var syncItem = new CertificateListMenuItem("Sync Info", eMenuItemType.SyncInfo, blockGetCertDataAction, () => { certificateActions.OpenSyncInfo(certificateActions.GetCertData.Invoke()); }, supportMultipleCerts: false);
             menuItems.Add(syncItem);
 
             //FInd In Cert List
-            var findInCertListItem = new CertificateListMenuItem("Find in Cert List", eMenuItemType.FindInMainList, eCertListMode.Local | eCertListMode.Server | eCertListMode.SentTo, () => { certificateActions.FindInMainList(certificateActions.GetCertData.Invoke()); }, blocked: true);
+            var findInCertListItem = new CertificateListMenuItem("Find in Cert List", eMenuItemType.FindInMainList, eCertListMode.Local | eCertListMode.Server | eCertListMode.SentTo, () => { certificateActions.FindInMainList(certificateActions.GetCertData.Invoke()); }, supportMultipleCerts: true);
             menuItems.Add(findInCertListItem);
             
 

@@ -96,7 +96,7 @@ namespace WelviMex.CSV.Mapping
         /// </summary>
         private void LoadDescriptors()
         {
-            AuxMappings = TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.AUTOMAP);
+            AuxMappings = TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.CsvImportMapping);
             AvailableDescriptors.Clear();
             DownloadedDescriptors.Clear();
             // With an index, a descriptor counts as downloaded when a stored AUTOMAP record's
@@ -195,7 +195,7 @@ namespace WelviMex.CSV.Mapping
                 {
                     newMapping.Data = JsonConvert.SerializeObject(mapping);
                     newMapping.Data2 = mapping.MappingGUID;
-                    newMapping.DataType = TAuxiliaryData.eAuxiliaryDataType.AUTOMAP;
+                    newMapping.DataType = TAuxiliaryData.eAuxiliaryDataType.CsvImportMapping;
                     newMapping.Add();
                     newMapping.Update();
                 }

@@ -96,7 +96,7 @@ namespace WelviMex.CSV.PAT.Wizard_Pages
             else if (SelectedCertificate == null)
                 ImportModel.certificateData = null;
             else
-                ImportModel.certificateData = new TCertificateData(SelectedCertificate.ID, TBase.eReadOptions.EagerlyLoaded);
+                ImportModel.certificateData = new TCertificateData(SelectedCertificate.ID, TBase.eReadOptions.Archived);
         }
 
         private void LeavePage()
@@ -126,9 +126,9 @@ namespace WelviMex.CSV.PAT.Wizard_Pages
             List<XCertificateData> results = new List<XCertificateData>();
             // All three conditions must hold: PAT short code, not complete and not void.
             var searchCriteria = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
-            searchCriteria.Items.Add(new TSearchCriteriaItem("Certificate Type|(string)|CertificateData|ShortCode", eSearchOperator.Equals, "PAT"));
-            searchCriteria.Items.Add(new TSearchCriteriaItem("Complete|(bool)|CertificateData|Complete|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.Equals, false));
-            searchCriteria.Items.Add(new TSearchCriteriaItem("Void|(bool)|CertificateData|Void|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.Equals, false));
+            searchCriteria.Items.Add(new TSearchCriteriaItem("Certificate Type|(string)|CertificateData|ShortCode", eSearchOperator.EQUALS, "PAT"));
+            searchCriteria.Items.Add(new TSearchCriteriaItem("Complete|(bool)|CertificateData|Complete|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.EQUALS, false));
+            searchCriteria.Items.Add(new TSearchCriteriaItem("Void|(bool)|CertificateData|Void|BOOLEAN_YESNO_DROPDOWN", eSearchOperator.EQUALS, false));
             results = certificateData.GetList<XCertificateData>(criteria, searchCriteria, "", null);
             PatCertificates = new ObservableCollection<XCertificateData>(results);
         }

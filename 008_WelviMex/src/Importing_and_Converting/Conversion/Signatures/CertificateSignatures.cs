@@ -86,7 +86,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Signatures
             {
                     if (item.ID > 0)
                     {
-                        tsig = new TSignature(item.ID, Garrora.Data.TBase.eReadOptions.ReadOnlyData);
+                        tsig = new TSignature(item.ID, Garrora.Data.TBase.eReadOptions.Archived);
                     }
             }
             // The database lookup runs only when the in-memory map itself is missing. A map that
@@ -101,7 +101,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Signatures
                             {
                                 // A lookup row pointing at a deleted signature is skipped. If
                                 // several rows match, the last one that loads wins.
-                                tsig = new TSignature(l.v4ID, Garrora.Data.TBase.eReadOptions.ReadOnlyData);
+                                tsig = new TSignature(l.v4ID, Garrora.Data.TBase.eReadOptions.Archived);
                             }
                             catch (RecordNotFoundException r)
                             {

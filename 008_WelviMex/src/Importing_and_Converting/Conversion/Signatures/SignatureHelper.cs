@@ -15,8 +15,8 @@ namespace WelviMex.Importing_and_Converting.Conversion.Signatures
         public int NeWID { get; set; }
 
         /// <summary>
-        /// Returns an unopened OleDbConnection or SqlConnection. It returns null for the API and
-        /// MySql types, for unknown types and for an empty connection string. The caller owns
+        /// Returns an unopened OleDbConnection or SqlConnection. It returns null for the other
+        /// connection types and for an empty connection string. The caller owns
         /// disposal and opening.
         /// </summary>
         public static DbConnection SetUpConnection(IConnectionSpec source)
@@ -29,17 +29,11 @@ namespace WelviMex.Importing_and_Converting.Conversion.Signatures
                 {
                     switch (connectionType)
                     {                        
-                        case eConnectionType.OLEDB:
+                        case eConnectionType.Access:
                             return new OleDbConnection(connectionString);
 
                         case eConnectionType.SQL:
                             return new SqlConnection(connectionString);
-
-                        case eConnectionType.API:
-                            return null;
-
-                        case eConnectionType.MySql:
-                            return null;
 
                         default:
                             return null;
