@@ -36,6 +36,7 @@ namespace DevExpress.Xpf.Grid
                 View?.RaiseFocusedRowChanged(args.OldItem, args.NewItem);
             }
             SyncSelectedItems();
+            RaiseGridSelectionChanged();
         }
     }
 }

@@ -1,4 +1,3 @@
-using Garrora.DataReports;
 using Garrora.Data;
 
 namespace WelviMex.DataConversion

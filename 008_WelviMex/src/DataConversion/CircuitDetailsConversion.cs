@@ -4,10 +4,6 @@ using System.Data.Common;
 using System.Web;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.Data;
-using WelviMex.DataConversion.Configuration;
-using WelviMex.DataConversion.JSONConverterHelpers;
-using WelviMex.Extensions;
-using WelviMex.Extensions.Localization;
 
 namespace WelviMex.DataConversion
 {
@@ -138,7 +134,7 @@ namespace WelviMex.DataConversion
 
             // Replaces the literal false mapping with the real TestButtonOperation column. The old
             // entry is removed first so TestButtonRCD ends up with only one mapping.
-            var rcdTB = map.Find(m => m.TargetField == nameof(TCircuitDetails.TestButtonRCD));
+            var rcdTB = map.Find(m => m.TargetField == "TestButtonRCD");
             if (rcdTB != null)
             {
                 map.Remove(rcdTB);

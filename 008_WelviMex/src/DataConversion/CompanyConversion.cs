@@ -77,7 +77,7 @@ namespace WelviMex.DataConversion
                     {
                         // IDsToGet is dereferenced here, so when a listener is attached this
                         // method needs a non-null ID list.
-                        this.DataImported.Invoke(typeof(TestInstumentsEquipmentConversion), recordCount, IDsToGet.Count);
+                        this.DataImported.Invoke(typeof(CompanyConversion), recordCount, IDsToGet.Count);
                     }
                 }
             }

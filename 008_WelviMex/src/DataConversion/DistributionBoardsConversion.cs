@@ -4,8 +4,6 @@ using System.Data.Common;
 using System.Linq;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.Data;
-using WelviMex.DataConversion.Configuration;
-using WelviMex.Extensions.Localization;
 
 
 namespace WelviMex.DataConversion

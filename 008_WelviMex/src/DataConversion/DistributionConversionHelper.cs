@@ -53,7 +53,7 @@ namespace WelviMex.DataConversion
         public static List<GarroraListRow> PopulateCircuitDetails(DbDataReader reader, List<MapBase> map)
         {
             PropertyMap val = new PropertyMap();
-            GarroraListRow prototype = DBBaord.CreateDBCircuitRowBackingData(Resources.DBBoard_Template);
+            GarroraListRow prototype = DBBaord.CreateDBCircuitRowBackingData(Properties.Resources.DBBoard_Template);
 
             val.PropertiesValues.AddRange(prototype.RowProperties);
 

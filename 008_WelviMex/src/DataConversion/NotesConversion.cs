@@ -10,7 +10,7 @@ namespace WelviMex.DataConversion
 	// *** NOTES ***
 	// *************
 
-	public class NotesConversion : ConversionBase
+	public abstract class NotesConversion : ConversionBase
 	{
 		/// <summary>
 		/// Base mapping: every note records the old row ID and the plain-text Notes column.

@@ -148,7 +148,7 @@ namespace WelviMex.DataConversion
                             {
                                 // Name and type are filled in only if the company loads with a
                                 // positive ID. Otherwise the info is returned blank.
-                                TCompany comp = new TCompany(newCompanyID);
+                                TCompany comp = new TCompany(newCompanyID, TBase.eReadOptions.Archived);
                                 if(comp!=null && comp.ID>0)
                                 {
                                  info.GarroraID = newCompanyID;
@@ -210,7 +210,7 @@ namespace WelviMex.DataConversion
 
                           if (newCompanyID != 0)
                           {
-                              TCompany comp = new TCompany(newCompanyID);
+                              TCompany comp = new TCompany(newCompanyID, TBase.eReadOptions.Archived);
                               if (comp != null && comp.ID > 0)
                               {
                                   info.GarroraID = newCompanyID;

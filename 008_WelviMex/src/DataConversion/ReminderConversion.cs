@@ -53,7 +53,7 @@ namespace WelviMex.DataConversion
 
                     if (DataImported != null)
                     {
-                        DataImported(typeof(SignaturesConversion), processedCount, IDsToGet.Count);
+                        DataImported(typeof(ReminderConversion), processedCount, IDsToGet.Count);
                     }
                 }
             }
@@ -72,7 +72,7 @@ namespace WelviMex.DataConversion
                 {
                     // Old codes 1–4 and 5–8 fold onto the same four types. For example, 6 becomes
                     // ReminderTwo. Any other value becomes ReminderOne.
-                    switch (Convert.ToInt32(s))
+                    switch (System.Convert.ToInt32(s))
                     {
                         case 1:
                         case 5:

@@ -1,4 +1,5 @@
 using Garrora.CertificateBuilder.Core;
+using Garrora.CertificateBuilder.Core.Print;
 using Garrora.Data;
 using Garrora.Data.X;
 using Garrora.Data_Classes.X.Interfaces;
@@ -49,7 +50,7 @@ namespace WelviMex.Helpers
         /// </summary>
         public void CreateTemplate(XCertificateData Cert)
         {
-            if (App.ApplicationContainer.HasPriv(ePriv.CB_CreateTemplate))
+            if (App.ApplicationContainer.HasPriv(ePriv.CanCreateCertificateTemplates))
             {
                 var createTemplateWindow = new CreateTemplateWindow();
                 var dialogResult = createTemplateWindow.ShowDialog();
@@ -61,7 +62,7 @@ namespace WelviMex.Helpers
             }
             else
             {
-                App.ApplicationContainer.PrivilegeBox(ePriv.CB_CreateTemplate);
+                App.ApplicationContainer.PrivilegeBox(ePriv.CanCreateCertificateTemplates, "https://redirect.example/37/");
             }
         }
 
@@ -351,7 +352,7 @@ namespace WelviMex.Helpers
 
         public void PrintCertificate(List<XCertificateData> CertsToPrint)
         {
-            if (App.ApplicationContainer.HasPriv(ePriv.CB_PrintCert))
+            if (App.ApplicationContainer.HasPriv(ePriv.CanOutputCertificates))
             {
                 // A batch loads and populates every certificate first, then prints only those that
                 // have a template.
@@ -429,7 +430,7 @@ namespace WelviMex.Helpers
             }
             else
             {
-                App.ApplicationContainer.PrivilegeBox(ePriv.CB_PrintCert, redirectURL: "https://redirect.example/37/");
+                App.ApplicationContainer.PrivilegeBox(ePriv.CanOutputCertificates, "https://redirect.example/37/");
             }
         }
 

@@ -34,7 +34,7 @@ namespace WelviMex.Helpers
 
             CertificateListMenuItem marksVoidItem;
 
-            if (App.ApplicationContainer.HasPriv(ePriv.CB_CreateTemplate))
+            if (App.ApplicationContainer.HasPriv(ePriv.CanCreateCertificateTemplates))
             {
                 var createTemplateItem = new CertificateListMenuItem("Create Template", eMenuItemType.CreateTemplate,  eCertListMode.Local | eCertListMode.SearchResults | eCertListMode.SentTo, () => { certificateActions.CreateTemplate(certificateActions.GetCertData.Invoke()); }, supportMultipleCerts: false);
                 menuItems.Add(createTemplateItem);
@@ -46,13 +46,13 @@ namespace WelviMex.Helpers
 
 
 
-            if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(ePriv.CB_MarkCertAsVoid))
+            if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(ePriv.CanVoidCertificates))
             {
               marksVoidItem = new CertificateListMenuItem("Mark as Void", eMenuItemType.MarkAsVoid, blockGetCertListActions, () => { certificateActions.MarkAsVoid(certificateActions.GetCertData_List.Invoke()); }, supportMultipleCerts: true);
                 menuItems.Add(marksVoidItem);
             }
 
-            if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(ePriv.CB_MarkCertAsUnVoid))
+            if (Garrora.TContext.Current.UserInfo.User.HasPrivilege(ePriv.CanUnvoidCertificates))
             {
                 var markUnvoidItem = new CertificateListMenuItem("Unvoid Cert", eMenuItemType.UnmarkAsVoid, blockGetCertListActions, () => { certificateActions.UnMarkAsVoid(certificateActions.GetCertData_List.Invoke()); }, supportMultipleCerts: true);
                 menuItems.Add(markUnvoidItem);
@@ -64,7 +64,7 @@ namespace WelviMex.Helpers
             menuItems.Add(remindersItem);
 
             //Send To
-            var sendToEngineerItem = new CertificateListMenuItem("Send To..", eMenuItemType.SendToEngineer, blockGetCertListActions,  supportMultipleCerts: App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office);
+            var sendToEngineerItem = new CertificateListMenuItem("Send To..", eMenuItemType.SendToEngineer, blockGetCertListActions, null, supportMultipleCerts: App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office);
             // The empty child makes the item show a submenu arrow; the contact entries themselves
             // come from GenerateSendMutipleToMenuItem.
             sendToEngineerItem.Items.Add(new MenuItem() {  });
@@ -73,10 +73,10 @@ namespace WelviMex.Helpers
 
             menuItems.Add(sendToEngineerItem);
 
-            if (App.ApplicationContainer.HasPriv(ePriv.CB_PrintCert))
+            if (App.ApplicationContainer.HasPriv(ePriv.CanOutputCertificates))
             {
                 //Email As
-                var emailAsItemParent = new CertificateListMenuItem("Email as", eMenuItemType.Email, blockGetCertListActions, supportMultipleCerts: true);
+                var emailAsItemParent = new CertificateListMenuItem("Email as", eMenuItemType.Email, blockGetCertListActions, null, supportMultipleCerts: true);
                 var pdfItem = new CertificateListMenuItem("PDF", eMenuItemType.Email, blockGetCertListActions, () => { certificateActions.GenerateEmail(certificateActions.GetCertData_List.Invoke(), false); }, supportMultipleCerts: true);
                 emailAsItemParent.Items.Add(pdfItem);
                 // Submenu items get Item_Click here because the final loop only walks the
@@ -88,7 +88,7 @@ namespace WelviMex.Helpers
                 menuItems.Add(emailAsItemParent);
 
 
-                var saveAsItem = new CertificateListMenuItem("Save as", eMenuItemType.PDF, blockGetCertListActions, supportMultipleCerts: true);
+                var saveAsItem = new CertificateListMenuItem("Save as", eMenuItemType.PDF, blockGetCertListActions, null, supportMultipleCerts: true);
                 var saveAsPdfItem = new CertificateListMenuItem("PDF", eMenuItemType.PDF, blockGetCertListActions, () => { certificateActions.GeneratePDF(certificateActions.GetCertData_List.Invoke(), false); }, supportMultipleCerts: true);
                 saveAsPdfItem.Click += this.Item_Click;
                 saveAsItem.Items.Add(saveAsPdfItem);

@@ -1,6 +1,7 @@
 using Garrora.CertificateBuilder.Core.Network;
 using Garrora.Data;
 using DevExpress.Data.Filtering;
+using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using Newtonsoft.Json;
 using System;

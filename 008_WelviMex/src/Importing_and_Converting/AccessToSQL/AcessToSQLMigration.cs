@@ -46,7 +46,7 @@ namespace WelviMex.Importing_and_Converting.AccessToSQL
 
             // SourceConnection is set only when the current database is Access; otherwise it stays
             // null.
-            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.MicrosoftAccess)
+            if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
             {
                 SourceConnection = new AccessConnectionSpec()
                 {

@@ -1,11 +1,11 @@
 using Garrora;
 using Garrora.ControlLibrary.Buttons;
 using Garrora.ControlLibrary.Window;
-using Garrora.Data.TBase;
 using Garrora.Data_Migration___Conversion.Certification;
 using Garrora.SqlUpgrade;
 using WelviMex.Importing_and_Converting.AccessToSQL;
 using Core;
+using Core.Licensing;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -160,7 +160,7 @@ namespace WelviMex.Importing_and_Converting.AccessToSQL
 
         void SetStatusMessage(string message)
         {
-            SetStatusMessage(message, DatabaseUpgradeModel.eTaskStage.UpgradingDB);
+            SetStatusMessage(message, DatabaseUpgradeModel.eTaskStage.CreatingDB);
         }
 
         void SetStatusMessage(string message, DatabaseUpgradeModel.eTaskStage stage)
@@ -189,7 +189,7 @@ namespace WelviMex.Importing_and_Converting.AccessToSQL
                 if (string.IsNullOrWhiteSpace(password))
                     adminUsername = "";
 
-                var error = Garrora.Db.CreateDb(eDatabaseTypeRequired.SQLLatestSupportedVersion, eMajorFlavour.Minor, eMinorFlavour.ElecSystems, connection.Name, adminUsername, password, verboseReporting: true, feedback: SetStatusMessage);
+                var error = Garrora.Db.CreateDb(eDatabaseTypeRequired.StandardApplication, eMajorFlavour.Minor, eMinorFlavour.ElecSystems, connection.Name, adminUsername, password, false, false, false, true, SetStatusMessage);
 
                 if (error != Core.Db.Errors.Success)
                 {
@@ -205,7 +205,7 @@ namespace WelviMex.Importing_and_Converting.AccessToSQL
 
                     var destConnection = new SQLConnectionSpec(new ConnectionDetails()
                     {
-                        ConnectionType = Garrora.Data.eConnectionType.SQLServerAuthenticationLogin,
+                        ConnectionType = Garrora.Data.eConnectionType.SQL,
                         Database = connection.DbName,
                         UserName = connection.User,
                         Password = connection.Password,

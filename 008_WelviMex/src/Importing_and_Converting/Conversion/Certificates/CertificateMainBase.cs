@@ -1,7 +1,6 @@
 using Garrora.CertificateBuilder.Core;
 using Garrora.Data;
 using WelviMex.DataConversion;
-using WelviMex.Importing_and_Converting.Conversion.Certificates.SpecificCertificates;
 using WelviMex.Importing_and_Converting.Conversion.Signatures;
 using WelviMex.Importing_and_Converting.Import_New;
 using Core.Exceptions;
@@ -20,7 +19,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
     /// Converts legacy CertificateMain rows into CertificateData rows. It tracks old-to-new IDs and
     /// creates certificate number records.
     /// </summary>
-    public class CertificateMainBase : ConversionBase
+    public abstract class CertificateMainBase : ConversionBase
     {
         public override string SourceTable
         {

@@ -1,7 +1,6 @@
 using Garrora.Data;
 using WelviMex.DataConversion;
 using WelviMex.Importing_and_Converting.Conversion.Certificates;
-using WelviMex.Importing_and_Converting.Conversion.Certificates.SpecificCertificates;
 using Core.Exceptions;
 using System;
 using System.Collections.Generic;
