@@ -1,7 +1,6 @@
 using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using WelviMex.DataConversion;
-using WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateMain;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
