@@ -1,8 +1,9 @@
 using Garrora.CertificateBuilder.Core;
+using Garrora.CertificateBuilder.Core.Print;
 using Garrora.Data;
 using Garrora.Data.X;
 using Garrora.Data_Classes.X.Interfaces;
-using Garrora.TConst;
+using static Garrora.TConst;
 using WelviMex.Controls_and_Objects;
 using WelviMex.Controls_and_Objects.Models;
 using WelviMex.Models;
@@ -49,7 +50,7 @@ namespace WelviMex.Helpers
         /// </summary>
         public void CreateTemplate(XCertificateData Cert)
         {
-            if (App.ApplicationContainer.HasPriv(ePriv.CB_CreateTemplate))
+            if (App.ApplicationContainer.HasPriv(ePriv.CanCreateCertificateTemplates))
             {
                 var createTemplateWindow = new CreateTemplateWindow();
                 var dialogResult = createTemplateWindow.ShowDialog();
@@ -61,7 +62,7 @@ namespace WelviMex.Helpers
             }
             else
             {
-                App.ApplicationContainer.PrivilegeBox(ePriv.CB_CreateTemplate);
+                App.ApplicationContainer.PrivilegeBox(ePriv.CanCreateCertificateTemplates, "https://redirect.example/37/");
             }
         }
 
@@ -82,7 +83,7 @@ namespace WelviMex.Helpers
             {
                 foreach (var item in Certificates)
                 {
-                    var noun = new TCertificateData(item.ID, TBase.eReadOptions.ROComplete);
+                    var noun = new TCertificateData(item.ID, TBase.eReadOptions.Archived);
                     // A certificate that cannot be locked is skipped with no message, so a batch
                     // can be partly voided.
                     if (noun.Lock())
@@ -113,7 +114,7 @@ namespace WelviMex.Helpers
             {
                 foreach (var item in Certificates)
                 {
-                    var noun = new TCertificateData(item.ID, TBase.eReadOptions.ROComplete);
+                    var noun = new TCertificateData(item.ID, TBase.eReadOptions.Archived);
                     if (noun.Lock())
                     {
                         noun.Void = false;
@@ -133,7 +134,7 @@ namespace WelviMex.Helpers
             noun.Add();
             try
             {
-                var ass = new TCertificateData(Certificate.ID, TBase.eReadOptions.ROComplete);
+                var ass = new TCertificateData(Certificate.ID, TBase.eReadOptions.Archived);
                 noun.LinkedCertificates.Add(ass);
                 // A certificate without a company gives a company ID of 0.
                 noun.CompanyID = ass.Company?.ID ?? 0;
@@ -208,7 +209,7 @@ namespace WelviMex.Helpers
                 {
                     try
                     {
-                        var obj = Activator.CreateInstance(attachment.ObjectType, new object[] { attachment.ObjectID, TBase.eReadOptions.ROComplete }) as TBase;
+                        var obj = Activator.CreateInstance(attachment.ObjectType, new object[] { attachment.ObjectID, TBase.eReadOptions.Archived }) as TBase;
                         objects.Add(obj);
                     }
                     catch (RecordNotFoundException)
@@ -351,7 +352,7 @@ namespace WelviMex.Helpers
 
         public void PrintCertificate(List<XCertificateData> CertsToPrint)
         {
-            if (App.ApplicationContainer.HasPriv(ePriv.CB_PrintCert))
+            if (App.ApplicationContainer.HasPriv(ePriv.CanOutputCertificates))
             {
                 // A batch loads and populates every certificate first, then prints only those that
                 // have a template.
@@ -367,7 +368,7 @@ namespace WelviMex.Helpers
 
                     foreach (var cert in CertsToPrint)
                     {
-                        var certificate = new TCertificateData(cert.ID, TBase.eReadOptions.ROComplete);
+                        var certificate = new TCertificateData(cert.ID, TBase.eReadOptions.Archived);
                         Certificate populatedCert = CertificateServices.PopulateCertificate(certificate, false);
                         
                         if (populatedCert != null)
@@ -408,14 +409,14 @@ namespace WelviMex.Helpers
 
                     Application.Current.MainWindow.Cursor = Cursors.Wait;
 
-                    var certificate = new TCertificateData(cert.ID, TBase.eReadOptions.ROComplete);
+                    var certificate = new TCertificateData(cert.ID, TBase.eReadOptions.Archived);
                     var template = TVerifiedTemplate.GetTemplate(certificate.SchemaGUID, true);
                     // Only the Output call is guarded; an exception from loading or populating
                     // escapes without the error box.
                     Certificate populatedCert = CertificateServices.PopulateCertificate(cert, false);
                     try
                     {
-                        App.ApplicationContainer.OutputService.Output(populatedCert, certificate, Print.eOutputMode.ROM_Print, string.Format("{0}-{1}.pdf", certificate.ShortCode, certificate.CertNo));
+                        App.ApplicationContainer.OutputService.Output(populatedCert, certificate, eOutputMode.ROM_Print, string.Format("{0}-{1}.pdf", certificate.ShortCode, certificate.CertNo));
                     }
                     catch (Exception)
                     {
@@ -429,7 +430,7 @@ namespace WelviMex.Helpers
             }
             else
             {
-                App.ApplicationContainer.PrivilegeBox(ePriv.CB_PrintCert, redirectURL: "https://redirect.example/37/");
+                App.ApplicationContainer.PrivilegeBox(ePriv.CanOutputCertificates, "https://redirect.example/37/");
             }
         }
 
@@ -495,7 +496,7 @@ namespace WelviMex.Helpers
                     var data = GetCertData.Invoke();
                     if (data != null)
                     {
-                        var noun = new TCertificateData(data.ID, TBase.eReadOptions.ROComplete);
+                        var noun = new TCertificateData(data.ID, TBase.eReadOptions.Archived);
                         // A completed certificate gets the same "locked" message as a locked one.
                         if (!noun.IsLocked && !noun.Complete)
                         {
