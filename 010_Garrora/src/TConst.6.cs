@@ -416,6 +416,8 @@ namespace Garrora
             /// stay the same.
             /// </summary>
             CertForceApplyJobNumberToCertificate,
+            Edit_Company_SensitiveInformation,
+            EmployeeSensitivePrivileges,
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using NorvaRo.GeneralControls.Design;
 using WelviMex.Controls_and_Objects;
-using WelviMex.Utilities.Locking;
+using WelviMex.Utilities.MessageBoxes;
 using WelviMex.Views.Address_Book;
 using WelviMex.Views.Documents;
 using WelviMex.Views.ListControls;
@@ -415,7 +415,7 @@ namespace WelviMex.Views
             // switch.
             if (c.State == eState.Edit)
             {
-                retVal = SelectionChangedWarning.Show($"You have unsaved changes for {c.DisplayName}, What would you like to do?", "Unsaved Changes");
+                retVal = MessageBoxUtils.SaveQuestion($"You have unsaved changes for {c.DisplayName}, What would you like to do?", "Unsaved Changes");
                 
                 if (retVal != null)
                     switch (retVal)
@@ -501,7 +501,7 @@ namespace WelviMex.Views
                 }
 
                 // Outside administrator mode, Delete is only available on the Details tab.
-                if (App.ApplicationContainer.ApplicationMode != Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.AdministratorMode)
+                if (App.ApplicationContainer.ApplicationMode != Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office)
                 {
                     btnDelete.IsEnabled = enm == eAddressBookTabs.Details;
                 }
@@ -527,7 +527,7 @@ namespace WelviMex.Views
                             CompanyNotes = new GarroraWPFNotesControl();
                             // Notes are editable only in certification mode.
                             CompanyNotes.IsEnabled =
-                                App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.CertificationMode;
+                                App.ApplicationContainer.ApplicationMode == Garrora.CertificateBuilder.Core.Application.ApplicationCommon.eApplicationMode.Office;
                             item.Content = CompanyNotes;
                         }
 
@@ -651,7 +651,7 @@ namespace WelviMex.Views
         {
             // The last argument tells the lock message whether the failure happened while adding a
             // new company.
-            WPFLockMessages.LockMessage(sender, e, AddressModel.SelectedCompany.CompanyT.State == eState.sAdding);
+            Garrora.Utils.LockMessage(sender, e, AddressModel.SelectedCompany.CompanyT.ID < 0);
                 if (e.Exception.ErrorNumber == eLockExceptionType.RECORD_ALREADY_DELETED)
                 {
                     // Record was already deleted ... so refresh our list .. which will drop the item we were working on.

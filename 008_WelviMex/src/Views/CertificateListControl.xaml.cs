@@ -912,7 +912,7 @@ namespace WelviMex.Views
                 newCert.Update();
                 newCert.Undelete();
 
-                App.ApplicationContainer.CertificateServices.OpenCertificate(newCert.ID);
+                App.ApplicationContainer.CertificateServices.OpenCertificate(newCert.ID, null, eCertStatus.Existing);
             }
             catch (Exception)
             {

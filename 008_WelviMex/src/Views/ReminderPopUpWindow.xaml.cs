@@ -42,7 +42,7 @@ namespace WelviMex.Views
         {
             if (sender is TextBlock tb)
             {
-                if (tb.Tag is ReminderPanelCardModel.Certificate cert)
+                if (tb.Tag is ReminderPanelCardModel.CertificateInfo cert)
                 {
                     Model.OpenCertificate(cert.ID);
                 }

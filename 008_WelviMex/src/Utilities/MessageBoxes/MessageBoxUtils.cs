@@ -18,5 +18,13 @@ namespace WelviMex.Utilities.MessageBoxes
                 : string.Format("You have unsaved changes to {0}. Do you want to save them?", title);
             return MessageBox.Show(message, "Unsaved changes", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
         }
+
+        /// <summary>
+        /// Asks the given question on unsaved changes: save (Yes), drop them (No) or stay (Cancel).
+        /// </summary>
+        public static MessageBoxResult SaveQuestion(string message, string caption)
+        {
+            return MessageBox.Show(message, caption, MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
+        }
     }
 }

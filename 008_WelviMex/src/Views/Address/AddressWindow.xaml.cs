@@ -258,7 +258,7 @@ namespace WelviMex.Views.Address
                                 notesControl = new GarroraWPFNotesControl();
                                 // Notes are editable only in contractor mode. This is decided
                                 // once, when the control is first created.
-                                notesControl.IsEnabled = App.ApplicationContainer.ApplicationMode == eApplicationMode.eContractor;
+                                notesControl.IsEnabled = App.ApplicationContainer.ApplicationMode == eApplicationMode.Office;
                                 Tab.Content = notesControl;
                             }
                             notesControl.SetDataBinding(Address, "Notes");

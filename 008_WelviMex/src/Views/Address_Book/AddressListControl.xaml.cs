@@ -63,7 +63,7 @@ namespace WelviMex.Views.Address_Book
         {
             // Without the privilege, the add and delete buttons are hidden and row selection is
             // switched off. Double-click editing is still guarded separately in editAddress.
-            if (App.ApplicationContainer.HasPriv(TConst.ePriv.GarroraEnterprise))
+            if (App.ApplicationContainer.HasPriv(TConst.ePriv.CanEditAddresses))
             {
                 this.btnAddAddress.Visibility = Visibility.Visible;
                 this.btnDeleteAddress.Visibility = Visibility.Visible;
@@ -140,7 +140,7 @@ namespace WelviMex.Views.Address_Book
 
         private void editAddress(TAddress address)
         {
-            if (App.ApplicationContainer.HasPriv(TConst.ePriv.GarroraEnterprise))
+            if (App.ApplicationContainer.HasPriv(TConst.ePriv.CanEditAddresses))
             {
                 var addressWindow = new AddressWindow(_Company, address);
                 addressWindow.Closing += AddressWindow_Closing;
@@ -160,7 +160,7 @@ namespace WelviMex.Views.Address_Book
             }
             else
             {
-                App.ApplicationContainer.PrivilegeBox(TConst.ePriv.GarroraEnterprise, "https://redirect.vendor.example/37/");
+                App.ApplicationContainer.PrivilegeBox(TConst.ePriv.CanEditAddresses, "https://redirect.vendor.example/37/");
             }
         }
 

@@ -59,7 +59,7 @@ namespace WelviMex.Views.Notifications
             {
                 // The description TextBlock binds its DataContext to Certificate, so the sender
                 // carries the certificate, not the card.
-                var caller = control.DataContext as ReminderPanelCardModel.Certificate;
+                var caller = control.DataContext as ReminderPanelCardModel.CertificateInfo;
                 if (caller != null)
                 {
                     App.ApplicationContainer.CertificateServices.OpenCertificate(caller.ID, null, eCertStatus.Existing, null);

@@ -4,7 +4,6 @@ using Garrora.Data.X;
 using WelviMex.Controls;
 using WelviMex.Controls_and_Objects;
 using WelviMex.Models;
-using WelviMex.Utilities.Locking;
 using WelviMex.Utilities.MessageBoxes;
 using WelviMex.Views.Certificates;
 using DevExpress.Xpf.WindowsUI;
@@ -41,7 +40,7 @@ namespace WelviMex.Views.Reminders
 
         private void Reminder_OnLockError(TBase sender, TLockErrorArgs e)
         {
-            WPFLockMessages.LockMessage(sender, e, ReminderModel.Reminder.State == eState.New);
+            Garrora.Utils.LockMessage(sender, e, ReminderModel.Reminder.ID < 0);
         }
 
         private void ReminderWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
