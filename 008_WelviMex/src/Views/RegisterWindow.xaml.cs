@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Garrora.Data;
 using Core;
+using Core.Licensing;
 
 namespace WelviMex.Views
 {

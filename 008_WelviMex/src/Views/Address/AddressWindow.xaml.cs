@@ -7,6 +7,7 @@ using WelviMex;
 using WelviMex.Controls;
 using WelviMex.Utilities.MessageBoxes;
 using WelviMex.Views.Contact;
+using WelviMex.Views.Documents;
 using WelviMex.Views.Equipment;
 using Core.Exceptions;
 using System;

@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Input;
 using WelviMex.Controls;
 using Garrora.ControlLibrary.Window;
+using WelviMex.Views.Reminders;
 using WelviMex.Views.Other_Views.Tablet_Configuration;
 
 namespace WelviMex.Views.Other_Views {
@@ -155,7 +156,7 @@ namespace WelviMex.Views.Other_Views {
             var result = selectCertificatesWindow.ShowDialog();
             if(result == true) {
                 SelectCertificatesWindow selectCertificates = (SelectCertificatesWindow)selectCertificatesWindow;
-                foreach (var certifcate in selectCertificates.SelectedCertificates) {
+                foreach (var certifcate in selectCertificates.SelectedCerts) {
                     // A certificate that already has a sync for this engineer is skipped, so
                     // picking it again adds no duplicate.
                     bool exists = this._SelectedEngineer.ContactSyncs.Exists(c => c.ForeignID == certifcate.ID && c.ForeignTable == TCertificateData.DatabaseTableName);
@@ -170,7 +171,7 @@ namespace WelviMex.Views.Other_Views {
                 // positive ForeignID that was not picked is flagged deleted. For example, if 3 and
                 // 7 are synced and only 7 is picked, 3 is flagged.
                 foreach (TContactSync contactSync in this._SelectedEngineer.CertificateContactSyncs) {
-                    if(contactSync.ForeignID > 0 && contactSync.ForeignTable == TCertificateData.DatabaseTableName && selectCertificates.SelectedCertificates.FindIndex(c => c.ID == contactSync.ForeignID) < 0) {
+                    if(contactSync.ForeignID > 0 && contactSync.ForeignTable == TCertificateData.DatabaseTableName && selectCertificates.SelectedCerts.FindIndex(c => c.ID == contactSync.ForeignID) < 0) {
                         contactSync.InMemoryDeleted = true;
                         this.Ceritficates.Remove(contactSync);
                     }
@@ -204,7 +205,7 @@ namespace WelviMex.Views.Other_Views {
             if (result == true)
             {
                 SelectCertificatesWindow selectCertificates = (SelectCertificatesWindow)selectCertificatesWindow;
-                foreach (var certifcate in selectCertificates.SelectedCertificates)
+                foreach (var certifcate in selectCertificates.SelectedCerts)
                 {
                     // Unlike the certificate case, a match must also belong to this engineer's
                     // ContactID.
@@ -219,7 +220,7 @@ namespace WelviMex.Views.Other_Views {
                 // same way.
                 foreach (TContactSync contactSync in this._SelectedEngineer.CertificateTemplatesContactSyncs)
                 {
-                    if (contactSync.ForeignID > 0 && contactSync.ForeignTable == TCertificateData.DatabaseTableName && selectCertificates.SelectedCertificates.FindIndex(c => c.ID == contactSync.ForeignID) < 0)
+                    if (contactSync.ForeignID > 0 && contactSync.ForeignTable == TCertificateData.DatabaseTableName && selectCertificates.SelectedCerts.FindIndex(c => c.ID == contactSync.ForeignID) < 0)
                     {
                         contactSync.InMemoryDeleted = true;
                         this.Ceritficates.Remove(contactSync);

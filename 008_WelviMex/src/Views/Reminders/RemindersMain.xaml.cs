@@ -1,5 +1,4 @@
 using Garrora.Data.X;
-using WelviMex.Controls_and_Objects.Models.FilterModels;
 using WelviMex.Models;
 using WelviMex.Views.Filter;
 using System;
@@ -12,7 +11,6 @@ using Garrora.Data;
 using System.Linq;
 using System.Windows.Input;
 using Garrora.Search;
-using Garrora.RC;
 using Microsoft.Win32;
 using System.IO;
 using Core;

@@ -16,6 +16,7 @@ namespace WelviMex.Views.Reminders
 	{
 		private int[] _ExisitingCertIDs;
 		private TCertificateReminder _Reminder;
+		private bool _Templates;
 
 		private ObservableCollection<XCertificateData> _CertificateList;
 
@@ -43,6 +44,14 @@ namespace WelviMex.Views.Reminders
 
 		private ObservableCollection<XCertificateData> _SelectedCerts = new ObservableCollection<XCertificateData>();
 
+		/// <summary>
+		/// Picks from all certificates, for a caller that reads SelectedCerts once the dialog
+		/// returns true.
+		/// </summary>
+		public SelectCertificatesWindow() : this(null, null)
+		{
+		}
+
 		public SelectCertificatesWindow(int[] exisitingCertIDs, TCertificateReminder reminder)
 		{
 			_ExisitingCertIDs = exisitingCertIDs;
@@ -69,9 +78,16 @@ namespace WelviMex.Views.Reminders
 			TSearchCriteriaGroup searchGroup = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
 			TSearchCriteriaGroup sub_SerachGroup = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
 
-			sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, false));
-			sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, null));
-			searchGroup.Items.Add(sub_SerachGroup);
+			if (_Templates)
+			{
+				searchGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, true));
+			}
+			else
+			{
+				sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, false));
+				sub_SerachGroup.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, null));
+				searchGroup.Items.Add(sub_SerachGroup);
+			}
 
 			Dictionary<int, XCertificateData> certs = xCert.GetDictionary<XCertificateData>(fields, searchGroup);
 
@@ -86,18 +102,33 @@ namespace WelviMex.Views.Reminders
 			CertificateList = new ObservableCollection<XCertificateData>(certs.Values.ToList());
 		}
 
+		/// <summary>
+		/// Lists the certificates, or with templates true the templates, that none of the sync
+		/// rows already names.
+		/// </summary>
+		public void Init(List<XContactSync> existingSyncs, bool templates)
+		{
+			_ExisitingCertIDs = existingSyncs.Select(c => c.ForeignID).ToArray();
+			_Templates = templates;
+
+			GetAndRemoveExsistingCerts();
+		}
+
 		private void btnOK_Click(object sender, RoutedEventArgs e)
 		{
 			// Each selected row is reloaded by its ID with basic read options and appended.
 			// Nothing here checks the reminder for duplicates.
 			foreach (XCertificateData cert in GC_CertificateList.SelectedItems)
 			{
-				TCertificateData certData = new TCertificateData(cert.ID, TBase.DefaultReadOption);
+				if (_Reminder != null)
+				{
+					TCertificateData certData = new TCertificateData(cert.ID, TBase.DefaultReadOption);
 
-				_Reminder.LinkedCertificates.Add(certData);
+					_Reminder.LinkedCertificates.Add(certData);
+				}
 			}
 
-			Close();
+			DialogResult = true;
 		}
 
 		private void btnCancel_Click(object sender, RoutedEventArgs e)

@@ -1,5 +1,6 @@
 using WelviMex.Controls_and_Objects.Models;
 using WelviMex.Models;
+using WelviMex.Views.Reminders;
 using WelviMex.Properties;
 using DevExpress.Xpf.Grid;
 using System;
@@ -351,7 +352,7 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
                 btn_AddCeritfcates.IsEnabled = false;
                 // This reads sync rows for certificates without an engineer ID, unlike the
                 // template and remove paths.
-                WorkerPackage package = new WorkerPackage(typeof(XCertificateData)) { ActionType = WorkerPackage.eActionType.Add, WorkerItems = new List<XBase>(dlg.SelectedCertificates), CurrentSyncItems = Garrora.Data.X.XGetters.XContactSyncGetters.GetXContactSyncForCertificates(), ComplateAction = (success) =>
+                WorkerPackage package = new WorkerPackage(typeof(XCertificateData)) { ActionType = WorkerPackage.eActionType.Add, WorkerItems = new List<XBase>(dlg.SelectedCerts), CurrentSyncItems = Garrora.Data.X.XGetters.XContactSyncGetters.GetXContactSyncForCertificates(), ComplateAction = (success) =>
                 {
                     if (success)
                     {
@@ -420,7 +421,7 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
             {
                 btn_AddCeritfcateTemplate.IsEnabled = false;
                 btn_RemoveSelctedCertificateTemplate.IsEnabled = false;
-                WorkerPackage package = new WorkerPackage(typeof(XCertificateData)) { ActionType = WorkerPackage.eActionType.Add, WorkerItems = new List<XBase>(dlg.SelectedCertificates), CurrentSyncItems = Garrora.Data.X.XGetters.XContactSyncGetters.GetXContactSyncForCertificates(Model.Engineer.ID), ComplateAction = (success) =>
+                WorkerPackage package = new WorkerPackage(typeof(XCertificateData)) { ActionType = WorkerPackage.eActionType.Add, WorkerItems = new List<XBase>(dlg.SelectedCerts), CurrentSyncItems = Garrora.Data.X.XGetters.XContactSyncGetters.GetXContactSyncForCertificates(Model.Engineer.ID), ComplateAction = (success) =>
                 {
                     if (success)
                     {
