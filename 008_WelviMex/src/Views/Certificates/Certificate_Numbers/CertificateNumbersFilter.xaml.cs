@@ -1,4 +1,4 @@
-using WelviMex.Models;
+using WelviMex.Controls_and_Objects.Models;
 using System.Windows;
 
 namespace WelviMex.Views.Certificates.Certificate_Numbers
@@ -8,13 +8,13 @@ namespace WelviMex.Views.Certificates.Certificate_Numbers
     /// </summary>
     public partial class CertificateNumbersFilter : Garrora.ControlLibrary.Window.GarroraBaseWindow
     {
-        public CertificateNumbersFilterModel _Model;
+        public FilterModel _Model;
 
         /// <summary>
         /// The model is stored before InitializeComponent and set as DataContext after it; callers
         /// read their filter values back from it.
         /// </summary>
-        public CertificateNumbersFilter (CertificateNumbersFilterModel  model)
+        public CertificateNumbersFilter (FilterModel  model)
         {
             _Model = model;
             InitializeComponent();
