@@ -29,8 +29,6 @@ namespace WelviMex.Models
 
         public bool ApplyNumberMode { get; private set; }
 
-        public bool SupportsCustomNumbers { get; private set; }
-
         public string SchemaGUID { get; private set; }
 
         public FilterModel Filters { get; private set; }
@@ -55,7 +53,6 @@ namespace WelviMex.Models
         public CertificateNumbersViewModel(bool isApplyNumberMode, bool supportsCustomNumbers, string schemaGUID)
         {
             ApplyNumberMode = isApplyNumberMode;
-            SupportsCustomNumbers = supportsCustomNumbers;
             SchemaGUID = schemaGUID;
 
             Filters = new FilterModel("CertificateNumbers");
