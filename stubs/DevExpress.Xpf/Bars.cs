@@ -1,7 +1,10 @@
 // Stand-in for DevExpress's WPF controls: the bar items that a grid view adds to its column
-// header menu, shown as WPF MenuItems by the grid stand-in.
+// header menu and grid menu (a BarSubItem opens a sub-menu), shown as WPF MenuItems by the grid
+// stand-in.
 using System;
+using System.Collections.ObjectModel;
 using System.Windows;
+using System.Windows.Controls;
 
 namespace DevExpress.Xpf.Bars
 {
@@ -37,10 +40,38 @@ namespace DevExpress.Xpf.Bars
         {
             ItemClick?.Invoke(this, new ItemClickEventArgs(this));
         }
+
+        /// <summary>
+        /// The WPF menu item that shows this bar item in a menu.
+        /// </summary>
+        internal virtual MenuItem CreateMenuItem()
+        {
+            var menuItem = new MenuItem { Header = Content };
+            menuItem.Click += (s, e) => PerformClick();
+            return menuItem;
+        }
     }
 
     public class BarButtonItem : BarItem
     {
+    }
+
+    /// <summary>
+    /// A bar item that opens a sub-menu of its Items.
+    /// </summary>
+    public class BarSubItem : BarItem
+    {
+        public ObservableCollection<BarItem> Items { get; } = new ObservableCollection<BarItem>();
+
+        internal override MenuItem CreateMenuItem()
+        {
+            var menuItem = new MenuItem { Header = Content };
+            foreach (BarItem item in Items)
+            {
+                menuItem.Items.Add(item.CreateMenuItem());
+            }
+            return menuItem;
+        }
     }
 
     public static class BarItemLinkActionBase

@@ -173,15 +173,35 @@ namespace NorvaRo.Controls
         }
 
         /// <summary>
+        /// The bound list of rows (null while the table is unbound).
+        /// </summary>
+        public List<GarroraListRow> BackingData
+        {
+            get { return ListValues; }
+        }
+
+        /// <summary>
         /// Appends a row made from the list's type (or from the table's columns) and tells the
         /// tables bound to the same list.
         /// </summary>
         public void AddRow()
         {
-            var list = ListValues;
-            if (list == null || isLocked)
+            var row = CreateRow();
+            if (row != null)
             {
-                return;
+                AddRow(row);
+            }
+        }
+
+        /// <summary>
+        /// A new row made from the list's type (or from the table's columns), not yet added; null
+        /// while the table is unbound or locked.
+        /// </summary>
+        public GarroraListRow CreateRow()
+        {
+            if (ListValues == null || isLocked)
+            {
+                return null;
             }
             var row = new GarroraListRow();
             CertificateType type = parentCertificate?.Types.Find(o => o.TypeName == table.Binding.ListType);
@@ -196,7 +216,15 @@ namespace NorvaRo.Controls
                     row.RowProperties.Add(GarroraProperty.Create(column.ColumnBinding.PropertyName, column.ColumnBinding.DataType, column.ColumnBinding.DBObjectType));
                 }
             }
-            list.Add(row);
+            return row;
+        }
+
+        /// <summary>
+        /// Appends the row to the bound list and tells the tables bound to the same list.
+        /// </summary>
+        public void AddRow(GarroraListRow row)
+        {
+            ListValues.Add(row);
             RefreshData();
             TableValues.RaisePropertyChanged();
             OnRowAdded?.Invoke(PropertyName, this);

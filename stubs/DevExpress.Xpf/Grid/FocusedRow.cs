@@ -1,6 +1,6 @@
-// Stand-in for DevExpress's WPF grid: the view's FocusedRowChanged event, raised when the row
-// selected in its grid changes, AutoWidth (the columns share the grid's width) and the check box
-// selector (a check box in each row's header, checked while the row is selected).
+// Stand-in for DevExpress's WPF grid: the view's FocusedRowChanged and FocusedRowHandleChanged
+// events, raised when the row selected in its grid changes, AutoWidth (the columns share the
+// grid's width) and the check box selector (a check box in each row's header, checked while the row is selected).
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -29,7 +29,30 @@ namespace DevExpress.Xpf.Grid
         internal void RaiseFocusedRowChanged(object oldRow, object newRow)
         {
             FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(oldRow, newRow));
+            FocusedRowHandleChanged?.Invoke(this, new FocusedRowHandleChangedEventArgs(Grid == null ? GridControl.InvalidRowHandle : Grid.FindRow(newRow), newRow));
         }
+    }
+
+    public class FocusedRowHandleChangedEventArgs : RoutedEventArgs
+    {
+        public int RowHandle { get; private set; }
+        public object Row { get; private set; }
+
+        public FocusedRowHandleChangedEventArgs(int rowHandle, object row)
+        {
+            RowHandle = rowHandle;
+            Row = row;
+        }
+    }
+
+    public delegate void FocusedRowHandleChangedEventHandler(object sender, FocusedRowHandleChangedEventArgs e);
+
+    public partial class DataViewBase
+    {
+        /// <summary>
+        /// Raised after FocusedRowChanged, with the new focused row's handle.
+        /// </summary>
+        public event FocusedRowHandleChangedEventHandler FocusedRowHandleChanged;
     }
 
     public partial class GridViewBase

@@ -143,9 +143,7 @@ namespace DevExpress.Xpf.Grid
             var menu = new ContextMenu();
             foreach (BarItem item in args.Customizations)
             {
-                var menuItem = new MenuItem { Header = item.Content };
-                menuItem.Click += (s, a) => item.PerformClick();
-                menu.Items.Add(menuItem);
+                menu.Items.Add(item.CreateMenuItem());
             }
             ContextMenu = menu;
         }

@@ -313,7 +313,7 @@ namespace WelviMex.Views.DBDesigner
 
         private void Element_OnDeleteBoard(DistibutionBoard Board)
         {
-            var ww = FindParent<Views.DistributionBoardDesignerWindow>(this);
+            var ww = FindParent<DistributionBoardDesignerWindow>(this);
             if (ww != null)
             {
                 // The incoming link is removed first so the source circuit's designation and
@@ -330,7 +330,7 @@ namespace WelviMex.Views.DBDesigner
 
         private void Element_OnBoardLoadEditor(DistibutionBoard Board)
         {
-            var ww = FindParent<Views.DistributionBoardDesignerWindow>(this);
+            var ww = FindParent<DistributionBoardDesignerWindow>(this);
             if (ww != null)
             {
                 ww.EditDBBoard(Board);

@@ -3,23 +3,17 @@ using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.GarroraListRowFormatter;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.ControlLibrary.Buttons;
-using Garrora.ControlLibrary.Misc;
 using Garrora.ControlLibrary.Window;
 using Garrora.Data;
 using NorvaRo;
 using NorvaRo.BuildCertificate;
 using NorvaRo.Controls;
 using NorvaRo.Controls.ApplicationWindows;
-using NorvaRo.Controls.SpecialEditors;
-using NorvaRo.Controls.SpecListController;
-using NorvaRo.DataStore;
 using NorvaRo.HelperWindow.Lookup;
 using WelviMex.Controls;
 using WelviMex.Controls_and_Objects.DesktopObjects;
 using WelviMex.Controls_and_Objects.Models;
-using WelviMex.Controls_and_Objects.Validation;
 using WelviMex.Properties;
-using WelviMex.ViewModel;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -260,7 +254,7 @@ namespace WelviMex.Views.DBDesigner
             SelectedDataItem.AuxData.Data = newMap;
 
             SelectedDataItem.AuxData.Data2 = GenerateLayoutData();
-            SelectedDataItem.AuxData.DataType = TAuxiliaryData.eAuxiliaryDataType.adtXDiagram;
+            SelectedDataItem.AuxData.DataType = TAuxiliaryData.eAuxiliaryDataType.DBBoard;
 
             SelectedDataItem.AuxData.Update();
 
@@ -345,8 +339,8 @@ namespace WelviMex.Views.DBDesigner
             certificateTemplate = Certificate.LoadFromJSON(jsonTemplate);
             Certificate.PopulateMap(certificateTemplate);
 
-            Builder builder = new Builder(certificateTemplate);
-            builder.BuildCertificate(Builder.eBuildMode.bmCertificate);
+            Builder builder = new Builder(certificateTemplate, "", null, false, null);
+            builder.BuildCertificate(Builder.eBuildMode.Canvas);
             var canvases = builder.GetAsCanvas();
 
             if (canvases.Count > 0)
@@ -545,8 +539,9 @@ namespace WelviMex.Views.DBDesigner
             d.Description = "New Library Item";
             d.Data = this.BuildEmptyMap();
             d.Add();
-            Model.DBoardList.Add(new BoardContainer(d));
-            this.gcAuxData.SelectedItem = d;
+            var container = new BoardContainer(d);
+            Model.DBoardList.Add(container);
+            this.gcAuxData.SelectedItem = container;
         }
         /// <summary>
         /// This forces Certificate mode whatever the constructor was given. No layout or auxiliary

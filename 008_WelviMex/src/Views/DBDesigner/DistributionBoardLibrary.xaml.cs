@@ -128,7 +128,9 @@ namespace WelviMex.Views.DBDesigner
             if (contact != null)
             {
                 // Only the focused row is sent, even if several rows are selected.
-                var selectedBoards = this.gcAudData.SelectedItem as TAuxiliaryData;
+                var selectedBoard = this.gcAudData.SelectedItem as BoardContainer;
+                selectedBoard?.LoadData();
+                var selectedBoards = selectedBoard?.AuxData;
                 if (selectedBoards != null)
                 {
                     App.ApplicationContainer.SyncronisationService.CreateSyncronisationItem<TAuxiliaryData>(selectedBoards, contact);
@@ -188,8 +190,8 @@ namespace WelviMex.Views.DBDesigner
             {
                 Certificate.PopulateMap(certificate);
             }
-            var cb = new Builder(certificate, "");
-            cb.BuildCertificate(Builder.eBuildMode.Normal);
+            var cb = new Builder(certificate, "", null, false, null);
+            cb.BuildCertificate(Builder.eBuildMode.Canvas);
             var canvasList = cb.GetAsCanvas();
             // Only the first canvas is shown; with no canvas the board is not cached and is
             // rebuilt the next time it is focused.
@@ -221,8 +223,10 @@ namespace WelviMex.Views.DBDesigner
 
         private void TableView_FocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
         {
-            var newItem = e.NewRow as TAuxiliaryData;
-            LoadEditor(newItem);
+            // The list holds BoardContainers, read without their Data until opened.
+            var newItem = e.NewRow as BoardContainer;
+            newItem?.LoadData();
+            LoadEditor(newItem?.AuxData);
         }
     }
 
