@@ -1,7 +1,8 @@
 // Stand-in for the ZoomAndPan library's ZoomAndPanControl: the library isn't served here. A WPF
 // ContentControl that shows its content scaled by ContentScale (kept between MinContentScale and
 // MaxContentScale) and shifted so that the content point (ContentOffsetX, ContentOffsetY) sits at
-// its top left. Only what the project's code uses.
+// its top left; a press anywhere on it reaches its mouse handlers (for panning). Only what the
+// project's code uses.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -98,6 +99,15 @@ namespace ZoomAndPan
             ZoomAndPanControl c = (ZoomAndPanControl)d;
             c.offset.X = -c.ContentOffsetX;
             c.offset.Y = -c.ContentOffsetY;
+        }
+
+        /// <summary>
+        /// The whole control takes the mouse, so a press on an empty part of the content starts a
+        /// pan; the content's own elements are hit first.
+        /// </summary>
+        protected override HitTestResult HitTestCore(PointHitTestParameters hitTestParameters)
+        {
+            return new PointHitTestResult(this, hitTestParameters.HitPoint);
         }
 
         /// <summary>
