@@ -99,6 +99,13 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
     /// </summary>
     public class CertificateUserSetting
     {
+        public string GUID { get; set; }
+        public int OrderIndex { get; set; }
+        /// <summary>
+        /// Whether the setting picks a type (of the template's Type) rather than a value.
+        /// </summary>
+        public bool IsType { get; set; }
+        public string Type { get; set; }
         public string Property { get; set; }
         public string Description { get; set; }
         public string ValueType { get; set; }
@@ -162,6 +169,8 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
             public string DestFieldName { get; set; }
         }
 
+        public string MapGUID { get; set; }
+        public int Version { get; set; }
         public bool AutoMap { get; set; }
         public bool CertsOfSameType { get; set; }
         public List<FieldMap> Fields { get; set; } = new List<FieldMap>();

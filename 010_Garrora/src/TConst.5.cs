@@ -209,6 +209,10 @@ namespace Garrora
             GDPRExport,
             MSGraph,
             GarroraInternalTool,
+            Error,
+            GarroraClientError,
+            CertificationService,
+            SettingsSync,
         }
 
         /// <summary>

@@ -13,7 +13,9 @@ namespace Garrora.CertificateBuilder.Core.Application
         public enum eApplicationMode
         {
             Office,
-            Device
+            Device,
+            RemoteWeb,
+            HQMode
         }
 
         /// <summary>

@@ -42,8 +42,6 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
     /// </summary>
     public class CertificateReminderSetting : CertificateUserSetting
     {
-        public string GUID { get; set; }
-        public int OrderIndex { get; set; }
         public int ReminderSettingVersion { get; set; }
         /// <summary>
         /// The extra editor the setting needs (CREATEREMINDER, REMINDERDATE...).

@@ -30,6 +30,8 @@ namespace Garrora.Data
             DistributionBoardElectricalDesigner, // ElectricalDesigner projects saved to the library (Data = Project.Save)
             Observation, // observation types kept in the certificate library (NorvaRo's library windows)
             CertificateMap = TemplateMap, // the template maps under the name their callers use
+            CertificateUserSetting = CertUserSetting, // a template's user settings (ClientUserSettings JSON, SchemaGuid = template)
+            CsvOfflineProcessMappings = CsvImportMapping, // the CSV import mappings kept on this machine
         }
 
         public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TAuxiliaryData)].DatabaseTable;
