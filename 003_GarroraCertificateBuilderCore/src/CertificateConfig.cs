@@ -80,6 +80,10 @@ namespace Garrora.CertificateBuilder.Core.Print
         public string Title { get; set; }
         public string Description { get; set; }
         public ePrintMode PrintMode { get; set; }
+        /// <summary>
+        /// The print template of this mode; blank keeps the configuration's one.
+        /// </summary>
+        public string Template { get; set; }
     }
 }
 

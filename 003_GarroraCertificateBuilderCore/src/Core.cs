@@ -170,7 +170,10 @@ namespace Garrora.CertificateBuilder.Core
         {
             Simple = 0,
             OwnerCompany = 1,
-            Engineer = 2
+            Engineer = 2,
+            // the names the WelviMex certificate services read the same defaults under
+            CompanyProperty = OwnerCompany,
+            User = Engineer
         }
     }
 

@@ -534,7 +534,13 @@ namespace Garrora
 			ActivatedUntil = 3,
 			Expired = 4,
 			Error = 5,
-			CannotConnect = 6
+			CannotConnect = 6,
+			// the names the WelviMex registration window reads the same results under
+			KeyHasExpired = Expired,
+			SuccessActivatingFullLicence = ThankYouForActivating,
+			SuccessRegisteringProduct = ThankYouForPurchasing,
+			SuccessExtendingLicence = ActivatedUntil,
+			WrongKey = 7
 		}
 
 		public enum eProductCodeResult

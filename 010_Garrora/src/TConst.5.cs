@@ -218,6 +218,15 @@ namespace Garrora
         /// <summary>
         /// Unknown is value 0, so a level that has never been assigned reads as Unknown.
         /// </summary>
+        /// <summary>
+        /// The Skynet servers a device may be pointed at by name (InitialiseSkynet's server);
+        /// TEST is the test server that Settings.Skynet.UseTestURL selects.
+        /// </summary>
+        public enum eSkyNetUser
+        {
+            TEST
+        }
+
         public enum eAuditLevel
         {
             Unknown,

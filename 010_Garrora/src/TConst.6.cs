@@ -588,6 +588,7 @@ namespace Garrora
             SQL,
             Performance,
             Debug,
+            ExceptionNoNotification,
         }
 
         /// <summary>

@@ -22,6 +22,7 @@ namespace WelviMex.Controls_and_Objects
     using NorvaRo.Controls.SystemWindows.Signatures;
     using NorvaRo.HelperWindow.ResultContainers;
     using WelviMex.Controls_and_Objects.Models;
+    using WelviMex.Models;
     using WelviMex.Controls_and_Objects.Services.Sync;
     using WelviMex.Views.Certificates;
     using WelviMex.Views.Certificates.History;

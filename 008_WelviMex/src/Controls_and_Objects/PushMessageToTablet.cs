@@ -189,7 +189,7 @@ namespace WelviMex.Controls_and_Objects
 
                 var txtEncoded = Garrora.Settings.Certification.ELLATRA.TabletLicense;
 
-                var code = new Garrora.Activation().DecodeProductCode(txtEncoded);
+                var code = new Core.Licensing.Activation().DecodeProductCode(txtEncoded);
 
                 var licences = 0;
 
@@ -197,7 +197,7 @@ namespace WelviMex.Controls_and_Objects
                 foreach (var user in users) {
                     // Both branches below increment, so employment status does not reduce the
                     // count; a privilege counts whether granted directly or through a group.
-                    if (user.PrivContainers.Exists(o => (o.Grant || o.Group) && o.Privilege.Enum == Garrora.TConst.ePriv.FIELD_MODE)) {
+                    if (user.PrivContainers.Exists(o => (o.Grant || o.Group) && o.Privilege.Enum == Garrora.TConst.ePriv.CanViewCertificationFieldMode)) {
                         if (user.Contact != null && !user.Contact.NoLongerEmployed) {
                             licences++;
                         }
@@ -297,7 +297,7 @@ namespace WelviMex.Controls_and_Objects
 
         private void SendUserWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.eQuickSync).SendUsers(true, true);
+            new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates).SendUsers(true, true);
             // Passing the argument through as Result lets the completion handler find the callback
             // wrapper.
             e.Result = e.Argument;
@@ -312,7 +312,7 @@ namespace WelviMex.Controls_and_Objects
             {
                 _SyncContacts = Garrora.Data.TContact.GetList().FindAll(o => o.Engineer && o.HasUser);
                 // Keeps only engineers whose user has the field-mode privilege.
-                _SyncContacts.RemoveAll(c => c.User == null || (c.User != null && !c.User.HasPrivilege(Garrora.TConst.ePriv.FIELD_MODE)));
+                _SyncContacts.RemoveAll(c => c.User == null || (c.User != null && !c.User.HasPrivilege(Garrora.TConst.ePriv.CanViewCertificationFieldMode)));
                 SYNC_CONTACTS_CACHED = true;
             }
 
@@ -344,7 +344,7 @@ namespace WelviMex.Controls_and_Objects
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => {
                 try
                 {
-                    Garrora.Skynet.Sync skyNet = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.eQuickSync);
+                    Garrora.Skynet.Sync skyNet = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates);
 
                     if (App.ApplicationContainer.LicenceService.ValidateRemoteLicences())
                     {
@@ -357,7 +357,7 @@ namespace WelviMex.Controls_and_Objects
 
                         report.AddReportTypes(typeof(Garrora.Data.TCertificateData));
 
-                        skyNet.QuickSync(Garrora.Skynet.Sync.eSyncType.eCompleteSync, Garrora.Utilities.TVersionInfo.Detail(), report);
+                        skyNet.QuickSync(Garrora.Skynet.Sync.eSyncType.UserInitiated, Garrora.Utilities.TVersionInfo.Detail(), report);
                     }
                     else
                     {
@@ -414,7 +414,7 @@ namespace WelviMex.Controls_and_Objects
             Garrora.Settings.Certification.Device.SKYNET_CONTACT_ID = theUser.ContactID;
             theUser.UseLockingForThisObject = false;
             theUser.Queued = false;
-            theUser.UserType = Garrora.Data.TUser.eUserTypes.eFieldUser;
+            theUser.UserType = Garrora.Data.TUser.eUserTypes.Contact;
             theUser.UserName = username;
             theUser.Password = password;
             theUser.Update();
@@ -477,7 +477,7 @@ namespace WelviMex.Controls_and_Objects
         }
 
         internal void GeneratePin() {
-            Garrora.Skynet.Sync skyNet = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.eQuickSync);
+            Garrora.Skynet.Sync skyNet = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates);
             // The flag is forced on just before it is read, so the else branch below is always the
             // one taken here, unlike in LoadExisting.
             Garrora.Settings.Skynet.UseTestURL = true;
@@ -517,7 +517,7 @@ namespace WelviMex.Controls_and_Objects
 
         void LoadExisting() {
             var current = new Tuple<string, string>("", "");
-            Garrora.Skynet.Sync skyNet = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.eQuickSync);
+            Garrora.Skynet.Sync skyNet = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates);
 
             if (!Garrora.Settings.Skynet.UseTestURL)
             {

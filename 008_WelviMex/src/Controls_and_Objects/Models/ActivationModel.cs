@@ -1,5 +1,6 @@
 using System;
 using Garrora;
+using Core.Licensing;
 using Garrora.CertificateBuilder.Core.Application;
 
 namespace WelviMex.Controls_and_Objects.Models

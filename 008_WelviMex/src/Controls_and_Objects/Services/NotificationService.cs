@@ -201,7 +201,7 @@ namespace WelviMex.Controls_and_Objects.Services
                         Data = null,
                         Message = message,
                         Type = eNotificationType.Cert_Builder_New_Cert_Template,
-                        NotificationAction = (NotificationActionPayload p) => App.ApplicationContainer.CertificateServices.SyncrosizeVerifiedTemplates(writeUpdates: false, ignoreActivationStatus: false)
+                        NotificationAction = (NotificationActionPayload p) => App.ApplicationContainer.CertificateServices.SyncrosizeVerifiedTemplates(false)
                     };
                 }
                 return item2;

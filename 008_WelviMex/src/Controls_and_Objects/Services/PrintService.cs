@@ -13,6 +13,7 @@ using System.Text.RegularExpressions;
 using WelviMex.Controls_and_Objects.Models;
 using WelviMex.Controls_and_Objects.Services;
 using WelviMex.Views.Print;
+using CertificateCore = Garrora.CertificateBuilder.Core.CertificateCore;
 namespace WelviMex.Controls_and_Objects.Services
 {
     /// <summary>

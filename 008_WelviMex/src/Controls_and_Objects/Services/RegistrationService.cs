@@ -54,7 +54,7 @@ namespace WelviMex.Controls_and_Objects.Services
                             {
                                 // Success only counts once the product is written to the config
                                 // file; if the write fails the error message is shown instead.
-                                if (Utilities.ConfigFile.WriteProductToXMLConfigFile(new Utilities.ConfigFile.XMLProduct { CompanyName = result.CompanyName, ProductCode = result.DesktopLicenceCode }))
+                                if (Garrora.Utilities.ConfigFile.WriteProductToXMLConfigFile(new Garrora.Utilities.ConfigFile.XMLProduct { CompanyName = result.CompanyName, ProductCode = result.DesktopLicenceCode }))
                                 {
                                     companyU.CompanyName = actData.CompanyName;
                                     companyU.Update();
@@ -68,7 +68,7 @@ namespace WelviMex.Controls_and_Objects.Services
 
                                     // orderDetails is never assigned here, so the email passed is
                                     // always empty.
-                                    registration.ActivateProduct(out result2, false, result.CompanyName, result.DesktopLicenceCode, "", orderDetails?.Email ?? "", "", "");
+                                    registration.ActivateProduct(ref result2, false, result.CompanyName, result.DesktopLicenceCode, "", orderDetails?.Email ?? "", "", "");
 
                                     switch (result2)
                                     {
@@ -153,11 +153,11 @@ namespace WelviMex.Controls_and_Objects.Services
         /// <returns></returns>
         private bool ProductCodeOK(string productCode, Core.eMinorFlavour minorFlavour)
         {
-            Garrora.Activation.ActivationInfo? ai = null;
+            Core.Licensing.Activation.ActivationInfo? ai = null;
 
             try
             {
-                ai = new Garrora.Activation(false).DecodeProductCode(productCode);
+                ai = new Core.Licensing.Activation(false).DecodeProductCode(productCode);
             }
             catch (Exception)
             {

@@ -2,7 +2,6 @@ using Garrora;
 using static Garrora.CertificateBuilder.Core.Application.ApplicationCommon;
 using Garrora.CertificateBuilder.Core.Network;
 using Garrora.Data;
-using Garrora.DB;
 using Garrora.Skynet;
 using WelviMex.Models;
 using WelviMex.Controls_and_Objects.Models;
@@ -38,9 +37,9 @@ namespace WelviMex.Controls_and_Objects.Services.Sync
         }
         public void SyncCertificates()
         {
-            if (!App.ApplicationContainer.HasPriv(TConst.ePriv.SystemSkynetCertificationSync))
+            if (!App.ApplicationContainer.HasPriv(TConst.ePriv.CanSyncCertification))
             {
-                App.ApplicationContainer.PrivilegeBox(TConst.ePriv.SystemSkynetCertificationSync, uHelpUrl: "https://redirect.support.example/37/");
+                App.ApplicationContainer.PrivilegeBox(TConst.ePriv.CanSyncCertification, uHelpUrl: "https://redirect.support.example/37/");
                 return;
             }
             string error = "";
