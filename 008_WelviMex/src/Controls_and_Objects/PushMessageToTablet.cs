@@ -197,7 +197,7 @@ namespace WelviMex.Controls_and_Objects
                 foreach (var user in users) {
                     // Both branches below increment, so employment status does not reduce the
                     // count; a privilege counts whether granted directly or through a group.
-                    if (user.PrivContainers.Exists(o => (o.Grant || o.Group) && o.Privilege.Enum == Garrora.TConst.ePriv.CanViewCertificationFieldMode)) {
+                    if (user.PrivContainers.Exists(o => (o.Grant || o.Group) && o.Privilege.Enum == Garrora.TConst.ePriv.CertCanUseTablet)) {
                         if (user.Contact != null && !user.Contact.NoLongerEmployed) {
                             licences++;
                         }
@@ -312,7 +312,7 @@ namespace WelviMex.Controls_and_Objects
             {
                 _SyncContacts = Garrora.Data.TContact.GetList().FindAll(o => o.Engineer && o.HasUser);
                 // Keeps only engineers whose user has the field-mode privilege.
-                _SyncContacts.RemoveAll(c => c.User == null || (c.User != null && !c.User.HasPrivilege(Garrora.TConst.ePriv.CanViewCertificationFieldMode)));
+                _SyncContacts.RemoveAll(c => c.User == null || (c.User != null && !c.User.HasPrivilege(Garrora.TConst.ePriv.CertCanUseTablet)));
                 SYNC_CONTACTS_CACHED = true;
             }
 

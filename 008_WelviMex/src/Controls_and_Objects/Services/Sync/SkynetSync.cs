@@ -37,9 +37,9 @@ namespace WelviMex.Controls_and_Objects.Services.Sync
         }
         public void SyncCertificates()
         {
-            if (!App.ApplicationContainer.HasPriv(TConst.ePriv.CanSyncCertification))
+            if (!App.ApplicationContainer.HasPriv(TConst.ePriv.CanSyncCertificates))
             {
-                App.ApplicationContainer.PrivilegeBox(TConst.ePriv.CanSyncCertification, uHelpUrl: "https://redirect.support.example/37/");
+                App.ApplicationContainer.PrivilegeBox(TConst.ePriv.CanSyncCertificates, uHelpUrl: "https://redirect.support.example/37/");
                 return;
             }
             string error = "";
