@@ -209,11 +209,24 @@ namespace Garrora
             GDPRExport,
             MSGraph,
             GarroraInternalTool,
+            Error,
+            GarroraClientError,
+            CertificationService,
+            SettingsSync,
         }
 
         /// <summary>
         /// Unknown is value 0, so a level that has never been assigned reads as Unknown.
         /// </summary>
+        /// <summary>
+        /// The Skynet servers a device may be pointed at by name (InitialiseSkynet's server);
+        /// TEST is the test server that Settings.Skynet.UseTestURL selects.
+        /// </summary>
+        public enum eSkyNetUser
+        {
+            TEST
+        }
+
         public enum eAuditLevel
         {
             Unknown,

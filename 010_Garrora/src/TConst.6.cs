@@ -590,6 +590,7 @@ namespace Garrora
             SQL,
             Performance,
             Debug,
+            ExceptionNoNotification,
         }
 
         /// <summary>
