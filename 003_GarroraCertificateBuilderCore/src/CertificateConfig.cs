@@ -97,12 +97,9 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
     /// <summary>
     /// A default value the user may set for one property of a certificate type.
     /// </summary>
-    public class CertificateUserSetting
+    public class CertificateUserSetting : CertificateSettingBase
     {
-        public string Property { get; set; }
-        public string Description { get; set; }
-        public string ValueType { get; set; }
-        public string DefaultValue { get; set; }
+        public override Garrora.Data.TAuxiliaryData.eAuxiliaryDataType SettingsType => Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.CertUserSetting;
     }
 
     /// <summary>
@@ -111,6 +108,15 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
     public class ClientUserSettings
     {
         public List<CertificateUserSetting> Settings { get; set; } = new List<CertificateUserSetting>();
+    }
+
+    /// <summary>
+    /// The reminder defaults of one certificate type in their first stored form (the settings'
+    /// rows, one per ReminderSettingsWrapper GUID), kept as JSON in the auxiliary data.
+    /// </summary>
+    public class CertificateReminderSettings
+    {
+        public List<CertificateReminderSetting> Settings { get; set; } = new List<CertificateReminderSetting>();
     }
 
     /// <summary>

@@ -86,16 +86,16 @@ namespace WelviMex
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // Cycles Unmerged, Queued, Merging, Merged, then back; any other value leaves Status
+            // Cycles None, Open, Working, Complete, then back; any other value leaves Status
             // unchanged.
-            if (Status == TCertificateData.eMergingStatus.Unmerged)
-                Status = TCertificateData.eMergingStatus.Queued;
-            else if (Status == TCertificateData.eMergingStatus.Queued)
-                Status = TCertificateData.eMergingStatus.Merging;
-            else if (Status == TCertificateData.eMergingStatus.Merging)
-                Status = TCertificateData.eMergingStatus.Merged;
-            else if (Status == TCertificateData.eMergingStatus.Merged)
-                Status = TCertificateData.eMergingStatus.Unmerged;
+            if (Status == TCertificateData.eMergingStatus.None)
+                Status = TCertificateData.eMergingStatus.Open;
+            else if (Status == TCertificateData.eMergingStatus.Open)
+                Status = TCertificateData.eMergingStatus.Working;
+            else if (Status == TCertificateData.eMergingStatus.Working)
+                Status = TCertificateData.eMergingStatus.Complete;
+            else if (Status == TCertificateData.eMergingStatus.Complete)
+                Status = TCertificateData.eMergingStatus.None;
         }
     }
 }

@@ -416,6 +416,8 @@ namespace Garrora
             /// stay the same.
             /// </summary>
             CertForceApplyJobNumberToCertificate,
+            SchSiteActivityQualitySpy, // QS mode: the user's certificates take their numbers from the cloud
+            SchSiteActivityQSExclusive, // QS mode only (with SchSiteActivityQualitySpy)
         }
 
         /// <summary>

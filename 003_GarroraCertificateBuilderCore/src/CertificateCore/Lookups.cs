@@ -40,10 +40,9 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
     /// <summary>
     /// A user default of the certificate reminders (one of the reminder settings' rows).
     /// </summary>
-    public class CertificateReminderSetting : CertificateUserSetting
+    public class CertificateReminderSetting : CertificateSettingBase
     {
-        public string GUID { get; set; }
-        public int OrderIndex { get; set; }
+        public override Garrora.Data.TAuxiliaryData.eAuxiliaryDataType SettingsType => Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.CertReminderSettings;
         public int ReminderSettingVersion { get; set; }
         /// <summary>
         /// The extra editor the setting needs (CREATEREMINDER, REMINDERDATE...).

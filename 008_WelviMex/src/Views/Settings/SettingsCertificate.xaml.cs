@@ -15,7 +15,6 @@ using NorvaRo.Support;
 using WelviMex.Views.Certificates.Create;
 using Garrora.Data;
 using WelviMex.Views.Settings.CertSettings;
-using WelviMex.Views.Certificates.Data;
 using DevExpress.Xpf.LayoutControl;
 
 namespace WelviMex.Views.Settings
@@ -91,7 +90,7 @@ namespace WelviMex.Views.Settings
             // Certificate settings and reminder records are merged into one wrapper per
             // SchemaGuid. Later records for the same schema are deserialized into the existing
             // wrapper.
-            records.AddRange(TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.CertificateSetting));
+            records.AddRange(TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.CertUserSetting));
             records.AddRange(TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.CertReminderSettings));
 
             List<CertSettingwrapper> list = new List<CertSettingwrapper>();

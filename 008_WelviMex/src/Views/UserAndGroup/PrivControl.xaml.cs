@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
 using Garrora;
-using Garrora.Admin;
 using Garrora.Data;
 using static Garrora.TConst;
 using WelviMex.Models;
@@ -32,7 +31,7 @@ namespace WelviMex.Views.UserAndGroup
         private static bool  CheckAddPriv(ePriv priv)
         {
             //We don't want to see the Player or the office priv. They are controlled by the triggers.
-            if (priv == ePriv.iContacts_Database_FieldUser || priv == ePriv.iContacts_Database_OfficeUser)
+            if (priv == ePriv.CertCanUseTablet || priv == ePriv.CertCanUseOffice)
                 return false;
 
             return true;
@@ -139,11 +138,11 @@ namespace WelviMex.Views.UserAndGroup
                 }
             }
 
-            private static List<ePriv> SyncedPrivs = new List<ePriv> {ePriv.iContacts_Database_FieldUser,
-                                                                      ePriv.iContacts_Database_FieldUserLimited,
-                                                                      ePriv.iContacts_Database_OfficeUser,
-                                                                      ePriv.iCertificate_Create_NewRecordsOnly,
-                                                                      ePriv.iCertificate_Edit_NoWorkflow
+            private static List<ePriv> SyncedPrivs = new List<ePriv> {ePriv.CertCanUseTablet,
+                                                                      ePriv.CertCanConfigureTablet,
+                                                                      ePriv.CertCanUseOffice,
+                                                                      ePriv.CanCreateCertificates,
+                                                                      ePriv.CanEditCompleteCertificates
                                                                      };
 
             public bool IsSyncronisedAndUsed => SyncedPrivs.Contains(Container.Privilege.Enum);
@@ -177,9 +176,9 @@ namespace WelviMex.Views.UserAndGroup
                 {
                     // The mode flags follow Grant only. A revoked but still granted container
                     // leaves the flag set.
-                    if (Container.Privilege.Enum == ePriv.iContacts_Database_OfficeUser)
+                    if (Container.Privilege.Enum == ePriv.CertCanUseOffice)
                         StaffModel.IsOfficeModeUser = Container.Grant;
-                    if (Container.Privilege.Enum == ePriv.iContacts_Database_FieldUser)
+                    if (Container.Privilege.Enum == ePriv.CertCanUseTablet)
                         StaffModel.IsFieldModeUser = Container.Grant;
                     // Once set here, ResyncRequired is not cleared by this class.
                     if(SyncedPrivs.Contains(Container.Privilege.Enum))
@@ -212,7 +211,7 @@ namespace WelviMex.Views.UserAndGroup
             GC_Privs.ExpandAllGroups();
 
             // Without the iUser privilege, the grid is shown but cannot be edited.
-            if (!App.ApplicationContainer.HasPriv(ePriv.iUser))
+            if (!App.ApplicationContainer.HasPriv(ePriv.ManagePrivileges))
                 GC_Privs.IsEnabled = false;
         }
 
