@@ -7,6 +7,7 @@ using WelviMex;
 using WelviMex.Controls;
 using WelviMex.Utilities.MessageBoxes;
 using WelviMex.Views.Contact;
+using WelviMex.Views.Documents;
 using WelviMex.Views.Equipment;
 using Core.Exceptions;
 using System;
@@ -258,7 +259,7 @@ namespace WelviMex.Views.Address
                                 notesControl = new GarroraWPFNotesControl();
                                 // Notes are editable only in contractor mode. This is decided
                                 // once, when the control is first created.
-                                notesControl.IsEnabled = App.ApplicationContainer.ApplicationMode == eApplicationMode.eContractor;
+                                notesControl.IsEnabled = App.ApplicationContainer.ApplicationMode == eApplicationMode.Office;
                                 Tab.Content = notesControl;
                             }
                             notesControl.SetDataBinding(Address, "Notes");

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using WelviMex.Controls;
 using WelviMex.Models;
+using WelviMex.Views.Documents;
 using WelviMex.Views.Other_Views.Tablet_Configuration;
 using WelviMex.Views.UserAndGroup;
 
