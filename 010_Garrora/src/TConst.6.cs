@@ -418,6 +418,8 @@ namespace Garrora
             CertForceApplyJobNumberToCertificate,
             Edit_Company_SensitiveInformation,
             EmployeeSensitivePrivileges,
+            SchSiteActivityQualitySpy, // QS mode: the user's certificates take their numbers from the cloud
+            SchSiteActivityQSExclusive, // QS mode only (with SchSiteActivityQualitySpy)
         }
 
         /// <summary>
