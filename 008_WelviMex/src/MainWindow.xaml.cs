@@ -44,7 +44,6 @@ using WelviMex.Views.Notifications;
 using WelviMex.Views.Other_Views;
 using WelviMex.Views.Other_Views.Beta;
 using WelviMex.Views.Other_Views.Debug;
-using WelviMex.Views.Other_Views.DevTest;
 using WelviMex.Views.Other_Views.Login;
 using WelviMex.Views.Other_Views.Registration;
 using WelviMex.Views.PartP;
@@ -1279,7 +1278,7 @@ namespace WelviMex
 
         private void mnuViewAllCertNumbers_Click(object sender, RoutedEventArgs e)
         {
-            ViewCertificateNumbers view = new ViewCertificateNumbers();
+            CertificateNumbersView view = new CertificateNumbersView();
             view.Show();
         }
 
@@ -1295,12 +1294,6 @@ namespace WelviMex
         {
             ADStest ad = new ADStest();
             ad.One();
-        }
-
-        private void mnuAndyDev_Click(object sender, RoutedEventArgs e)
-        {
-            var d = new AndyDevTest();
-            d.Show();
         }
 
         private void mnuMakeMePostman_Click(object sender, RoutedEventArgs e)
@@ -1392,12 +1385,6 @@ namespace WelviMex
                     }
                 }
             }
-        }
-
-        private void MnuLoadingWindow_Click(object sender, RoutedEventArgs e)
-        {
-            LoadingWindow w = new WelviMex.Utilities.ProgressBar.LoadingWindow("Test", "TESTING");
-            w.Show();
         }
 
         private void mnuSkynetTestMode_Click(object sender, RoutedEventArgs e)
@@ -2604,7 +2591,7 @@ namespace WelviMex
 
         private void mnuLoadPDF_Click(object sender, RoutedEventArgs e)
         {
-            TfrmCertRecovery r = new WelviMex.Helpers.TfrmCertRecovery();
+            CertificateRecovery r = new CertificateRecovery();
             r.ShowDialog();
         }
 

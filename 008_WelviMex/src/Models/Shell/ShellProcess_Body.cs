@@ -355,7 +355,7 @@ namespace WelviMex.Models.Shell
 
         internal static void ImportBulkRecoveryFiles(ShellCommand command, ShellLogDelegate log)
         {
-            var showEx = new TfrmCertRecovery();
+            var showEx = new WelviMex.Views.Certificates.Recovery.CertificateRecovery();
             showEx.Show();
         }
 
@@ -369,7 +369,7 @@ namespace WelviMex.Models.Shell
             var input = new TfrmInputBox("Feature Password", "Please enter the password supplied by your team leader, If you dont know it please request it from your team leader.", string.Empty);
             if (input.ShowDialog() == System.Windows.Forms.DialogResult.OK && input.InputValue =="FEATURE_PASSWORD_PLACEHOLDER")
             {
-                var showEx = new TfrmCertRecovery();
+                var showEx = new WelviMex.Views.Certificates.Recovery.CertificateRecovery();
                 showEx.Show();
             }
 
