@@ -1278,7 +1278,7 @@ namespace WelviMex
 
         private void mnuViewAllCertNumbers_Click(object sender, RoutedEventArgs e)
         {
-            CertificateNumbersView view = new CertificateNumbersView();
+            var view = new Views.Certificates.Certificate_Numbers.CertificateNumbersView();
             view.Show();
         }
 
