@@ -1,16 +1,12 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using DevExpress.Xpf.Grid;
-using Garrora.Data.X;
-using Garrora.Data_Classes.X.Interfaces;
-using Garrora.Search;
 
 namespace WelviMex.Views
 {
     /// <summary>
-    /// The main window's certificates tab: the certificate list, filled with the database's
-    /// certificates (templates left out) each time the list asks for a refresh.
+    /// The main window's certificates tab: the certificate list, showing the program's
+    /// certificate history (App.ApplicationContainer.CertificateHistory), read again on each
+    /// refresh request.
     /// </summary>
     public class CertificateMain : UserControl, IHasRefreshRequest
     {
@@ -21,16 +17,19 @@ namespace WelviMex.Views
             CertificateList = new CertificateListControl();
             CertificateList.OnRefreshRequest += RefreshRequest;
             Content = CertificateList;
+            App.ApplicationContainer.CertificateHistory.Reloaded += CertificateHistory_Reloaded;
+        }
+
+        private void CertificateHistory_Reloaded()
+        {
+            Dispatcher.Invoke(() => CertificateList.GC_CertificateList.ItemsSource = App.ApplicationContainer.CertificateHistory.Certificates);
         }
 
         public void RefreshRequest()
         {
-            TSearchCriteriaGroup grp = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
-            grp.Items.Add(new TSearchCriteriaItem("Is Template|(bool)|CertificateData|IsTemplate", eSearchOperator.EQUALS, false));
-
             var grid = CertificateList.GC_CertificateList;
-            List<string> fieldNames = grid.Columns.Where(c => c.Visible && !string.IsNullOrEmpty(c.FieldName)).Select(c => c.FieldName).ToList();
-            grid.ItemsSource = new List<IXCertificateData>(new XCertificateData().GetList<XCertificateData>(fieldNames, grp));
+            App.ApplicationContainer.CertificateHistory.FieldNames = grid.Columns.Where(c => c.Visible && !string.IsNullOrEmpty(c.FieldName)).Select(c => c.FieldName).ToList();
+            App.ApplicationContainer.CertificateHistory.Reload();
         }
 
         public void HighlightCertificate(int certID)

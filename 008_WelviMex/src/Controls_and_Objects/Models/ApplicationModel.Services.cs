@@ -26,6 +26,11 @@ namespace WelviMex.Controls_and_Objects.Models
         }
 
         /// <summary>
+        /// The certificates the certificates tab lists; reloaded for a new user or after changes.
+        /// </summary>
+        public CertificateHistoryModel CertificateHistory { get; } = new CertificateHistoryModel();
+
+        /// <summary>
         /// The current user's due certificate reminders, snoozed and dismissed from the panel and pop-ups.
         /// </summary>
         public ReminderService ReminderService
