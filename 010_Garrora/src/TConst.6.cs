@@ -416,6 +416,25 @@ namespace Garrora
             /// stay the same.
             /// </summary>
             CertForceApplyJobNumberToCertificate,
+            SchSiteActivityQualitySpy,
+            OptLicCommernceBTN,
+            LicPreMoTech,
+            LicPreCSAFTest,
+            LicPreCallOut,
+            LicPreSchedule,
+            SchSiteActivityQSExclusive,
+            SchSiteStartEnd,
+            LicPreSchedule_Individual_InstallOption,
+            LicPreSchedule_Individual_QTOption,
+            LicPreSchedule_Individual_SWOption,
+            SchServiceHistory,
+            LocPreAdd,
+            SchCertGen,
+            OptLicNewsLetter,
+            LicPreChangeRegistration,
+            LicPreSendCert,
+            OptLicCalloutBTN,
+            SideMenuEngineerMode,
         }
 
         /// <summary>

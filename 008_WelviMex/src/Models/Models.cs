@@ -317,7 +317,7 @@ namespace WelviMex.Models
 		/// </summary>
 		void _UnderlyingContact_OnStateChange(object sender, Garrora.eState state)
 		{
-			IsDirty = state == Garrora.eState.eStateChange;
+			IsDirty = state == Garrora.eState.Edit;
 		}
 
 		public void RaisePropertyChanged(string propertyname)
@@ -412,7 +412,7 @@ namespace WelviMex.Models
 				var privContainer = _UnderlyingContact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.CertCanUseTablet);
 
 				// Make sure the sign-in password is set
-				_UnderlyingContact.User.SetLogin(TUser.eUserDeviceLoginType.eUDLoginAndPassword, value);
+				_UnderlyingContact.User.SetLogin(TUser.eUserDeviceLoginType.ELLATRA, value);
 				
 				_UnderlyingContact.Engineer = value;
 				privContainer.Grant = value;
@@ -807,7 +807,7 @@ namespace WelviMex.Models
 				{
 					if (_tCompany == null)
 					{
-						_tCompany = new TCompany(CompanyX.ID, TBase.eReadOptions.eReadAPIMode);
+						_tCompany = new TCompany(CompanyX.ID, TBase.eReadOptions.Archived);
 						_tCompany.PropertyChanged -= _tCompany_PropertyChanged;
 						_tCompany.PropertyChanged += _tCompany_PropertyChanged;
 					}

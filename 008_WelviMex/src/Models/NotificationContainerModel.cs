@@ -257,7 +257,7 @@ namespace WelviMex.Models
             {
                 if (popupModel.Type == eNotificationType.News)
                 {
-                    TNotificationItem Note = new TNotificationItem(popupModel.ID, TBase.eReadOptions.NoLock);
+                    TNotificationItem Note = new TNotificationItem(popupModel.ID, TBase.eReadOptions.Archived);
                     // For news, the stored record is deleted only when the read found one, with an
                     // ID above zero.
                     if (null != Note && Note.ID > 0)

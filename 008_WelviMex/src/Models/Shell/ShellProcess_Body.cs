@@ -253,10 +253,8 @@ namespace WelviMex.Models.Shell
 
             if (contactSyncID != null)
             {
-                // Both records are read fresh and kept out of the cache, so stale cached copies
-                // cannot hide a current send or queue state.
-                var ContSync = new TContactSync(contactSyncID.Value, TContactSync.eReadOptions.DontAddToCache | TContactSync.eReadOptions.ForceReadNow);
-                var cert = new TCertificateData(CertID, TCertificateData.eReadOptions.DontAddToCache | TCertificateData.eReadOptions.ForceReadNow);
+                var ContSync = new TContactSync(contactSyncID.Value, TContactSync.eReadOptions.Archived);
+                var cert = new TCertificateData(CertID, TCertificateData.eReadOptions.Archived);
 
                 // A newer copy waiting in the received list has to be dealt with first. Cancel
                 // stops the process, Yes merges that copy and then stops, and No deletes the
@@ -264,7 +262,7 @@ namespace WelviMex.Models.Shell
                 if (cert.HasQueued)
                 {
                     var qeID = cert.GetQueuedID();
-                    var queuedCert = new TCertificateData(qeID, TCertificateData.eReadOptions.IgnoreSettings);
+                    var queuedCert = new TCertificateData(qeID, TCertificateData.eReadOptions.Archived);
 
                     var message = "There is a newer version of this certificate in the received list. " + Environment.NewLine +
                         "This was sent by " + ContSync.Contact.FullNameWithoutSalutation + " ";
@@ -614,7 +612,7 @@ namespace WelviMex.Models.Shell
                 {
                     // A missing contact throws RecordNotFoundException, which is reported and ends
                     // the command.
-                    targettContact = new TContact(contactId, TContact.eReadOptions.DontAddToCache | TContact.eReadOptions.ForceReadNow);
+                    targettContact = new TContact(contactId, TContact.eReadOptions.Archived);
                 }
                 catch (RecordNotFoundException)
                 {
@@ -672,7 +670,7 @@ namespace WelviMex.Models.Shell
                 TContact targettContact = null;
                 try
                 {
-                    targettContact = new TContact(contactId, TContact.eReadOptions.DontAddToCache | TContact.eReadOptions.ForceReadNow);
+                    targettContact = new TContact(contactId, TContact.eReadOptions.Archived);
                 }
                 catch (RecordNotFoundException)
                 {
