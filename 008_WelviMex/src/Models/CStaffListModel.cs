@@ -1,4 +1,3 @@
-using Garrora.Activation;
 using Garrora.CertificateBuilder.Core;
 using Garrora.Data;
 using System;
@@ -7,13 +6,10 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using Garrora.CertificateBuilder.Core.Network;
-using Garrora.CertificateBuilder.Core.ServerAccess;
-using WelviMex.AccessLayers;
-using WelviMex.Utilities.Preferences;
 using WelviMex.Views.StaffArea;
 using System.Threading;
 using WelviMex.Views;
-using Garrora.Settings.Certification;
+using static Garrora.Settings.Certification;
 using System.Windows.Threading;
 using static WelviMex.Models.CStaffListModel;
 
@@ -110,7 +106,7 @@ namespace WelviMex.Models
 
             if ((!string.IsNullOrEmpty(Garrora.Settings.Certification.ELLATRA.TabletLicense)) && (!string.IsNullOrEmpty(Garrora.TContext.Current.ActivationInfo.ActivationCode)))
             {
-                Garrora.Activation.ActivationInfo info = new Garrora.Activation.Activation().DecodeProductCode(Garrora.Settings.Certification.ELLATRA.TabletLicense);
+                Core.Licensing.Activation.ActivationInfo info = new Core.Licensing.Activation().DecodeProductCode(Garrora.Settings.Certification.ELLATRA.TabletLicense);
                 int inUse = 0;
 
 
@@ -118,7 +114,7 @@ namespace WelviMex.Models
                 {
                     // The privilege counts whether granted directly or through a group. Users
                     // count even when no longer employed or without a contact.
-                    if (user.PrivContainers.Exists(o => (o.Grant || o.Group) && o.Privilege.Enum == TPrivilege.ePrivilege.ELLATRA_HasTabletAccess))
+                    if (user.PrivContainers.Exists(o => (o.Grant || o.Group) && o.Privilege.Enum == Garrora.TConst.ePriv.CertCanUseTablet))
                     {
                         if (user.Contact != null && !user.Contact.NoLongerEmployed)
                             inUse++;

@@ -1068,7 +1068,8 @@ namespace Garrora.Data
             CertificateReminderToCertificate,
             JobCertificate,
             ObjectToCertificate,
-            CreateQuoteFromJob
+            CreateQuoteFromJob,
+            ToInsurerShell
         }
 
         #endregion

@@ -811,7 +811,7 @@ namespace WelviMex.Models.Shell
         {
             if (Skynet.ActualSyncVersion >= 4)
             {
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
 
                 var syncableTypes = new List<Type>()
             {
@@ -847,7 +847,7 @@ namespace WelviMex.Models.Shell
                 Skynet.Certificates.SyncV3 = true;
                 Skynet.Certificates.SyncV4 = true;
 
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
                 
         var syncableTypes = new List<Type>()
             {
@@ -875,7 +875,7 @@ namespace WelviMex.Models.Shell
             {
                 // Turning V4 off resets every syncable object, not only the listed types.
                 Skynet.Certificates.SyncV4 = false;
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
                 sync.ResetSyncStatusForAllSyncableObjects();
                 log.Invoke("Sync V4 Turned off, now using v3 - All objects reset: " + Environment.NewLine, eShellLogSeverity.Skynet);
             }
@@ -895,7 +895,7 @@ namespace WelviMex.Models.Shell
                 // The callback shows each prompt as a Yes/No warning and passes Yes back as true.
                 Sync.TurnOnSync5(d => System.Windows.MessageBox.Show(d, "Would you like to continue?", System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes ? true : false);
 
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
                 sync.ResetSyncStatusForAllSyncableObjects();
 
                 log.Invoke("Sync V5 Turned on - All objects reset: " + Environment.NewLine, eShellLogSeverity.Skynet);
@@ -903,7 +903,7 @@ namespace WelviMex.Models.Shell
             else if (command.GetCommandArgs().Contains("off"))
             {
                 Skynet.Garrora4.SyncV5 = false;
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
                 sync.ResetSyncStatusForAllSyncableObjects();
                 log.Invoke("Sync V5 Turned off, now using v3 - All objects reset: " + Environment.NewLine, eShellLogSeverity.Skynet);
             }
@@ -924,7 +924,7 @@ namespace WelviMex.Models.Shell
                 if (!Skynet.Garrora4.SyncV5)
                 {
                     Sync.TurnOnSync5(d => System.Windows.MessageBox.Show(d, "Would you like to continue?", System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes ? true : false);
-                    var sync = new Sync(Sync.eSync.Certificate);
+                    var sync = new Sync(Sync.eSync.ELLATRACertificates);
                     sync.ResetSyncStatusForAllSyncableObjects();
                 }
                 Skynet.Garrora4.SyncV6 = true;
