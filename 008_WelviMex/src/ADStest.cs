@@ -2,7 +2,6 @@ using Garrora.CertificateBuilder.Core.Network;
 using Garrora.Skynet;
 using System;
 using Garrora;
-using Garrora.Settings;
 using Garrora.Data;
 using Garrora.Data_Classes.DBModels;
 using WelviMex.Models;
@@ -40,8 +39,8 @@ namespace WelviMex
 
         private void serverAll()
         {
-            Sync _sync = new Sync(Sync.eSync.Client_To_Server);
-            _sync.InitialiseSkynet();
+            Sync _sync = new Sync(Sync.eSync.ELLATRACertificates);
+            _sync.InitialiseSkynet(false);
             // Marks every syncable object for resend to the server, then records the current
             // database name and creation date.
             _sync.ResetSyncStatusForAllSyncableObjects();

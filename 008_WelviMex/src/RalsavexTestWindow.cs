@@ -1,4 +1,3 @@
-using Garrora.ControlLibrary.UserControlView;
 using Garrora.ControlLibrary.Window;
 using Garrora.Data;
 using System.Windows;

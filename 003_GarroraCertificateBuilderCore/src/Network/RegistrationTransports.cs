@@ -49,4 +49,17 @@ namespace Garrora.CertificateBuilder.Core.Network
         public string OrderNumber { get; set; }
         public string Email { get; set; }
     }
+
+    /// <summary>
+    /// A registration made for a customer: its id, account (NIC) number, company and the
+    /// desktop and tablet licences it holds.
+    /// </summary>
+    public class RegistrationDetails
+    {
+        public int Garrora4ID { get; set; }
+        public string NICNumber { get; set; }
+        public string CompanyName { get; set; }
+        public int DesktopLicences { get; set; }
+        public int TabletLicences { get; set; }
+    }
 }

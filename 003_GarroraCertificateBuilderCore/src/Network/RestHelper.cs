@@ -179,6 +179,14 @@ namespace Garrora.CertificateBuilder.Core.Network
         }
 
         /// <summary>
+        /// Creates a registration with the given licences; the result holds its licence codes.
+        /// </summary>
+        public RegistationResult CreateRegistration(RegistrationDetails details)
+        {
+            return PostRegistration("registration/create", details);
+        }
+
+        /// <summary>
         /// Registers an existing customer from its licence code and account number.
         /// </summary>
         public RegistationResult GetRegistrationDetails(ActivationData data)

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Markup;
 using Garrora.Data;
-using Garrora.Certificates;
 
 namespace WelviMex.Converters
 {

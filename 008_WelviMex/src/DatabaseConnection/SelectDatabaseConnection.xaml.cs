@@ -10,7 +10,6 @@ using System.Diagnostics.CodeAnalysis;
 using Garrora;
 using Garrora.ControlLibrary.Window;
 using WelviMex.Licencing;
-using WelviMex.UtilityMethods;
 
 namespace WelviMex.DatabaseConnection
 {
