@@ -80,6 +80,10 @@ namespace Garrora.CertificateBuilder.Core.Print
         public string Title { get; set; }
         public string Description { get; set; }
         public ePrintMode PrintMode { get; set; }
+        /// <summary>
+        /// The print template of this mode; blank keeps the configuration's one.
+        /// </summary>
+        public string Template { get; set; }
     }
 }
 
@@ -99,6 +103,13 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
     /// </summary>
     public class CertificateUserSetting
     {
+        public string GUID { get; set; }
+        public int OrderIndex { get; set; }
+        /// <summary>
+        /// Whether the setting picks a type (of the template's Type) rather than a value.
+        /// </summary>
+        public bool IsType { get; set; }
+        public string Type { get; set; }
         public string Property { get; set; }
         public string Description { get; set; }
         public string ValueType { get; set; }
@@ -162,6 +173,8 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
             public string DestFieldName { get; set; }
         }
 
+        public string MapGUID { get; set; }
+        public int Version { get; set; }
         public bool AutoMap { get; set; }
         public bool CertsOfSameType { get; set; }
         public List<FieldMap> Fields { get; set; } = new List<FieldMap>();

@@ -607,6 +607,7 @@ namespace Garrora
             SQL,
             Performance,
             Debug,
+            ExceptionNoNotification,
         }
 
         /// <summary>
