@@ -435,6 +435,8 @@ namespace Garrora
             LicPreSendCert,
             OptLicCalloutBTN,
             SideMenuEngineerMode,
+            Edit_Company_SensitiveInformation,
+            EmployeeSensitivePrivileges,
         }
 
         /// <summary>
