@@ -253,10 +253,8 @@ namespace WelviMex.Models.Shell
 
             if (contactSyncID != null)
             {
-                // Both records are read fresh and kept out of the cache, so stale cached copies
-                // cannot hide a current send or queue state.
-                var ContSync = new TContactSync(contactSyncID.Value, TContactSync.eReadOptions.DontAddToCache | TContactSync.eReadOptions.ForceReadNow);
-                var cert = new TCertificateData(CertID, TCertificateData.eReadOptions.DontAddToCache | TCertificateData.eReadOptions.ForceReadNow);
+                var ContSync = new TContactSync(contactSyncID.Value, TContactSync.eReadOptions.Archived);
+                var cert = new TCertificateData(CertID, TCertificateData.eReadOptions.Archived);
 
                 // A newer copy waiting in the received list has to be dealt with first. Cancel
                 // stops the process, Yes merges that copy and then stops, and No deletes the
@@ -264,7 +262,7 @@ namespace WelviMex.Models.Shell
                 if (cert.HasQueued)
                 {
                     var qeID = cert.GetQueuedID();
-                    var queuedCert = new TCertificateData(qeID, TCertificateData.eReadOptions.IgnoreSettings);
+                    var queuedCert = new TCertificateData(qeID, TCertificateData.eReadOptions.Archived);
 
                     var message = "There is a newer version of this certificate in the received list. " + Environment.NewLine +
                         "This was sent by " + ContSync.Contact.FullNameWithoutSalutation + " ";
@@ -355,7 +353,7 @@ namespace WelviMex.Models.Shell
 
         internal static void ImportBulkRecoveryFiles(ShellCommand command, ShellLogDelegate log)
         {
-            var showEx = new TfrmCertRecovery();
+            var showEx = new WelviMex.Views.Certificates.Recovery.CertificateRecovery();
             showEx.Show();
         }
 
@@ -369,7 +367,7 @@ namespace WelviMex.Models.Shell
             var input = new TfrmInputBox("Feature Password", "Please enter the password supplied by your team leader, If you dont know it please request it from your team leader.", string.Empty);
             if (input.ShowDialog() == System.Windows.Forms.DialogResult.OK && input.InputValue =="FEATURE_PASSWORD_PLACEHOLDER")
             {
-                var showEx = new TfrmCertRecovery();
+                var showEx = new WelviMex.Views.Certificates.Recovery.CertificateRecovery();
                 showEx.Show();
             }
 
@@ -614,7 +612,7 @@ namespace WelviMex.Models.Shell
                 {
                     // A missing contact throws RecordNotFoundException, which is reported and ends
                     // the command.
-                    targettContact = new TContact(contactId, TContact.eReadOptions.DontAddToCache | TContact.eReadOptions.ForceReadNow);
+                    targettContact = new TContact(contactId, TContact.eReadOptions.Archived);
                 }
                 catch (RecordNotFoundException)
                 {
@@ -672,7 +670,7 @@ namespace WelviMex.Models.Shell
                 TContact targettContact = null;
                 try
                 {
-                    targettContact = new TContact(contactId, TContact.eReadOptions.DontAddToCache | TContact.eReadOptions.ForceReadNow);
+                    targettContact = new TContact(contactId, TContact.eReadOptions.Archived);
                 }
                 catch (RecordNotFoundException)
                 {
@@ -813,7 +811,7 @@ namespace WelviMex.Models.Shell
         {
             if (Skynet.ActualSyncVersion >= 4)
             {
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
 
                 var syncableTypes = new List<Type>()
             {
@@ -849,7 +847,7 @@ namespace WelviMex.Models.Shell
                 Skynet.Certificates.SyncV3 = true;
                 Skynet.Certificates.SyncV4 = true;
 
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
                 
         var syncableTypes = new List<Type>()
             {
@@ -877,7 +875,7 @@ namespace WelviMex.Models.Shell
             {
                 // Turning V4 off resets every syncable object, not only the listed types.
                 Skynet.Certificates.SyncV4 = false;
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
                 sync.ResetSyncStatusForAllSyncableObjects();
                 log.Invoke("Sync V4 Turned off, now using v3 - All objects reset: " + Environment.NewLine, eShellLogSeverity.Skynet);
             }
@@ -897,7 +895,7 @@ namespace WelviMex.Models.Shell
                 // The callback shows each prompt as a Yes/No warning and passes Yes back as true.
                 Sync.TurnOnSync5(d => System.Windows.MessageBox.Show(d, "Would you like to continue?", System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes ? true : false);
 
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
                 sync.ResetSyncStatusForAllSyncableObjects();
 
                 log.Invoke("Sync V5 Turned on - All objects reset: " + Environment.NewLine, eShellLogSeverity.Skynet);
@@ -905,7 +903,7 @@ namespace WelviMex.Models.Shell
             else if (command.GetCommandArgs().Contains("off"))
             {
                 Skynet.Garrora4.SyncV5 = false;
-                var sync = new Sync(Sync.eSync.Certificate);
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
                 sync.ResetSyncStatusForAllSyncableObjects();
                 log.Invoke("Sync V5 Turned off, now using v3 - All objects reset: " + Environment.NewLine, eShellLogSeverity.Skynet);
             }
@@ -926,7 +924,7 @@ namespace WelviMex.Models.Shell
                 if (!Skynet.Garrora4.SyncV5)
                 {
                     Sync.TurnOnSync5(d => System.Windows.MessageBox.Show(d, "Would you like to continue?", System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes ? true : false);
-                    var sync = new Sync(Sync.eSync.Certificate);
+                    var sync = new Sync(Sync.eSync.ELLATRACertificates);
                     sync.ResetSyncStatusForAllSyncableObjects();
                 }
                 Skynet.Garrora4.SyncV6 = true;
