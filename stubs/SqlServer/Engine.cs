@@ -94,7 +94,7 @@ namespace SqlServerStandIn
             if (conn != null)
                 conn.Dispose();
             conn = c;
-            catalogKey = null;
+            catalogKeys.Clear();
             Database = Databases.Clean(database);
         }
 
@@ -150,6 +150,8 @@ namespace SqlServerStandIn
                 throw new SqlError(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
             Run(conn, "ROLLBACK");
             inTransaction = false;
+            // The catalog tables are rolled back with the rest.
+            catalogKeys.Clear();
         }
 
         /// <summary>sp_reset_connection: an open transaction is rolled back.</summary>
@@ -235,7 +237,7 @@ namespace SqlServerStandIn
                 case StatementKind.If:
                     {
                         if (s.NeedsCatalog)
-                            FillCatalog();
+                            FillCatalog(s.Sql);
                         bool condition = Convert.ToInt64(Query(s.Sql[0]).Rows[0][0]) != 0;
                         List<Tok> branch = condition ? s.Then : s.Else;
                         if (branch != null)
@@ -259,7 +261,7 @@ namespace SqlServerStandIn
                     return;
                 case StatementKind.SetVariable:
                     if (s.NeedsCatalog)
-                        FillCatalog();
+                        FillCatalog(s.Sql);
                     variables[s.Name] = Query(s.Sql[0]).Rows.Select(r => r[0]).FirstOrDefault();
                     results.Add(new StatementResult());
                     return;
@@ -269,7 +271,7 @@ namespace SqlServerStandIn
             }
 
             if (s.NeedsCatalog)
-                FillCatalog();
+                FillCatalog(s.Sql);
             StatementResult result = null;
             foreach (string sql in s.Sql)
                 result = RunSql(sql, s.CountsRows);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace SqlServerStandIn
@@ -415,23 +416,82 @@ namespace SqlServerStandIn
             }
         }
 
-        /// <summary>Fills the catalog tables from SQLite's schema, just before a statement that reads them.</summary>
-        string catalogKey;
+        /// <summary>The key each part of the catalog was last filled for on this connection.</summary>
+        readonly Dictionary<string, string> catalogKeys = new Dictionary<string, string>();
 
-        void FillCatalog()
+        static readonly Regex CatalogName = new Regex(@"\bmssql_(\w+)", RegexOptions.IgnoreCase);
+
+        /// <summary>The part of the catalog that fills a catalog table (or that a function reads).</summary>
+        static string CatalogPart(string name)
         {
-            // The catalog is built again only when the schema, the modules or the databases have
-            // changed since it was last built on this connection.
-            object[] modules = RawRows("SELECT count(*), max(created), group_concat(name) FROM __mssql_modules")[0];
-            string key = RawRows("PRAGMA schema_version")[0][0] + "|" + string.Join("|", modules) + "|" + string.Join(",", Databases.List());
-            if (key == catalogKey)
+            switch (name.ToLowerInvariant())
+            {
+                case "sysobjects": case "tables": case "views": case "procedures": case "triggers": case "objectproperty":
+                    return "objects";
+                case "columns": case "information_schema_columns":
+                    return "columns";
+                case "indexes": case "index_columns":
+                    return "indexes";
+                case "information_schema_tables":
+                    return "information_schema_tables";
+                case "databases":
+                    return "databases";
+                case "schemas":
+                    return "schemas";
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>Fills the catalog tables that the statements read from SQLite's schema, just
+        /// before they run. A part is filled again only when the schema, the modules or the
+        /// databases that it shows have changed since it was last filled on this connection.</summary>
+        void FillCatalog(IEnumerable<string> statements)
+        {
+            HashSet<string> parts = new HashSet<string>();
+            foreach (string sql in statements)
+                foreach (Match m in CatalogName.Matches(sql))
+                {
+                    string part = CatalogPart(m.Groups[1].Value);
+                    if (part != null)
+                        parts.Add(part);
+                }
+            if (parts.Count == 0)
+                return;
+            string schema = Convert.ToString(RawRows("PRAGMA schema_version")[0][0]);
+            Dictionary<string, string> stale = new Dictionary<string, string>();
+            foreach (string part in parts)
+            {
+                string key;
+                switch (part)
+                {
+                    case "objects":
+                        key = schema + "|" + string.Join("|", RawRows("SELECT count(*), max(created), group_concat(name) FROM __mssql_modules")[0]);
+                        break;
+                    case "databases":
+                        key = string.Join(",", Databases.List());
+                        break;
+                    case "schemas":
+                        key = "";
+                        break;
+                    default:
+                        key = schema;
+                        break;
+                }
+                string was;
+                if (!catalogKeys.TryGetValue(part, out was) || was != key)
+                    stale[part] = key;
+            }
+            if (stale.Count == 0)
                 return;
             Run(conn, "SAVEPOINT fill_catalog");
             try
             {
-                FillCatalogTables();
+                foreach (string part in stale.Keys)
+                    FillCatalogPart(part);
                 Run(conn, "RELEASE fill_catalog");
-                catalogKey = key;
+                foreach (KeyValuePair<string, string> k in stale)
+                    catalogKeys[k.Key] = k.Value;
             }
             catch
             {
@@ -441,49 +501,76 @@ namespace SqlServerStandIn
             }
         }
 
-        void FillCatalogTables()
+        const string UserObjects = "FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\\_\\_mssql%' ESCAPE '\\' ORDER BY rowid";
+
+        void FillCatalogPart(string part)
         {
-            foreach (string t in new[] { "mssql_sysobjects", "mssql_columns", "mssql_indexes", "mssql_index_columns", "mssql_databases", "mssql_schemas", "mssql_information_schema_tables", "mssql_information_schema_columns" })
-                RunSql("DELETE FROM " + t, false);
-
-            DateTime now = DateTime.Now;
-            List<TableInfo> objects = Objects();
-            foreach (TableInfo t in objects)
+            string now = Values.FormatDate(DateTime.Now);
+            switch (part)
             {
-                Insert("mssql_sysobjects", t.Name, t.Id, t.Id, t.Type, t.Type, 1, 1, 0, 0, false, t.Type == "U" ? "USER_TABLE" : "VIEW", now, now, now);
-                Insert("mssql_information_schema_tables", Database, "dbo", t.Name, t.Type == "U" ? "BASE TABLE" : "VIEW");
-                foreach (object[] col in t.Columns)
-                {
-                    string type;
-                    int? maxLength, precision, scale;
-                    TypeFacts((string)col[2], out type, out maxLength, out precision, out scale);
-                    int ordinal = Convert.ToInt32(col[0]) + 1;
-                    bool identity = Convert.ToInt64(col[5]) == 1 && ((string)col[2]).Equals("INTEGER", StringComparison.OrdinalIgnoreCase);
-                    bool nullable = Convert.ToInt64(col[3]) == 0 && !identity;
-                    int? octets = maxLength.HasValue ? (maxLength.Value < 0 ? -1 : type.StartsWith("n") ? maxLength * 2 : maxLength) : null;
-                    Insert("mssql_information_schema_columns", Database, "dbo", t.Name, col[1], ordinal, col[4], nullable ? "YES" : "NO", type,
-                        maxLength, octets, precision, scale, type.Contains("date") ? (int?)3 : null);
-                    Insert("mssql_columns", t.Id, t.Id, col[1], ordinal, ordinal, 0, 0, octets ?? 8, octets ?? 8, precision ?? 0, scale ?? 0, nullable, nullable ? 1 : 0, identity);
-                }
-                if (t.Type == "U")
-                    FillIndexes(t);
+                case "objects":
+                    RunSql("DELETE FROM mssql_sysobjects", false);
+                    Run("INSERT INTO mssql_sysobjects SELECT name, rowid, rowid, t, t, 1, 1, 0, 0, 0, CASE t WHEN 'U' THEN 'USER_TABLE' ELSE 'VIEW' END, @now, @now, @now " +
+                        "FROM (SELECT rowid, name, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS t " + UserObjects + ")", now);
+                    Run("INSERT INTO mssql_sysobjects SELECT name, i, i, type, type, 1, 1, 0, 0, 0, " +
+                        "CASE type WHEN 'P' THEN 'SQL_STORED_PROCEDURE' WHEN 'TR' THEN 'SQL_TRIGGER' ELSE 'SQL_SCALAR_FUNCTION' END, created, created, created " +
+                        "FROM (SELECT name, type, created, 999999 + row_number() OVER (ORDER BY name) AS i FROM __mssql_modules) ORDER BY i", now);
+                    break;
+                case "information_schema_tables":
+                    RunSql("DELETE FROM mssql_information_schema_tables", false);
+                    Run("INSERT INTO mssql_information_schema_tables SELECT @db, 'dbo', name, CASE type WHEN 'table' THEN 'BASE TABLE' ELSE 'VIEW' END " + UserObjects, now);
+                    break;
+                case "columns":
+                    RunSql("DELETE FROM mssql_columns", false);
+                    RunSql("DELETE FROM mssql_information_schema_columns", false);
+                    foreach (TableInfo t in Objects())
+                        foreach (object[] col in t.Columns)
+                        {
+                            string type;
+                            int? maxLength, precision, scale;
+                            TypeFacts((string)col[2], out type, out maxLength, out precision, out scale);
+                            int ordinal = Convert.ToInt32(col[0]) + 1;
+                            bool identity = Convert.ToInt64(col[5]) == 1 && ((string)col[2]).Equals("INTEGER", StringComparison.OrdinalIgnoreCase);
+                            bool nullable = Convert.ToInt64(col[3]) == 0 && !identity;
+                            int? octets = maxLength.HasValue ? (maxLength.Value < 0 ? -1 : type.StartsWith("n") ? maxLength * 2 : maxLength) : null;
+                            Insert("mssql_information_schema_columns", Database, "dbo", t.Name, col[1], ordinal, col[4], nullable ? "YES" : "NO", type,
+                                maxLength, octets, precision, scale, type.Contains("date") ? (int?)3 : null);
+                            Insert("mssql_columns", t.Id, t.Id, col[1], ordinal, ordinal, 0, 0, octets ?? 8, octets ?? 8, precision ?? 0, scale ?? 0, nullable, nullable ? 1 : 0, identity);
+                        }
+                    break;
+                case "indexes":
+                    RunSql("DELETE FROM mssql_indexes", false);
+                    RunSql("DELETE FROM mssql_index_columns", false);
+                    foreach (TableInfo t in Objects().Where(o => o.Type == "U"))
+                        FillIndexes(t);
+                    break;
+                case "databases":
+                    {
+                        RunSql("DELETE FROM mssql_databases", false);
+                        List<string> names = Databases.List();
+                        for (int i = 0; i < names.Count; i++)
+                            Insert("mssql_databases", names[i], i + 1, i + 1, now, now, false, 0, "ONLINE", 130, null);
+                        break;
+                    }
+                case "schemas":
+                    RunSql("DELETE FROM mssql_schemas", false);
+                    Insert("mssql_schemas", "dbo", 1, 1);
+                    break;
             }
+        }
 
-            long moduleId = 1000000;
-            foreach (object[] m in RawRows("SELECT name, type, created FROM __mssql_modules ORDER BY name"))
+        /// <summary>Runs a statement of the catalog's own with the time and the database bound.</summary>
+        void Run(string sql, string now)
+        {
+            using (SqliteCommand cmd = conn.CreateCommand())
             {
-                string type = (string)m[1];
-                DateTime created;
-                Values.TryParseDate(m[2], out created);
-                Insert("mssql_sysobjects", m[0], moduleId, moduleId, type, type, 1, 1, 0, 0, false,
-                    type == "P" ? "SQL_STORED_PROCEDURE" : type == "TR" ? "SQL_TRIGGER" : "SQL_SCALAR_FUNCTION", created, created, created);
-                moduleId++;
+                cmd.CommandText = sql;
+                if (sql.Contains("@now"))
+                    cmd.Parameters.AddWithValue("@now", now);
+                if (sql.Contains("@db"))
+                    cmd.Parameters.AddWithValue("@db", Database);
+                cmd.ExecuteNonQuery();
             }
-
-            List<string> names = Databases.List();
-            for (int i = 0; i < names.Count; i++)
-                Insert("mssql_databases", names[i], i + 1, i + 1, now, now, false, 0, "ONLINE", 130, null);
-            Insert("mssql_schemas", "dbo", 1, 1);
         }
 
         void FillIndexes(TableInfo t)
