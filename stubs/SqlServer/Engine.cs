@@ -103,6 +103,9 @@ namespace SqlServerStandIn
         public static void Prepare(SqliteConnection c)
         {
             Run(c, "PRAGMA busy_timeout = 60000");
+            // Writes go to the files without waiting for the disk after each statement: a stand-in
+            // keeps no data that must outlive a crash of the machine.
+            Run(c, "PRAGMA synchronous = OFF");
             Run(c, "CREATE TABLE IF NOT EXISTS __mssql_modules (name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, definition TEXT, created TEXT)");
             Run(c, "CREATE TABLE IF NOT EXISTS __mssql_index_includes (name TEXT PRIMARY KEY COLLATE NOCASE, columns TEXT)");
             // A word in double quotes is a name, never a string, as in SQL Server.
