@@ -437,8 +437,6 @@ namespace Garrora
             SideMenuEngineerMode,
             Edit_Company_SensitiveInformation,
             EmployeeSensitivePrivileges,
-            SchSiteActivityQualitySpy, // QS mode: the user's certificates take their numbers from the cloud
-            SchSiteActivityQSExclusive, // QS mode only (with SchSiteActivityQualitySpy)
         }
 
         /// <summary>
