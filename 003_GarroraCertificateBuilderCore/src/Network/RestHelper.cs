@@ -212,6 +212,18 @@ namespace Garrora.CertificateBuilder.Core.Network
             return Execute<RegistationResult>(request);
         }
 
+        /// <summary>
+        /// Runs one of the service's maintenance helpers (the debug menu's "Web Service Helper"),
+        /// named by its number; returns the service's reply, or null when it has no such helper.
+        /// </summary>
+        public object Helper(int helperNumber)
+        {
+            RestRequest request = new RestRequest("support/helper/{number}", Method.POST);
+            request.AddUrlSegment("number", helperNumber);
+
+            return Execute<object>(request);
+        }
+
         private T Execute<T>(RestRequest request) where T : class
         {
             if (string.IsNullOrWhiteSpace(_serviceUrl))
