@@ -102,7 +102,7 @@ namespace Garrora.Printing
     /// <summary>
     /// Hosts the print preview of a set of print packages.
     /// </summary>
-    public class PrintPreviewContainer
+    public partial class PrintPreviewContainer
     {
         /// <summary>
         /// Installs the font resolver PDFsharp needs before the first PDF is drawn; later calls
@@ -137,6 +137,7 @@ namespace Garrora.Printing
                 RemovedPages.Add(holder.Page);
                 holder.Document.Pages.Remove(holder.Page);
             }
+            RefreshPages();
         }
     }
 }

@@ -8,10 +8,14 @@ using Garrora.Printing.Shared;
 using Garrora.Printing.Shared.Components;
 using Garrora.Printing.Shared.Document;
 using Garrora.Printing.Shared.Entities;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Printing;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -76,6 +80,34 @@ namespace Garrora.Printing
             public PrintPackage(DocumentOutline document)
             {
                 Document = document;
+            }
+        }
+
+        /// <summary>
+        /// What an output run reports while the engine makes it: each page as it is drawn and the
+        /// output once it is made. Setting Cancel stops the run before its next page.
+        /// </summary>
+        public class PrintEngineOutputGenerationEvent
+        {
+            public delegate void PageGeneratedHandler(PrintPackage package, PageEntity page, int pageNumber, int pageCount);
+
+            public event PageGeneratedHandler PageGenerated;
+
+            /// <summary>
+            /// Raised with the PDF's file name, or the print job's name, once the output is made.
+            /// </summary>
+            public event Action<string> OutputGenerated;
+
+            public bool Cancel { get; set; }
+
+            internal void RaisePageGenerated(PrintPackage package, PageEntity page, int pageNumber, int pageCount)
+            {
+                PageGenerated?.Invoke(package, page, pageNumber, pageCount);
+            }
+
+            internal void RaiseOutputGenerated(string output)
+            {
+                OutputGenerated?.Invoke(output);
             }
         }
 
@@ -291,6 +323,100 @@ namespace Garrora.Printing
             processor.Process();
             NumberPages(processor.OutputDocument.Pages);
             return processor.OutputDocument;
+        }
+
+        /// <summary>
+        /// Lays each package out in place, as the preview does before it shows a package: the
+        /// document's pages become the pages as they print.
+        /// </summary>
+        public void ProcessPackages(List<PrintPackage> packages)
+        {
+            foreach (PrintPackage package in packages)
+            {
+                DocumentOutline o = ProcessDocument(package);
+                package.Document.Pages.Clear();
+                package.Document.Pages.AddRange(o.Pages);
+            }
+        }
+
+        /// <summary>
+        /// Draws the pages of laid-out packages onto A4 PDF pages, as the preview's PDF button
+        /// does, and saves them to the file; false when the run was cancelled.
+        /// </summary>
+        public bool OutputPDF(List<PrintPackage> packages, string filename, PrintEngineOutputGenerationEvent events = null)
+        {
+            PdfDocument pdf = new PdfDocument();
+            PrintPreviewContainer.SetFontResolver();
+            int count = packages.Sum(o => o.Document.Pages.Count);
+            int number = 0;
+            try
+            {
+                foreach (PrintPackage package in packages)
+                {
+                    foreach (PageEntity page in package.Document.Pages)
+                    {
+                        if (events != null && events.Cancel)
+                            return false;
+                        PdfPage p = pdf.AddPage();
+                        p.Size = PdfSharp.PageSize.A4;
+                        p.Orientation = page.Landscape ? PdfSharp.PageOrientation.Landscape : PdfSharp.PageOrientation.Portrait;
+                        using (XGraphics g = XGraphics.FromPdfPage(p))
+                        using (MEGARenderer renderer = new MEGARenderer(new PdfGraphicsCanvas(g), new RenderOptions(), package.Document, BaseRenderer.eRenderMode.FinalOutput))
+                            RenderAll(page, renderer);
+                        events?.RaisePageGenerated(package, page, ++number, count);
+                    }
+                }
+            }
+            finally
+            {
+                PdfGraphicsCanvas.ClearCache();
+            }
+            pdf.Save(filename);
+            events?.RaiseOutputGenerated(filename);
+            return true;
+        }
+
+        /// <summary>
+        /// Sends the pages of laid-out packages to the printer (PrinterName, or the default one)
+        /// as one job, as the preview's print button does; false when the run was cancelled.
+        /// </summary>
+        public bool OutputPrint(List<PrintPackage> packages, string documentName, PrintEngineOutputGenerationEvent events = null)
+        {
+            var pages = packages.SelectMany(o => o.Document.Pages.Select(page => Tuple.Create(o, page))).ToList();
+            if (pages.Count == 0)
+                return true;
+            int index = 0;
+            using (PrintDocument doc = new PrintDocument())
+            {
+                doc.DocumentName = documentName ?? string.Empty;
+                if (!string.IsNullOrWhiteSpace(PrinterName))
+                    doc.PrinterSettings.PrinterName = PrinterName;
+                doc.QueryPageSettings += (sender, e) => e.PageSettings.Landscape = pages[index].Item2.Landscape;
+                doc.PrintPage += (sender, e) =>
+                {
+                    if (events != null && events.Cancel)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+                    var item = pages[index];
+                    e.Graphics.PageUnit = GraphicsUnit.Pixel;
+                    e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
+                    using (MEGARenderer renderer = new MEGARenderer(new GdiGraphicsCanvas(e.Graphics), new RenderOptions(), item.Item1.Document, BaseRenderer.eRenderMode.FinalOutput))
+                    {
+                        renderer.RenderScale = item.Item1.Document.DocumentScale;
+                        RenderAll(item.Item2, renderer);
+                    }
+                    index++;
+                    events?.RaisePageGenerated(item.Item1, item.Item2, index, pages.Count);
+                    e.HasMorePages = index < pages.Count;
+                };
+                doc.Print();
+            }
+            if (events != null && events.Cancel)
+                return false;
+            events?.RaiseOutputGenerated(documentName);
+            return true;
         }
 
         /// <summary>

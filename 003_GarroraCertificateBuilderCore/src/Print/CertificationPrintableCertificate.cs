@@ -1,0 +1,148 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Garrora.CertificateBuilder.Core.CertificateCore;
+using Garrora.Data;
+using Garrora.Printing;
+using Garrora.Printing.Binding;
+using Garrora.Printing.Shared.Document;
+
+namespace Garrora.CertificateBuilder.Core.Print
+{
+    /// <summary>
+    /// A certificate with its saved record, printed through its print template: the template
+    /// file (deflated document XML, as the print designer keeps it) is read, and the certificate's
+    /// property map, its TCertificateData, the print mode, the logos and the registration state
+    /// are bound to its tags.
+    /// </summary>
+    public class CertificationPrintableCertificate : IPrintCertificate
+    {
+        public TCertificateData CertificateData { get; private set; }
+        public Certificate Certificate { get; private set; }
+        /// <summary>
+        /// True when printed on a field device.
+        /// </summary>
+        public bool IsDevice { get; private set; }
+        public bool IsRegistered { get; private set; }
+        public string TemplateFilename { get; private set; }
+        public string OutputFilename { get; private set; }
+        public OnShowPrintPreviewHandler PreviewHandler { get; set; }
+        public CertificatePrintMode Mode { get; set; }
+
+        public CertificationPrintableCertificate(TCertificateData certificateData, bool isDevice, bool isRegistered, string templateFilename, Certificate certificate, string outputFilename)
+        {
+            CertificateData = certificateData;
+            IsDevice = isDevice;
+            IsRegistered = isRegistered;
+            TemplateFilename = templateFilename;
+            Certificate = certificate;
+            OutputFilename = outputFilename;
+        }
+
+        /// <summary>
+        /// The print template as a document; a name without a folder is looked for beside the
+        /// program.
+        /// </summary>
+        public DocumentOutline ReadTemplate()
+        {
+            if (string.IsNullOrWhiteSpace(TemplateFilename))
+                throw new FileNotFoundException("The certificate has no print template");
+            string file = Path.IsPathRooted(TemplateFilename) ? TemplateFilename : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, TemplateFilename);
+            DocumentOutline document = DocumentPreviewHelper.GetDocumentFromTemplate(File.ReadAllBytes(file));
+            if (document == null)
+                throw new InvalidDataException(string.Format("The print template {0} can't be read", TemplateFilename));
+            return document;
+        }
+
+        /// <summary>
+        /// The template with the certificate's values bound; the map's values come first, then the
+        /// record's fields, the mode, the logos and the registration state. Each list property of
+        /// the map feeds the tables (and repeating pages) bound to its name.
+        /// </summary>
+        public PrintEngine.PrintPackage GetPrintPackage()
+        {
+            DocumentOutline document = ReadTemplate();
+            // The preview's page options keep the user's choices per certificate type by this.
+            document.Type = CertificateData.ShortCode;
+            PrintEngine.PrintPackage package = new PrintEngine.PrintPackage(document) { OutputFilename = OutputFilename };
+            package.Binder.Add(new PropertyMapBinder(Certificate.Map));
+            package.Binder.Add(new CertificateDBBinder(CertificateData));
+            package.Binder.Add(new ModeBinder(Mode));
+            package.Binder.Add(new CompanyLogoBinder());
+            package.Binder.Add(new GasSafeLogoBinder());
+            package.Binder.Add(new RegistrationBinder(this));
+            foreach (GarroraProperty property in Certificate.Map.PropertiesValues)
+            {
+                IList rows = property?.getValue() as IList;
+                if (rows != null && !(property.getValue() is string))
+                    package.ListBinders.Add(new ListRowBinder(property.PropertyName, rows));
+            }
+            return package;
+        }
+
+        /// <summary>
+        /// The map's values by property name; "Name.Field" reads a field of the value (a row's
+        /// property for a list row).
+        /// </summary>
+        private class PropertyMapBinder : TemplateBinder
+        {
+            private readonly PropertyMap Map;
+
+            public PropertyMapBinder(PropertyMap map) : base(map)
+            {
+                Map = map;
+            }
+
+            public override object GetValue(string propertyname)
+            {
+                string[] path = propertyname.Split(new[] { '.' }, 2);
+                object value = Map?.FindProperty(path[0])?.getValue();
+                if (path.Length == 1 || value == null)
+                    return value;
+                GarroraListRow row = value as GarroraListRow;
+                return row != null ? row.GetPropertyValue(path[1]) : PrintEngine.GetPropertyValue(value, path[1]);
+            }
+        }
+
+        /// <summary>
+        /// The rows of a list property of the map.
+        /// </summary>
+        private class ListRowBinder : TemplateListBinder
+        {
+            public ListRowBinder(string listName, IList rows) : base(rows, rows.Count)
+            {
+                ListName = listName;
+            }
+
+            public override object GetValue(string propertyname, int index, Garrora.Printing.Shared.Entity currentEntity = null)
+            {
+                object row = GetObject(index);
+                string name = PrintEngine.GetProperty(propertyname);
+                return row is GarroraListRow ? ((GarroraListRow)row).GetPropertyValue(name) : PrintEngine.GetPropertyValue(row, name);
+            }
+        }
+
+        /// <summary>
+        /// "#Registered" and "#Device" as the printer was given them, for the template's tags.
+        /// </summary>
+        private class RegistrationBinder : TemplateBinder
+        {
+            private readonly CertificationPrintableCertificate Printable;
+
+            public RegistrationBinder(CertificationPrintableCertificate printable) : base(printable)
+            {
+                Printable = printable;
+            }
+
+            public override object GetValue(string propertyname)
+            {
+                if (propertyname == "#Registered")
+                    return Printable.IsRegistered;
+                if (propertyname == "#Device")
+                    return Printable.IsDevice;
+                return null;
+            }
+        }
+    }
+}
