@@ -4,10 +4,11 @@ using Garrora.Printing;
 namespace Garrora.CertificateBuilder.Core.Print
 {
     /// <summary>
-    /// Sends printable certificates to the print engine: Preview and WYSIWYG open the preview
-    /// (through the handler given, else the engine's own window), PDF writes the file named, Print
-    /// and ROM_Print send the pages to the printer as one job named by the file name. A failure
-    /// (no template, no printer, a file that can't be written) is thrown to the caller.
+    /// Sends printable certificates to the print engine: Print, Preview and WYSIWYG open the
+    /// preview (through the handler given, else the engine's own window), from which the pages
+    /// are printed or saved as PDF under the file name given; PDF writes the file named; ROM_Print
+    /// sends the pages straight to the printer as one job named by the file name. A failure (no
+    /// template, no printer, a file that can't be written) is thrown to the caller.
     /// </summary>
     public static class CertificatePrinter
     {
@@ -33,7 +34,6 @@ namespace Garrora.CertificateBuilder.Core.Print
                     if (report.Completed)
                         report.GeneratedPDFFilename = outputFilename;
                     break;
-                case eOutputMode.Print:
                 case eOutputMode.ROM_Print:
                     engine.ProcessPackages(engine.AllPrintPackages);
                     report.Completed = engine.OutputPrint(engine.AllPrintPackages, outputFilename, generationEvents);

@@ -32,6 +32,15 @@ namespace WelviMex.Views.Print
             ShowPageNumber();
         }
 
+        /// <summary>
+        /// The file name the certificates were printed under (e.g. "EICR-12.pdf"): the PDF's name
+        /// offered and the print job's name.
+        /// </summary>
+        private string OutputFilename
+        {
+            get { return PreviewContainer.Packages.Select(o => o.OutputFilename).FirstOrDefault(o => !string.IsNullOrWhiteSpace(o)) ?? string.Empty; }
+        }
+
         private void ShowPageNumber()
         {
             txtPage.Text = string.Format("{0} of {1}", PreviewContainer.PageNumber, PreviewContainer.PageCount);
@@ -47,7 +56,7 @@ namespace WelviMex.Views.Print
 
         private void BtnPrint_Click(object sender, RoutedEventArgs e)
         {
-            PreviewContainer.Print(Title);
+            PreviewContainer.Print(string.IsNullOrEmpty(OutputFilename) ? Title : OutputFilename);
         }
 
         private void BtnPDF_Click(object sender, RoutedEventArgs e)
@@ -55,7 +64,7 @@ namespace WelviMex.Views.Print
             Microsoft.Win32.SaveFileDialog dlg = new Microsoft.Win32.SaveFileDialog()
             {
                 Filter = "Portable Document Format (*.pdf)|*.pdf",
-                FileName = PreviewContainer.Packages.Select(o => o.OutputFilename).FirstOrDefault(o => !string.IsNullOrWhiteSpace(o)) ?? string.Empty
+                FileName = OutputFilename
             };
             if (dlg.ShowDialog(this) == true)
             {
