@@ -22,6 +22,8 @@ namespace NorvaRo.Support
         [System.ComponentModel.Description("Create when complete")]
         Create,
         [System.ComponentModel.Description("Auto Create when complete")]
-        AutoCreate
+        AutoCreate,
+        No = Off, // the reminder manager's names: no reminder,
+        DisplayBeforeClose = Create // and the reminder shown to the user before the certificate closes
     }
 }

@@ -8,6 +8,7 @@ namespace WelviMex.DataConversion
     using System.Runtime.CompilerServices;
 
     using Garrora.CertificateBuilder.Core.CertificateCore;
+    using WelviMex.Importing_and_Converting.Import_New;
     /// <summary>
     /// Reads the tested appliance rows for one PAT certificate, selected by CertID, and turns them
     /// into list rows for the certificate JSON.
@@ -45,7 +46,7 @@ namespace WelviMex.DataConversion
 
             DbDataReader reader = GenerateSourceReader(mapping, certID);
 
-            return PATCertificateConversionHelper.PopulatePatCertDetails(reader,mapping);
+            return CertificatePropertyMapHelper.PopulatePatCertDetails(reader,mapping);
         }
         public override List<MapBase> GetSpecificMap()
         {

@@ -71,7 +71,7 @@ namespace WelviMex.DataConversion
 
                     // DataMap must be set before UpdateRow, because the CertificateJson mapping
                     // serializes it during that update.
-                    DataMap = PATCertificateConversionHelper.PopulatePatCert(reader, jsonMappings, SourceConnection, (reader["ID"] as int?).GetValueOrDefault());
+                    DataMap = PopulateCert(reader, jsonMappings, SourceConnection, (reader["ID"] as int?).GetValueOrDefault());
 
                     UpdateRow(reader, destinationConnection, conversionLookupDictionary["PATMain->CertificateData"][PreviousID].ID, true);
                     if (DataImported != null)
@@ -89,6 +89,17 @@ namespace WelviMex.DataConversion
                 reader.Close();
                 reader.Dispose();
             }
+        }
+
+        /// <summary>
+        /// The certificate's own fields, and the appliances tested on the old certificate (its
+        /// PATJobDetails rows) as one list property.
+        /// </summary>
+        public override PropertyMap PopulateCert(DbDataReader reader, List<MapBase> map, IConnectionSpec source, int ID)
+        {
+            PropertyMap propertyMap = base.PopulateCert(reader, map, source, ID);
+            propertyMap.PropertiesValues.Add(new GarroraProperty("PATJobDetails", new PATCertficiateDetailsConversion(source).GetMap(ID)));
+            return propertyMap;
         }
 
         /// <summary>

@@ -71,23 +71,23 @@ namespace WelviMex.DataConversion
                 s =>
                 {
                     // Old codes 1–4 and 5–8 fold onto the same four types. For example, 6 becomes
-                    // ReminderTwo. Any other value becomes ReminderOne.
+                    // Service. Any other value becomes CertificateRenewal.
                     switch (System.Convert.ToInt32(s))
                     {
                         case 1:
                         case 5:
-                            return eCertificateReminderType.ReminderOne;
+                            return eCertificateReminderType.CertificateRenewal;
                         case 2:
                         case 6:
-                            return eCertificateReminderType.ReminderTwo;
+                            return eCertificateReminderType.Service;
                         case 3:
                         case 7:
-                            return eCertificateReminderType.Inspection;
+                            return eCertificateReminderType.Maintenance;
                         case 4:
                         case 8:
-                            return eCertificateReminderType.Follow;
+                            return eCertificateReminderType.Call;
                         default:
-                            return eCertificateReminderType.ReminderOne;
+                            return eCertificateReminderType.CertificateRenewal;
                     }
                 },
                 "Type",

@@ -32,6 +32,7 @@ namespace Garrora.Data
             CertificateMap = TemplateMap, // the template maps under the name their callers use
             CertificateUserSetting = CertUserSetting, // a template's user settings (ClientUserSettings JSON, SchemaGuid = template)
             CsvOfflineProcessMappings = CsvImportMapping, // the CSV import mappings kept on this machine
+            SchemaReminders = CertReminderSettings, // a template's reminder setup (SchemaGuid = template), as CertSettingwrapper saves it
         }
 
         public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TAuxiliaryData)].DatabaseTable;

@@ -1,10 +1,6 @@
 using Garrora.ControlLibrary.Buttons;
 using Garrora.ControlLibrary.Window;
-using WelviMex.Events;
 using WelviMex.Views;
-using WelviMex.Views.PlantQuestionnaire;
-using WelviMex.Views.Utilities;
-using WelviMex.Views.Drawings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
