@@ -332,7 +332,7 @@ namespace Garrora.Data
             int myCount = -1;
             try
             {
-                con = TSuperBase.GetListStart(sqlText, null, null);
+                con = TSuperBase.GetListStart(sqlText);
                 // A null reader means no result set, and an empty list is returned.
                 if (con.dataReader == null)
                 {
@@ -642,7 +642,7 @@ namespace Garrora.Data
             int myCount = -1;
             try
             {
-                con = GetListStart(sqlText, null, null);
+                con = GetListStart(sqlText);
                 if (con.dataReader == null)
                 {
                     return list;

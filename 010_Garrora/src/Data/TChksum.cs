@@ -152,7 +152,7 @@ namespace Garrora.Data
 
             try
             {
-                dbCont = GetListStart(sqlText, null, null);
+                dbCont = GetListStart(sqlText);
 
                 // A null reader yields an empty list rather than an exception.
                 if (dbCont.dataReader == null) return List;

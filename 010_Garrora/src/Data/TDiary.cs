@@ -327,7 +327,7 @@ namespace Garrora.Data
 
             try
             {
-                db = TSuperBase.GetListStart(query, null, null);
+                db = TSuperBase.GetListStart(query);
                 if (db.dataReader == null)
                 {
                     return ret;

@@ -113,7 +113,7 @@ namespace Garrora.Data
 
       try
       {
-        dbContainer = TSuperBase.GetListStart(sqlText, null, null);
+        dbContainer = TSuperBase.GetListStart(sqlText);
         dr = dbContainer.dataReader;
 
         int itemCount = 0;

@@ -3008,7 +3008,7 @@ public class TOutlookSynchroniser : TBase
 
     try
     {
-      dc = TSuperBase.GetListStart(sqlText, null, null);
+      dc = TSuperBase.GetListStart(sqlText);
 
       // No reader means no rows, and an empty list is returned.
       if (dc.dataReader == null)

@@ -113,7 +113,7 @@ namespace Garrora.Data
             int maxCount = -1;
             try
             {
-                dbc = GetListStart(sqlText, null, null);
+                dbc = GetListStart(sqlText);
                 if (dbc.dataReader == null)
                 {
                     return _list;

@@ -132,7 +132,7 @@ namespace Garrora.Data
             int count = -1;
             try
             {
-                dbContainer = GetListStart(sqlText, null, null);
+                dbContainer = GetListStart(sqlText);
                 if (dbContainer.dataReader == null) return p;
                 int x = 0;
                 while (dbContainer.dataReader.Read())

@@ -254,7 +254,7 @@ namespace Garrora.Data
 
             try
             {
-                dbc = TSuperBase.GetListStart(sqlText, null, null );
+                dbc = TSuperBase.GetListStart(sqlText);
                 if (dbc.dataReader == null)
                     return lst;
 
@@ -546,7 +546,7 @@ namespace Garrora.Data
 
             try
             {
-                dbc = TSuperBase.GetListStart(sqlText, null, null);
+                dbc = TSuperBase.GetListStart(sqlText);
                 if (dbc.dataReader == null)
                     return lst;
 
@@ -852,7 +852,7 @@ namespace Garrora.Data
 
             try
             {
-                dbc = TSuperBase.GetListStart(sqlText, null, null);
+                dbc = TSuperBase.GetListStart(sqlText);
                 if (dbc.dataReader == null)
                     return lst;
 

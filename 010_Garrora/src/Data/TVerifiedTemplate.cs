@@ -391,7 +391,7 @@ namespace Garrora.Data
             {
                 TSuperBase.DBGCallback?.Invoke(sqlText);
 
-                dbc = TSuperBase.GetListStart(sqlText, null, null);
+                dbc = TSuperBase.GetListStart(sqlText);
                 TSuperBase.DBGCallback?.Invoke(dbc.connection.Database);
 
 
