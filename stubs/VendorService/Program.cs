@@ -57,11 +57,9 @@ namespace VendorService
                 listener.Prefixes.Add(prefix);
                 listener.Start();
                 Console.WriteLine("Vendor service stand-in on {0}, data in {1}", prefix, service.Folder);
-                while (true)
-                {
-                    service.Answer(listener.GetContext());
-                }
+                service.Run(listener);
             }
+            return 0;
         }
     }
 
@@ -86,6 +84,26 @@ namespace VendorService
         {
             Folder = folder;
             Directory.CreateDirectory(folder);
+        }
+
+        /// <summary>
+        /// Answers the listener's requests one by one until it is stopped.
+        /// </summary>
+        public void Run(HttpListener listener)
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception) when (!listener.IsListening)
+                {
+                    return;
+                }
+                Answer(context);
+            }
         }
 
         public void Answer(HttpListenerContext context)

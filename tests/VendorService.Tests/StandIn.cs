@@ -1,0 +1,74 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Net;
+using System.Threading;
+using Garrora;
+using Garrora.Data;
+using Xunit;
+
+namespace VendorService.Tests
+{
+    /// <summary>
+    /// The vendor service stand-in (stubs/VendorService), started here on the port of the
+    /// GarroraRestService setting (App.config) with a data folder of its own, and one new
+    /// database on the SQL Server stand-in (port $GARRORA_SQL_PORT, started by tools/test) as the
+    /// loader creates it.
+    /// </summary>
+    public class StandIn : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+
+        public string Folder { get; } = Path.Combine(Path.GetTempPath(), "vendorservice-" + Guid.NewGuid().ToString("N"));
+
+        public Core.Db.Errors Created { get; private set; }
+
+        public StandIn()
+        {
+            Uri address = new Uri(ConfigurationManager.AppSettings["GarroraRestService"]);
+            _listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", address.Port));
+            _listener.Start();
+            Service service = new Service(Folder);
+            new Thread(() => service.Run(_listener)) { IsBackground = true }.Start();
+
+            string port = Environment.GetEnvironmentVariable("GARRORA_SQL_PORT") ?? "14330";
+            TDbConfig.AssumeNoConfigFile = true;
+            TDbConfig.ConfiguredConnections.Add(new ConnectionSectionElement
+            {
+                Name = "VendorServiceTests",
+                DatabaseType = Core.eDatabaseType.SQLServer,
+                Server = "127.0.0.1," + port,
+                DbName = "VendorTest" + Guid.NewGuid().ToString("N").Substring(0, 8),
+                User = "sa",
+                Password = "stand-in"
+            });
+            TContext.Current.DbConfig.CurrentConnectionSpec = "VendorServiceTests";
+            Created = Db.CreateDb(eDatabaseTypeRequired.StandardApplication, Core.eMajorFlavour.NoFlavour, Core.eMinorFlavour.NoFlavour,
+                "VendorServiceTests", "sa", "stand-in", false, true, false, false, null);
+            // Init.Initalize needs the program's flavour and licence: start behind it, with the
+            // flag it sets.
+            TConst.GARRORA4_INIT_RUN = true;
+        }
+
+        /// <summary>
+        /// Puts a file in the stand-in's data folder, as the vendor publishes it.
+        /// </summary>
+        public void Publish(string name, string json)
+        {
+            string path = Path.Combine(Folder, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, json);
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    [CollectionDefinition("VendorService")]
+    public class VendorServiceCollection : ICollectionFixture<StandIn>
+    {
+    }
+}
