@@ -27,7 +27,8 @@
 // Registration, licence checks, demo keys, registration e-mails and shell access are always
 // refused, as the vendor refuses them (the stand-in holds no customer): a registration answers
 // that the details can't be found, a licence check that the machine can't be located, a demo key
-// request gets no code and the support shell is not granted. An update check finds no update.
+// request gets no code and the support shell is not granted (activation itself goes to the
+// licence server, stubs/LicenceServer). An update check finds no update.
 using System;
 using System.Collections.Generic;
 using System.IO;
