@@ -1523,7 +1523,9 @@ namespace NorvaRo.BuildCertificate
                     else
                     {
                         //assume its a special action
+                        wrapper.Action.SourceData = wrapper.Control.ListValues;
                         Table_OnActionRequested(wrapper.Action, ref stateValue);
+                        wrapper.Control.RefreshBinding();
                     }
                 }
             }

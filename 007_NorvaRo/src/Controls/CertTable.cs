@@ -165,6 +165,11 @@ namespace NorvaRo.Controls
             if (action != null && OnActionRequested != null)
             {
                 object result = null;
+                if (action.ActionType != TableAction.eActionType.Library)
+                {
+                    // The row windows (sort, group, circuit wizard) work on the table's rows.
+                    action.SourceData = ListValues;
+                }
                 if (OnActionRequested(action, ref result))
                 {
                     RefreshData();

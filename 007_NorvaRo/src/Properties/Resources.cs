@@ -7,7 +7,7 @@ namespace NorvaRo.Properties
     /// circuits are the certificate library's own (003 src/Resources), observations are in
     /// src/Resources.
     /// </summary>
-    internal static class Resources
+    public static class Resources
     {
         private static byte[] Read(string name)
         {
@@ -19,8 +19,8 @@ namespace NorvaRo.Properties
             }
         }
 
-        internal static byte[] DBBoardMap { get { return Read("DBBoardMap"); } }
-        internal static byte[] CircuitDetailsMap { get { return Read("CircuitDetailsMap"); } }
-        internal static byte[] ObservationTypesMap { get { return Read("ObservationTypesMap"); } }
+        public static byte[] DBBoardMap { get { return Read("DBBoardMap"); } }
+        public static byte[] CircuitDetailsMap { get { return Read("CircuitDetailsMap"); } }
+        public static byte[] ObservationTypesMap { get { return Read("ObservationTypesMap"); } }
     }
 }

@@ -1,4 +1,3 @@
-using System.Windows;
 using WelviMex.Controls_and_Objects.MergeService;
 
 namespace WelviMex.Controls_and_Objects.Models
@@ -43,7 +42,7 @@ namespace WelviMex.Controls_and_Objects.Models
         /// <summary>
         /// Shows or hides the main window's sync indicator.
         /// </summary>
-        public void SetSyncRunning(bool isRunning, Window source)
+        public void SetSyncRunning(bool isRunning, object source)
         {
             MainWindow main = MainWindowRefGetter != null ? MainWindowRefGetter() : null;
             if (main != null)

@@ -8,7 +8,6 @@ using Garrora;
 using WelviMex.Models;
 using Garrora.ControlLibrary.Buttons;
 using System.ComponentModel;
-using System.Printing;
 using WelviMex.Helpers;
 
 namespace WelviMex.Views.Address_Book
