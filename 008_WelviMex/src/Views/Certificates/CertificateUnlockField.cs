@@ -93,13 +93,33 @@ namespace WelviMex.Views.Certificates
                 else
                 {
                     var tb = new TextBox { Text = oldValue?.ToString() ?? "" };
-                    tb.TextChanged += (s, e) => property.setValue(tb.Text);
+                    tb.TextChanged += (s, e) => property.setValue(AsOldType(tb.Text));
                     editor = tb;
                 }
             }
             form.Add(caption, editor);
             form.Add("Reason for the change", tbReason);
             Closed += (s, e) => { if (DialogResult != true) Revert(); };
+        }
+
+        /// <summary>
+        /// The text typed as a value of the type the field held (a number stays a number); text
+        /// that is not such a value is kept as text.
+        /// </summary>
+        private object AsOldType(string text)
+        {
+            if (oldValue == null || oldValue is string)
+            {
+                return text;
+            }
+            try
+            {
+                return System.Convert.ChangeType(text, oldValue.GetType());
+            }
+            catch (System.Exception)
+            {
+                return text;
+            }
         }
 
         private void Save()
