@@ -552,15 +552,15 @@ namespace Garrora.CSV
             }
 
             // When matching by description, the lookup covers all customers. When matching by
-            // reference, the lookup is limited to the current row's customer, and this needs
-            // company to be set.
+            // reference, the lookup is limited to the current row's customer; a row whose customer
+            // is not found names no stored site.
             if (ImportOptions.DuplicateField.Equals(siteDesc))
             {
                 return TAddress.GetIDForDescription(value);
             }
             else
             {
-                return TAddress.GetIDForReferenceWithCompany(value, company.ID);
+                return TAddress.GetIDForReferenceWithCompany(value, company?.ID ?? 0);
             }
         }
 

@@ -296,7 +296,9 @@ namespace Garrora.CSV
 
         protected K NewItem<K>() where K : TBase, new()
         {
-            return new K();
+            K item = new K();
+            item.Add();
+            return item;
         }
 
         /// <summary>
