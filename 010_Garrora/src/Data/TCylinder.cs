@@ -1056,7 +1056,7 @@ namespace Garrora.Data
         public static List<TCylinder> GetList()
         {
             // need to limit selection for considering auto generated cylinders
-            String sql = Sql.Format("select * from {0} where 1=1 {{!dad}}", DatabaseTableName);
+            String sql = Sql.Format("select * from {0} where 1=1 {!dad}", DatabaseTableName);
             return GetList(sql, null);
         }
 
@@ -1069,7 +1069,7 @@ namespace Garrora.Data
 
         public static List<TCylinder> GetListForConsignmentNote(int consignmentNoteID)
         {
-            String sql = Sql.Format("select * from {0} where ConsignmentNoteID={1} {{!dad}}", DatabaseTableName, consignmentNoteID);
+            String sql = Sql.Format("select * from {0} where ConsignmentNoteID={1} {!dad}", DatabaseTableName, consignmentNoteID);
             return GetList(sql, null);
         }
 
@@ -1089,13 +1089,13 @@ namespace Garrora.Data
                         where += string.Format(" (CylinderType = {0}) ", (int)types[i]);
                 }
             }
-            String sql = Sql.Format("select * from {0} where {1} {{!dad}}", DatabaseTableName, where);
+            String sql = Sql.Format("select * from {0} where {1} {!dad}", DatabaseTableName, where);
             return GetList(sql, null);
         }
 
         public static List<TCylinder> GetList(int ID)
         {
-            String sql = Sql.Format("select * from {0} where ID = {1} {{!dad}}", DatabaseTableName, ID);
+            String sql = Sql.Format("select * from {0} where ID = {1} {!dad}", DatabaseTableName, ID);
             return GetList(sql, null);
         }
 
@@ -1121,7 +1121,7 @@ namespace Garrora.Data
         // get cylinder who is belong to this site
         public static List<TCylinder> GetList(int siteGrouping, TBase parentObject)
         {
-            String sql = Sql.Format("select * from {0} where SiteGroupingID = {1} {{!dad}}", DatabaseTableName, siteGrouping);
+            String sql = Sql.Format("select * from {0} where SiteGroupingID = {1} {!dad}", DatabaseTableName, siteGrouping);
             return GetList(sql, parentObject);
         }
 
@@ -1559,7 +1559,7 @@ namespace Garrora.Data
 
         internal static int GetCount()
         {
-            return (Sql.ExecuteGetFirstValue(Sql.Format("select count(*) from {0} where 1=1 {{!dad}}", DatabaseTableName)) ?? 0);
+            return (Sql.ExecuteGetFirstValue(Sql.Format("select count(*) from {0} where 1=1 {!dad}", DatabaseTableName)) ?? 0);
         }
 
         #endregion
