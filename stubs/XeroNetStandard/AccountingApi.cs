@@ -165,7 +165,7 @@ namespace Xero.NetStandard.OAuth2.Api
         }
     }
 
-    /// <summary>Xero's where and order clauses: Field == "text", Field == true, joined by AND/OR (&& ||), with parentheses.</summary>
+    /// <summary>Xero's where and order clauses: Field == "text" (or Field = "text"), Field == true, joined by AND/OR (&& ||), with parentheses.</summary>
     internal static class XeroQuery
     {
         public static IEnumerable<T> Apply<T>(IEnumerable<T> items, string where, string order, DateTime? modifiedSince)
@@ -175,7 +175,7 @@ namespace Xero.NetStandard.OAuth2.Api
                 result = result.Where(i => !(Get(i, "UpdatedDateUTC") is DateTime d) || d >= modifiedSince.Value);
             if (!string.IsNullOrWhiteSpace(where))
             {
-                List<string> tokens = Regex.Matches(where, "\"(?:[^\"\\\\]|\\\\.)*\"|==|!=|&&|\\|\\||\\(|\\)|[^\\s()=!&|]+").Cast<Match>().Select(m => m.Value).ToList();
+                List<string> tokens = Regex.Matches(where, "\"(?:[^\"\\\\]|\\\\.)*\"|==?|!=|&&|\\|\\||\\(|\\)|[^\\s()=!&|]+").Cast<Match>().Select(m => m.Value).ToList();
                 result = result.Where(i => { int pos = 0; return Or(i, tokens, ref pos); }).ToList();
             }
             if (!string.IsNullOrWhiteSpace(order))

@@ -522,7 +522,7 @@ namespace Garrora.Accounting.Providers.Xero2
                 // The filter has the form Field == "value" and matches contacts of any type. The
                 // second ReSync argument is false, the same as in the other lookups.
                 var cs = XeroHelp.ReSync((at, tid) =>
-                        Api.GetContactsAsync(at, tid, null, $"{C.Prop(() => xeroField)} == \"{testValue}\"")
+                        Api.GetContactsAsync(at, tid, null, $"{xeroField} == \"{testValue}\"")
                         , false)._Contacts;
                 // One matching contact is enough to return true.
                 return cs.Any();
