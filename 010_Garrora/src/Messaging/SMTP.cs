@@ -7,7 +7,8 @@ using System.Threading;
 namespace Garrora.Messaging
 {
     /// <summary>
-    /// One e-mail sent through an SMTP server: the customer's server from Settings.SMTP, or,
+    /// One e-mail sent through an SMTP server: the customer's server from the e-mail settings the
+    /// certificate program writes (Settings.Certification.Common.SMTP), or,
     /// for a system message, the server of Settings.SMTP_FOR_INTERNAL_USE_ONLY.
     /// </summary>
     public class SMTP
@@ -57,14 +58,14 @@ namespace Garrora.Messaging
         {
             try
             {
-                string server = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.MailServer : Settings.SMTP.MailServer;
-                int port = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.ServerPort : Settings.SMTP.ServerPort;
-                bool ssl = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.UseSSL : Settings.SMTP.UseSSL;
-                string user = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.Username : Settings.SMTP.Username;
-                string pass = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.Password : Settings.SMTP.Password;
+                string server = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.MailServer : Settings.Certification.Common.SMTP.MailServer;
+                int port = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.ServerPort : Settings.Certification.Common.SMTP.ServerPort;
+                bool ssl = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.UseSSL : Settings.Certification.Common.SMTP.UseSSL;
+                string user = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.Username : Settings.Certification.Common.SMTP.Username;
+                string pass = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.Password : Settings.Certification.Common.SMTP.Password;
                 string from = FromAddress;
                 if (string.IsNullOrEmpty(from))
-                    from = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.FromAddress : Settings.SMTP.FromAddress;
+                    from = SystemMessage ? Settings.SMTP_FOR_INTERNAL_USE_ONLY.FromAddress : Settings.Certification.Common.SMTP.FromAddress;
                 if (!string.IsNullOrEmpty(mailServer)) server = mailServer;
                 if (!string.IsNullOrEmpty(userName)) user = userName;
                 if (!string.IsNullOrEmpty(password)) pass = password;
@@ -89,7 +90,7 @@ namespace Garrora.Messaging
                     {
                         client.EnableSsl = ssl;
                         if (!SystemMessage)
-                            client.Timeout = Settings.SMTP.Timeout * 1000;
+                            client.Timeout = Settings.Certification.Common.SMTP.Timeout * 1000;
                         if (!string.IsNullOrEmpty(user))
                             client.Credentials = new NetworkCredential(user, pass);
                         client.Send(mail);

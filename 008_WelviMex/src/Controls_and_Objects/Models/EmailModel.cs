@@ -12,8 +12,8 @@ namespace WelviMex.Controls_and_Objects.Models
     /// <summary>
     /// The send e-mail window: the files to attach, the e-mail addresses of the contacts of the
     /// records they came from (a certificate's address and its contacts), the recipients chosen
-    /// and the subject. SendEmail sends it through the SMTP settings and raises OnEmailSent with
-    /// whether it went and to whom.
+    /// and the subject; the body is the default one of the e-mail settings. SendEmail sends it
+    /// through the SMTP settings and raises OnEmailSent with whether it went and to whom.
     /// </summary>
     public class EmailModel : INotifyPropertyChanged
     {
@@ -52,7 +52,8 @@ namespace WelviMex.Controls_and_Objects.Models
         {
             Attachments = attachments ?? new List<string>();
             Recipients = new List<string>();
-            FromAddress = Settings.SMTP.FromAddress;
+            FromAddress = Settings.Certification.Common.SMTP.FromAddress;
+            Subject = Settings.Certification.Common.SMTP.DefaultSubject;
 
             CompanyContacts = new List<TContactItem>();
             foreach (TBase source in sources ?? new List<TBase>())
@@ -80,6 +81,7 @@ namespace WelviMex.Controls_and_Objects.Models
             smtp.FromAddress = FromAddress;
             smtp.Recipients.AddRange(Recipients);
             smtp.Subject = Subject;
+            smtp.Message = Settings.Certification.Common.SMTP.DefaultEmailBody;
             smtp.Attachments = Attachments.Select(path => new Attachment(path)).ToList();
 
             bool sent = smtp.Send(false);
