@@ -489,7 +489,7 @@ namespace Garrora
                 {
                     // Delete any archived calendar uploads older than the retention period
                     DateTime yearAgo = System.DateTime.Now.AddDays(-MSGraphManager.DAYS_TO_KEEP_ARCHIVED_CALENDAR_UPLOADS);
-                    Sql.Execute(Sql.Format("DELETE FROM {0} WHERE [DateModified] < {1} {archived}", TMSGraphCalendarUpload.DatabaseTableName, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(yearAgo)));
+                    Sql.Execute(Sql.Format("DELETE FROM {0} WHERE [DateModified] < " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(yearAgo) + " {archived}", TMSGraphCalendarUpload.DatabaseTableName));
                 }
 
                 // The window runs from ExportMonthsBack months before today to ExportMonthsForward
