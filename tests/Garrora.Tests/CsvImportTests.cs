@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Threading;
+using Garrora.CSV;
+using Garrora.Data;
+using Xunit;
+
+namespace Garrora.Tests
+{
+    [Collection("Database")]
+    public class CsvImportTests
+    {
+        public CsvImportTests(NewDatabase db)
+        {
+        }
+
+        private static string Csv(params string[] lines)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllLines(file, lines);
+            return file;
+        }
+
+        [Fact]
+        public void CustomersAndTheirSitesAreImportedAndARowForAnUnknownCustomerIsWarned()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            TCompanyImport companies = new TCompanyImport();
+            companies.Init(new ImportOptions(false, false, "Company Name", false, "Company Name"));
+            companies.Import(Csv("Company Name,Customer Account Code,Customer", "Kiln " + tag + ",K" + tag + ",yes"), CancellationToken.None);
+            companies.Save(CancellationToken.None);
+
+            int companyID = TCompany.GetIDForCompanyName("Kiln " + tag);
+            Assert.True(companyID > 0);
+            TCompany company = new TCompany(companyID, TBase.eReadOptions.Active);
+            Assert.Equal("K" + tag, company.CustomerAccountCode);
+            Assert.True(company.Customer);
+
+            TAddressImport sites = new TAddressImport();
+            sites.Init(new ImportOptions(false, false, "Site Reference", false, "Company Name"));
+            sites.Import(Csv("Customer,Site Reference,Site Description,Line1,Postcode",
+                "Kiln " + tag + ",S1,Yard,1 Mill Lane,AB1 2CD",
+                "Nobody " + tag + ",S2,Shed,2 Mill Lane,AB1 3CD"), CancellationToken.None);
+            Assert.Contains(sites.ImportWarnings, o => o.Warning.StartsWith("Could not find company Nobody " + tag));
+            sites.Save(CancellationToken.None);
+
+            TAddress site = new TAddress(TAddress.GetIDForReferenceWithCompany("S1", companyID), TBase.eReadOptions.Active);
+            Assert.Equal("1 Mill Lane", site.Line1);
+            Assert.Equal("Yard", site.Description);
+            Assert.Equal(0, TCompany.GetIDForCompanyName("Nobody " + tag));
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using Garrora.Data;
+using Xunit;
+
+namespace Garrora.Tests
+{
+    [Collection("Database")]
+    public class FGasTests
+    {
+        public FGasTests(NewDatabase db)
+        {
+        }
+
+        [Fact]
+        public void CylinderIsListedUntilItIsDeleted()
+        {
+            string serial = "CYL-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            TCylinder cylinder = new TCylinder();
+            cylinder.Add();
+            cylinder.SerialNumber = serial;
+            cylinder.SupplyDate = DateTime.Today;
+            cylinder.CapacityKG = 9.5m;
+            cylinder.Update();
+
+            Assert.Contains(TCylinder.GetList(), o => o.SerialNumber == serial && o.CapacityKG == 9.5m);
+            cylinder.Delete();
+            Assert.DoesNotContain(TCylinder.GetList(), o => o.SerialNumber == serial);
+        }
+    }
+}
