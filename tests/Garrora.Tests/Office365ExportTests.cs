@@ -25,6 +25,7 @@ namespace Garrora.Tests
             new Server().ExportToMSGraph(TUser.GetList().First(), r => result = r, true);
 
             Assert.NotNull(result);
+            Assert.True(result.Exception == null, result.Exception?.ToString());
             Assert.Null(Sql.ExecuteGetFirstValue(Sql.Format("select ID from {0} where [ID] = {1}", TMSGraphCalendarUpload.DatabaseTableName, upload.ID)));
         }
     }
