@@ -1,5 +1,9 @@
+using Core.Licensing;
+using Garrora;
 using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.CertificateCore;
+using Garrora.Data;
+using Garrora.Utilities;
 using System;
 using System.Windows.Forms;
 
@@ -12,11 +16,15 @@ namespace ElectricalDesigner
         /// </summary>
         public const string DEFAULT_BORAD_NAME = "DB{0}";
 
+        /// <summary>
+        /// Hosts may pass the mode as a number (AppShell.Invoke): 008's DB Designer menu opens 2,
+        /// the library.
+        /// </summary>
         public enum eOpenMode
         {
-            Library,
             Certificate,
-            ConstructFromCert
+            ConstructFromCert,
+            Library
         }
 
         /// <summary>
@@ -33,13 +41,59 @@ namespace ElectricalDesigner
         }
 
         /// <summary>
-        /// Started on its own, the designer works on a new library project.
+        /// Started on its own, the designer works on a new library project, once it has connected
+        /// as the certificate program does before it opens the designer (its hosts set
+        /// ConnectionSet).
         /// </summary>
         [STAThread]
         public static void Main(string[] args)
         {
             TfrmMain.PreLoad();
-            Application.Run(new TfrmMain(new OpenModeMetaData() { OpenMode = eOpenMode.Library }));
+            OpenModeMetaData openMode = new OpenModeMetaData() { OpenMode = eOpenMode.Library };
+            openMode.ConnectionSet = SetConnection();
+            if (openMode.ConnectionSet)
+            {
+                Application.Run(new TfrmMain(openMode));
+            }
+        }
+
+        /// <summary>
+        /// The first v4 connection of config.xml, the database checked, and Init.Initalize with the
+        /// activation of config.xml; with no activation key, the certificate program's own: 5
+        /// licences of CertMatePlus. A problem is shown and gives false.
+        /// </summary>
+        private static bool SetConnection()
+        {
+            try
+            {
+                Activation activation;
+                try
+                {
+                    activation = new Activation();
+                }
+                catch (global::Core.Licensing.Exceptions.ActivationException e) when (e.Error == Activation.Errors.eNoActivationKey)
+                {
+                    activation = new Activation(string.Empty) { MajorFlavour = global::Core.eMajorFlavour.CertMatePlus, Licences = 5, MinorFlavour = global::Core.eMinorFlavour.CertMatePlus };
+                }
+
+                string connection = TDbConfig.KnownConnectionSpecs(true)[0];
+                TContext.Current.DbConfig.CurrentConnectionSpec = connection;
+                global::Core.Db.Errors status = Db.Exsists(connection);
+                if (status != global::Core.Db.Errors.NoErrors)
+                {
+                    MessageBox.Show(string.Format("Cannot connect to the database [{0}]: {1}\n\n{2}", connection, status, Db.ErrorMessage), "Garrora Board Designer");
+                    return false;
+                }
+
+                TBase.SetUserInfo(new TUserInfo());
+                TVersionInfo version = new TVersionInfo();
+                return Init.Initalize(activation, activation.MajorFlavour, activation.MinorFlavour, eDatabaseTypeRequired.StandardApplication, version.Detailed(), version.Bits, null, null);
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(e.Message, "Garrora Board Designer");
+                return false;
+            }
         }
     }
 }

@@ -217,7 +217,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
             var temp = RowProperties.Find(o => o.PropertyName == property);
             if (temp != null)
             {
-                temp.setValue(value, disableRaiseChange);
+                temp.setValue(value, !disableRaiseChange);
             }
         }
 
