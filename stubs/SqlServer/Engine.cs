@@ -54,6 +54,40 @@ namespace SqlServerStandIn
             File.Delete(PathOf(name) + "-journal");
         }
 
+        /// <summary>A file named by BACKUP or RESTORE, on this machine: backslashes are folder
+        /// separators, as the client's Windows paths have them.</summary>
+        public static string DiskFile(string file)
+        {
+            return Path.DirectorySeparatorChar == '/' ? file.Replace('\\', '/') : file;
+        }
+
+        /// <summary>BACKUP (the database's file copied to the disk file) and RESTORE (the disk file
+        /// copied back over the database), page by page through SQLite's online backup, so
+        /// connections open on the database see the copy.</summary>
+        public static void Copy(string from, string to, string database, bool restore)
+        {
+            if (!restore && !Exists(database))
+                throw new SqlError(911, "Database '" + Clean(database) + "' does not exist. Make sure that the name is entered correctly.");
+            if (restore && !File.Exists(from))
+                throw new SqlError(3201, "Cannot open backup device '" + from + "'. Operating system error 2(The system cannot find the file specified.).");
+            try
+            {
+                if (!restore && File.Exists(to))
+                    File.Delete(to);
+                using (SqliteConnection source = new SqliteConnection("Data Source=" + from + ";Mode=ReadOnly;Pooling=False"))
+                using (SqliteConnection target = new SqliteConnection("Data Source=" + to + ";Pooling=False;Default Timeout=60"))
+                {
+                    source.Open();
+                    target.Open();
+                    source.BackupDatabase(target);
+                }
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is SqliteException)
+            {
+                throw new SqlError(restore ? 3013 : 3201, (restore ? "RESTORE DATABASE" : "BACKUP DATABASE") + " is terminating abnormally: " + e.Message);
+            }
+        }
+
         public static List<string> List()
         {
             List<string> names = new List<string> { "master" };
@@ -271,6 +305,20 @@ namespace SqlServerStandIn
                 case StatementKind.IndexData:
                     results.Add(new StatementResult { Set = IndexData() });
                     return;
+                case StatementKind.Backup:
+                    if (inTransaction)
+                        throw new SqlError(3021, "Cannot perform a backup or restore operation within a transaction.");
+                    Databases.Copy(Databases.PathOf(s.Name), Databases.DiskFile(s.Definition), s.Name, false);
+                    results.Add(new StatementResult());
+                    return;
+                case StatementKind.Restore:
+                    if (inTransaction)
+                        throw new SqlError(3021, "Cannot perform a backup or restore operation within a transaction.");
+                    if (Databases.Clean(s.Name).Equals(Database, StringComparison.OrdinalIgnoreCase))
+                        throw new SqlError(3102, "RESTORE cannot process database '" + s.Name + "' because it is in use by this session.");
+                    Databases.Copy(Databases.DiskFile(s.Definition), Databases.PathOf(s.Name), s.Name, true);
+                    results.Add(new StatementResult());
+                    return;
             }
 
             if (s.NeedsCatalog)
@@ -426,6 +474,24 @@ namespace SqlServerStandIn
                 string inner = Convert.ToString(Query("SELECT " + args[0]).Rows[0][0]);
                 foreach (List<Tok> statement in Translator.Split(inner))
                     Run(statement, results);
+                return;
+            }
+            if (s.Name.Equals("xp_msver", StringComparison.OrdinalIgnoreCase))
+            {
+                // The server's properties, one row each, or those the arguments name.
+                ResultSet set = new ResultSet();
+                set.Columns.Add(new Column { Name = "Index", Type = ColType.Int });
+                set.Columns.Add(new Column { Name = "Name", Type = ColType.NVarChar, Length = 128 });
+                set.Columns.Add(new Column { Name = "Internal_Value", Type = ColType.Int });
+                set.Columns.Add(new Column { Name = "Character_Value", Type = ColType.NVarChar, Length = 256 });
+                string[] names = { "ProductName", "ProductVersion", "Language", "Platform", "FileDescription", "ProcessorCount" };
+                string[] values = { "Microsoft SQL Server", Convert.ToString(Query("SELECT mssql_serverproperty('ProductVersion')").Rows[0][0]), "English (United Kingdom)",
+                    "NT x64", "SQL Server stand-in on SQLite", Environment.ProcessorCount.ToString(CultureInfo.InvariantCulture) };
+                List<string> wanted = args.Select(a => Convert.ToString(Query("SELECT " + a).Rows[0][0])).ToList();
+                for (int i = 0; i < names.Length; i++)
+                    if (wanted.Count == 0 || wanted.Any(n => n.Equals(names[i], StringComparison.OrdinalIgnoreCase)))
+                        set.Rows.Add(new object[] { i + 1, names[i], i == 5 ? (object)Environment.ProcessorCount : null, values[i] });
+                results.Add(new StatementResult { Set = set });
                 return;
             }
             if (s.Name.Equals("sp_updatestats", StringComparison.OrdinalIgnoreCase))
