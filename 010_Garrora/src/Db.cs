@@ -101,7 +101,7 @@ namespace Garrora
     /// <returns>Db error type</returns>
     public static Core.Db.Errors QuickExsists(string connection, int timeout, bool createTemporaryConnectionOnly)
     {
-      Core.Db.Errors res = Core.Db.Errors.None;
+      Core.Db.Errors res = Core.Db.Errors.CheckInProgress;
 
 
       TContext.TContextInfo con;
@@ -201,9 +201,9 @@ namespace Garrora
           break;
       }
       // The extra 500 ms gives a thread that has just finished time to store its result. A value
-      // still at None is reported as Timeout.
+      // still in progress is reported as Timeout.
       System.Threading.Thread.Sleep(500);
-      if (res == Core.Db.Errors.None)
+      if (res == Core.Db.Errors.CheckInProgress)
         res = Core.Db.Errors.Timeout;
 
       return res;
@@ -217,7 +217,7 @@ namespace Garrora
     /// <returns></returns>
     public static Core.Db.Errors QuickExsistsNONTHREADED(string connection, int timeout)
     {
-      Core.Db.Errors res = Core.Db.Errors.None;
+      Core.Db.Errors res = Core.Db.Errors.CheckInProgress;
 
       TContext.TContextInfo con = TContext.FindByConnectionSpecName(connection);
       if (con == null)
@@ -249,7 +249,7 @@ namespace Garrora
         _connection.Close();
         _connection = null;
       }
-      if (res == Core.Db.Errors.None)
+      if (res == Core.Db.Errors.CheckInProgress)
         res = Core.Db.Errors.Timeout;
 
       return res;
