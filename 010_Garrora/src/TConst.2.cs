@@ -59,6 +59,11 @@ namespace Garrora
 					flavoursToAdd.TryAdd(cUtils.Flavour(eMajorFlavour.GarroraPortalCertification, eMinorFlavour.Generic), new FlavourInfo("Certification_Generic", 24));
 					flavoursToAdd.TryAdd(cUtils.Flavour(eMajorFlavour.GarroraPortalCertification, eMinorFlavour.ELLATRA), new FlavourInfo("Certification_ELLATRA", 25));
 					flavoursToAdd.TryAdd(cUtils.Flavour(eMajorFlavour.GarroraPortalCertification, eMinorFlavour.GasMark), new FlavourInfo("Certification_GarroraGas", 26));
+					// The regional editions that flavour.hash names (AppFlavourHelper), which the
+					// certificate program runs as when it has no activation.
+					flavoursToAdd.TryAdd(cUtils.Flavour(eMajorFlavour.GarroraPortalCertification, eMinorFlavour.UNITED_KINGDOM_WI_ENGLAND_SOUTH), new FlavourInfo("Certification_UNITED_KINGDOM_WI_ENGLAND_SOUTH", 34));
+					flavoursToAdd.TryAdd(cUtils.Flavour(eMajorFlavour.GarroraPortalCertification, eMinorFlavour.UNITED_KINGDOM_WI_ENGLAND_NORTH), new FlavourInfo("Certification_UNITED_KINGDOM_WI_ENGLAND_NORTH", 35));
+					flavoursToAdd.TryAdd(cUtils.Flavour(eMajorFlavour.GarroraPortalCertification, eMinorFlavour.UNITED_KINGDOM_WI_ENGLAND_CUMBRIA), new FlavourInfo("Certification_UNITED_KINGDOM_WI_ENGLAND_CUMBRIA", 36));
 					flavoursToAdd.TryAdd(cUtils.Flavour(eMajorFlavour.Tablet, eMinorFlavour.TabletCertificationGeneric), new FlavourInfo("Tablet Certification_Generic", 27));
 					flavoursToAdd.TryAdd(cUtils.Flavour(eMajorFlavour.Tablet, eMinorFlavour.TabletCertificationEllaTra), new FlavourInfo("Tablet Certification_ELLATRA", 28));
 					flavoursToAdd.TryAdd(cUtils.Flavour(eMajorFlavour.Tablet, eMinorFlavour.TabletCertificationGas), new FlavourInfo("Tablet Certification_GarroraGas", 29));

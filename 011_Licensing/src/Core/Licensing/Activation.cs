@@ -62,29 +62,9 @@ namespace Core.Licensing
             /// </summary>
             eNone,
             /// <summary>
-            /// No product code is stored in the config file
-            /// </summary>
-            eNoActivationKey,
-            /// <summary>
-            /// The config file that holds the product code is missing
-            /// </summary>
-            eMissingConfigFile,
-            /// <summary>
-            /// The config file that holds the product code cannot be read
-            /// </summary>
-            eInvalidConfigFile,
-            /// <summary>
-            /// The config file is missing
-            /// </summary>
-            NoConfigFile,
-            /// <summary>
             /// The config file is not valid
             /// </summary>
             InvalidConfigFile,
-            /// <summary>
-            /// The stored activation data is corrupt
-            /// </summary>
-            Corrupt,
             /// <summary>
             /// The caller's own reason, given in the message
             /// </summary>
@@ -100,7 +80,23 @@ namespace Core.Licensing
             /// <summary>
             /// The serial number was not found
             /// </summary>
-            serialNumberNotFound
+            serialNumberNotFound,
+            // The names the loaders test for the same errors: one value each, as their catch
+            // blocks show (the config file's messages, the no-key fallback).
+            /// <summary>
+            /// No product code is stored in the config file
+            /// </summary>
+            eNoActivationKey = NoActivationInfoSupplied,
+            /// <summary>
+            /// The config file that holds the product code is missing
+            /// </summary>
+            eMissingConfigFile = CannotFindFile,
+            NoConfigFile = CannotFindFile,
+            /// <summary>
+            /// The config file that holds the product code is not well formed: its data is invalid
+            /// </summary>
+            eInvalidConfigFile = InvalidXML,
+            Corrupt = InvalidXML
         }
     }
 
