@@ -441,7 +441,8 @@ namespace Garrora
 
         /// <summary>
         /// The privileges of the Remote (2016) screens. TConst.cs casts them to ePriv into one list
-        /// of privileges, so they are numbered from 1000, clear of every ePriv member.
+        /// of privileges, so they are numbered from 1000, clear of every ePriv member, except the
+        /// certificate program's, which are the ePriv members they mean.
         /// </summary>
         public enum PrivClassRemote2PrivilegeID
         {
@@ -556,31 +557,33 @@ namespace Garrora
             CanViewFGasSiteAndSystemLogs,
             CanAddSystemsToJobs,
             CanViewEquipmentDocuments,
-            CanViewCertificationFieldMode,
-            CanViewCertificationOfficeMode,
-            CanConfigureCertificationFieldMode,
-            CanCreateCertification,
-            CanOutputCertification,
-            CanCompleteCertification,
-            CanEditCompleteCertification,
-            CanVoidCertification,
-            CanUnvoidCertification,
-            CanCreateCertificationTemplates,
-            CanAssignCertificationNumbers,
-            CanDownloadCertificationNumbers,
-            CanSyncCertification,
             CanAcceptReceivedCertification,
-            CanCreateCertificationReminders,
-            CanEditCertificationReminders,
-            CanDeleteCertificationReminders,
-            CanAccessAddressBook,
-            CanEditAddressBook,
-            CanChangePasswordsCertification,
-            CanViewDefaultSettingsCertification,
-            CanEditStaffDetailsCertification,
-            CanAccessNetworkSettingsCertification,
-            CanApplyJobNumbersToCertificates,
-            ForceApplyJobNumberBeforeUpload,
+            // The certificate program's privileges: the ePriv members that it checks (CertCanUseOffice,
+            // CertCanUseTablet, ...), registered under these names.
+            CanViewCertificationFieldMode = (int)ePriv.CertCanUseTablet,
+            CanViewCertificationOfficeMode = (int)ePriv.CertCanUseOffice,
+            CanConfigureCertificationFieldMode = (int)ePriv.CertCanConfigureTablet,
+            CanCreateCertification = (int)ePriv.CanCreateCertificates,
+            CanOutputCertification = (int)ePriv.CanOutputCertificates,
+            CanCompleteCertification = (int)ePriv.CanCompleteCertificates,
+            CanEditCompleteCertification = (int)ePriv.CanEditCompleteCertificates,
+            CanVoidCertification = (int)ePriv.CanVoidCertificates,
+            CanUnvoidCertification = (int)ePriv.CanUnvoidCertificates,
+            CanCreateCertificationTemplates = (int)ePriv.CanCreateCertificateTemplates,
+            CanAssignCertificationNumbers = (int)ePriv.CanAssignCertificateNumbers,
+            CanDownloadCertificationNumbers = (int)ePriv.CanDownloadCertificateNumbers,
+            CanSyncCertification = (int)ePriv.CanSyncCertificates,
+            CanCreateCertificationReminders = (int)ePriv.CanCreateRemindersCertificate,
+            CanEditCertificationReminders = (int)ePriv.CanEditRemindersCertificate,
+            CanDeleteCertificationReminders = (int)ePriv.CanDeleteRemindersCertificate,
+            CanAccessAddressBook = (int)ePriv.CanViewAddresses,
+            CanEditAddressBook = (int)ePriv.CanEditAddresses,
+            CanChangePasswordsCertification = (int)ePriv.CertCanChangePasswords,
+            CanViewDefaultSettingsCertification = (int)ePriv.CertCanViewDefaultSettings,
+            CanEditStaffDetailsCertification = (int)ePriv.CanEditStaff,
+            CanAccessNetworkSettingsCertification = (int)ePriv.CanAccessNetworkSettings,
+            CanApplyJobNumbersToCertificates = (int)ePriv.CertCanApplyJobNumberToCertificate,
+            ForceApplyJobNumberBeforeUpload = (int)ePriv.CertForceApplyJobNumberToCertificate,
         }
 
         /// <summary>
