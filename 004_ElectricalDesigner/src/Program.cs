@@ -54,13 +54,15 @@ namespace ElectricalDesigner
             if (openMode.ConnectionSet)
             {
                 Application.Run(new TfrmMain(openMode));
+                Init.Exit();
             }
         }
 
         /// <summary>
-        /// The first v4 connection of config.xml, the database checked, and Init.Initalize with the
-        /// activation of config.xml; with no activation key, the certificate program's own: 5
-        /// licences of CertMatePlus. A problem is shown and gives false.
+        /// The first v4 connection of config.xml, the database checked (a missing one is made on the
+        /// user's word, with the connection's login), and Init.Initalize with the activation of
+        /// config.xml; with no activation key, the certificate program's own: 5 licences of
+        /// CertMatePlus. A problem is shown and gives false.
         /// </summary>
         private static bool SetConnection()
         {
@@ -79,6 +81,12 @@ namespace ElectricalDesigner
                 string connection = TDbConfig.KnownConnectionSpecs(true)[0];
                 TContext.Current.DbConfig.CurrentConnectionSpec = connection;
                 global::Core.Db.Errors status = Db.Exsists(connection);
+                if (status == global::Core.Db.Errors.DatabaseDoesNotExsist && MessageBox.Show(string.Format("Cannot find the database of [{0}]. Create it?", connection),
+                    "Garrora Board Designer", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                {
+                    status = Db.CreateDb(eDatabaseTypeRequired.StandardApplication, activation.MajorFlavour, activation.MinorFlavour, connection,
+                        TContext.Current.DbConfig.User, TContext.Current.DbConfig.Password, false, true, false, false, null);
+                }
                 if (status != global::Core.Db.Errors.NoErrors)
                 {
                     MessageBox.Show(string.Format("Cannot connect to the database [{0}]: {1}\n\n{2}", connection, status, Db.ErrorMessage), "Garrora Board Designer");

@@ -89,5 +89,22 @@ namespace ElectricalDesigner.Tests
             Assert.Empty(opened.BoardPurgatory);
             AssertSameDrawing(opened);
         }
+
+        [Fact]
+        public void ABoardRowChangedInTheMapRaisesTheMapsChangeUnlessDisabled()
+        {
+            PropertyMap map = new PropertyMap();
+            map.PropertiesValues.Add(new GarroraProperty(JSystem.BOARDS_PROPERTY, NewProject().SaveToMap(null, null)));
+            map.HookEvents();
+            List<GarroraProperty> raised = new List<GarroraProperty>();
+            map.OnCertificatePropertyChanged += p => raised.Add(p);
+            GarroraListRow board = ((List<GarroraListRow>)map.FindProperty(JSystem.BOARDS_PROPERTY).Value)[0];
+
+            board.SetPropertyValue("Designation", "DB9", true);
+            Assert.Empty(raised);
+            // As 008's board designer renames a board.
+            board.SetPropertyValue("Designation", "DB7", false);
+            Assert.Equal("DB7", Assert.Single(raised).getValue());
+        }
     }
 }

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using ElectricalDesigner.Core.Project;
+using Garrora;
+using Garrora.CertificateBuilder.Core.CertificateCore;
+using Garrora.Data;
+using Xunit;
+
+namespace ElectricalDesigner.Tests
+{
+    /// <summary>
+    /// The designer started on its own (Program.Main), on a database of the SQL Server stand-in
+    /// (127.0.0.1, port $GARRORA_SQL_PORT, started by tools/test) named by config.xml beside it.
+    /// </summary>
+    public class DesignerStartTests
+    {
+        [Fact]
+        public void StartedAloneItOpensTheMainWindowWithTheLibraryOfItsDatabase()
+        {
+            string port = Environment.GetEnvironmentVariable("GARRORA_SQL_PORT") ?? "14330";
+            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml");
+            string shipped = File.Exists(config) ? File.ReadAllText(config) : null;
+            File.WriteAllText(config, "<GarroraConfig><Connections><Connection Name=\"Designer\"><DatabaseType>SQLServer</DatabaseType>" +
+                "<User>sa</User><Password>stand-in</Password><Database>Designer" + Guid.NewGuid().ToString("N").Substring(0, 8) + "</Database>" +
+                "<Server>127.0.0.1," + port + "</Server></Connection></Connections></GarroraConfig>");
+            try
+            {
+                // The database made and a project saved in its library beforehand, as TfrmMain saves it.
+                TDbConfig.LoadConfig(true);
+                TContext.Current.DbConfig.CurrentConnectionSpec = "Designer";
+                Assert.Equal(global::Core.Db.Errors.NoErrors, Db.CreateDb(eDatabaseTypeRequired.StandardApplication, global::Core.eMajorFlavour.NoFlavour,
+                    global::Core.eMinorFlavour.NoFlavour, "Designer", "sa", "stand-in", false, true, false, false, null));
+                TConst.GARRORA4_INIT_RUN = true;
+                TAuxiliaryData saved = new TAuxiliaryData()
+                {
+                    Description = "Unit 4 boards",
+                    DataType = TAuxiliaryData.eAuxiliaryDataType.DistributionBoardElectricalDesigner,
+                    Data = ASCIIEncoding.ASCII.GetString(new Project() { Title = "Unit 4 boards" }.Save())
+                };
+                saved.Add();
+                saved.Update();
+                TConst.GARRORA4_INIT_RUN = false;
+
+                Thread ui = new Thread(() => Program.Main(new string[0])) { IsBackground = true };
+                ui.SetApartmentState(ApartmentState.STA);
+                ui.Start();
+
+                // The start shows the main window and, over it, the library to open from.
+                TfrmOpenLibraryItem library = WaitFor<TfrmOpenLibraryItem>();
+                Form main = Application.OpenForms.OfType<TfrmMain>().FirstOrDefault();
+                string[] listed = (string[])library.Invoke(new Func<string[]>(() =>
+                    library.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray()));
+                bool mainShown = main != null && (bool)main.Invoke(new Func<bool>(() => main.Visible));
+                library.Invoke(new Action(() => { library.DialogResult = DialogResult.Cancel; main?.Close(); }));
+                Assert.True(ui.Join(30000));
+
+                Assert.True(mainShown);
+                Assert.Equal(new[] { "Unit 4 boards" }, listed);
+                Assert.True(TConst.GARRORA4_INIT_RUN);
+            }
+            finally
+            {
+                if (shipped == null)
+                    File.Delete(config);
+                else
+                    File.WriteAllText(config, shipped);
+            }
+        }
+
+        /// <summary>
+        /// The open form of type T, once the program shows it; what is shown instead (a message box)
+        /// fails the test with its title.
+        /// </summary>
+        private static T WaitFor<T>() where T : Form
+        {
+            for (int i = 0; i < 1200; i++)
+            {
+                try
+                {
+                    T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+                    if (form != null && form.IsHandleCreated)
+                        return form;
+                }
+                catch (InvalidOperationException)
+                {
+                    // the list of open forms changed while it was read
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException(typeof(T).Name + " not shown; open: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " \"" + f.Text + "\"")));
+        }
+    }
+}
