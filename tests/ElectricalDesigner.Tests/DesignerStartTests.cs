@@ -55,7 +55,10 @@ namespace ElectricalDesigner.Tests
                 string[] listed = (string[])library.Invoke(new Func<string[]>(() =>
                     library.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray()));
                 bool mainShown = main != null && (bool)main.Invoke(new Func<bool>(() => main.Visible));
-                library.Invoke(new Action(() => { library.DialogResult = DialogResult.Cancel; main?.Close(); }));
+                library.Invoke(new Action(() => library.DialogResult = DialogResult.Cancel));
+                // Closed once its start is over, with the toolbox shown.
+                TfrmToolBox toolbox = WaitFor<TfrmToolBox>();
+                toolbox.Invoke(new Action(() => main?.Close()));
                 Assert.True(ui.Join(30000));
 
                 Assert.True(mainShown);
@@ -82,7 +85,7 @@ namespace ElectricalDesigner.Tests
                 try
                 {
                     T form = Application.OpenForms.OfType<T>().FirstOrDefault();
-                    if (form != null && form.IsHandleCreated)
+                    if (form != null && form.IsHandleCreated && form.Visible)
                         return form;
                 }
                 catch (InvalidOperationException)
