@@ -117,6 +117,10 @@ namespace SqlServerStandIn
             Function(c, "mssql_spid", a => (long)spid);
             Function(c, "mssql_trancount", a => inTransaction ? 1L : 0L);
             Function(c, "mssql_version", a => "Microsoft SQL Server 2016 (stand-in on SQLite " + SQLitePCL.raw.sqlite3_libversion().utf8_to_string() + ")");
+            // Every login of the stand-in may do everything: it holds each fixed server role.
+            Function(c, "mssql_is_srvrolemember", a => IsNull(a[0]) ? null
+                : new[] { "sysadmin", "serveradmin", "securityadmin", "processadmin", "setupadmin", "bulkadmin", "diskadmin", "dbcreator", "public" }
+                    .Contains(Str(a[0]).ToLowerInvariant()) ? (object)1L : null);
             Function(c, "mssql_serverproperty", a =>
             {
                 switch ((Str(a[0]) ?? "").ToLowerInvariant())

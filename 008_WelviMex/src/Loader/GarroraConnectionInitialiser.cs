@@ -77,15 +77,16 @@ namespace Garrora.Loader
                         result.OK = true;
                         break;
 
-                    // The database is not there: create it, restore one, or stop.
+                    // The database is not there (SQL Server's 4060 and a missing Access file
+                    // included): create it, restore one, or stop.
                     case Errors.DatabaseDoesNotExsist:
-                    case Errors.CantOpenDatabase:
                         MissingDatabase(connection, major, minor, autoEnterRestoreMode, createSilently, result);
                         break;
 
-                    // The server does not answer: another connection may.
+                    // The server does not answer ("Cannot see database"): another connection may.
                     case Errors.Timeout:
                     case Errors.NotAccessible:
+                    case Errors.CantOpenDatabase:
                         var select = new SelectDatabaseEventArgs { Connections = TDbConfig.KnownConnectionSpecs(true) };
                         if (OnSelectDatabase != null)
                             OnSelectDatabase(select);
