@@ -117,6 +117,11 @@ namespace SqlServerStandIn
             Function(c, "mssql_spid", a => (long)spid);
             Function(c, "mssql_trancount", a => inTransaction ? 1L : 0L);
             Function(c, "mssql_version", a => "Microsoft SQL Server 2016 (stand-in on SQLite " + SQLitePCL.raw.sqlite3_libversion().utf8_to_string() + ")");
+            // The stand-in takes every login name with any password, so every login (and every
+            // database user, SUSER_ID and USER_ID) exists: its id is 1 for sa, else one that
+            // follows from its name.
+            Function(c, "mssql_suser_id", a => a.Length == 0 || IsNull(a[0]) || Str(a[0]).Equals("sa", StringComparison.OrdinalIgnoreCase) ? 1L
+                : 256L + (Str(a[0]).ToLowerInvariant().Aggregate(17L, (h, ch) => (h * 31 + ch) % 1000000007L)));
             // Every login of the stand-in may do everything: it holds each fixed server role.
             Function(c, "mssql_is_srvrolemember", a => IsNull(a[0]) ? null
                 : new[] { "sysadmin", "serveradmin", "securityadmin", "processadmin", "setupadmin", "bulkadmin", "diskadmin", "dbcreator", "public" }

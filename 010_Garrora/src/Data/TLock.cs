@@ -203,7 +203,7 @@ namespace Garrora.Data
             try
             {
                 
-                dbc = TSuperBase.GetListStart(sqlText, null, null);
+                dbc = TSuperBase.GetListStart(sqlText, null, TContext.Current.DbConfig);
 
                 // An empty list is returned when no reader could be opened. The finally block
                 // still ends the list.
