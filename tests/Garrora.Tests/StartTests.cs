@@ -55,7 +55,9 @@ namespace Garrora.Tests
         /// <summary>
         /// GarroraConnectionInitialiser.InitaliseConnection(createSilently) on a connection whose
         /// database is missing: Db.Exsists says it does not exist (SQL Server's 4060), Db.CreateDb
-        /// makes it and Init.Initalize starts on it under the no-key flavour.
+        /// makes it and Init.Initalize starts on it under the no-key flavour. The administrator
+        /// password is given, as the initialiser asks for it (OnGetPassword): createSilently's
+        /// empty one means Windows authentication, which Mono's SqlClient can't do.
         /// </summary>
         [Fact]
         public void AMissingDatabaseIsCreatedAndInitialised()
@@ -73,11 +75,6 @@ namespace Garrora.Tests
                 Core.Db.Errors created = Db.CreateDb(eDatabaseTypeRequired.StandardApplication, demo.MajorFlavour, demo.MinorFlavour, connection, "sa", "stand-in", false, true, false, false, null);
                 Assert.True(created == Core.Db.Errors.NoErrors, created + ": " + Db.ErrorMessage);
 
-                // Init.Initalize may create a SQL login and mail its alert: the system mail
-                // server is this machine, where nothing listens, so the mail fails as the code
-                // handles it.
-                Settings.SMTP_FOR_INTERNAL_USE_ONLY.MailServer = "127.0.0.1";
-                Settings.SMTP_FOR_INTERNAL_USE_ONLY.ServerPort = 18039;
                 TBase.SetUserInfo(new TUserInfo());
                 Assert.True(Init.Initalize(demo, demo.MajorFlavour, demo.MinorFlavour, eDatabaseTypeRequired.StandardApplication, "1.0.0.0", 64,
                     (v, pass, message, extra) => { }, results => { }));
@@ -92,7 +89,7 @@ namespace Garrora.Tests
 
         /// <summary>
         /// The staff screen's "add office user" (CStaffListModel.AddContact, CStaffModel's
-        /// IsOfficeModeUser and Save) and the log-in window's list (LoginWindow.RefreshUsers).
+        /// IsOfficeModeUser and Save) and the start's log-in page's list (SplashScreen.Login).
         /// </summary>
         [Fact]
         public void AStaffMemberMadeAnOfficeUserIsListedAtLogIn()
