@@ -3641,7 +3641,7 @@ namespace Garrora
                         {
                             if (Sql.ExecuteSQLGetIntList(Sql.Format("Select ID From {0} Where PropertyName = '{1}' and TargetToText = '{2}' {!dad}", TPropertyChange.DatabaseTableName, "IsOverdue", true.ToString()), false).Count > 0)
                             {
-                                var overdueChange = TBase.GetList<TInvoice>(Sql.Format("Select * From {0} Where DateModified >= {1} and DueByDate < {2} and Paid = {3} and PostedAccounts = {4}", TInvoice.DatabaseTableName, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(OverdueLastChecked), TContext.Current.DbConfig.CurrDb.FormatDateAndTime(DateTime.Now), TContext.Current.DbConfig.CurrDb.DatabaseFalse, TContext.Current.DbConfig.CurrDb.DatabaseFalse));
+                                var overdueChange = TBase.GetList<TInvoice>(Sql.Format("Select * From {0} Where DateModified >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(OverdueLastChecked) + " and DueByDate < " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(DateTime.Now) + " and Paid = {1} and PostedAccounts = {2}", TInvoice.DatabaseTableName, TContext.Current.DbConfig.CurrDb.DatabaseFalse, TContext.Current.DbConfig.CurrDb.DatabaseFalse));
                                 if (overdueChange.Count > 0)
                                 {
                                     foreach (TInvoice invoice in overdueChange)

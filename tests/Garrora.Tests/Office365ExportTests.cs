@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Garrora.Data;
 using Xunit;
@@ -12,7 +13,7 @@ namespace Garrora.Tests
         }
 
         [Fact]
-        public void ExportPurgesArchivedCalendarUploadsOlderThanTheRetentionPeriod()
+        public void ExportReadsChangedJobsAndPurgesArchivedCalendarUploadsOlderThanTheRetentionPeriod()
         {
             Settings.MSGraph.ExportLegacyStatus = Settings.MSGraph.eExportLegacyStatus.Legacy;
             TMSGraphCalendarUpload upload = new TMSGraphCalendarUpload();
@@ -21,8 +22,27 @@ namespace Garrora.Tests
             upload.Archive();
             Sql.Execute(Sql.Format("update {0} set [DateModified] = DATEADD(year, -2, GETDATE()) where [ID] = {1}", TMSGraphCalendarUpload.DatabaseTableName, upload.ID));
 
+            // A calendar that takes jobs, and a job in the export window: the export reads its
+            // change dates.
+            TUser user = TUser.GetList().First();
+            TMSGraphTokenCalendar calendar = new TMSGraphTokenCalendar();
+            calendar.Add();
+            calendar.UserID = user.ID;
+            calendar.ExportJob = true;
+            calendar.Update();
+            TCompany company = new TCompany();
+            company.Add();
+            company.CompanyName = "Lantern Yard";
+            company.Update();
+            TJob job = new TJob();
+            job.Add();
+            job.CompanyID = company.ID;
+            job.StartDate = DateTime.Today.AddHours(9);
+            job.EndDate = DateTime.Today.AddHours(17);
+            job.Update();
+
             Server.MSGraphExportResult result = null;
-            new Server().ExportToMSGraph(TUser.GetList().First(), r => result = r, true);
+            new Server().ExportToMSGraph(user, r => result = r, true);
 
             Assert.NotNull(result);
             Assert.True(result.Exception == null, result.Exception?.ToString());
