@@ -489,7 +489,7 @@ namespace Garrora
                 {
                     // Delete any archived calendar uploads older than the retention period
                     DateTime yearAgo = System.DateTime.Now.AddDays(-MSGraphManager.DAYS_TO_KEEP_ARCHIVED_CALENDAR_UPLOADS);
-                    Sql.Execute(Sql.Format("DELETE FROM {0} WHERE [DateModified] < " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(yearAgo) + " {archived}", TMSGraphCalendarUpload.DatabaseTableName));
+                    Sql.Execute(Sql.Format("DELETE FROM {0} WHERE [DateModified] < {1} {archived}", TMSGraphCalendarUpload.DatabaseTableName, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(yearAgo)));
                 }
 
                 // The window runs from ExportMonthsBack months before today to ExportMonthsForward
@@ -3641,7 +3641,7 @@ namespace Garrora
                         {
                             if (Sql.ExecuteSQLGetIntList(Sql.Format("Select ID From {0} Where PropertyName = '{1}' and TargetToText = '{2}' {!dad}", TPropertyChange.DatabaseTableName, "IsOverdue", true.ToString()), false).Count > 0)
                             {
-                                var overdueChange = TBase.GetList<TInvoice>(Sql.Format("Select * From {0} Where DateModified >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(OverdueLastChecked) + " and DueByDate < " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(DateTime.Now) + " and Paid = {1} and PostedAccounts = {2}", TInvoice.DatabaseTableName, TContext.Current.DbConfig.CurrDb.DatabaseFalse, TContext.Current.DbConfig.CurrDb.DatabaseFalse));
+                                var overdueChange = TBase.GetList<TInvoice>(Sql.Format("Select * From {0} Where DateModified >= {1} and DueByDate < {2} and Paid = {3} and PostedAccounts = {4}", TInvoice.DatabaseTableName, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(OverdueLastChecked), TContext.Current.DbConfig.CurrDb.FormatDateAndTime(DateTime.Now), TContext.Current.DbConfig.CurrDb.DatabaseFalse, TContext.Current.DbConfig.CurrDb.DatabaseFalse));
                                 if (overdueChange.Count > 0)
                                 {
                                     foreach (TInvoice invoice in overdueChange)

@@ -54,10 +54,12 @@ namespace Garrora
         public override string DatabaseTrue { get { return "1"; } }
         public override string DatabaseFalse { get { return "0"; } }
 
-        // These forms are read the same whatever the server's language setting.
-        public override string FormatDate(DateTime value) { return "'" + value.ToString("yyyyMMdd") + "'"; }
-        public override string FormatDateAndTime(DateTime value) { return "'" + value.ToString("yyyy-MM-ddTHH:mm:ss") + "'"; }
-        public override string FormatDateAndTimeMs(DateTime value) { return "'" + value.ToString("yyyy-MM-ddTHH:mm:ss.fff") + "'"; }
+        // These forms are read the same whatever the server's language setting, and hold no quote:
+        // callers build them into the SQL text or hand them to Sql.Format as arguments, which
+        // doubles the quotes of a string argument.
+        public override string FormatDate(DateTime value) { return string.Format("DATETIMEFROMPARTS({0}, {1}, {2}, 0, 0, 0, 0)", value.Year, value.Month, value.Day); }
+        public override string FormatDateAndTime(DateTime value) { return string.Format("DATETIMEFROMPARTS({0}, {1}, {2}, {3}, {4}, {5}, 0)", value.Year, value.Month, value.Day, value.Hour, value.Minute, value.Second); }
+        public override string FormatDateAndTimeMs(DateTime value) { return string.Format("CAST(DATETIME2FROMPARTS({0}, {1}, {2}, {3}, {4}, {5}, {6}, 3) AS datetime)", value.Year, value.Month, value.Day, value.Hour, value.Minute, value.Second, value.Millisecond); }
 
         // The earliest value a SQL Server datetime column holds.
         public override DateTime MinDate() { return new DateTime(1753, 1, 1); }

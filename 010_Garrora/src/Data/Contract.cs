@@ -1093,7 +1093,7 @@ namespace Garrora.Data
             // SQL dialect.
             string s = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(minAddedDate);
             // Strictly later than minAddedDate, oldest first.
-            return GetList(Sql.Format("SELECT * FROM {0} WHERE Reason = '{1}' and DateAdded > " + s + " {!dad} ORDER BY DateAdded ASC", DatabaseTableName, reason));
+            return GetList(Sql.Format("SELECT * FROM {0} WHERE Reason = '{1}' and DateAdded > {2} {!dad} ORDER BY DateAdded ASC", DatabaseTableName, reason, s));
         }
 
         public static List<TLinkerAddress> GetList()

@@ -793,8 +793,8 @@ namespace Garrora.Data
         {
             string dbFromDate = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(fromDate);
             string dbToDate = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(toDate);
-            return (GetListSQL(Sql.Format("select * from {0} where [DateAdded] >= " + dbFromDate + " AND [DateAdded] <= " + dbToDate + " {!dad} order by [DateAdded] DESC",
-                DatabaseTableName)));
+            return (GetListSQL(Sql.Format("select * from {0} where [DateAdded] >= {1} AND [DateAdded] <= {2} {!dad} order by [DateAdded] DESC",
+                DatabaseTableName, dbFromDate, dbToDate)));
         }
 
         public static List<TAudit> GetList(string tableName, int tableid, string descLike)

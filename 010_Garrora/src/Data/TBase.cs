@@ -3728,7 +3728,7 @@ namespace Garrora.Data
 			string format = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(lastSyncDate);
 
 			T o = new T();
-			return GetList<T>(Sql.Format("SELECT * FROM {0} WHERE DateModified > " + format + " {!dad}", o._databaseTableName));
+			return GetList<T>(Sql.Format("SELECT * FROM {0} WHERE DateModified > {1} {!dad}", o._databaseTableName, format));
 		}
 
         public static List<T> GetList<T>(string sql) where T : TBase, new()

@@ -306,8 +306,9 @@ namespace Garrora.Data {
       // shared SyncVersionGUID and cleared SentToCloud flags so all of them are picked up by the
       // next sync.
       var query = Sql.Format(
-        "Update {0} Set DateModified = " + dateNow + ", VersionNumber = VersionNumber + 1, SyncVersionGUID = '{1}', SentToCloud = null, SentToCloudEngineers = null",
+        "Update {0} Set DateModified = {1}, VersionNumber = VersionNumber + 1, SyncVersionGUID = '{2}', SentToCloud = null, SentToCloudEngineers = null",
         DatabaseTableName,
+        dateNow,
         newGUID);
       // Any failure is swallowed, so callers cannot tell whether the update ran.
       try {

@@ -849,18 +849,19 @@ namespace Garrora.Data
         [Obsolete("Please use the one found in MContactSyncSingle.cs - Enhanced version for addresses")]
         public static void SetJobSyncCompleteDays(int days)
         {
-            // {0} is the day threshold used against CompleteDate.
-            string sql = "update ContactSync set Archived = {true}, DateModified = " + TContext.Current.DbConfig.CurrDb.FormatDateAndTimeMs(DateTime.Now) + " where id in ( ";
+            // {0} is the current time, written to DateModified, and {1} is the day threshold used
+            // against CompleteDate.
+            string sql = "update ContactSync set Archived = {true}, DateModified = {0} where id in ( ";
             sql += "select contactsync.ID from contactsync, Job ";
             sql += "where contactsync.ForeignTable = '[Job]' ";
             sql += "and contactsync.ForeignID = Job.ID ";
             sql += "and Job.complete = {true} ";
-            sql += "and Job.CompleteDate < GetDate()-{0} ";
+            sql += "and Job.CompleteDate < GetDate()-{1} ";
             sql += "and ContactSync.Archived = {false} ";
             sql += "and ContactSync.Deleted = {false} ";
             sql += "and ContactSync.__Draft = {false} ";
             sql += ") ";
-            Sql.Execute(Sql.Format(sql, days));
+            Sql.Execute(Sql.Format(sql, TContext.Current.DbConfig.CurrDb.FormatDateAndTimeMs(DateTime.Now), days));
         }
 
         /// <summary>
@@ -1025,8 +1026,8 @@ namespace Garrora.Data
         {
             // Rows archived and modified within the last 28 days are still returned, along with
             // unarchived rows changed since dt. dt must have a value, or .Value throws.
-            return GetList(Sql.Format("select * from {0} where [DateModified] > " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(dt.Value) + " "
-                + "and (archived = {false} or (archived = {true} and DateModified > GetDate()-28)) {!draft} And ForeignTable <> '<All>'", DatabaseTableName));
+            return GetList(Sql.Format("select * from {0} where [DateModified] > {1} "
+                + "and (archived = {false} or (archived = {true} and DateModified > GetDate()-28)) {!draft} And ForeignTable <> '<All>'", DatabaseTableName, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(dt.Value)));
         }
 
         /// <summary>
@@ -1038,15 +1039,16 @@ namespace Garrora.Data
         {
             string sql = "select ID from {0} where 1=1 ";
 
-            // ArchivedOnly ignores the date; otherwise dt must hold a value.
+            // ArchivedOnly ignores the date, but dt.Value is still read below, so dt must not be
+            // null.
             if (!ArchivedOnly)
-                sql += "and [DateModified] > " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(dt.Value) + " and (archived = {false} or (archived = {true} and DateModified > GetDate()-28)) ";
+                sql += "and [DateModified] > {1} and (archived = {false} or (archived = {true} and DateModified > GetDate()-28)) ";
             else
                 sql += "and archived = {true} ";
 
             sql += "{!draft} And ForeignTable <> '<All>'";
 
-            sql = Sql.Format(sql, DatabaseTableName);
+            sql = Sql.Format(sql, DatabaseTableName, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(dt.Value));
             return Sql.ExecuteSQLGetIntList(sql, false);
         }
 
@@ -1058,7 +1060,7 @@ namespace Garrora.Data
         {
             // The last-sync setting must hold a value, or .Value throws.
             DateTime? dt = Settings.Skynet.Garrora4.LastTContactSyncSync;
-            return GetList(Sql.Format("select * from {0} where [DateModified] > " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(dt.Value) + " {!draft} ", DatabaseTableName));
+            return GetList(Sql.Format("select * from {0} where [DateModified] > {1} {!draft} ", DatabaseTableName, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(dt.Value)));
         }
 
         /// <summary>

@@ -1793,7 +1793,7 @@ namespace Garrora.Data
         public static List<TContract> GetListEndDate(DateTime EndStart, DateTime EndEnd) {
             string s = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(EndStart);
             string e = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(EndEnd);
-            return GetList(Sql.Format("SELECT * FROM {0} WHERE [EndDate] >= " + s + " AND [EndDate] <= " + e + " and ([Contract].[IsTemplate]={false} or [Contract].[IsTemplate] is NULL) {!dad}", DatabaseTableName));
+            return GetList(Sql.Format("SELECT * FROM {0} WHERE [EndDate] >= {1} AND [EndDate] <= {2} and ([Contract].[IsTemplate]={false} or [Contract].[IsTemplate] is NULL) {!dad}", DatabaseTableName, s, e));
         }
 
         // Getlist based on company between dates

@@ -3611,8 +3611,8 @@ namespace Garrora.Data
             return GetListSQL(
                               Sql.Format(
                               "SELECT {0}.* FROM {0} INNER JOIN {1} ON {1}.[ID]={0}.[JobID] " +
-                              "WHERE ([ItemDate] BETWEEN " + fromDateStr + " AND " + toDateStr + ") AND [ItemType]='TIME' " + templateCondition + " " + itemCondition + " ",
-                              DatabaseTableName, TJob.DatabaseTableName));
+                              "WHERE ([ItemDate] BETWEEN {2} AND {3}) AND [ItemType]='TIME' " + templateCondition + " " + itemCondition + " ",
+                              DatabaseTableName, TJob.DatabaseTableName, fromDateStr, toDateStr));
         }
 
         public static List<TJobItem> GetListQueued(int QueuedRecordID, int OriginalRecordID, string ItemType, string originatorGUID)

@@ -453,7 +453,7 @@ namespace Garrora.Data
             string FormattedDateTime = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(minAddedDate);
             // Only links added strictly after minAddedDate are returned, oldest first. The date is
             // formatted for the current database.
-            return GetList(Sql.Format("SELECT * FROM {0} WHERE Reason = '{1}' and DateAdded > " + FormattedDateTime + " {!dad} ORDER BY DateAdded ASC", DatabaseTableName, reason));
+            return GetList(Sql.Format("SELECT * FROM {0} WHERE Reason = '{1}' and DateAdded > {2} {!dad} ORDER BY DateAdded ASC", DatabaseTableName, reason, FormattedDateTime));
         }
 
 

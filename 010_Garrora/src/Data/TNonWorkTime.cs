@@ -394,21 +394,22 @@ namespace Garrora.Data
             
             // The contact name columns use aliases that GetList reads back when preloadContact is
             // set. The LEFT JOIN keeps periods that have no matching contact.
-            string s = "select {0}.*, {1}.Firstname as _PRELOADFIRSTNAME, {1}.Surname as _PRELOAD_SURNAME from {0} LEFT JOIN {1} ON {1}.[ID]={0}.[ContactID] ";
+            string s = "select {0}.*, {3}.Firstname as _PRELOADFIRSTNAME, {3}.Surname as _PRELOAD_SURNAME from {0} LEFT JOIN {3} ON {3}.[ID]={0}.[ContactID] ";
             
             
             if (contactID.HasValue)
             {
-                s += "WHERE {0}.[ContactID]=" + contactID.ToString() + " AND [Start] BETWEEN " + start + " AND " + end + " {!dad}";
+                s += "WHERE {0}.[ContactID]=" + contactID.ToString() + " AND [Start] BETWEEN {1} AND {2} {!dad}";
             }
             else
             {
-                s += "WHERE [Start] BETWEEN " + start + " AND " + end + " {!dad}";
+                s += "WHERE [Start] BETWEEN {1} AND {2} {!dad}";
             }
 
 
-            // DatabaseTableName is passed twice: as the prefix and as the first placeholder.
-            s = Sql.Format(s, true, DatabaseTableName, DatabaseTableName, TContact.DatabaseTableName);
+            // DatabaseTableName is passed twice. The third placeholder is the formatted start date
+            // and the fourth is the end date, so the contact table lands in the fifth.
+            s = Sql.Format(s, true, DatabaseTableName, DatabaseTableName, start, end, TContact.DatabaseTableName);
                         
             return GetList(s, true);
         }

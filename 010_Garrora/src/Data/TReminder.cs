@@ -2714,7 +2714,7 @@ namespace Garrora.Data
             }
 
             string cutoff = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(new DateTime(2016, 5, 1));
-            List<TReminder> reminders = GetList(Sql.Format("select * from {0} where [ForeignTable] = '{1}' and Dismissed = {false} and [DateAdded] > " + cutoff + " {!dad}", DatabaseTableName, TReminderNotification.DatabaseTableName));
+            List<TReminder> reminders = GetList(Sql.Format("select * from {0} where [ForeignTable] = '{1}' and Dismissed = {false} and [DateAdded] > {2} {!dad}", DatabaseTableName, TReminderNotification.DatabaseTableName, cutoff));
 
             TReminderNotification rn = null;
 

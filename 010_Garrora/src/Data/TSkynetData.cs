@@ -653,8 +653,9 @@ namespace Garrora.Data
         /// </summary>
         public static List<TSkynetData> GetList(string objectType, DateTime olderThan, string databaseGUID)
         {
-            string sqlText = "select * from {0} where ObjectType = '{1}' and DateModified >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(olderThan) + " and _SKYNET_DatabaseGUID = '{2}' {!dad} ";
-            return GetListSQL(Sql.Format(sqlText, DatabaseTableName, escapeSql(objectType), escapeSql(databaseGUID)));
+            const string sqlText = "select * from {0} where ObjectType = '{1}' and DateModified >= {2} and _SKYNET_DatabaseGUID = '{3}' {!dad} ";
+            var olderThanText = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(olderThan);
+            return GetListSQL(Sql.Format(sqlText, DatabaseTableName, escapeSql(objectType), olderThanText, escapeSql(databaseGUID)));
         }
 
         public static List<TSkynetData> GetUserPrivList(int userID, string databaseGUID)

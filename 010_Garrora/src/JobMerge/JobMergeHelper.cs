@@ -175,7 +175,7 @@ namespace Garrora.JobMerge
         {
             string customSQL = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(oldestJob);
 
-            return TSkynetAudit.GetListSQL(Sql.Format("Select * from skynetaudit where ObjectType = 'Garrora.Data.TJob' and DateAdded > " + customSQL + " order by id desc")).OrderBy(i => i.ID).ToList();
+            return TSkynetAudit.GetListSQL(Sql.Format("Select * from skynetaudit where ObjectType = 'Garrora.Data.TJob' and DateAdded > {0} order by id desc", customSQL)).OrderBy(i => i.ID).ToList();
         }
     }
 }

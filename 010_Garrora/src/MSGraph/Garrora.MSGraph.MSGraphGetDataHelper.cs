@@ -167,9 +167,9 @@ namespace Garrora.MSGraph
 			{
 				// All joins are inner, so a planning record without a matching job, company or
 				// contact returns no row and gets no date.
-				string sql = "select EP.ID, EP.DateModified, J.DateModified, C.DateModified, Con.DateModified from((EngineerPlanning as EP Inner Join Job as J on J.ID = EP.ForeignID) inner join Company as C on C.ID = J.CompanyID) inner join Contact as Con on Con.ID = EP.ContactID Where EP.StartDate >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate) + " and EP.EndDate <= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate);
+				string sql = "select EP.ID, EP.DateModified, J.DateModified, C.DateModified, Con.DateModified from((EngineerPlanning as EP Inner Join Job as J on J.ID = EP.ForeignID) inner join Company as C on C.ID = J.CompanyID) inner join Contact as Con on Con.ID = EP.ContactID Where EP.StartDate >= {0} and EP.EndDate <= {1}";
 
-				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime, DateTime, DateTime>(TContext.Current, Data.Sql.Format(sql)))
+				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime, DateTime, DateTime>(TContext.Current, Data.Sql.Format(sql, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate), TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate))))
 				{
 					// The change date is the latest of the planning record, its job, the job's
 					// company and the planning contact.
@@ -195,9 +195,9 @@ namespace Garrora.MSGraph
 				// The left joins keep jobs that have no planning. MAX folds several planning
 				// contacts into one row per job. The fifth column is always NULL so the row fits
 				// the five-value tuple.
-				string sql = "select J.ID, J.DateModified, C.DateModified, MAX(CT.DateModified), NULL from(Job as J left join EngineerPlanning as EP on J.ID = EP.ForeignID and EP.ForeignTable = '[Job]' left join Contact as CT on CT.ID = EP.ContactID inner join Company as C on C.ID = J.CompanyID) Where J.StartDate >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate) + " and J.EndDate <= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate) + " GROUP BY J.ID, J.DateModified, C.DateModified";
+				string sql = "select J.ID, J.DateModified, C.DateModified, MAX(CT.DateModified), NULL from(Job as J left join EngineerPlanning as EP on J.ID = EP.ForeignID and EP.ForeignTable = '[Job]' left join Contact as CT on CT.ID = EP.ContactID inner join Company as C on C.ID = J.CompanyID) Where J.StartDate >= {0} and J.EndDate <= {1} GROUP BY J.ID, J.DateModified, C.DateModified";
 
-				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime, DateTime?, DateTime?>(TContext.Current, Data.Sql.Format(sql)))
+				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime, DateTime?, DateTime?>(TContext.Current, Data.Sql.Format(sql, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate), TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate))))
 				{
 					DateTime value = result.Item2;
 					if (value < result.Item3)
@@ -222,9 +222,9 @@ namespace Garrora.MSGraph
 			{
 				// Absences are matched by a single day, so the same bound is used for both ends of
 				// the range.
-				string sql = "select SA.ID, SA.DateModified, C.DateModified from StaffAbsent as SA inner join Contact as C on C.ID = SA.ContactID where SA.AbsentDate >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate) + " and SA.AbsentDate <= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate);
+				string sql = "select SA.ID, SA.DateModified, C.DateModified from StaffAbsent as SA inner join Contact as C on C.ID = SA.ContactID where SA.AbsentDate >= {0} and SA.AbsentDate <= {1}";
 
-				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime>(TContext.Current, Data.Sql.Format(sql)))
+				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime>(TContext.Current, Data.Sql.Format(sql, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate), TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate))))
 				{
 					DateTime value = result.Item2;
 					if (value < result.Item3)
@@ -235,9 +235,9 @@ namespace Garrora.MSGraph
 			}
 			else if ((typeof(T)) == typeof(Data.TStaffVacation))
 			{
-				string sql = "select SV.ID, SV.DateModified, C.DateModified from StaffVacation as SV inner join Contact as C on C.ID = SV.ContactID where SV.VacationDate >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate) + " and SV.VacationDate <= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate);
+				string sql = "select SV.ID, SV.DateModified, C.DateModified from StaffVacation as SV inner join Contact as C on C.ID = SV.ContactID where SV.VacationDate >= {0} and SV.VacationDate <= {1}";
 
-				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime>(TContext.Current, Data.Sql.Format(sql)))
+				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime>(TContext.Current, Data.Sql.Format(sql, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate), TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate))))
 				{
 					DateTime value = result.Item2;
 					if (value < result.Item3)
@@ -250,9 +250,9 @@ namespace Garrora.MSGraph
 			{
 				// The ID returned is the period's, but the dates come from the parent furlough and
 				// its contact, so edits to the period row alone are not reflected.
-				string sql = "select P.ID, SF.DateModified, C.DateModified from StaffFurlough as SF inner join StaffFurloughPeriod P on SF.ID = P.FurloughID inner join Contact as C on C.ID = SF.ContactID where P.StartDate >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate) + " and P.EndDate <= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate);
+				string sql = "select P.ID, SF.DateModified, C.DateModified from StaffFurlough as SF inner join StaffFurloughPeriod P on SF.ID = P.FurloughID inner join Contact as C on C.ID = SF.ContactID where P.StartDate >= {0} and P.EndDate <= {1}";
 
-				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime>(TContext.Current, Data.Sql.Format(sql)))
+				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime>(TContext.Current, Data.Sql.Format(sql, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate), TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate))))
 				{
 					DateTime value = result.Item2;
 					if (value < result.Item3)
@@ -265,9 +265,9 @@ namespace Garrora.MSGraph
 			{
 				// This branch is not reached from GetDataThatHasChanged(List), which handles diary
 				// entries in memory.
-				string sql = "select ID, DateModified from Diary where Start >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate) + " and End <= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate);
+				string sql = "select ID, DateModified from Diary where Start >= {0} and End <= {1}";
 
-				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime>(TContext.Current, Data.Sql.Format(sql)))
+				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime>(TContext.Current, Data.Sql.Format(sql, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate), TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate))))
 				{
 					DateTime value = result.Item2;
 

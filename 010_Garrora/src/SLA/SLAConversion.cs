@@ -84,8 +84,10 @@ namespace Garrora.SLA
     {
 
       // Deactivates instances that started before the given date and sets their end time to now.
-      Sql.Execute(Sql.Format("update {0} set IsActive={false},  EndDateTime = " + TContext.Current.DbConfig.CurrDb.FormatDate(DateTime.Now) + " where StartDateTime < " + TContext.Current.DbConfig.CurrDb.FormatDate(date),
-        TServiceLevelAgreementInstance.DatabaseTableName))
+      Sql.Execute(Sql.Format("update {0} set IsActive={false},  EndDateTime = {2} where StartDateTime < {1}",
+        TServiceLevelAgreementInstance.DatabaseTableName,
+        TContext.Current.DbConfig.CurrDb.FormatDate(date),
+        TContext.Current.DbConfig.CurrDb.FormatDate(DateTime.Now)))
           ;
     }
 

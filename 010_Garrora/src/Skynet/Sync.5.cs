@@ -498,11 +498,11 @@ namespace Garrora.Skynet
                 else
                 {
                     //certificates in users folders
-                    sql = "Select C.ID, CS.ContactID From (Select * From {0} Where 1=1 And ForeignTable = '{1}' and [DateModified] > " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(lastSkynetSyncStarted.Value) + ") As CS ";
+                    sql = "Select C.ID, CS.ContactID From (Select * From {0} Where 1=1 And ForeignTable = '{1}' and [DateModified] > {2}) As CS ";
                     sql += "Inner Join (Select * From CertificateData Where 1=1 {!draft} And Complete = {false} And (Queued = 0 Or Queued Is null) and IsTemplate = {false}) As C On C.ID = CS.ForeignID";
                     // Uses lastSkynetSyncStarted.Value, so the completed server time setting must
                     // have a value when syncing all certificates.
-                    sql = Sql.Format(sql, TContactSync.DatabaseTableName, TCertificateData.DatabaseTableName);
+                    sql = Sql.Format(sql, TContactSync.DatabaseTableName, TCertificateData.DatabaseTableName, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(lastSkynetSyncStarted.Value));
                     foreach (int[] rec in Sql.ExecuteSQLGet2Ints(sql))
                     {
                         certIDs.Add(rec[0]);
@@ -523,9 +523,9 @@ namespace Garrora.Skynet
                 certIDs.Clear();
 
                 //certificate templates at root of system
-                sql = "Select C.ID, CS.ContactID From (Select * From {0} Where 1=1 {!archived} And ForeignTable = '{1}' and [DateModified] > " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(lastSkynetSyncStarted.Value) + ") As CS ";
+                sql = "Select C.ID, CS.ContactID From (Select * From {0} Where 1=1 {!archived} And ForeignTable = '{1}' and [DateModified] > {2}) As CS ";
                 sql += "Inner Join (Select * From CertificateData Where 1=1 {!draft} And (Queued = 0 Or Queued Is null) and IsTemplate = {true}) As C On C.ID = CS.ForeignID";
-                sql = Sql.Format(sql, TContactSync.DatabaseTableName, TCertificateData.DatabaseTableName);
+                sql = Sql.Format(sql, TContactSync.DatabaseTableName, TCertificateData.DatabaseTableName, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(lastSkynetSyncStarted.Value));
                 foreach (int[] rec in Sql.ExecuteSQLGet2Ints(sql))
                 {
                     certTemplateIDs.Add(rec[0]);

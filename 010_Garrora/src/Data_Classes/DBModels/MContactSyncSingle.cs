@@ -129,7 +129,7 @@ namespace Garrora.Data_Classes.DBModels
 
                 // The IDs are the real ContactSync IDs from the inner select, not 0.
                 string ids = string.Join(", ", list.Select(c => c.ID));
-                Data.Sql.Execute(Data.Sql.Format($@"Update [ContactSync] Set [Archived] = {{true}}, [DateModified] = {TContext.Current.DbConfig.CurrDb.FormatDateAndTimeMs(DateTime.Now)} where id in ({{0}})", ids));
+                Data.Sql.Execute(Data.Sql.Format($@"Update [ContactSync] Set [Archived] = {{true}}, [DateModified] = {{0}} where id in ({{1}})", TContext.Current.DbConfig.CurrDb.FormatDateAndTimeMs(DateTime.Now),ids));
             }
         }
 
@@ -168,7 +168,7 @@ namespace Garrora.Data_Classes.DBModels
 
                 string ids = string.Join(", ", list.Select(c => c.ID));
                 // Here {0} is the ID list and {1} the date, the reverse of SetJobSyncCompleteDays.
-                Data.Sql.Execute(Data.Sql.Format($@"Update [ContactSync] Set [Archived] = {{true}}, DateModified = {TContext.Current.DbConfig.CurrDb.FormatDateAndTime(DateTime.Now)} where id in ({{0}})", ids));
+                Data.Sql.Execute(Data.Sql.Format($@"Update [ContactSync] Set [Archived] = {{true}}, DateModified = {{1}} where id in ({{0}})", ids, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(DateTime.Now)));
             }
         }
     }

@@ -19,7 +19,7 @@ namespace Garrora.Data_Classes.DBModels
         {
             // Single quotes in foreignTable are doubled before it is embedded. A null foreignTable
             // stays null.
-            var sql = Data.Sql.Format(@"Select ID, ForeignID, ForeignTable, ContactID, StartDate, EndDate From {0} Where ForeignTable = '{1}' and ContactID = {2} and StartDate >= " + TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate), Data.TEngineerPlanning.DatabaseTableName, foreignTable?.Replace("'", "''"), contactID);
+            var sql = Data.Sql.Format(@"Select ID, ForeignID, ForeignTable, ContactID, StartDate, EndDate From {0} Where ForeignTable = '{1}' and ContactID = {2} and StartDate >= {3}", Data.TEngineerPlanning.DatabaseTableName, foreignTable?.Replace("'", "''"), contactID, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate));
             // An endDate of DateTime.MinValue means no upper bound on EndDate.
             if(endDate > DateTime.MinValue)
             {
