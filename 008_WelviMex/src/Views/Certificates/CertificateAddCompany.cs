@@ -13,7 +13,8 @@ namespace WelviMex.Views.Certificates
     /// </summary>
     public class CertificateAddCompany : Garrora.ControlLibrary.Window.GarroraBaseWindow, IResultHelperWindow
     {
-        private readonly System.Windows.Controls.TextBox tbName, tbLine1, tbLine2, tbTown, tbCounty, tbPostcode;
+        private readonly System.Windows.Controls.TextBox tbName;
+        private readonly HelperWindowForm.AddressFields addressFields;
 
         public object Result { get; private set; }
 
@@ -21,11 +22,7 @@ namespace WelviMex.Views.Certificates
         {
             var form = new HelperWindowForm(this, "Add Company", Save);
             tbName = form.AddText("Company name");
-            tbLine1 = form.AddText("Address");
-            tbLine2 = form.AddText("");
-            tbTown = form.AddText("Town");
-            tbCounty = form.AddText("County");
-            tbPostcode = form.AddText("Postcode");
+            addressFields = form.AddAddress();
         }
 
         public void Init(object sourceData, ExternalCertificateFunctions externFunc, ref bool showWindow)
@@ -53,11 +50,7 @@ namespace WelviMex.Views.Certificates
             address.Add();
             address.MainAddress = true;
             address.InvoiceAddress = true;
-            address.Line1 = tbLine1.Text;
-            address.Line2 = tbLine2.Text;
-            address.Town = tbTown.Text;
-            address.County = tbCounty.Text;
-            address.Postcode = tbPostcode.Text;
+            addressFields.CopyTo(address);
             address.Update();
             company.Update();
 

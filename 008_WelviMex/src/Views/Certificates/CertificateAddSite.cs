@@ -13,7 +13,8 @@ namespace WelviMex.Views.Certificates
     /// </summary>
     public class CertificateAddSite : Garrora.ControlLibrary.Window.GarroraBaseWindow, IResultHelperWindow
     {
-        private readonly System.Windows.Controls.TextBox tbDescription, tbLine1, tbLine2, tbTown, tbCounty, tbPostcode;
+        private readonly System.Windows.Controls.TextBox tbDescription;
+        private readonly HelperWindowForm.AddressFields addressFields;
         private TCompany company;
 
         public object Result { get; private set; }
@@ -22,11 +23,7 @@ namespace WelviMex.Views.Certificates
         {
             var form = new HelperWindowForm(this, "Add Site", Save);
             tbDescription = form.AddText("Description");
-            tbLine1 = form.AddText("Address");
-            tbLine2 = form.AddText("");
-            tbTown = form.AddText("Town");
-            tbCounty = form.AddText("County");
-            tbPostcode = form.AddText("Postcode");
+            addressFields = form.AddAddress();
         }
 
         /// <summary>
@@ -50,7 +47,7 @@ namespace WelviMex.Views.Certificates
 
         private void Save()
         {
-            if (string.IsNullOrWhiteSpace(tbLine1.Text) && string.IsNullOrWhiteSpace(tbPostcode.Text))
+            if (string.IsNullOrWhiteSpace(addressFields.Line1.Text) && string.IsNullOrWhiteSpace(addressFields.Postcode.Text))
             {
                 MessageBox.Show("Enter the address of the site.", Title, MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
@@ -60,11 +57,7 @@ namespace WelviMex.Views.Certificates
             company.AddAddress(address);
             address.Add();
             address.Description = tbDescription.Text;
-            address.Line1 = tbLine1.Text;
-            address.Line2 = tbLine2.Text;
-            address.Town = tbTown.Text;
-            address.County = tbCounty.Text;
-            address.Postcode = tbPostcode.Text;
+            addressFields.CopyTo(address);
             address.Update();
 
             Result = new AddSiteResult { Address = address, Company = company, CompanyID = company.ID, Contact = address.MainContact };
