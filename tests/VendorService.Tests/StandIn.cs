@@ -3,8 +3,7 @@ using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Threading;
-using Garrora;
-using Garrora.Data;
+using Garrora.Tests;
 using Xunit;
 
 namespace VendorService.Tests
@@ -12,8 +11,7 @@ namespace VendorService.Tests
     /// <summary>
     /// The vendor service stand-in (stubs/VendorService), started here on the port of the
     /// GarroraRestService setting (App.config) with a data folder of its own, and one new
-    /// database on the SQL Server stand-in (port $GARRORA_SQL_PORT, started by tools/test) as the
-    /// loader creates it.
+    /// database on the SQL Server stand-in (NewDatabase).
     /// </summary>
     public class StandIn : IDisposable
     {
@@ -21,7 +19,7 @@ namespace VendorService.Tests
 
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "vendorservice-" + Guid.NewGuid().ToString("N"));
 
-        public Core.Db.Errors Created { get; private set; }
+        public NewDatabase Database { get; } = new NewDatabase();
 
         public StandIn()
         {
@@ -30,24 +28,6 @@ namespace VendorService.Tests
             _listener.Start();
             Service service = new Service(Folder);
             new Thread(() => service.Run(_listener)) { IsBackground = true }.Start();
-
-            string port = Environment.GetEnvironmentVariable("GARRORA_SQL_PORT") ?? "14330";
-            TDbConfig.AssumeNoConfigFile = true;
-            TDbConfig.ConfiguredConnections.Add(new ConnectionSectionElement
-            {
-                Name = "VendorServiceTests",
-                DatabaseType = Core.eDatabaseType.SQLServer,
-                Server = "127.0.0.1," + port,
-                DbName = "VendorTest" + Guid.NewGuid().ToString("N").Substring(0, 8),
-                User = "sa",
-                Password = "stand-in"
-            });
-            TContext.Current.DbConfig.CurrentConnectionSpec = "VendorServiceTests";
-            Created = Db.CreateDb(eDatabaseTypeRequired.StandardApplication, Core.eMajorFlavour.NoFlavour, Core.eMinorFlavour.NoFlavour,
-                "VendorServiceTests", "sa", "stand-in", false, true, false, false, null);
-            // Init.Initalize needs the program's flavour and licence: start behind it, with the
-            // flag it sets.
-            TConst.GARRORA4_INIT_RUN = true;
         }
 
         /// <summary>

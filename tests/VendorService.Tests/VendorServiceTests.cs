@@ -34,7 +34,7 @@ namespace VendorService.Tests
         [Fact]
         public void PublishedTemplatesAreFetchedAndSavedAsVerifiedTemplatesByTheFirstRunSync()
         {
-            Assert.True(_standIn.Created == Core.Db.Errors.NoErrors, _standIn.Created + ": " + Garrora.Db.ErrorMessage);
+            Assert.True(_standIn.Database.Created == Core.Db.Errors.NoErrors, _standIn.Database.Created + ": " + Garrora.Db.ErrorMessage);
             _standIn.Publish("packs.json", "[{\"PackGuid\":\"PACK-ELEC\",\"PackTitle\":\"Electrical\",\"BaseColourHex\":\"#1E90FF\",\"GroupID\":4}]");
             _standIn.Publish("templates/eic.json", Template("EIC-GUID", "EIC", 4, "{\\\"Sections\\\":[\\\"Installation\\\"]}"));
             _standIn.Publish("templates/mw.json", Template("MW-GUID", "MW", 0, "{\\\"Sections\\\":[\\\"Minor works\\\"]}"));
