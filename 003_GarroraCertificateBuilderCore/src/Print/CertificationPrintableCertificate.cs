@@ -74,8 +74,7 @@ namespace Garrora.CertificateBuilder.Core.Print
             package.Binder.Add(new RegistrationBinder(this));
             foreach (GarroraProperty property in Certificate.Map.PropertiesValues)
             {
-                IList rows = property?.getValue() as IList;
-                if (rows != null && !(property.getValue() is string))
+                if (property?.getValue() is IList rows)
                     package.ListBinders.Add(new ListRowBinder(property.PropertyName, rows));
             }
             return package;
