@@ -24,7 +24,7 @@ namespace Garrora.CertificateBuilder.Core.Print
 
         private static OutputReport Output(List<IPrintCertificate> certificates, eOutputMode outputMode, OnShowPrintPreviewHandler previewHandler, string outputFilename, PrintEngine.PrintEngineOutputGenerationEvent generationEvents)
         {
-            OutputReport report = new OutputReport() { OutputMode = outputMode };
+            OutputReport report = new OutputReport();
             PrintEngine engine = new PrintEngine("") { AllPrintPackages = certificates.ConvertAll(o => o.GetPrintPackage()) };
             switch (outputMode)
             {

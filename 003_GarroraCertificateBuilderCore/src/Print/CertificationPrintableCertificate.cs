@@ -11,8 +11,8 @@ using Garrora.Printing.Shared.Document;
 namespace Garrora.CertificateBuilder.Core.Print
 {
     /// <summary>
-    /// A certificate with its saved record, printed through its print template: the template
-    /// file (deflated document XML, as the print designer keeps it) is read, and the certificate's
+    /// A certificate with its saved record, printed through its print template: the stored print
+    /// template (deflated document XML, as the print designer keeps it) is read, and the certificate's
     /// property map, its TCertificateData, the print mode, the logos and the registration state
     /// are bound to its tags.
     /// </summary>
@@ -41,15 +41,16 @@ namespace Garrora.CertificateBuilder.Core.Print
         }
 
         /// <summary>
-        /// The print template as a document; a name without a folder is looked for beside the
-        /// program.
+        /// The print template as a document: the verified template of type Print that the template
+        /// sync stored under the SchemaGUID the certificate names; its schema string is the
+        /// deflated document XML in base 64 (as the service's JSON carries a template's bytes).
         /// </summary>
         public DocumentOutline ReadTemplate()
         {
-            if (string.IsNullOrWhiteSpace(TemplateFilename))
-                throw new FileNotFoundException("The certificate has no print template");
-            string file = Path.IsPathRooted(TemplateFilename) ? TemplateFilename : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, TemplateFilename);
-            DocumentOutline document = DocumentPreviewHelper.GetDocumentFromTemplate(File.ReadAllBytes(file));
+            TVerifiedTemplate template = string.IsNullOrWhiteSpace(TemplateFilename) ? null : TVerifiedTemplate.GetTemplate(TemplateFilename, true);
+            if (template == null)
+                throw new FileNotFoundException(string.Format("The print template {0} is not stored; check for certificate updates", TemplateFilename));
+            DocumentOutline document = DocumentPreviewHelper.GetDocumentFromTemplate(Convert.FromBase64String(template.SchemaDataString));
             if (document == null)
                 throw new InvalidDataException(string.Format("The print template {0} can't be read", TemplateFilename));
             return document;

@@ -84,31 +84,11 @@ namespace Garrora.Printing
         }
 
         /// <summary>
-        /// What an output run reports while the engine makes it: each page as it is drawn and the
-        /// output once it is made. Setting Cancel stops the run before its next page.
+        /// Handed to an output run; setting Cancel stops the run before its next page.
         /// </summary>
         public class PrintEngineOutputGenerationEvent
         {
-            public delegate void PageGeneratedHandler(PrintPackage package, PageEntity page, int pageNumber, int pageCount);
-
-            public event PageGeneratedHandler PageGenerated;
-
-            /// <summary>
-            /// Raised with the PDF's file name, or the print job's name, once the output is made.
-            /// </summary>
-            public event Action<string> OutputGenerated;
-
             public bool Cancel { get; set; }
-
-            internal void RaisePageGenerated(PrintPackage package, PageEntity page, int pageNumber, int pageCount)
-            {
-                PageGenerated?.Invoke(package, page, pageNumber, pageCount);
-            }
-
-            internal void RaiseOutputGenerated(string output)
-            {
-                OutputGenerated?.Invoke(output);
-            }
         }
 
         public static Dictionary<string, FontPack> LoadedFontPacks { get; } = new Dictionary<string, FontPack>();
@@ -347,8 +327,6 @@ namespace Garrora.Printing
         {
             PdfDocument pdf = new PdfDocument();
             PrintPreviewContainer.SetFontResolver();
-            int count = packages.Sum(o => o.Document.Pages.Count);
-            int number = 0;
             try
             {
                 foreach (PrintPackage package in packages)
@@ -363,7 +341,6 @@ namespace Garrora.Printing
                         using (XGraphics g = XGraphics.FromPdfPage(p))
                         using (MEGARenderer renderer = new MEGARenderer(new PdfGraphicsCanvas(g), new RenderOptions(), package.Document, BaseRenderer.eRenderMode.FinalOutput))
                             RenderAll(page, renderer);
-                        events?.RaisePageGenerated(package, page, ++number, count);
                     }
                 }
             }
@@ -372,7 +349,6 @@ namespace Garrora.Printing
                 PdfGraphicsCanvas.ClearCache();
             }
             pdf.Save(filename);
-            events?.RaiseOutputGenerated(filename);
             return true;
         }
 
@@ -408,14 +384,12 @@ namespace Garrora.Printing
                         RenderAll(item.Item2, renderer);
                     }
                     index++;
-                    events?.RaisePageGenerated(item.Item1, item.Item2, index, pages.Count);
                     e.HasMorePages = index < pages.Count;
                 };
                 doc.Print();
             }
             if (events != null && events.Cancel)
                 return false;
-            events?.RaiseOutputGenerated(documentName);
             return true;
         }
 
