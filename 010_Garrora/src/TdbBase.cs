@@ -59,7 +59,7 @@ namespace Garrora
         // doubles the quotes of a string argument.
         public override string FormatDate(DateTime value) { return string.Format("DATETIMEFROMPARTS({0}, {1}, {2}, 0, 0, 0, 0)", value.Year, value.Month, value.Day); }
         public override string FormatDateAndTime(DateTime value) { return string.Format("DATETIMEFROMPARTS({0}, {1}, {2}, {3}, {4}, {5}, 0)", value.Year, value.Month, value.Day, value.Hour, value.Minute, value.Second); }
-        public override string FormatDateAndTimeMs(DateTime value) { return string.Format("CAST(DATETIME2FROMPARTS({0}, {1}, {2}, {3}, {4}, {5}, {6}, 3) AS datetime)", value.Year, value.Month, value.Day, value.Hour, value.Minute, value.Second, value.Millisecond); }
+        public override string FormatDateAndTimeMs(DateTime value) { return string.Format("DATETIMEFROMPARTS({0}, {1}, {2}, {3}, {4}, {5}, {6})", value.Year, value.Month, value.Day, value.Hour, value.Minute, value.Second, value.Millisecond); }
 
         // The earliest value a SQL Server datetime column holds.
         public override DateTime MinDate() { return new DateTime(1753, 1, 1); }

@@ -36,13 +36,12 @@ namespace SqlServerStandIn
         {
             Function(c, "mssql_getdate", a => Values.FormatDate(DateTime.Now));
             Function(c, "mssql_getutcdate", a => Values.FormatDate(DateTime.UtcNow));
-            // DATETIMEFROMPARTS(y, m, d, h, mi, s, ms) and DATETIME2FROMPARTS(y, m, d, h, mi, s, fraction, precision).
+            // DATETIMEFROMPARTS(y, m, d, h, mi, s, ms).
             Function(c, "mssql_datetimefromparts", a =>
             {
                 if (a.Take(7).Any(IsNull)) return null;
-                long[] n = a.Take(7).Select(v => Convert.ToInt64(v, CultureInfo.InvariantCulture)).ToArray();
-                double ms = a.Length > 7 ? n[6] * Math.Pow(10, 3 - Convert.ToInt64(a[7], CultureInfo.InvariantCulture)) : n[6];
-                return Values.FormatDate(new DateTime((int)n[0], (int)n[1], (int)n[2], (int)n[3], (int)n[4], (int)n[5]).AddMilliseconds(ms));
+                int[] n = a.Take(7).Select(v => Convert.ToInt32(v, CultureInfo.InvariantCulture)).ToArray();
+                return Values.FormatDate(new DateTime(n[0], n[1], n[2], n[3], n[4], n[5], n[6]));
             });
             Function(c, "mssql_newid", a => Guid.NewGuid().ToString("D").ToUpperInvariant());
             Function(c, "mssql_dateadd", a =>
