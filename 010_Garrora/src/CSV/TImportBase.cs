@@ -395,7 +395,7 @@ namespace Garrora.CSV
                 return;
             if (owner.ContactItems.Any(o => o.ContactType == method && value.Equals(o.Value)))
                 return;
-            owner.ContactItems.Add(new TContactItem(value, "", method));
+            owner.ContactItemsIncludingDeleted.Add(new TContactItem(value, "", method));
         }
 
         /// <summary>
