@@ -366,7 +366,7 @@ namespace Garrora.CSV
             // flagged.
             address.MainAddress = true;
             // For example, an address with no description, lines or reference but with a Tel value
-            // still counts as empty, assuming DisplayName is built from those fields.
+            // still counts as empty.
             if (AddressIsEmpty(address))
             {
                 address.Cancel();
@@ -629,8 +629,9 @@ namespace Garrora.CSV
         }
         private bool AddressIsEmpty(TAddress address)
         {
-            // An address counts as present if it has a display name or a reference.
-            return (string.IsNullOrEmpty(address.DisplayName) && string.IsNullOrEmpty(address.Reference));
+            // An address counts as present if the row gave it a line, a description or a reference;
+            // a new address's own description, "<default address>", is not the row's.
+            return (string.IsNullOrEmpty(address.AddressOneLine) && (string.IsNullOrEmpty(address.Description) || address.Description == "<default address>") && string.IsNullOrEmpty(address.Reference));
         }
         /// <summary>
         /// Falls back to Company when the value cannot be parsed, including when it is blank.
