@@ -1089,7 +1089,7 @@ namespace Garrora.Data
                         where += string.Format(" (CylinderType = {0}) ", (int)types[i]);
                 }
             }
-            String sql = Sql.Format("select * from {0} where {1} {!dad}", DatabaseTableName, where);
+            String sql = Sql.Format("select * from {0} where ({1}) {!dad}", DatabaseTableName, where);
             return GetList(sql, null);
         }
 
