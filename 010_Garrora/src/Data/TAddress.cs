@@ -1520,14 +1520,13 @@ namespace Garrora.Data
 
         /// <summary>
         /// If an item of this contact method already exists, the label goes on the default item of
-        /// the whole list, which may be an item of another method. Otherwise a new item is added
-        /// only for a non-null value.
+        /// that method. Otherwise a new item is added only for a non-null value.
         /// </summary>
         private void ContactItemLabelSetter(string value, eContactMethod contactMethod)
         {
             if (ContactItems != null && ContactItems.Count > 0 && ContactItems.Find(o => o.ContactType == contactMethod) != null)
             {
-                InsertDescription(ref _ContactItemsIncludingDeleted, value);
+                InsertDescription(ref _ContactItemsIncludingDeleted, value, contactMethod);
             }
             else if (value != null)
             {
@@ -1539,7 +1538,7 @@ namespace Garrora.Data
         {
             if (ContactItems != null && ContactItems.Count > 0 && ContactItems.Find(o => o.ContactType == contactMethod) != null)
             {
-                InsertValue(ref _ContactItemsIncludingDeleted, value);
+                InsertValue(ref _ContactItemsIncludingDeleted, value, contactMethod);
             }
             else if (value != null)
             {
@@ -1547,29 +1546,29 @@ namespace Garrora.Data
             }
         }
 
-        private void InsertValue(ref List<TContactItem> privateList, string value)
+        private void InsertValue(ref List<TContactItem> privateList, string value, eContactMethod contactMethod)
         {
-            int i = GetIndexOfDefault(ref privateList);
+            int i = GetIndexOfDefault(ref privateList, contactMethod);
             privateList[i].Value = value;
             privateList[i].Default = true;
         }
 
-        private void InsertDescription(ref List<TContactItem> privateList, string value)
+        private void InsertDescription(ref List<TContactItem> privateList, string value, eContactMethod contactMethod)
         {
-            int i = GetIndexOfDefault(ref privateList);
+            int i = GetIndexOfDefault(ref privateList, contactMethod);
             privateList[i].Description = value;
             privateList[i].Default = true;
         }
 
         /// <summary>
-        /// FindIndex gives -1 when no item is default; that and 0 both map to the first item, so
-        /// the list must not be empty when this is called.
+        /// FindIndex gives -1 when no item of the method is default; that maps to the first item of
+        /// the method, so the list must hold one when this is called.
         /// </summary>
-        private int GetIndexOfDefault(ref List<TContactItem> privateList)
+        private int GetIndexOfDefault(ref List<TContactItem> privateList, eContactMethod contactMethod)
         {
-            int defaultItem = privateList.FindIndex(o => o.Default == true);
-            if (defaultItem <= 0)
-                defaultItem = 0;
+            int defaultItem = privateList.FindIndex(o => o.ContactType == contactMethod && o.InMemoryDeleted == false && o.Default == true);
+            if (defaultItem < 0)
+                defaultItem = privateList.FindIndex(o => o.ContactType == contactMethod && o.InMemoryDeleted == false);
 
             return defaultItem;
         }

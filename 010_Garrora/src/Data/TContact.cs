@@ -2851,7 +2851,7 @@ namespace Garrora.Data
 		{
 			if ((ContactItems != null) && (ContactItems.Count > 0) && (ContactItems.Find(delegate (TContactItem o) { return o.ContactType == contactMethod; }) != null))
 			{
-				InsertDescription(ref _ContactItemsIncludingDeleted, value);
+				InsertDescription(ref _ContactItemsIncludingDeleted, value, contactMethod);
 			}
 			else
 			{
@@ -2869,7 +2869,7 @@ namespace Garrora.Data
 		{
 			if ((ContactItems != null) && (ContactItems.Count > 0) && ContactItems.Find(delegate (TContactItem o) { return o.ContactType == contactMethod; }) != null)
 			{
-				InsertValue(ref _ContactItemsIncludingDeleted, value);
+				InsertValue(ref _ContactItemsIncludingDeleted, value, contactMethod);
 			}
 			else
 			{
@@ -2880,31 +2880,31 @@ namespace Garrora.Data
 			}
 		}
 		/// <summary>
-		/// Writes into the Default item, or the first item, regardless of its contact method, and
-		/// marks it Default.
+		/// Writes into the Default item of the contact method, or its first item, and marks it
+		/// Default.
 		/// </summary>
-		private void InsertValue(ref List<TContactItem> privateList, string value)
+		private void InsertValue(ref List<TContactItem> privateList, string value, eContactMethod contactMethod)
 		{
-			int index = GetIndexOfDefault(ref privateList);
+			int index = GetIndexOfDefault(ref privateList, contactMethod);
 			privateList[index].Value = value;
 			privateList[index].Default = true;
 		}
-		private void InsertDescription(ref List<TContactItem> privateList, string value)
+		private void InsertDescription(ref List<TContactItem> privateList, string value, eContactMethod contactMethod)
 		{
-			int index = GetIndexOfDefault(ref privateList);
+			int index = GetIndexOfDefault(ref privateList, contactMethod);
 			privateList[index].Description = value;
 			privateList[index].Default = true;
 		}
 		/// <summary>
-		/// FindIndex returns -1 when no item is Default; this falls back to the first item. The
-		/// callers only reach here after confirming the list is non-empty.
+		/// FindIndex returns -1 when no item of the method is Default; this falls back to the first
+		/// item of the method. The callers only reach here after confirming the list holds one.
 		/// </summary>
-		private int GetIndexOfDefault(ref List<TContactItem> privateList)
+		private int GetIndexOfDefault(ref List<TContactItem> privateList, eContactMethod contactMethod)
 		{
-			var index = privateList.FindIndex(o => o.Default == true);
-			if (index <= 0)
+			var index = privateList.FindIndex(o => o.ContactType == contactMethod && o.InMemoryDeleted == false && o.Default == true);
+			if (index < 0)
 			{
-				index = 0;
+				index = privateList.FindIndex(o => o.ContactType == contactMethod && o.InMemoryDeleted == false);
 			}
 			return index;
 		}
