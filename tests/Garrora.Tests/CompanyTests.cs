@@ -1,5 +1,6 @@
 using System;
 using Garrora.Data;
+using Garrora.Data.Views;
 using Xunit;
 
 namespace Garrora.Tests
@@ -19,16 +20,25 @@ namespace Garrora.Tests
             company.Add();
             company.CompanyName = name;
             company.Customer = true;
+            company.Addresses[0].EmailAddress = "office@kettle.example";
+            company.Addresses[0].Mobile = "07700 900001";
             company.Update();
             Assert.True(company.ID > 0);
+            Assert.Contains(VCompany.VCompanyCache_Customer_NameOnly, o => o.ID == company.ID);
 
             TCompany read = new TCompany(company.ID, TBase.eReadOptions.Active);
             Assert.Equal(name, read.CompanyName);
             Assert.True(read.Customer);
 
             read.CompanyName = name + " Ltd";
+            read.Addresses[0].Mobile = "07700 900002";
             read.Update();
             Assert.Contains(TCompany.GetList(), o => o.ID == company.ID && o.CompanyName == name + " Ltd");
+            // The second read of the customer list fetches only the rows changed since the first.
+            Assert.Contains(VCompany.VCompanyCache_Customer_NameOnly, o => o.ID == company.ID && o.CompanyName == name + " Ltd");
+            TAddress address = new TCompany(company.ID, TBase.eReadOptions.Active).Addresses[0];
+            Assert.Equal("07700 900002", address.Mobile);
+            Assert.Equal("office@kettle.example", address.EmailAddress);
 
             read.Delete();
             Assert.DoesNotContain(TCompany.GetList(), o => o.ID == company.ID);

@@ -27,7 +27,8 @@ namespace Garrora.Tests
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
             TCompanyImport companies = new TCompanyImport();
             companies.Init(new ImportOptions(false, false, "Company Name", false, "Company Name"));
-            companies.Import(Csv("Company Name,Customer Account Code,Customer", "Kiln " + tag + ",K" + tag + ",yes"), CancellationToken.None);
+            companies.Import(Csv("Company Name,Customer Account Code,Customer,(Main Address)Line1,(Main Address)Tel",
+                "Kiln " + tag + ",K" + tag + ",yes,1 Kiln Row,01632 960123"), CancellationToken.None);
             companies.Save(CancellationToken.None);
 
             int companyID = TCompany.GetIDForCompanyName("Kiln " + tag);
@@ -35,6 +36,8 @@ namespace Garrora.Tests
             TCompany company = new TCompany(companyID, TBase.eReadOptions.Active);
             Assert.Equal("K" + tag, company.CustomerAccountCode);
             Assert.True(company.Customer);
+            Assert.Equal("01632 960123", company.MainAddress.Telephone);
+            Assert.Single(company.Addresses);
 
             TAddressImport sites = new TAddressImport();
             sites.Init(new ImportOptions(false, false, "Site Reference", false, "Company Name"));

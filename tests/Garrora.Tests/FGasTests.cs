@@ -1,5 +1,6 @@
 using System;
 using Garrora.Data;
+using Garrora.FGas;
 using Xunit;
 
 namespace Garrora.Tests
@@ -20,11 +21,13 @@ namespace Garrora.Tests
             cylinder.SerialNumber = serial;
             cylinder.SupplyDate = DateTime.Today;
             cylinder.CapacityKG = 9.5m;
+            cylinder.CylinderType = TCylinder.eCylinderType.New;
             cylinder.Update();
 
             Assert.Contains(TCylinder.GetList(), o => o.SerialNumber == serial && o.CapacityKG == 9.5m);
             cylinder.Delete();
             Assert.DoesNotContain(TCylinder.GetList(), o => o.SerialNumber == serial);
+            Assert.DoesNotContain(FGasUtils.GetTransferDestinationCylinders(null, null, null), o => o.SerialNumber == serial);
         }
     }
 }
