@@ -41,6 +41,7 @@ namespace WelviMex.Controls_and_Objects.Services
             if (dialog.ShowDialog() == true)
             {
                 TDocument document = new TDocument(dialog.FileName, true);
+                document.Update();
                 LogoDocumentID = document.ID;
                 ShowImage(document.Data);
             }
