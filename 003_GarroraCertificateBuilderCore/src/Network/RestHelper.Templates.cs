@@ -75,7 +75,8 @@ namespace Garrora.CertificateBuilder.Core.Network
         }
 
         /// <summary>
-        /// One template with its schema data; null when the service does not know the GUID.
+        /// One template with its schema data; an empty one (ServerID 0) when the service does not
+        /// know the GUID.
         /// </summary>
         public VerifiedSchema GetSingleCert(string schemaGuid, string clientVersion, bool onlyPublished)
         {
@@ -83,7 +84,7 @@ namespace Garrora.CertificateBuilder.Core.Network
             request.JsonSerializer = new RestSerialisation();
             request.AddJsonBody(new CertificateSchemaRequest { SchemaGUID = schemaGuid, ClientVersion = clientVersion, OnlyPublished = onlyPublished, IncludeData = true });
 
-            return Execute<VerifiedSchema>(request);
+            return Execute<VerifiedSchema>(request) ?? new VerifiedSchema();
         }
 
         /// <summary>
