@@ -77,7 +77,7 @@ namespace WelviMex.Controls_and_Objects
             report.CurrentMessage = message;
             report.OverallMessage = overallMessage;
 
-            handler(report);
+            handler?.Invoke(report);
         }
 
         private void SyncroniseVerifiedTemplateList_Generic(GenericSync.OnReportProgressHandler progressHandler,
