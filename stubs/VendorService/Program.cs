@@ -22,7 +22,8 @@
 //                            CreatedOnServer (3) are the account's pool of cloud numbers
 // What the service keeps as it runs is written there too: numbers.json (the numbers issued),
 // orders.json (receipts mark orders downloaded), receipts.json, shares.json (server shares by
-// PIN), logos.json, feedback.json, uploads.json.
+// PIN), logos.json, feedback.json, uploads.json (numbers uploaded to an account, taken into its
+// pool).
 //
 // Registration, licence checks, demo keys, registration e-mails and shell access are always
 // refused, as the vendor refuses them (the stand-in holds no customer): a registration answers
@@ -322,9 +323,10 @@ namespace VendorService
             return Accepted(true);
         }
 
-        // Cloud certificate numbers: each account's orders created on the server are its pool;
-        // the lowest number of the certificate's type (item code) that no certificate holds is
-        // issued next, under a new server ID.
+        // Cloud certificate numbers: each account's pool is its orders created on the server and
+        // the numbers it uploaded (an uploaded starting number is the last one used: every number
+        // above it is in the pool); the lowest number of the certificate's type (item code) that
+        // no certificate holds is issued next, under a new server ID.
 
         private JToken NextNumber(JObject request)
         {
@@ -339,36 +341,48 @@ namespace VendorService
                 .Where(n => Bool(n, "Used") && SameText(Str(n, "AccountNumber"), account) && SameText(Str(n, "ItemCode"), itemCode))
                 .Select(n => Int(n, "CertificateNumber")));
 
-            foreach (JObject order in AccountOrders(account).Where(o => Int(o, "OrderStatus") == ORDER_CREATED_ON_SERVER && SameText(Str(o, "ItemCode"), itemCode)).OrderBy(o => Int(o, "StartNumber")))
+            List<JObject> uploaded = Kept("uploads.json").Children<JObject>().Where(u => SameText(Str(u, "AccountNumber"), account))
+                .SelectMany(u => (u["Numbers"] as JArray ?? new JArray()).Children<JObject>())
+                .Where(n => Bool(n, "CreatedOnServer") && SameText(Str(n, "TypeCode"), itemCode)).ToList();
+            List<Tuple<int, int>> pool = AccountOrders(account).Where(o => Int(o, "OrderStatus") == ORDER_CREATED_ON_SERVER && SameText(Str(o, "ItemCode"), itemCode))
+                .SelectMany(o => Enumerable.Range(Int(o, "StartNumber"), Math.Max(0, Int(o, "EndNumber") - Int(o, "StartNumber") + 1)).Select(n => Tuple.Create(n, Int(o, "ID"))))
+                .Concat(uploaded.Where(n => !Bool(n, "IsStartingNumber")).Select(n => Tuple.Create(Int(n, "Number"), Int(n, "SoapOrderID"))))
+                .Where(n => !held.Contains(n.Item1)).ToList();
+            JObject start = uploaded.Where(n => Bool(n, "IsStartingNumber")).OrderBy(n => Int(n, "Number")).LastOrDefault();
+            if (start != null)
             {
-                for (int number = Int(order, "StartNumber"); number <= Int(order, "EndNumber"); number++)
+                int number = Int(start, "Number") + 1;
+                while (held.Contains(number))
                 {
-                    if (held.Contains(number))
-                    {
-                        continue;
-                    }
-                    int serverId = numbers.Children<JObject>().Select(n => Int(n, "ServerID")).DefaultIfEmpty(0).Max() + 1;
-                    numbers.Add(new JObject
-                    {
-                        ["ServerID"] = serverId,
-                        ["AccountNumber"] = account,
-                        ["ItemCode"] = itemCode,
-                        ["CertificateNumber"] = number,
-                        ["SoapOrderID"] = Int(order, "ID"),
-                        ["SchemaGUID"] = request["SchemaGUID"],
-                        ["CertificateSyncGUID"] = request["CertificateSyncGUID"],
-                        ["DatabaseGUID"] = request["DatabaseGUID"],
-                        ["DeviceID"] = request["DeviceID"],
-                        ["LoggedInUserName"] = request["LoggedInUserName"],
-                        ["Used"] = true,
-                        ["ClientHash"] = null,
-                        ["DateAdded"] = DateTime.Now
-                    });
-                    Save("numbers.json", numbers);
-                    return NumberReply(NUMBER_SUCCESS, number, serverId);
+                    number++;
                 }
+                pool.Add(Tuple.Create(number, Int(start, "SoapOrderID")));
             }
-            return NumberReply(NUMBER_NONE_FOR_ACCOUNT, 0, 0);
+            if (pool.Count == 0)
+            {
+                return NumberReply(NUMBER_NONE_FOR_ACCOUNT, 0, 0);
+            }
+
+            Tuple<int, int> next = pool.OrderBy(n => n.Item1).First();
+            int serverId = numbers.Children<JObject>().Select(n => Int(n, "ServerID")).DefaultIfEmpty(0).Max() + 1;
+            numbers.Add(new JObject
+            {
+                ["ServerID"] = serverId,
+                ["AccountNumber"] = account,
+                ["ItemCode"] = itemCode,
+                ["CertificateNumber"] = next.Item1,
+                ["SoapOrderID"] = next.Item2,
+                ["SchemaGUID"] = request["SchemaGUID"],
+                ["CertificateSyncGUID"] = request["CertificateSyncGUID"],
+                ["DatabaseGUID"] = request["DatabaseGUID"],
+                ["DeviceID"] = request["DeviceID"],
+                ["LoggedInUserName"] = request["LoggedInUserName"],
+                ["Used"] = true,
+                ["ClientHash"] = null,
+                ["DateAdded"] = DateTime.Now
+            });
+            Save("numbers.json", numbers);
+            return NumberReply(NUMBER_SUCCESS, next.Item1, serverId);
         }
 
         private static JObject NumberReply(int status, int number, int serverId)
@@ -446,8 +460,8 @@ namespace VendorService
         }
 
         /// <summary>
-        /// Keeps the local numbers a customer hands over; with an account they are taken and cloud
-        /// numbering is on for it.
+        /// Keeps the local numbers a customer hands over; with an account they are taken into its
+        /// pool and cloud numbering is on for it.
         /// </summary>
         private JToken UploadNumbers(JObject upload)
         {
