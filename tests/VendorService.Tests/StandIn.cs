@@ -3,23 +3,19 @@ using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Threading;
-using Garrora.Tests;
 using Xunit;
 
 namespace VendorService.Tests
 {
     /// <summary>
     /// The vendor service stand-in (stubs/VendorService), started here on the port of the
-    /// GarroraRestService setting (App.config) with a data folder of its own, and one new
-    /// database on the SQL Server stand-in (NewDatabase).
+    /// GarroraRestService setting (App.config) with a data folder of its own.
     /// </summary>
     public class StandIn : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
 
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "vendorservice-" + Guid.NewGuid().ToString("N"));
-
-        public NewDatabase Database { get; } = new NewDatabase();
 
         public StandIn()
         {
@@ -28,16 +24,6 @@ namespace VendorService.Tests
             _listener.Start();
             Service service = new Service(Folder);
             new Thread(() => service.Run(_listener)) { IsBackground = true }.Start();
-        }
-
-        /// <summary>
-        /// Puts a file in the stand-in's data folder, as the vendor publishes it.
-        /// </summary>
-        public void Publish(string name, string json)
-        {
-            string path = Path.Combine(Folder, name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, json);
         }
 
         public void Dispose()
