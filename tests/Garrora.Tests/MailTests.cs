@@ -1,9 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using Garrora.Messaging;
+using Garrora.Data;
+using WelviMex.Controls_and_Objects.Models;
 using Xunit;
 
 namespace Garrora.Tests
@@ -61,17 +64,22 @@ namespace Garrora.Tests
                 Settings.Certification.Common.SMTP.UseSSL = false;
                 Settings.Certification.Common.SMTP.Username = "";
                 Settings.Certification.Common.SMTP.FromAddress = "certificates@example.com";
+                Settings.Certification.Common.SMTP.DefaultSubject = "Your certificate";
                 Settings.Certification.Common.SMTP.DefaultEmailBody = "Please find your certificate attached.";
                 Task<string> received = Task.Run(() => Receive(listener));
 
-                // As 008's send e-mail window sends it (EmailModel.SendEmail).
-                SMTP smtp = new SMTP { FromAddress = Settings.Certification.Common.SMTP.FromAddress, Subject = "EICR", Message = Settings.Certification.Common.SMTP.DefaultEmailBody };
-                smtp.Recipients.Add("client@example.com");
-                Assert.True(smtp.Send(false), smtp.ResultMessage);
+                // As 008's send e-mail window sends it: a recipient entered, then Send.
+                EmailModel model = new EmailModel(new List<string>(), new List<TBase>());
+                model.Recipients.Add("client@example.com");
+                Tuple<bool, string> sent = null;
+                model.OnEmailSent += result => sent = result;
+                model.SendEmail();
 
+                Assert.Equal(Tuple.Create(true, "client@example.com"), sent);
                 Assert.True(received.Wait(10000));
                 Assert.Contains("Please find your certificate attached.", received.Result);
                 Assert.Contains("certificates@example.com", received.Result);
+                Assert.Contains("Subject: Your certificate", received.Result);
             }
             finally
             {

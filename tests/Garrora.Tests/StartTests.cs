@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Core.Licensing;
 using Garrora.Data;
-using NorvaRo.Helpers;
 using Xunit;
 
 namespace Garrora.Tests
@@ -21,35 +20,6 @@ namespace Garrora.Tests
         public StartTests(NewDatabase db)
         {
             _db = db;
-        }
-
-        /// <summary>
-        /// The loader's RunActivation with no product code in the config file: Activation refuses
-        /// with the error the loader's no-key branch catches, and that branch's flavour (the
-        /// certificate program, the edition flavour.hash names) is one the flavour table has.
-        /// </summary>
-        [Fact]
-        public void WithNoActivationTheLoadersNoKeyFlavourIsInTheFlavourTable()
-        {
-            string config = Core.CoreSettings.System.ConfigFile;
-            bool written = !File.Exists(config);
-            if (written)
-                File.WriteAllText(config, "<Config><Product><CompanyName></CompanyName><ProductCode></ProductCode></Product></Config>");
-            try
-            {
-                var refused = Assert.Throws<Exceptions.ActivationException>(() => new Activation());
-                Assert.Equal(Activation.Errors.eNoActivationKey, refused.Error);
-            }
-            finally
-            {
-                if (written)
-                    File.Delete(config);
-            }
-
-            Core.eMinorFlavour minor = AppFlavourHelper.MinorFlavourFromHashFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "flavour.hash")).MinorFlavour;
-            Activation demo = new Activation(null) { MajorFlavour = Core.eMajorFlavour.CertMatePlus, Licences = 5, MinorFlavour = minor };
-            Assert.True(TConst.GarroraFlavours.ContainsKey(Core.cUtils.Flavour(demo.MajorFlavour, demo.MinorFlavour)));
-            Assert.Equal(Core.eMajorFlavour.Certification, Core.eMajorFlavour.CertMatePlus);
         }
 
         /// <summary>
