@@ -125,8 +125,6 @@ namespace Core
             UnknownDatabaseType,
             VarCharMax,
             WorkgroupFileLocked,
-            // Appended names that mean a member above: one value, so a result set under one
-            // reads true under the other.
             NoError = Ok,
             NoErrors = Ok,
             None = Ok,

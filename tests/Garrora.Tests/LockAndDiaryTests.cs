@@ -5,7 +5,7 @@ using Xunit;
 namespace Garrora.Tests
 {
     /// <summary>
-    /// Queries that read their rows through TSuperBase.GetListStart with the plain overload.
+    /// Queries that read their rows through TSuperBase.GetListStart.
     /// </summary>
     [Collection("Database")]
     public class LockAndDiaryTests

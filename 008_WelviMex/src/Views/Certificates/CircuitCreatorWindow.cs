@@ -27,9 +27,8 @@ namespace WelviMex.Views.Certificates
             tbCount = form.AddText("Number of circuits", "1");
             cbPhases = form.Add("Phases", new ComboBox { ItemsSource = new[] { 1, 3 }, SelectedIndex = 0 });
             tbStart = form.AddText("First circuit number", "1");
-            tbFormat = form.AddText("Number format", "{Number}");
+            tbFormat = form.AddText("Number format", "{Number}/L{Phase}");
             tbDesignation = form.AddText("Designation");
-            cbPhases.SelectionChanged += (s, e) => tbFormat.Text = (int)cbPhases.SelectedItem > 1 ? "{Number}L{Phase}" : "{Number}";
         }
 
         /// <summary>

@@ -66,7 +66,6 @@ namespace WelviMex.Views.Equipment
             equipment.CompanyID = companyID;
             if (cbSite.SelectedItem is TAddress site)
             {
-                // TEquipment.Address is still read through AddressID.
                 equipment.AddressID = site.ID;
                 equipment.AddressGrouping = site.Grouping;
             }
