@@ -21,11 +21,13 @@ namespace SageDataObjects
     public class Field
     {
         private readonly Dictionary<string, object> _row;
+        private readonly string _table;
 
-        internal Field(Dictionary<string, object> row, string name)
+        internal Field(Dictionary<string, object> row, string name, string table)
         {
             _row = row;
             Name = name;
+            _table = table;
         }
 
         public string Name { get; private set; }
@@ -33,28 +35,30 @@ namespace SageDataObjects
         /// <summary>Values are held in the field's own type (numbers, dates, text), as Data Objects do.</summary>
         public object Value
         {
-            get { return _row.TryGetValue(Name, out object value) ? Schema.Coerce(Name, value) : Schema.Default(Name); }
-            set { _row[Name] = Schema.Coerce(Name, value); }
+            get { return _row.TryGetValue(Name, out object value) ? Schema.Coerce(Name, value, _table) : Schema.Default(Name, _table); }
+            set { _row[Name] = Schema.Coerce(Name, value, _table); }
         }
     }
 
     public class Fields
     {
         private readonly Func<Dictionary<string, object>> _row;
+        private readonly string _table;
 
-        internal Fields(Func<Dictionary<string, object>> row)
+        internal Fields(Func<Dictionary<string, object>> row, string table = null)
         {
             _row = row;
+            _table = table;
         }
 
         public Field Item(ref object index) => Item(index);
 
-        public Field Item(object index) => new Field(_row(), Convert.ToString(index).ToUpperInvariant());
+        public Field Item(object index) => new Field(_row(), Convert.ToString(index).ToUpperInvariant(), _table);
 
         public int Count => _row().Count;
     }
 
-    /// <summary>The type each field holds; fields not named here hold text.</summary>
+    /// <summary>The type each field holds; fields not named here hold text (ORDER_NUMBER is the order reference, text, on invoices).</summary>
     internal static class Schema
     {
         private static readonly HashSet<string> _shorts = new HashSet<string> { "DEF_TAX_CODE", "TAX_CODE", "GLOBAL_TAX_CODE", "CARR_TAX_CODE", "DEPT_NUMBER", "GLOBAL_DEPT_NUMBER" };
@@ -62,8 +66,9 @@ namespace SageDataObjects
         private static readonly HashSet<string> _ints = new HashSet<string> { "INVOICE_NUMBER", "ORDER_NUMBER", "FIRST_SPLIT", "LAST_SPLIT", "SDISCOUNT_NO", "PDISCOUNT_NO", "PROJECT_ID", "COST_CODE_ID", "HEADER_NUMBER", "TRAN_NUMBER", "SPLIT_NUMBER", "RECORD_NUMBER", "DEBTORS_NO", "CREDITORS_NO", "BANK_NO", "NEXT_INVOICE", "NEXT_ORDER", "NEXT_POP" };
         private static readonly HashSet<string> _doubles = new HashSet<string> { "FOREIGN_RATE", "BALANCE", "CREDIT_LIMIT", "QTY_ORDER", "QTY_IN_STOCK", "QTY_ALLOCATED", "QUANTITY", "UNIT_PRICE", "SALES_PRICE", "COST_PRICE", "TAX_RATE", "ADD_DISC_RATE", "CARR_NET", "CARR_TAX", "QTY_REORDER", "QTY_REORDER_LEVEL", "UNIT_WEIGHT", "RATE", "EXCHANGE_RATE" };
 
-        public static Type TypeOf(string name)
+        public static Type TypeOf(string name, string table = null)
         {
+            if (name == "ORDER_NUMBER" && table == "INVOICE") return typeof(string);
             if (_shorts.Contains(name)) return typeof(short);
             if (_bytes.Contains(name)) return typeof(byte);
             if (_ints.Contains(name)) return typeof(int);
@@ -72,19 +77,19 @@ namespace SageDataObjects
             return typeof(string);
         }
 
-        public static object Default(string name)
+        public static object Default(string name, string table = null)
         {
-            Type type = TypeOf(name);
+            Type type = TypeOf(name, table);
             if (type == typeof(string)) return "";
             if (type == typeof(DateTime)) return DateTime.Today;
             return Activator.CreateInstance(type);
         }
 
-        public static object Coerce(string name, object value)
+        public static object Coerce(string name, object value, string table = null)
         {
-            Type type = TypeOf(name);
+            Type type = TypeOf(name, table);
             if (value == null)
-                return Default(name);
+                return Default(name, table);
             if (value.GetType() == type)
                 return value;
             if (type == typeof(string))
@@ -94,7 +99,7 @@ namespace SageDataObjects
             if (value is Enum)
                 value = Convert.ToInt64(value);
             if (value is string s && s.Trim().Length == 0)
-                return Default(name);
+                return Default(name, table);
             try
             {
                 return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
@@ -153,10 +158,10 @@ namespace SageDataObjects
         private void Normalise()
         {
             // Values read back from the file are put back into their field types.
-            foreach (List<Dictionary<string, object>> table in Tables.Values)
-                foreach (Dictionary<string, object> row in table)
+            foreach (KeyValuePair<string, List<Dictionary<string, object>>> table in Tables)
+                foreach (Dictionary<string, object> row in table.Value)
                     foreach (string key in row.Keys.ToList())
-                        row[key] = Schema.Coerce(key, row[key]);
+                        row[key] = Schema.Coerce(key, row[key], table.Key);
         }
 
         private void EnsureControl()
@@ -324,7 +329,7 @@ namespace SageDataObjects
             TableName = table;
             Key = key;
             Rows = () => Table;
-            Fields = new Fields(() => Buffer);
+            Fields = new Fields(() => Buffer, table);
         }
 
         internal List<Dictionary<string, object>> Table => Ws.Company.Table(TableName);
@@ -497,9 +502,9 @@ namespace SageDataObjects
     {
         internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
 
-        public PostHeader()
+        public PostHeader(string table = null)
         {
-            Fields = new Fields(() => Values);
+            Fields = new Fields(() => Values, table);
         }
 
         public Fields Fields { get; private set; }
@@ -517,7 +522,7 @@ namespace SageDataObjects
             _ws = ws;
             _table = table;
             _numberField = numberField;
-            Header = new PostHeader();
+            Header = new PostHeader(table);
             Items = new PostItems(() => new PostItem());
         }
 

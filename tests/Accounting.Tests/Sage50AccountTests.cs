@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Garrora.Accounting;
 using Garrora.Accounting.Providers.Sage50;
+using Garrora.Tests;
 using Xunit;
 
 namespace Accounting.Tests
@@ -10,12 +11,13 @@ namespace Accounting.Tests
     /// Customer accounts written to a Sage 50 company through Data Objects (the stand-in keeps
     /// the company in a temporary data folder).
     /// </summary>
+    [Collection("Database")]
     public class Sage50AccountTests : IDisposable
     {
         private readonly string _company = Path.Combine(Path.GetTempPath(), "sage50-" + Guid.NewGuid().ToString("N"));
         private readonly dynamic _workSpace;
 
-        public Sage50AccountTests()
+        public Sage50AccountTests(NewDatabase db)
         {
             Directory.CreateDirectory(_company);
             dynamic engine = new SageDataObject280.SDOEngine();
@@ -60,6 +62,23 @@ namespace Accounting.Tests
             customer.Department = "sales";
             Assert.Throws<SageException>(() => customer.SaveAsNew());
             Assert.False(NewCustomer("BAD001", "Bad codes").Update());
+        }
+
+        [Fact]
+        public void InvoiceWithATextOrderReferenceIsPosted()
+        {
+            Assert.True(NewCustomer("ACME001", "Acme").SaveAsNew());
+            Garrora.Settings.Accounts.SageL50.Path = _company;
+            using (SageAccountsProvider ap = new SageAccountsProvider())
+            {
+                SageInvoice invoice = (SageInvoice)ap.CreateSalesServiceInvoice();
+                invoice.AccountRef = "ACME001";
+                invoice.ForeignCurrencyCode = invoice.GlobalTaxCode = invoice.CarriageTaxCode = "1";
+                invoice.InvoiceDate = DateTime.Today;
+                invoice.OrderNumber = "PO-771";
+                invoice.Items.Add(new InvoiceItem { Description = "Periodic inspection", NominalCode = "4000", TaxCode = "1", Department = "1", OrderQuantity = 1, UnitPrice = 150, NetAmount = 150, TaxAmount = 30 });
+                Assert.True(invoice.Post(PostType.InvoiceOnly));
+            }
         }
     }
 }
