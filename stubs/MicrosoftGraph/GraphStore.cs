@@ -333,7 +333,7 @@ namespace Microsoft.Graph
             if (entity == null)
                 return null;
             string text = JsonConvert.SerializeObject(entity, typeof(object), _json);
-            return (T)JsonConvert.DeserializeObject(text, typeof(object), _json);
+            return (T)JsonConvert.DeserializeObject(text, entity.GetType(), _json);
         }
 
         internal Entity GetItem(string path, BaseRequest request)
@@ -456,7 +456,7 @@ namespace Microsoft.Graph
             return stored;
         }
 
-        internal Entity Update(string path, Entity patch)
+        internal Entity Update(string path, Entity patch, BaseRequest request)
         {
             Target t = Resolve(path);
             Entity stored = Lookup(t);
@@ -492,7 +492,9 @@ namespace Microsoft.Graph
             if (stored is Event updated && updated.Type != EventType.Exception && updated.Type != EventType.Occurrence)
                 updated.Type = updated.Recurrence != null ? EventType.SeriesMaster : EventType.SingleInstance;
             Touch(stored);
-            return Clone(stored);
+            Entity copy = Clone(stored);
+            ExpandInto(copy, request?.Query("expand"));
+            return copy;
         }
 
         internal void Delete(string path)

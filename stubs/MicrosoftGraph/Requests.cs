@@ -280,7 +280,7 @@ namespace Microsoft.Graph
 
         public Task<T> UpdateAsync(T entity, CancellationToken cancellationToken)
         {
-            return SendAsync<T>("PATCH", s => s.Update(Path, entity));
+            return SendAsync<T>("PATCH", s => s.Update(Path, entity, this));
         }
 
         public Task DeleteAsync() => DeleteAsync(CancellationToken.None);
