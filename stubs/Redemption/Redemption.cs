@@ -869,11 +869,25 @@ namespace Redemption
         }
     }
 
+    /// <summary>
+    /// What the code hands to Marshal.ReleaseComObject derives from this: Mono takes an object
+    /// created as a COM wrapper, made here by the creation callback each such class registers.
+    /// </summary>
+    [ComImport, Guid("5E4C1A2B-7D3F-4E8A-9B6C-0F1D2E3A4B5C")]
+    public class ComWrapped
+    {
+    }
+
     /// <summary>A table over a folder's items: one row per item, one value per column tag.</summary>
-    public class MAPITable
+    public class MAPITable : ComWrapped
     {
         private List<RDOMail> _rows;
         private int _cursor;
+
+        static MAPITable()
+        {
+            ExtensibleClassFactory.RegisterObjectCreationCallback(outer => Marshal.GetIUnknownForObject(new object()));
+        }
 
         /// <summary>The RDOItems of a folder.</summary>
         public object Item { get; set; }
