@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Text;
 using Garrora.Data;
+using Garrora.MSGraph;
 using Xunit;
 
 namespace Garrora.Tests
@@ -47,6 +49,50 @@ namespace Garrora.Tests
             Assert.NotNull(result);
             Assert.True(result.Exception == null, result.Exception?.ToString());
             Assert.Null(Sql.ExecuteGetFirstValue(Sql.Format("select ID from {0} where [ID] = {1}", TMSGraphCalendarUpload.DatabaseTableName, upload.ID)));
+        }
+
+        [Fact]
+        public void AJobMovedADayMovesItsEventAndADeletedJobRemovesIt()
+        {
+            Settings.MSGraph.ExportLegacyStatus = Settings.MSGraph.eExportLegacyStatus.Legacy;
+            TUser user = new TUser();
+            user.Add();
+            // The user's Office 365 sign-in as MSAL keeps it: the account with a current token.
+            string home = "0001.0002", scopes = string.Join(" ", MSGraphClient.StandardScopes.Concat(MSGraphClient.SchemaExtensionScopes)).ToLowerInvariant();
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), expires = now + 86400;
+            TMSGraphToken token = new TMSGraphToken();
+            token.Add();
+            token.UserID = user.ID;
+            token.TokenData = Encoding.UTF8.GetBytes("{\"Account\":{\"a\":{\"home_account_id\":\"" + home + "\",\"environment\":\"login.microsoftonline.com\",\"realm\":\"0002\",\"local_account_id\":\"0001\",\"username\":\"" + Microsoft.Graph.GraphStore.Default.UserPrincipalName + "\",\"authority_type\":\"MSSTS\"}},"
+                + "\"AccessToken\":{\"t\":{\"home_account_id\":\"" + home + "\",\"environment\":\"login.microsoftonline.com\",\"credential_type\":\"AccessToken\",\"client_id\":\"YOUR_CLIENT_ID\",\"secret\":\"access\",\"realm\":\"0002\",\"target\":\"" + scopes + "\",\"cached_at\":\"" + now + "\",\"expires_on\":\"" + expires + "\",\"extended_expires_on\":\"" + expires + "\"}},"
+                + "\"RefreshToken\":{\"r\":{\"home_account_id\":\"" + home + "\",\"environment\":\"login.microsoftonline.com\",\"credential_type\":\"RefreshToken\",\"client_id\":\"YOUR_CLIENT_ID\",\"secret\":\"refresh\"}}}");
+            token.Update();
+            MSGraphClient client = MSGraphManager.GetClient(user.ID, TContext.Current);
+            Microsoft.Identity.Client.IAccount account = client.GetAccountsCached().Single();
+            TMSGraphTokenCalendar calendar = new TMSGraphTokenCalendar();
+            calendar.Add();
+            calendar.UserID = user.ID;
+            calendar.Account = account.Username;
+            calendar.CalendarID = client.GetCalendars(account).Result.Single(c => c.IsDefaultCalendar == true).Id;
+            calendar.ExportJob = true;
+            calendar.Update();
+            TJob job = new TJob();
+            job.Add();
+
+            foreach (int day in new[] { 2, 3 })
+            {
+                job.StartDate = DateTime.Today.AddDays(day).AddHours(9);
+                job.EndDate = DateTime.Today.AddDays(day).AddHours(17);
+                job.Update();
+                Server.MSGraphExportResult result = null;
+                new Server().ExportToMSGraph(user, r => result = r, true);
+                Assert.True(result.Exception == null && result.FailedObjects.Count == 0, result.Exception?.ToString());
+                Microsoft.Graph.Event exported = client.GetDiagnosticDataForExportAsync(DateTime.Today, DateTime.Today.AddDays(7), calendar.CalendarID, account.Username).Result.Single(e => e.GetGarroraID() == job.ID.ToString() && e.GetGarroraTable() == TJob.DatabaseTableName);
+                Assert.Equal(job.StartDate.Value.Date, DateTime.Parse(exported.Start.DateTime).Date);
+            }
+            job.Delete();
+            new Server().ExportToMSGraph(user, r => { }, true);
+            Assert.DoesNotContain(client.GetDiagnosticDataForExportAsync(DateTime.Today, DateTime.Today.AddDays(7), calendar.CalendarID, account.Username).Result, e => e.GetGarroraID() == job.ID.ToString());
         }
     }
 }
