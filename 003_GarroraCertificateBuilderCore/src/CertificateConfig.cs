@@ -253,7 +253,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
 
             public override void SetValue(object component, object value)
             {
-                (component as GarroraListRow)?.SetPropertyValue(Name, value, true);
+                (component as GarroraListRow)?.SetPropertyValue(Name, value, false);
             }
         }
     }

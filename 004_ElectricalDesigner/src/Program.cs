@@ -62,7 +62,7 @@ namespace ElectricalDesigner
         /// The first v4 connection of config.xml, the database checked (a missing one is made on the
         /// user's word, with the connection's login), and Init.Initalize with the activation of
         /// config.xml; with no activation key, the certificate program's own: 5 licences of
-        /// CertMatePlus. A problem is shown and gives false.
+        /// CertMatePlus in the edition flavour.hash names. A problem is shown and gives false.
         /// </summary>
         private static bool SetConnection()
         {
@@ -75,7 +75,7 @@ namespace ElectricalDesigner
                 }
                 catch (global::Core.Licensing.Exceptions.ActivationException e) when (e.Error == Activation.Errors.eNoActivationKey)
                 {
-                    activation = new Activation(string.Empty) { MajorFlavour = global::Core.eMajorFlavour.CertMatePlus, Licences = 5, MinorFlavour = global::Core.eMinorFlavour.CertMatePlus };
+                    activation = new Activation(string.Empty) { MajorFlavour = global::Core.eMajorFlavour.CertMatePlus, Licences = 5, MinorFlavour = NorvaRo.Helpers.AppFlavourHelper.MinorFlavourFromHashFile(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "flavour.hash")).MinorFlavour };
                 }
 
                 string connection = TDbConfig.KnownConnectionSpecs(true)[0];

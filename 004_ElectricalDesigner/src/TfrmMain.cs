@@ -1258,7 +1258,8 @@ namespace ElectricalDesigner
 
         /// <summary>
         /// Yes saves before the new project replaces the current one. No discards the changes.
-        /// Cancel keeps the current project.
+        /// Cancel keeps the current project. The new project is a new library item: its first save
+        /// adds a row.
         /// </summary>
         private void CreateProject()
         {
@@ -1280,6 +1281,8 @@ namespace ElectricalDesigner
             if (!cancel)
             {
                 this.project = new Project();
+                OpenMode.OpeningID = 0;
+                OpenMode.OpenMode = Program.eOpenMode.Library;
 
                 canvas1.SetProject(project);
                 this.BuildTree(project);

@@ -1,13 +1,17 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using ElectricalDesigner.Core;
 using ElectricalDesigner.Core.Project;
 using Garrora;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.Data;
+using Garrora.Printing.PrintPreview;
+using NorvaRo.Helpers;
 using Xunit;
 
 namespace ElectricalDesigner.Tests
@@ -51,19 +55,46 @@ namespace ElectricalDesigner.Tests
 
                 // The start shows the main window and, over it, the library to open from.
                 TfrmOpenLibraryItem library = WaitFor<TfrmOpenLibraryItem>();
-                Form main = Application.OpenForms.OfType<TfrmMain>().FirstOrDefault();
+                TfrmMain main = Application.OpenForms.OfType<TfrmMain>().FirstOrDefault();
                 string[] listed = (string[])library.Invoke(new Func<string[]>(() =>
                     library.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray()));
                 bool mainShown = main != null && (bool)main.Invoke(new Func<bool>(() => main.Visible));
-                library.Invoke(new Action(() => library.DialogResult = DialogResult.Cancel));
-                // Closed once its start is over, with the toolbox shown.
+                library.Invoke(new Action(() =>
+                {
+                    library.Controls.OfType<ListView>().Single().Items[0].Selected = true;
+                    library.DialogResult = DialogResult.OK;
+                }));
+                // Once its start is over, with the toolbox shown, its seat is one of the certificate program's edition.
                 TfrmToolBox toolbox = WaitFor<TfrmToolBox>();
+                int seats = (int)main.Invoke(new Func<int>(() => TLicence.InUse(global::Core.eMajorFlavour.CertMatePlus,
+                    AppFlavourHelper.MinorFlavourFromHashFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "flavour.hash")).MinorFlavour, false)));
+
+                // A new project, untitled, printed to the preview, then saved: a new library row.
+                Assert.True(Click(main, "btnNew").WaitOne(30000));
+                Project second = Member<Project>(main, "_p");
+                second.Model.ProjectSupplies.Add(new MainSupply());
+                ManualResetEvent printed = Click(main, "singlePageToolStripMenuItem");
+                TfrmPrintPreview preview = WaitFor<TfrmPrintPreview>();
+                for (int i = 0; i < 600 && !Member<bool>(preview, "CanFormClose"); i++)
+                    Thread.Sleep(100);
+                string pages = (string)preview.Invoke(new Func<string>(() => preview.PageCount));
+                preview.Invoke(new Action(() => preview.Close()));
+                Assert.True(printed.WaitOne(30000));
+                second.Title = "Unit 5";
+                ManualResetEvent stored = Click(main, "btnSave");
+                Form message = WaitFor<Form>(f => f.Text == "Save");
+                message.Invoke(new Action(() => message.Close()));
+                Assert.True(stored.WaitOne(30000));
+
                 toolbox.Invoke(new Action(() => main?.Close()));
                 Assert.True(ui.Join(30000));
 
                 Assert.True(mainShown);
                 Assert.Equal(new[] { "Unit 4 boards" }, listed);
                 Assert.True(TConst.GARRORA4_INIT_RUN);
+                Assert.Equal(1, seats);
+                Assert.Equal("of 1", pages);
+                Assert.Equal(new[] { "Unit 4 boards", "Unit 5" }, TAuxiliaryData.GetList_NODATA(TfrmOpenLibraryItem.LibraryTypes).Select(d => d.Description).OrderBy(d => d));
             }
             finally
             {
@@ -75,16 +106,35 @@ namespace ElectricalDesigner.Tests
         }
 
         /// <summary>
-        /// The open form of type T, once the program shows it; what is shown instead (a message box)
-        /// fails the test with its title.
+        /// A private member of the program's form, as its own handlers read it.
         /// </summary>
-        private static T WaitFor<T>() where T : Form
+        private static T Member<T>(Form form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        /// <summary>
+        /// Clicks a tool of the program's form on the form's thread; set once the click's handler
+        /// has returned.
+        /// </summary>
+        private static ManualResetEvent Click(Form form, string name)
+        {
+            ManualResetEvent done = new ManualResetEvent(false);
+            form.BeginInvoke(new Action(() => { Member<ToolStripItem>(form, name).PerformClick(); done.Set(); }));
+            return done;
+        }
+
+        /// <summary>
+        /// The open form of type T (that matches), once the program shows it; what is shown instead
+        /// (a message box) fails the test with its title.
+        /// </summary>
+        private static T WaitFor<T>(Func<T, bool> match = null) where T : Form
         {
             for (int i = 0; i < 1200; i++)
             {
                 try
                 {
-                    T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+                    T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => match == null || match(f));
                     if (form != null && form.IsHandleCreated && form.Visible)
                         return form;
                 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using ElectricalDesigner.Core;
 using ElectricalDesigner.Core.Project;
@@ -105,6 +106,9 @@ namespace ElectricalDesigner.Tests
             // As 008's board designer renames a board.
             board.SetPropertyValue("Designation", "DB7", false);
             Assert.Equal("DB7", Assert.Single(raised).getValue());
+            // As a grid bound to the boards' table edits a cell.
+            System.ComponentModel.TypeDescriptor.GetProperties(board)["Designation"].SetValue(board, "DB8");
+            Assert.Equal("DB8", raised.Last().getValue());
         }
     }
 }

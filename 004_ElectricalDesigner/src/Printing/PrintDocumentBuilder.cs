@@ -164,7 +164,7 @@ namespace ElectricalDesigner.Printing
 			{
 				TextEntity te = new TextEntity();
 
-				te.Text = PrintProject.Title;
+				te.Text = PrintProject.Title ?? string.Empty;
 				pe.Add(te);
 			}
 			// Boards in BoardPurgatory always go on the first page at a zero offset, whatever the
