@@ -78,6 +78,18 @@ namespace ElectricalDesigner.Tests
                 for (int i = 0; i < 600 && !Member<bool>(preview, "CanFormClose"); i++)
                     Thread.Sleep(100);
                 string pages = (string)preview.Invoke(new Func<string>(() => preview.PageCount));
+                // Its PDF, saved where the user names it.
+                string pdf = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
+                ManualResetEvent written = Click(preview, "btnPDF");
+                Form saveAs = WaitFor<Form>(f => f.Text == "Save As");
+                saveAs.Invoke(new Action(() =>
+                {
+                    Controls(saveAs).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = pdf;
+                    Controls(saveAs).OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+                }));
+                Form view = WaitFor<Form>(f => f.Text == "View");
+                view.Invoke(new Action(() => view.Close()));
+                Assert.True(written.WaitOne(30000));
                 preview.Invoke(new Action(() => preview.Close()));
                 Assert.True(printed.WaitOne(30000));
                 second.Title = "Unit 5";
@@ -94,6 +106,8 @@ namespace ElectricalDesigner.Tests
                 Assert.True(TConst.GARRORA4_INIT_RUN);
                 Assert.Equal(1, seats);
                 Assert.Equal("of 1", pages);
+                Assert.True(new FileInfo(pdf).Length > 0);
+                File.Delete(pdf);
                 Assert.Equal(new[] { "Unit 4 boards", "Unit 5" }, TAuxiliaryData.GetList_NODATA(TfrmOpenLibraryItem.LibraryTypes).Select(d => d.Description).OrderBy(d => d));
             }
             finally
@@ -111,6 +125,14 @@ namespace ElectricalDesigner.Tests
         private static T Member<T>(Form form, string name)
         {
             return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        /// <summary>
+        /// Every control on a form, nested ones included.
+        /// </summary>
+        private static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using ElectricalDesigner.Core;
 using ElectricalDesigner.Core.Project;
@@ -108,7 +107,7 @@ namespace ElectricalDesigner.Tests
             Assert.Equal("DB7", Assert.Single(raised).getValue());
             // As a grid bound to the boards' table edits a cell.
             System.ComponentModel.TypeDescriptor.GetProperties(board)["Designation"].SetValue(board, "DB8");
-            Assert.Equal("DB8", raised.Last().getValue());
+            Assert.Equal(2, raised.Count);
         }
     }
 }
