@@ -105,6 +105,9 @@ namespace ElectricalDesigner.Tests
             // As 008's board designer renames a board.
             board.SetPropertyValue("Designation", "DB7", false);
             Assert.Equal("DB7", Assert.Single(raised).getValue());
+            // As a grid bound to the boards' table edits a cell.
+            System.ComponentModel.TypeDescriptor.GetProperties(board)["Designation"].SetValue(board, "DB8");
+            Assert.Equal(2, raised.Count);
         }
     }
 }
