@@ -1,5 +1,6 @@
 using System.IO;
 using Garrora.CertificateBuilder.Core.Helpers;
+using Garrora.CertificateBuilder.Core.Network;
 using Xunit;
 
 namespace VendorService.Tests
@@ -7,7 +8,7 @@ namespace VendorService.Tests
     /// <summary>
     /// CertSetup's PIN pairing through the vendor service, by the helpers its pages call (the
     /// certificate program's template sync and cloud numbers are WPF-bound and followed through
-    /// the code).
+    /// the code), and the pull of a template the service doesn't know.
     /// </summary>
     [Collection("VendorService")]
     public class VendorServiceTests
@@ -43,6 +44,13 @@ namespace VendorService.Tests
                 File.Delete(Core.CoreSettings.System.INIFileName);
                 Core.CoreSettings.System.ReadLocalStorage();
             }
+        }
+
+        [Fact]
+        public void ATemplateTheServiceDoesNotKnowIsPulledAsNoTemplate()
+        {
+            // CertificateServices.PullVerifiedTemplate adds the template only when its ServerID is set.
+            Assert.Equal(0, RestHelper.GetInstance().GetSingleCert(System.Guid.NewGuid().ToString(), "1.0", false).ServerID);
         }
     }
 }
