@@ -82,6 +82,14 @@ namespace Garrora.CertificateBuilder.Core.Print
         }
 
         /// <summary>
+        /// A field of a value: a row's property for a list row, else the value's own property.
+        /// </summary>
+        private static object ValueOf(object value, string name)
+        {
+            return value is GarroraListRow row ? row.GetPropertyValue(name) : PrintEngine.GetPropertyValue(value, name);
+        }
+
+        /// <summary>
         /// The map's values by property name; "Name.Field" reads a field of the value (a row's
         /// property for a list row).
         /// </summary>
@@ -100,8 +108,7 @@ namespace Garrora.CertificateBuilder.Core.Print
                 object value = Map?.FindProperty(path[0])?.getValue();
                 if (path.Length == 1 || value == null)
                     return value;
-                GarroraListRow row = value as GarroraListRow;
-                return row != null ? row.GetPropertyValue(path[1]) : PrintEngine.GetPropertyValue(value, path[1]);
+                return ValueOf(value, path[1]);
             }
         }
 
@@ -117,9 +124,7 @@ namespace Garrora.CertificateBuilder.Core.Print
 
             public override object GetValue(string propertyname, int index, Garrora.Printing.Shared.Entity currentEntity = null)
             {
-                object row = GetObject(index);
-                string name = PrintEngine.GetProperty(propertyname);
-                return row is GarroraListRow ? ((GarroraListRow)row).GetPropertyValue(name) : PrintEngine.GetPropertyValue(row, name);
+                return ValueOf(GetObject(index), PrintEngine.GetProperty(propertyname));
             }
         }
 
