@@ -4,7 +4,9 @@ using Garrora.CertificateBuilder.Core;
 using Garrora.CertificateBuilder.Core.CertificateCore;
 using Garrora.Data;
 using Garrora.Utilities;
+using NorvaRo.Helpers;
 using System;
+using System.IO;
 using System.Windows.Forms;
 
 namespace ElectricalDesigner
@@ -62,7 +64,8 @@ namespace ElectricalDesigner
         /// The first v4 connection of config.xml, the database checked (a missing one is made on the
         /// user's word, with the connection's login), and Init.Initalize with the activation of
         /// config.xml; with no activation key, the certificate program's own: 5 licences of
-        /// CertMatePlus in the edition flavour.hash names. A problem is shown and gives false.
+        /// CertMatePlus in the edition AppFlavourHelper.MinorFlavourFromHashFile returns (the
+        /// certificate program's). A problem is shown and gives false.
         /// </summary>
         private static bool SetConnection()
         {
@@ -75,7 +78,12 @@ namespace ElectricalDesigner
                 }
                 catch (global::Core.Licensing.Exceptions.ActivationException e) when (e.Error == Activation.Errors.eNoActivationKey)
                 {
-                    activation = new Activation(string.Empty) { MajorFlavour = global::Core.eMajorFlavour.CertMatePlus, Licences = 5, MinorFlavour = NorvaRo.Helpers.AppFlavourHelper.MinorFlavourFromHashFile(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "flavour.hash")).MinorFlavour };
+                    activation = new Activation(string.Empty)
+                    {
+                        MajorFlavour = global::Core.eMajorFlavour.CertMatePlus,
+                        Licences = 5,
+                        MinorFlavour = AppFlavourHelper.MinorFlavourFromHashFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "flavour.hash")).MinorFlavour
+                    };
                 }
 
                 string connection = TDbConfig.KnownConnectionSpecs(true)[0];

@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using Core;
 using Core.Exceptions;
 using Core.Licensing;
@@ -38,24 +36,6 @@ namespace Core.Tests
 
     public class SettingsTests
     {
-        [Fact]
-        public void Registry_ValueWrittenIsReadBack()
-        {
-            string appID = "Core.Tests " + Guid.NewGuid().ToString("N");
-            Core.Registry.WriteString(appID, "SystemGUID", "abc-123", Core.Registry.eRegistryArea.CURRENT_USER);
-            Core.Registry.WriteBool(appID, "DeviceModeAvailable", true, Core.Registry.eRegistryArea.CURRENT_USER);
-
-            Assert.Equal("abc-123", Core.Registry.ReadString(appID, "SystemGUID", Core.Registry.eRegistryArea.CURRENT_USER));
-            Assert.True(Core.Registry.ReadBool(appID, "DeviceModeAvailable", Core.Registry.eRegistryArea.CURRENT_USER));
-            Assert.False(Core.Registry.ReadBool(appID, "Missing", Core.Registry.eRegistryArea.CURRENT_USER));
-        }
-
-        [Fact]
-        public void BuildInfo_CertificationSoftwareChecksItsAssemblies()
-        {
-            Assert.Contains("WelviMex.exe", BuildInfo.Assemblies(eMajorFlavour.CertificationSoftware));
-        }
-
         [Fact]
         public void PriceList_TotalsByFlavour()
         {

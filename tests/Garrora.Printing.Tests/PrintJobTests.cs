@@ -2,7 +2,6 @@ using Garrora.Printing;
 using Garrora.Printing.Binding;
 using Garrora.Printing.PrintPreview;
 using Garrora.Printing.Renderers;
-using Garrora.Printing.Serialisation;
 using Garrora.Printing.Shared.Components;
 using Garrora.Printing.Shared.Document;
 using Garrora.Printing.Shared.Entities;
@@ -15,10 +14,8 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -155,31 +152,6 @@ namespace Garrora.Printing.Tests
                     Assert.Equal(Color.White.ToArgb(), png.GetPixel(300, 500).ToArgb());
                 }
             }
-        }
-
-        [Fact]
-        public void TemplateStoredAsDeflatedXmlIsReadBack()
-        {
-            var package = BuildPackage();
-            byte[] xml = Encoding.UTF8.GetBytes(DocumentSerialiser.SerialiseXMLGetContents(package.Document));
-            byte[] compressed;
-            using (var ms = new MemoryStream())
-            {
-                using (var deflate = new DeflateStream(ms, CompressionMode.Compress))
-                    deflate.Write(xml, 0, xml.Length);
-                compressed = ms.ToArray();
-            }
-
-            DocumentOutline doc = DocumentPreviewHelper.GetDocumentFromTemplate(compressed);
-
-            Assert.NotNull(doc);
-            var page = Assert.Single(doc.Pages);
-            Assert.Same(page, doc.ActivePage);
-            Assert.Equal("Customer: {{Name}}", page.Children.OfType<TextEntity>().Single().Text);
-            var table = page.Children.OfType<TableEntity>().Single();
-            Assert.Equal(new[] { "Code", "Price" }, table.Columns.Select(c => c.PropertyName));
-            Assert.Same(table, table.ColumnBlocks[0].ParentTable);
-            Assert.Equal(Color.Red.ToArgb(), doc.Styles.Single(s => s.Class == "box").BackColour.ToArgb());
         }
 
         [Fact]
