@@ -73,6 +73,8 @@ namespace WelviMex.Controls_and_Objects.Models
                     Flavour = TContext.Current.ApplicationFlavour.Minor
                 };
                 number.Add();
+                number.SetSomethingChanged();
+                number.Update();
             }
 
             loadedNumber = StartingNumber;

@@ -1,0 +1,34 @@
+using System;
+using Garrora.Data;
+using WelviMex.Controls_and_Objects.Models;
+using Xunit;
+
+namespace Garrora.Tests
+{
+    [Collection("Database")]
+    public class CertificateNumberTests
+    {
+        public CertificateNumberTests(NewDatabase db)
+        {
+        }
+
+        /// <summary>
+        /// A starting number set on the numbering page (CertificateStartingNumbersContainer, as
+        /// CertNumberingModel.Save stores it) is what the page reads again
+        /// (TCertificateNumber.GetStartNumber) and is among the type's unused numbers that the
+        /// upload sends (TCertificateNumber.GetUnusedForType).
+        /// </summary>
+        [Fact]
+        public void AStartingNumberSetOnTheNumberingPageIsReadBackAndSent()
+        {
+            TBase.SetUserInfo(new TUserInfo());
+            TVerifiedTemplate template = new TVerifiedTemplate { SchemaGUID = Guid.NewGuid().ToString(), ShortCode = "GSR", Description = "Gas safety record" };
+            CertificateStartingNumbersContainer page = new CertificateStartingNumbersContainer(template);
+            page.StartingNumber = 300;
+            page.SaveSetNumbers();
+
+            Assert.Equal(300, new CertificateStartingNumbersContainer(template).StartingNumber);
+            Assert.Contains(TCertificateNumber.GetUnusedForType(template.SchemaGUID), n => n.IsStartingNumber && n.Number == 300);
+        }
+    }
+}
