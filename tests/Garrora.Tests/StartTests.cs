@@ -1,16 +1,20 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Core.Licensing;
 using Garrora.Data;
+using Garrora.Loader;
+using NorvaRo.Helpers;
+using WelviMex.Models;
 using Xunit;
 
 namespace Garrora.Tests
 {
     /// <summary>
-    /// The certificate program's start (WelviMex's CertificatetionSoftwareLoader and
-    /// GarroraConnectionInitialiser, which are WPF's and don't load here) through the calls it makes
-    /// into the library, against the SQL Server stand-in.
+    /// The certificate program's start (WelviMex's GarroraConnectionInitialiser, with the answers
+    /// that CertificatetionSoftwareLoader's windows give) and the staff screen's model, against
+    /// the SQL Server stand-in.
     /// </summary>
     [Collection("Database")]
     public class StartTests
@@ -23,31 +27,40 @@ namespace Garrora.Tests
         }
 
         /// <summary>
-        /// GarroraConnectionInitialiser.InitaliseConnection(createSilently) on a connection whose
-        /// database is missing: Db.Exsists says it does not exist (SQL Server's 4060), Db.CreateDb
-        /// makes it and Init.Initalize starts on it under the no-key flavour. The administrator
-        /// password is given, as the initialiser asks for it (OnGetPassword): createSilently's
-        /// empty one means Windows authentication, which Mono's SqlClient can't do.
+        /// With no activation key, the loader's own (RunActivation's no-key branch: 5 licences of
+        /// the certificate program in the edition of PreLoader's flavour.hash), and a connection
+        /// whose database is missing: InitaliseConnection asks for the administrator password
+        /// (OnGetPassword) and what to do (OnDatabaseAction: create it), makes the database and
+        /// starts on it in that edition.
         /// </summary>
         [Fact]
         public void AMissingDatabaseIsCreatedAndInitialised()
         {
             string previous = TContext.Current.DbConfig.CurrentConnectionSpec;
-            string connection = AddConnection();
-            Core.eMinorFlavour minor = Core.eMinorFlavour.UNITED_KINGDOM_WI_ENGLAND_NORTH;
-            Activation demo = new Activation("Start test") { MajorFlavour = Core.eMajorFlavour.CertMatePlus, Licences = 5, MinorFlavour = minor };
             var previousFlavour = TContext.Current.ApplicationFlavour;
+            Activation activation;
             try
             {
-                TContext.Current.DbConfig.CurrentConnectionSpec = connection;
-                Assert.Equal(Core.Db.Errors.DatabaseDoesNotExsist, Db.Exsists(connection));
+                activation = new Activation();
+            }
+            catch (Core.Licensing.Exceptions.ActivationException e) when (e.Error == Activation.Errors.eNoActivationKey)
+            {
+                activation = new Activation("Start test")
+                {
+                    MajorFlavour = Core.eMajorFlavour.CertMatePlus,
+                    Licences = 5,
+                    MinorFlavour = AppFlavourHelper.MinorFlavourFromHashFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "flavour.hash")).MinorFlavour
+                };
+            }
+            GarroraConnectionInitialiser initialiser = new GarroraConnectionInitialiser();
+            initialiser.OnGetPassword += e => { e.PasswordSupplied = true; e.Password = "stand-in"; };
+            initialiser.OnDatabaseAction += e => e.DatabaseActionResult = GarroraConnectionInitialiser.eDatabaseActionResult.createNew;
+            try
+            {
+                TContext.Current.DbConfig.CurrentConnectionSpec = AddConnection();
+                GarroraConnectionInitialiser.InitResult result = initialiser.InitaliseConnection(activation, activation.MajorFlavour, activation.MinorFlavour, "1.0.0.0", false, false);
 
-                Core.Db.Errors created = Db.CreateDb(eDatabaseTypeRequired.StandardApplication, demo.MajorFlavour, demo.MinorFlavour, connection, "sa", "stand-in", false, true, false, false, null);
-                Assert.True(created == Core.Db.Errors.NoErrors, created + ": " + Db.ErrorMessage);
-
-                TBase.SetUserInfo(new TUserInfo());
-                Assert.True(Init.Initalize(demo, demo.MajorFlavour, demo.MinorFlavour, eDatabaseTypeRequired.StandardApplication, "1.0.0.0", 64,
-                    (v, pass, message, extra) => { }, results => { }));
+                Assert.True(result.OK && result.DBCreated, result.Message);
                 Assert.Equal("Certification_UNITED_KINGDOM_WI_ENGLAND_NORTH", TContext.Current.ApplicationFlavour.DisplayName);
             }
             finally
@@ -58,11 +71,13 @@ namespace Garrora.Tests
         }
 
         /// <summary>
-        /// The staff screen's "add office user" (CStaffListModel.AddContact, CStaffModel's
-        /// IsOfficeModeUser and Save) and the start's log-in page's list (SplashScreen.Login).
+        /// The staff screen's "add office user" (CStaffListModel.AddContact: the contact under the
+        /// owner company, CStaffModel's IsOfficeModeUser, ApplyDefaultPrivs and Save) gives a user
+        /// that the start's log-in lists and lets in: not suspended, no service user, with the
+        /// office privilege, still employed, and its password matches.
         /// </summary>
         [Fact]
-        public void AStaffMemberMadeAnOfficeUserIsListedAtLogIn()
+        public void AStaffMemberMadeAnOfficeUserCanLogIn()
         {
             TBase.SetUserInfo(new TUserInfo());
             TOwnerCompany owner = new TOwnerCompany();
@@ -75,21 +90,21 @@ namespace Garrora.Tests
             link.ContactID = contact.ID;
             link.ParentObject = owner.MainAddress;
             link.Add();
-            contact.FirstName = "Office";
-            contact.Surname = "User" + contact.ID;
 
-            contact.HasUser = true;
-            contact.User.PrivContainers.Find(o => o.Privilege.Enum == TConst.ePriv.CertCanUseOffice).Grant = true;
+            CStaffModel staff = new CStaffModel(contact) { FirstName = "Office", Surname = "User" + contact.ID };
+            staff.IsOfficeModeUser = true;
             contact.User.Password = "stand-in";
-            contact.SetSomethingChanged();
-            contact.User.SetSomethingChanged();
-            contact.Update();
+            staff.ApplyDefaultPrivs(CStaffListModel.eContactAddType.OfficeUser);
+            typeof(CStaffModel).GetMethod("Save", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(staff, null);
             link.Update();
             owner.Update();
 
-            var listed = TUser.GetList().FindAll(o => !o.IsSuspended && o.UserType != TUser.eUserTypes.Service)
-                .Where(o => o.HasPrivilege(TConst.ePriv.CertCanUseOffice) && !((o.Link as TContact)?.NoLongerEmployed ?? false));
-            Assert.Contains(listed, o => o.ID == contact.User.ID);
+            TUser user = TUser.GetList().Single(o => o.ID == contact.User.ID);
+            Assert.False(user.IsSuspended);
+            Assert.NotEqual(TUser.eUserTypes.Service, user.UserType);
+            Assert.True(user.HasPrivilege(TConst.ePriv.CertCanUseOffice));
+            Assert.False(Assert.IsType<TContact>(user.Link).NoLongerEmployed);
+            Assert.True(user.PasswordMatches("stand-in"));
         }
 
         /// <summary>
