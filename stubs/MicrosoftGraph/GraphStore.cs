@@ -517,21 +517,22 @@ namespace Microsoft.Graph
             Entity found = Lookup(t);
             if (found == null)
                 throw ServiceException.NotFound(path);
-            Remove(found.Id);
+            Remove(found.Id, _collections.TryGetValue(t.Collection, out List<Entity> list) && list.Contains(found) ? t.Collection : null);
         }
 
-        private void Remove(string id)
+        private void Remove(string id, string home = null)
         {
-            if (!_home.TryGetValue(id, out string home))
+            if (home == null && !_home.TryGetValue(id, out home))
                 return;
             Entity entity = Find(id);
             Coll(home).RemoveAll(x => string.Equals(x.Id, id, StringComparison.OrdinalIgnoreCase));
-            _home.Remove(id);
+            if (_home.TryGetValue(id, out string stored) && string.Equals(stored, home, StringComparison.OrdinalIgnoreCase))
+                _home.Remove(id);
             Version++;
             _removals.Add(Tuple.Create(Version, home, id));
             foreach (string key in _collections.Keys.Where(k => k.StartsWith(id + "/", StringComparison.OrdinalIgnoreCase)).ToList())
                 foreach (Entity child in _collections[key].ToList())
-                    Remove(child.Id);
+                    Remove(child.Id, key);
             _contents.Remove(id);
             Entity owner = Find(Owner(home) ?? "");
             if (owner is DriveItem parent && parent.Folder != null)

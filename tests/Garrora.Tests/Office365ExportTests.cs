@@ -52,7 +52,7 @@ namespace Garrora.Tests
         }
 
         [Fact]
-        public void AJobMovedADayMovesItsEventAndADeletedJobRemovesIt()
+        public void AJobMovedADayMovesItsEventAndADeletedJobRemovesOnlyItsOwn()
         {
             Settings.MSGraph.ExportLegacyStatus = Settings.MSGraph.eExportLegacyStatus.Legacy;
             TUser user = new TUser();
@@ -78,6 +78,12 @@ namespace Garrora.Tests
             calendar.Update();
             TJob job = new TJob();
             job.Add();
+            // A second job, made after the first, so its event's extension is the one stored last.
+            TJob other = new TJob();
+            other.Add();
+            other.StartDate = DateTime.Today.AddDays(4).AddHours(9);
+            other.EndDate = DateTime.Today.AddDays(4).AddHours(17);
+            other.Update();
 
             foreach (int day in new[] { 2, 3 })
             {
@@ -90,9 +96,13 @@ namespace Garrora.Tests
                 Microsoft.Graph.Event exported = client.GetDiagnosticDataForExportAsync(DateTime.Today, DateTime.Today.AddDays(7), calendar.CalendarID, account.Username).Result.Single(e => e.GetGarroraID() == job.ID.ToString() && e.GetGarroraTable() == TJob.DatabaseTableName);
                 Assert.Equal(job.StartDate.Value.Date, DateTime.Parse(exported.Start.DateTime).Date);
             }
+            string otherEvent = client.GetDiagnosticDataForExportAsync(DateTime.Today, DateTime.Today.AddDays(7), calendar.CalendarID, account.Username).Result.Single(e => e.GetGarroraID() == other.ID.ToString()).Id;
             job.Delete();
             new Server().ExportToMSGraph(user, r => { }, true);
             Assert.DoesNotContain(client.GetDiagnosticDataForExportAsync(DateTime.Today, DateTime.Today.AddDays(7), calendar.CalendarID, account.Username).Result, e => e.GetGarroraID() == job.ID.ToString());
+            // The unchanged job keeps its one event through the next export.
+            new Server().ExportToMSGraph(user, r => { }, true);
+            Assert.Equal(otherEvent, client.GetDiagnosticDataForExportAsync(DateTime.Today, DateTime.Today.AddDays(7), calendar.CalendarID, account.Username).Result.Single(e => e.GetGarroraID() == other.ID.ToString()).Id);
         }
     }
 }
