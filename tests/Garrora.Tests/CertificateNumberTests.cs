@@ -21,7 +21,6 @@ namespace Garrora.Tests
         [Fact]
         public void AStartingNumberSetOnTheNumberingPageIsReadBackAndSent()
         {
-            TBase.SetUserInfo(new TUserInfo());
             TVerifiedTemplate template = new TVerifiedTemplate { SchemaGUID = Guid.NewGuid().ToString(), ShortCode = "GSR", Description = "Gas safety record" };
             CertificateStartingNumbersContainer page = new CertificateStartingNumbersContainer(template);
             page.StartingNumber = 300;
