@@ -199,6 +199,7 @@ namespace Core
 					byte[] ivByte = new byte[8] { 0x12, 0x34, 0x56, 0x78, 0x90, 0xAB, 0xCD, 0xEF };
 					try
 					{
+						retry = false;
 						history += "1";
 						keyByte = System.Text.Encoding.UTF8.GetBytes(key.Substring(0, 8));
 						history += "2";
