@@ -82,16 +82,20 @@ namespace Setup
             if (MainFrame.Content != null && !_allowDirectNavigation)
             {
                 e.Cancel = true;
+                bool fading = _navArgs != null;
                 _navArgs = e;
+                if (!fading)
+                {
                 // Saved so the fade-in returns to the frame's opacity from before the fade-out
                 // rather than to a fixed value.
-                _oldOpacity = MainFrame.Opacity;
+                _oldOpacity = (double)MainFrame.GetAnimationBaseValue(Frame.OpacityProperty);
                 DoubleAnimation animation = new DoubleAnimation();
                 animation.From = MainFrame.Opacity;
                 animation.To = 0;
                 animation.Duration = TimeSpan.FromMilliseconds(150);
                 animation.Completed += new EventHandler(SlideCompleted);
                 MainFrame.BeginAnimation(Frame.OpacityProperty, animation);
+                }
             }
 
             // The flag lets exactly one navigation through, the replayed one, then resets so the
@@ -116,6 +120,7 @@ namespace Setup
                     MainFrame.Navigate(_navArgs.Uri);
                 }
             }
+            _navArgs = null;
 
             // Clears the wait cursor set by the Back and Next handlers.
             this.Cursor = null;
