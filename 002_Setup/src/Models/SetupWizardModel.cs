@@ -63,6 +63,7 @@ namespace Setup.Models
 
                     case eApplicationRunningMode.ProgramData:
                         Mode = eMode.ProgramData;
+                        Navigator.forceProgramData = true;
                         Navigator.CurrentPageEnum = Helpers.PageNavigator.ePage.ProgramData2;
                         break;
                 }
