@@ -53,7 +53,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
                     {
                         var companyProperty = cert.CertificateToDatabaseProperties.Find(o => o.DBProperty == "CompanyID");
                         var addrObje = CertificateAddress.Load(certDbObject.CompanyID, certDbObject.AddressID);
-                        addrObje.PropertyName = companyProperty.CertProperty;
+                        addrObje.PropertyName = companyProperty?.CertProperty;
                         Addresses.Add(addrObje);
                     }
 
@@ -61,7 +61,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
                     {
                         var companyProperty = cert.CertificateToDatabaseProperties.Find(o => o.DBProperty == "InstallationCompanyID");
                         var addrObje = CertificateAddress.Load(certDbObject.InstallationCompanyID, certDbObject.InstallationAddressID);
-                        addrObje.PropertyName = companyProperty.CertProperty;
+                        addrObje.PropertyName = companyProperty?.CertProperty;
                         Addresses.Add(addrObje);
                     }
 
@@ -127,28 +127,28 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
                 var addressProperty = cert.CertificateToDatabaseProperties.Find(o => o.DBProperty == "AddressID");
                 var instalationAddressProperty = cert.CertificateToDatabaseProperties.Find(o => o.DBProperty == "InstallationAddressID");
 
-                GarroraDBProperty cdbcompany = importPropertyMap.FindDBProperty(companyProperty.CertProperty);
+                GarroraDBProperty cdbcompany = companyProperty == null ? null : importPropertyMap.FindDBProperty(companyProperty.CertProperty);
 
                 if (cdbcompany != null && cdbcompany.GarroraID > 0)
                 {
                     cdbcompany.GarroraID = Addresses.Find(o => o.OriginalCompanyID == cdbcompany.GarroraID)?.CreatedCompanyID ?? 0;
                 }
 
-                GarroraDBProperty cdbinstalcompany = importPropertyMap.FindDBProperty(instalationCompanyProperty.CertProperty);
+                GarroraDBProperty cdbinstalcompany = instalationCompanyProperty == null ? null : importPropertyMap.FindDBProperty(instalationCompanyProperty.CertProperty);
 
                 if (cdbinstalcompany != null && cdbinstalcompany.GarroraID > 0)
                 {
                     cdbinstalcompany.GarroraID = Addresses.Find(o => o.OriginalCompanyID == cdbinstalcompany.GarroraID)?.CreatedCompanyID ?? 0;
                 }
 
-                GarroraDBProperty cdbaddress = importPropertyMap.FindDBProperty(addressProperty.CertProperty);
+                GarroraDBProperty cdbaddress = addressProperty == null ? null : importPropertyMap.FindDBProperty(addressProperty.CertProperty);
 
                 if (cdbaddress != null && cdbaddress.GarroraID > 0)
                 {
                     cdbaddress.GarroraID = Addresses.Find(o => o.OriginalAddressID == cdbaddress.GarroraID)?.CreatedAddressID ?? 0;
                 }
 
-                GarroraDBProperty cdbinstaladdress = importPropertyMap.FindDBProperty(instalationAddressProperty.CertProperty);
+                GarroraDBProperty cdbinstaladdress = instalationAddressProperty == null ? null : importPropertyMap.FindDBProperty(instalationAddressProperty.CertProperty);
 
                 if (cdbinstaladdress != null && cdbinstaladdress.GarroraID > 0)
                 {
@@ -202,7 +202,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
                 using (var memorySteam = new System.IO.MemoryStream())
                 {
                     xmlSerializer.Serialize(memorySteam, this);
-                    var encrypted = CertificateRecovery.GetEncryptedBytes(Encoding.ASCII.GetString(memorySteam.ToArray()));
+                    var encrypted = CertificateRecovery.GetEncryptedBytes(Encoding.UTF8.GetString(memorySteam.ToArray()));
                     using (var fs = new System.IO.FileStream(filename, fileMode, System.IO.FileAccess.Write))
                     {
                         fs.Write(encrypted, 0, encrypted.Length);
@@ -223,7 +223,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
             {
                 string decrypted = CertificateRecovery.GetDecrptedString(System.IO.File.ReadAllBytes(filename));
 
-                using (var fs = new System.IO.MemoryStream(Encoding.ASCII.GetBytes(decrypted)))
+                using (var fs = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(decrypted)))
                 {
                     return xmlSerializer.Deserialize(fs) as CertificateExport;
                 }
