@@ -115,7 +115,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
             {
                 GarroraProperty cp = GetProperty("Group");
                 // If the row has no Group property, the assignment does nothing.
-                cp?.setValue(value.Value, true);
+                cp?.setValue(value, true);
             }
         }
         [JsonIgnore]
