@@ -129,13 +129,17 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
                     }
                     else
                     {
-                        // Only the first property of the first row is followed; if the board list
-                        // is not there the search ends and returns null.
+                        // Every property of every row is followed until the board list is found;
+                        // if it is nowhere the search returns null.
                         foreach (var row in rows)
                         {
                             foreach (var prop in row.RowProperties)
                             {
-                                return FindBoards(prop);
+                                var found = FindBoards(prop);
+                                if (found != null)
+                                {
+                                    return found;
+                                }
                             }
                         }
                     }
