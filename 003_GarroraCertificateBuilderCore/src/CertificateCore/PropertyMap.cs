@@ -371,11 +371,10 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
                     {
                         if (!string.IsNullOrWhiteSpace(ListType))
                         {
-                            // Throws if certRef has no type named ListType, since certType is used
-                            // without a null check.
+                            // Skipped when certRef has no type named ListType.
                             var certType = certRef.Types.Find(o => o.TypeName == ListType);
 
-                            if (newRow != null)
+                            if (newRow != null && certType != null)
                             {
                                 var certProperty = certType.TypeProperties.Find(o => o.PropertyName == rootProperty.PropertyName);
 
