@@ -147,14 +147,14 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
 
             file.AppendLine(sum.ToString());
 
-            // Write failures are swallowed; the caller gets no sign the file was not written.
+            // Write failures are passed on to the caller so it knows the file was not written.
             try
             {
                 File.WriteAllText(filename, file.ToString());
             }
             catch
             {
-
+                throw;
             }
         }
 

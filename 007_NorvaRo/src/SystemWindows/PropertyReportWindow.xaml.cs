@@ -107,7 +107,7 @@ namespace NorvaRo.SystemWindows
 
 					report.ExportResults(savedlg.FileName);
 
-					// Export success is judged only by the file existing afterwards.
+					// Export success is judged by the file existing afterwards; a failed write throws.
 					if (System.IO.File.Exists(savedlg.FileName))
 					{
 						if (MessageBox.Show("Would you like to open the generated file now?", "Open", MessageBoxButton.YesNo, MessageBoxImage.Question) ==
@@ -120,6 +120,10 @@ namespace NorvaRo.SystemWindows
 					{
 						MessageBox.Show("There wa an error generating the file, Please try again", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 					}
+				}
+				catch (Exception)
+				{
+					MessageBox.Show("There wa an error generating the file, Please try again", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 				}
 				finally
 				{
