@@ -40,7 +40,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateHelpers
 
             public static GarroraListRow CreateDBCircuitRowBackingData(byte[] templateBytes)
             {
-                string jsoncontent = Encoding.ASCII.GetString(templateBytes);
+                string jsoncontent = Encoding.UTF8.GetString(templateBytes).TrimStart('\uFEFF');
                 Certificate cert = Certificate.LoadFromJSON(jsoncontent);
                 return Certificate.PopulateMapFromType(cert.Types.Find(o => o.TypeName == "CircuitDetails_Type"));
             }
