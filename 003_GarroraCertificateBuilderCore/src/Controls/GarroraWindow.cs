@@ -121,8 +121,8 @@ namespace Garrora.CertificateBuilder.Core.Controls
             row = Math.Round(row * GridDensity, MidpointRounding.ToEven) / GridDensity;
 
             // get the nearest point on the grid
-            absX = (int)column * (int)(_cellSize * 96);
-            absY = (int)row * (int)(_cellSize * 96);
+            absX = (int)Math.Round(column * (_cellSize * 96));
+            absY = (int)Math.Round(row * (_cellSize * 96));
 
             return new int[] { absX, absY }; 
 
