@@ -49,8 +49,9 @@ namespace Garrora.CertificateBuilder.Core.Controls
 
                 float y = loc.Y;
 
-                // The tablet-layout Y overrides the location's Y in both tablet and phone modes.
-                y = TabletDimensions.Y;
+                // The tablet-layout Y overrides the location's Y in tablet mode.
+                if (options.DeviceMode == RenderOptions.eDeviceMode.Tablet)
+                    y = TabletDimensions.Y;
                 // Clipping keeps the label inside the box, and the clip is reset once drawing is
                 // done.
                 renderer.SetClip(loc.X, y, GetSize(options).Width, RenderHeight);
