@@ -106,10 +106,10 @@ namespace Garrora.CertificateBuilder.Core.GarroraListRowFormatter
                 string val = row.RowProperties[j].getValue()?.ToString() ?? "";
                 string returnVal = val;
 
-                // escape is values have whitespace or commas
-                if (val.Contains(" ") || val.Contains(","))
+                // escape is values have whitespace, commas, quotes or line breaks
+                if (val.Contains(" ") || val.Contains(",") || val.Contains("\"") || val.Contains("\n") || val.Contains("\r"))
                 {
-                    returnVal = string.Format("\"{0}\"", val);
+                    returnVal = string.Format("\"{0}\"", val.Replace("\"", "\"\""));
                 }
 
                 // append
