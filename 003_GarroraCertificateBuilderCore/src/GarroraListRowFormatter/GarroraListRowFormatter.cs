@@ -259,6 +259,7 @@ namespace Garrora.CertificateBuilder.Core.GarroraListRowFormatter
 
             // iterate through connected circuits
             int cIndex = 0;
+            int nextY = y;
             foreach (CircuitLinker linker in dbBoard.CLinkers)
             {
                 if (linker.IsFeeder)
@@ -272,14 +273,29 @@ namespace Garrora.CertificateBuilder.Core.GarroraListRowFormatter
                     int ParentOffset = 0;
                     if (dbBoard != null) ParentOffset = dbBoard.Y;
 
-                    y = cIndex + ParentOffset;
+                    y = (cIndex > 0 ? nextY : ParentOffset);
                     x = (cIndex > 0 ? x : x + 1);
 
                     PositionBoard(x, y, feederBoard, allBoards);
+                    nextY = GetSubtreeMaxY(feederBoard, allBoards) + 1;
 
                     cIndex++;
                 }
             }
+        }
+
+        private static int GetSubtreeMaxY(DistributionBoardClass board, List<DistributionBoardClass> allBoards)
+        {
+            int maxY = board.Y;
+            foreach (CircuitLinker linker in board.CLinkers)
+            {
+                if (linker.IsFeeder)
+                {
+                    DistributionBoardClass child = allBoards.Find(b => b.FedFromCircuitID == linker.CircuitID);
+                    maxY = Math.Max(maxY, GetSubtreeMaxY(child, allBoards));
+                }
+            }
+            return maxY;
         }
 
         /// <summary>
