@@ -19,9 +19,9 @@ namespace Garrora.CertificateBuilder.Core.Helpers
             {
                 return 0;
             }
-            // Uses the object's own hash, which agrees with reference equality only when the type
-            // does not override GetHashCode by value.
-            return obj.GetHashCode();
+            // Uses the identity hash, which agrees with reference equality whatever the type
+            // does with GetHashCode.
+            return RuntimeHelpers.GetHashCode(obj);
         }
     }
 }
