@@ -119,9 +119,9 @@ namespace Garrora.CertificateBuilder.Core.Import
             string name = "SOI" + "_" + groupNumber + "_" + itemNumber;
             if (!string.IsNullOrEmpty(subItemNumber))
             {
-                // Trim(')') drops brackets at both ends, then TrimEnd drops trailing spaces; "a) "
-                // gives "a)" after the first trim only if the space follows, so order matters.
-                name += "_" + subItemNumber.Trim(')').TrimEnd();
+                // TrimEnd drops trailing spaces, then Trim(')') drops brackets at both ends; "a) "
+                // gives "a)" after the first trim and "a" after the second, so order matters.
+                name += "_" + subItemNumber.TrimEnd().Trim(')');
             }
             return name;
         }
