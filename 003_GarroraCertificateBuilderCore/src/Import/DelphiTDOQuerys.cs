@@ -71,9 +71,9 @@ namespace Garrora.CertificateBuilder.Core.Import
                         //so we have more than 1 line tdo field yet it is an integer field
                         //this will indicate its a multistate as the tag will indicate the button number
                         DelphiTDOQuerys TDO = new DelphiTDOQuerys(field);
-                        // Add throws on a duplicate Tag, and a field without a valid tag is added
-                        // under key 0, so a second such field also throws.
-                        TDOLines.Add(TDO.Tag, TDO);
+                        // Add throws on a duplicate Tag; a field without a valid tag is skipped.
+                        if (TDO.Tag > 0)
+                            TDOLines.Add(TDO.Tag, TDO);
                     }
                 }
             }
