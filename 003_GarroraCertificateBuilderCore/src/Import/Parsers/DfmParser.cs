@@ -166,9 +166,9 @@ namespace Garrora.CertificateBuilder.Core.Import.Parsers
                 propertyData = new DfmDataNode();
                 // Takes the text up to the character before '=' as the name, relying on the form's
                 // "name = value" spacing.
-                propertyData.PropertyName = initialData.Substring(0, eqIndex - 1).Trim();
+                propertyData.PropertyName = eqIndex > 0 ? initialData.Substring(0, eqIndex - 1).Trim() : string.Empty;
                 propertyData.Parent = parent;
-                var hasValue = !initialData.StartsWith("'") && !initialData.StartsWith("#");
+                var hasValue = !initialData.TrimStart().StartsWith("'") && !initialData.TrimStart().StartsWith("#");
                 var isRecord = initialData.EndsWith("= (");
                 var isBinary = initialData.EndsWith("= {");
                 var isItems = initialData.EndsWith("= <");
@@ -186,10 +186,10 @@ namespace Garrora.CertificateBuilder.Core.Import.Parsers
                     {
                         tmp = items;
                     }
-                    // Searches from the start of the block, not from startIndex, for the first
+                    // Searches from startIndex for the first
                     // line ending with the closing bracket; "<>" is excluded because it is an
                     // empty list, not a close.
-                    nextIndex = objectData.ToList().IndexOf(objectData.First(o => o.EndsWith(tmp) && !o.EndsWith("<>")));
+                    nextIndex = objectData.Skip(startIndex).ToList().IndexOf(objectData.Skip(startIndex).First(o => o.EndsWith(tmp) && !o.EndsWith("<>"))) + startIndex;
                     if (isRecord | isBinary)
                     {
                         propertyData.PropertyValue = new List<string>();
@@ -225,7 +225,7 @@ namespace Garrora.CertificateBuilder.Core.Import.Parsers
                         var tmp = propertyData.PropertyValue.ToString();
                         // The type is guessed from the last character only, so a value ending in a
                         // digit counts as a number.
-                        var s1 = tmp.Substring(tmp.Length - 1, 1);
+                        var s1 = tmp.Length > 0 ? tmp.Substring(tmp.Length - 1, 1) : string.Empty;
                         if (numbers.Contains(s1))
                         {
                             propertyData.PropertyType = "number";
@@ -289,7 +289,7 @@ namespace Garrora.CertificateBuilder.Core.Import.Parsers
                 case "string":
                 case "number":
                 case "unknown":
-                    fileContent.Add(ident + node.PropertyName + equals + (node.PropertyValue?.ToString()));
+                    fileContent.Add(node.PropertyName == string.Empty ? ident + space + space + node.PropertyValue : ident + node.PropertyName + equals + (node.PropertyValue?.ToString()));
                     break;
                 case "record":
                 case "binary":
