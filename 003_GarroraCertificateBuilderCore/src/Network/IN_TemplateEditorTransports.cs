@@ -188,7 +188,7 @@ namespace Garrora.CertificateBuilder.Core.Network
 
 		public static TagModel Load(byte[] data, bool validate = true)
 		{
-			var model = JsonConvert.DeserializeObject<TagModel>(Encoding.ASCII.GetString(data));
+			var model = JsonConvert.DeserializeObject<TagModel>(Encoding.UTF8.GetString(data));
 
 			if (model == null)
 			{
