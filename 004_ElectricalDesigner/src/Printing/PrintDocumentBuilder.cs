@@ -302,7 +302,7 @@ namespace ElectricalDesigner.Printing
 		private void BuildEntity(Core.BaseNode currentNode)
 		{
 			Tuple<Point, PageEntity> nodePage = GetPage(currentNode);
-			PointF offsets = nodePage.Item1;
+			PointF offsets = new PointF(-nodePage.Item1.X * 11.69f, -nodePage.Item1.Y * 8.27f);
 			if (options.SinglePage)
 			{
 
@@ -377,7 +377,7 @@ namespace ElectricalDesigner.Printing
 							{
 
 								Tuple<Point, PageEntity> nodePage = GetPage(board);
-								PointF offsets = nodePage.Item1;
+								PointF offsets = new PointF(-nodePage.Item1.X * 11.69f, -nodePage.Item1.Y * 8.27f);
 								if (options.SinglePage)
 								{
 
@@ -451,7 +451,7 @@ namespace ElectricalDesigner.Printing
 			float cur_x = 0.15f;
 
 			Tuple<Point, PageEntity> nodePage = GetPage(feed);
-			PointF offsets = nodePage.Item1;
+			PointF offsets = new PointF(-nodePage.Item1.X * 11.69f, -nodePage.Item1.Y * 8.27f);
 			if (options.SinglePage)
 			{
 
@@ -470,7 +470,7 @@ namespace ElectricalDesigner.Printing
 
                 LineEntity le = new LineEntity();
                 le.LineStart = new TransformComponent() { X = feed_x, Y = feed_y + offsets.Y };
-                le.LineEnd = new SizeComponent() { Width = cur_x, Height = feed_y + offsets.Y };
+                le.LineEnd = new SizeComponent() { Width = cur_x, Height = 0 };
 
 				nodePage.Item2.Add(be);
 				nodePage.Item2.Add(le);
