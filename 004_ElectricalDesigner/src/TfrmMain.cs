@@ -924,7 +924,7 @@ namespace ElectricalDesigner
                 }
 
 
-                d.Data = ASCIIEncoding.ASCII.GetString(project.Save());
+                d.Data = Encoding.UTF8.GetString(project.Save());
                 d.Description = project.Title;
                 d.DataType = TAuxiliaryData.eAuxiliaryDataType.DistributionBoardElectricalDesigner;
                 if (isnew)
@@ -1111,7 +1111,7 @@ namespace ElectricalDesigner
                     }
                     else
                     {
-                        project = Project.Load(ASCIIEncoding.ASCII.GetBytes(d.Data));
+                        project = Project.Load(Encoding.UTF8.GetBytes(d.Data));
                         project.Title = d.Description;
                         canvas1.SetProject(project);
                         this.BuildTree(project);
