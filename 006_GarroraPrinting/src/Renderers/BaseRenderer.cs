@@ -537,7 +537,7 @@ namespace Garrora.Printing.Renderers
                                 // height. Shorter text keeps the template height.
                                 if ((area.Y + TrueSize.Height) > TransformComponent.ToPixel(bounds.Bottom, this.DPIX))
                                 {
-                                    maxHeight = (area.Y + TrueSize.Height);
+                                    maxHeight = Math.Max(maxHeight, area.Y + TrueSize.Height);
                                 }
                             }
                         }
