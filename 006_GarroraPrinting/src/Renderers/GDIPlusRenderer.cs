@@ -356,16 +356,16 @@ namespace Garrora.Printing.Renderers
                                                 break;
 
                                             // charIndex counts characters of the lines already
-                                            // drawn, without the separators removed by Split, so
-                                            // it is a position in word characters rather than an
-                                            // exact offset into the text.
+                                            // drawn, including the separator after each line, so
+                                            // it is the offset into the text where the next line
+                                            // starts.
                                             ProcessWrapRequest(TextItem as Entity, charIndex);
 
                                             break;
                                         }
                                         else
                                         {
-                                            charIndex += localString.Length;
+                                            charIndex += localString.Length + 1;
 
                                             if (finalLine)
                                                 Canvas.DrawString(localString.TrimEnd(), renderingFont, b, transform.Translation.X, lineY);
@@ -509,7 +509,7 @@ namespace Garrora.Printing.Renderers
                 start.Y = transform.Translation.Y * transform.Scale;
 
                 end.X = (start.X + size.Size.GetWidth(DPIX) * transform.Scale);
-                end.Y = (transform.Translation.Y);
+                end.Y = start.Y;
             }
             else
             {
@@ -719,7 +719,7 @@ namespace Garrora.Printing.Renderers
                             var testSize = Canvas.MeasureString(convertedValue.ToString(), currentFont, procSize, sfGridFormatter, out charsFitted, out linesFitted);
 
                             if (testSize.Height > maxRowHeight)
-                                maxRowHeight = DefaultRowHeight * linesFitted;
+                                maxRowHeight = Math.Max(testSize.Height, DefaultRowHeight * linesFitted);
                             continue;
                         }
 
