@@ -293,7 +293,14 @@ namespace Garrora.Printing.Renderers
         /// </summary>
         public override SizeD MeasureString(string Text, StyleComponent style, SizeD Area, out int charsFitted, out int lines)
         {
-            using (Font cFont = new Font(InternalResolveFont(style), getFontSize(style.FontSize), style.FontStyleEnum, GraphicsUnit.Point))
+            FontFamily ff = InternalResolveFont(style);
+            if (ff == null)
+            {
+                charsFitted = 0;
+                lines = 0;
+                return new SizeD(0, 0);
+            }
+            using (Font cFont = new Font(ff, getFontSize(style.FontSize), style.FontStyleEnum, GraphicsUnit.Point))
             {
                 using (StringFormat sF = new StringFormat(StringFormat.GenericTypographic))
                 {
@@ -317,7 +324,12 @@ namespace Garrora.Printing.Renderers
 
         public override SizeD MeasureString(string Text, StyleComponent style)
         {
-            using (Font cFont = new Font(InternalResolveFont(style), getFontSize(style.FontSize), style.FontStyleEnum, GraphicsUnit.Point))
+            FontFamily ff = InternalResolveFont(style);
+            if (ff == null)
+            {
+                return new SizeD(0, 0);
+            }
+            using (Font cFont = new Font(ff, getFontSize(style.FontSize), style.FontStyleEnum, GraphicsUnit.Point))
             {
                 StringFormat sF = new StringFormat(StringFormat.GenericTypographic);
                 // MeasureTrailingSpaces counts trailing spaces; NoClip and FitBlackBox allow glyph
