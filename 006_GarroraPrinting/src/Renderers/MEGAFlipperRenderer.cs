@@ -355,7 +355,7 @@ namespace Garrora.Printing.Renderers
                                         returnObj.Startindex = startIndex;
                                         returnObj.LengthDrawn = i - startIndex;
                                         returnObj.Finished = false; ;
-                                        returnObj.RenderedSize = new RectangleD(bounds.X, bounds.Y + offset.Y, bounds.Width, (bounds.Y + offset.Y) - topY);
+                                        returnObj.RenderedSize = new RectangleD(bounds.X, bounds.Y + offset.Y, bounds.Width, topY - (bounds.Y + offset.Y));
                                         return returnObj;
                                     }
                                 }
@@ -466,7 +466,7 @@ namespace Garrora.Printing.Renderers
                                             // gap.
                                             using (var stream = new System.IO.FileStream(imageBlock.Source, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                                                 using (var bitmap = (Bitmap)Image.FromStream(stream))
-                                                    g.DrawImage(bitmap, imageBlock.LayoutLocation.X, imageBlock.LayoutLocation.Y, (double)imageBlock.LayoutSize.Width, (double)imageBlock.LayoutSize.Height);
+                                                    g.DrawImage(bitmap, imageBlock.LayoutLocation.X, tOffSET.Y - imageBlock.LayoutSize.Height, (double)imageBlock.LayoutSize.Width, (double)imageBlock.LayoutSize.Height);
                                         }
                                         catch (Exception)
                                         {
