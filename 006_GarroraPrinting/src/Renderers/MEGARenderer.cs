@@ -474,9 +474,16 @@ namespace Garrora.Printing.Renderers
                 int lengthCaret = 0;
 
                 SizeD measured = null;
+                int skipped = 0;
 
                 foreach (var row in srows)
                 {
+                    if (skipped < startIndex)
+                    {
+                        skipped += row.Length;
+                        continue;
+                    }
+
                     if (!string.IsNullOrWhiteSpace(row))
                     {
                         measured = Canvas.MeasureString(row, sc);
@@ -630,11 +637,11 @@ namespace Garrora.Printing.Renderers
                                                         // A wrap is requested only when some but not all of
                                                         // the text fitted. Zero fitted characters would give
                                                         // a wrap index of -1 and make no progress.
-                                                        if (fc != str.Length && fc > 0 && ll > 0)
+                                                        if (fc != text.Length && fc > 0 && ll > 0)
                                                         {
                                                             if (flowContainerParent != null)
                                                             {
-                                                                ProcessWrapRequest(flowContainerParent, fc - 1);
+                                                                ProcessWrapRequest(flowContainerParent, str.Length - text.Length + fc - 1);
                                                             }
                                                             else
                                                             {
@@ -732,8 +739,9 @@ namespace Garrora.Printing.Renderers
 
                                                 // Justified text is wrapped when the next row would
                                                 // overflow. lastHeight actually holds the number of
-                                                // characters drawn so far, and that count is passed
-                                                // as the resume index.
+                                                // characters drawn so far, with the separator after
+                                                // each row, and that count is passed as the resume
+                                                // index.
                                                 if (thussfar + rowHeight > rect.Height)
                                                 {
                                                     if (RenderMode == eRenderMode.FinalOutput)
@@ -743,7 +751,7 @@ namespace Garrora.Printing.Renderers
                                                     break;
                                                 }
 
-                                                lastHeight += s.Length;
+                                                lastHeight += s.Length + 1;
 
                                                 // The final row of justified text is drawn ragged;
                                                 // only full rows are stretched.
@@ -955,7 +963,7 @@ namespace Garrora.Printing.Renderers
                     start.Y = xTransform.Translation.Y * xTransform.Scale;
 
                     end.X = start.X + (sc.Size.GetWidth(DPIX) * xTransform.Scale);
-                    end.Y = xTransform.Translation.Y;
+                    end.Y = start.Y;
                 }
                 else
                 {
@@ -1315,7 +1323,7 @@ namespace Garrora.Printing.Renderers
                                 var areaneeded = new SizeD(bounds.Width, bounds.Height + cPadding.Top + cPadding.Bottom + padding.Top + padding.Bottom);
                                 if (areaneeded.Height > maxHeight)
                                 {
-                                    maxHeight = DefaultRowHeight * linesFitted + cPadding.Top + cPadding.Bottom + padding.Top + padding.Bottom;
+                                    maxHeight = Math.Max(areaneeded.Height, DefaultRowHeight * linesFitted + cPadding.Top + cPadding.Bottom + padding.Top + padding.Bottom);
                                 }
                             }
                             else if (cValue is System.Drawing.Bitmap)
@@ -1873,6 +1881,10 @@ namespace Garrora.Printing.Renderers
                                     if(add)
                                     {
                                         Canvas.DrawString(s.TrimEnd(), sc, xStart, startY);
+                                    }
+                                    else
+                                    {
+                                        DrawJustifiedLine(new RectangleF(xStart, startY, rc.Width, height2), sc, s.TrimEnd());
                                     }
 
                                     startY += height2;
@@ -2452,7 +2464,10 @@ namespace Garrora.Printing.Renderers
                                 if (table.TableBinder.IncludeRow(cachedRowIndex2, table.DataFilterProperty, table.DataFilterValue))
                                 {
                                     var didDrawGroupRow = false;
-                                    DrawGroupRow(table, TableDataHeight, cachedRowIndex2, xStart, ref CurrentRowY, ref RowHeightAccumulator, sizeContainer, xTransform, out currentGroupName, out didDrawGroupRow);
+                                    if (DrawGroupRow(table, TableDataHeight, cachedRowIndex2, xStart, ref CurrentRowY, ref RowHeightAccumulator, sizeContainer, xTransform, out currentGroupName, out didDrawGroupRow) == eDrawRowResultState.Break)
+                                    {
+                                        break;
+                                    }
 
 
                                     if(didDrawGroupRow && table.RepeatHeaderForEachGroup)
@@ -3638,7 +3653,7 @@ namespace Garrora.Printing.Renderers
                 start.Y = location.Y * Line.Transform.Scale;
 
                 end.X = start.X + (sc.Size.GetWidth(DPIX) * Line.Transform.Scale);
-                end.Y = location.Y;
+                end.Y = start.Y;
             }
             else
             {
