@@ -96,7 +96,8 @@ namespace Garrora.Printing.Renderers
             else
             {
                 // The stream is read starting from its current position. The callers have just
-                // written to it, so that position is the end of the data.
+                // written to it, so it is rewound to the start of the data first.
+                ms.Position = 0;
                 XImage img = XImage.FromStream(ms);
                 XImageCache.Add(hash, img);
                 image = img;
