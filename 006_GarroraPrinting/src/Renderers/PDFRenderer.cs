@@ -232,7 +232,7 @@ namespace Garrora.Printing.Renderers {
                 start.Y = transform.Translation.Y * transform.Scale;
 
                 end.X = start.X + (OutputSize.Size.GetWidth(DPIX) * transform.Scale);
-                end.Y = transform.Translation.Y;
+                end.Y = start.Y;
             } else {
                 start.X = LineItem.Transform.X * DPIX;
                 start.Y = LineItem.Transform.Y * DPIY;
@@ -445,8 +445,8 @@ namespace Garrora.Printing.Renderers {
                                 double lineAscenderOffset = (lineHeight * descent) / ascent; // get % of descent in ascent, use this value to ignore descent buffer
 
                                 // The offset counts the characters of each drawn line, including
-                                // the joining spaces but not the separator after the line.
-                                currentAbsoluteIndex += line.Length;
+                                // the joining spaces and the separator after the line.
+                                currentAbsoluteIndex += line.Length + 1;
                                 if (isLast) {
                                     this.Canvas.DrawString(line.TrimEnd(), font, brush, transform.Translation.X, Y + (lineHeight - lineAscenderOffset));
                                 } else {
