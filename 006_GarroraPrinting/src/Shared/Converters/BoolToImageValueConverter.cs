@@ -64,11 +64,12 @@ namespace Garrora.Printing.Shared.Converters
         {
             if (data != null && data.Length > 0)
             {
-                // The stream is disposed before the bitmap is used, which decoders that read
-                // lazily may not tolerate.
+                // The decoded image is copied into a new bitmap so that it no longer depends
+                // on the stream, which is disposed here.
                 using (MemoryStream ms = new MemoryStream(data))
+                using (Image img = Image.FromStream(ms))
                 {
-                    Bitmap bm = (Bitmap)Bitmap.FromStream(ms);
+                    Bitmap bm = new Bitmap(img);
                     return bm;
                 }
             }
