@@ -267,22 +267,25 @@ namespace Garrora.Printing.Shared.Document
 
         public void GetAllusedStylesComponents(ref List<StyleComponent> styles, Entity current)
         {          
-            // ClassName is compared whole, so "a b" matches only a style whose Class is exactly "a
-            // b". Each found style is added once, and children are searched too.
+            // ClassName is split into its space-separated classes, and each is looked up on its
+            // own. Each found style is added once, and children are searched too.
             if(!string.IsNullOrWhiteSpace(current.ClassName))
             {
-                StyleComponent sc = _Styles.Find(o =>
+                foreach (string className in GetClasses(current.ClassName))
                 {
-                    return o.Class == current.ClassName;
-                });
-
-                if (sc != null)
-                {
-                    if (styles.Contains(sc) == false)
+                    StyleComponent sc = _Styles.Find(o =>
                     {
-                        styles.Add(sc);
-                    }
+                        return o.Class == className;
+                    });
 
+                    if (sc != null)
+                    {
+                        if (styles.Contains(sc) == false)
+                        {
+                            styles.Add(sc);
+                        }
+
+                    }
                 }
             }
             foreach (Entity entity in current.Children)
