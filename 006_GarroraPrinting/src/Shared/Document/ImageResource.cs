@@ -64,10 +64,8 @@ namespace Garrora.Printing.Shared.Document
                 {
                     // GDI+ needs the source stream to remain open for the whole life of the
                     // bitmap.
-                    using (MemoryStream ms = new MemoryStream(_data))
-                    {
-                        _bmp = new Bitmap(ms);
-                    }
+                    MemoryStream ms = new MemoryStream(_data);
+                    _bmp = new Bitmap(ms);
                 }
                 return _bmp;
             }
