@@ -73,7 +73,7 @@ namespace Garrora.Printing.Shared.Entities
             {
                 if (File.Exists(Filename))
                 {
-                    using (FileStream st = new FileStream(Filename, FileMode.Open))
+                    using (FileStream st = new FileStream(Filename, FileMode.Open, FileAccess.Read))
                     {
                         // The buffer is sized from the stream length, and a single Read fills it.
                         _ImageData = new byte[st.Length];
