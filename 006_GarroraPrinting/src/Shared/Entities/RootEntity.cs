@@ -55,14 +55,15 @@ namespace Garrora.Printing.Shared.Entities
 		}
 
 		/// <summary>
-		/// Repeats the same Patch(this) once per child, which sets the parent of direct children
-		/// only; grandchildren are not changed.
+		/// Sets the parent of every direct child and, through Patch, of all nested entities
+		/// below them.
 		/// </summary>
 		public void PatchParent()
 		{
 			foreach(Entity c in Children)
 			{
-				Patch(this);
+				c.SetParent(this);
+				Patch(c);
 			}
 		}
 
@@ -71,6 +72,7 @@ namespace Garrora.Printing.Shared.Entities
 			foreach(Entity c in current.Children)
 			{
 				c.SetParent(current);
+				Patch(c);
 			}
 		}
 
