@@ -429,8 +429,8 @@ namespace Garrora.Printing.Shared.Entities
             if (!Bands.Contains(band) || rebuildOption == eTableRebuildOption.KeepCurrent) return;
 
 
-            // Only ReplaceCurrent into a band of this table gets here. tag.Parent must not be
-            // null, because new List over a null sequence throws. The method raises no change
+            // Only ReplaceCurrent into a band of this table gets here. A null tag.Parent gives
+            // an empty tag list. The method raises no change
             // notification.
             bool populateFromDefaults = true;
 
@@ -439,14 +439,14 @@ namespace Garrora.Printing.Shared.Entities
             // - previously we just asked for the children of the current tag passed to us
 
             // e.g. 'records' 
-            List<PrintTagItem> parentLIstTagItems = new List<PrintTagItem>(tag.Parent?.PopulateTagList(tag.Type, this.PropertyName));
+            List<PrintTagItem> parentLIstTagItems = new List<PrintTagItem>(tag.Parent?.PopulateTagList(tag.Type, this.PropertyName) ?? Enumerable.Empty<PrintTagItem>());
 
             // Fallback list from the parent tag. populateFromDefaults is set false, so the loop
             // below adds no columns from this list, but the table is still cleared.
             if (parentLIstTagItems.Count == 0)
             {
                 // e.g. 'guestitems'
-                parentLIstTagItems = tag.Parent?.PopulateTagListFrom(tag.Type);
+                parentLIstTagItems = tag.Parent?.PopulateTagListFrom(tag.Type) ?? new List<PrintTagItem>();
                 populateFromDefaults = false;
             }
 
