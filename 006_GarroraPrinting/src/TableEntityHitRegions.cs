@@ -127,7 +127,7 @@ namespace Garrora.Printing
                     {
                         HitRegions[lastColumnBlockIndex].HighlightBounds.Add(cbItemBounds);
                     }
-                    lastColumnBlockIndex = HitRegions.Count - 1;
+                    lastColumnBlockIndex = HitRegions.IndexOf(columnBlockArea);
                 }
                 else
                 {
@@ -187,7 +187,7 @@ namespace Garrora.Printing
                                     {
                                         HitRegions[lastBandItemIndex].HighlightBounds.Add(bandItemBounds);
                                     }
-                                    lastBandItemIndex = HitRegions.Count - 1;
+                                    lastBandItemIndex = HitRegions.IndexOf(bandLineHitRegion);
                                 }
                             }
                             else if (bandItems.Count > 1 && bandItems[i] == bandItems.Last())
@@ -355,8 +355,8 @@ namespace Garrora.Printing
                 float bBottom = region.Bounds.Bottom * zoom;
 
                 //the rotation center
-                var vX = rotationPoint.X;
-                var vY = rotationPoint.Y;
+                var vX = rotationPoint.X * zoom;
+                var vY = rotationPoint.Y * zoom;
 
                 //rotate each corner around the navigator center
                 var t1 = MathsHelper.TransformedPoint(new System.Drawing.PointF(bLeft - vX, bTop - vY), rotation, zoom);
