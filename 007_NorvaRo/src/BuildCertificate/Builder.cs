@@ -121,10 +121,10 @@ namespace NorvaRo.BuildCertificate
             textBox.Language = System.Windows.Markup.XmlLanguage.GetLanguage("en-GB");
             textBox.ContextMenu = GetContextMenu();
             textBox.ContextMenuOpening += txtBox_ContextMenuOpening;
-            // The custom dictionary is only attached the first time this runs after a Builder is
-            // constructed. Text boxes bound later in the same build do not get the Uri added to
-            // their own CustomDictionaries.
-            if (!SpellcheckLexiconFileSetup)
+            // The dictionary file is first looked up the first time this runs after a Builder is
+            // constructed. Once its Uri is known, every text box bound later gets it added to its
+            // own CustomDictionaries.
+            if (!SpellcheckLexiconFileSetup || SPELLCHECK_CUSTOM_URI != null)
             {
                 string lexicon = GetSpellcheckCustomDictionaryFilename();
                 if (System.IO.File.Exists(lexicon))
