@@ -131,9 +131,9 @@ namespace NorvaRo.Controls
 
         protected override void OnKeyUp(KeyEventArgs e)
         {
-            // Keys are not checked against isLocked, so a locked cell still toggles from the
+            // Keys are checked against isLocked, so a locked cell does not toggle from the
             // keyboard.
-            if (e.Key == Key.Space || e.Key == Key.Return || e.Key == Key.Return) 
+            if (!isLocked && (e.Key == Key.Space || e.Key == Key.Return || e.Key == Key.Return)) 
             {
                 FireClick();
             }
