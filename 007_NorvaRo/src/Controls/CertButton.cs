@@ -16,11 +16,11 @@ namespace NorvaRo.Controls
         /// </summary>
         public static CertButton BuildButton(GarroraButton c)
         {
-            // The location is applied both as Margin and as Canvas Left/Top. On a Canvas the
-            // margin adds to those offsets, so changing either one moves the button.
+            // The location is applied as Canvas Left/Top. On a Canvas the margin adds to those
+            // offsets, so the margin is kept at zero.
             CertButton cb = new CertButton
             {
-                Margin = new Thickness(c.LocationX, c.LocationY, 0, 0),
+                Margin = new Thickness(0, 0, 0, 0),
                 Height = c.Height,
                 Width = c.Width,
                 Content = c.Text
@@ -112,7 +112,7 @@ namespace NorvaRo.Controls
         /// CornerRadius property
         /// </summary>
         public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register("CornerRadius", typeof (Thickness), typeof (DefaultCertificateButton),
-                                                                                              new PropertyMetadata(null));
+                                                                                              new PropertyMetadata(default(Thickness)));
 
         /// <summary>
         /// Graphic representation of button's corners
