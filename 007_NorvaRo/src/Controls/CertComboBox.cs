@@ -211,7 +211,15 @@ namespace NorvaRo.Controls
             {
                 if (Property != null)
                 {
-                    SetValue(ComboBox.SelectedItemProperty, Property.getValue()?.ToString());
+                    string current = Property.getValue()?.ToString();
+                    object match = null;
+                    foreach (object item in Items)
+                    {
+                        PredefiedDropdownControlValue pdcv = item as PredefiedDropdownControlValue;
+                        if (pdcv != null && pdcv.Value?.ToString() == current)
+                            match = item;
+                    }
+                    SetValue(ComboBox.SelectedItemProperty, match);
                 }
             }
             
