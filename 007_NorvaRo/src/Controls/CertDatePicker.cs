@@ -70,12 +70,12 @@ namespace NorvaRo.Controls
                 }
                 catch (Exception Exc)
                 {
-                    this.SetValue(DatePicker.TextProperty, Property.getValue());
+                    this.SetValue(DatePicker.TextProperty, Property.getValue()?.ToString());
                 }
             }
             else if (!SelectedDate.HasValue)
             {
-                Property.setValue(null);
+                Property?.setValue(null);
                 this.SetValue(DatePicker.TextProperty, "");
             }
             else
