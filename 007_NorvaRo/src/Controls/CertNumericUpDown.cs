@@ -166,7 +166,7 @@ namespace NorvaRo.Controls
                     {
                         // On a failed conversion such as overflow, the control is reset to the
                         // property's current value instead of writing to it.
-                        SetValue(NumericUpDownControl.ValueProperty, this.Property.getValue());
+                        SetValue(NumericUpDownControl.ValueProperty, Convert.ToDouble(this.Property.getValue()));
                     }
                 }
                 else
