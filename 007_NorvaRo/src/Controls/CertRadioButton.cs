@@ -118,11 +118,19 @@ namespace NorvaRo.Controls
         {
             if(Property!=null)
             {
-                bool b = false;
-                // The check state changes only when the field value parses as a boolean, such as
-                // "True" or "false". Any other value leaves IsChecked as it is.
-                if(bool.TryParse(Property.getValue()?.ToString(), out b))
+                bool b = Property.getValue()?.ToString() == Button.Value;
+                // The button is checked when the field's value, compared as text, equals this
+                // button's Value. Refreshing the check state does not write back to the field.
+                bool wasSettingUp = isSettingUp;
+                isSettingUp = true;
+                try
+                {
                     this.SetValue(ToggleButton.IsCheckedProperty, b);
+                }
+                finally
+                {
+                    isSettingUp = wasSettingUp;
+                }
             }
         }
 
