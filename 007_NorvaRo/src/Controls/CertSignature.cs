@@ -193,6 +193,7 @@ namespace NorvaRo.Controls
             }
             if (this.SignatureView != null)
                 this.SignatureView.Source = null;
+            UpdateStatusLabel();
         }
 
         private void MnuClear_Click(object sender, RoutedEventArgs e)
@@ -239,6 +240,10 @@ namespace NorvaRo.Controls
                     img.Source = image;
                     this.ImagePanel.Child = img;
                 }
+                else
+                {
+                    this.ImagePanel.Child = null;
+                }
             }
             this.ImagePanel.IsOpen = PanelVisible;
 
@@ -254,6 +259,17 @@ namespace NorvaRo.Controls
                 this.SignatureView.Source = image;
             else if (this.SignatureView != null)
                 this.SignatureView.Source = null;
+            UpdateStatusLabel();
+        }
+
+        private void UpdateStatusLabel()
+        {
+            if (this.lbStatus == null)
+                return;
+            if (this.Property == null)
+                this.lbStatus.Content = "";
+            else
+                this.lbStatus.Content = (this.Property.GarroraID > 0 || this.Property.GarroraID < -1) ? "Assigned" : "Not Assigned";
         }
 
         public void SetSignatureInstacneID(int newID)
@@ -261,8 +277,8 @@ namespace NorvaRo.Controls
             if(this.Property!=null)
             {
                 // An ID counts as a stored signature when it is above 0 or below -1; 0 and -1 both
-                // mean nothing is assigned. The same test appears in the constructor and
-                // LoadSignatureImage, so keep all three in step.
+                // mean nothing is assigned. The same test appears in the constructor,
+                // LoadSignatureImage and UpdateStatusLabel, so keep them all in step.
                 if (this.Property.GarroraID > 0 || this.Property.GarroraID < -1)
                 {
                     try
@@ -282,6 +298,7 @@ namespace NorvaRo.Controls
                 // GarroraID alone is not relied on for that here.
                 this.Property.RaisePropertyChanged();
             }
+            UpdateStatusLabel();
         }
 
         private BitmapImage LoadSignatureImage()
