@@ -163,7 +163,7 @@ namespace NorvaRo.Controls
                     }
                     catch (Exception ex)
                     {
-                        this.SetValue(TextBox.TextProperty, Property.getValue());
+                        this.SetValue(TextBox.TextProperty, Property.getValue()?.ToString());
                     }
                 }
                 else if (controlDescriptor.Binding.DataType == "DECIMAL")
@@ -190,7 +190,7 @@ namespace NorvaRo.Controls
                     }
                     catch (Exception ex)
                     {
-                        this.SetValue(TextBox.TextProperty, Property.getValue());
+                        this.SetValue(TextBox.TextProperty, Property.getValue()?.ToString());
                     }
                 }
                 else if (controlDescriptor.Binding.DataType == "FLOAT")
@@ -213,7 +213,7 @@ namespace NorvaRo.Controls
                     }
                     catch (Exception ex)
                     {
-                        this.SetValue(TextBox.TextProperty, Property.getValue());
+                        this.SetValue(TextBox.TextProperty, Property.getValue()?.ToString());
                     }
                 }
                 else if (controlDescriptor.Binding.DataType == "DATETIME")
@@ -236,7 +236,7 @@ namespace NorvaRo.Controls
                     }
                     catch (Exception ex)
                     {
-                        this.SetValue(TextBox.TextProperty, Property.getValue());
+                        this.SetValue(TextBox.TextProperty, Property.getValue()?.ToString());
                     }
                 }
                 else
