@@ -431,9 +431,9 @@ namespace NorvaRo.Controls
 
             parent.GetFocusedIndex();
 
-            // On keyboard focus the second column is picked, so this assumes the row has at least
-            // two columns.
-            SetRowEdit(ViewRow.Children[1]);
+            // On keyboard focus the second column is picked when the row has at least two
+            // columns; otherwise no cell is picked.
+            SetRowEdit(ViewRow.Children.Count > 1 ? ViewRow.Children[1] : null);
             e.Handled = true;
         }
 
