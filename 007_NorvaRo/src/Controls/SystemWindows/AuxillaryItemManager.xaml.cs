@@ -502,6 +502,13 @@ namespace NorvaRo.Controls.SystemWindows
             }
         }
 
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            // However the window is closed, lists left in Edit are saved or cancelled first.
+            CheckSave();
+            base.OnClosing(e);
+        }
+
         #region CLICK EVENTS
         private void GarroraDefaultButton_Click(object sender, RoutedEventArgs e)
         {
