@@ -132,6 +132,8 @@ namespace NorvaRo.Controls.SystemWindows {
             // the ItemsSource, so they can be used directly on ListItems.
             int removedIdx = lstItems.Items.IndexOf(droppedData);
             int targetIdx = lstItems.Items.IndexOf(target);
+            if (droppedData == null || removedIdx < 0)
+                return;
 
             // Moving down: the copy is inserted just after the target first, so the original at
             // removedIdx keeps its index. Example: A,B,C,D with B (1) dropped on D (3) gives
