@@ -19,9 +19,14 @@ namespace NorvaRo.Controls.SystemWindows.Signatures
             if (value != null && value is byte[])
             {
                 MemoryStream m = new MemoryStream(value as byte[]);
-                // The stream is assigned without BeginInit and EndInit and is not disposed, and
-                // the image keeps a reference to it.
-                return new System.Windows.Media.Imaging.BitmapImage() { StreamSource = m };
+                // The stream is assigned between BeginInit and EndInit and is read fully on load;
+                // it is not disposed, and the image keeps a reference to it.
+                BitmapImage image = new System.Windows.Media.Imaging.BitmapImage();
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.StreamSource = m;
+                image.EndInit();
+                return image;
             }
             return null;
         }
