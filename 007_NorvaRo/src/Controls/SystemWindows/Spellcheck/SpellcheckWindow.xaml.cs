@@ -327,6 +327,11 @@ namespace NorvaRo.Controls.SystemWindows.Spellcheck
         {
             var selected = this.lstSuggestions.SelectedItem?.ToString();
             CurrentError.Correct(selected);
+            var currentItem = PropertiesToCheck[CurrentspellCheckItemIndex];
+            if (currentItem.SetTextboxText)
+            {
+                currentItem.Property.setValue(NonTextboxSpellingChecker.Text, false);
+            }
             MoveNextItem();
         }
 
