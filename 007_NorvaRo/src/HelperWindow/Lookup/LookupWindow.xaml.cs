@@ -590,7 +590,7 @@ namespace NorvaRo.HelperWindow.Lookup
                             if (results != null)
                             {
                                 var matchingItem = results.Find(o => o.ID == prepopDBProperty.GarroraID);
-                                if (matchingItem != null)
+                                if (matchingItem != null && (CurrentStepIndex + 1) < Process.Steps.Count)
                                 {
                                     PopulateDataFromCurrentStep(matchingItem);
                                     MoveNext(matchingItem);
