@@ -63,9 +63,9 @@ namespace WelviMex
                     {
                         returned.Window = (Window)Activator.CreateInstance(windowType);
                     }
-                    // The Closing handler clears the entry, so the next call creates a fresh
+                    // The Closed handler clears the entry, so the next call creates a fresh
                     // window.
-                    returned.Window.Closing += Window_Closing;
+                    returned.Window.Closed += (s, args) => Window_Closing(s, new CancelEventArgs());
                 }
 
                 returned.ShowWindow();
@@ -78,9 +78,6 @@ namespace WelviMex
         {
             if (sender is Window win)
             {
-                // The handler is removed first so it cannot run twice for the same window.
-                win.Closing -= Window_Closing;
-
                 if (Registeredwindows.ContainsKey(win.GetType()))
                 {
                     var packageToRemove = Registeredwindows[win.GetType()];
