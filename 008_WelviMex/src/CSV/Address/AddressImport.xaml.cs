@@ -102,6 +102,7 @@ namespace WelviMex.CSV.Address
             {
                 e.Cancel = true;
             }
+            base.OnClosing(e);
         }
     }
 }
