@@ -1,6 +1,5 @@
 using Garrora.CSV;
 using Garrora.Data;
-using Core.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -70,7 +69,10 @@ namespace WelviMex.CSV
 
         void AddressImport_ItemImported(object sender, TAddress item, int progress)
         {
-            Addresses.Add(item);
+            lock (_lock)
+            {
+                Addresses.Add(item);
+            }
             if (SelectedAddress == null)
             {
                 // The first imported address becomes the selection. Later items leave the
@@ -91,28 +93,37 @@ namespace WelviMex.CSV
         {
             if (item is TAddress)
             {
-                Addresses.Remove((TAddress)item);
+                lock (_lock)
+                {
+                    Addresses.Remove((TAddress)item);
+                }
             }
         }
 
         internal override void ExceptionHandler(Task task)
         {
-            if (task.Exception != null)
+            if (task.IsCanceled)
             {
-                // Only the first inner exception is examined. Key violations are deliberately left
-                // unhandled here.
+                this.StartCancel();
+            }
+            else if (task.Exception != null)
+            {
+                // Only the first inner exception is examined. Any error other than a cancellation,
+                // key violations included, ends the work and shows its message.
                 Exception innerException = task.Exception.InnerException;
                 string exceptionMessage = innerException.Message;
 
-                if (innerException is GarroraKeyViolation)
-                {
-
-                }
-                else if (innerException is TaskCanceledException)
+                if (innerException is TaskCanceledException)
                 {
                     // Once the import task has finished, this call falls through to cancelling the
                     // imported entities.
                     this.StartCancel();
+                }
+                else
+                {
+                    this.IsImporting = false;
+                    this.IsSaving = false;
+                    ProgressMessage = exceptionMessage;
                 }
             }
         }
@@ -169,6 +180,11 @@ namespace WelviMex.CSV
 
         internal override void StartImport()
         {
+            lock (_lock)
+            {
+                Addresses.Clear();
+            }
+            SelectedAddress = null;
             InitImport();
             // Setup the cancellation source/token
             cancellationTokenSource = new CancellationTokenSource();
@@ -178,9 +194,9 @@ namespace WelviMex.CSV
             // The token goes to both the Task and Import, so cancelling before Start prevents the
             // task from running at all.
             importTask = new Task(() => addressImport.Import(FileName, token, columnMapper), token);
-            // NotOnCanceled means this also runs on success. ExceptionHandler does nothing when
-            // there is no exception.
-            importTask.ContinueWith(ExceptionHandler, TaskContinuationOptions.NotOnCanceled);
+            // This runs however the task ends. ExceptionHandler does nothing when there is no
+            // exception and the task was not canceled.
+            importTask.ContinueWith(ExceptionHandler);
 
             importTask.Start();
             // The flag is set after Start, so the task may already be reporting progress.
@@ -197,7 +213,7 @@ namespace WelviMex.CSV
             // A fresh source replaces the import one, so StartCancel now signals the save task.
             CancellationToken token = cancellationTokenSource.Token;
             saveTask = new Task(() => addressImport.Save(token), token);
-            saveTask.ContinueWith(ExceptionHandler, TaskContinuationOptions.OnlyOnFaulted);
+            saveTask.ContinueWith(ExceptionHandler);
 
             saveTask.Start();
 
