@@ -94,7 +94,10 @@ namespace WelviMex.CSV
         {
             if (item is TCompany)
             {
-                Companies.Remove((TCompany)item);
+                lock (_lock)
+                {
+                    Companies.Remove((TCompany)item);
+                }
             }
         }
         private void companyImport_ImportComplete(object sender, List<TCompany> importItems)
@@ -104,12 +107,15 @@ namespace WelviMex.CSV
         }
         private void companyImport_ItemImported(object sender, TCompany item, int progress)
         {
-            Companies.Add(item);
-            // The first imported company becomes the selection, so the detail view is filled
-            // straight away.
-            if (SelectedCompany == null)
+            lock (_lock)
             {
-                SelectedCompany = Companies[0];
+                Companies.Add(item);
+                // The first imported company becomes the selection, so the detail view is filled
+                // straight away.
+                if (SelectedCompany == null)
+                {
+                    SelectedCompany = Companies[0];
+                }
             }
             ProgressStatus = progress;
         }
@@ -125,6 +131,11 @@ namespace WelviMex.CSV
         internal override void StartImport()
         {
             InitImport();
+            lock (_lock)
+            {
+                Companies.Clear();
+            }
+            SelectedCompany = null;
             cancellationTokenSource = new System.Threading.CancellationTokenSource();
             var token = cancellationTokenSource.Token;
             
@@ -210,6 +221,9 @@ namespace WelviMex.CSV
                     HandleTaskCancelationException(task, exception);
                     return;
                 }
+                IsImporting = false;
+                IsSaving = false;
+                ProgressMessage = message;
             }
         }
 
