@@ -96,9 +96,8 @@ namespace WelviMex.CSV
         private void SetRadioGroupItemsForLinkFields<T, K>() where T : TBase, new() where K : TImportBase<T>, new()
         {
             linkFieldPanel.Visibility = Visibility.Visible;
-            // Unlike duplicate fields, a default link field does not set linkField, because
-            // IsChecked is assigned before the Checked handler is attached. linkField stays null
-            // until the user clicks.
+            // As with duplicate fields, a default link field sets linkField directly, because
+            // IsChecked is assigned before the Checked handler is attached.
             foreach (var duplicateField in linkFieldsFromImportType)
             {
                 var radioButton = new RadioButton
@@ -108,6 +107,10 @@ namespace WelviMex.CSV
                     IsChecked = duplicateField.Default
                 };
                 radioButton.Checked += LinkFieldRb_Checked;
+                if (duplicateField.Default)
+                {
+                   this.linkField = duplicateField.Description;
+                }
                 linkFieldPanel.Children.Add(radioButton);
             }
         }
