@@ -121,10 +121,9 @@ namespace WelviMex.CSV
                         currentLine++;
                         continue;
                     }
-                    // Fields beyond the header count would index past headers and throw
-                    // IndexOutOfRangeException. A duplicate header keeps only its first column's
-                    // value.
-                    for (int i = 0; i < fields.Length; i++)
+                    // Fields beyond the header count are ignored. A duplicate header keeps only
+                    // its first column's value.
+                    for (int i = 0; i < fields.Length && i < headers.Length; i++)
                     {
                         var key = headers[i];
                         string value = fields[i];
@@ -338,14 +337,18 @@ namespace WelviMex.CSV
             }
         }
         /// <summary>
-        /// Empty text gives 0. Text that is not a number also gives 0. Out-of-range text throws
-        /// OverflowException, which is not caught.
+        /// Empty text gives 0. Text that is not a number also gives 0. Out-of-range text also
+        /// gives 0.
         /// </summary>
         private int SetSafeIntForValue(string value)
         {
             try
             {
                 return string.IsNullOrEmpty(value) ? 0 : int.Parse(value);
+            }
+            catch (OverflowException)
+            {
+                return 0;
             }
             catch (FormatException)
             {
