@@ -284,7 +284,7 @@ namespace WelviMex.CSV.Mapping
                             items.Add(new CustomComboBoxItem
                             {
                                 DisplayValue = shortCode,
-                                EditValue = CriteriaOperator.Parse("[Templates] Like ?", shortCode)
+                                EditValue = CriteriaOperator.Parse("[Templates] = ? Or [Templates] Like ? Or [Templates] Like ? Or [Templates] Like ?", shortCode, shortCode + ", %", "%, " + shortCode, "%, " + shortCode + ", %")
                             });
                         }
                         e.ComboBoxEdit.ItemsSource = items;
@@ -312,7 +312,7 @@ namespace WelviMex.CSV.Mapping
                             items.Add(new CustomComboBoxItem
                             {
                                 DisplayValue = shortCode,
-                                EditValue = CriteriaOperator.Parse("[Templates] Like ?", shortCode)
+                                EditValue = CriteriaOperator.Parse("[Templates] = ? Or [Templates] Like ? Or [Templates] Like ? Or [Templates] Like ?", shortCode, shortCode + ", %", "%, " + shortCode, "%, " + shortCode + ", %")
                             });
                         }
                         e.ComboBoxEdit.ItemsSource = items;
