@@ -408,7 +408,19 @@ namespace WelviMex
             }
 
             if (!isLoadError)
-                SetDatabaseConnection();
+            {
+                try
+                {
+                    SetDatabaseConnection();
+                }
+                catch (Exception exConnect)
+                {
+                    // Passed on as it is, so its kind picks the page shown, as when the
+                    // connection is made in the background.
+                    ThrowError(exConnect, exConnect.Message);
+                    return;
+                }
+            }
 
             if (isLoadError)
             {
