@@ -89,7 +89,7 @@ namespace WelviMex
                 TDebug.Write(eDebugType.Information, "Certification Starting");
                 RunActivation(companyName);
                 abortLoad = CheckOSVersion();
-                abortLoad = SetDatabaseConnection();
+                abortLoad = abortLoad || SetDatabaseConnection();
                 abortLoad = CheckLicenceAgreement(abortLoad);
 
                 if (TConst.EXIT_IMMEDIATELY)
@@ -168,7 +168,7 @@ namespace WelviMex
         {
             OperatingSystem OSInfo = Environment.OSVersion;
             if ((OSInfo.Version.Major < 6) ||
-                (OSInfo.Version.Major >= 6 && OSInfo.Version.Minor <= 0))
+                (OSInfo.Version.Major == 6 && OSInfo.Version.Minor <= 0))
             {
                 MessageBox.Show("Must be running on Windows 7 or highert");
                 return true;
@@ -502,6 +502,7 @@ namespace WelviMex
 
                 if (dbStatus == Errors.NoError)
                 {
+                    initSuccessful = true;
                     tryConnectAgain = false;
                 }
                 else
