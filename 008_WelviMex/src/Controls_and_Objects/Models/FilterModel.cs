@@ -140,9 +140,9 @@ namespace WelviMex.Controls_and_Objects.Models
             {
                 serializer.Serialize(ms, this);
 
-                // The XML is converted with ASCII, so any non-ASCII character in names or values
-                // turns into '?' and is changed after a save and load.
-                result = Encoding.ASCII.GetString(ms.ToArray());
+                // The XML is converted with UTF-8, so names and values keep every character
+                // through a save and load.
+                result = Encoding.UTF8.GetString(ms.ToArray());
             }
 
             return result;
@@ -155,7 +155,7 @@ namespace WelviMex.Controls_and_Objects.Models
             try
             {
                 System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(FilterModel));
-                using (MemoryStream ms = new MemoryStream(Encoding.ASCII.GetBytes(data)))
+                using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(data)))
                 {
                     ms.Seek(0, SeekOrigin.Begin);
                     return serializer.Deserialize(ms) as FilterModel;
