@@ -7,6 +7,7 @@ namespace WelviMex.Controls_and_Objects
     public class SyncronisationService
     {
         BackgroundWorker sendUserWorker;
+        SimpleBackgroundWorkerCallbackWrapper sendUserCallback;
         List<Garrora.Data.TContact> _SyncContacts;
         public bool SYNC_CONTACTS_CACHED = false;
 
@@ -107,9 +108,9 @@ namespace WelviMex.Controls_and_Objects
                     var templateVer = Garrora.Data.TVerifiedTemplate.GetTemplate(certData.SchemaGUID);
 
                     if (templateVer == null) {
-                        // A certificate with no matching template ends preparation early, so any
-                        // certificates after it in the list are left out of the upload.
-                        return all;
+                        // A certificate with no matching template is uploaded without its linked
+                        // records; preparation carries on with the next certificate.
+                        continue;
                     }
 
                     var cert = Garrora.CertificateBuilder.Core.Certificate.LoadFromJSON(templateVer.SchemaDataString);
@@ -280,13 +281,14 @@ namespace WelviMex.Controls_and_Objects
 
             if (!sendUserWorker.IsBusy)
             {
+                sendUserCallback = callback;
                 sendUserWorker.RunWorkerAsync(callback);
             }
         }
 
         private void SendUserWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            var wrapper = e.Result as SimpleBackgroundWorkerCallbackWrapper;
+            var wrapper = e.Error == null ? e.Result as SimpleBackgroundWorkerCallbackWrapper : sendUserCallback;
 
             if(wrapper != null)
             {
@@ -478,9 +480,7 @@ namespace WelviMex.Controls_and_Objects
 
         internal void GeneratePin() {
             Garrora.Skynet.Sync skyNet = new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates);
-            // The flag is forced on just before it is read, so the else branch below is always the
-            // one taken here, unlike in LoadExisting.
-            Garrora.Settings.Skynet.UseTestURL = true;
+            // The test server is used only when the flag is set, as in LoadExisting.
             if (!Garrora.Settings.Skynet.UseTestURL)
             {
                 skyNet.InitialiseSkynet(false, "C");
