@@ -245,13 +245,18 @@ namespace WelviMex.Controls_and_Objects.Services
                         else
                             mode = reconstructedCert.Configuration.PrintModes.Find(o => { return o.PrintMode == CertificatePrintMode.ePrintMode.Draft; });
 
-                        // Only a caller-given location is checked for clashes; temp output already
-                        // sits in a unique folder.
-                        if (!String.IsNullOrEmpty(outputFile))
+                        // Only a name built in a caller-given folder is checked for clashes: a full
+                        // file name comes from a save dialog that has already asked about
+                        // overwriting, and temp output already sits in a unique folder.
+                        if (!String.IsNullOrEmpty(outputFile) && String.IsNullOrEmpty(Path.GetExtension(outputFile)))
                         {
                             bool existing = true;
                             int increment = 0;
                             string incrementSuffix = "";
+                            if (outputFilepath.ToLower().EndsWith(pdfExtention))
+                            {
+                                outputFilepath = outputFilepath.Substring(0, outputFilepath.Length - pdfExtention.Length);
+                            }
 
                             // Adds " (1)", " (2)" and so on until no file path + ".pdf" exists, so
                             // "Report" becomes "Report (1)" and then "Report (2)".
