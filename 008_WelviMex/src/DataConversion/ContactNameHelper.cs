@@ -37,9 +37,9 @@ namespace WelviMex.DataConversion
                     {
                         if (AvalibleSalutations.Contains(parts[0]))
                         {
-                            // A bare salutation such as "Mr" has only one part, so parts[1] throws
-                            // IndexOutOfRangeException.
-                            firstName = parts[1];
+                            // A bare salutation such as "Mr" has only one part, so the first name
+                            // is empty.
+                            firstName = parts.Length > 1 ? parts[1] : string.Empty;
                         }
                         else
                         {
@@ -54,10 +54,10 @@ namespace WelviMex.DataConversion
                     string middleName = string.Empty;
 
                     // This applies only when there are exactly four parts; for example, "Mr John
-                    // Paul Smith" gives "Smith".
+                    // Paul Smith" gives "Paul".
                     if (parts.Length == 4)
                     {
-                        middleName = parts[3];
+                        middleName = parts[2];
                     }
 
                     return middleName;
@@ -65,20 +65,24 @@ namespace WelviMex.DataConversion
                 case eContactField.Surname:
                     string lastName = string.Empty;
 
-                    // A surname is returned only for exactly salutation, first and last, such as
-                    // "Mr John Smith" giving "Smith"; "John Smith" gives an empty string.
+                    // A surname is the last part after any salutation, such as "Mr John Smith" or
+                    // "John Smith" giving "Smith"; "Mr John" gives an empty string.
                     if (parts.Length >= 2)
                     {
                         if (AvalibleSalutations.Contains(parts[0]))
                         {
-                            if (parts.Length == 3)
+                            if (parts.Length >= 3)
                             {
-                                lastName = parts[2];
+                                lastName = parts[parts.Length - 1];
                             }
                             else
                             {
                                 lastName = string.Empty;
                             }
+                        }
+                        else
+                        {
+                            lastName = parts[parts.Length - 1];
                         }
                     }
 
