@@ -99,9 +99,9 @@ namespace WelviMex.DataConversion
                     // Notify progress
                     if (DataImported != null)
                     {
-                        // IDsToGet is dereferenced here, so a handler that is attached while
-                        // IDsToGet is null throws.
-                        DataImported(typeof(DistributionBoardsConversion), processedCount, IDsToGet.Count);
+                        // When IDsToGet is null the total is not known, so the count so far is
+                        // reported as the total.
+                        DataImported(typeof(DistributionBoardsConversion), processedCount, IDsToGet?.Count ?? processedCount);
                     }
                 }
             }
