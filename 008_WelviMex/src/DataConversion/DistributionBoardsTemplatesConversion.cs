@@ -83,7 +83,8 @@ namespace WelviMex.DataConversion
             // FullDBName joins the certificate type prefix and several certificate fields with
             // underscores. The inner joins leave out boards whose certificate or certificate type
             // has no matching row.
-            string query = @"Select DistributionBoards.ID, CircuitDetailsDistributionBoardDesignation, (CertificateTypes.Prefix +'_'+ CertificateMain.TemplateDescription + '_' + CertificateMain.TemplateCategory + '_' + CertificateMain.ClientName + '_' + CertificateMain.LocationOfWorkDone) as FullDBName From (DistributionBoards Inner join CertificateMain on(CertificateMain.ID = DistributionBoards.CertID)) inner join CertificateTypes on(CertificateTypes.ID = CertificateMain.CertType)";
+            string extraFields = (AdditionalReadFields != null && AdditionalReadFields.Count > 0) ? ", " + string.Join(", ", AdditionalReadFields.ToArray()) : "";
+            string query = @"Select DistributionBoards.ID, CircuitDetailsDistributionBoardDesignation, CircuitDetailsLocationOfDistributionBoard" + extraFields + @", (CertificateTypes.Prefix +'_'+ CertificateMain.TemplateDescription + '_' + CertificateMain.TemplateCategory + '_' + CertificateMain.ClientName + '_' + CertificateMain.LocationOfWorkDone) as FullDBName From (DistributionBoards Inner join CertificateMain on(CertificateMain.ID = DistributionBoards.CertID)) inner join CertificateTypes on(CertificateTypes.ID = CertificateMain.CertType)";
 
             // A null or empty ID list reads every board.
             if (IDsToGet != null && IDsToGet.Count > 0)
@@ -129,11 +130,11 @@ namespace WelviMex.DataConversion
                 base.ProcessRow(reader, conversionLookupDictionary["DistributionBoardsTemplate->AuciliaryData"], destinationConnection, false, true, true);
                 if (DataImported != null)
                 {
-                    // This dereferences IDsToGet, so a handler must only be attached when an ID
-                    // list is supplied.
-                    DataImported(typeof(DistributionBoardsTemplatesConversion), ID, IDsToGet.Count);
+                    // With no ID list the total is not known in advance, so the running count is reported.
+                    DataImported(typeof(DistributionBoardsTemplatesConversion), ID, IDsToGet != null ? IDsToGet.Count : ID);
                 }
             }
+            reader.Close();
         }
 
         public override List<MapBase> GetSpecificMap()
