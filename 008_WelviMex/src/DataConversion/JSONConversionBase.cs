@@ -29,7 +29,7 @@ namespace WelviMex.DataConversion
 
 		/// <summary>
 		/// Builds and runs a select of the mapped source fields, optionally filtered on
-		/// ForeignDataColumn. The caller owns the returned reader and the connection opened for it.
+		/// ForeignDataColumn. The caller owns the returned reader; closing it closes the connection opened for it.
 		/// </summary>
 		public DbDataReader GenerateSourceReader(List<MapBase> mappings, int? foreignID = null, string additionalSQL = "")
 		{
@@ -76,11 +76,19 @@ namespace WelviMex.DataConversion
 
 				DbConnection con = SetUpConnection(eTarget.Source);
 				con.Open();
-				DbCommand cmd = con.CreateCommand();
-				cmd.CommandText = sql;
-				cmd.CommandType = System.Data.CommandType.Text;
-				DbDataReader reader = cmd.ExecuteReader();
-				return reader;
+				try
+				{
+					DbCommand cmd = con.CreateCommand();
+					cmd.CommandText = sql;
+					cmd.CommandType = System.Data.CommandType.Text;
+					DbDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+					return reader;
+				}
+				catch
+				{
+					con.Close();
+					throw;
+				}
 			}
 			catch (DbException ex)
 			{
