@@ -316,9 +316,8 @@ namespace WelviMex.DataConversion
 		public override List<MapBase> GetSpecificMap()
 		{
 			var toReturn = base.GetSpecificMap();
-			// Adds "[Company]" as the ForeignTable even though the ForeignID above comes from the
-			// reminder lookup.
-			toReturn.Add(new LiteralFieldMapping("[Company]", "ForeignTable"));
+			// Adds the certificate reminder table as the ForeignTable, matching the ForeignID above.
+			toReturn.Add(new LiteralFieldMapping(TCertificateReminder.DatabaseTableName, "ForeignTable"));
 
 			return toReturn;
 		}
