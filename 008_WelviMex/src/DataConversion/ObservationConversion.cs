@@ -113,10 +113,18 @@ namespace WelviMex.DataConversion
             var map = GetSpecificMap();
 
             var sourceReader = GenerateSourceReader(map, sourceConnection, null, IDsToGet);
-            while (sourceReader.Read())
+            try
             {
-                base.ProcessRow(sourceReader, conversionLookupDictionary["TypesOfWiring->CertificateOptions"],
-                    destinationConnection, false);
+                while (sourceReader.Read())
+                {
+                    base.ProcessRow(sourceReader, conversionLookupDictionary["TypesOfWiring->CertificateOptions"],
+                        destinationConnection, false);
+                }
+            }
+            finally
+            {
+                sourceReader.Close();
+                sourceReader.Dispose();
             }
         }
 
