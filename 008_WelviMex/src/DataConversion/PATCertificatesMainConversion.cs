@@ -74,10 +74,10 @@ namespace WelviMex.DataConversion
                     DataMap = PopulateCert(reader, jsonMappings, SourceConnection, (reader["ID"] as int?).GetValueOrDefault());
 
                     UpdateRow(reader, destinationConnection, conversionLookupDictionary["PATMain->CertificateData"][PreviousID].ID, true);
-                    if (DataImported != null)
+                    if (DataImported != null && IDsToGet != null)
                     {
-                        // This dereferences IDsToGet, so it fails if a handler is attached and no
-                        // ID list was given.
+                        // The total comes from IDsToGet, so progress is only reported when an ID
+                        // list was given.
                         DataImported(typeof(PATCertificatesMainConversion), ID, IDsToGet.Count);
                     }
                 }
