@@ -31,7 +31,7 @@ namespace WelviMex.DataConversion
         }
 
         /// <summary>
-        /// IDsToGet must not be null when a progress handler is attached.
+        /// With no ID list, progress reports the count so far as the total.
         /// </summary>
         public override void ConvertSpecificData(DbConnection destinationConnection, DbConnection sourceConnection, List<int> IDsToGet = null)
         {
@@ -53,11 +53,11 @@ namespace WelviMex.DataConversion
 
                     if (DataImported != null)
                     {
-                        DataImported(typeof(ReminderConversion), processedCount, IDsToGet.Count);
+                        DataImported(typeof(ReminderConversion), processedCount, IDsToGet?.Count ?? processedCount);
                     }
                 }
             }
-            catch
+            finally
             {
                 sourceReader.Close();
                 sourceReader.Dispose();
