@@ -482,8 +482,8 @@ namespace WelviMex.Helpers
 
 
         /// <summary>
-        /// The click acts only on the single certificate from GetCertData, even when the menu was
-        /// built for several.
+        /// The click acts on every certificate from GetCertData_List, so a menu built for several
+        /// sends them all.
         /// </summary>
         private void SendToEngineer_ItemClick(object sender, EventArgs e)
         {
@@ -493,7 +493,7 @@ namespace WelviMex.Helpers
                 var contact = (menuItem.Tag) as TContact;
                 if (contact != null)
                 {
-                    var data = GetCertData.Invoke();
+                    foreach (var data in GetCertData_List.Invoke())
                     if (data != null)
                     {
                         var noun = new TCertificateData(data.ID, TBase.eReadOptions.Archived);
