@@ -68,7 +68,7 @@ namespace WelviMex.Importing_and_Converting.AccessToSQL
         {
             // Result is null when the config write gave no connection, so neither message is shown
             // and the controls stay disabled.
-            var result = e.Result as CreationReport;
+            var result = e.Error == null ? e.Result as CreationReport : new CreationReport { Status = CreationReport.eReportStatus.ConvertFail };
             if (result != null)
             {
                 if (result.Status == CreationReport.eReportStatus.Complete)
@@ -115,10 +115,16 @@ namespace WelviMex.Importing_and_Converting.AccessToSQL
             {
                 var report = CreateAndConvert(configConnection);
 
-                // A failed run removes the connection it added, so the config does not point at an
-                // unfinished database.
+                // A failed run removes the connection it added and goes back to the Access
+                // connection, so neither the config nor the program points at an unfinished
+                // database.
                 if (report != null && report.Status != CreationReport.eReportStatus.Complete)
+                {
                     RemoveConfigElement(configConnection);
+                    TDbConfig.LoadConfig(true);
+                    TContext.Current.DbConfig.CurrentConnectionSpec = AccessConnectionSpec;
+                    TContext.Current.ConnectionSpecificData.ClearALLCaches();
+                }
 
                 e.Result = report;
             }
