@@ -35,7 +35,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
             List<CircuitDetailFields> dbCircuitData = CircuitDetailFields.GetAllCircuitDetails(sourceConnection);
 
             // The cache is cleared only after both queries have returned. If either query fails,
-            // its list comes back empty, not as an exception.
+            // the exception reaches the caller and the cache is left as it was.
             DistributionBoards.Clear();
 
             foreach (DistributionBoardFields distributionBoard in dbBoardData)
@@ -190,7 +190,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
 
         /// <summary>
         /// Loads boards that have a positive CertID. Any error during the query or the mapping
-        /// gives an empty list.
+        /// is passed to the caller.
         /// </summary>
         public static List<DistributionBoardFields> GetDbBoardDetails(DbConnection sourceConnection)
         {
@@ -208,6 +208,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
 
@@ -259,7 +260,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
         public int? OldID { get; set; }
         /// <summary>
         /// This is a non-nullable float, unlike the board's double?. A NULL in the source may fail
-        /// the mapping, and that failure empties the whole list.
+        /// the mapping, and that failure is passed to the caller.
         /// </summary>
         public float DisplayIndex { get; set; }
         public string MesuredSourceVoltage { get; set; }
@@ -308,6 +309,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
 
