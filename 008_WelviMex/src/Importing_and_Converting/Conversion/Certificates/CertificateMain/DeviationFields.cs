@@ -110,14 +110,14 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
                     cmd.CommandType = CommandType.Text;
                     try
                     {
-                        // A failing query or mapping leaves dataList empty, which callers see the
-                        // same as a table with no rows.
+                        // A failing query or mapping is passed on to the caller rather than being
+                        // returned as an empty list.
                         var data = cmd.ExecuteReader();
                         dataList = DBHelpers.DataReaderMapToList<DeviationFields>(data);
                     }
                     catch (Exception)
                     {
-
+                        throw;
                     }
                     finally
                     {
