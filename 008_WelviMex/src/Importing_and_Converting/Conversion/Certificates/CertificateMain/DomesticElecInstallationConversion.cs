@@ -69,10 +69,10 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
                     // exists.
                     UpdateRow(reader, destinationConnection, conversionLookupDictionary["CERTMAIN->CertificateData"][OldID].ID, false);
                     // The progress event reports rows processed so far against the size of the
-                    // requested ID list.
+                    // requested ID list, or against the rows read so far when no list is given.
                     if (this.DataImported != null)
                     {
-                        DataImported(typeof(DomesticElecInstallationConversion), InsertedRows, IDsToGet.Count);
+                        DataImported(typeof(DomesticElecInstallationConversion), InsertedRows, IDsToGet != null ? IDsToGet.Count : InsertedRows);
                     }
                 }
             }
