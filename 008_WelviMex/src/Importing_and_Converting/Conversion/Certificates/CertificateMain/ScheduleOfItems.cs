@@ -26,7 +26,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
             foreach (ScheduleOfItemValues value in items)
             {
                 // Find returns null when no template matches, and the item-type check below then
-                // throws on that item.
+                // skips that item.
                 value.template = templates.Find(t => t.ID == value.ItemID);
             }
             // The cached list is cleared in place rather than replaced, so callers still holding
@@ -35,7 +35,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
             foreach (var item in items)
             {
                 // Only items of type 0 or 3 are kept. Other types never reach GetValuesForCert.
-                if (item.template.ItemType == 0 || item.template.ItemType == 3)
+                if (item.template != null && (item.template.ItemType == 0 || item.template.ItemType == 3))
                     AllScheduleOfItems.Add(item);
             }
             return AllScheduleOfItems;
