@@ -210,8 +210,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
                             bool e = true;
                             // Access reports row locks as an OleDbException. After more than three
                             // lock failures, the user prompt decides whether to keep retrying. Any
-                            // other OleDbException is swallowed, and the loop retries without
-                            // limit.
+                            // other OleDbException is rethrown.
                             while (e)
                             {
                                 try
@@ -230,17 +229,21 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
                                             e = ShowAccessErorrandSetConnection(ref connection);
                                         }
                                     }
+                                    else
+                                    {
+                                        throw;
+                                    }
                                 }
                             }
-                            // If the insert or the ID lookup fails, remoteID stays 0. A lookup
-                            // entry pointing at 0 is still recorded.
+                            // If the insert or the ID lookup fails, the error is rethrown and no
+                            // lookup entry is recorded.
                             remoteID = GetIDFromImportedData(d2, connection, guid);
                             UpdateGroupingForImportedData(d2,  connection, remoteID);
 
                         }
                         catch (Exception r)
                         {
-
+                            throw;
                         }
                     }
 
@@ -312,6 +315,10 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
                                 {
                                     e = ShowAccessErorrandSetConnection(ref connection);
                                 }
+                            }
+                            else
+                            {
+                                throw;
                             }
                         }
                     }
