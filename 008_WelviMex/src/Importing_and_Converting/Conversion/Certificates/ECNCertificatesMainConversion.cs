@@ -45,8 +45,8 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
 
         /// <summary>
         /// Reads every source row selected by the combined map and processes them one at a time.
-        /// With IDsToGet null the reader is built without an ID filter, but the progress event
-        /// still reads IDsToGet.Count.
+        /// With IDsToGet null the reader is built without an ID filter, and the progress event
+        /// reports a total of 0.
         /// </summary>
         public override void ConvertSpecificData(DbConnection destinationConnection, DbConnection sourceConnection, List<int> IDsToGet = null)
         {
@@ -81,7 +81,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
                 // The event reports progress with the running count against the requested total.
                 // The type passed identifies the sender to handlers.
                 if (DataImported != null)
-                    DataImported(typeof(global::WelviMex.DataConversion.PATCertificatesMainConversion), count, IDsToGet.Count);
+                    DataImported(typeof(global::WelviMex.DataConversion.PATCertificatesMainConversion), count, IDsToGet?.Count ?? 0);
             }
         }
 
@@ -288,7 +288,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
             return new List<MapBase>
             {
                     new FieldMapping("ClientName"),
-                    new FieldMapping("Address", "ClientPostcode"),
+                    new FieldMapping("Address", "ClientAddress"),
                     new FieldMapping("ClientPostCode", "ClientPostcode"),
                     new FieldMapping("DepartureNotes"),
                     new FieldMapping("WorkDone"),
