@@ -88,9 +88,9 @@ namespace WelviMex.Importing_and_Converting.Conversion.Signatures
                         tsig = new TSignature(item.ID, Garrora.Data.TBase.eReadOptions.Archived);
                     }
             }
-            // The database lookup runs only when the in-memory map itself is missing. A map that
-            // exists but lacks this ID goes straight to creation.
-            if (d == null)
+            // The database lookup runs whenever the in-memory map did not yield a signature,
+            // including when the map exists but lacks this ID.
+            if (tsig == null)
             {
                     foreach (TDataConversionLookup l in TBase.GetList<TDataConversionLookup>($"Select * From {TDataConversionLookup.DatabaseTableName} Where OldTable = 'Signature' and v4Table = '{TSignature.DatabaseTableName}' and OldID = {oldSig.ID}"))
                     {
