@@ -319,6 +319,11 @@ namespace WelviMex.Models
                 }
             }
 
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                App.ApplicationContainer.NotificationService.GetForType();
+            }));
+
             if (null != OnNotificationsChanged)
             {
                 OnNotificationsChanged(this, new CountEventArgs() { Count = DisplayNotifications.Count });
