@@ -277,7 +277,7 @@ namespace WelviMex.Models.Shell
 
 
                     var result = System.Windows.MessageBox.Show(message,
-                        "Newer version of this certificate available in the received section");
+                        "Newer version of this certificate available in the received section", MessageBoxButton.YesNoCancel);
 
                     if (result != null)
                     {
@@ -932,6 +932,9 @@ namespace WelviMex.Models.Shell
             }
             else if (command.GetCommandArgs().Contains("off"))
             {
+                Skynet.Garrora4.SyncV6 = false;
+                var sync = new Sync(Sync.eSync.ELLATRACertificates);
+                sync.ResetSyncStatusForAllSyncableObjects();
                 log.Invoke("Sync V6 Turned off, now using v5 - All objects reset: " + Environment.NewLine, eShellLogSeverity.Skynet);
             }
             else
