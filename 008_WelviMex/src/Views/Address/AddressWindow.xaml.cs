@@ -84,12 +84,17 @@ namespace WelviMex.Views.Address
         public AddressWindow(TCompany _company, TAddress selectedAddress)
         {
             Company = _company;
-            // Removing before adding avoids duplicate handlers when the same company is opened
-            // again. Only this constructor subscribes to state and lock events.
+            // Only this constructor subscribes to state and lock events; the window removes its
+            // handlers when it closes.
             Company.OnStateChange -= Parent_OnStateChange;
             Company.OnStateChange += Parent_OnStateChange;
             Company.OnLockError -= Parent_OnLockError;
             Company.OnLockError += Parent_OnLockError;
+            this.Closed += (s, args) =>
+            {
+                Company.OnStateChange -= Parent_OnStateChange;
+                Company.OnLockError -= Parent_OnLockError;
+            };
 
             Address = selectedAddress;
             InitializeComponent();
