@@ -386,7 +386,7 @@ namespace WelviMex.Views
                             // The match may not be in the loaded list yet, for example a company
                             // added elsewhere, so the list is reloaded and searched again by ID.
                             AddressModel.ReloadCompanies();
-                            model = AddressModel.Customers.First(o => o.ID == foundCompanies[0].ID);
+                            model = AddressModel.Customers.FirstOrDefault(o => o.ID == foundCompanies[0].ID);
                             if (model != null)
                             {
                                 SelectInGrid(model);
@@ -658,8 +658,11 @@ namespace WelviMex.Views
                     if (AddressModel.SelectedCompany != null)
                     {
                         AddressModel.ReloadCompanies();
-                        CompanyModel companyToSelect = AddressModel.Customers.First(c => c.ID == AddressModel.SelectedCompany.ID);
-                        SelectInGrid(companyToSelect);
+                        CompanyModel companyToSelect = AddressModel.Customers.FirstOrDefault(c => c.ID == AddressModel.SelectedCompany.ID) ?? AddressModel.Customers.FirstOrDefault();
+                        if (companyToSelect != null)
+                        {
+                            SelectInGrid(companyToSelect);
+                        }
                     }
                 }
                 else if (e.Cancel && (e.Exception.ErrorNumber == eLockExceptionType.TOK_NOT_CURRENT) && AddressModel.SelectedCompany.CompanyT.State == eState.Edit)
