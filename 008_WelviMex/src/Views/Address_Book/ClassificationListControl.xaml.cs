@@ -109,12 +109,12 @@ namespace WelviMex.Views.Address_Book
         {
             
             // Any edit to a link requires the parent to be lockable; if the lock fails, the edit
-            // on the selected classification is undone. With no parent set, edits pass through
+            // on the edited link is undone. With no parent set, edits pass through
             // unchecked.
             if (parentObjectWithClassifications != null
                 && !parentObjectWithClassifications.Lock(false))
             {
-                SelectedClassification.Cancel();
+                ((TClassificationLink)sender).Cancel();
             }
             
         }
