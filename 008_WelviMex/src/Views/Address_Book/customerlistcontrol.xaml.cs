@@ -141,6 +141,7 @@ namespace WelviMex.Views.Address_Book
                     {
                         // company found in search but not in our grid data. This means a new one was added with hte search criteia. Load all and search again
                         ReloadCompanys();
+                        CompanyGrid.RefreshData();
 
                         company = CompanyData.FirstOrDefault(o => o.ID == foundCompanies[0].ID);
 
