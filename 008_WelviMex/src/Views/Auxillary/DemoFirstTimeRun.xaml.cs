@@ -73,6 +73,11 @@ namespace WelviMex.Views.Auxillary
 
 		private void BgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			if (e.Error != null)
+			{
+				base.DialogResult = new bool?(false);
+				return;
+			}
 			Garrora.Settings.Certification.Common.FirstTimeSyncRun = true;
 			// Setting DialogResult closes the window, which only works if it was opened with
 			// ShowDialog.
