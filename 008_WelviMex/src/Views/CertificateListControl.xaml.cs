@@ -1096,8 +1096,8 @@ namespace WelviMex.Views
 
                 if (contact != null)
                 {
-                    var selectedCertificate = GC_CertificateList.SelectedItem as IXCertificateData;
-
+                    foreach (var selectedCertificate in GC_CertificateList.SelectedItems.OfType<IXCertificateData>().ToList())
+                    {
                     if (selectedCertificate != null)
                     {
                         TCertificateData cert = new TCertificateData(selectedCertificate.ID, TBase.eReadOptions.Archived);
@@ -1117,6 +1117,7 @@ namespace WelviMex.Views
                         }
                         else
                             MessageBox.Show("This certificate is currently locked, Save or cancel the changes before sending it to an engineer.", "Locked", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    }
                     }
                 }
             }
@@ -1161,10 +1162,8 @@ namespace WelviMex.Views
                     foreach (CertificateListMenuItem item in menuItems)
                     {
                         bool addMenuItem = false;
-                        // Item types with no case here keep addMenuItem false and never appear.
-                        // Create Reminder (CreateReminder), Accept Selected Cert (Merge) and
-                        // Create copy of cert are all built in BuildMenus, so adding a menu type
-                        // means adding a case here as well.
+                        // Item types with no case here keep addMenuItem false and never appear,
+                        // so adding a menu type in BuildMenus means adding a case here as well.
                         switch (item.MenuItemType)
                         {
                             case eMenuItemType.UncompleteCertificate:
@@ -1267,6 +1266,12 @@ namespace WelviMex.Views
                                 addMenuItem = true;
                                 break;
                             case eMenuItemType.CertificateHistory:
+                                addMenuItem = true;
+                                break;
+                            case eMenuItemType.CreateReminder:
+                                addMenuItem = true;
+                                break;
+                            case eMenuItemType.Merge:
                                 addMenuItem = true;
                                 break;
                         }
