@@ -131,6 +131,7 @@ namespace WelviMex.Views
         private bool SaveSettings()
         {
             bool returnResult = false;
+            bool anyFailed = false;
             if (ActiveModels != null)
             {
                 foreach (var model in ActiveModels.Values)
@@ -138,10 +139,17 @@ namespace WelviMex.Views
                     returnResult = model.SaveSettings();
                     // Close() raises Closing, which would otherwise ask again about changes that
                     // were just saved.
-                    model.IsChanged = false;
+                    if (returnResult)
+                    {
+                        model.IsChanged = false;
+                    }
+                    else
+                    {
+                        anyFailed = true;
+                    }
                 }
             }
-            return returnResult;
+            return returnResult && !anyFailed;
         }
 
         private void btn_Cancel_Click(object sender, RoutedEventArgs e)
@@ -191,7 +199,11 @@ namespace WelviMex.Views
                         e.Cancel = true;
                         return;
                     case MessageBoxResult.Yes:
-                        SaveSettings();
+                        if (!SaveSettings())
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                         break;
                     case MessageBoxResult.No:
                         CancelSettings();
