@@ -94,6 +94,11 @@ namespace WelviMex.Views.Certificates.Certificate_Numbers
                     this.lbNoOrderText.Inlines.Add(hpl);
                 }
             }
+            else
+            {
+                this.GC_Numbers.Visibility = Visibility.Visible;
+                this.lbNoOrderText.Visibility = Visibility.Collapsed;
+            }
         }
 
 
