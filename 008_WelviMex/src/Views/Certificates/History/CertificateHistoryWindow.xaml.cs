@@ -50,6 +50,11 @@ namespace WelviMex.Views.Certificates.History
         {
             // A failed DoWork leaves no result; reading e.Result then rethrows that exception here
             // on the UI thread.
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             var list = e.Result as List<HistoryItemModel>;
             if(list != null)
             {
