@@ -252,8 +252,12 @@ namespace WelviMex.Views.Contact
                             contactLink.Cancel();
                         }
                     }
-                    catch
+                    catch (System.Exception ex)
                     {
+                        _Company.Cancel();
+                        HelperClass.CancelContact(contact);
+                        contactLink.Cancel();
+                        MessageBox.Show(ex.Message);
                     }
                 }
             }
@@ -324,8 +328,12 @@ namespace WelviMex.Views.Contact
                             contactLink.Cancel();
                         }
                     }
-                    catch (System.Exception)
+                    catch (System.Exception ex)
                     {
+                        _Company.Cancel();
+                        HelperClass.CancelContact(contact);
+                        contactLink.Cancel();
+                        MessageBox.Show(ex.Message);
                     }
                 }
             }
