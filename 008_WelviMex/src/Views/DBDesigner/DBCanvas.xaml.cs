@@ -451,6 +451,7 @@ namespace WelviMex.Views.DBDesigner
         {
             // Only the first child at each level is followed, so a match in any other branch is
             // not found.
+            if (VisualTreeHelper.GetChildrenCount(parent) == 0) return null;
             DependencyObject child = VisualTreeHelper.GetChild(parent, 0);
             if (child == null) return null;
 
