@@ -135,7 +135,6 @@ namespace WelviMex.Views.FeatureHelper
         internal void SetTip(FeatureTipBase featureTipBase, Visual root)
         {
             var f = featureTipBase.HightlightControl as FrameworkElement;
-            this.setPath(f);
 
             fhc.DataContext = featureTipBase;
 
@@ -145,8 +144,10 @@ namespace WelviMex.Views.FeatureHelper
 
 
             // A control outside the root has no valid transform, so the panel is hidden instead.
-            if (featureTipBase.HightlightControl.IsDescendantOf(root))
+            if (f != null && featureTipBase.HightlightControl.IsDescendantOf(root))
             {
+                this.setPath(f);
+
                 var res = featureTipBase.HightlightControl.TransformToAncestor(root).Transform(new Point(0, 0));
 
                 var a = App.ApplicationContainer.MainWindowRefGetter?.Invoke().Width;
