@@ -48,8 +48,11 @@ namespace WelviMex.Views.FirstRun.AppSetupPages
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                tbProductCode.IsEnabled = true;
+                tbCompany.IsEnabled = true;
+                MessageBox.Show(ex.Message);
                 return;
             }
             finally
