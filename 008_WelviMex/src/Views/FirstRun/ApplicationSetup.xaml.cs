@@ -92,12 +92,14 @@ namespace WelviMex.Views.FirstRun
         }
 
         /// <summary>
-        /// Saves the current step before moving back, so what was entered there is kept.
+        /// Saves the current step before moving back, so what was entered there is kept. A handler
+        /// left by an earlier Next press is removed first, so the save does not move forward.
         /// </summary>
         private void btnPrev_Click(object sender, RoutedEventArgs e)
         {
             if (ApplicationModel.Current != null)
             {
+                ApplicationModel.Current.OnStageComplete -= Step_OnStageComplete;
                 ApplicationModel.Current.Save();
             }
 
@@ -114,9 +116,10 @@ namespace WelviMex.Views.FirstRun
                 if (ApplicationModel.Current != null)
                 {
                     // The move forward happens only when the step raises OnStageComplete, so a
-                    // step whose Save never completes stays on screen. A new handler is added on
-                    // every valid Next press.
-                    ApplicationModel.Current.OnStageComplete += (s,ea) => { ApplicationModel.MoveNext(); LoadStep(); };
+                    // step whose Save never completes stays on screen. A handler left by an earlier
+                    // press is removed first, so the step moves the wizard on once.
+                    ApplicationModel.Current.OnStageComplete -= Step_OnStageComplete;
+                    ApplicationModel.Current.OnStageComplete += Step_OnStageComplete;
                     ApplicationModel.Current.Save();
                 }
             }
@@ -129,6 +132,12 @@ namespace WelviMex.Views.FirstRun
                     MessageBox.Show(message, "Setup", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             }            
+        }
+
+        private void Step_OnStageComplete(object sender, System.EventArgs e)
+        {
+            ApplicationModel.MoveNext();
+            LoadStep();
         }
 
         private void btnFinish_Click(object sender, RoutedEventArgs e)
