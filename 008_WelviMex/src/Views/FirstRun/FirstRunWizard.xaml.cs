@@ -165,7 +165,7 @@ namespace WelviMex.Views.FirstRun
                 // closes instead.
                 if (PageIndex >= WizardPages.Count)
                 {
-                    Close();
+                    DialogResult = true;
                 }
                 else
                 {
