@@ -113,6 +113,15 @@ namespace WelviMex.Views.LiveUpdate
 
         void BgUpdate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                this.tbPercentage.Text = e.Error.Message;
+                return;
+            }
+            if (e.Cancelled)
+            {
+                return;
+            }
             var result = e.Result as LocalUpdateInformation;
             if (result != null)
             {
@@ -174,9 +183,14 @@ namespace WelviMex.Views.LiveUpdate
                             myDownload.OnJobUpdate += Downloader_OnJobUpdate;
                             myDownload.OnJobComplete += Downloader_OnJobComplete;
                             myDownload.OnJobError += Downloader_OnJobError;
+                            bool downloadFailed = false;
+                            myDownload.OnJobError += () => downloadFailed = true;
                             myDownload.Begin();
 
-                            info.Stage = eUpdateStage.DownloadComplete;
+                            if (!downloadFailed)
+                            {
+                                info.Stage = eUpdateStage.DownloadComplete;
+                            }
                         }
                         break;
                 }
