@@ -140,6 +140,11 @@ namespace WelviMex.Views.LiveUpdate
             }
             catch (BITSError)
             {
+                ProgressStop();
+                if (OnJobError != null)
+                {
+                    OnJobError();
+                }
             }
 
         }
@@ -171,6 +176,7 @@ namespace WelviMex.Views.LiveUpdate
 
                 foreach (BitsJob nextJob in bitsManager.Jobs.Values)
                 {
+                    if (nextJob.DisplayName != JOB_NAME) continue;
                     Console.WriteLine("cancelling {0}", nextJob.DisplayName);
 
                     nextJob.EnumFiles();
