@@ -560,7 +560,7 @@ namespace WelviMex.Views
                         {
                             Predicate<XBase> predicate = (o) => { return o.ID == prePopProp.GarroraID; };
                             XBase item = results.Find(predicate);
-                            if (item != null)
+                            if (item != null && this.CurrentStepIndex + 1 < this.Process.Steps.Count)
                             {
                                 this.PopulateDataFromCurrentStep(item);
                                 this.MoveNext(item);
