@@ -21,6 +21,7 @@ namespace WelviMex.Views.Notifications
 
 
             ContainerModel.Notifications.CollectionChanged += Notifications_CollectionChanged;
+            this.Loaded += (s, e) => BuildNotifications();
 
         }
 
