@@ -97,9 +97,9 @@ namespace WelviMex.Views.Other_Views {
         private void btn_RemoveSelctedSites_Click(object sender, RoutedEventArgs e) {
             this.Cursor = Cursors.Wait;
             try {
-                var selectedHandles = this.GC_CompaniesAndSites.GetSelectedRowHandles();
-                foreach (var handle in selectedHandles) {
-                    var tContactSync = (TContactSync)this.GC_CompaniesAndSites.GetRow(handle);
+                var selectedRows = this.GC_CompaniesAndSites.GetSelectedRowHandles().Select(h => this.GC_CompaniesAndSites.GetRow(h)).ToList();
+                foreach (var row in selectedRows) {
+                    var tContactSync = (TContactSync)row;
                     // The sync is flagged before it leaves the displayed list, so the flag travels
                     // with the engineer's own list and is acted on when the engineer's syncs are
                     // saved.
@@ -113,6 +113,7 @@ namespace WelviMex.Views.Other_Views {
         }
 
         private void btn_AddSites_Click(object sender, RoutedEventArgs e) {
+            if (this._SelectedEngineer == null) return;
             Window selectCompaniesAndSitesWindow = new SelectCompaniesAndSites();
             selectCompaniesAndSitesWindow.Owner = this;
             var result = selectCompaniesAndSitesWindow.ShowDialog();
@@ -151,6 +152,7 @@ namespace WelviMex.Views.Other_Views {
         }
 
         private void btn_AddCeritfcates_Click(object sender, RoutedEventArgs e) {
+            if (this._SelectedEngineer == null) return;
             Window selectCertificatesWindow = new SelectCertificatesWindow();
             selectCertificatesWindow.Owner = this;
             var result = selectCertificatesWindow.ShowDialog();
@@ -184,9 +186,9 @@ namespace WelviMex.Views.Other_Views {
         private void btn_RemoveSelctedCertificate_Click(object sender, RoutedEventArgs e) {
             this.Cursor = Cursors.Wait;
             try {
-                var selectedHandles = this.GC_Certificates.GetSelectedRowHandles();
-                foreach (var handle in selectedHandles) {
-                    var tContactSync = (TContactSync)this.GC_Certificates.GetRow(handle);
+                var selectedRows = this.GC_Certificates.GetSelectedRowHandles().Select(h => this.GC_Certificates.GetRow(h)).ToList();
+                foreach (var row in selectedRows) {
+                    var tContactSync = (TContactSync)row;
                     tContactSync.InMemoryDeleted = true;
                     tContactSync.Unlock();
                     this.Ceritficates.Remove(tContactSync);
@@ -199,6 +201,7 @@ namespace WelviMex.Views.Other_Views {
 
         private void btn_AddCeritfcateTemplate_Click(object sender, RoutedEventArgs e)
         {
+            if (this._SelectedEngineer == null) return;
             Window selectCertificatesWindow = new SelectCertificatesWindow();
             selectCertificatesWindow.Owner = this;
             var result = selectCertificatesWindow.ShowDialog();
