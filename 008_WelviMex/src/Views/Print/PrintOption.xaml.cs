@@ -56,10 +56,10 @@ namespace WelviMex.Views.Print
                     cb.Unchecked += Cb_Unchecked;
                     cb.Checked += Cb_Checked;
                     this.pnlOptions.Children.Add(cb);
-                    // Page titles act as keys, so two optional pages with the same title make Add
-                    // throw while the panel is being built. The title is also the only link from a
-                    // checkbox back to its page GUID.
-                    OptionalPageTitleGUIDs.Add(page.Title, page.PageGUID);
+                    // Page titles act as keys, so optional pages with the same title share one
+                    // entry, holding the GUID of the last such page. The title is also the only
+                    // link from a checkbox back to its page GUID.
+                    OptionalPageTitleGUIDs[page.Title] = page.PageGUID;
                 }
             }
             // Loading runs after all checkboxes have their handlers attached, so the restore pass
