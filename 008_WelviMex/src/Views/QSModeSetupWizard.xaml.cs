@@ -171,6 +171,7 @@ namespace WelviMex.Views
                 }
 
                 pnlProcess.Visibility = Visibility.Visible;
+                pbProgress.Visibility = Visibility.Visible;
                 pnlInfo.Visibility = Visibility.Hidden;
                 gcUsers.Visibility = Visibility.Hidden;
                 worker_qsProcess.RunWorkerAsync();
@@ -252,6 +253,14 @@ namespace WelviMex.Views
 
         private void Worker_qsProcess_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                this.NumberUploader_OnError(e.Error.Message, LogMessage.eLogState.error);
+                pbProgress.Visibility = Visibility.Hidden;
+                btnEnableQS.Visibility = Visibility.Visible;
+                return;
+            }
+
             this.NumberUploader_OnProgressChanged("Syncing your users to the cloud", LogMessage.eLogState.Info);
 
             SkynetSync engine = new SkynetSync(this.Dispatcher, null, SyncComplete, null);
