@@ -34,7 +34,7 @@ namespace WelviMex.Views.Reminders
             ddbtn_Add.Items.Clear();
             // The contact is either the link's foreign object itself or, for a user, that user's
             // Contact. The user's Contact may be null, and then only the Custom entry is offered.
-            TContact contact = (_NotificationModel._UserObjectInterestLink.ForeignObject is TContact) ? _NotificationModel._UserObjectInterestLink.ForeignObject as TContact : (_NotificationModel._UserObjectInterestLink.ForeignObject as TUser).Contact;
+            TContact contact = (_NotificationModel._UserObjectInterestLink.ForeignObject is TContact) ? _NotificationModel._UserObjectInterestLink.ForeignObject as TContact : (_NotificationModel._UserObjectInterestLink.ForeignObject is TUser) ? (_NotificationModel._UserObjectInterestLink.ForeignObject as TUser).Contact : null;
             if (contact != null)
             {
                 foreach (TContactItem contactItem in contact.ContactItems)
