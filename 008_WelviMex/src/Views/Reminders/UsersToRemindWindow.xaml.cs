@@ -153,7 +153,7 @@ namespace WelviMex.Views.Reminders
                 {
                     // A specific group replaces an "All Users" link, because the two are not kept
                     // side by side.
-                    if (link.ForeignID == -1 && link.ForeignTable == TUser.DatabaseTableName) link.InMemoryDeleted = true;
+                    if (link.ForeignID == -1 && link.ForeignTable == TUser.DatabaseTableName) { link.InMemoryDeleted = true; InterestLinks.Remove(link); }
                 }
 
                 TUserObjectInterestLink gLink = new TUserObjectInterestLink();
@@ -170,7 +170,7 @@ namespace WelviMex.Views.Reminders
 
         private void AddAvailableUser()
         {
-            if (((TBase)_objectWithReminderLinks).Lock())
+            if (lbUsers.SelectedItem != null && ((TBase)_objectWithReminderLinks).Lock())
             {
                 if (((TBase)_objectWithReminderLinks).ParentObject != null) { ((TBase)_objectWithReminderLinks).ParentObject.SomethingChanged = true; }
 
@@ -180,7 +180,7 @@ namespace WelviMex.Views.Reminders
                 {
                     foreach (TUserObjectInterestLink link in _objectWithReminderLinks.UserObjectInterestLinks.FindAll(o => !o.InMemoryDeleted))
                     {
-                        if (link.ForeignTable == TUser.DatabaseTableName || link.ForeignTable == TGroup.DatabaseTableName) link.InMemoryDeleted = true;
+                        if (link.ForeignTable == TUser.DatabaseTableName || link.ForeignTable == TGroup.DatabaseTableName) { link.InMemoryDeleted = true; InterestLinks.Remove(link); }
                     }
                 }
                 else
@@ -188,7 +188,7 @@ namespace WelviMex.Views.Reminders
                     // Choosing one user drops any "All Users" link instead.
                     foreach (TUserObjectInterestLink link in _objectWithReminderLinks.UserObjectInterestLinks.FindAll(o => !o.InMemoryDeleted))
                     {
-                        if (link.ForeignID == -1 && link.ForeignTable == TUser.DatabaseTableName) link.InMemoryDeleted = true;
+                        if (link.ForeignID == -1 && link.ForeignTable == TUser.DatabaseTableName) { link.InMemoryDeleted = true; InterestLinks.Remove(link); }
                     }
                 }
 
@@ -233,7 +233,7 @@ namespace WelviMex.Views.Reminders
 
         private void mi_DeleteItem_Click(object sender, RoutedEventArgs e)
         {
-            if (((TBase)_objectWithReminderLinks).Lock())
+            if (this.gc_Reminders.SelectedItem != null && ((TBase)_objectWithReminderLinks).Lock())
             {
                 if (((TBase)_objectWithReminderLinks).ParentObject != null) { ((TBase)_objectWithReminderLinks).SomethingChanged = true; }
                 TUserObjectInterestLink l = (TUserObjectInterestLink)this.gc_Reminders.SelectedItem;
