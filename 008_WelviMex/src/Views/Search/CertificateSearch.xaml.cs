@@ -124,12 +124,16 @@ namespace WelviMex.Views.Search
             if (bgw.IsBusy)
             {
                 bgw.CancelAsync();
+                bgw = new BackgroundWorker();
+                bgw.DoWork += Bgw_DoWork;
+                bgw.RunWorkerCompleted += Bgw_RunWorkerCompleted;
+                bgw.WorkerSupportsCancellation = true;
             }
 
             DateTime start = DateTime.Now;
             bool busyAlarm = true;
-            // Waits up to 3 seconds for the earlier search to end. If it is still busy after that,
-            // this change starts no search and the count stays at its last value.
+            // A search still running was cancelled and left to finish on its own; this change runs
+            // on a fresh worker, so the wait below does not hold and the search starts at once.
             while (bgw.IsBusy)
             {
                 if (DateTime.Now > start.AddSeconds(3))
@@ -143,12 +147,15 @@ namespace WelviMex.Views.Search
         }
 
         /// <summary>
-        /// A null result means no criterion was set or no argument reached the worker. The count
-        /// then shows 0 and LastSearch keeps whatever group it held before.
+        /// Only the current worker's result is shown. A null result means no criterion was set, no
+        /// argument reached the worker or the search failed. The count then shows 0 and LastSearch
+        /// keeps whatever group it held before.
         /// </summary>
         private void Bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            WorkerResponse response = e.Result as WorkerResponse;
+            if (sender != bgw)
+                return;
+            WorkerResponse response = e.Error == null && !e.Cancelled ? e.Result as WorkerResponse : null;
             if (response != null)
             {
                 FoundCount = response.ResultCount;
