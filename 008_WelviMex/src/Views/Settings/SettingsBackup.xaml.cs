@@ -273,7 +273,16 @@ namespace WelviMex.Views.Settings
                     // elevation.
                     P.StartInfo.UseShellExecute = true;
                     P.StartInfo.Verb = "runas";
-                    P.Start();
+                    try
+                    {
+                        P.Start();
+                    }
+                    catch (Win32Exception)
+                    {
+                        // The elevation prompt was declined or the setup could not start, so the
+                        // program stays open.
+                        return;
+                    }
 
                     // The close confirmation is disabled before closing so the setup process is
                     // not held up by a prompt.
