@@ -75,6 +75,15 @@ namespace WelviMex.Views.Settings
 
         private void BkWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                // Incomplete settings are neither shown nor saved.
+                this._SettingsWrapper = new BindingList<CertSettingwrapper>();
+                this.OnPropertyChanged("SettingsWrapper");
+                this.IsLoading = false;
+                MessageBox.Show(e.Error.Message, "Settings", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             // DoWork wrote the backing field, so the notification is raised here on the UI thread.
             this.OnPropertyChanged("SettingsWrapper");
             CardPanel.Content = cardControl;
