@@ -79,7 +79,7 @@ namespace WelviMex.Views.Settings
 
         private TVerifiedTemplatePack _SelectedPack;
         /// <summary>
-        /// Stays Activate until the first toggle, since only ToggleSelected changes it.
+        /// Follows the selected pack, and is updated again by ToggleSelected.
         /// </summary>
         private string _ButtonText = "Activate";
 
@@ -100,12 +100,14 @@ namespace WelviMex.Views.Settings
             {
                 _SelectedPack = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedPack)));
+                ButtonText = value != null && value.IsEnabled ? "Deactivate" : "Activate";
             }
         }
 
         public void Load()
         {
             Packs = new BindingList<TVerifiedTemplatePack>(TVerifiedTemplatePack.GetList(true));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Packs)));
         }
 
         /// <summary>
