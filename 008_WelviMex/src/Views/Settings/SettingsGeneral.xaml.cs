@@ -65,11 +65,12 @@ namespace WelviMex.Views.Settings
         #region "INTERFACE METHODS"
         public void LoadSettings()
         {
-            // A fresh company is read without a lock on every load. Assigning the field raises no
-            // OwnerCompany change, and the handler is attached to each new instance.
+            // A fresh company is read without a lock on every load. The OwnerCompany change is
+            // raised once the handler is attached to the new instance.
             this._OwnerCompany = new Garrora.Data.TCompany(Garrora.Data.TOwnerCompany.GetID(), Garrora.Data.TBase.DefaultReadOption);
             this._OwnerCompany.UseINotifyPropertyChanged = true;
             this._OwnerCompany.PropertyChanged += new PropertyChangedEventHandler(OwnerCompany_PropertyChanged);
+            this.OnPropertyChanged("OwnerCompany");
             LogoManager.LoadLogoFromDB();
             
         }
