@@ -157,10 +157,12 @@ namespace WelviMex.Views.Settings
         }
 
         /// <summary>
-        /// Only the flag is cleared. Edited values stay in the properties.
+        /// The stored values are loaded back into the properties and the flag is cleared.
         /// </summary>
         public void CancelSettings()
         {
+            LoadSettings();
+            OnPropertyChanged(string.Empty);
             this.IsChanged = false;
         }
 
