@@ -44,6 +44,7 @@ namespace WelviMex.Views.Settings
         /// <param name="genType"></param>
         private void PinHelper_OnPinCodeComplete(string PairCode, DateTime Expiry, PinHelper.ePinGenerationType genType)
         {
+            Dispatcher.BeginInvoke(new Action(() => btnGeneratePin.IsEnabled = true));
             if (model != null)
             {
                 model.PinText = PairCode;
@@ -77,8 +78,17 @@ namespace WelviMex.Views.Settings
                 Task.Factory.StartNew(() =>
                 {
                     // Reset runs before GeneratePin on the same background task; keep that order.
-                    pinHelper.Reset();
-                    pinHelper.GeneratePin();
+                    // A failure is reported as a generation error, which enables the button again;
+                    // it goes through the dispatcher so it lands after the status set below.
+                    try
+                    {
+                        pinHelper.Reset();
+                        pinHelper.GeneratePin();
+                    }
+                    catch
+                    {
+                        Dispatcher.BeginInvoke(new Action(() => PinHelper_OnPinCodeComplete("", DateTime.Now, PinHelper.ePinGenerationType.Error)));
+                    }
                 });
                 model.PinStatus = "Contacting server...";
             }
