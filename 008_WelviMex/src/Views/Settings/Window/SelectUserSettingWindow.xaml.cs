@@ -64,6 +64,11 @@ namespace WelviMex.Views.Settings.Window
             UserList = new BindingList<UserSettingWrapper>(localloadList);
             DataContext = this;
             GC_Privs.ShowLoadingPanel = false;
+            if (e.Error != null)
+            {
+                MessageBox.Show("Unable to load the user settings: " + e.Error.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             // The checkbox is set with bulk apply suppressed, so showing the loaded state writes
             // nothing.
             SetCheckBoxNoRun(allHaveSetting);            
@@ -162,6 +167,11 @@ namespace WelviMex.Views.Settings.Window
 
         private void BgSelectAll_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                SetCheckBoxNoRun(chkSelectAll.IsChecked != true);
+                MessageBox.Show("Unable to update all users: " + e.Error.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void BgSelectAll_DoWork(object sender, DoWorkEventArgs e)
