@@ -117,8 +117,9 @@ namespace WelviMex.Views.Shell.ShellAux
         {
             Dispatcher.Invoke(() =>
             {
-                MessageBox.Show("Export Complete");
+                MessageBox.Show(e.Error != null ? $"Export failed: {e.Error.Message}" : "Export Complete");
                 SetExporting(false);
+                LoadExportList();
                 // Reloaded after the export so the shared certificate history reflects the
                 // Exported flags just written.
                 App.ApplicationContainer.CertificateHistory.Reload();
@@ -196,7 +197,7 @@ namespace WelviMex.Views.Shell.ShellAux
         {
             Dispatcher.Invoke(() =>
             {
-                MessageBox.Show("Certificates Imported!");
+                MessageBox.Show(e.Error != null ? $"Import failed: {e.Error.Message}" : "Certificates Imported!");
                 SetImporting(false);
             });
         }
