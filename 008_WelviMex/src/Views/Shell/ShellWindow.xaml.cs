@@ -272,15 +272,15 @@ namespace WelviMex.Views.Shell
                 // The input box is disabled while a process runs so no second command can be
                 // entered. The finally block turns it back on even if Run throws.
                 tbCurrentCommand.IsEnabled = false;
-                // Any exception from a process is swallowed here. The shell keeps running, but a
-                // failed process shows nothing unless it logged the problem itself through
-                // ShellLog.
+                // Any exception from a process is caught here and written to the shell as an
+                // error, so the shell keeps running.
                 try
                 {
                     Processes[command.GetProcessName().ToLower()].Run(command, ShellLog);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    ShellLog(string.Format("Process [{0}] failed: {1}", command.GetProcessName(), ex.Message), eShellLogSeverity.Error);
                 }
                 finally
                 {
