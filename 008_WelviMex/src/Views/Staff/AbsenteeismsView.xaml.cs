@@ -182,6 +182,7 @@ namespace WelviMex.Views.Staff
 
             if (win.ShowDialog() == false)
             {
+                newItem.Delete();
                 AllStaffAbsenteeisms.Remove(newItem);
             }
             else
@@ -191,9 +192,10 @@ namespace WelviMex.Views.Staff
                 {
                     _Contact.StaffAbsenteeism.Add(newItem);
                     populateYearFilters();
-                    // Selecting the new item's year fires SelectionChanged, so the grid switches
-                    // to that year and shows the new absence.
+                    // Selecting the new item's year and refiltering shows the grid for that year
+                    // with the new absence, even when that year was already selected.
                     cb_yearFilter.SelectedItem = newItem.StartTime.Year.ToString();
+                    FilterSelection();
                 }
             }
         }
