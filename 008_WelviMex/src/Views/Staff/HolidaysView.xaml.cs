@@ -159,6 +159,7 @@ namespace WelviMex.Views.Staff
                 // The holiday is removed from both the view's copy and the contact's own list,
                 // because they are separate collections.
                 _Contact.StaffVacations.Remove(item);
+                FilterSelection();
             }
         }
 
@@ -190,9 +191,10 @@ namespace WelviMex.Views.Staff
                 {
                     _Contact.StaffVacations.Add(newItem);
                     populateYearFilters();
-                    // Choosing the new holiday's year fires SelectionChanged, which refilters the
-                    // grid to that year.
+                    // Choosing the new holiday's year and refiltering shows the grid for that year,
+                    // even when that year was already selected.
                     cb_yearFilter.SelectedItem = newItem.StartTime.Year.ToString();
+                    FilterSelection();
                 }
             }
         }
