@@ -86,6 +86,10 @@ namespace WelviMex.Views.Sync
             // items.
             DataContext = Model;
             gvMergeItems.BestFitColumns();
+            // A check that failed part way is reported, as the items it did not reach are
+            // neither merged nor offered.
+            if (Model.CheckError != null)
+                report?.AddOverallError(Model.CheckError.Message);
             
             // For example, items with 0, 2 and 1 conflicts give 3, and the window is offered for
             // display. If every item has 0 conflicts, show is false.
@@ -179,6 +183,8 @@ namespace WelviMex.Views.Sync
         private void BtnImport_Click(object sender, RoutedEventArgs e)
         {
             var selectedMergeItem = (gcMergeItems.SelectedItem as PostProcessMergeItem);
+            if (selectedMergeItem == null)
+                return;
             
             // Resetting the ID to 0 together with KeepDevice undoes an earlier Take Selected. Only
             // the selected item changes here. Related items are not updated, unlike Take Selected.
@@ -187,7 +193,9 @@ namespace WelviMex.Views.Sync
             selectedMergeItem.ResolutionChosen = true;
             
 
-            foreach ( var item in (gcFoundDuplicates.ItemsSource as List<DuplicateItem<TCompany>>)) {
+            var foundDuplicates = gcFoundDuplicates.ItemsSource as List<DuplicateItem<TCompany>>;
+            if (foundDuplicates != null)
+            foreach ( var item in foundDuplicates) {
                 item.Selected = false;
             }
             Model.RaisePropertyChanged("ResolvedItems");
