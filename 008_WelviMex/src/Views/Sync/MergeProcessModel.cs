@@ -32,6 +32,10 @@ namespace WelviMex.Views.Sync
         #region Public Properties
 
         public  bool      Checking { get; set; }
+        /// <summary>
+        /// The error that stopped the last duplicate check, or null when it ran to the end.
+        /// </summary>
+        public  Exception CheckError { get; private set; }
 
         #endregion
 
@@ -131,6 +135,8 @@ namespace WelviMex.Views.Sync
             // This runs whether or not DoWork completed normally.
             Checking = false;
             RaisePropertyChanged("Checking");
+            // A failed check is kept in CheckError, so the finished handler can report it.
+            CheckError = e.Error;
             OnFinshedChecks?.Invoke();
         }
 
