@@ -59,10 +59,25 @@ namespace WelviMex.Views
                 this.mi_DatabaseServerChanged.IsEnabled = false;
             }
             // The server lookup runs off the UI thread. The timer polls newPIN and shows it once
-            // it is set; an empty server code arrives as "00000", so polling still stops.
+            // it is set; an empty server code arrives as "00000", so polling still stops, and a
+            // failed lookup stops it and lets a new PIN be generated.
             System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
-                var tuple = GetExistingPIN();
+                Tuple<string, string> tuple;
+                try
+                {
+                    tuple = GetExistingPIN();
+                }
+                catch
+                {
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        this.timer.Enabled = false;
+                        this.model.PinText = "Unable to contact server";
+                        this.btnGeneratePin.IsEnabled = true;
+                    });
+                    return;
+                }
                 newPIN = tuple.Item1;
                 var expire = tuple.Item2;
                 if (!String.IsNullOrEmpty(expire))
@@ -116,7 +131,19 @@ namespace WelviMex.Views
                 this.btnGeneratePin.IsEnabled = false;
                 System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
-                    newPIN = GeneratePIN();
+                    try
+                    {
+                        newPIN = GeneratePIN();
+                    }
+                    catch
+                    {
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            this.timer.Enabled = false;
+                            this.model.PinText = "Unable to contact server";
+                            this.btnGeneratePin.IsEnabled = true;
+                        });
+                    }
                 });
                 this.model.PinText = "Contacting server...";
                 this.timer.Interval = 500;
@@ -227,9 +254,8 @@ namespace WelviMex.Views
         {
             this.mi_SyncUsers.IsEnabled = true;
             this.mi_SyncUsers.Header = "Sync Users";
-            // e.Result is cast without checking e.Error. If SendUsers throws, reading e.Result
-            // throws here.
-            if (!((bool)e.Result))
+            // e.Error is checked first, because reading e.Result throws when SendUsers threw.
+            if (e.Error != null || !((bool)e.Result))
             {
                 WinUIMessageBox.Show("There was an error sending users to the Garrora Cloud");
             }
