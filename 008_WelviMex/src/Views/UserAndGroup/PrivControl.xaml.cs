@@ -193,6 +193,9 @@ namespace WelviMex.Views.UserAndGroup
         #endregion
         public void Init(CStaffModel SelectedContact)
         {
+            if (Contact != null && Contact != SelectedContact)
+                Contact.OnCancel -= SelectedContact_OnCancel;
+
             Contact = SelectedContact;
 
             if(Contact != null)
