@@ -32,8 +32,8 @@ namespace GarroraTool
                 List<string> parameters = new List<string>();
                 parameters.AddRange(arguments);
 
-                // With no arguments this throws. The outer catch swallows it, so the exit code
-                // stays 0.
+                // With no arguments this throws. The outer catch turns it into a failing exit
+                // code.
                 parameters.RemoveAt(0);
 
                 // The command is the first token, matched case-sensitively.
@@ -47,12 +47,12 @@ namespace GarroraTool
                         // identifier is kept.
                         if (string.IsNullOrEmpty(localMachine.SystemGUID))
                         {
-                            // A failed write is swallowed and the command still reports SUCCESS.
+                            // A failed write reports ACCESS_DENIED.
                             try
                             {
                                 localMachine.SystemGUID = Guid.NewGuid().ToString();
                             }
-                            catch { }
+                            catch { exitCode = ACCESS_DENIED; break; }
                         }
 
                         exitCode = SUCCESS;
@@ -66,9 +66,9 @@ namespace GarroraTool
                             machine.SystemGUID = Guid.NewGuid().ToString();
                             exitCode = SUCCESS;
                         }
-                        catch { }
+                        catch { exitCode = ACCESS_DENIED; break; }
 
-                        // This runs whether or not the write succeeded, so the caller always sees
+                        // This runs only after the write succeeded, so the caller sees
                         // SUCCESS here.
                         exitCode = SUCCESS;
                         break;
@@ -82,7 +82,7 @@ namespace GarroraTool
             }
             catch (Exception)
             {
-
+                exitCode = INCORRECT_FUNCTION;
             }
 
             // Setting Environment.ExitCode passes the result out while Main stays void.
