@@ -172,9 +172,9 @@ namespace Garrora.Accounting.Helpers
                         }
                         catch (System.Exception exc)
                         {
-                            container.Comment = "Failed to post : " + exc.Message;
-                            // If saving the restored number also fails, local edits are discarded
-                            // even though the package accepted the document.
+                            container.Comment = string.Format("Posted successfully, but Garrora {0} could not be saved : {1}", GetAccountingObjectDescription(garroraItem, true), exc.Message);
+                            // If saving the restored number also fails, the comment still reports
+                            // the post, and the unsaved edits are cancelled to release the lock.
                             garroraItem.Cancel();
                         }
                     }
