@@ -64,8 +64,8 @@ namespace Garrora.Accounting.Providers.QuickBooks
                 }
                 catch (Exception ex)
                 {
-                    // The outer catch also runs SelectiveDispose, so cleanup can happen twice on
-                    // this path.
+                    // The outer catch also runs SelectiveDispose; by then SessionManager is null,
+                    // so the second call does nothing.
                     SelectiveDispose();
                     throw new QBException("Error establishing QuickBooks session. Has the user granted permission for this application to access accounts when QB is not open?", ex);
                 }
@@ -487,8 +487,16 @@ namespace Garrora.Accounting.Providers.QuickBooks
         {
             if (SessionManager != null)
             {
-                SessionManager.EndSession();
+                try
+                {
+                    SessionManager.EndSession();
+                }
+                catch (Exception)
+                {
+                    // No session was begun, so there is nothing to end.
+                }
                 SessionManager.CloseConnection();
+                SessionManager = null;
             }
         }
 
