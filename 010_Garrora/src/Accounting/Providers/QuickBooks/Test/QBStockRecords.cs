@@ -196,8 +196,8 @@ namespace Garrora.Accounting.Providers.QuickBooks.Test
 
                     // GetValue<int> casts the quantities. If the cast fails it returns 0 instead
                     // of throwing.
-                    freeQty = Garrora.Accounting.Providers.QuickBooks.Helpers.QBFCHelper.GetValue<int>(orIR.ItemInventoryRet.QuantityOnHand);
                     int qtyOnSalesOrder = Garrora.Accounting.Providers.QuickBooks.Helpers.QBFCHelper.GetValue<int>(orIR.ItemInventoryRet.QuantityOnSalesOrder);
+                    freeQty = Garrora.Accounting.Providers.QuickBooks.Helpers.QBFCHelper.GetValue<int>(orIR.ItemInventoryRet.QuantityOnHand) - qtyOnSalesOrder;
                     results.Add(new StockRecord()
                     {
                         Description = description,
