@@ -87,9 +87,9 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
                             }
                         }
                         
-                        // Tests item.StockID rather than stockId, so a StockID already set on the
-                        // item before this pass blocks the blank-code status.
-                        if (string.IsNullOrEmpty(item.StockID) & allowMissingProductCodeSales)
+                        // Tests the lookup result, so a StockID already set on the item before
+                        // this pass does not block the blank-code status.
+                        if (string.IsNullOrEmpty(stockId) & allowMissingProductCodeSales)
                         {
                             item.ProductLinkStatus = eProductLinkStatus.SalesBlankProductCode;
                         }
