@@ -282,8 +282,8 @@ namespace Garrora.Accounting.Providers.Sage200
         }
         public IInvoice CreateSalesServiceInvoice()
         {
-            // A service invoice is built with InvoiceType.ProductInvoice and the Product ledger.
-            return new Sage200Invoice() { sageApp = sageApp, InvoiceType = InvoiceType.ProductInvoice, LedgerType = LedgerType.Product, PaymentType = TransactionType.SalesInvoice };
+            // A service invoice is built with InvoiceType.ProductInvoice and the Service ledger.
+            return new Sage200Invoice() { sageApp = sageApp, InvoiceType = InvoiceType.ProductInvoice, LedgerType = LedgerType.Service, PaymentType = TransactionType.SalesInvoice };
         }
 
         public IInvoice CreateSalesServiceCredit()
