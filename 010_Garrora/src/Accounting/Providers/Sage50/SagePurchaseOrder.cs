@@ -111,8 +111,8 @@ namespace Garrora.Accounting.Providers.Sage50
                     throw new SageException("The Carriage Tax Code \"" + CarriageTaxCode + "\" was not recognised.");
                 }
 
-                // The header date is always today; the OrderDate property is not read.
-                SDOHelper.Write(newRecord.Header, "ORDER_DATE", DateTime.Today);
+                // The header date is OrderDate, or today when OrderDate was never set.
+                SDOHelper.Write(newRecord.Header, "ORDER_DATE", OrderDate == default(DateTime) ? DateTime.Today : OrderDate);
                 SDOHelper.Write(newRecord.Header, "NOTES_1", Utils.LimitChars(Notes1, 60));
                 SDOHelper.Write(newRecord.Header, "NOTES_2", Utils.LimitChars(Notes2, 60));
                 SDOHelper.Write(newRecord.Header, "NOTES_3", Utils.LimitChars(Notes3, 60));
