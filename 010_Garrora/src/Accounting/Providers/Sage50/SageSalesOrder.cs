@@ -64,7 +64,8 @@ namespace Garrora.Accounting.Providers.Sage50
 
                 // The order number comes from the engine's next number at the moment of posting,
                 // so it is not known until Post runs.
-                SDOHelper.Write(objSDOEngine.Header, "ORDER_NUMBER", objSDOEngine.GetNextNumber());
+                OrderNumber = objSDOEngine.GetNextNumber();
+                SDOHelper.Write(objSDOEngine.Header, "ORDER_NUMBER", OrderNumber);
 
                 SDOHelper.Write(objSDOEngine.Header, "ACCOUNT_REF", AccountRef);
                 SDOHelper.Write(objSDOEngine.Header, "NAME", Name);
@@ -89,8 +90,8 @@ namespace Garrora.Accounting.Providers.Sage50
                 SDOHelper.Write(objSDOEngine.Header, "CARR_NOM_CODE", CarriageNominalCode);
                 SDOHelper.Write(objSDOEngine.Header, "CARR_TAX", CarriageTax);
                 SDOHelper.Write(objSDOEngine.Header, "CARR_TAX_CODE", CarriageTaxCode);
-                // The order date is today's local date at posting time.
-                SDOHelper.Write(objSDOEngine.Header, "ORDER_DATE", DateTime.Today);
+                // The order date is OrderDate, or today when OrderDate was never set.
+                SDOHelper.Write(objSDOEngine.Header, "ORDER_DATE", OrderDate == default(DateTime) ? DateTime.Today : OrderDate);
                 SDOHelper.Write(objSDOEngine.Header, "NOTES_1", Notes1);
                 SDOHelper.Write(objSDOEngine.Header, "NOTES_2", Notes2);
                 SDOHelper.Write(objSDOEngine.Header, "NOTES_3", Notes3);
