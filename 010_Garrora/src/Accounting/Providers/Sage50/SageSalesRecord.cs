@@ -182,6 +182,7 @@ namespace Garrora.Accounting.Providers.Sage50
             // the same short and byte types on a later save.
             this.DefaultTaxCode = ((short)SDOHelper.Read(oSalesRecord, "DEF_TAX_CODE")).ToString();
             this.Currency = ((byte)SDOHelper.Read(oSalesRecord, "CURRENCY")).ToString();
+            this.Department = ((short)SDOHelper.Read(oSalesRecord, "DEPT_NUMBER")).ToString();
         }
     }
 }
