@@ -182,7 +182,7 @@ namespace Garrora.Accounting.Providers.Xero.Helpers
             else
             {
                 //Check to see if a contact with this name already exists...
-                newContactGuid = _GetXeroGuid(_Api.Contacts, "Name", garroraCompany.CompanyName);
+                newContactGuid = _GetXeroGuid(_Api.Contacts, "Name", garroraCompany.DisplayName);
             }
 
             // When a match exists and updating is allowed, the existing Id is reused so that
@@ -350,6 +350,7 @@ namespace Garrora.Accounting.Providers.Xero.Helpers
                     else
                     {
                         iaco.PostFeedbackContainer.Success = false;
+                        iaco.IAccountingObject.Cancel();
                         string extendedError = contactName;
                         if (Garrora.Settings.Accounts.Xero.MatchContactByAccountNumber == true)
                         {
