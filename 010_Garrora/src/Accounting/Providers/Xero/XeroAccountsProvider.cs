@@ -340,7 +340,7 @@ namespace Garrora.Accounting.Providers.Xero
 
         public bool CustomerExists(string accountRef, List<string> existingAccountRefs)
         {
-            return this.ContactExists(accountRef);
+            return this.ContactExists(accountRef, existingAccountRefs);
         }
 
         public bool CustomerNameExists(string name)
@@ -817,11 +817,10 @@ namespace Garrora.Accounting.Providers.Xero
             return _QueryHelp.GetManagedListResult<string>((pageNo) =>
             {
                 var ret = new List<string>();
-                // Account refs come from the address walk, so contacts without a PO box address
-                // are not listed.
-                foreach (var val in GetContactAddresses_Yield<XeroBusinessAddress>(false, string.Empty, pageNo, includeArchived))
+                // Account refs come from every contact on the page, with or without an address.
+                foreach (var contact in Api.Contacts.IncludeArchived(includeArchived).Page(pageNo).Find())
                 {
-                    ret.Add(val.CustomerRef);
+                    ret.Add(contact.AccountNumber);
                 }
                 return ret;
             });
