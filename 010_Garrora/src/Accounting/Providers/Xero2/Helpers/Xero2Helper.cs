@@ -202,7 +202,7 @@ namespace Garrora.Accounting.Providers.Xero2.Helpers
 
             // When nothing is found this returns Guid.Empty, not null. That is why the check below
             // compares against Guid.Empty.
-            Guid? contactId = (lookupMode == ContactLookupMode.ByAccountRef) ? _SearchContactId("AccountNumber", garroraCompany.CustomerAccountCode) : _SearchContactId("Name", garroraCompany.CompanyName);
+            Guid? contactId = (lookupMode == ContactLookupMode.ByAccountRef) ? _SearchContactId("AccountNumber", garroraCompany.CustomerAccountCode) : _SearchContactId("Name", garroraCompany.DisplayName);
 
             // If an existing contact is found and updates are not allowed, this returns null so
             // that the caller does not touch the record. If the contact is not found, a new
@@ -425,6 +425,7 @@ namespace Garrora.Accounting.Providers.Xero2.Helpers
                         // However, we've tried to create them in Xero and our new cache fetch still doesn't have it in it so
                         // something must have gone wrong...
                         item.PostFeedbackContainer.Success = false;
+                        item.IAccountingObject.Cancel();
                         string additionalText = companyToFind;
                         if (XeroSettings.MatchContactByAccountNumber)
                         {
@@ -652,6 +653,7 @@ namespace Garrora.Accounting.Providers.Xero2.Helpers
                 if (postFeedbackItem.BaseObject is IAccountingObject)
                 {
                     IAccountingObject accountingObject = (IAccountingObject)postFeedbackItem.BaseObject;
+                    bool locked = false;
 
                     try
                     {
@@ -664,7 +666,8 @@ namespace Garrora.Accounting.Providers.Xero2.Helpers
                         {
                             // If the lock cannot be taken, the item is skipped and the current
                             // lock holder is named in the feedback.
-                            if (accountingObject.Lock(false))
+                            locked = accountingObject.Lock(false);
+                            if (locked)
                             {
                                 accountingObject.SetSomethingChanged();
 
@@ -728,6 +731,10 @@ namespace Garrora.Accounting.Providers.Xero2.Helpers
                     }
                     catch (AccountingProviderException ape)
                     {
+                        if (locked)
+                        {
+                            accountingObject.Cancel();
+                        }
                         postFeedbackItem.Comment = ape.Message;
                         postFeedbackContainers.Add(postFeedbackItem);
                     }
