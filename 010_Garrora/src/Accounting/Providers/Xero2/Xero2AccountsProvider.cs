@@ -483,7 +483,7 @@ namespace Garrora.Accounting.Providers.Xero2
 
         public bool CustomerExists(string accountRef, List<string> existingAccountRefs)
         {
-            return ContactExists(accountRef);
+            return ContactExists(accountRef, existingAccountRefs);
         }
 
         /// <summary>
@@ -974,7 +974,7 @@ namespace Garrora.Accounting.Providers.Xero2
                     Option = x.Option,
                     Options = x.Options.ConvertAll<IXeroTrackingOption>(o => new XeroTrackingOption
                     {
-                        Id = o.TrackingCategoryID,
+                        Id = o.TrackingOptionID,
                         Name = o.Name,
                         Status = o.Status.ToString()
                     })
