@@ -166,10 +166,9 @@ namespace Garrora
 			bool Result = false;
 			if (Settings.Backup.UseBackupTime && !string.IsNullOrEmpty(Settings.Backup.BackupTime))
 			{
-				// Builds today's scheduled time by formatting the date as dd/MM/yy and parsing it
-				// back. The parse follows the current culture, so the result depends on the
-				// culture reading that day-first format.
-				DateTime backupTodayAt = DateTime.Parse(DateTime.Now.ToString("dd/MM/yy") + " " + Settings.Backup.BackupTime);
+				// Builds today's scheduled time from today's date and the time of day held in the
+				// setting.
+				DateTime backupTodayAt = DateTime.Today.Add(DateTime.Parse(Settings.Backup.BackupTime).TimeOfDay);
 				DateTime? lastDatabaseBackup = Settings.Backup.LastDatabaseBackup;
 				// True only once per day: the last backup was before today's time and that time
 				// has now passed. When there has never been a backup, this is false.
@@ -1739,7 +1738,6 @@ namespace Garrora
 			catch (Core.Exceptions.DbException)
 			{
 				Result = false;
-				Backup.OffLine = true;
 			}
 			finally
 			{
