@@ -73,16 +73,25 @@ namespace Garrora.BusinessLogicHelpers
                     if (item.ItemType == eItemType.Time)
                     {
                         // The company codes can be null if their code is missing from the list,
-                        // which throws here.
-                        item.TaxCodeID = companyLabourVATCode.ID;
+                        // in which case the item keeps its existing tax code.
+                        if (companyLabourVATCode != null)
+                        {
+                            item.TaxCodeID = companyLabourVATCode.ID;
+                        }
                     }
                     else if (item.ItemType == eItemType.Material)
                     {
-                        item.TaxCodeID = companyMaterialsVATCode.ID;
+                        if (companyMaterialsVATCode != null)
+                        {
+                            item.TaxCodeID = companyMaterialsVATCode.ID;
+                        }
                     }
                     else if (item.ItemType == eItemType.Misc)
                     {
-                        item.TaxCodeID = companyMiscVATCode.ID;
+                        if (companyMiscVATCode != null)
+                        {
+                            item.TaxCodeID = companyMiscVATCode.ID;
+                        }
                     }
                 }
                 else
