@@ -673,8 +673,8 @@ namespace Garrora.CSV
             }
         }
         /// <summary>
-        /// Tracked new addresses are cancelled first. Then every address on each company, including
-        /// ones that already existed, is deleted before the company is cancelled.
+        /// Tracked new addresses are cancelled first. Then the new addresses on each company are
+        /// deleted before the company is cancelled.
         /// </summary>
         public override void CancelSpecific()
         {
@@ -689,7 +689,10 @@ namespace Garrora.CSV
                 {
                     foreach (TAddress address in company.Addresses)
                     {
-                        address.Delete(true, "TCompanyImport.CancelSpecific");
+                        if (_addresses.Contains(address))
+                        {
+                            address.Delete(true, "TCompanyImport.CancelSpecific");
+                        }
                     }
                     company.Cancel();
                     FireItemCanceledHandler(company);
