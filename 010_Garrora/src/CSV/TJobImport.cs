@@ -343,9 +343,8 @@ namespace Garrora.CSV
                     List<TJob> tj_templates = TJob.GetTemplates();
                     if (tj_templates.Count > 0)
                     {
-                        // First throws when no template has a matching title, so the null check
-                        // below is never reached for a missing title.
-                        TJob tj = tj_templates.First(o => o.Title == ValueForKey(dictionary, "Template", true));
+                        // FirstOrDefault gives null when no template has a matching title.
+                        TJob tj = tj_templates.FirstOrDefault(o => o.Title == ValueForKey(dictionary, "Template", true));
                         if (tj != null)
                         {
                             j = TJob.CreateJobFromTemplate(tj);
@@ -371,6 +370,13 @@ namespace Garrora.CSV
                 {
                     j = new TJob();
                     j.Add();
+                }
+
+                if (j == null)
+                {
+                    CurrentRecord = new TJob();
+                    AddWarning(String.Format("Template '{0}' not found in database", ValueForKey(dictionary, "Template", true)), "Job not imported.");
+                    return j;
                 }
 
                 j.CompanyID = companyID;
