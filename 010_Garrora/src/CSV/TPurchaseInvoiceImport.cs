@@ -117,9 +117,12 @@ namespace Garrora.CSV
             int tmp = -1;
             if (int.TryParse(jobNumber, out tmp))
             {
-                // Calls Value on the nullable job ID straight away, so a job number that is
-                // numeric but unknown throws here.
-                return new TJob(TJob.GetJobIDForJobNumber(tmp, false).Value);
+                // A job number that is numeric but unknown gives a null job and no link.
+                int? jobID = TJob.GetJobIDForJobNumber(tmp, false);
+                if (jobID.HasValue)
+                {
+                    return new TJob(jobID.Value);
+                }
             }
             return null;
         }
