@@ -375,12 +375,12 @@ namespace Garrora.CSV
         }
 
         /// <summary>
-        /// Only ID and FullName are requested, for contacts with the Engineer flag set.
+        /// Only ID, FullName, FirstName and Surname are requested, for contacts with the Engineer flag set.
         /// </summary>
         private void LoadEngineersIntoMemory()
         { 
             var xc = new XContact();
-            var propertyNames = new List<string>() { "ID", "FullName" };
+            var propertyNames = new List<string>() { "ID", "FullName", "FirstName", "Surname" };
             TSearchCriteriaGroup isEngineer = new TSearchCriteriaGroup();
             isEngineer.Items.Add(new TSearchCriteriaItem("Engineer|(bool)|Contact|Engineer", eSearchOperator.EQUALS, true ));
             var theList = xc.GetList<XContact>(propertyNames, isEngineer, "", null);
@@ -501,7 +501,7 @@ namespace Garrora.CSV
                 if (myRecords.Count > 0 && !this.ImportOptions.ImportDuplicates)
                 {
                     quote = new TQuote();
-                    quote.Add();
+                    this.CurrentRecord = quote;
                     AddWarning($"Customer already has quote with Our Ref: '{ ourRef }'", $"Quote not imported");
                     quote = null;
                     return quote;
@@ -517,7 +517,7 @@ namespace Garrora.CSV
                 if (myRecords.Count > 0 && !this.ImportOptions.ImportDuplicates)
                 {
                     quote = new TQuote();
-                    quote.Add();
+                    this.CurrentRecord = quote;
                     AddWarning($"Customer already has quote with Cust Ref: '{ custRef }'", $"Quote not imported");
                     quote = null;
                     return quote;
