@@ -137,7 +137,7 @@ namespace Garrora.Containers
                         bankHolidayRecord.BankHolidayDate = specialDay.Date;
                         bankHolidayRecord.BankHolidayAllDay = bankHolidayAllDay;
 
-                        engineer.timeSheetContext = TContact.eTimesheetContext.BankHoliday;
+                        bankHolidayRecord.timeSheetContext = TContact.eTimesheetContext.BankHoliday;
 
                         bankHolidayContainer.TimeSheetItems.Add(new TimeSheetItemContainer(bankHolidayRecord));
                     }
