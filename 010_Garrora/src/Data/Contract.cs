@@ -497,10 +497,8 @@ namespace Garrora.Data
             }
             set
             {
-                // The change check compares against _Description while _Description_Formatted is
-                // the field assigned, so setting the same value as the current description is not
-                // recorded as a change.
-                if (this.propertyChangeChecks(this, this._Description, value, MethodBase.GetCurrentMethod().Name))
+                // The change check compares against _Description_Formatted, the field assigned.
+                if (this.propertyChangeChecks(this, this._Description_Formatted, value, MethodBase.GetCurrentMethod().Name))
                 {
                     this._Description_Formatted = value;
                     Description_PlainText_CACHED = false;
