@@ -80,10 +80,10 @@ namespace Garrora.Data
                         // past reminders keep EnableReminders but get no start offset.
                         if (xReminderTime > DateTime.Now)
                         {
-                            // The value is whole days in minutes plus TimeOfDay.Minutes, which is
-                            // only the minute component (0-59), not total minutes. E.g. 2 days at
-                            // 09:15 gives 2*1440 + 15 = 2895.
-                            xBuilder.AddValue("ReminderStart", xDays * 24 * 60 + xReminderTime.TimeOfDay.Minutes);
+                            // The value is whole days in minutes plus the total minutes of the
+                            // time of day. E.g. 2 days at
+                            // 09:15 gives 2*1440 + 555 = 3435.
+                            xBuilder.AddValue("ReminderStart", xDays * 24 * 60 + (Int32)xReminderTime.TimeOfDay.TotalMinutes);
                         }
                     }
                     xBuilder.AddColumn("Private", "Private");
