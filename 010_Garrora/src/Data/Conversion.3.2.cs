@@ -82,7 +82,7 @@ namespace Garrora.Data
                     if (xClass != null)
                         v4StatusID = xClass.ID;
 
-                    xClass = xClassifications.Find((TClassification values) => values.V3ID == xv3StatusID && values.V3Table == "TaskStatusTypes" && values.ParentID == v4CatPriorityClassificationID);
+                    xClass = xClassifications.Find((TClassification values) => values.V3ID == xv3PriorityID && values.V3Table == "TaskPrioritiesTypes" && values.ParentID == v4CatPriorityClassificationID);
                     if (xClass != null)
                         v4PriorityID = xClass.ID;
 
