@@ -666,9 +666,22 @@ namespace Garrora.Data
 
         private decimal GetV4ExchangeRateFromV4CurrencyID(int v4id)
         {
-            // The value is read through the int lookup, so any fractional exchange rate is lost
-            // before the cast to decimal.
-            return (decimal)Sql.ExecuteGetFirstValue("select ExchangeRate from [Currency] where id = " + v4id).GetValueOrDefault();
+            // The value is read directly from the reader so that a fractional exchange rate is
+            // kept; a missing currency or null rate gives 0.
+            decimal rate = 0;
+            DbConnection _cn = null;
+            DbDataReader dr = Sql.ExecuteSQLGetDR(ref _cn, "select ExchangeRate from [Currency] where id = " + v4id);
+            try
+            {
+                if ((dr != null) && dr.Read() && !dr.IsDBNull(0))
+                    rate = Convert.ToDecimal(dr.GetValue(0));
+            }
+            finally
+            {
+                if (_cn != null)
+                    _cn.Close();
+            }
+            return rate;
         }
 
         private int GetV4AddressIDFromV3CustID(int v3id)
