@@ -1106,6 +1106,7 @@ namespace Garrora.Data
 
                     //Classification
                     vehClass.v4ID = v4ID;
+                    vehClass.v3ID = ID;
                     vehClass.AddClassificationValueFromColumn("VehicleType");
                     vehClass.AddClassificationValueFromColumn("PurchaseType");
                     vehClass.AddClassificationValueFromColumn("FuelType");
