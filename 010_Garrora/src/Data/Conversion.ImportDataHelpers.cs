@@ -95,13 +95,6 @@ namespace Garrora.Data
                     if (taxCode != null)
                         j.AddValue("TaxCodeID", taxCode.ID);
 
-                    // This lookup runs after the allocation block and uses the same ProductID
-                    // column. When it finds a product, it sets ProductAllocationID a second time,
-                    // this time to the product's own ID.
-                    TProduct product = (TProduct)GenericV4ObjectLookup(typeof(TProduct), GetValueI(dr, "ProductID"));
-                    if (product != null)
-                        j.AddValue("ProductAllocationID", product.ID);
-
                     // The tax is worked out per unit and then multiplied by quantity. Example:
                     // price 10.00, rate 20 and quantity 3 give 10 × 0.20 × 3 = 6.00. A rate of
                     // zero or below leaves the tax at 0.
@@ -797,8 +790,7 @@ namespace Garrora.Data
             foreach (TQuote quote in TQuote.GetList())
             {
                 // On SQL Server, IsNull turns an empty item sum into 0, so the quote total is
-                // callout plus carriage. On other databases, SUM over no rows is null, and adding
-                // it to the other terms makes the total null.
+                // callout plus carriage. On Access, IIF does the same.
                 if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
                 {
 
@@ -809,7 +801,7 @@ namespace Garrora.Data
                 }
                 else
                 {
-                    Sql.Execute(Sql.Format("update [Quote] Set Total = ((select SUM([QuoteItem].Total) from QuoteItem where QuoteID = {0}) + [Quote].Callout + [Quote].Carriage) where id={0};",
+                    Sql.Execute(Sql.Format("update [Quote] Set Total = ((select IIF(SUM([QuoteItem].Total) IS NULL, 0, SUM([QuoteItem].Total)) from QuoteItem where QuoteID = {0}) + [Quote].Callout + [Quote].Carriage) where id={0};",
             quote.ID
                       ));
 
