@@ -69,7 +69,7 @@ namespace Garrora.Data
                     int FrequencyPeriod = GetValueI(dr, "FrequencyPeriod");
                     DateTime StartDate = GetValueDT(dr, "StartDate");
 
-                    var weekOfMonth = GetWeekOfMonth(StartDate);
+                    var weekOfMonth = (StartDate.Day - 1) / 7 + 1;
                     var DayInvoiceStarts = StartDate.DayOfWeek;
                     string MonthName = StartDate.ToString("MMMM");
                     // A once-off schedule is stored as a monthly recurrence that ends after one
