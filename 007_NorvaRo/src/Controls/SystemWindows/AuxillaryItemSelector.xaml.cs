@@ -75,7 +75,7 @@ namespace NorvaRo.Controls.SystemWindows
                 // "DistributionBoards" map before their rows can be read.
                 if (auxData.DataType == Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DistributionBoardElectricalDesigner)
                 {
-                    Project proj = Project.Load(Encoding.ASCII.GetBytes(auxData.Data));
+                    Project proj = Project.Load(Encoding.UTF8.GetBytes(auxData.Data));
                     pm = proj.Convert("DistributionBoards");
                 }
                 else
@@ -290,7 +290,7 @@ namespace NorvaRo.Controls.SystemWindows
                 {
                     if (selectedAuxData.DataType == Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DistributionBoardElectricalDesigner)
                     {
-                        var proj = ElectricalDesigner.Core.Project.Project.Load(Encoding.ASCII.GetBytes(selectedAuxData.Data));
+                        var proj = ElectricalDesigner.Core.Project.Project.Load(Encoding.UTF8.GetBytes(selectedAuxData.Data));
                         Result = proj.Convert("DistributionBoards");
                     }
                     else
@@ -322,7 +322,7 @@ namespace NorvaRo.Controls.SystemWindows
                 //DoubleClick chosen
                 if (selectedAuxData.DataType == Garrora.Data.TAuxiliaryData.eAuxiliaryDataType.DistributionBoardElectricalDesigner)
                 {
-                    var proj = ElectricalDesigner.Core.Project.Project.Load(Encoding.ASCII.GetBytes(selectedAuxData.Data));
+                    var proj = ElectricalDesigner.Core.Project.Project.Load(Encoding.UTF8.GetBytes(selectedAuxData.Data));
                     Result = proj.Convert("DistributionBoards");
                 }
                 else
