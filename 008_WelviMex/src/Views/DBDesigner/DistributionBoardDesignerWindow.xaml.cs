@@ -335,7 +335,7 @@ namespace WelviMex.Views.DBDesigner
         /// </summary>
         private void LoadTableEditor()
         {
-            string jsonTemplate = Encoding.ASCII.GetString(Properties.Resources.DBBoard_Template);
+            string jsonTemplate = Encoding.UTF8.GetString(Properties.Resources.DBBoard_Template).TrimStart('\uFEFF');
             certificateTemplate = Certificate.LoadFromJSON(jsonTemplate);
             Certificate.PopulateMap(certificateTemplate);
 
@@ -621,7 +621,7 @@ namespace WelviMex.Views.DBDesigner
                 List<DistributionBoardClass> boardClasses = new List<DistributionBoardClass>();
 
                 // The template is loaded fresh from the resource for each format run.
-                Certificate Temp = Certificate.LoadFromJSON(Encoding.ASCII.GetString(Properties.Resources.DBBoard_Template));
+                Certificate Temp = Certificate.LoadFromJSON(Encoding.UTF8.GetString(Properties.Resources.DBBoard_Template).TrimStart('\uFEFF'));
 
                 GarroraListRowFormatter.FormatDistributionBoards(distBoards, boardClasses, Temp);
                 // This forces the canvas to redraw with the formatted boards.
