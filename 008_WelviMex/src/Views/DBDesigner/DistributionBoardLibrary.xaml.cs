@@ -169,9 +169,7 @@ namespace WelviMex.Views.DBDesigner
                 cnvEditor.Children.Add(cert.Canvas);
                 return;
             }
-            // The template bytes are decoded as ASCII, so any non-ASCII characters in the template
-            // become '?'.
-            var jsonString = Encoding.ASCII.GetString(this.GetDBBoardData());
+            var jsonString = Encoding.UTF8.GetString(this.GetDBBoardData()).TrimStart('\uFEFF');
             var certificate = Certificate.LoadFromJSON(jsonString);
             var boardData = dataItem.Data;
             string curData = "";
