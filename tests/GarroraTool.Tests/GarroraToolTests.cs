@@ -49,10 +49,10 @@ namespace GarroraTool.Tests
         }
 
         [Fact]
-        public void UnknownCommand_ExitsTwoAndNoArgumentExitsZero()
+        public void UnknownCommand_ExitsTwoAndNoArgumentExitsOne()
         {
             Assert.Equal(2, Run("NOSUCHCOMMAND"));
-            Assert.Equal(0, Run(""));
+            Assert.Equal(1, Run(""));
             Assert.Equal("", ReadSystemGuid());
         }
 
