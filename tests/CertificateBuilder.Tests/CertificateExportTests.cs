@@ -36,6 +36,7 @@ namespace CertificateBuilder.Tests
 
             PropertyMap map = new PropertyMap();
             map.PropertiesValues.Add(new GarroraProperty("ClientName", "ACME Ltd"));
+            map.PropertiesValues.Add(new GarroraProperty("SiteName", "Café Zoë"));
             TCertificateData certificate = new TCertificateData();
             certificate.Add();
             certificate.SchemaGUID = schema;
@@ -64,6 +65,7 @@ namespace CertificateBuilder.Tests
             TCertificateData read = new TCertificateData(imported.Value, TBase.eReadOptions.AnyButDraft);
             Assert.Equal(new DateTime(2026, 5, 1), read.CertificateDate);
             Assert.Equal("ACME Ltd", PropertyMap.DeserializePropertyMap(read.CertificateJson).FindProperty("ClientName").getValue());
+            Assert.Equal("Café Zoë", PropertyMap.DeserializePropertyMap(read.CertificateJson).FindProperty("SiteName").getValue());
         }
     }
 }
