@@ -92,6 +92,7 @@ namespace ElectricalDesigner.Tests
                 Assert.True(written.WaitOne(30000));
                 preview.Invoke(new Action(() => preview.Close()));
                 Assert.True(printed.WaitOne(30000));
+                ((MainSupply)second.Model.ProjectSupplies[0]).Description = "Supply to Café";
                 second.Title = "Unit 5";
                 ManualResetEvent stored = Click(main, "btnSave");
                 Form message = WaitFor<Form>(f => f.Text == "Save");
@@ -109,6 +110,7 @@ namespace ElectricalDesigner.Tests
                 Assert.True(new FileInfo(pdf).Length > 0);
                 File.Delete(pdf);
                 Assert.Equal(new[] { "Unit 4 boards", "Unit 5" }, TAuxiliaryData.GetList_NODATA(TfrmOpenLibraryItem.LibraryTypes).Select(d => d.Description).OrderBy(d => d));
+                Assert.Contains("Supply to Café", TAuxiliaryData.GetList(TAuxiliaryData.eAuxiliaryDataType.DistributionBoardElectricalDesigner).Single(d => d.Description == "Unit 5").Data);
             }
             finally
             {
