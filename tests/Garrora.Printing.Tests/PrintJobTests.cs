@@ -34,6 +34,12 @@ namespace Garrora.Printing.Tests
             public string Name { get; set; }
         }
 
+        public class GroupedRow
+        {
+            public string Code { get; set; }
+            public string Group { get; set; }
+        }
+
         class RowBinder : TemplateListBinder
         {
             public RowBinder(IList rows) : base(rows, rows.Count) { ListName = "Rows"; }
@@ -131,6 +137,30 @@ namespace Garrora.Printing.Tests
             Assert.Contains("90", second);
             Assert.DoesNotContain("R001", second);
             Assert.DoesNotContain("Markdown", second);
+        }
+
+        [Fact]
+        public void EveryGroupOfAGroupedTableIsPrintedWithItsGroupRow()
+        {
+            // 60 rows in groups of 7 on 4-inch tables: the group row of Group07 does not fit at
+            // the foot of a page, so that group has to start on the next page with its group row.
+            var doc = new DocumentOutline { Title = "Groups" };
+            doc.AddStyle(new StyleComponent { Class = "body", FontName = "Arial", FontSize = 10, ForeColor = Color.Black });
+            var table = new TableEntity { PropertyName = "Rows", ClassName = "body", RowClass = "body", GroupRowClass = "body", GroupByPropertyName = "Group", Transform = new TransformComponent { X = 0.5f, Y = 1 }, Size = new SizeComponent { Width = 6, Height = 4 } };
+            table.AddColumn("Code").PropertyName = "Code";
+            doc.AddPage().Add(table);
+            var rows = Enumerable.Range(0, 60).Select(i => new GroupedRow { Code = "R" + i.ToString("000"), Group = "Group" + (i / 7).ToString("00") }).ToList();
+            var package = new PrintEngine.PrintPackage(doc);
+            package.ListBinders.Add(new RowBinder(rows));
+            var engine = new PrintEngine("") { AllPrintPackages = new List<PrintEngine.PrintPackage> { package } };
+            engine.ProcessPackages(engine.AllPrintPackages);
+
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+            engine.OutputPDF(engine.AllPrintPackages, file);
+            string text = string.Concat(Enumerable.Range(1, package.Document.Pages.Count).Select(i => PdfText(file, i)));
+            File.Delete(file);
+            for (int g = 0; g <= 8; g++)
+                Assert.Contains("Group" + g.ToString("00"), text);
         }
 
         [Fact]
