@@ -53,6 +53,8 @@ namespace Accounting.Tests
             Assert.Equal("Acme Ltd", read.Name);
             Assert.Equal("1 High Street", read.Address.Line1);
             Assert.Equal("1", read.DefaultTaxCode);
+            read.WorkSpace = _workSpace;
+            Assert.True(read.Update());
         }
 
         [Fact]

@@ -39,6 +39,12 @@ namespace Garrora.Tests
             Assert.Equal("01632 960123", company.MainAddress.Telephone);
             Assert.Single(company.Addresses);
 
+            TCompanyImport cancelled = new TCompanyImport();
+            cancelled.Init(new ImportOptions(false, true, "Company Name", false, "Company Name"));
+            cancelled.Import(Csv("Company Name,Customer", "Kiln " + tag + ",yes"), CancellationToken.None);
+            cancelled.Cancel();
+            Assert.Single(new TCompany(companyID, TBase.eReadOptions.Active).Addresses);
+
             TAddressImport sites = new TAddressImport();
             sites.Init(new ImportOptions(false, false, "Site Reference", false, "Company Name"));
             sites.Import(Csv("Customer,Site Reference,Site Description,Line1,Postcode",

@@ -109,12 +109,14 @@ namespace Garrora.Tests
 
         /// <summary>
         /// A database backup (Backup.BackupDatabase, which the loader's backup screens run) put back
-        /// by Backup.RestoreDatabase: what was added after the backup is gone.
+        /// by Backup.RestoreDatabase: what was added after the backup is gone. A backup time that
+        /// has passed since the last backup makes one due, under a month-first culture too.
         /// </summary>
         [Fact]
         public void ABackupIsRestored()
         {
             string previous = TContext.Current.DbConfig.CurrentConnectionSpec;
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             string connection = AddConnection();
             string folder = Path.Combine(Path.GetTempPath(), "garrora-backup-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             try
@@ -138,9 +140,16 @@ namespace Garrora.Tests
                 Core.Db.Errors restored = Backup.RestoreDatabase(connection, "stand-in", file, false);
                 Assert.True(restored == Core.Db.Errors.OK, restored + ": " + Backup.ErrorMessage);
                 Assert.Equal(before, Sql.ExecuteSQLGetFirstValueD("select count(*) from " + TContact.DatabaseTableName));
+
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                Settings.Backup.UseBackupTime = true;
+                Settings.Backup.BackupTime = "00:00";
+                Settings.Backup.LastDatabaseBackup = DateTime.Now.AddDays(-1);
+                Assert.True(Backup.BackupRequiredByDirectTime());
             }
             finally
             {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                 TContext.Current.DbConfig.CurrentConnectionSpec = previous;
                 if (Directory.Exists(folder))
                     Directory.Delete(folder, true);
