@@ -75,9 +75,9 @@ namespace WelviMex.DataConversion
 
                     if (this.DataImported != null)
                     {
-                        // IDsToGet is dereferenced here, so when a listener is attached this
-                        // method needs a non-null ID list.
-                        this.DataImported.Invoke(typeof(CompanyConversion), recordCount, IDsToGet.Count);
+                        // With no ID list the total is not known, so the count so far is
+                        // reported as the total.
+                        this.DataImported.Invoke(typeof(CompanyConversion), recordCount, IDsToGet?.Count ?? recordCount);
                     }
                 }
             }
