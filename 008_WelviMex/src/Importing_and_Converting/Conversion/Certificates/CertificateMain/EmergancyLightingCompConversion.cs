@@ -71,10 +71,9 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
                 // map; reading the map before the insert would throw KeyNotFoundException.
                 UpdateRow(r, destinationConnection, conversionLookupDictionary["CERTMAIN->CertificateData"][currentID].ID, false);
 
-                // Progress is reported as rows read so far out of IDsToGet.Count, so a caller
-                // converting every certificate with IDsToGet left null gets a
-                // NullReferenceException here.
-                DataImported?.Invoke(typeof(EmergancyLightingCompConversion), i, IDsToGet.Count);
+                // Progress is reported as rows read so far out of IDsToGet.Count, or out of the
+                // rows read so far when IDsToGet is left null.
+                DataImported?.Invoke(typeof(EmergancyLightingCompConversion), i, IDsToGet?.Count ?? i);
             }
 
         }
