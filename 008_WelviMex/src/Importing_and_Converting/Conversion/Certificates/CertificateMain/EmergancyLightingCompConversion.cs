@@ -75,6 +75,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
                 // rows read so far when IDsToGet is left null.
                 DataImported?.Invoke(typeof(EmergancyLightingCompConversion), i, IDsToGet?.Count ?? i);
             }
+            r.Close();
 
         }
 
