@@ -62,6 +62,7 @@ namespace WelviMex.DataConversion
             //Parse DB
             var sourceReader = GenerateSourceReader(specificMap, DistBoardID, "Order by DisplayIndex");
             var internalMap = DistributionConversionHelper.PopulateCircuitDetails(sourceReader, specificMap);
+            sourceReader.Close();
 
             return internalMap;
         }
