@@ -46,7 +46,9 @@ namespace WelviMex.DataConversion
 
             DbDataReader reader = GenerateSourceReader(mapping, certID);
 
-            return CertificatePropertyMapHelper.PopulatePatCertDetails(reader,mapping);
+            var rows = CertificatePropertyMapHelper.PopulatePatCertDetails(reader,mapping);
+            reader.Close();
+            return rows;
         }
         public override List<MapBase> GetSpecificMap()
         {
