@@ -55,6 +55,12 @@ namespace WelviMex.CSV
         {
             if (task.Exception != null && task.Exception.InnerException is TaskCanceledException)
                 this.StartCancel();
+            else if (task.Exception != null)
+            {
+                this.IsImporting = false;
+                this.IsSaving = false;
+                ProgressMessage = task.Exception.InnerException.Message;
+            }
         }
 
         internal override void StartCancel()
