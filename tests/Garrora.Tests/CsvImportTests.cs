@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using Garrora.CertificateBuilder.Shared.Network;
 using Garrora.CSV;
 using Garrora.Data;
 using Xunit;
@@ -57,6 +58,13 @@ namespace Garrora.Tests
             Assert.Equal("1 Mill Lane", site.Line1);
             Assert.Equal("Yard", site.Description);
             Assert.Equal(0, TCompany.GetIDForCompanyName("Nobody " + tag));
+
+            // A PAT results row with a trailing comma (one field more than the header) is read.
+            WelviMex.CSV.GarroraListRowImport patRows = new WelviMex.CSV.GarroraListRowImport();
+            patRows.Import(Csv("AssetNumber,Description", "A1,Kettle,"),
+                CsvImportCertificateTypeHelper.GetCertificateType("PATTable_Type"), CancellationToken.None);
+            Assert.Equal("Kettle", patRows.ImportItems[0].GetPropertyValue("Description"));
+            patRows.Cancel();
         }
     }
 }
