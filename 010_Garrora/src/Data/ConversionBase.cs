@@ -307,8 +307,8 @@ namespace Garrora.Data
                     }
                     catch (System.Data.OleDb.OleDbException OEX)
                     {
-                        // Only the Access lock message is retried. Any other OleDbException leaves
-                        // loop true, so the same insert is executed again with no limit.
+                        // Only the Access lock message is retried. Any other OleDbException is
+                        // rethrown.
                         if (OEX.Message.Contains("Could not update; currently locked"))
                         {
                             AccessLockCount++;
@@ -319,6 +319,10 @@ namespace Garrora.Data
                                 // method receive the reassigned one.
                                 loop=ShowAccessErorrandSetConnection(ref connection);
                             }
+                        }
+                        else
+                        {
+                            throw;
                         }
                     }
                     catch (System.Exception e)
@@ -492,6 +496,10 @@ namespace Garrora.Data
                             loop = ShowAccessErorrandSetConnection(ref connection);
                         }
                     }
+                    else
+                    {
+                        throw;
+                    }
                 }
             }
             return id;
@@ -522,6 +530,10 @@ namespace Garrora.Data
                             loop = ShowAccessErorrandSetConnection(ref connection);
 
                         }
+                    }
+                    else
+                    {
+                        throw;
                     }
                 }
             }
