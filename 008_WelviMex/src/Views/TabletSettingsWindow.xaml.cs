@@ -70,12 +70,7 @@ namespace WelviMex.Views
                 }
                 catch
                 {
-                    this.Dispatcher.Invoke(() =>
-                    {
-                        this.timer.Enabled = false;
-                        this.model.PinText = "Unable to contact server";
-                        this.btnGeneratePin.IsEnabled = true;
-                    });
+                    ShowServerUnreachable();
                     return;
                 }
                 newPIN = tuple.Item1;
@@ -137,12 +132,7 @@ namespace WelviMex.Views
                     }
                     catch
                     {
-                        this.Dispatcher.Invoke(() =>
-                        {
-                            this.timer.Enabled = false;
-                            this.model.PinText = "Unable to contact server";
-                            this.btnGeneratePin.IsEnabled = true;
-                        });
+                        ShowServerUnreachable();
                     }
                 });
                 this.model.PinText = "Contacting server...";
@@ -151,6 +141,20 @@ namespace WelviMex.Views
                 this.timer.Elapsed -= Timer_Elapsed;
                 this.timer.Elapsed += Timer_Elapsed;
             }
+        }
+
+        /// <summary>
+        /// Stops polling for a PIN when the server could not be asked, and lets a new one be
+        /// generated.
+        /// </summary>
+        private void ShowServerUnreachable()
+        {
+            this.Dispatcher.Invoke(() =>
+            {
+                this.timer.Enabled = false;
+                this.model.PinText = "Unable to contact server";
+                this.btnGeneratePin.IsEnabled = true;
+            });
         }
 
         private void timer_Tick(object sender, EventArgs e)
