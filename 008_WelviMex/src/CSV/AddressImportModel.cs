@@ -121,9 +121,7 @@ namespace WelviMex.CSV
                 }
                 else
                 {
-                    this.IsImporting = false;
-                    this.IsSaving = false;
-                    ProgressMessage = exceptionMessage;
+                    OnImportFailed(exceptionMessage);
                 }
             }
         }

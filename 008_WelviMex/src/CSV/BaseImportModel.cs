@@ -146,6 +146,16 @@ namespace WelviMex.CSV
 			SaveHasCompleted = true;
 		}
 
+		/// <summary>
+		/// An import or save that failed with an error ends the work and shows the error's message.
+		/// </summary>
+		internal void OnImportFailed(string message)
+		{
+			IsImporting = false;
+			IsSaving = false;
+			ProgressMessage = message;
+		}
+
 		internal void OnCancelComplete()
 		{
 			IsCancelling = false;

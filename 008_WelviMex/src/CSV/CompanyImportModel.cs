@@ -221,9 +221,7 @@ namespace WelviMex.CSV
                     HandleTaskCancelationException(task, exception);
                     return;
                 }
-                IsImporting = false;
-                IsSaving = false;
-                ProgressMessage = message;
+                OnImportFailed(message);
             }
         }
 

@@ -57,9 +57,7 @@ namespace WelviMex.CSV
                 this.StartCancel();
             else if (task.Exception != null)
             {
-                this.IsImporting = false;
-                this.IsSaving = false;
-                ProgressMessage = task.Exception.InnerException.Message;
+                OnImportFailed(task.Exception.InnerException.Message);
             }
         }
 
