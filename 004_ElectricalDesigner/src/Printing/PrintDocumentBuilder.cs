@@ -241,6 +241,15 @@ namespace ElectricalDesigner.Printing
 			return new Tuple<Point, PageEntity>(p, pe);
 		}
 
+		/// <summary>
+		/// The shift that moves a node from its place on the whole drawing to its place on the tile
+		/// at the given grid cell: minus the cell's column and row times 11.69 and 8.27 inches.
+		/// </summary>
+		private static PointF PageOffsets(Point cell)
+		{
+			return new PointF(-cell.X * 11.69f, -cell.Y * 8.27f);
+		}
+
 		float print_offset_x;
 		float print_offset_y;
 
@@ -302,7 +311,7 @@ namespace ElectricalDesigner.Printing
 		private void BuildEntity(Core.BaseNode currentNode)
 		{
 			Tuple<Point, PageEntity> nodePage = GetPage(currentNode);
-			PointF offsets = new PointF(-nodePage.Item1.X * 11.69f, -nodePage.Item1.Y * 8.27f);
+			PointF offsets = PageOffsets(nodePage.Item1);
 			if (options.SinglePage)
 			{
 
@@ -377,7 +386,7 @@ namespace ElectricalDesigner.Printing
 							{
 
 								Tuple<Point, PageEntity> nodePage = GetPage(board);
-								PointF offsets = new PointF(-nodePage.Item1.X * 11.69f, -nodePage.Item1.Y * 8.27f);
+								PointF offsets = PageOffsets(nodePage.Item1);
 								if (options.SinglePage)
 								{
 
@@ -451,7 +460,7 @@ namespace ElectricalDesigner.Printing
 			float cur_x = 0.15f;
 
 			Tuple<Point, PageEntity> nodePage = GetPage(feed);
-			PointF offsets = new PointF(-nodePage.Item1.X * 11.69f, -nodePage.Item1.Y * 8.27f);
+			PointF offsets = PageOffsets(nodePage.Item1);
 			if (options.SinglePage)
 			{
 
