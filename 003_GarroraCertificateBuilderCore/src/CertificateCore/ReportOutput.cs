@@ -148,14 +148,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
             file.AppendLine(sum.ToString());
 
             // Write failures are passed on to the caller so it knows the file was not written.
-            try
-            {
-                File.WriteAllText(filename, file.ToString());
-            }
-            catch
-            {
-                throw;
-            }
+            File.WriteAllText(filename, file.ToString());
         }
 
         private string RowBuilder(T row, List<ReportColumn> columns)

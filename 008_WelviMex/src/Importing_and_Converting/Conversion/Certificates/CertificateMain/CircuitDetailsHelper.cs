@@ -202,14 +202,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
 
                 cmd.CommandType = CommandType.Text;
 
-                try
-                {
-                    dtsCircuits = DBHelpers.DataReaderMapToList<DistributionBoardFields>(cmd.ExecuteReader());
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                dtsCircuits = DBHelpers.DataReaderMapToList<DistributionBoardFields>(cmd.ExecuteReader());
             }
 
             return dtsCircuits;
@@ -302,15 +295,8 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
 
                 cmd.CommandType = CommandType.Text;
 
-                try
-                {
-                    using (DbDataReader dr = cmd.ExecuteReader())
-                        dtsCircuits = DBHelpers.DataReaderMapToList<CircuitDetailFields>(dr);
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                using (DbDataReader dr = cmd.ExecuteReader())
+                    dtsCircuits = DBHelpers.DataReaderMapToList<CircuitDetailFields>(dr);
             }
 
             return dtsCircuits;

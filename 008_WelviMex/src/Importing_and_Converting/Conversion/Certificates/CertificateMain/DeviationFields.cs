@@ -115,10 +115,6 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
                         var data = cmd.ExecuteReader();
                         dataList = DBHelpers.DataReaderMapToList<DeviationFields>(data);
                     }
-                    catch (Exception)
-                    {
-                        throw;
-                    }
                     finally
                     {
                         connect.Close();
