@@ -105,10 +105,10 @@ namespace Garrora.Data
                     }
                     total = (qty * price);
                     b.AddValue("Total", total + taxAmount);
-                    b.AddValue("TaxAmount", taxAmount);
-                    // Only this field is rounded to 2 places; TaxAmount and Total keep the
+                    // Only TaxAmount is rounded to 2 places; TaxAmountNotRounded and Total keep the
                     // unrounded float.
-                    b.AddValue("TaxAmountNotRounded", Rounding.Round(((decimal)taxAmount), 2));                    
+                    b.AddValue("TaxAmount", Rounding.Round(((decimal)taxAmount), 2));
+                    b.AddValue("TaxAmountNotRounded", taxAmount);                    
                     b.AddValue("CostFromPOItem", false);
                     b.AddValue("InvoiceID", v4InvId);
                     b.AddValue("ItemDate", v4InvoiceDate);
