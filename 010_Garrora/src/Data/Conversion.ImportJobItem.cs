@@ -31,7 +31,7 @@ namespace Garrora.Data
 
             if (maxToImport > 0)
             {
-                SQL = string.Format("select top {0} * from jobitems ", maxToImport);
+                SQL = string.Format("select top {0} jobitems.*, jobMain.CustID AS __JOB_CUSTID from jobitems INNER JOIN jobmain ON (jobItems.JobID=jobMain.ID)", maxToImport);
             }
             else
             {
