@@ -141,7 +141,8 @@ namespace Garrora.Data
                     {
                         var dynamicMap = m as DynamicFieldMapping;
 
-                        if (dynamicMap != null && string.IsNullOrEmpty(dynamicMap.SourceField) == false)
+                        if (dynamicMap != null && string.IsNullOrEmpty(dynamicMap.SourceField) == false
+                            && dynamicMap.SourceField != "SignatureWrapper" && dynamicMap.SourceField != "AuxiliaryWrapper")
                         {
                             // Dynamic source names are used without brackets, so they can be
                             // expressions or already-bracketed names.
