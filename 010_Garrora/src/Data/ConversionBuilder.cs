@@ -117,6 +117,7 @@ namespace Garrora.Data
                 }
                 catch (Sql.DC.CustomExceptionObject ex)
                 {
+                    v4ID = 0;
                     // The handler is copied to a local first, so a subscriber removed between the
                     // null check and the call cannot cause a null call.
                     OnErrorDelegate handler = OnError;
@@ -133,13 +134,14 @@ namespace Garrora.Data
                 if (v3Tablename.ToLower() == "address")
                 {
                     // Address rows get grouping set to their own new id. This runs even when the
-                    // insert failed, in which case v4ID is 0 or the previous value.
+                    // insert failed, in which case v4ID is 0.
                     sql = $"update [address] set [grouping] = id where id = {v4ID}";
                     v4ID = Sql.DC.ExecuteWithParms(sql, false);
                 }
 
-                // Resets the per-call user override so it does not carry into the next conversion.
+                // Resets the per-call user and date overrides so they do not carry into the next conversion.
                 AddedUserID = 0;
+                CreatedDate = null;
 
                 return v4ID;
 
@@ -334,12 +336,19 @@ namespace Garrora.Data
                         // an empty string rather than NULL.
                         if (!String.IsNullOrEmpty(contents) || !String.IsNullOrEmpty(plainTxt))
                         {
-                            Sql.DC.ExecuteWithParms(String.Format("update note set Notes_HTML={0}, Notes_PlainText={1} Where id = {2}",
-                                                   Sql.DC.GetParamName(0), 
-                                                   Sql.DC.GetParamName(1), 
-                                                   processNotes[i].NoteID),
-                                                   false,
-                                                   new object[] { contents ?? String.Empty, plainTxt ?? String.Empty });
+                            try
+                            {
+                                Sql.DC.ExecuteWithParms(String.Format("update note set Notes_HTML={0}, Notes_PlainText={1} Where id = {2}",
+                                                       Sql.DC.GetParamName(0), 
+                                                       Sql.DC.GetParamName(1), 
+                                                       processNotes[i].NoteID),
+                                                       false,
+                                                       new object[] { contents ?? String.Empty, plainTxt ?? String.Empty });
+                            }
+                            catch (Exception noteEx)
+                            {
+                                System.Console.WriteLine(noteEx.ToString());
+                            }
                         }
                     }
 
