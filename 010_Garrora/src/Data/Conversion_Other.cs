@@ -182,9 +182,8 @@ namespace Garrora.Data {
 				{
 					int currentSOID = GetValueI(soTotalAndVATReader, "SOID");
 					decimal totalItemsNett = (decimal)GetValueF(soTotalAndVATReader, "TotalNett");
-					// VATAmount is read through GetValueI and then widened to decimal, so any
-					// fractional part depends on what GetValueI returns.
-					decimal totalItemsVAT = GetValueI(soTotalAndVATReader, "VATAmount"); // getValueF gave the wrong figures (wrong DP?), as such GetValueI it is
+					// VATAmount is read as a decimal so the pence are kept.
+					decimal totalItemsVAT = GetValueDec(soTotalAndVATReader, "VATAmount"); // getValueF gave the wrong figures (wrong DP?), as such GetValueDec it is
 					v3SOTotals.Add(new v3TotalSalesOrderValues(currentSOID, totalItemsVAT, totalItemsNett));
 				}
 
@@ -747,6 +746,7 @@ namespace Garrora.Data {
             System.Data.Common.DbConnection connection = null;
             reader = Sql.ExecuteSQLGetDR(ref connection, sqlImport);
 
+            TContext.Current.DbConfig.CurrentConnectionSpec = _v4Connection;
             //hack create a sales process, so updates salesprocessref, prevents clashes
             int salesProcessID = CreateSalesProcess(true, 0);
             List<TClassification> classifications = TClassification.GetList();
