@@ -108,9 +108,9 @@ namespace Garrora.Data
                     columnNames.Add($"{field.Name}");
                     parameterNames.Add($"@{field.Name}");
                 }
-                // @@IDENTITY returns the last identity made in the session, which can come from a
-                // trigger's insert rather than this table.
-                sqlText = $"insert into {DatabaseTableName} ({string.Join(",", columnNames)}) VALUES ({string.Join(",", parameterNames)}); select @@IDENTITY as NewID";
+                // SCOPE_IDENTITY returns the last identity made in this scope, so an identity
+                // made by a trigger's insert into another table is not returned.
+                sqlText = $"insert into {DatabaseTableName} ({string.Join(",", columnNames)}) VALUES ({string.Join(",", parameterNames)}); select SCOPE_IDENTITY() as NewID";
             }
             else
             {
