@@ -314,13 +314,13 @@ namespace Garrora.Data
         }
 
         /// <summary>
-        /// parentObject is not passed on, so the returned items get no ParentObject.
+        /// parentObject is set as the ParentObject of each returned item.
         /// </summary>
         public static List<TReminderNotification> GetList(int userObjectInterestLinkID, TBase parentObject)
         {
             // Deleted and draft rows are filtered out by the Sql.Format placeholders.
             return GetList(Sql.Format("select * from {0} where {0}.[UserObjectInterestLinkID]={1} {!deleted} {!draft}",
-                DatabaseTableName, userObjectInterestLinkID), null);
+                DatabaseTableName, userObjectInterestLinkID), parentObject);
         }
         private static List<TReminderNotification> GetList(string sqlText, TBase parentObject)
         {
