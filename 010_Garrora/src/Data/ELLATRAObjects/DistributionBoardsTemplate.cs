@@ -21,7 +21,7 @@ namespace Garrora.Data.ELLATRAObjects
 		{
 			get
 			{
-				return "Select DistributionBoards.ID, [CircuitDetailsLocationOfDistributionBoard], [CircuitDetailsDistributionBoardDesignation] From DistributionBoards Inner Join CertificateMain as Cert on Cert.ID = DistributionBoards.CertID where Cert.Template = -1";
+				return "Select DistributionBoards.ID, [CircuitDetailsLocationOfDistributionBoard], [CircuitDetailsDistributionBoardDesignation] From DistributionBoards Inner Join CertificateMain as Cert on Cert.ID = DistributionBoards.CertID where Cert.Template <> 0";
 			}
 		}
 
