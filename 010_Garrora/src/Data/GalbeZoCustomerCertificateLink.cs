@@ -258,7 +258,7 @@ namespace Garrora.Data
         {
             string dadVerifiedTemplatePack = Sql.Format(TContext.Current, false, "{!dad}", true, TVerifiedTemplatePack.DatabaseTableName);
             string dad1 = Sql.Format(TContext.Current, false, "{!dad}", true, TVerifiedTemplatePackLink.DatabaseTableName);
-            string dad2 = Sql.Format(TContext.Current, false, "{!dad}", true, TVerifiedTemplatePackLink.DatabaseTableName);
+            string dad2 = Sql.Format(TContext.Current, false, "{!dad}", true, DatabaseTableName);
             return GetList(Sql.Format(@"select [GarroraCustomerCertificateLink].* , [VerifiedTemplatePack].[PackGuid] as PackageGUID from [VerifiedTemplatePackLink]
                             inner join[VerifiedTemplatePack] on([VerifiedTemplatePack].ID = [VerifiedTemplatePackLink].CertificatePackId)
                             inner Join[GarroraCustomerCertificateLink] on([GarroraCustomerCertificateLink].GroupID = [VerifiedTemplatePack].CertificateGroupID)
