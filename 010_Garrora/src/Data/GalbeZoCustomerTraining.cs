@@ -143,7 +143,7 @@ namespace Garrora.Data
         {
             // The superseded filter is appended after the base text, so it must remain the last
             // clause.
-            string sql = Sql.Format("Select * From {0} where Garrora4ID = {1}", DatabaseTableName, garrora4ID); ;
+            string sql = Sql.Format("Select * From {0} where Garrora4ID = {1} {!dad}", DatabaseTableName, garrora4ID); ;
             if (!includeSuperseded)
             {
                 sql += " and SupersededByID = 0";
