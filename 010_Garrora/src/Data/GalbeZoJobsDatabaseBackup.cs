@@ -70,7 +70,7 @@ namespace Garrora.Data
 
             // The lookup is scoped to a single synced database GUID, so the same contact in
             // another database matches a different row.
-            sqlText = Sql.Format("select ID from [GarroraJobsDatabaseBackup] where [ContactID] = {0} AND _SKYNET_DatabaseGUID = '{1}' {!dad}", contactID, skynetDatabaseGUID);
+            sqlText = Sql.Format("select ID from [GarroraJobsDatabaseBackup] where [ContactID] = {0} AND _SKYNET_DatabaseGUID = '{1}' {!dad}", contactID, skynetDatabaseGUID?.Replace("'", "''"));
 
             if (string.IsNullOrEmpty(sqlText))
                 return 0;
