@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 
 namespace Garrora.Data
@@ -84,10 +85,9 @@ namespace Garrora.Data
                 Image image = null;
                 if (ProductIcon == null)
                     return image;
-                using (var stream = new MemoryStream(ProductIcon))
-                {
-                    image = Image.FromStream(stream);
-                }
+                // The stream stays open for the image's lifetime, as Image.FromStream requires.
+                var stream = new MemoryStream(ProductIcon);
+                image = Image.FromStream(stream);
                 return image;
             }
             set
@@ -98,8 +98,9 @@ namespace Garrora.Data
                     using (var stream = new MemoryStream())
                     {
                         // Saves in the image's own RawFormat, so the stored bytes keep the format
-                        // the image was loaded from.
-                        value.Save(stream, value.RawFormat);
+                        // the image was loaded from; a format with no encoder is saved as PNG.
+                        var format = Array.Exists(ImageCodecInfo.GetImageEncoders(), c => c.FormatID == value.RawFormat.Guid) ? value.RawFormat : ImageFormat.Png;
+                        value.Save(stream, format);
                         imageData = stream.ToArray();
                     }
                     ProductIcon = imageData;
