@@ -57,8 +57,8 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, _FaultCodeClassificationID, value))
 				{
 					_FaultCodeClassificationID = value; 
-					// Clearing the flag only forces a reload. The getter does not reset the field
-					// for an ID of zero or less, so the old classification is still returned.
+					// Clearing the flag only forces a reload. The getter resets the field first,
+					// so an ID of zero or less gives null.
 					FaultCodeClassification_CACHED = false;
 					afterPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name);
 				}
@@ -189,8 +189,9 @@ namespace Garrora.Data
             {
                 if (!FaultCodeClassification_CACHED)
                 {
-                    // Unlike Equipment, this getter does not clear the field first, so an earlier
-                    // value survives an ID that no longer resolves.
+                    // Like Equipment, this getter clears the field first, so an earlier
+                    // value does not survive an ID that no longer resolves.
+                    _FaultCodeClassification = null;
                     if (FaultCodeClassificationID > 0)
                     {
                         try
