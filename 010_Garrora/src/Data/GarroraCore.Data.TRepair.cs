@@ -206,9 +206,9 @@ namespace Garrora.Data
             {
                 if (!ComponentTypeClassification_CACHED)
                 {
-                    // Unlike the Equipment getter, this one does not clear the field first. After
-                    // the ID changes to zero or to a missing record, the previous classification
-                    // is still returned.
+                    _ComponentTypeClassification = null;
+                    // Like the Equipment getter, this one clears the field first. After the ID
+                    // changes to zero or to a missing record, null is returned.
                     if (ComponentTypeClassificationID > 0)
                     {
                         try
@@ -244,7 +244,8 @@ namespace Garrora.Data
             {
                 if (!RepairActionCodeClassification_CACHED)
                 {
-                    // This keeps the same stale-field behaviour as ComponentTypeClassification
+                    _RepairActionCodeClassification = null;
+                    // This clears the field the same way as ComponentTypeClassification
                     // when the new ID is zero or not found.
                     if (RepairActionCodeClassificationID > 0)
                     {
