@@ -161,7 +161,7 @@ namespace Garrora.Data
 				dbConn.Open();
 
 				// turn on identity insert
-				comm = new SqlCommand(String.Format("SET IDENTITY_INSERT {0} ON; ", QuoteName(tableName)));
+				comm = new SqlCommand(String.Format("IF OBJECTPROPERTY(OBJECT_ID(N'{1}'), 'TableHasIdentity') = 1 SET IDENTITY_INSERT {0} ON; ", QuoteName(tableName), QuoteName(tableName).Replace("'", "''")));
 				comm.Connection = dbConn;
 				comm.CommandTimeout = destinationContextInfo.DbConfig.CommandTimeout;
 				comm.ExecuteNonQuery();
@@ -235,7 +235,7 @@ namespace Garrora.Data
 					comm.ExecuteNonQuery();
 				}
 
-				Sql.Execute(destinationContextInfo, String.Format("SET IDENTITY_INSERT {0} OFF", QuoteName(tableName)));
+				Sql.Execute(destinationContextInfo, String.Format("IF OBJECTPROPERTY(OBJECT_ID(N'{1}'), 'TableHasIdentity') = 1 SET IDENTITY_INSERT {0} OFF", QuoteName(tableName), QuoteName(tableName).Replace("'", "''")));
             
 			}
 			finally
