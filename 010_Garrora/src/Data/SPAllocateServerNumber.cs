@@ -26,7 +26,7 @@ namespace Garrora.Data
 		                                DECLARE @NextNumber int = NULL
 		                                DECLARE @NextID int = NULL
 
-		                                SELECT @NextID=MIN(ID)  FROM [dbo].[ServerCertificateNumber]  WITH (UPDLOCK) where Used=0 and ItemCode=@ItemCode and GarroraCompanyID =@GarroraCompanyID and AccountNumber =@AccountNumber
+		                                SELECT @NextID=MIN(ID)  FROM [dbo].[ServerCertificateNumber]  WITH (UPDLOCK) where Used=0 and ItemCode=@SchemaGuid and GarroraCompanyID =@GarroraCompanyID and AccountNumber =@AccountNumber
 		                                IF @NextID > 0
 		                                BEGIN
 			                                UPDATE [dbo].[ServerCertificateNumber] SET Used= 1 where ID = @NextID;
