@@ -88,7 +88,7 @@ END
 
             strExec.Append("exec {0} ");
             strExec.Append(String.Format("@AccountNumber='{0}',", Quote(numberObject.AccountNumber)));
-            strExec.Append(String.Format("@GarroraCompanyID={0},", numberObject.GarroraCompanyID));
+            strExec.Append(String.Format("@ClikCompanyID={0},", numberObject.GarroraCompanyID));
             strExec.Append(String.Format("@SoapOrderID={0},", numberObject.SoapOrderID));
             strExec.Append(String.Format("@ApplicationMinorFlavour='{0}',", Quote(numberObject.ApplicationMinorFlavour.ToString())));
             strExec.Append(String.Format("@DataHash='{0}',", Quote(numberObject.DataHash)));
