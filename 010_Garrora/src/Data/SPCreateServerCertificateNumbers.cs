@@ -74,7 +74,7 @@ namespace Garrora.Data
 
             StringBuilder strExec = new StringBuilder();
 
-            strExec.Append("exec {0} ");
+            strExec.Append("exec " + DatabaseTableName + " ");
             strExec.Append(String.Format("@AccountNumber='{0}',", Quote(numberObject.AccountNumber)));
             strExec.Append(String.Format("@GarroraCompanyID={0},", numberObject.GarroraCompanyID));
             strExec.Append(String.Format("@CertificateNumber={0},", numberObject.CertificateNumber));
@@ -85,7 +85,7 @@ namespace Garrora.Data
             strExec.Append(String.Format("@ItemCode='{0}',", Quote(numberObject.ItemCode)));
             strExec.Append(String.Format("@SchemaGUID='{0}'", Quote(numberObject.SchemaGUID)));
 
-            Int32? outVal =  Sql.ExecuteGetFirstValue(String.Format(strExec.ToString(), DatabaseTableName));
+            Int32? outVal =  Sql.ExecuteGetFirstValue(strExec.ToString());
             // The null check and HasValue test the same thing.
             if(outVal != null && outVal.HasValue)
             {
