@@ -97,9 +97,7 @@ while (1=1) begin
         set @intentions = @intentions + N' OPERATION: REORGANIZE. ' 
 		set @command = N'ALTER INDEX ' + @indexname +
             N' ON ' + @schemaname + N'.' + @objectname +
-            N' REORGANIZE; ' + 
-            N' UPDATE STATISTICS ' + @schemaname + N'.' + @objectname + 
-            N' ' + @indexname + ';'
+            N' REORGANIZE'
     end else begin
         set @intentions = @intentions + N' OPERATION: REBUILD. '
         set @command = N'ALTER INDEX ' + @indexname +
@@ -116,6 +114,9 @@ while (1=1) begin
 	-- 80 is good for fillfactor
         set @intentions = @intentions + N' FILL FACTOR: 80'
         set @command = @command + N' with (FILLFACTOR = 80)'
+    end else begin
+        set @command = @command + N'; UPDATE STATISTICS ' + @schemaname + N'.' + @objectname + 
+            N' ' + @indexname + ';'
     end
 
     insert into audit ([Message], [Level], [Location], [MachineName], [Application], [Description],
