@@ -81,9 +81,8 @@ namespace Garrora.Data.SchemaManagement
                 {
                     _Indexes = new List<Sql.IndexInfo>();
 
-                    // Opens the current context's database rather than the spec held in
-                    // _connection.
-                    using (var con = new OleDbConnection(TContext.Current.DbConfig.ConnectionString))
+                    // Opens the database named by the spec held in _connection.
+                    using (var con = new OleDbConnection(TContext.FindByConnectionSpecName(_connection).DbConfig.ConnectionString))
                     {
                         con.Open();
                         try
