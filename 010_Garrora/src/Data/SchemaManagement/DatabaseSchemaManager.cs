@@ -422,10 +422,9 @@ namespace Garrora.Data.SchemaManagement
                 //dont check indexes if table is missing
                 if (DataBaseActions.Exists(o => o is MissingTable && (o as MissingTable).TableSchema.StrippedTableName == item.Table) == false)
                 {
-                    // Existence is tested by generated name on any table, but the lookup below
-                    // also needs the table to match; if the name exists only on another table,
-                    // indexInfo is null.
-                    if (actualIndexes.Exists(o => o.Name == item.GetGeneratedName()) == false)
+                    // Existence is tested by generated name on the same table, matching the
+                    // lookup below.
+                    if (actualIndexes.Exists(o => o.Table == item.Table && o.Name == item.GetGeneratedName()) == false)
                     {
                         DataBaseActions.Add(new MissingConstraintOrIndex(connectionName)
                         {
