@@ -289,12 +289,12 @@ namespace Garrora.Data {
 
                             if (j.Foreign) {
                                 // Only rows with SyncStatus above zero are changed. Matched rows
-                                // are set to STAGE2.
+                                // are marked with -STAGE2 until this column is done, then set to STAGE2.
                                 sql = "update {0} set {1} = {2}, SyncStatus = {7} where {3} = {4} and {5} = '{6}' and syncStatus > 0 ";
-                                sql = Sql.Format(sql, i.Table, i.Column, idToUpdate, i.Column, j.ID, i.ForeignTableLookupColumn, j.TableName, STAGE2);
+                                sql = Sql.Format(sql, i.Table, i.Column, idToUpdate, i.Column, j.ID, i.ForeignTableLookupColumn, j.TableName, -STAGE2);
                             } else {
                                 sql = "update {0} set {1} = {2}, SyncStatus = {5} where {3} = {4} and syncStatus > 0 ";
-                                sql = Sql.Format(sql, i.Table, i.Column, idToUpdate, i.Column, j.ID, STAGE2);
+                                sql = Sql.Format(sql, i.Table, i.Column, idToUpdate, i.Column, j.ID, -STAGE2);
                             }
                             Console.WriteLine(sql);
 
@@ -308,6 +308,7 @@ namespace Garrora.Data {
                             Sql.Execute(sql);
                         }
                     }
+                    Sql.Execute(Sql.Format("update {0} set SyncStatus = {1} where SyncStatus = {2} ", i.Table, STAGE2, -STAGE2));
                 }
             }
         }
