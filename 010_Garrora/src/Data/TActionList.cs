@@ -125,6 +125,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _CompulsoryTypeClassificationID, value))
                 {
                     _CompulsoryTypeClassificationID = value;
+                    CompulsoryTypeClassification_CACHED = false;
                     afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
                 }
             }
@@ -852,6 +853,7 @@ namespace Garrora.Data
                         if (!pr.InMemoryDeleted)
                         {
                             // New items are inserted first, then updated with their full state.
+                            pr.ActionListID = this.ID;
                             if (pr.ID <= 0)
                             {
                                 pr.Add(false);
