@@ -487,6 +487,10 @@ namespace Garrora.Data
                 {
                     _LinkType = eLinkType.UserValue_Memo;
                 }
+                else if (sTemp == eLinkType.UserValue_None.ToString())
+                {
+                    _LinkType = eLinkType.UserValue_None;
+                }
             }
             catch (IndexOutOfRangeException e)
             {
