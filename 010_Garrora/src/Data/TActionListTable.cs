@@ -81,6 +81,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _ActionList, value))
                 {
                     _ActionList = value;
+                    ActionList_CACHED = true;
                     // Setting the list also sets the ID, so assigning null throws a
                     // NullReferenceException here.
                     _ActionListID = value.ID;
