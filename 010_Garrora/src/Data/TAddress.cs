@@ -2285,7 +2285,7 @@ namespace Garrora.Data
             }
             if (convertedDraftRecord.Country != null)
             {
-                this.Country = convertedDraftRecord.Country;
+                this.CountryCode = convertedDraftRecord.CountryCode;
             }
         }
 
@@ -2477,6 +2477,31 @@ namespace Garrora.Data
                 _ContactItemsIncludingDeleted.RemoveAll(o => o.InMemoryDeleted == true);
 			}
 
+            // Runs on every save except the first draft save of a new record, which keeps the
+            // draft state. Staff wins over contact, and contact over company, because each later
+            // block overwrites ForeignID and ForeignTable.
+            if ((this._newRecord && !isDraft) || !_newRecord) // Saving draft keeps the same state
+			{
+				if (CompanyID != null && CompanyID > 0)
+				{
+					ForeignID = (Int32)CompanyID;
+					ForeignTable = TCompany.DatabaseTableName;
+				}
+
+				if (ContactID != null && ContactID > 0)
+				{
+					ForeignID = (Int32)ContactID;
+					ForeignTable = TContact.DatabaseTableName;
+				}
+
+                if (StaffID != null && StaffID > 0)
+                {
+                    ForeignID = (Int32)StaffID;
+                    // Staff addresses are stored against the contact table, as contacts are.
+                    ForeignTable = TContact.DatabaseTableName;
+                }
+            }
+
 			// A draft save always writes the row even with no field changes, so the draft record
 			// exists.
 			if (SomethingChanged || isDraft)
@@ -2486,13 +2511,13 @@ namespace Garrora.Data
 				columns.Add(new columnInfo("MainAddress", MainAddress));
 				columns.Add(new columnInfo("InvoiceAddress", InvoiceAddress));
 				columns.Add(new columnInfo("InvoiceCompanyID", InvoiceCompanyID));
-				columns.Add(new columnInfo("Description", Description));
-				columns.Add(new columnInfo("Line1", Line1));
-				columns.Add(new columnInfo("Line2", Line2));
-				columns.Add(new columnInfo("Line3", Line3));
-				columns.Add(new columnInfo("Town", Town));
-				columns.Add(new columnInfo("County", County));
-				columns.Add(new columnInfo("Postcode", Postcode));
+				columns.Add(new columnInfo("Description", _Description));
+				columns.Add(new columnInfo("Line1", _Line1));
+				columns.Add(new columnInfo("Line2", _Line2));
+				columns.Add(new columnInfo("Line3", _Line3));
+				columns.Add(new columnInfo("Town", _Town));
+				columns.Add(new columnInfo("County", _County));
+				columns.Add(new columnInfo("Postcode", _Postcode));
 				columns.Add(new columnInfo("CountryCode", CountryCode));
 				columns.Add(new columnInfo("Lat", Lat));
 				columns.Add(new columnInfo("Lng", Lng));
@@ -2525,31 +2550,6 @@ namespace Garrora.Data
                 // read this.ID and Grouping only after this point.
                 this.ID = DoUpdate(columns, ref versNum, isDraft, previousID);
                 this.VersionNumber = versNum;
-            }
-
-            // Runs on every save except the first draft save of a new record, which keeps the
-            // draft state. Staff wins over contact, and contact over company, because each later
-            // block overwrites ForeignID and ForeignTable.
-            if ((this._newRecord && !isDraft) || !_newRecord) // Saving draft keeps the same state
-			{
-				if (CompanyID != null && CompanyID > 0)
-				{
-					ForeignID = (Int32)CompanyID;
-					ForeignTable = TCompany.DatabaseTableName;
-				}
-
-				if (ContactID != null && ContactID > 0)
-				{
-					ForeignID = (Int32)ContactID;
-					ForeignTable = TContact.DatabaseTableName;
-				}
-
-                if (StaffID != null && StaffID > 0)
-                {
-                    ForeignID = (Int32)StaffID;
-                    // Staff addresses are stored against the contact table, as contacts are.
-                    ForeignTable = TContact.DatabaseTableName;
-                }
             }
 
             // save SLALinker if exists and certain condition are met (i.e. no id - update if changed)
