@@ -342,6 +342,7 @@ namespace Garrora.Data
         private static bool _queueBeingProcess = false;
 
         private static List<AuditInfo> _failedRemoteAudits = null;
+        private static readonly object _failedRemoteAuditsLock = new object();
 
         public static int RemoteAuditQueueSize
         {
@@ -426,8 +427,11 @@ namespace Garrora.Data
                     }
                     catch (Exception)
                     {
-                        if (_failedRemoteAudits == null)
-                            _failedRemoteAudits = new List<AuditInfo>();
+                        lock (_failedRemoteAuditsLock)
+                        {
+                            if (_failedRemoteAudits == null)
+                                _failedRemoteAudits = new List<AuditInfo>();
+                        }
 
                         AuditInfo fa = new AuditInfo();
                         fa.auditType = auditType;
@@ -439,9 +443,12 @@ namespace Garrora.Data
                         fa.d5 = d5;
                         fa.sentToServer = false;
 
-                        _failedRemoteAudits.Add(fa);
-                        if (_failedRemoteAudits.Count > _RemoteAuditQueueSize)
-                            _failedRemoteAudits.RemoveAt(0);
+                        lock (_failedRemoteAuditsLock)
+                        {
+                            _failedRemoteAudits.Add(fa);
+                            if (_failedRemoteAudits.Count > _RemoteAuditQueueSize)
+                                _failedRemoteAudits.RemoveAt(0);
+                        }
                     }
 
                     if (soapSentOk)
@@ -502,9 +509,13 @@ namespace Garrora.Data
                     }
                     catch { }
 
-                    for (int i = 0; i < _failedRemoteAudits.Count; i++)
+                    List<AuditInfo> pending;
+                    lock (_failedRemoteAuditsLock)
+                        pending = new List<AuditInfo>(_failedRemoteAudits);
+
+                    for (int i = 0; i < pending.Count; i++)
                     {
-                        AuditInfo fa = _failedRemoteAudits[i];
+                        AuditInfo fa = pending[i];
                         if (!fa.sentToServer)
                         {
                             try
@@ -515,13 +526,14 @@ namespace Garrora.Data
                                     audit.Url = TConst.AuditSoap.Url;
                                     audit.RemoteAuditCatDetails("REMOTE-AUDIT-KEY-PLACEHOLDER", fa.s, fa.d1, fa.d2, fa.d3, fa.d4, fa.d5, fa.auditType.ToString(), customer, databaseType, activationCode, machineName, System.Environment.OSVersion.ToString(), IP, prod, prodVer, coreVersion);
 
-                                    _failedRemoteAudits[i].sentToServer = true;
+                                    fa.sentToServer = true;
                                 }
                             }
                             catch { }
                         }
                     }
-                    _failedRemoteAudits.RemoveAll(o => { return o.sentToServer; });
+                    lock (_failedRemoteAuditsLock)
+                        _failedRemoteAudits.RemoveAll(o => { return o.sentToServer; });
                 }
             }
             finally
