@@ -234,8 +234,8 @@ namespace Garrora.Data
         }
 
         /// <summary>
-        /// Rows are sorted by Description after reading, so a row with a null Description would
-        /// throw during the sort. Because fillResultsObject is -1, the early break never triggers
+        /// Rows are sorted by Description after reading, with null Descriptions placed first.
+        /// Because fillResultsObject is -1, the early break never triggers
         /// and every row is read.
         /// </summary>
         private static List<TAuxiliaryData> GetList(string sqlText, bool loadDataFields)
@@ -265,7 +265,7 @@ namespace Garrora.Data
                             break;
                         }
                     }
-                    retVal.Sort((a, b) => a.Description.CompareTo(b.Description));
+                    retVal.Sort((a, b) => string.Compare(a.Description, b.Description));
                 }
             }
             finally
