@@ -2046,6 +2046,7 @@ namespace Garrora.Data
 					{
 						Delete(_databaseTableName, deleteFromTable, additionalAuditInfo);
 					}
+					else throw;
 				}
 			}
 			else
