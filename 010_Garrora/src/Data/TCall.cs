@@ -366,7 +366,12 @@ namespace Garrora.Data
             get { return _InternalCallType; }
             set
             {
-                _InternalCallType = value;
+                if (propertyChangeChecks(this, _InternalCallType, value))
+                {
+                    _InternalCallType = value;
+                    afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
+                    TriggerReminderCalc = true;
+                }
             }
         }
 
@@ -889,8 +894,8 @@ namespace Garrora.Data
             {
                 SQL = "select {0}.*, Note.Notes_PlainText as [PRELOAD_NOTES_PLAIN] " +
                     " from ({0} left join [Note] on [Note].ForeignID=Call.ID and Note.ForeignTable='[Call]') " +
-                    "where [Call].[CompanyID] = {1} and [Call].[InternalCallType]=" + ((int)eCallType.CallBack).ToString();
-                SQL = Sql.Format(SQL, TCall.DatabaseTableName, companyID);
+                    "where [Call].[CompanyID] = {1} and [Call].[InternalCallType]=" + ((int)eCallType.CallBack).ToString() + " {!dad}";
+                SQL = Sql.Format(SQL, true, TCall.DatabaseTableName, TCall.DatabaseTableName, companyID);
 
             }
             else {                                
@@ -1227,7 +1232,7 @@ namespace Garrora.Data
                 {
                     this._CommunicationType = (eContactMethod)Enum.Parse(typeof(eContactMethod), sTemp, true);
                 }
-                catch (ArgumentNullException)
+                catch (ArgumentException)
                 {
                     this._CommunicationType = eContactMethod.Unknown;
                 }
