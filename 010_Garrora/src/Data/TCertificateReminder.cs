@@ -392,6 +392,14 @@ namespace Garrora.Data
                 VersionNumber = newVersionNumber;
             }
 
+            // Once this record has its ID, the container's foreign key is pointed at it.
+            if (_UserObjectInterestLinkContainer != null && _UserObjectInterestLinkContainer.ID > 0 &&
+                _UserObjectInterestLinkContainer.ForeignID != ID)
+            {
+                _UserObjectInterestLinkContainer.ForeignID = ID;
+                _UserObjectInterestLinkContainer.Update();
+            }
+
             // The recalculation runs after DoUpdate, so it uses the new ID and the saved values.
             // The flag is cleared before the call, so it is not run a second time.
             if (TriggerReminderCalc && !AvoidDoingAdditionalProcessingInUpdateSpecific)
