@@ -321,7 +321,7 @@ namespace Garrora.Data {
                 _Description = AssignValue(_Description, dr["Description"]);
                 _ParentID = AssignValue(_ParentID, dr["ParentID"]);
                 _AllowUserValues = AssignValue(_AllowUserValues, dr["AllowUserValues"]);
-                _Internal = AssignValue(_AllowUserValues, dr["Internal"]);
+                _Internal = AssignValue(_Internal, dr["Internal"]);
                 _ParentClassifications = AssignValue(_ParentClassifications, dr["ParentClassifications"]);
                 _RemoteHideForCustomer = AssignValue(_RemoteHideForCustomer, dr["RemoteHideForCustomer"]);
                 _RemoteHideForEngineer = AssignValue(_RemoteHideForEngineer, dr["RemoteHideForEngineer"]);
