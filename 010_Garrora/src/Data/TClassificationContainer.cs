@@ -71,6 +71,9 @@ namespace Garrora.Data
             // Only the two link lists are deep-copied.
             TClassificationContainer ret = (TClassificationContainer)this.MemberwiseClone();
 
+            if (this._Classifications == null || this._ClassificationsIncludingDefaults == null)
+                return ret;
+
             List<TClassificationLink> cLs = new List<TClassificationLink>();
             foreach (TClassificationLink cl in this.Classifications)
             {
@@ -181,13 +184,21 @@ namespace Garrora.Data
                         TClassificationLink link = new TClassificationLink();
                         link.Add(false);
                         link.ClassificationID = classification.ID;
-                        link.ForeignID = this._tableID;
+                        if (this._tableName == eClassificationTableName.Address)
+                        {
+                            link.ForeignID = 0;
+                            link.ForeignGrouping = this._tableID;
+                        }
+                        else
+                        {
+                            link.ForeignID = this._tableID;
+                        }
                         link.ForeignTable = this._tableName;
                         link.ParentObject = this.ParentObject;
                         // Privilege checks are turned off on the parent object while the link is
-                        // set up and turned back on after. If ParentObject is null, this throws a
-                        // null reference.
-                        link.ParentObject.UsePrivilegesForThisObject = false;
+                        // set up and turned back on after. A null ParentObject is skipped.
+                        if (link.ParentObject != null)
+                            link.ParentObject.UsePrivilegesForThisObject = false;
 
                         // Only MemoText, Text and Number get default values here. The constructor
                         // also fills YesNo and DateTime.
@@ -200,7 +211,8 @@ namespace Garrora.Data
                         link.SomethingChanged = false;
                         this._ClassificationsIncludingDefaults.Add(link);
 
-                        link.ParentObject.UsePrivilegesForThisObject = true;
+                        if (link.ParentObject != null)
+                            link.ParentObject.UsePrivilegesForThisObject = true;
                     }
                 }
             }
@@ -334,6 +346,9 @@ namespace Garrora.Data
                             }
                             link.SomethingChanged = false;
                             _ClassificationsIncludingDefaults.Add(link);
+
+                            if (link.ParentObject != null)
+                                link.ParentObject.UsePrivilegesForThisObject = true;
                         }
                     }
                 }
