@@ -1198,7 +1198,7 @@ namespace Garrora.Data
             }
 
             // make sure all linked documents are saved
-            if (this.Documents_CACHED)
+            if (this.Documents_CACHED && this.Documents != null)
             {
                 foreach (TDocument document in Documents)
                 {
