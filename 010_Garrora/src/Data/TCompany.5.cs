@@ -23,7 +23,7 @@ namespace Garrora.Data
             {
                 Utils.DebugGetter(Addresses_CACHED, _ID, "TCompany.Addresses");
                 // Once cached, the stored list is returned as is. Assigning through the setter
-                // does not change the cached flag.
+                // also marks the list as cached.
                 if (Addresses_CACHED)
                     return _Addresses;
                 // Without this check a new, unsaved company would query using its placeholder ID.
@@ -40,7 +40,7 @@ namespace Garrora.Data
             set
             {
                 _Addresses = value;
-
+                Addresses_CACHED = true;
             }
         }
 		#endregion
@@ -96,9 +96,8 @@ namespace Garrora.Data
                         // those caches and makes no query.
                         if (Addresses.Exists(delegate(TAddress o) { return !o.Contacts_IncludingDeleted_CACHED; }))
                         {
-                            // GetAllContacts returns only the contacts of addresses that were not
-                            // yet cached. So if some addresses were already cached, their contacts
-                            // are left out of this call's result.
+                            // GetAllContacts loads the addresses that were not yet cached and
+                            // returns the contacts of every address, cached or not.
                             list = GetAllContacts();
                         }
                         else
@@ -167,8 +166,8 @@ namespace Garrora.Data
                 if (!address.Contacts_IncludingDeleted_CACHED)
                 {
                     address.PopulateContactsForCompany(contactLinks, contacts);
-                    list.AddRange(address.Contacts);
                 }
+                list.AddRange(address.Contacts);
 
             }
 
