@@ -446,7 +446,7 @@ namespace Garrora.Data
             string SQL;
 
             // No deleted, archived or draft filter is added here, so archived rows are included.
-            SQL = "select * from {0} where 1=1 ";
+            SQL = "select * from {0} where (1=2 ";
 
             if (customer)
             {
@@ -462,6 +462,8 @@ namespace Garrora.Data
             {
                 SQL += " or " + TCompany.DatabaseTableName + ".[other]={true} ";
             }
+
+            SQL += (customer | supplier | other) ? " ) " : " or 1=1 ) ";
 
             SQL = Sql.Format(SQL, TCompany.DatabaseTableName);
 
