@@ -49,8 +49,7 @@ namespace Garrora.Data
                     _RemovedFromCompanyID = value;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                     // Changing the ID forces the linked company to be read again on next access.
-                    // The location ID setters below do not reset their caches, so a stale location
-                    // can still be returned after the ID changes.
+                    // The location ID setters below reset their caches in the same way.
                     RemovedFromCompany_CACHED = false; //Set to false as we can no longer assume cached version is correct
                 }
             }
@@ -63,6 +62,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _RemovedFromLocationID, value, "RemovedFromLocationID"))
                 {
                     _RemovedFromLocationID = value;
+                    RemovedFromLocation_CACHED = false; //Set to false as we can no longer assume cached version is correct
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
             }
@@ -88,6 +88,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _TakenToLocationID, value, "TakenToLocationID"))
                 {
                     _TakenToLocationID = value;
+                    TakenToLocation_CACHED = false; //Set to false as we can no longer assume cached version is correct
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
             }
@@ -113,6 +114,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _WasteProducerLocationID, value, "WasteProducerLocationID"))
                 {
                     _WasteProducerLocationID = value;
+                    WasteProducerLocation_CACHED = false; //Set to false as we can no longer assume cached version is correct
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
             }
