@@ -500,7 +500,7 @@ namespace Garrora.Data
 				if (!isDraft)
 				{
 					//Don't cascade this rule, so it won't be re-evaluated and defaults changes
-					if (!GetDefaultID(ForeignID, ContactType).HasValue)
+					if (!GetOwnerDefaultID().HasValue)
 					{
 						Default = true;
 					}
@@ -565,7 +565,7 @@ namespace Garrora.Data
 					// null column value gives eContactMethod.Unknown.
 					_ContactType = (eContactMethod)Enum.Parse(typeof(eContactMethod), dtlContactType, true);
 				}
-				catch (ArgumentNullException)
+				catch (ArgumentException)
 				{
 					_ContactType = eContactMethod.Unknown;
 				}
@@ -626,6 +626,22 @@ namespace Garrora.Data
 				description = TContactItemType.ReadValue(contactType.ToString());
 			}
 			return description;
+		}
+
+		/// <summary>
+		/// Returns the ID of the default item of this contact type for this item's owner,
+		/// matching address owners by grouping and other owners by ID. Null if none.
+		/// </summary>
+		private int? GetOwnerDefaultID()
+		{
+			bool byGrouping = ForeignTable == TAddress.DatabaseTableName;
+			return Sql.ExecuteGetFirstValue(
+				Sql.Format(
+					"select id from {0} where [default]={true} and [" + (byGrouping ? "ForeignGrouping" : "ForeignID") + "] = {1} " +
+					"and [ForeignTable] = '{3}' and [contactType] = '{2}' {!deleted} {!draft}",
+					DatabaseTableName, byGrouping ? ForeignGrouping : ForeignID, ContactType.ToString(), ForeignTable
+				)
+			);
 		}
 
 		#region IRecipient Members
