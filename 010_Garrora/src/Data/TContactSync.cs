@@ -673,7 +673,7 @@ namespace Garrora.Data
         public static bool Exists(int ForeignID, int ForeignGrouping, string ForeignTable, eSyncFlavour? flavour = null)
         {
             return Sql.ExecuteGetFirstValue(
-                Sql.Format("select count(id) from ContactSync where ForeignID = {0} and ForeignGrouping = {1} and ForeignTable = '{2}' and {3}",
+                Sql.Format("select count(id) from ContactSync where ForeignID = {0} and ForeignGrouping = {1} and ForeignTable = '{2}' and {3} {!dad} ",
                 ForeignID, ForeignGrouping, ForeignTable, GetSyncFlavourQueryPart(flavour))) > 0;
         }
 
