@@ -245,7 +245,9 @@ namespace Garrora.Data
                     try {
                         // A user that no longer exists leaves the result null and is not looked up
                         // again.
-                        _SuspendedUser_User = new TUser((int)SuspendedUser, eReadOptions.Archived);
+                        if (SuspendedUser.HasValue) {
+                            _SuspendedUser_User = new TUser((int)SuspendedUser, eReadOptions.Archived);
+                        }
                     } catch(RecordNotFoundException) { }
 
                     SuspendedUser_CACHE = true;
@@ -638,6 +640,7 @@ namespace Garrora.Data
             set {
                 if (propertyChangeChecks(this, _ContractTypeClassificationID, value)) {
                     _ContractTypeClassificationID = value;
+                    ContractTypeClassification_CACHED = false;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
             }
@@ -1628,9 +1631,9 @@ namespace Garrora.Data
                     b = true;
                 }
                 else {
-                    if (_Visits != null)
+                    if (_VisitsIncludingDeleted != null)
                     {
-                        foreach (TContractVisit visits in _Visits)
+                        foreach (TContractVisit visits in _VisitsIncludingDeleted)
                         {
                             if (visits.SomethingChangedDeep)
                                 b = true;
@@ -1674,7 +1677,7 @@ namespace Garrora.Data
 
         /// <summary>
         /// Reminder, auto-create and engineer defaults come from settings. Component flags are all
-        /// switched on, and FGas only for users with the F-gas privilege.
+        /// switched on, except on a template that already has its own, and FGas only for users with the F-gas privilege.
         /// </summary>
         public void SetDefaultValues()
         {
@@ -1695,18 +1698,22 @@ namespace Garrora.Data
 
             UseEngineersFromHeader = Settings.Contracts.UseContractHeaderEngineersWhenCreatingTempalteVisits;
 
+            bool keepTemplateComponents = _IsTemplate && ContractTypeContainer != null;
             if (ContractTypeContainer == null)
             {
                 ContractTypeContainer = new TContractComponentContainer();
             }
 
             //Default values for Contract SLA's is TRUE;
-            ContractTypeContainer.Engineers = true;
-            ContractTypeContainer.Equipment = true;
-            ContractTypeContainer.Rates = true;
-            ContractTypeContainer.Sites = true;
-            ContractTypeContainer.SLAs = true;
-            ContractTypeContainer.Visits = true;
+            if (!keepTemplateComponents)
+            {
+                ContractTypeContainer.Engineers = true;
+                ContractTypeContainer.Equipment = true;
+                ContractTypeContainer.Rates = true;
+                ContractTypeContainer.Sites = true;
+                ContractTypeContainer.SLAs = true;
+                ContractTypeContainer.Visits = true;
+            }
             if (TContext.Current.UserInfo?.User?.HasPrivilege(TConst.ePriv.AccessFGAS) == true)
                 ContractTypeContainer.FGas = true;
 
@@ -1721,7 +1728,7 @@ namespace Garrora.Data
         {
             base.Add();
             // Defaults are applied after the base Add, so they overwrite anything set on the
-            // object before Add.
+            // object before Add, apart from a template's own component flags.
             this.SetDefaultValues();
         }
 
@@ -2765,10 +2772,10 @@ namespace Garrora.Data
                 return false;
             }
 
-            // The check passes if the contract has any site at all. Without sites, it passes if a
+            // The check passes if one of the contract's sites is in the given groupings. Otherwise, it passes if a
             // visit's location or one of its jobs' locations is in the given groupings. A null
             // list always fails.
-            var hasSites = Sites?.Any() == true;
+            var hasSites = Sites?.Any(s => siteGroupings.Contains(s.Grouping)) == true;
             //Show contracts if Site is attached to Contract
             if (!hasSites)
             {
