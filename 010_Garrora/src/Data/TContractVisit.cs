@@ -65,6 +65,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _StandardFaultTemplateId, value))
                 {
                     _StandardFaultTemplateId = value;
+                    StandardFaultTemplate_CACHED = false;
                     afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
                 }
             }
@@ -1400,7 +1401,7 @@ namespace Garrora.Data
 
                                 newJob.ClassificationContainer.Classifications.Add(newClink);
                                 newJob.ClassificationContainer.ClassificationsIncludingDefaults.Add(newClink);
-                                ClassificationContainer_CACHED = true;
+                                if (_ClassificationContainer != null) { ClassificationContainer_CACHED = true; }
                                 newClink.ParentObject.UsePrivilegesForThisObject = true; //set the checks back on.
                             }
                         }
@@ -1992,10 +1993,13 @@ namespace Garrora.Data
                 }
                 else
                 {
-                    foreach (TEngineerPlanning item in this._EngineerPlanningEntriesIncludingDeleted)
+                    if (this._EngineerPlanningsEntriesIncludingDeleted != null)
                     {
-                        if ((item.SomethingChanged) && (!item.InMemoryDeleted))
-                            fieldChanged = true;
+                        foreach (TEngineerPlanning item in this._EngineerPlanningsEntriesIncludingDeleted)
+                        {
+                            if ((item.SomethingChanged) && (!item.InMemoryDeleted))
+                                fieldChanged = true;
+                        }
                     }
 
                     if (!fieldChanged && this._EquipmentLinksIncludingdeleted != null)
@@ -2312,7 +2316,8 @@ namespace Garrora.Data
                 {
                     foreach (TEngineerPlanning ep in template.EngineerPlanningsEntries)
                     {
-                        engineerList.Add(ep.Contact);
+                        if (ep.Contact != null)
+                            engineerList.Add(ep.Contact);
                     }
                 }
                 else
