@@ -1143,12 +1143,12 @@ namespace Garrora.Data
 			List<int> taxCodesUsed = new List<int>();
 			foreach (TCreditItem creditItem in Items)
 			{
-				if (taxCodesUsed.Contains(creditItem.TaxCode.Code) == false)
+				if (creditItem.TaxCode != null && taxCodesUsed.Contains(creditItem.TaxCode.Code) == false)
 				{
 					taxCodesUsed.Add(creditItem.TaxCode.Code);
 				}
 			}
-			if (Carriage > 0 && taxCodesUsed.Contains(CarriageTaxCode.Code) == false)
+			if (Carriage > 0 && CarriageTaxCode != null && taxCodesUsed.Contains(CarriageTaxCode.Code) == false)
 			{
 				taxCodesUsed.Add(CarriageTaxCode.Code);
 			}
