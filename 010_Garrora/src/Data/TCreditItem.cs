@@ -1133,7 +1133,7 @@ namespace Garrora.Data
 				// read. The cached ItemGroup property is not used here, so a group change is
 				// reflected immediately.
 				TItemGroup itemGroup = null;
-				if(ParentObject != null)
+				if(ParentObject != null && ParentObject is IHasGroupedItems)
 				{
 					itemGroup = ((IHasGroupedItems)ParentObject).ItemGroups.Find(delegate (TItemGroup o) { return o.ID == GroupID; });
 				}
@@ -1219,7 +1219,10 @@ namespace Garrora.Data
         {
             get
             {
-                return Price.ToString(Credit.Currency.DisplayFormat);
+                if (Credit != null && Credit.Currency != null)
+                    return Price.ToString(Credit.Currency.DisplayFormat);
+                else
+                    return "";
             }
         }
 
