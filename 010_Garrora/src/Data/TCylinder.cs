@@ -748,9 +748,8 @@ namespace Garrora.Data
         {
             get
             {
-                // This reads the stored field without re-deriving it, so it can be stale until
-                // LocationType, Location or CompanyAndLocation has been read.
-                switch (_LocationType)
+                // This re-derives the type through LocationType before reporting it.
+                switch (LocationType)
                 {
                     case eLocationType.SITE:
                         return "Site";
@@ -781,6 +780,8 @@ namespace Garrora.Data
                     if (_SiteGroupingID > 0)
                         _VehicleID = 0;
                     CompanyAndLocation_CACHED = false;
+                    Site_CACHED = false;
+                    Vehicle_CACHED = false;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                     afterPropertyChanged("Location");
                 }
@@ -852,6 +853,8 @@ namespace Garrora.Data
                     // Forces the combined company/location text to rebuild on next read, since the
                     // location changed.
                     CompanyAndLocation_CACHED = false;
+                    Site_CACHED = false;
+                    Vehicle_CACHED = false;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                     afterPropertyChanged("Location");                    
                 }
@@ -937,12 +940,12 @@ namespace Garrora.Data
             {
                 string location = "";
 
-                // Site and Vehicle can be null if the record is missing, in which case
-                // dereferencing them throws. The site is checked before the vehicle here, unlike
-                // in LocationType.
+                // Site and Vehicle can be null if the record is missing. A missing site gives an
+                // empty location, while a missing vehicle throws. The site is checked before the
+                // vehicle here, unlike in LocationType.
                 if (_SiteGroupingID > 0)
                 {
-                    location = Site.AddressOneLine;
+                    location = Site?.AddressOneLine ?? "";
                     _LocationType = eLocationType.SITE;
                 }
                 else if (_VehicleID > 0)
@@ -1326,6 +1329,8 @@ namespace Garrora.Data
                             hist.VehicleID = this.VehicleID;
                         hist.Update();
                     }
+                    this.PreviousVehicleID = this._VehicleID;
+                    this.PreviouseSiteID = this._SiteGroupingID;
                 }
             }
 
@@ -1517,8 +1522,8 @@ namespace Garrora.Data
                 // example, +10 initial charge, -3 and -2 gives 5. An empty list gives 0.
                 Decimal? total = new Decimal(0.0);
 
-                // This flag is never reset by ClearTransactionCacheFlag, so the total stays cached
-                // for the object's lifetime unless the flag is cleared elsewhere.
+                // ClearTransactionCacheFlag resets this flag, so the total is recalculated on the
+                // next read.
                 if (!_Actualcontents_CACHED)
                 {
                     foreach (TRefrigerentAllocation ra in RefrigerentTransactions)
@@ -1539,6 +1544,8 @@ namespace Garrora.Data
         public void ClearTransactionCacheFlag()
         {
             this.Allocations_CACHED = false;
+            this.RefrigerentAllocations_CACHED = false;
+            this._Actualcontents_CACHED = false;
         }
 
         #region MaxRefrigerant
