@@ -199,9 +199,9 @@ namespace Garrora.Data
 			get 
 			{
 				decimal val = 0;
-				// Cylinder is not checked for null here, so a missing cylinder throws. A capacity
-				// of 0 or less gives 0. Example: 9 of 12 kg gives 75.00.
-				if (this.Cylinder.CapacityKG>0)
+				// A missing cylinder or a capacity of 0 or less gives 0. Example: 9 of 12 kg
+				// gives 75.00.
+				if (this.Cylinder != null && this.Cylinder.CapacityKG>0)
 				{
 					val = (this.CurrentContent / this.Cylinder.CapacityKG) * 100;
 				}
@@ -214,6 +214,8 @@ namespace Garrora.Data
 			get
 			{
 				// Only an exact match with capacity shows FULL; 11.99 of 12 kg shows "99.92%".
+				if (this.Cylinder == null)
+					return "";
 				if (this.CurrentContent == this.Cylinder.CapacityKG)
 					return "FULL";
 				return String.Format("{0}%", this.PercentFull);
