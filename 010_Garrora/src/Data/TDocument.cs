@@ -298,10 +298,10 @@ namespace Garrora.Data
          {
             if (propertyChangeChecks(this, _Description_Formatted, value))
             {
-               _Description_Formatted = value;
                // The plain description is derived from the markdown, so the two always describe
                // the same text.
                Description = Garrora.Printing.Parse.MarkdownParser.GetPlainText(value);
+               _Description_Formatted = value;
                afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
          }
@@ -780,7 +780,7 @@ namespace Garrora.Data
                // Failures are logged to the console and the Graph audit and are not rethrown. A
                // missing account, lack of access or a Graph error therefore never stops
                // base.Delete from running.
-               Task T = new Task(async () =>
+               Task T = Task.Run(async () =>
                {
                   try
                   {
@@ -800,7 +800,7 @@ namespace Garrora.Data
                });
                // Waits for the cloud delete before the record is archived, so base.Delete never
                // runs while the remote delete is still in flight.
-               T.Start(); T.GetAwaiter().GetResult();
+               T.GetAwaiter().GetResult();
             }
          }
          base.Delete();
@@ -872,7 +872,11 @@ namespace Garrora.Data
       {
          string path;
          if (FileStoredInDatabase)
+         {
+            if (Data == null)
+               _ = Data_Lazy;
             path = WriteFile();
+         }
          else if (IsFolder)
             path = FileLocation;
          else if (FileLocation.ToLower().StartsWith("http"))
