@@ -368,13 +368,12 @@ namespace Garrora.Data
                 }
                 return _CategoryClassification;
             }
-            // Assigning null throws, because value.ID is read. UpdateFromImport passes the
-            // imported record's classification here, so an import with no category fails on this
-            // setter.
+            // Assigning null clears the category ID. UpdateFromImport passes the imported record's
+            // classification here, so an import with no category clears the category.
             set
             {
                 _CategoryClassification = value;
-                this.CategoryClassificationID = value.ID;
+                this.CategoryClassificationID = value?.ID ?? 0;
                 CategoryClassification_CACHED = true;
             }
         }
@@ -1108,10 +1107,9 @@ namespace Garrora.Data
                 if (this.propertyChangeChecks(this, _RefrigerantClassificationID, value, "RefrigerantClassificationID"))
                 {
                     _RefrigerantClassificationID = value;
-                    // The classification flag is set to cached without clearing the object, so
-                    // RefrigerantClassification keeps returning the previously loaded
-                    // classification after the ID changes.
-                    RefrigerantClassification_CACHED = true;
+                    // Clearing the flag makes the next RefrigerantClassification read reload from
+                    // the new ID.
+                    RefrigerantClassification_CACHED = false;
                     this.afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 }
             }
@@ -1967,8 +1965,8 @@ namespace Garrora.Data
 
             // The warranty container is saved before the equipment row, so its ID can be written
             // into WarrantyUserObjectInterestLinkContainerID in the same update. On a brand-new
-            // item, this.ID is still unset at this point, so ForeignID is saved from the
-            // pre-insert ID.
+            // item, this.ID is still unset at this point, so ForeignID is set again after the
+            // row is written.
             if (_WarrantyUserObjectInterestLinkContainer != null)
             {
                 if (_WarrantyUserObjectInterestLinkContainer.SomethingChangedDeep)
@@ -2036,6 +2034,12 @@ namespace Garrora.Data
                 // saved after this line use it as their foreign ID.
                 this.ID = DoUpdate(parameters, ref _VersionNumber, isDraft);
                 this.VersionNumber = _VersionNumber;
+            }
+
+            if (_WarrantyUserObjectInterestLinkContainer != null && _WarrantyUserObjectInterestLinkContainer.ID > 0 && _WarrantyUserObjectInterestLinkContainer.ForeignID != this.ID)
+            {
+                _WarrantyUserObjectInterestLinkContainer.ForeignID = this.ID;
+                _WarrantyUserObjectInterestLinkContainer.Update();
             }
 
             if (_SLALinker != null)
