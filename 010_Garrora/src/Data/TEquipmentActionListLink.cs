@@ -204,6 +204,7 @@ namespace Garrora.Data
             {
                 this._ActionList = value;
                 this._ActionListID = value.ID;
+                this.ActionList_CACHE = true;
             }
         }
 
