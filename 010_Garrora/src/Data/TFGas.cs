@@ -239,7 +239,7 @@ namespace Garrora.Data
 				}
 				else
 				{
-					return this.Engineer.DisplayName + " (" + this.SubContractorCompany.DisplayName + ")";
+					return this.Engineer == null ? this.SubContractorCompany.DisplayName : this.Engineer.DisplayName + " (" + this.SubContractorCompany.DisplayName + ")";
 				}
 			}
 		}
@@ -747,10 +747,11 @@ namespace Garrora.Data
 					}
 					else
 					{
+						bool thisLogCounted = false;
 						foreach (TFGas fgasLog in this.Equipment.FGasLogs)
 						{
 							// Logs are matched by ID. An unsaved entry whose ID is not in the list
-							// is therefore left out whenever the equipment already has other logs.
+							// is added after the loop.
 							if (fgasLog.ID != this.ID)
 							{
 								refrigerantAdded += fgasLog.RefrigerantAdded;
@@ -763,7 +764,14 @@ namespace Garrora.Data
 								refrigerantAdded += _RefrigerantAdded;
 								refrigerantRemoved += _RefrigerantRemoved;
 								leakageAmount += _LeakageAmount;
+								thisLogCounted = true;
 							}
+						}
+						if (!thisLogCounted)
+						{
+							refrigerantAdded += _RefrigerantAdded;
+							refrigerantRemoved += _RefrigerantRemoved;
+							leakageAmount += _LeakageAmount;
 						}
 					}
 
@@ -923,6 +931,7 @@ namespace Garrora.Data
 				fgc.FGasID = this.ID;
 				FGasCylinders_IncludingDeleted.Add(fgc);
 				fgc.Update();
+				Cylinders.Add(cylinder);
 				ret = true;
 			}
 			return ret;
@@ -1079,9 +1088,7 @@ namespace Garrora.Data
 				this.VersionNumber = verNo;
 			}
 
-			// Cylinder links are only saved, and the equipment charge only pushed, once the
-			// cylinder list has been loaded. A log saved without ever touching Cylinders or
-			// FGasCylinders leaves the equipment's ActualCharge unchanged.
+			// Cylinder links are only saved once the cylinder list has been loaded.
 			if (this._FGasCylinders_IncludingDeleted != null)
 			{
 				foreach (TFGasCylinder fgc in this._FGasCylinders_IncludingDeleted)
@@ -1105,6 +1112,7 @@ namespace Garrora.Data
 						fgc.Delete();
 					}
 				} // fgc
+			}
 
 				// we need to ensure that the refrigerant is correct on the Equipment 
 				if (this.Equipment != null)
@@ -1117,7 +1125,6 @@ namespace Garrora.Data
 					this.Equipment.ActualCharge = this.NewCharge;
 					this.Equipment.Update();
 				}
-			}
 		} // UpdateSpecific
 
 		protected override void LoadDataSpecific(System.Data.Common.DbDataReader dr)
