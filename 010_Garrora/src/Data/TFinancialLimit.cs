@@ -203,7 +203,7 @@ namespace Garrora.Data
                 // Parsing ignores case, so "weekly" and "WEEKLY" both load as Weekly, unlike the
                 // case-sensitive parse used for the other record.
                 try { _LimitType = (eLimitType)Enum.Parse(typeof(eLimitType), sLimitType, true); }
-                catch (System.ArgumentNullException) { }
+                catch (System.ArgumentException) { }
             }
             catch (IndexOutOfRangeException ex) { MissingColumnError(DatabaseTableName, ex.Message); }
         }
