@@ -12,9 +12,9 @@ namespace Garrora.Data
 	{
 
 
-		public TFGas CloneShallow()
+		public TGoodsInward CloneShallow()
 		{
-			return (TFGas) MemberwiseClone();
+			return (TGoodsInward) MemberwiseClone();
 		}
 
 		/// <summary>
