@@ -158,9 +158,8 @@ namespace Garrora.Data {
             {
                 if (createIfNotFound)
                 {
-                    // The new record is built on a separate instance. Only its ID is copied back,
-                    // so this object's own GroupID and PrivName fields stay unset in the created
-                    // case.
+                    // The new record is built on a separate instance. Its ID and key fields are
+                    // copied back to this object in the created case.
                     TGroupPriv dup = new TGroupPriv();
 
                     dup.CheckPrivOnUpdate = checkPrivOnUpdate;
@@ -180,6 +179,8 @@ namespace Garrora.Data {
                     dup.GroupID = groupID;
                     dup.Update();
                     ID = dup.ID;
+                    _GroupID = groupID;
+                    _PrivName = privName;
                 }
             }
             else
