@@ -291,9 +291,9 @@ namespace Garrora.Data
 				};
 				XmlSerializer serialiser = new XmlSerializer(typeof(ValueConverterContainer));
 				serialiser.Serialize(stream, wrapper);
-				// Bytes are decoded as UTF-8 to match the serialiser's default encoding; the
-				// resulting string may start with a byte-order mark character.
-				return Encoding.UTF8.GetString(stream.ToArray());
+				// Bytes are decoded as UTF-8 to match the serialiser's default encoding; any
+				// leading byte-order mark character is removed from the resulting string.
+				return Encoding.UTF8.GetString(stream.ToArray()).TrimStart('\uFEFF');
             }
 		}
 
@@ -304,7 +304,7 @@ namespace Garrora.Data
 				if (!string.IsNullOrEmpty(_ValueConversions))
 				{
 					XmlSerializer serialiser = new XmlSerializer(typeof(ValueConverterContainer));
-					using (var reader = new StringReader(_ValueConversions))
+					using (var reader = new StringReader(_ValueConversions.TrimStart('\uFEFF')))
 					using (var xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
 					{
 						if (serialiser.Deserialize(xmlReader) is ValueConverterContainer valueConverters)
@@ -316,7 +316,7 @@ namespace Garrora.Data
 			}
 			catch 
 			{
-				return new ValueConverterContainer() { ValueConverterList = new ValueConverter[] { } };
+				return null;
 			}
         }
 
@@ -330,9 +330,9 @@ namespace Garrora.Data
 				// this list, and the list is what gets saved.
 				if (!ValueConverters_deserialised)
                 {					
-					_ValueConverters = DeserialiseValueConverters()
-						.ValueConverterList.ToList();
-					ValueConverters_deserialised = true;					
+					ValueConverterContainer container = DeserialiseValueConverters();
+					_ValueConverters = container?.ValueConverterList.ToList() ?? new List<ValueConverter>();
+					ValueConverters_deserialised = container != null;					
 				}
 
                 return _ValueConverters;
