@@ -365,8 +365,11 @@ namespace Garrora.Data
             {
                 if (!Incidents_CACHED)
                 {
-                    // always read Incidents, we need 'em!
+                    // always read Incidents, we need 'em! Items created before this read are kept.
+                    List<TIncidentItem> unsavedItems = this._IncidentItems;
                     this._IncidentItems = TIncidentItem.GetList(this);
+                    if (unsavedItems != null && this._IncidentItems != null)
+                        this._IncidentItems.AddRange(unsavedItems);
                     // may as well read 'em once only
                     Incidents_CACHED = true;
                 }
@@ -375,10 +378,10 @@ namespace Garrora.Data
         }
 
         /// <summary>
-        /// Reads the backing field directly, so it throws NullReferenceException if neither
-        /// IncidentItems nor CreateIncidentItem has run yet, or after Dispose.
+        /// Reads through IncidentItems, so the first read triggers the item query; gives 0 when
+        /// there is no list, such as after Dispose.
         /// </summary>
-        public int IncidentItemCount => _IncidentItems.Count;
+        public int IncidentItemCount => IncidentItems?.Count ?? 0;
 
         public string CreatedByUserString
         {
@@ -435,8 +438,8 @@ namespace Garrora.Data
 
         /// <summary>
         /// Returns the largest IncidentNumber among rows that are neither deleted nor archived,
-        /// plus one. Examples: max 41 gives 42, and an empty table gives 1. Any query failure also
-        /// gives 1, and the duplicate-key retry in UpdateSpecific deals with the clash.
+        /// plus one. Examples: max 41 gives 42, and an empty table gives 1. Any query failure is
+        /// passed on to the caller.
         /// </summary>
         public int GetNextIncidentNumber()
         {
@@ -455,7 +458,7 @@ namespace Garrora.Data
             }
             catch
             {
-                newIncidentNumber = 0;
+                throw;
             }
 
             return ++newIncidentNumber;
@@ -496,8 +499,8 @@ namespace Garrora.Data
             }
             
             // Creating the list here lets IncidentItemCount work before anything is read. The
-            // IncidentItems getter still replaces the list on its first read, because
-            // Incidents_CACHED is still false, so items added here are lost from it.
+            // IncidentItems getter adds the items held here to the list it reads on its first
+            // read, so items added here are kept.
             if (_IncidentItems == null)
             {
                 _IncidentItems = new List<TIncidentItem>();
@@ -535,11 +538,13 @@ namespace Garrora.Data
         }
 
         /// <summary>
-        /// companyID is not used in the query, so this returns every non-deleted, non-archived
-        /// incident.
+        /// Returns the non-deleted, non-archived incidents of the given company, or of every
+        /// company when companyID is null.
         /// </summary>
         public static List<TIncident> GetList(int? companyID)
         {
+            if (companyID.HasValue)
+                return GetList(Sql.Format("select * from {0} WHERE CompanyID = {1} {!dad}", DatabaseTableName, companyID.Value));
             var sqlText = Sql.Format("select * from {0} WHERE 1=1 {!dad}", DatabaseTableName);
             return GetList(sqlText);
         }
@@ -695,7 +700,8 @@ namespace Garrora.Data
                     IncidentNo = GetNextIncidentNumber();
                 }
                 // Retries until DoUpdate returns a non-zero ID. On a duplicate IncidentNumber it
-                // takes the next number from GetNextIncidentNumber and tries again. Any other
+                // takes a number above both the failed one and GetNextIncidentNumber and tries
+                // again. Any other
                 // exception ends the loop by propagating. If DoUpdate itself returned 0, the loop
                 // would never end.
                 do
@@ -714,7 +720,7 @@ namespace Garrora.Data
                     catch (GarroraKeyViolation)
                     {
                         String oldIncidentNumber = this.IncidentNo.ToString();
-                        this.IncidentNo = GetNextIncidentNumber();
+                        this.IncidentNo = Math.Max(GetNextIncidentNumber(), this.IncidentNo + 1);
                         TDebug.Write("Non-unique IncidentNumber Exception");
                         TDebug.Write("   IncidentNumber was: [" + oldIncidentNumber + "], trying [" + this.IncidentNo.ToString() + "].");
                     }
