@@ -1863,11 +1863,10 @@ namespace Garrora.Data {
         }
         #endregion
         /// <summary>
-        /// _Documents is never assigned in this class, so this relies on another assignment
-        /// happening first.
+        /// The document is added to the cached documents list, so it is saved with this item.
         /// </summary>
         public void AddDocument(TDocument document) {
-            _Documents.Add(document);
+            DocumentsIncludingDeleted.Add(document);
             document.Reload();
         }
         #region Contact
@@ -2330,14 +2329,14 @@ namespace Garrora.Data {
 
         public void RemoveDocument(TDocument document) {
             int docIndex = -1;
-            for (int i = 0; i < _Documents.Count; i++) {
-                if (_Documents[i].ID == document.ID) {
+            for (int i = 0; i < DocumentsIncludingDeleted.Count; i++) {
+                if (DocumentsIncludingDeleted[i].ID == document.ID) {
                     docIndex = i;
                     break;
                 }
             }
             if (docIndex != -1) {
-                _Documents.RemoveAt(docIndex);
+                DocumentsIncludingDeleted.RemoveAt(docIndex);
             }
         }
 
@@ -2605,11 +2604,11 @@ namespace Garrora.Data {
         }
         public static List<TIncidentItem> GetList(eIncidentType incidentType, bool Open, bool Closed, Nullable<int> statusClassificationID) {
             string sqlMain;
-            // Both values must match Open, so this returns rows only when Open equals not Closed.
-            // Example: Open true and Closed false both give 1. Open true and Closed true give 1
-            // and 0, so no rows.
-            string openValue = Open ? "1" : "0";
-            string closedValue = Closed ? "0" : "1";
+            // A row matches when Open equals either value; NULL matches no row.
+            // Example: Open true and Closed false give 1 and NULL, so only open rows. Open true
+            // and Closed true give 1 and 0, so both states match.
+            string openValue = Open ? "1" : "NULL";
+            string closedValue = Closed ? "0" : "NULL";
             string dbTables = Sql.Format(" {!dad} ", true, DatabaseTableName);
             sqlMain = @"select {0}.*, [Company].[CompanyName] from (({0} " +
                         " inner join Incident on Incident.ID = {0}.[IncidentID]) " +
@@ -2618,7 +2617,7 @@ namespace Garrora.Data {
             if (statusClassificationID.HasValue) {
                 sqlMain += string.Format(" and [IncidentItem].[StatusClassificationID] = {0}", statusClassificationID.Value);
             } else {
-                sqlMain += " and [Open]={2} and [Open]={3} and [IsTemplate]={false}";
+                sqlMain += " and ([Open]={2} or [Open]={3}) and [IsTemplate]={false}";
             }
             sqlMain += dbTables;
             sqlMain = Sql.Format(sqlMain, DatabaseTableName, incidentType.ToString(), openValue, closedValue);
@@ -2780,11 +2779,15 @@ namespace Garrora.Data {
             sqlMain = Sql.Format(sqlMain, customerID, incidentType, 1);
             TSuperBase.DbContainer cont = new TSuperBase.DbContainer();
             cont = TSuperBase.GetListStart(sqlMain);
-            if (cont.dataReader != null && cont.dataReader.HasRows) {
-                cont.dataReader.Read();
-                join = new TIncidentItemJoin();
-                join.ID = (int)cont.dataReader[0];
-                join.itemID = (int)cont.dataReader[1];
+            try {
+                if (cont.dataReader != null && cont.dataReader.HasRows) {
+                    cont.dataReader.Read();
+                    join = new TIncidentItemJoin();
+                    join.ID = (int)cont.dataReader[0];
+                    join.itemID = (int)cont.dataReader[1];
+                }
+            } finally {
+                TSuperBase.GetListEnd(cont);
             }
             return join;
         }
