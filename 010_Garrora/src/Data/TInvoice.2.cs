@@ -307,11 +307,11 @@ namespace Garrora.Data
             }
 
             List<int> codesToCheck = new List<int>();
-            // Every item must have a tax code here, because TaxCode.Code is read without a null
-            // check. The check routine enforces this before posting.
+            // Items without a tax code are skipped here. The check routine reports them as
+            // vatCodeMissing before posting.
             foreach (Garrora.Data.TInvoiceItem item in this.Items)
             {
-                if (codesToCheck.Contains(item.TaxCode.Code) == false)
+                if (item.TaxCode != null && codesToCheck.Contains(item.TaxCode.Code) == false)
                 {
                     codesToCheck.Add(item.TaxCode.Code);
                 }
@@ -320,7 +320,7 @@ namespace Garrora.Data
 
             // Carriage counts toward the distinct codes only when it is charged. A zero carriage
             // with some other code does not make the invoice mixed.
-            if (this.Carriage > 0.0m)
+            if (this.Carriage > 0.0m && this.CarriageTaxCode != null)
             {
                 if (codesToCheck.Contains(this.CarriageTaxCode.Code) == false)
                 {
