@@ -467,9 +467,8 @@ namespace Garrora.Data
 				creditItem.ProductAllocation.ProductID = item.ProductAllocation.ProductID;
 				creditItem.ProductAllocation.Quantity = item.ProductAllocation.Quantity;
 				creditItem.ProductAllocation.Update();
-				// The ID is taken from the invoice item's allocation, not from the allocation just
-				// made for the credit line.
-				creditItem.ProductAllocationID = item.ProductAllocation.ID;
+				// The ID is taken from the allocation just made for the credit line.
+				creditItem.ProductAllocationID = creditItem.ProductAllocation.ID;
 			}
 
 			// Groups are matched by description, so invoice groups that share a description end up
