@@ -172,9 +172,9 @@ namespace Garrora.Data
             }
             catch
             {
-                // Any database error is handled like an empty table, so the result falls back to
-                // the starting number or 1.
-                lastNumber = 0;
+                // Any database error is passed on to the caller, so no number is handed out from
+                // an unknown highest value.
+                throw;
             }
 
             if (Settings.Invoices.Numbering.StartingNumber > lastNumber + 1)
@@ -551,10 +551,13 @@ namespace Garrora.Data
                     return a.ItemOrder.CompareTo(b.ItemOrder);
                 });
 
-                // The source list includes deleted template items, and each one is copied the same
-                // way as a live item.
+                // The source list includes deleted template items. These are skipped, and only live
+                // items are copied.
                 foreach (TInvoiceItem item in items)
                 {
+                    if (item.InMemoryDeleted)
+                        continue;
+
                     TInvoiceItem newI_Item = new TInvoiceItem();
 
                     //important to add before copying product allocation
