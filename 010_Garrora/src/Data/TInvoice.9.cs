@@ -24,7 +24,7 @@ namespace Garrora.Data
             // argument. The placeholders in the query decide how it is used.
             string SQL = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(DueDate);
 
-            return TInvoice.GetListSQL(Sql.Format("select * from {0} where ([Paid] = {false}) and [IsTemplate]={false} {!dad} Order By DueByDate Desc", DatabaseTableName, SQL), false);
+            return TInvoice.GetListSQL(Sql.Format("select * from {0} where ([Paid] = {false}) and [IsTemplate]={false} and [DueByDate] <= {1} {!dad} Order By DueByDate Desc", DatabaseTableName, SQL), false);
         }
 
         public static int GetListCount(DateTime DueDate)
@@ -32,7 +32,7 @@ namespace Garrora.Data
             // This uses the same query shape as GetList(DateTime), so the count matches the number
             // of rows that the list returns.
             string SQL = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(DueDate);
-            return (int)Sql.ExecuteGetFirstValue(Sql.Format("select count(id) from {0} where ([Paid] = {false}) and [IsTemplate]={false} {!dad} ", DatabaseTableName, SQL)).Value;
+            return (int)Sql.ExecuteGetFirstValue(Sql.Format("select count(id) from {0} where ([Paid] = {false}) and [IsTemplate]={false} and [DueByDate] <= {1} {!dad} ", DatabaseTableName, SQL)).Value;
         }
 
         /// <summary>
