@@ -239,7 +239,7 @@ namespace Garrora.Data
                         // The assigned number is written back only when the invoice had no
                         // reference and Sage 200 generated one. Otherwise the existing reference
                         // is kept.
-                        if (accountsInvoice.AccountRef == "" && autogen)
+                        if (String.IsNullOrEmpty(accountsInvoice.AccountRef) && autogen)
                         {
                             try
                             {
