@@ -189,12 +189,12 @@ namespace Garrora.Data {
                 // date window as the main query. It is consumed by GetListSQL to set
                 // PlanningEntriesCount.
                 SQLNakedStatingCountSQL = "select Job.ID, Job.StartDate, Job.EndDate, COUNT(engineerplanning.ID) as PlanningCount  from (job left join engineerplanning on engineerplanning.foreignID=Job.ID ) ";
-                SQLNakedStatingCountSQL += " WHERE ( engineerplanning.ForeignTable = '[Job]' and ";
+                SQLNakedStatingCountSQL += " WHERE ( engineerplanning.ForeignTable = '[Job]' and (";
                 SQLNakedStatingCountSQL += "(([Job].[StartDate] >= " + SQLLegacyStartDateWithTime + ") AND ([Job].[StartDate] <= " + SQLLegacyEndDateWithTime + ")) ";
                 SQLNakedStatingCountSQL += " OR ";
                 SQLNakedStatingCountSQL += "(([Job].[EndDate] >= " + SQLLegacyStartDateWithTime + ") AND ([Job].[EndDate] <= " + SQLLegacyEndDateWithTime + ")) ";
                 SQLNakedStatingCountSQL += " OR ";
-                SQLNakedStatingCountSQL += "(([Job].[StartDate] < " + SQLLegacyStartDateWithTime + ") AND ([Job].[EndDate] > " + SQLLegacyEndDateWithTime + "))) ";
+                SQLNakedStatingCountSQL += "(([Job].[StartDate] < " + SQLLegacyStartDateWithTime + ") AND ([Job].[EndDate] > " + SQLLegacyEndDateWithTime + ")))) ";
                 SQLNakedStatingCountSQL += SQLNonDeletedAndArchivedEP;
 
                 SQLNakedStatingCountSQL += " group by Job.ID , Job.StartDate, Job.EndDate";
@@ -593,7 +593,7 @@ namespace Garrora.Data {
                     item = new TJob();
                     item.LoadData(o.dataReader, false);
                     if (item._Cost_INVALIDATED) {
-                        InvalidatedCostDetailsToFix.Add(item.ID, new InvalidatedCostDetails(item.ID, item.VersionNumber, item.TotalCostCalculated));
+                        InvalidatedCostDetailsToFix[item.ID] = new InvalidatedCostDetails(item.ID, item.VersionNumber, item.TotalCostCalculated);
                     }
                     // When preloadCompanyName is true, PreLoadFields must not be null, because the
                     // foreach below enumerates it. The SELECT must also supply the _PRELOAD_
