@@ -115,6 +115,8 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, -1, value.SLAID, nameof(SLALinker)))
 				{
 					_SLALinker = value;
+					SLALinker_CACHED = true;
+					ServiceLevelAgreement_CACHED = false;
 					// Marks the linker as changed so that it gets written when the job saves.
 					_SLALinker.SomethingChanged = true;
 					afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
