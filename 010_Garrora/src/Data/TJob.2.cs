@@ -550,11 +550,10 @@ namespace Garrora.Data
                 DateTime currentTime = DateTime.Now;
                 // Picks the entry whose StartDate is closest to now, past or future. For example,
                 // at 10:00 an entry starting 09:30 (30 min away) wins over one starting 11:00 (60
-                // min away). First() throws when there are no live planning entries, so callers
-                // need at least one.
+                // min away). Returns null when there are no live planning entries.
                 return (from m in this.EngineerPlanningsEntries
                         orderby (m.StartDate > currentTime ? m.StartDate - currentTime : currentTime - m.StartDate)
-                        select m).Take(1).First();
+                        select m).Take(1).FirstOrDefault();
             }
         }
 
