@@ -29,6 +29,7 @@ namespace Garrora.Data {
 				TClassification statusComplete = TClassification.GetChildList("Job Status").Find(o => o.Description.ToLower() == "complete");
 				if (statusComplete != null && StatusClassificationID == statusComplete.ID) {
 					// Only clear the status if it really is complete
+					StatusClassificationID = 0;
 					StatusClassification = null;
 				}
 
@@ -250,7 +251,7 @@ namespace Garrora.Data {
 			get {
 				if (ClassificationLinks.Exists(o => (o.Classification?.Description ?? "") == "RR_JobOrder"))
 				{
-					TClassificationLink rrLink = ClassificationLinks.Find(o => o.Classification.Description == "RR_JobOrder");
+					TClassificationLink rrLink = ClassificationLinks.Find(o => (o.Classification?.Description ?? "") == "RR_JobOrder");
 
 					if (rrLink.UserValueNumber != null)
 					{
@@ -271,7 +272,7 @@ namespace Garrora.Data {
 			set {
 				if (ClassificationLinks.Exists(o => (o.Classification?.Description ?? "") == "RR_JobOrder"))
 				{
-					TClassificationLink rrLink = ClassificationLinks.Find(o => o.Classification.Description == "RR_JobOrder");
+					TClassificationLink rrLink = ClassificationLinks.Find(o => (o.Classification?.Description ?? "") == "RR_JobOrder");
 
 					if (propertyChangeChecks(this, rrLink.UserValueNumber, value, "RR_JobOrder"))
 					{
