@@ -203,10 +203,19 @@ namespace Garrora.Data
             {
                 if (this.CalloutTaxCode_CACHED == false)
                 {
-                    // The code is read with Any_USE_WITH_CARE and nothing catches a missing record
-                    // here, so a CalloutTaxCodeID that does not resolve throws. CarriageTaxCode,
-                    // by contrast, returns null in that case.
-                    this._CalloutTaxCode = new TTaxCode(this.CalloutTaxCodeID, TBase.eReadOptions.Any_USE_WITH_CARE);
+                    // The code is read with Any_USE_WITH_CARE. As with CarriageTaxCode, a
+                    // CalloutTaxCodeID that does not resolve, or is 0 or less, gives null.
+                    this._CalloutTaxCode = null;
+                    try
+                    {
+                        if (this.CalloutTaxCodeID > 0)
+                        {
+                            this._CalloutTaxCode = new TTaxCode(this.CalloutTaxCodeID, TBase.eReadOptions.Any_USE_WITH_CARE);
+                        }
+                    }
+                    catch (RecordNotFoundException)
+                    {
+                    }
 
                     this.CalloutTaxCode_CACHED = true;
                 }
@@ -801,10 +810,11 @@ namespace Garrora.Data
                     this._Company = null;
                     this.Company_CACHED = false;
                     this.ApplicableSLA_CACHED = false;
-                    // The backing field is written directly, so InvoiceCompany_CACHED is not
-                    // cleared here. Any InvoiceCompany already loaded stays cached until
-                    // InvoiceCompanyID is set.
+                    // The backing field is written directly, and the cached InvoiceCompany is
+                    // cleared so that it is reloaded for the new ID.
                     this._InvoiceCompanyID = this._CompanyID;
+                    this._InvoiceCompany = null;
+                    this.InvoiceCompany_CACHED = false;
                     this.Invoices_CACHED = false;
                     this.LocationCompanyID = this._CompanyID;
 
