@@ -395,10 +395,9 @@ namespace Garrora.Data
                         }
                     }
 
-                    // This reads the line's quantity before it is set to 1 further down, so the
-                    // labour allocation gets whatever quantity the new line had by default, not
-                    // the job's hours.
-                    decimal workHoursTotal = timeInvItem.Quantity;
+                    // The line's quantity is set to 1 further down, so the labour allocation takes
+                    // the job's hours directly.
+                    decimal workHoursTotal = jobItem.HoursDurationDecimal;
                     string productcode = "TIME";
                     // A labour product ID of zero or below means there is no default labour
                     // product; the part ref then stays "TIME" with no allocation.
