@@ -211,7 +211,7 @@ namespace Garrora.Data
 					{
 						invoice.Notes += StripEDITCommand(this.ActualWorkDone);
 					}
-                    if (Notes_Formatted == "")
+                    if (invoice.Notes_Formatted == "")
                     {
                         invoice.Notes_Formatted = StripFormattedCommands(this.ActualWorkDone_Formatted);
                     }
@@ -265,7 +265,7 @@ namespace Garrora.Data
                     {
                         invoice.Notes += StripEDITCommand(this.Notes);
                     }
-                    if (Notes_Formatted == "")
+                    if (invoice.Notes_Formatted == "")
                     {
                         invoice.Notes_Formatted = StripFormattedCommands(this.Notes_Formatted);
                     }
@@ -522,7 +522,7 @@ namespace Garrora.Data
 			quote.LocationAddressID = this.LocationAddressID;
 			if(LocationAddress != null)
 			{
-				if(LocationAddress.CompanyID.HasValue == true)
+				if(LocationAddress.CompanyID.HasValue == true && company != null)
 				{
 				quote.LocationAddress.CompanyID = new  int? (company.ID);
 				}
