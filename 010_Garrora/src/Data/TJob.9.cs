@@ -310,13 +310,13 @@ namespace Garrora.Data
             OverrideEquipmentActionListLinks = template.OverrideEquipmentActionListLinks;
             foreach (TEquipmentActionListLink actionListLink in template.ActionListTemplateLinks)
             {
-                // Each copied link keeps the template's ID and table as its foreign key, with the
+                // Each copied link takes this job's ID and table as its foreign key, with the
                 // other fields taken from the template link.
                 ActionListTemplateLinks_IncludingDeleted.Add(new TEquipmentActionListLink
                 {
-                    ForeignID = template.ID,
+                    ForeignID = ID,
                     AutoApply = actionListLink.AutoApply,
-                    ForeignTable = template.DatabaseTable,
+                    ForeignTable = DatabaseTable,
                     IsTemplate = actionListLink.IsTemplate,
                     ActionListID = actionListLink.ActionListID,
                     ActionListTemplateID = actionListLink.ActionListTemplateID
@@ -486,10 +486,11 @@ namespace Garrora.Data
 
             set
             {
-                // The setter replaces the list but leaves the cache flag unchanged, so an assigned
-                // list is returned only once the flag is already set.
+                // The setter replaces the list and sets the cache flag, so the assigned list is
+                // returned by later reads.
                 propertyChangeChecks();
                 _JobItems_IncludingDeleted = value;
+                JobItems_IncludingDeleted_CACHED = true;
             }
         }
 
