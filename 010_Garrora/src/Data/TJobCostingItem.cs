@@ -2814,6 +2814,8 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _ProjectID, value))
                 {
                     _ProjectID = value;
+                    _Project = null;
+                    Project_CACHED = false;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
             }
