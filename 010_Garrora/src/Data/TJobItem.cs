@@ -1362,6 +1362,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _TravelAtWorkRates, value))
                 {
                     _TravelAtWorkRates = value;
+                    RecalcTax();
 
                     afterPropertyChanged();
                 }
