@@ -272,9 +272,9 @@ namespace Garrora.Data
             {
                 foreach (TJobItem o in source.JobItems_IncludingDeleted)
                 {
-                    // Time items are skipped only when building a template; every other item type
-                    // is always copied, including items from JobItems_IncludingDeleted.
-                    if ((createAsTemplate && o.ItemType == eItemType.Time) == false)
+                    // Deleted items are skipped, and time items are skipped when building a
+                    // template; every other item is copied.
+                    if (o.ArchivedOrDeleted == false && (createAsTemplate && o.ItemType == eItemType.Time) == false)
                     {
                         TJobItem acopy = new TJobItem();
                         target.AddItem(acopy, o.ItemType);
