@@ -180,8 +180,8 @@ namespace Garrora.Data
 
         public static TLinker GetLinker_TableOrderUnknown(string table1, int id1, string table2, int id2, eLinkReason reason)
         {
-            List<TLinker> results = GetList(Sql.Format("select * from Linker where ([Table1]='{0}' and [Table2]='{1}' and [ID1]={2} and [ID2]={3} and [Reason]='{4}') or" +
-                "([Table2]='{0}' and [Table1]='{1}' and [ID2]={2} and [ID1]={3} and [Reason]='{4}')" +
+            List<TLinker> results = GetList(Sql.Format("select * from Linker where (([Table1]='{0}' and [Table2]='{1}' and [ID1]={2} and [ID2]={3} and [Reason]='{4}') or" +
+                "([Table2]='{0}' and [Table1]='{1}' and [ID2]={2} and [ID1]={3} and [Reason]='{4}')) " +
                 "{!dad}",
                 table1,
                 table2,
@@ -595,7 +595,6 @@ namespace Garrora.Data
                     return ret;
 
                 DbConnection cn = null;
-                c.dataReader = Sql.ExecuteSQLGetDR(ref cn, sql);
                 try
                 {
 
