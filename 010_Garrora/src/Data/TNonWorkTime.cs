@@ -91,6 +91,7 @@ namespace Garrora.Data
 				if (this.propertyChangeChecks(this, this._ContactID, value, nameof(ContactID)))
 				{
 					this._ContactID = value;
+					this.Contact_CACHED = false;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 					}
 
@@ -237,8 +238,8 @@ namespace Garrora.Data
 		public TContact Contact
 		{
 			// Loads the contact only once. The flag is set even when the contact is not found or
-			// ContactID <= 0, so a null result is cached as well. The cache is not cleared when
-			// ContactID changes, because that setter does not reset Contact_CACHED.
+			// ContactID <= 0, so a null result is cached as well. The ContactID setter clears
+			// Contact_CACHED so the new contact is loaded again.
 			get
 			{
 				if (this.Contact_CACHED == false)
@@ -407,8 +408,8 @@ namespace Garrora.Data
             }
 
 
-            // DatabaseTableName is passed twice. The third placeholder is the formatted start date
-            // and the fourth is the end date, so the contact table lands in the fifth.
+            // The first DatabaseTableName prefixes the {!dad} columns; then {0} is the table, {1} and
+            // {2} are the formatted start and end dates, and {3} is the contact table.
             s = Sql.Format(s, true, DatabaseTableName, DatabaseTableName, start, end, TContact.DatabaseTableName);
                         
             return GetList(s, true);
