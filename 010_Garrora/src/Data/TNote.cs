@@ -358,7 +358,7 @@ namespace Garrora.Data
             string s = "";
 
             // Returns an empty string when no note of that type is linked to the record.
-            int noteId = TNote.GetID(b.ID, b._databaseTableName, noteType);
+            int noteId = TNote.GetID(b._databaseTableName == TAddress.DatabaseTableName ? b.Grouping : b.ID, b._databaseTableName, noteType);
             if (noteId> 0)
             {
                 TNote note = new TNote(noteId, TBase.eReadOptions.Any_USE_WITH_CARE);
@@ -544,14 +544,14 @@ namespace Garrora.Data
 
 
         /// <summary>
-        /// Unlike the untyped overload, this looks up by the record ID even for addresses. It also
+        /// Like the untyped overload, this looks up addresses by grouping. It also
         /// stamps the note type on new and existing notes.
         /// </summary>
         public static void SetNotes(TBase b, string notes, string formattedNotes, bool isDemo, TNote.eNoteType noteType)
         {
             if (((notes != null) && (notes != "")) || !string.IsNullOrEmpty(formattedNotes))
             {
-                int noteId = TNote.GetID(b.ID, b._databaseTableName, noteType);
+                int noteId = TNote.GetID(b._databaseTableName == TAddress.DatabaseTableName ? b.Grouping : b.ID, b._databaseTableName, noteType);
 
                 TNote note;
                 if (noteId > 0)
@@ -644,14 +644,14 @@ namespace Garrora.Data
         public static List<TNote> GetList(TBase baseObject)
         {
             string sqlText;
-            // Address notes are looked up by grouping, but the value passed in is baseObject.ID,
-            // not Grouping.
+            // Address notes are looked up by grouping, so the value passed in is Grouping,
+            // not baseObject.ID.
             if (baseObject is TAddress)  //special case for address
                 sqlText = "select * from {0} where foreignGrouping = {1} and foreigntable = '{2}' {!dad}";
             else
                 sqlText = "select * from {0} where foreignID = {1} and foreigntable = '{2}' {!dad}";
 
-            sqlText = Sql.Format(sqlText, TNote.DatabaseTableName, baseObject.ID, baseObject._databaseTableName);
+            sqlText = Sql.Format(sqlText, TNote.DatabaseTableName, baseObject is TAddress ? baseObject.Grouping : baseObject.ID, baseObject._databaseTableName);
             return TNote.GetListSQL(sqlText);
         }
 
