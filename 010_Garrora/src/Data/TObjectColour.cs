@@ -159,7 +159,7 @@ namespace Garrora.Data
 
         /// <summary>
         /// Matches on all three of grid name, grid identifier and user ID. The values are placed
-        /// straight into the SQL text by Sql.Format. This query has no {!dad} clause, unlike
+        /// straight into the SQL text by Sql.Format. This query has the same {!dad} clause as
         /// GetList().
         /// </summary>
         public static List<TObjectColour> GetList(TUser user,string GridIdentifier,string GridName)
@@ -167,7 +167,7 @@ namespace Garrora.Data
             List<TObjectColour> ret = new List<TObjectColour>();
 
             return  GetList(Sql.Format(
-                "select * from {0} where GridName='{1}' and GridIdentifier='{2}' and UserID={3}", DatabaseTableName,GridName,GridIdentifier,user.ID));
+                "select * from {0} where GridName='{1}' and GridIdentifier='{2}' and UserID={3} {!dad}", DatabaseTableName,GridName,GridIdentifier,user.ID));
         }
 
         /// <summary>
