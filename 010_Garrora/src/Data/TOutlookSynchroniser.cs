@@ -1807,9 +1807,9 @@ public class TOutlookSynchroniser : TBase
             }
           }
 
-          if (garroraDiaryItem.RecurringMonthlyByDayDayName != rp.DayOfMonth.ToString())
+          if (garroraDiaryItem.RecurringMonthlyByDayDayName != GetDayNameFromPattern(rp))
           {
-            garroraDiaryItem.RecurringMonthlyByDayDayName = rp.DayOfMonth.ToString();
+            garroraDiaryItem.RecurringMonthlyByDayDayName = GetDayNameFromPattern(rp);
           }
           if (garroraDiaryItem.RecurringMonthlyByDayNMonths != rp.Interval)
           {
@@ -1832,11 +1832,11 @@ public class TOutlookSynchroniser : TBase
               garroraDiaryItem.RecurringMonthlyByDayNoDayNo = rp.DayOfMonth;
             }
           }
-          if (garroraDiaryItem.RecurringMonthlyByDayNMonths != rp.Interval)
+          if (garroraDiaryItem.RecurringMonthlyByDayNoEveryNMonths != rp.Interval)
           {
             if (garroraDiaryItem.Lock(false) == true)
             {
-              garroraDiaryItem.RecurringMonthlyByDayNMonths = rp.Interval;
+              garroraDiaryItem.RecurringMonthlyByDayNoEveryNMonths = rp.Interval;
             }
           }
         }
@@ -2035,11 +2035,11 @@ public class TOutlookSynchroniser : TBase
           {
             nm = "January";
           }
-          if (garroraDiaryItem.RecurringYearlyByDayNoMonthName != nm)
+          if (garroraDiaryItem.RecurringYearlyMonthName != nm)
           {
             if (garroraDiaryItem.Lock(false) == true)
             {
-              garroraDiaryItem.RecurringYearlyByDayNoMonthName = nm;
+              garroraDiaryItem.RecurringYearlyMonthName = nm;
             }
           }
         }
@@ -2139,9 +2139,8 @@ public class TOutlookSynchroniser : TBase
           garroraDiaryItem.RecurringStartTime != garroraStartTime ||
           garroraDiaryItem.RecurringEndTime != garroraEndTime)
       {
-        // The range and times are only rewritten when an earlier step has already marked the item
-        // changed and the lock is held.
-        if (garroraDiaryItem.SomethingChanged == true && garroraDiaryItem.Lock(false) == true)
+        // The range and times are only rewritten when the lock is held.
+        if (garroraDiaryItem.Lock(false) == true)
         {
           // Times and range are first reset to placeholders, then set to the new values. This way
           // no intermediate assignment sees an end before a start.
@@ -2295,6 +2294,22 @@ public class TOutlookSynchroniser : TBase
       {
       }
     }   
+  }
+
+  private string GetDayNameFromPattern(Redemption.RDORecurrencePattern rp)
+  {
+    // Same names as the forward mapping. Any mask not listed gives "day".
+    if (rp.DayOfWeekMask == (OlDaysOfWeek.olMonday | OlDaysOfWeek.olTuesday | OlDaysOfWeek.olWednesday | OlDaysOfWeek.olThursday | OlDaysOfWeek.olFriday)) return "weekday";
+    if (rp.DayOfWeekMask == 127) return "day";
+    if (rp.DayOfWeekMask == (OlDaysOfWeek.olSunday | OlDaysOfWeek.olSaturday)) return "weekend day";
+    if (rp.DayOfWeekMask == OlDaysOfWeek.olMonday) return "monday";
+    if (rp.DayOfWeekMask == OlDaysOfWeek.olTuesday) return "tuesday";
+    if (rp.DayOfWeekMask == OlDaysOfWeek.olWednesday) return "wednesday";
+    if (rp.DayOfWeekMask == OlDaysOfWeek.olThursday) return "thursday";
+    if (rp.DayOfWeekMask == OlDaysOfWeek.olFriday) return "friday";
+    if (rp.DayOfWeekMask == OlDaysOfWeek.olSaturday) return "saturday";
+    if (rp.DayOfWeekMask == OlDaysOfWeek.olSunday) return "sunday";
+    return "day";
   }
 
   private string GetMonthNameFromInt(int i)
