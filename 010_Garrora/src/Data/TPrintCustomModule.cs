@@ -230,12 +230,12 @@ namespace Garrora.Data
 
           stream.Seek(0, SeekOrigin.Begin);
 
-          // Fields are set directly, so neither property-change checks nor SomethingChanged run
+          // Properties are set so that property-change checks and SomethingChanged run
           // for these values.
-          _ModuleVersion = version;
+          ModuleVersion = version;
 
           // ToArray copies the whole buffer regardless of the stream position.
-          _CompressedData =  stream.ToArray();
+          CompressedScript =  stream.ToArray();
         }
       }
     }
@@ -288,8 +288,8 @@ namespace Garrora.Data
           if ((limit > -1) && (i >= limit)) break;
         }
 
-        // Sorts by title; a module with a null title throws here when it is the left operand.
-        returnValue.Sort(delegate (TPrintCustomModule a, TPrintCustomModule b) { return a.ModuleTitle.CompareTo(b.ModuleTitle); });
+        // Sorts by title; a null title sorts before any other title.
+        returnValue.Sort(delegate (TPrintCustomModule a, TPrintCustomModule b) { return string.Compare(a.ModuleTitle, b.ModuleTitle); });
       }
       finally
       {
