@@ -658,7 +658,7 @@ namespace Garrora.Data {
       foreach (TPrintTemplateDictionary tDictionary in templateMap) {
         // The duplicate check is by exact compressed bytes, not by title or type. A built-in
         // layout whose bytes differ at all, even with the same name, is inserted again.
-        if (!IsTemplateAlreadyInTheDatabase(tDictionary.ResouseData, templates)) {
+        if (!IsTemplateAlreadyInTheDatabase(GetV3TemplateData(tDictionary.ResouseData), templates)) {
           if (tDictionary.PrintBaseobject == null) {
             // Passing the templates list makes AddTempToDB append each new row. Later resources
             // are then also checked against templates inserted earlier in this same run, so two
