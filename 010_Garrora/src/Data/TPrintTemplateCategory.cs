@@ -83,9 +83,8 @@ namespace Garrora.Data
                     if (numOfRecords >= 0 && rowNum >= numOfRecords) break;
                 }
 
-                // Sorted by description; a category with a null description makes this comparison
-                // throw.
-                myDataList.Sort((a, b) => a.Description.CompareTo(b.Description));
+                // Sorted by description; a category with a null description sorts first.
+                myDataList.Sort((a, b) => string.Compare(a.Description, b.Description));
                 
             }
             finally
