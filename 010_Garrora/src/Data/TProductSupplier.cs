@@ -60,7 +60,7 @@ namespace Garrora.Data
                             foreach (TProductSupplier suppPrice in ((TProduct)ParentObject).ProductSuppliers)
                             {
                                 // Ensure no other suppliers can be set as default
-                                if (suppPrice.ID != this.ID)
+                                if (!ReferenceEquals(suppPrice, this))
                                 {
                                     suppPrice.IsDefault = false;
                                 }
