@@ -75,6 +75,7 @@ namespace Garrora.Data
                 if (js.UseUserLocationAddress)
                 {
                     TAddress tempLocationAddress = new TAddress();
+                    tempLocationAddress.Add_WithoutSiteRef(true);
                     tempLocationAddress.Description = LocationAddress.Description;
                     tempLocationAddress.Line1 = LocationAddress.Line1;
                     tempLocationAddress.Line2 = LocationAddress.Line2;
@@ -84,6 +85,7 @@ namespace Garrora.Data
                     tempLocationAddress.County = LocationAddress.County;
                     tempLocationAddress.CountryCode = LocationAddress.CountryCode;
                     tempLocationAddress.Notes = LocationAddress.Notes;
+                    tempLocationAddress.Update();
                     js.LocationAddressID = tempLocationAddress.ID;
                 }
                 else
