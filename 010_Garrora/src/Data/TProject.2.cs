@@ -53,7 +53,7 @@ namespace Garrora.Data
         [Garrora.Attributes.PCNPropertyAttribute(typeof(System.DateTime), "Tender Date", "TenderDate", DisplayFormat = GarroraReportOptions.eDisplayFormat.DateOnly)]
         public DateTime? TenderDate { get { return _TenderDate; } set { if (base.propertyChangeChecks(this, _TenderDate, value, "TenderDate")) { _TenderDate = value; afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name); TriggerReminderCalc = true; } } }
         [Garrora.Attributes.ObjectTree("Active Project", "", Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
-        [Garrora.Attributes.PCNPropertyAttribute(typeof(bool), "Project Date", "BOOLEAN_YESNO_DROPDOWN")]
+        [Garrora.Attributes.PCNPropertyAttribute(typeof(bool), "Active Project", "ActiveProject", DropDownSpec = "BOOLEAN_YESNO_DROPDOWN")]
         [GarroraReportOptions(true, false, "Active Project")]
         public bool ActiveProject {
             get { return _ActiveProject; }
