@@ -203,9 +203,12 @@ namespace Garrora.Data {
         [ObjectTree("Actual Margin (Native)", "", ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2, DisplayFormat = GarroraReportOptions.eDisplayFormat.Money)]
         public System.Nullable<decimal> ActualMarginNativeCurrency {
             get {
-                // ActualMargin.Value throws when CostsTotal is null, because ActualMargin is null
+                // This returns null when CostsTotal is null, because ActualMargin is null
                 // then. Here the margin is converted from the project currency into the default
                 // currency.
+                if (ActualMargin == null) {
+                    return null;
+                }
                 return Utils.ConvertBetweenExchangeRates(ActualMargin.Value, CurrencyID, ExchangeRate, TCurrency.DefaultCurrency.ID, TCurrency.DefaultCurrency.ExchangeRate);
             }
         }
@@ -293,13 +296,9 @@ namespace Garrora.Data {
             get {
                 decimal result = 0;
                 foreach (TJob job in Jobs) {
-                    // Only jobs in the project's own currency go through the exchange conversion.
-                    // Jobs in other currencies add their raw material cost unchanged.
-                    if (job.CurrencyID == CurrencyID) {
-                        result += Utils.ConvertBetweenExchangeRates(job.TotalMaterialCostCalculated, job.CurrencyID, job.ExchangeRate, _CurrencyID, ExchangeRate);
-                    } else {
-                        result += job.TotalMaterialCostCalculated;
-                    }
+                    // Every job's material cost goes through the exchange conversion into the
+                    // project's currency.
+                    result += Utils.ConvertBetweenExchangeRates(job.TotalMaterialCostCalculated, job.CurrencyID, job.ExchangeRate, _CurrencyID, ExchangeRate);
                 }
                 return result;
             }
@@ -608,12 +607,12 @@ namespace Garrora.Data {
                             if (shouldReview == false) {
                                 bool linkedItemExistsInThisProject = false;
                                 // Being absent from the project's list is what makes an item a
-                                // violation. linkedItemExistsInThisProject is set to true only on
-                                // the first violation found for itemToCheck. It is passed on
+                                // violation. linkedItemExistsInThisProject is set to true on
+                                // every violation found for itemToCheck. It is passed on
                                 // inverted into the sub item.
                                 if (project_ALL_linked_items.Find((o) => o._databaseTableName == linkedItem._databaseTableName && o.ID == linkedItem.ID) == null) {
+                                    linkedItemExistsInThisProject = true;
                                     if (result.Contains(itemToCheck) == false) {
-                                        linkedItemExistsInThisProject = true;
                                         result.Add(itemToCheck);
                                     }
                                     // In violations-only mode, a container is created for
