@@ -961,10 +961,9 @@ namespace Garrora.Data
 			int nextProjectNumber;
 			try
 			{
-				// Because deleted and archived rows are excluded, a number used only by such a
-				// project can be given out again. The key violation retry in UpdateSpecific then
-				// moves on to another number.
-				int? maxNumber = Sql.ExecuteGetFirstValue(Sql.Format("select max(projectNumber) from project where 1=1 {!deleted} {!archived} "));
+				// Deleted and archived rows are included, so a number used only by such a
+				// project is not given out again.
+				int? maxNumber = Sql.ExecuteGetFirstValue(Sql.Format("select max(projectNumber) from project where 1=1 "));
 				if (maxNumber == null)
 				{
 					nextProjectNumber = 0;
@@ -978,7 +977,7 @@ namespace Garrora.Data
 			{
 				nextProjectNumber = 0;
 			}
-			// The next number is the highest existing number plus one, ignoring deleted and
+			// The next number is the highest existing number plus one, including deleted and
 			// archived projects. For example, a highest number of 120 gives 121. No projects, or a
 			// failed query, gives 1.
 			return ++nextProjectNumber;
