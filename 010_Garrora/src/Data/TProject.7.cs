@@ -435,6 +435,7 @@ namespace Garrora.Data
                         // User added address, so create a new address, instead of directly
                         // linking to it.
                         TAddress address = new TAddress();
+                        address.Add_WithoutSiteRef(true);
                         address.Description = LocationAddress.Description;
                         address.Line1 = LocationAddress.Line1;
                         address.Line2 = LocationAddress.Line2;
@@ -444,8 +445,8 @@ namespace Garrora.Data
                         address.County = LocationAddress.County;
                         address.CountryCode = LocationAddress.CountryCode;
                         address.Notes = LocationAddress.Notes;
-                        // This uses the ID of the copy, which is set up here but not saved in this
-                        // method.
+                        address.Update();
+                        // This uses the ID of the copy, which is set up and saved here.
                         newSalesOrder.DeliveryAddressID = address.ID;
                     }
                     else
