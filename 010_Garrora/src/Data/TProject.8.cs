@@ -92,7 +92,7 @@ namespace Garrora.Data
                     // Set up associated stock
                     orderItem.ProductAllocation.ControlsStock = true;
                     orderItem.ProductAllocation.StockControllerID = salesOrder.ID;
-                    orderItem.ProductAllocation.StockControllerTable = TInvoice.DatabaseTableName;
+                    orderItem.ProductAllocation.StockControllerTable = TSalesOrder.DatabaseTableName;
                     // The allocation is tied to this order line by ID, which is why the line had
                     // to be added to the order first.
                     orderItem.ProductAllocation.StockControllerItemID = orderItem.ID;
