@@ -432,7 +432,7 @@ namespace Garrora.Data
             }
 
             // Carriage only contributes its tax code when it is charged.
-            if (Carriage > 0 && !taxCodes2.Contains(CarriageTaxCode.Code))
+            if (Carriage > 0 && CarriageTaxCode != null && !taxCodes2.Contains(CarriageTaxCode.Code))
                 taxCodes2.Add(CarriageTaxCode.Code);
 
             // The stock ID from the first analysis entry is applied again, even when an
@@ -1494,7 +1494,7 @@ namespace Garrora.Data
 
                         poItem.UnitOfSale = item.UnitOfPurchase.ToString();
 
-                        poItem.FullNetAmount = Convert.ToDouble(item.TotalNett + DiscountAmount);        // used for XERO
+                        poItem.FullNetAmount = Convert.ToDouble(item.TotalNett + item.DiscountAmount);        // used for XERO
                         poItem.TaxRate = Convert.ToDouble(item.TaxRate);
 
                         poItem.DiscountAmount = Convert.ToDouble(item.DiscountAmount);
