@@ -824,7 +824,7 @@ namespace Garrora.Data
     public static List<TQualification> GetList(int foreignID, string foreignTable)
     {
       string sqlText =
-          Sql.Format("select * from {0} left join {1} on ({1}.ID = {0}.QualificationID) and {0}.ForeignID = {2} and {0}.ForeignTable = '{3}'",
+          Sql.Format("select {0}.* from {0} inner join {1} on ({0}.ID = {1}.QualificationID) and {1}.ForeignID = {2} and {1}.ForeignTable = '{3}'",
           DatabaseTableName, TQualificationItem.DatabaseTableName, foreignID, foreignTable);
       // This appends the shared {!dad} clause. GetListActive uses the same clause for its filter.
       string endSQL = Sql.Format("{!dad}", true, DatabaseTableName);
