@@ -617,13 +617,13 @@ namespace Garrora.Data
                     Qualficiation_CACHED = false;
 
                     this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
-                    // Dates are only derived here when the qualification has no levels. If the
-                    // level is also null, ApplyDates just defaults the start dates to today.
+                    // Dates are only derived here when the qualification has no levels, using the
+                    // qualification's own lengths.
                     if (this.Qualification != null)
                     {
                         if (this.Qualification.Levels.Count == 0)
                         {
-                            this.ApplyDates(this.QualificationLevel);
+                            this.ApplyDates(this.Qualification);
 
                         }
                     }
@@ -1142,14 +1142,14 @@ namespace Garrora.Data
         public string GetMessage(eMessageTransport transportType, TUserObjectInterestLinkContainer linkContainer)
         {
 
-            // The training-actual and training-due messages both show the calculated next due
-            // date. The valid message shows ValidTo. An empty date leaves the text ending in "on
-            // ".
+            // The training-actual message shows NextTrainingDate; the training-due message shows
+            // the calculated next due date. The valid message shows ValidTo. An empty date leaves
+            // the text ending in "on ".
             if (linkContainer != null)
             {
                 if (linkContainer.ContainerContext == TUserObjectInterestLinkContainer.eContainerContext.Qualification_TRAINING_ACTUAL)
                 {
-                    return " Training : '" + this.Qualification.Title + "' on " + (this.NextTrainingDueDate.HasValue ? this.NextTrainingDueDate.Value.ToString("d") : "");
+                    return " Training : '" + this.Qualification.Title + "' on " + (this.NextTrainingDate.HasValue ? this.NextTrainingDate.Value.ToString("d") : "");
                 }
                 else if (linkContainer.ContainerContext == TUserObjectInterestLinkContainer.eContainerContext.Qualification_TRAINING_DUE)
                 {
