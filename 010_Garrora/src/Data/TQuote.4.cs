@@ -27,18 +27,18 @@ namespace Garrora.Data {
 			string dbType = Sql.Format("{!dad}", true, DatabaseTableName);
 
 			SQL += "SELECT SUM(Quote.Total) as QTotal FROM ";
-			SQL += "(Quote ";
-			// The quote joins to incidents only through the company, so a quote's total is counted
-			// once for each matching sales incident item of its company.
-			SQL += " INNER JOIN Incident on Incident.CompanyID = Quote.CompanyID) ";
+			SQL += "Quote ";
+			// The quote relates to incidents only through the company, and each quote's total is
+			// counted once when its company has at least one matching sales incident item.
+			SQL += "WHERE EXISTS (SELECT 1 FROM Incident ";
 			SQL += "INNER JOIN IncidentItem on IncidentItem.IncidentID = Incident.ID ";
-			SQL += "WHERE IncidentItem.IncidentType = 'Sales' ";
+			SQL += "WHERE Incident.CompanyID = Quote.CompanyID and IncidentItem.IncidentType = 'Sales' ";
 			if (userID > 0) {
 			SQL += "and IncidentItem.ResponsibleContactID = {1} ";
 			}
 			SQL += "and IncidentItem.SalesProcessStatusStored = '{0}' ";
 			SQL += "and IncidentItem.SalesArchived = {false} ";
-			SQL += "and IncidentItem.OnHold = {false} ";
+			SQL += "and IncidentItem.OnHold = {false}) ";
 			SQL += "and ([Quote].[IsTemplate] IS NULL OR [Quote].[IsTemplate]={false}) ";
 			SQL += dbType;
 			SQL = Sql.Format(SQL, salesDescription, userID);
