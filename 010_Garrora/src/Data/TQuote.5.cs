@@ -438,7 +438,7 @@ namespace Garrora.Data {
 			soItem.Price = Callout;
 			soItem.Description = "Callout";
 			soItem.PartRef = "Quote " + FullQuoteNumber;
-			soItem.TaxCodeID = so.CarriageTaxCodeID;
+			soItem.TaxCodeID = CalloutTaxCodeID;
             if ( Settings.Accounts.EnableAccountsIntegration && Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.Sage200 ) {
                 soItem.SageNominalCode = Settings.Accounts.Sage200.CalloutSalesNominal;
                 soItem.Sage200CostCentre = Settings.Accounts.Sage200.CalloutSalesNominalCC;
@@ -509,6 +509,7 @@ namespace Garrora.Data {
 			invItem.Price = Carriage;
 			invItem.Description = "Carriage";
 			invItem.PartRef = "Quote " + FullQuoteNumber;
+			invItem.TaxCodeID = CarriageTaxCodeID;
             if ( Settings.Accounts.EnableAccountsIntegration && Settings.Accounts.Provider == Garrora.Accounting.AccountsProvider.Sage200 ) {
                 invItem.SageNominalCode = Settings.Accounts.Sage200.CarriageSalesNominal;
                 invItem.Sage200CostCentre = Settings.Accounts.Sage200.CarriageSalesNominalCC;
