@@ -599,16 +599,16 @@ namespace Garrora.Data
                 if (Product != null && Product.Currency != null)
                 {
                     string strFormat = Product.Currency.DisplayFormat;
-                    return _Total.ToString(strFormat);
+                    return TotalGross.ToString(strFormat);
                 }
                 else if (TCurrency.DefaultCurrency != null)
                 {
                     string strFormat = TCurrency.DefaultCurrency.DisplayFormat;
-                    return _Total.ToString(strFormat);
+                    return TotalGross.ToString(strFormat);
                 }
                 else
                 {
-                    return _Total.ToString();
+                    return TotalGross.ToString();
                 }
             }
         }
