@@ -715,7 +715,7 @@ namespace Garrora.Data
                 else if (ForeignObject.GetType() == typeof(TQualificationItem))
                 {
                     TQualificationItem item = (TQualificationItem)ForeignObject;
-                    s = item == null ? "" : item.Qualification.Title;
+                    s = item == null || item.Qualification == null ? "" : item.Qualification.Title;
                     if (item.Qualification != null && this.ReminderSource == eReminderSource.QualificationItemTrainingDue)
                     {
                         s = "Training due : '"
@@ -1351,9 +1351,12 @@ namespace Garrora.Data
 
             foreach (TReminder r in reminders)
             {
-                // For contracts, visit reminders are deleted after each contract reminder, and
-                // their failures are ignored so one bad row does not stop the reset.
                 r.Delete();
+            }
+
+            {
+                // For contracts, visit reminders are deleted after the contract reminders, and
+                // their failures are ignored so one bad row does not stop the reset.
 
                 if (objectWithReminderLinks is TContract)
                 {
@@ -1626,9 +1629,11 @@ namespace Garrora.Data
                 {
                     foreach (TContractVisit cv in fullUnitedList)
                     {
-                        // This path reads StartDate.Value without checking it, unlike the other
-                        // path, so a visit with no start date would throw here.
-                        createReminders(userid, c, cv, cv.ReminderSource, cv.StartDate.Value, cv.ReminderStartDateTime.Value, objectList, allowResetOfOldDataWithMissingPreSnoozeReminderStart);
+                        // As in the other path, a visit with no start date is skipped.
+                        if (cv.StartDate.HasValue)
+                        {
+                            createReminders(userid, c, cv, cv.ReminderSource, cv.StartDate.Value, cv.ReminderStartDateTime.Value, objectList, allowResetOfOldDataWithMissingPreSnoozeReminderStart);
+                        }
                     }
                 }
             }
@@ -2886,7 +2891,7 @@ namespace Garrora.Data
             qs = qs + "where userid = {1} ";
             if (foreignID2 != null)
             {
-                qs = qs + "and ForeignID2 = " + foreignID2.ToString();
+                qs = qs + "and ForeignID2 = " + foreignID2.ToString() + " ";
             }
             qs = qs + "and ReminderSource = '" + source.ToString() + "' ";
             qs = qs + "and Dismissed = {false} ";
@@ -3012,7 +3017,17 @@ namespace Garrora.Data
             if (TContext.Current.DbConfig.DatabaseType != Core.eDatabaseType.Access)
             {
                 // also clean rem here.. if this is the same table and not MySQL - contract visits handled above
-                reminders = res.FindAll(o => o.ForeignTable != TContractVisit.DatabaseTableName && ((o.ForeignObject == null && o.ForeignTable == TMessageQueue.DatabaseTableName) || o.ForeignObject is TDiary || o.ForeignObject is TContractVisit || o.ForeignObject is TCertificateReminder));
+                reminders = res.FindAll(o =>
+                {
+                    try
+                    {
+                        return o.ForeignTable != TContractVisit.DatabaseTableName && ((o.ForeignObject == null && o.ForeignTable == TMessageQueue.DatabaseTableName) || o.ForeignObject is TDiary || o.ForeignObject is TContractVisit || o.ForeignObject is TCertificateReminder);
+                    }
+                    catch (RecordNotFoundException)
+                    {
+                        return true;
+                    }
+                });
             }
             else
             {
