@@ -220,7 +220,7 @@ namespace Garrora.Data
             get { return _v3InvoiceAddress; }
             set
             {
-                if (propertyChangeChecks(this, _v3InvoiceAddress, value)) { _v3InvoiceAddress = value; afterPropertyChanged(GetCurrentMethod().Name); }
+                if (propertyChangeChecks(this, _v3InvoiceAddress, value)) { _v3InvoiceAddress = value; v3InvoiceAddressObject_CACHED = false; afterPropertyChanged(GetCurrentMethod().Name); }
             }
         }
 
@@ -229,7 +229,7 @@ namespace Garrora.Data
             get { return _v3DeliveryAddress; }
             set
             {
-                if (propertyChangeChecks(this, _v3DeliveryAddress, value)) { _v3DeliveryAddress = value; afterPropertyChanged(GetCurrentMethod().Name); }
+                if (propertyChangeChecks(this, _v3DeliveryAddress, value)) { _v3DeliveryAddress = value; v3DeliveryAddressObject_CACHED = false; afterPropertyChanged(GetCurrentMethod().Name); }
             }
         }
 
