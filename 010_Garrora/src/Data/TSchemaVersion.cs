@@ -176,8 +176,8 @@ namespace Garrora.Data
 
 
 		/// <summary>
-		/// Writes the starting version only when reading fails, so an existing valid version is
-		/// never replaced.
+		/// Writes the starting version only when no valid version is stored, so an existing valid
+		/// version is never replaced.
 		/// </summary>
 		public static void InsertDefaults(int StartingSchemaVersion)
 		{
@@ -187,6 +187,7 @@ namespace Garrora.Data
 			}
 			catch (GarroraGeneralException)
 			{
+				if (GetSchemaVersionID() == null) throw;
 				SetSchemaVersion(StartingSchemaVersion, "First version");
 			}
 		}
