@@ -167,13 +167,13 @@ namespace Garrora.Data
 		}
 
 		/// <summary>
-		/// Work days are kept as a single packed int in WorkDays_DaysOfWeek. This writes the field
-		/// directly and skips propertyChangeChecks, so the change alone does not mark the record as
-		/// changed and may not be saved by UpdateSpecific.
+		/// Work days are kept as a single packed int in WorkDays_DaysOfWeek. This writes through the
+		/// WorkDays_DaysOfWeek property, so the change marks the record as changed and is saved by
+		/// UpdateSpecific.
 		/// </summary>
 		public void SetWorkDays(List<DayOfWeek> days)
 		{
-			_WorkDays_DaysOfWeek = TServiceLevelAgreementInstance._SetWorkDays(days);
+			WorkDays_DaysOfWeek = TServiceLevelAgreementInstance._SetWorkDays(days);
 		}
 
 		/// <summary>
