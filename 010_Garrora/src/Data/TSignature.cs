@@ -265,14 +265,11 @@ namespace Garrora.Data
                 // An empty array is treated like null, so no image is built.
                 if ((this._SignatureData != null) && (this._SignatureData.Length > 0))
                 {
-                    // The stream is disposed right after FromStream. GDI+ usually needs the stream
-                    // to stay open for the bitmap's lifetime, so later pixel access or saving of
-                    // this bitmap may fail.
-                    using (MemoryStream _memoryStream = new MemoryStream())
-                    {
-                        _memoryStream.Write(this._SignatureData, 0, this._SignatureData.Length);
-                        _image = (Bitmap)Bitmap.FromStream(_memoryStream);
-                    }
+                    // The stream is left open because GDI+ needs it for the bitmap's lifetime,
+                    // so later pixel access or saving of this bitmap keeps working.
+                    MemoryStream _memoryStream = new MemoryStream();
+                    _memoryStream.Write(this._SignatureData, 0, this._SignatureData.Length);
+                    _image = (Bitmap)Bitmap.FromStream(_memoryStream);
                 }
                 return _image;
             }
@@ -848,12 +845,11 @@ namespace Garrora.Data
                     // (255,0,0), is treated as background and trimmed away.
                     if (pixelColor.R != 255 && pixelColor.G != 255 && pixelColor.B != 255 || pixelColor.A < 255)
                     {
-                        // The else-if means a pixel only moves xMax when it is not also the new
-                        // xMin. The first ink pixel sets xMin but leaves xMax at 0, so xMax can
-                        // stay below xMin when ink appears in only one column.
+                        // A pixel can move both xMin and xMax, so the first ink pixel sets
+                        // both horizontal bounds.
                         if (x < xMin)
                             xMin = x;
-                        else if (x > xMax)
+                        if (x > xMax)
                             xMax = x;
 
                         if (y < yMin)
@@ -869,9 +865,8 @@ namespace Garrora.Data
             // as 0 - int.MaxValue + 1, which is int.MinValue + 2. That is negative, and the check
             // below falls back to the whole image.
             Rectangle source_sel = new Rectangle(xMin, yMin, xMax - xMin + 1, yMax - yMin + 1);
-            // Catches the no-ink case above, and the case where the ink is in one row or column
-            // and the max bound never left 0. For example, xMin = 5 with xMax = 0 gives a width of
-            // -4.
+            // Catches the no-ink case above, and the case where the ink is in one row and the
+            // max bound never left 0. For example, yMin = 5 with yMax = 0 gives a height of -4.
             if (source_sel.Width < 0 || source_sel.Height < 0)
             {
                 source_sel = new Rectangle(0, 0, source.Width, source.Height);
