@@ -696,12 +696,11 @@ namespace Garrora.Data
 
         public static List<TSkynetData> GetJobItems(string databaseGUID, int jobID)
         {
-            // Job items are found by a text search on the stored JSON for the key "JobID" directly
-            // after a comma. An item whose JobID is the first key, or whose JSON has spaces around
-            // the colon, is not matched. The match is also a prefix match: job 12 matches JSON
-            // that holds "JobID":123.
+            // Job items are found by a text search on the stored JSON for the key "JobID" followed
+            // by the job number and then a non-digit. An item whose JSON has spaces around the
+            // colon is not matched. Job 12 does not match JSON that holds "JobID":123.
             return GetListSQL(Sql.Format(
-                "select * from {0} where ObjectType = '{1}' and JSon like '%,\"JobID\":{2}%' " +
+                "select * from {0} where ObjectType = '{1}' and JSon like '%\"JobID\":{2}[^0-9]%' " +
                 "and _SKYNET_DatabaseGUID = '{3}' {!dad} ",
                 DatabaseTableName, typeof(TJobItem).ToString(), jobID, escapeSql(databaseGUID)));
         }
