@@ -458,6 +458,11 @@ namespace Garrora.Data
         public static List<TSkynetSyncHistory> GetListForUser(string DBGUID, List<string> originatorGUID)
         {
 
+            if (originatorGUID.Count == 0)
+            {
+                return new List<TSkynetSyncHistory>();
+            }
+
             string orgGuids = "and OriginatorDBGUID in (";
 
             foreach (string originatorID in originatorGUID)
@@ -467,8 +472,7 @@ namespace Garrora.Data
                 orgGuids = orgGuids + "'" + (originatorID ?? "").Replace("'", "''") + "',";
             }
 
-            // Drops the trailing comma, e.g. "in ('a','b'," becomes "in ('a','b'". With an empty
-            // list this removes the opening parenthesis instead.
+            // Drops the trailing comma, e.g. "in ('a','b'," becomes "in ('a','b'".
             orgGuids = orgGuids.Remove(orgGuids.Length - 1);
 
             orgGuids += ") ";
