@@ -85,13 +85,13 @@ namespace Garrora.Data
                     {
                        aConnection.Open();
                        // The connection is only added to the pool after it opens. If opening
-                       // fails, nothing is added and null is returned.
+                       // fails, nothing is added and the error is thrown to the caller.
                        AccessConnectionThreadPool.Add(System.Threading.Thread.CurrentThread, aConnection);
                     }
                     catch (Exception ex)
                     {
                         Console.WriteLine("Exception in TBase.accessConnection getter: " + ex.Message);
-                        aConnection = null;
+                        throw;
                     }
                     return aConnection;
                 }
@@ -276,9 +276,9 @@ namespace Garrora.Data
             {
               // If the stored connection points at a different file from the one configured, it is
               // dropped.
-              if (_accessConnection != null && _accessConnection.DataSource.ToString() != dbConfig.FileLoc)
+              if (accessConnection != null && accessConnection.DataSource.ToString() != dbConfig.FileLoc)
               {
-                _accessConnection = null; //data file must have changed
+                accessConnection = null; //data file must have changed
               }
               container.connection = accessConnection;
               dbCmd = new OleDbCommand(SQL);
