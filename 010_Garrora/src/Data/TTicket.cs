@@ -206,14 +206,14 @@ namespace Garrora.Data
 					_TeamClassificationID = value;
 					TeamClassification_CACHED = false;
 					{
-						// The switch compares the team's description with "Complete", which sets
-						// or clears ClosedDate in the same way as the status setter. Because the
-						// default constructor sets a team, a new ticket may have ClosedDate set or
+						// The switch compares the status description with "Complete", which keeps
+						// or sets ClosedDate, or clears it otherwise. Because the default
+						// constructor sets a team, a new ticket may have ClosedDate set or
 						// cleared before any status is chosen.
-						switch (TeamClassification?.Description)
+						switch (StatusClassification?.Description)
 						{
 							case "Complete":
-								ClosedDate = DateTime.Now;
+								ClosedDate = ClosedDate ?? DateTime.Now;
 								break;
 							default:
 								ClosedDate = null;
@@ -506,6 +506,8 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, _AssignedUserID, value, "AssignedUserID"))
 				{
 					_AssignedUserID = value;
+					_AssignedUser = null;
+					Assigneduser_CACHED = false;
 					afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
 			}
@@ -1003,11 +1005,10 @@ namespace Garrora.Data
 			int next;
 			try
 			{
-				// The highest number counts only rows that pass the {!deleted} and {!archived}
-				// filters, and the result is that value plus one. For example, a highest of 41
-				// gives 42. An empty result or any exception gives 1, because next falls back to
-				// 0.
-				int? highest = Sql.ExecuteGetFirstValue(Sql.Format("select max(TicketNumber) from Ticket WHERE 1=1 {!deleted} {!archived} "));
+				// The highest number counts all rows, including deleted and archived ones, and
+				// the result is that value plus one. For example, a highest of 41 gives 42. An
+				// empty result gives 1, because next falls back to 0. Exceptions are passed on.
+				int? highest = Sql.ExecuteGetFirstValue(Sql.Format("select max(TicketNumber) from Ticket WHERE 1=1 "));
 				if (highest.HasValue)
 				{
 					next = highest.Value;
@@ -1019,7 +1020,7 @@ namespace Garrora.Data
 			}
 			catch
 			{
-				next = 0;
+				throw;
 			}
 			return next + 1;
 		}
