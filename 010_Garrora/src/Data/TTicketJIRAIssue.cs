@@ -204,11 +204,13 @@ namespace Garrora.Data
         }
 
         /// <summary>
-        /// Builds an IN list, e.g. ids 3, 8 and 15 become "(3,8,15)". An empty list produces "()",
-        /// which is not a valid IN clause.
+        /// Builds an IN list, e.g. ids 3, 8 and 15 become "(3,8,15)". An empty list returns an
+        /// empty result without querying.
         /// </summary>
         public static List<TTicketJIRAIssue> GetFromJiraID(List<int> jiraIDs)
         {
+            if (jiraIDs.Count == 0)
+                return new List<TTicketJIRAIssue>();
             var stringIDs = string.Format("({0})", string.Join<int>(",", jiraIDs));
             return GetList(Sql.Format("select * from {0} where [JiraID] in {1}  {!dad}", DatabaseTableName, stringIDs));
         }
