@@ -734,13 +734,13 @@ namespace Garrora.Data
             try
             {
 
-                // Only rows that are neither deleted nor archived are counted, so the numbers of
-                // archived articles are not considered. An empty table gives null.
-                int? maxTKBNumber = Sql.ExecuteGetFirstValue(Sql.Format("select max(KBNumber) from TicketKB WHERE 1=1 {!deleted} {!archived} "));
+                // All rows are counted, including deleted and archived ones, so their numbers are
+                // not handed out again. An empty table gives null.
+                int? maxTKBNumber = Sql.ExecuteGetFirstValue(Sql.Format("select max(KBNumber) from TicketKB WHERE 1=1 "));
                 if (maxTKBNumber != null)
                 {
 
-                    // Example: if the highest active KBNumber is 5, rt becomes 5 and the method
+                    // Example: if the highest KBNumber is 5, rt becomes 5 and the method
                     // returns 6.
                     rt = (int)maxTKBNumber;
                 }
