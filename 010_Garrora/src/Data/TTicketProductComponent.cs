@@ -63,6 +63,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _ProductID, value, "ProductID"))
                 {
                     _ProductID = value;
+                    Product_CACHED = false;
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 }
             }
@@ -84,8 +85,8 @@ namespace Garrora.Data
 
         #region Product ===================================================================
         /// <summary>
-        /// Cached product. ProductID changes do not clear Product_CACHED, so a product already
-        /// loaded remains in place.
+        /// Cached product. ProductID changes clear Product_CACHED, so the product is read again
+        /// for the new ProductID.
         /// </summary>
         TTicketProduct _Product;
 
