@@ -9,6 +9,7 @@ namespace Garrora.Data
     using System.Runtime.Serialization.Formatters.Binary;
     using System.IO;
     using System.Linq;
+    using System.Text.RegularExpressions;
     using Garrora.Search;
     using Garrora.Data.X;
     
@@ -101,7 +102,8 @@ namespace Garrora.Data
         public string BuildSearchSQL()
         {
             List<string> disallowed = new List<string>() { "drop", "insert", "delete ", "--" };
-            if (disallowed.Exists(o => WhereSQL.ToLower().Contains(o.ToLower())))
+            if (disallowed.Exists(o => WhereSQL.ToLower().Contains(o.ToLower()))
+                || Regex.IsMatch(Regex.Replace(WhereSQL, "'[^']*'", ""), @"\b(update|exec|execute|truncate|delete)\b", RegexOptions.IgnoreCase))
             {
                 return "SELECT [ID] FROM [Ticket] WHERE [ID] = -1";
             }
