@@ -525,7 +525,7 @@ namespace Garrora.Data
 						string sql = "";
 						if (includeAcknowledged)
 						{
-								sql = Sql.Format("select * from {0} where [TicketID]={1} AND [UserID]={2} and [Acknowledged]={true} {!dad} ", DatabaseTableName, ticketID, userID);
+								sql = Sql.Format("select * from {0} where [TicketID]={1} AND [UserID]={2} {!dad} ", DatabaseTableName, ticketID, userID);
 
 						}
 						else
