@@ -273,7 +273,7 @@ namespace Garrora.Data
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
         #endregion Methods
