@@ -1270,6 +1270,7 @@ namespace Garrora.Data
 				// a missing contact is not queried again until ContactID changes.
 				if (!Contact_CACHED)
 				{
+					_Contact = null;
 					if (_ContactID > 0)
 					{
 						try
@@ -1691,9 +1692,9 @@ namespace Garrora.Data
 						_MOTUserObjectInterestLinkContainer.ContainerContext = TUserObjectInterestLinkContainer.eContainerContext.Vehicle_MOT;
 						_MOTUserObjectInterestLinkContainer.Update();
 					}
-					// Assigning the backing field skips change tracking. The ID reaches the
-					// database only if the vehicle row itself is written in this save.
-					_MOTUserObjectInterestLinkContainerID = _MOTUserObjectInterestLinkContainer.ID;
+					// Assigning through the property marks the vehicle as changed when the ID
+					// differs, so the vehicle row is written with the new ID in this save.
+					MOTUserObjectInterestLinkContainerID = _MOTUserObjectInterestLinkContainer.ID;
 				}
 			
 
@@ -1711,7 +1712,7 @@ namespace Garrora.Data
 						_InsuranceUserObjectInterestLinkContainer.ContainerContext = TUserObjectInterestLinkContainer.eContainerContext.Vehicle_INSURANCE;
 						_InsuranceUserObjectInterestLinkContainer.Update();
 					}
-					_InsuranceUserObjectInterestLinkContainerID = _InsuranceUserObjectInterestLinkContainer.ID;
+					InsuranceUserObjectInterestLinkContainerID = _InsuranceUserObjectInterestLinkContainer.ID;
 				}
 			
 
@@ -1729,7 +1730,7 @@ namespace Garrora.Data
 						_TaxUserObjectInterestLinkContainer.ContainerContext = TUserObjectInterestLinkContainer.eContainerContext.Vehicle_TAX;
 						_TaxUserObjectInterestLinkContainer.Update();
 					}
-					_TaxUserObjectInterestLinkContainerID = _TaxUserObjectInterestLinkContainer.ID;
+					TaxUserObjectInterestLinkContainerID = _TaxUserObjectInterestLinkContainer.ID;
 				}
 			
 
@@ -1747,7 +1748,7 @@ namespace Garrora.Data
 						_ServiceUserObjectInterestLinkContainer.ContainerContext = TUserObjectInterestLinkContainer.eContainerContext.Vehicle_SERVICE;
 						_ServiceUserObjectInterestLinkContainer.Update();
 					}
-					_ServiceUserObjectInterestLinkContainerID = _ServiceUserObjectInterestLinkContainer.ID;
+					ServiceUserObjectInterestLinkContainerID = _ServiceUserObjectInterestLinkContainer.ID;
 				}
 			
 
