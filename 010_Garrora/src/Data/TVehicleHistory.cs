@@ -29,6 +29,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _VehicleID, value, "VehicleID"))
                 {
                     _VehicleID = value;
+                    Vehicle_CACHED = false;
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 }
             }
@@ -44,6 +45,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _ContactID, value, "ContactID"))
                 {
                     _ContactID = value;
+                    Contact_CACHED = false;
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 }
             }
@@ -72,13 +74,16 @@ namespace Garrora.Data
         {
             get
             {
-                // Cleared first so VehicleID 0 or below returns null rather than a stale object.
-                _Vehicle = null;
-                if (_VehicleID > 0)
+                if (!Vehicle_CACHED)
                 {
-                    // Unlike Contact, a missing vehicle is not caught, so RecordNotFoundException
-                    // propagates.
-                    _Vehicle = new TVehicle(_VehicleID, eReadOptions.AnyButDraft);
+                    // Cleared first so VehicleID 0 or below returns null rather than a stale object.
+                    _Vehicle = null;
+                    if (_VehicleID > 0)
+                    {
+                        // Unlike Contact, a missing vehicle is not caught, so RecordNotFoundException
+                        // propagates.
+                        _Vehicle = new TVehicle(_VehicleID, eReadOptions.AnyButDraft);
+                    }
                 }
 
                 Vehicle_CACHED = true;
@@ -98,31 +103,33 @@ namespace Garrora.Data
         {
             get
             {
-                _Contact = null;
-                if (_ContactID > 0)
+                if (!Contact_CACHED)
                 {
-                    try
+                    _Contact = null;
+                    if (_ContactID > 0)
                     {
-                        // Archived read lets a history row still show a driver whose contact was
-                        // archived.
-                        _Contact = new TContact(_ContactID, eReadOptions.Archived);
-                    }
-                    catch (RecordNotFoundException)
-                    {
-                        // Do Nothing
+                        try
+                        {
+                            // Archived read lets a history row still show a driver whose contact was
+                            // archived.
+                            _Contact = new TContact(_ContactID, eReadOptions.Archived);
+                        }
+                        catch (RecordNotFoundException)
+                        {
+                            // Do Nothing
+                        }
                     }
                 }
-                // Set even though the getter never checks it.
+                // Checked above so later reads reuse the loaded or assigned contact.
                 Contact_CACHED = true;
                 return _Contact;
             }
             set
             {
                 _Contact = value;
-                // Unlike Vehicle, assigning the contact also sets ContactID, bypassing the change
-                // checks so SomethingChanged is not raised; a null value throws
-                // NullReferenceException.
-                _ContactID = value.ID;
+                // Unlike Vehicle, assigning the contact also sets ContactID through its change
+                // checks; a null value clears ContactID to 0.
+                ContactID = value == null ? 0 : value.ID;
                 Contact_CACHED = true;
             }
         }
