@@ -420,6 +420,7 @@ namespace Garrora.Data
             catch (Exception ex)
             {
                 TSuperBase.DBGCallback?.Invoke(ex.ToString());
+                throw;
             }
             finally
             {
