@@ -117,10 +117,11 @@ namespace Garrora.Data
             {
                 if(this.IsRoot == false)
                 {
-                    // The query looks for a row whose ParentCategoryID equals this CategoryID,
-                    // which finds a child category rather than the parent. When there are several
+                    // The query looks for a row whose CategoryID equals this ParentCategoryID,
+                    // which finds the parent category. When there are several
                     // matches, only the first value is used.
-                    var id = GetID(this.CategoryID);
+                    int? id = Sql.ExecuteGetFirstValue(Sql.Format("select id from {0} where CategoryID='{1}' {!dad}",
+                                TVerifiedTemplateCategory.DatabaseTableName, SqlLiteral(this.ParentCategoryID)));
                     if(id != null)
                     {
                         return new TVerifiedTemplateCategory((int)id, TBase.eReadOptions.Active);
