@@ -101,7 +101,8 @@ namespace Garrora.Data
         public void CommitTransaction()
         {
             dbTransaction.Commit();
-            // Only the reference is cleared; the next access opens a new connection.
+            // The connection is disposed and the reference cleared; the next access opens a new connection.
+            _transactionalConnection.Dispose();
             _transactionalConnection = null;
         }
         /// <summary>
@@ -110,6 +111,7 @@ namespace Garrora.Data
         public void RollbackTransaction()
         {
             dbTransaction.Rollback();
+            _transactionalConnection.Dispose();
             _transactionalConnection = null;
 
         }
