@@ -203,6 +203,11 @@ namespace Garrora.Data.Views
                         }
                         else
                         {
+                            if (TContext.Current.DbConfig.CurrDb.DatabaseType == eDatabaseType.SQLServer)
+                            {
+                                returnContainer.connection.Close();
+                                returnContainer.connection.Dispose();
+                            }
                             throw ex2;
                         }
                     }
