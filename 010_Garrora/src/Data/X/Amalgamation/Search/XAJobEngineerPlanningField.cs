@@ -76,8 +76,8 @@ namespace Garrora.Data.X.Amalgamation.Search
         /// These fields read the status classification table directly for both sources rather than
         /// a combined column.
         /// </summary>
-        [XASearchMapping(typeof(Garrora.Search.TJobField), "ID|(bool)|_STATUS_Classification|ID")]
-        [XASearchMapping(typeof(Garrora.Search.TEngineerPlanningField), "ID|(bool)|_STATUS_Classification|ID")]
+        [XASearchMapping(typeof(Garrora.Search.TJobField), "ID|(int)|_STATUS_Classification|ID")]
+        [XASearchMapping(typeof(Garrora.Search.TEngineerPlanningField), "ID|(int)|_STATUS_Classification|ID")]
         [GarroraCanFilter(false, true)]
         public const String StatusClassificationID = "ID|(int)|_STATUS_Classification|ID";
 
