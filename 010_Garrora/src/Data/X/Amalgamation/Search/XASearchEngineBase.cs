@@ -212,9 +212,8 @@ namespace Garrora.Data.X.Amalgamation.Search {
         }
 
         /// <summary>
-        /// Runs where RunWorkerCompleted is raised. The callback fires only on success, so on
-        /// cancel or exception the caller's callback is never called and the Cancelled and Error
-        /// results are never produced from here.
+        /// Runs where RunWorkerCompleted is raised. The callback fires from here only on success;
+        /// cancel and exception are reported by the handler added in GetBindingList_ASync.
         /// </summary>
         private void _XA_ASync_BGW_WorkCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) {
             if (!e.Cancelled && e.Error == null && e.Result is XA_ASyncBuilder_Base) {
@@ -233,6 +232,11 @@ namespace Garrora.Data.X.Amalgamation.Search {
             bgm.RunWorkerCompleted += _XA_ASync_BGW_WorkCompleted;
             XABindingList_ASyncBuilder<T> ab = new XABindingList_ASyncBuilder<T>(this, exData);
             ab.ListBuildCompleteAction = ListBuildCompleteAction;
+            bgm.RunWorkerCompleted += (s, e) => {
+                if (e.Cancelled || e.Error != null) {
+                    ab.FireCompleteAction(e.Cancelled, e.Error == null ? "" : e.Error.Message);
+                }
+            };
             if (fstart != null) fstart(this, bgm);
             bgm.RunWorkerAsync(ab);
             return bgm;
