@@ -955,8 +955,8 @@ namespace Garrora.Data.X.Amalgamation
         private bool _IsPDF;
         private bool IsPDF_CACHED = false;
 
-        [XAmalgamationDependency(typeof(XInvoice), new[] { "IsPrinted" })]
-        [XAmalgamationDependency(typeof(XCredit), new[] { "IsPrinted" })]
+        [XAmalgamationDependency(typeof(XInvoice), new[] { "IsPDF" })]
+        [XAmalgamationDependency(typeof(XCredit), new[] { "IsPDF" })]
         [GarroraReportOptions(true, false, "PDF")]
         [XGroupable]
         public bool IsPDF
@@ -1564,7 +1564,7 @@ namespace Garrora.Data.X.Amalgamation
         private bool AddressLine1_CACHED = false;
 
         [GarroraReportOptions(true, true, "Address Line 1")]
-        [XAmalgamationDependency(typeof(XInvoice), new[] { "AddresSLine1" })]
+        [XAmalgamationDependency(typeof(XInvoice), new[] { "AddressLine1" })]
         [XAmalgamationDependency(typeof(XCredit), new[] { "AddressLine1" })]
         [XGroupable]
         public string AddressLine1
