@@ -188,6 +188,7 @@ namespace Garrora.Data.X
                     }
                 }
             }
+            Reindex();
             //some awkwardness because of covariance, interfaces do not know each-other
             _JoinMetaDict<string, List<string>>(bindingList._requiredProperties, _requiredProperties);
             _JoinMetaDict<string, HashSet<string>>(bindingList._requiredPropertiesHashes, _requiredPropertiesHashes);
@@ -255,6 +256,7 @@ namespace Garrora.Data.X
             int i = 0;
             foreach (T item in _list)
             {
+                item.XObject.IndexInList = i;
                 item.IndexInList = i++;
             }
         }
