@@ -140,6 +140,7 @@ namespace Garrora.Data.X
                 switch (fi.FieldName)
                 {
                     case "IsTemplate": IsTemplate = XAssignValue(IsTemplate, dr[fi.Ordinal]); break;
+                    case "IsSalesProcess": IsSalesProcess = XAssignValue(IsSalesProcess, dr[fi.Ordinal]); break;
                     case "ShortCode": ShortCode = XAssignValue(ShortCode, dr[fi.Ordinal]); break;
                     case "Description": Description = XAssignValue(Description, dr[fi.Ordinal]); break;
                     case "Category": Category = XAssignValue(Category, dr[fi.Ordinal]); break;
