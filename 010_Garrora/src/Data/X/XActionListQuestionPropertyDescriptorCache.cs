@@ -35,10 +35,16 @@ namespace Garrora.Data.X {
             return this.GetProperties(new Attribute[0]);
         }
         public override PropertyDescriptorCollection GetProperties(Attribute[] attributes) {
-            // baseProps is static per closed generic type, so it is filled once from the first
-            // call's attributes and reused for every later call, whatever attributes those pass.
-            if (baseProps == null) {
-                baseProps = base.GetProperties(attributes);
+            // baseProps is static per closed generic type, so it holds only the unfiltered set and is
+            // reused for unfiltered calls; filtered calls ask the parent each time.
+            PropertyDescriptorCollection ownProps;
+            if (attributes == null || attributes.Length == 0) {
+                if (baseProps == null) {
+                    baseProps = base.GetProperties(attributes);
+                }
+                ownProps = baseProps;
+            } else {
+                ownProps = base.GetProperties(attributes);
             }
 
             var propList = new List<PropertyDescriptor>();
@@ -52,7 +58,7 @@ namespace Garrora.Data.X {
             }
 
 
-            foreach (PropertyDescriptor prop in baseProps) {
+            foreach (PropertyDescriptor prop in ownProps) {
                 propList.Add(prop);
             }
 
@@ -87,9 +93,9 @@ namespace Garrora.Data.X {
         }
 
         public override object GetValue(object component) {
-            // Returns an empty string when the record has no links, the name does not parse, or no
-            // link matches, even for bool-typed item fields.
-            object value = "";
+            // Returns an empty string (false for bool-typed item fields) when the record has no
+            // links, the name does not parse, or no link matches.
+            object value = this.PropertyType == typeof(bool) ? (object)false : "";
 
             if (component is IXActionListAnswerProvider) {
                 IXActionListAnswerProvider item = component as IXActionListAnswerProvider;
