@@ -1507,12 +1507,12 @@ namespace Garrora.Data.X
             // only through CancelBuildResult.
             bg_ASync.WorkerSupportsCancellation = true;
             bg_ASync.DoWork += _X_ASync_BGW_Work;
-            bg_ASync.RunWorkerCompleted += _X_ASync_BGW_Work_Completed;
 
             var bindingList = new XBindingList<T>();
 
             var x_ASyncBuilder = new XBindingList_ASyncBuilder<T>(this,resultsList, bindingList, SQL, requiredProperties, requiredFieldsList, tableAlias, itemAdder, searchCriteriaGroup, tableList, privateDataCacheUsed, timeoutSeconds, exData, customListBuilderAction);
             x_ASyncBuilder.ListBuildCompleteAction = ListBuildCompleteAction;
+            bg_ASync.RunWorkerCompleted += (s, ev) => _X_ASync_BGW_Work_Completed(x_ASyncBuilder, ev);
 
             if (StartWorkAction != null)
             {
@@ -1556,7 +1556,14 @@ namespace Garrora.Data.X
         /// </summary>
         private void _X_ASync_BGW_Work_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Result is X_ASyncBuilder_Base)
+            if (e.Cancelled)
+            {
+                if (sender is X_ASyncBuilder_Base)
+                {
+                    ((X_ASyncBuilder_Base)sender).FireCompleteAction(true, ((X_ASyncBuilder_Base)sender).Ex);
+                }
+            }
+            else if (e.Result is X_ASyncBuilder_Base)
             {
                 ((X_ASyncBuilder_Base)e.Result).FireCompleteAction(e.Cancelled, ((X_ASyncBuilder_Base)e.Result).Ex);
             }
@@ -2682,29 +2689,31 @@ namespace Garrora.Data.X
         /// <returns></returns>
         public static FuncContainer<T, U> GetFunc<T, U>(string propertyName) where T : XBase
         {
-            // Two-level locking: the outer lock only guards adding a type's dictionary, and the
-            // inner lock guards that type's entries. Work on different types does not block each
+            // Two-level locking: the outer lock guards adding and reading a type's dictionary, and
+            // the inner lock guards that type's entries. Work on different types does not block each
             // other. Each getter is created once per type and property name.
             var type = typeof(T);
+            Dictionary<string, FuncContainerBase> funcs;
             lock (GetterFuncCache)
             {
                 if (!GetterFuncCache.ContainsKey(type))
                 {
                     GetterFuncCache.Add(type, new Dictionary<string, FuncContainerBase>());
                 }
+                funcs = GetterFuncCache[type];
             }
-            lock (GetterFuncCache[type])
+            lock (funcs)
             {
-                if (!GetterFuncCache[type].ContainsKey(propertyName))
+                if (!funcs.ContainsKey(propertyName))
                 {
                     FuncContainer<T, U> container = new FuncContainer<T, U>();
                     container.Func = CreateReusableFunc<T, U>(propertyName);
-                    GetterFuncCache[type].Add(propertyName, container);
+                    funcs.Add(propertyName, container);
                 }
+                // The cached container is cast back to the requested types, so a property must always
+                // be requested with the same U.
+                return (FuncContainer<T, U>)funcs[propertyName];
             }
-            // The cached container is cast back to the requested types, so a property must always
-            // be requested with the same U.
-            return (FuncContainer<T, U>)GetterFuncCache[type][propertyName];
 
         }
 
@@ -2768,23 +2777,25 @@ namespace Garrora.Data.X
             // Same two-level locking as GetFunc. A property must always be requested with the same
             // U.
             var type = typeof(T);
+            Dictionary<string, ActionContainerBase> actions;
             lock (SetterActionsCache)
             {
                 if (!SetterActionsCache.ContainsKey(type))
                 {
                     SetterActionsCache.Add(type, new Dictionary<string, ActionContainerBase>());
                 }
+                actions = SetterActionsCache[type];
             }
-            lock (SetterActionsCache[type])
+            lock (actions)
             {
-                if (!SetterActionsCache[type].ContainsKey(propertyName))
+                if (!actions.ContainsKey(propertyName))
                 {
                     var container = new ActionContainer<T, U>();
                     container.Action = XBase.CreateReusableAction<T, U>(propertyName);
-                    SetterActionsCache[type].Add(propertyName, container);
+                    actions.Add(propertyName, container);
                 }
+                return (ActionContainer<T, U>)actions[propertyName];
             }
-            return (ActionContainer<T, U>)SetterActionsCache[type][propertyName];
         }
 
 
@@ -3708,6 +3719,7 @@ namespace Garrora.Data.X
         private class HashTableAdder<T> : ItemAdderBase<T> where T : XBase, new()
         {
             private PropertyInfo keyPropInfo;
+            private HashSet<int> addedIDs = new HashSet<int>();
 
             public Hashtable HashTable { get; set; }
 
@@ -3725,6 +3737,7 @@ namespace Garrora.Data.X
 
             public override void AddItem(T item)
             {
+                addedIDs.Add(item.ID);
                 if (keyPropInfo == null)
                 {
                     HashTable.Add(item.ID, item);
@@ -3737,12 +3750,13 @@ namespace Garrora.Data.X
 
             public override bool Contains(object key)
             {
-                return HashTable.ContainsKey(key);
+                return addedIDs.Contains((int)key);
             }
 
             public override void Abort()
             {
                 HashTable.Clear();
+                addedIDs.Clear();
             }
         }
 
