@@ -80,12 +80,13 @@ namespace Garrora.Data.X
         }
 
         // Walks the other list instead of its dictionary so appended items keep that list's order.
-        // Their IndexInList values are not updated here.
+        // Their IndexInList values are renumbered afterwards to match this list.
         foreach (T item in bindingList.List)
         {
           if(exisitingIDs.Contains(item.ID))
             _list.Add(item);
         }
+        Reindex();
 
         foreach (string requiredProperty in bindingList._requiredProperties)
         {
@@ -314,8 +315,8 @@ namespace Garrora.Data.X
 
     bool IBindingList.AllowRemove
     {
-      // AllowRemove is true, yet the object-typed Remove and RemoveAt throw.
-      get { return true; }
+      // AllowRemove is false, since the object-typed Remove and RemoveAt throw.
+      get { return false; }
     }
 
     bool IBindingList.SupportsChangeNotification
