@@ -399,6 +399,16 @@ namespace Garrora.Data.X
                             this.CompanyID = (int)XBase.XAssignValue(this.CompanyID, dr[fieldItem.Ordinal]);
                         }
                         break;
+                    case "PrintTemplateTitle":
+                        {
+                            this.PrintTemplateTitle = (string)XBase.XAssignValue(this.PrintTemplateTitle, dr[fieldItem.Ordinal]);
+                        }
+                        break;
+                    case "CommunicationTemplateTitle":
+                        {
+                            this.CommunicationTemplateTitle = (string)XBase.XAssignValue(this.CommunicationTemplateTitle, dr[fieldItem.Ordinal]);
+                        }
+                        break;
                     default:
                         {
                         }
