@@ -98,7 +98,7 @@ namespace Garrora.Data.X
                     return ContactSyncs.OrderBy((c) =>
                     {
                         return c.ID;
-                    }).First();
+                    }).FirstOrDefault();
                 }
 
                 return null;
