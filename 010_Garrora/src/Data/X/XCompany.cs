@@ -501,12 +501,7 @@ namespace Garrora.Data.X
 		[XField("GeneralVATCode")] public int GeneralVATCode { get; private set; }
 		[XField("MaterialsVATCode")] public int MaterialsVATCode { get; private set; }
 		[XField("LabourVATCode")] public int LabourVATCode { get; private set; }
-		/// <summary>
-		/// The column name in the attribute is "MiscVATCoder", while LoadDataSpecific matches
-		/// "MiscVATCode". A value is only assigned when the reader's field name equals
-		/// "MiscVATCode".
-		/// </summary>
-		[XField("MiscVATCoder")] public int MiscVATCode {get; private set;}
+		[XField("MiscVATCode")] public int MiscVATCode {get; private set;}
 		[XField("CarriageVATCode")] public int CarriageVATCode {get; private set;}
 		[XField("CalloutVATCode")] public int CalloutVATCode {get; private set;}
 
