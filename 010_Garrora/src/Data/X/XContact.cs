@@ -201,10 +201,10 @@ namespace Garrora.Data.X
                 return value;
             }
 
-            // If either user-specific cache is absent, privileges can't be checked, so the value
-            // is masked rather than shown. This holds even for contacts who aren't staff.
+            // If the privilege cache or the staff cache is absent, privileges can't be checked, so
+            // the value is masked rather than shown. This holds even for contacts who aren't staff.
             if (TContext.Current.ConnectionSpecificData.XObjectCache_UserSpecific.ContainsKey("TPrivilege_EffectivePrivsThisUser") == false ||
-                TContext.Current.ConnectionSpecificData.XObjectCache_UserSpecific.ContainsKey("TContact_STAFF") == false)
+                TContext.Current.ConnectionSpecificData.XObjectCache_ConnectionSpecific.ContainsKey("TContact_STAFF") == false)
             {
                 return "<private>";
             }
