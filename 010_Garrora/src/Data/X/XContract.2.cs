@@ -674,12 +674,12 @@ namespace Garrora.Data.X
             get
             {
                 // Merges the three linker lists in the order InvoiceLinkers, 1, 2. The result is
-                // null whenever InvoiceLinkers is null, whatever the other two hold. Duplicates
+                // null only when all three lists are null. Duplicates
                 // are kept; the consumers above remove them.
                 if (this.EffectiveInvoiceLinkers_CACHED == false)
                 {
                     this._EffectiveInvoiceLinkers = null;
-                    if(this.InvoiceLinkers != null)
+                    if(this.InvoiceLinkers != null || this.InvoiceLinkers1 != null || this.InvoiceLinkers2 != null)
                     {
                         this._EffectiveInvoiceLinkers = new List<XVInvoiceLinker>();
                         if (this.InvoiceLinkers != null)
