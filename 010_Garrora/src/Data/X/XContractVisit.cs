@@ -1087,7 +1087,7 @@ namespace Garrora.Data.X
                                 if (this.EffectiveJobLinkers[i].JobTotal != null)
                                 {
                                     int jobID = this.EffectiveJobLinkers[i].JobID;
-                                    string customValueName = "JobTotalNettCostNativeCurrency";
+                                    string customValueName = "JobTotalNettNativeCurrency";
 
                                     if (!this.CustomValueRegistered(customValueName, typeof(XJob), jobID))
                                     {
