@@ -1183,11 +1183,11 @@ namespace Garrora.Data.X
             }
         }
         /// <summary>
-        /// The dependency names the invoice contact telephone number while the getter reads the
-        /// main contact number, so the loaded column and the value read are different fields.
+        /// The dependency names the main contact telephone number, the same field the getter
+        /// reads.
         /// </summary>
         [GarroraReportOptions(true, true, "Customer Main Contact Tel No")]
-        [XPropertyDependency("Company", new string[] { "InvoiceContactTelephoneNumber" })]
+        [XPropertyDependency("Company", new string[] { "MainContactTelephoneNumber" })]
         [XGroupable]
         public string CompanyMainContactTelephoneNumber
         {
