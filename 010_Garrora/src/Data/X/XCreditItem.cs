@@ -117,7 +117,7 @@ namespace Garrora.Data.X
         #region SellEachPriceFormatted
         [GarroraReportOptions(true, false, "Price Each", GarroraReportOptions.eDisplayFormat.None, GarroraReportOptions.eSummaryType.None, GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Right)]
         [XPropertyDependency("Credit", new string[] { "Currency" })]
-        [XPropertyDependency("this", new string[] { "SellPriceEach" })]
+        [XPropertyDependency("this", new string[] { "SellEachPrice" })]
         public string SellEachPriceFormatted { get { return Credit != null && Credit.Currency != null ? SellEachPrice.ToString(Credit.Currency.DisplayFormat) : SellEachPrice.ToString(); } }
         #endregion
         #region SellEachPrice
