@@ -1570,7 +1570,7 @@ namespace Garrora.Data.X
         /// This is the nett total less carriage when commissioned, and 0 otherwise. For example,
         /// nett 500 with carriage 20 gives 480. The result is in the invoice's currency.
         /// </summary>
-        [XPropertyDependency("this", new string[] { "Commissioned", "Carriage" })]
+        [XPropertyDependency("this", new string[] { "Commissioned", "Carriage", "TotalNettStored" })]
         public decimal TotalSubjectToCommission
         {
             get
@@ -2057,7 +2057,7 @@ namespace Garrora.Data.X
         {
             get
             {
-                if (EffectiveCreditLinkers != null)
+                if (EffectiveCreditLinkers != null && EffectiveCreditLinkers.Count > 0)
                 {
                     // A credit with no date counts as DateTime.MinValue. If no linked credit has a
                     // date, the result is MinValue rather than null.
