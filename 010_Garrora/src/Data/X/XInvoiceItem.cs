@@ -55,7 +55,7 @@ namespace Garrora.Data.X
         [XGroupable]
         public string PartReference { get; private set; }
 
-        [XPropertyDependency("this", "Quantity", "Price", "Markup", "ItemGroupQty")]
+        [XPropertyDependency("this", "Quantity", "UnitOfSale", "Price", "Markup", "ItemGroupQty")]
         public decimal Total
         {
             get
@@ -101,7 +101,7 @@ namespace Garrora.Data.X
         [GarroraReportOptions(true, false, "Price Each", GarroraReportOptions.eDisplayFormat.None, GarroraReportOptions.eSummaryType.None,
             GarroraReportOptions.eUsage.ListsAndReports, GarroraReportOptions.eAlignment.Right)]
         [XPropertyDependency("Invoice", "Currency")]
-        [XPropertyDependency("this", "SellPriceEach")]
+        [XPropertyDependency("this", "SellEachPrice")]
         public string SellEachPriceFormatted
         {
             get
