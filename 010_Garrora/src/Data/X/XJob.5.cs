@@ -642,10 +642,10 @@ namespace Garrora.Data.X
                             {
                                 if (quoteTotalMax != null)
                                 {
-                                    // A date equal to or later than the one already kept is
-                                    // skipped, so the loop ends holding the earliest quote date.
-                                    // For example, dates of the 5th, 2nd and 9th leave the 2nd.
-                                    if (quoteLinker.QuoteDate.Value >= quoteTotalMax.Value)
+                                    // A date equal to or earlier than the one already kept is
+                                    // skipped, so the loop ends holding the latest quote date.
+                                    // For example, dates of the 5th, 2nd and 9th leave the 9th.
+                                    if (quoteLinker.QuoteDate.Value <= quoteTotalMax.Value)
                                     {
                                         continue;
                                     }
