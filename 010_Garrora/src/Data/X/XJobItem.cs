@@ -133,8 +133,8 @@ namespace Garrora.Data.X
 				// Notes_Sorted by reference, so the notes are sorted at most once between them.
 				if (JobDescription_PlainText_CACHED == false)
 				{
-					// This reads Job directly, with no null check of its own.
-					_JobDescription_PlainText = XBase.BuildNote(Notes, Job.UseTimestampOnNotesAndDescription, "WorkToBeDone", ref Notes_Sorted);
+					// Without a loaded job the text is left empty.
+					_JobDescription_PlainText = Job == null ? "" : XBase.BuildNote(Notes, Job.UseTimestampOnNotesAndDescription, "WorkToBeDone", ref Notes_Sorted);
 					JobDescription_PlainText_CACHED = true;
 				}
 				return _JobDescription_PlainText;
@@ -152,7 +152,7 @@ namespace Garrora.Data.X
 			{
 				if (JobActualWorkDone_PlainText_CACHED == false)
 				{
-					_JobActualWorkDone_PlainText = XBase.BuildNote(Notes, Job.UseTimestampOnNotesAndDescription, "ActualWorkDone", ref Notes_Sorted);
+					_JobActualWorkDone_PlainText = Job == null ? "" : XBase.BuildNote(Notes, Job.UseTimestampOnNotesAndDescription, "ActualWorkDone", ref Notes_Sorted);
 					JobActualWorkDone_PlainText_CACHED = true;
 				}
 				return _JobActualWorkDone_PlainText;
@@ -170,7 +170,7 @@ namespace Garrora.Data.X
 			{
 				if (JobNotes_PlainText_CACHED == false)
 				{
-					_JobNotes_PlainText = XBase.BuildNote(Notes, Job.UseTimestampOnNotesAndDescription, "Notes", ref Notes_Sorted);
+					_JobNotes_PlainText = Job == null ? "" : XBase.BuildNote(Notes, Job.UseTimestampOnNotesAndDescription, "Notes", ref Notes_Sorted);
 					JobNotes_PlainText_CACHED = true;
 				}
 				return _JobNotes_PlainText;
