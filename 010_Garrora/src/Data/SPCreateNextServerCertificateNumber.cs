@@ -86,7 +86,7 @@ END
 
             StringBuilder strExec = new StringBuilder();
 
-            strExec.Append("exec {0} ");
+            strExec.Append("exec " + DatabaseTableName + " ");
             strExec.Append(String.Format("@AccountNumber='{0}',", Quote(numberObject.AccountNumber)));
             strExec.Append(String.Format("@ClikCompanyID={0},", numberObject.GarroraCompanyID));
             strExec.Append(String.Format("@SoapOrderID={0},", numberObject.SoapOrderID));
@@ -95,7 +95,7 @@ END
             strExec.Append(String.Format("@ItemCode='{0}',", Quote(numberObject.ItemCode)));
             strExec.Append(String.Format("@SchemaGUID='{0}'", Quote(numberObject.SchemaGUID)));
 
-            Int32? outVal = Sql.ExecuteGetFirstValue(String.Format(strExec.ToString(), DatabaseTableName));
+            Int32? outVal = Sql.ExecuteGetFirstValue(strExec.ToString());
             if (outVal != null && outVal.HasValue)
             {
                 return outVal.Value;
