@@ -56,13 +56,13 @@ namespace Garrora.Data
 
             StringBuilder strExec = new StringBuilder();
 
-            strExec.Append("exec {0} ");
+            strExec.Append("exec " + DatabaseTableName + " ");
             strExec.Append(String.Format("@SchemaGuid='{0}',", schemaGuid?.Replace("'", "''")));
             strExec.Append(String.Format("@GarroraCompanyID={0},", garroraID));
             strExec.Append(String.Format("@AccountNumber='{0}'", accountNo?.Replace("'", "''")));
             
             // A null result means no free number was claimed.
-            Int32? outVal =  Sql.ExecuteGetFirstValue(String.Format(strExec.ToString(), DatabaseTableName));
+            Int32? outVal =  Sql.ExecuteGetFirstValue(strExec.ToString());
           
             return outVal;
         }
