@@ -490,10 +490,10 @@ namespace Garrora.Data {
 					}
 
 					builder.AddValue("Total", total + tax);
-					builder.AddValue("TaxAmount", tax);
-					// Only the not-rounded tax amount goes through Rounding.Round to 2 places.
-					// TaxAmount stays as the raw float.
-					builder.AddValue("TaxAmountNotRounded", Garrora.Utilities.Rounding.Round((decimal)tax, 2));
+					builder.AddValue("TaxAmount", Garrora.Utilities.Rounding.Round((decimal)tax, 2));
+					// Only TaxAmount goes through Rounding.Round to 2 places.
+					// TaxAmountNotRounded stays as the raw float.
+					builder.AddValue("TaxAmountNotRounded", tax);
 					builder.AddValue("CostFromPOItem", false);
 					builder.AddValue("SOID", v4SOId);
 					builder.AddValue("ItemDate", soDate);
