@@ -556,11 +556,11 @@ namespace Garrora.Data
 								// Tax is worked out on the cost total. For example, a cost total
 								// of 50 at 20% gives 10.
 								decimal taxAmt = costTotal * (taxRate / 100);
-								quoteItem.AddValue("TaxAmount", taxAmt);
-								jobCostingItem.AddValue("TaxAmount", taxAmt);
+								quoteItem.AddValue("TaxAmount", Garrora.Utilities.Rounding.Round(taxAmt, 2));
+								jobCostingItem.AddValue("TaxAmount", Garrora.Utilities.Rounding.Round(taxAmt, 2));
 
-								quoteItem.AddValue("TaxAmountNotRounded", Garrora.Utilities.Rounding.Round(taxAmt, 2));
-								jobCostingItem.AddValue("TaxAmountNotRounded", Garrora.Utilities.Rounding.Round(taxAmt, 2));
+								quoteItem.AddValue("TaxAmountNotRounded", taxAmt);
+								jobCostingItem.AddValue("TaxAmountNotRounded", taxAmt);
 							}
 						}
 					}
@@ -965,8 +965,8 @@ namespace Garrora.Data
 					}
 
 					oBuilder.AddValue("Total", total);
-					oBuilder.AddValue("TaxAmount", taxAmount);
-					oBuilder.AddValue("TaxAmountNotRounded", Garrora.Utilities.Rounding.Round((decimal)taxAmount, 2));
+					oBuilder.AddValue("TaxAmount", Garrora.Utilities.Rounding.Round((decimal)taxAmount, 2));
+					oBuilder.AddValue("TaxAmountNotRounded", taxAmount);
 
 					oBuilder.AddValue("PurchaseOrderID", v4PurchaseOrderID);
 
