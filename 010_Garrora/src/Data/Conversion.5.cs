@@ -469,10 +469,10 @@ namespace Garrora.Data
                     }
                     xTotal = xQty * xNettPriceEa;
                     xBuilder.AddValue("Total", xTotal + xTaxValue);
-                    xBuilder.AddValue("TaxAmount", xTaxValue);
-                    // TaxAmount is unrounded, and the field named NotRounded receives the value
-                    // rounded to 2 places.
-                    xBuilder.AddValue("TaxAmountNotRounded", Garrora.Utilities.Rounding.Round((decimal)xTaxValue,2));
+                    xBuilder.AddValue("TaxAmount", Garrora.Utilities.Rounding.Round((decimal)xTaxValue,2));
+                    // TaxAmount is rounded to 2 places, and the field named NotRounded receives the
+                    // unrounded value.
+                    xBuilder.AddValue("TaxAmountNotRounded", xTaxValue);
 
                     xBuilder.AddValue("CostFromPOItem", false);
                     xBuilder.AddValue("InvoiceID", xv4InvoiceId);
