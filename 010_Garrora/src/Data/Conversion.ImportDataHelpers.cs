@@ -106,11 +106,11 @@ namespace Garrora.Data
 
 
                     j.AddValue("Total", total);
-                    j.AddValue("TaxAmount", taxamount);
-                    // The unrounded column takes the value rounded to two places, while TaxAmount
-                    // keeps full precision. Example: 1.005 is stored as 1.005 in TaxAmount and as
-                    // the rounded value here.
-                    j.AddValue("TaxAmountNotRounded", Garrora.Utilities.Rounding.Round(taxamount, 2));
+                    j.AddValue("TaxAmount", Garrora.Utilities.Rounding.Round(taxamount, 2));
+                    // TaxAmount takes the value rounded to two places, while the unrounded column
+                    // keeps full precision. Example: 1.005 is stored as 1.005 here and as the
+                    // rounded value in TaxAmount.
+                    j.AddValue("TaxAmountNotRounded", taxamount);
                     j.AddValue("CostFromPOItem", false);
                     j.AddColumn("PartReference", "PartRef");
                     j.AddColumn("Description_PlainText", "Description");
