@@ -40,6 +40,14 @@ namespace Garrora.Tests
             Assert.Equal("07700 900002", address.Mobile);
             Assert.Equal("office@kettle.example", address.EmailAddress);
 
+            // A site saved on its own with the company's ID is stored against the company.
+            TAddress site = new TAddress();
+            site.Add();
+            site.CompanyID = company.ID;
+            site.Line1 = "2 Kettle Yard";
+            site.Update();
+            Assert.Contains(new TCompany(company.ID, TBase.eReadOptions.Active).Addresses, o => o.ID == site.ID);
+
             read.Delete();
             Assert.DoesNotContain(TCompany.GetList(), o => o.ID == company.ID);
         }
