@@ -29,5 +29,27 @@ namespace Garrora.Tests
             Assert.DoesNotContain(TCylinder.GetList(), o => o.SerialNumber == serial);
             Assert.DoesNotContain(FGasUtils.GetTransferDestinationCylinders(null, null, null), o => o.SerialNumber == serial);
         }
+
+        [Fact]
+        public void ACylinderMovedToASiteGetsOneHistoryRow()
+        {
+            TCompany company = new TCompany();
+            company.Add();
+            company.CompanyName = "Cylinder Site " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            company.Customer = true;
+            company.Update();
+
+            TCylinder cylinder = new TCylinder();
+            cylinder.Add();
+            cylinder.SerialNumber = "CYL-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            cylinder.CapacityKG = 9.5m;
+            cylinder.CylinderType = TCylinder.eCylinderType.New;
+            cylinder.SiteGroupingID = company.Addresses[0].Grouping;
+            cylinder.Update();
+            // A later save with the cylinder still on the same site writes no further row.
+            cylinder.CapacityKG = 12m;
+            cylinder.Update();
+            Assert.Single(TCylinderHistory.GetList(cylinder.ID));
+        }
     }
 }
