@@ -238,11 +238,12 @@ namespace Garrora.Data
         }
 
         /// <summary>
-        /// Only the Allocations cache is reset; RefrigerentTransactions keeps its cached list.
+        /// Resets the Allocations and RefrigerentTransactions caches.
         /// </summary>
         public void ClearTransactionCacheFlag()
         {
             this.Allocations_CACHED = false;
+            this.RefrigerentAllocations_CACHED = false;
         }
 
         /// <summary>
