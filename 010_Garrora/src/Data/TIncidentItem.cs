@@ -2281,7 +2281,7 @@ namespace Garrora.Data {
         #region SaveLoad
         /// <summary>
         /// Returns the highest item number among rows that are not deleted or archived, plus one.
-        /// Example: a maximum of 41 gives 42. No rows, or any query failure, gives 1.
+        /// Example: a maximum of 41 gives 42. No rows gives 1; any query failure is passed on.
         /// </summary>
         public int GetNextIncidentNumber() {
             try {
@@ -2294,7 +2294,7 @@ namespace Garrora.Data {
                     return 1;
                 }
             } catch {
-                return 1;
+                throw;
             }
         }
 
@@ -3157,7 +3157,8 @@ namespace Garrora.Data {
                     }
                 }
                 // The loop runs until DoUpdate returns a non-zero ID. On a key violation the
-                // number is replaced with a fresh maximum plus one and the write is tried again.
+                // number is replaced with a fresh maximum plus one, or the failed number plus one
+                // if that is higher, and the write is tried again.
                 // Example: if 41 was taken by a concurrent save, the retry asks again and may use
                 // 42.
                 do {
@@ -3222,7 +3223,7 @@ namespace Garrora.Data {
                         _ID = DoUpdate(data, ref versionNumber, isDraft);
                     } catch (GarroraKeyViolation) {
                         string oldKey = IncidentNo.ToString();
-                        IncidentNo = GetNextIncidentNumber();
+                        IncidentNo = Math.Max(GetNextIncidentNumber(), IncidentNo + 1);
                         TDebug.Write("Non-unique IncidentNumber Exception");
                         TDebug.Write("   IncidentNumber was: [" + oldKey + "], trying [" + IncidentNo.ToString() + "].");
                     }
