@@ -566,11 +566,11 @@ namespace Garrora.Data
         {
             get
             {
-                // The highest ID is treated as the most recently added entry. First() throws when
+                // The highest ID is treated as the most recently added entry. Returns null when
                 // the job has no live planning entries.
                 return (from m in this.EngineerPlanningsEntries
                         orderby m.ID descending
-                        select m).Take(1).First();
+                        select m).Take(1).FirstOrDefault();
             }
         }
 
