@@ -975,7 +975,11 @@ namespace Garrora.Data
       {
          string path, processArguments = "";
          if (FileStoredInDatabase)
+         {
+            if (Data == null)
+               _ = Data_Lazy;
             path = WriteFile();
+         }
          else if (IsFolder)
             path = FileLocation;
          else if (FileLocation.ToLower().StartsWith("http"))
