@@ -51,5 +51,23 @@ namespace Garrora.Tests
             cylinder.Update();
             Assert.Single(TCylinderHistory.GetList(cylinder.ID));
         }
+
+        [Fact]
+        public void SavingALogSetsItsEquipmentsActualCharge()
+        {
+            TEquipment equipment = new TEquipment();
+            equipment.Add();
+            equipment.Description = "Chiller";
+            equipment.InitialSystemCharge = 10m;
+            equipment.Update();
+            TFGas log = new TFGas();
+            log.Add();
+            log.EquipID = equipment.ID;
+            log.Date = DateTime.Today;
+            log.RefrigerantAdded = 2m;
+            log.Update();
+
+            Assert.Equal(12m, new TEquipment(equipment.ID, TBase.eReadOptions.Archived).ActualCharge);
+        }
     }
 }
