@@ -68,6 +68,12 @@ namespace Garrora.Tests
             log.Update();
 
             Assert.Equal(12m, new TEquipment(equipment.ID, TBase.eReadOptions.Archived).ActualCharge);
+            // A new, unsaved log counts its own removal on top of the saved ones.
+            TFGas next = new TFGas();
+            next.Add();
+            next.EquipID = equipment.ID;
+            next.RefrigerantRemoved = 1m;
+            Assert.Equal(11m, next.NewCharge);
         }
     }
 }
