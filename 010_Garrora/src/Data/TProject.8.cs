@@ -852,6 +852,7 @@ namespace Garrora.Data
                 {
                     // Copy the address and link to a separate record.
                     TAddress delAddress = new TAddress();
+                    delAddress.Add_WithoutSiteRef(true);
                     delAddress.Description = this.LocationAddress.Description;
                     delAddress.Line1 = this.LocationAddress.Line1;
                     delAddress.Line2 = this.LocationAddress.Line2;
@@ -861,6 +862,7 @@ namespace Garrora.Data
                     delAddress.County = this.LocationAddress.County;
                     delAddress.CountryCode = this.LocationAddress.CountryCode;
                     delAddress.Notes = this.LocationAddress.Notes;
+                    delAddress.Update();
 
                     invoice.DeliveryAddressID = delAddress.ID;
                 }
