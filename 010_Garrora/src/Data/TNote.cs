@@ -417,7 +417,7 @@ namespace Garrora.Data
             // fall back to the record-level note rules.
             if (!powerNote.HasNotes)
             {
-                int noteId = TNote.GetID(b.ID, b._databaseTableName, noteType);
+                int noteId = TNote.GetID(b._databaseTableName == TAddress.DatabaseTableName ? b.Grouping : b.ID, b._databaseTableName, noteType);
                 if (noteId > 0)
                 {
                     // AnyButDraft, unlike the HTML lookups, skips draft versions here.
@@ -663,7 +663,7 @@ namespace Garrora.Data
             else
                 sqlText = "select * from {0} where foreignID = {1} and foreigntable = '{2}' and PropertyName = '{3}' {!dad}";
 
-            sqlText = Sql.Format(sqlText, TNote.DatabaseTableName, baseObject.ID, baseObject._databaseTableName, Property);
+            sqlText = Sql.Format(sqlText, TNote.DatabaseTableName, baseObject is TAddress ? baseObject.Grouping : baseObject.ID, baseObject._databaseTableName, Property);
             return TNote.GetListSQL(sqlText);
         }
 
