@@ -1909,8 +1909,8 @@ namespace Garrora.Data
 		/// <summary>
 		/// Builds the one-line QBO posting from the first analysis result. The tax code is the
 		/// single code shared by all lines and carriage if there is one, else the company's general
-		/// VAT code, else the system general code. Any line with no tax code, or carriage without a
-		/// tax code, throws here.
+		/// VAT code, else the system general code. Any line with no tax code throws here; carriage
+		/// without a tax code adds no code.
 		/// </summary>
 		private InvoiceItem _AsQBOAccountingPI_SingleItem(IAccountsProvider provider, IInvoice inv, List<TTaxCode> taxCodes)
 		{
@@ -1947,7 +1947,7 @@ namespace Garrora.Data
 					taxCodes_used.Add(ii.TaxCode.Code);
 				}
 			}
-			if (Carriage > decimal.Zero && !taxCodes_used.Contains(CarriageTaxCode.Code))
+			if (Carriage > decimal.Zero && CarriageTaxCode != null && !taxCodes_used.Contains(CarriageTaxCode.Code))
 			{
 				taxCodes_used.Add(CarriageTaxCode.Code);
 			}
