@@ -2909,7 +2909,7 @@ namespace Garrora.Data
         public static List<Data.TReminder> GetMyDueReminders_IncSnoozedDismissed(int? userid, eReminderSource source, int foreignID2)
         {
             string qs = "select * from {0} ";
-            qs = qs + "where ForeignID2 = " + foreignID2.ToString();
+            qs = qs + "where ForeignID2 = " + foreignID2.ToString() + " ";
             if (userid != null)
             {
                 qs = qs + "and userid = {1} ";
@@ -2944,7 +2944,7 @@ namespace Garrora.Data
             qs = qs + "where userid = {1} ";
             if (foreignID2 != null)
             {
-                qs = qs + "and ForeignID2 = " + foreignID2.ToString();
+                qs = qs + "and ForeignID2 = " + foreignID2.ToString() + " ";
             }
             qs = qs + "and ReminderSource = '" + source.ToString() + "' ";
             qs = qs + "and Dismissed = {false} ";
