@@ -318,12 +318,12 @@ namespace Garrora.Data
             return rtn;
         }
         /// <summary>
-        /// This writes the field directly, so it skips the change checks and does not mark the
-        /// object as changed for saving.
+        /// This writes through the WorkDays_DaysOfWeek property, so the change marks the object as
+        /// changed for saving.
         /// </summary>
         public void SetWorkDays(List<DayOfWeek> days)
         {
-            _WorkDays_DaysOfWeek = _SetWorkDays(days);
+            WorkDays_DaysOfWeek = _SetWorkDays(days);
         }
         public List<DayOfWeek> GetWorkDays()
         {
