@@ -753,8 +753,8 @@ namespace Garrora.Data
             }
             catch
             {
-                // Any query failure falls back to 0, so the method returns 1.
-                rt = 0;
+                // A query failure is passed on rather than restarting the numbers at 1.
+                throw;
             }
 
             // The next number is the maximum plus one. The number is not reserved, so two
