@@ -25,7 +25,7 @@ namespace Garrora.Data.X.ResultCaching
         public static List<T> GetList<T>(string guid, List<string> requiredProperties, Garrora.Search.TSearchCriteriaGroup searchGroup, string altSQL = "") where T : XBase, new()
         {
             // NOTE: No need to lock the Cache during this method because DoMaintenance()
-            // aggregates those entries for us, before we lock the Cache during the remove operation.
+            // locks the Cache itself while it aggregates and removes those entries.
             if (MaintenanceNeeded)
             {
                 DoMaintenance();
@@ -118,8 +118,12 @@ namespace Garrora.Data.X.ResultCaching
 
         private static void DoMaintenance()
         {
-            // Expired keys are collected before the lock and then removed inside it.
-            List<string> expiredGuids = Cache.Values.ToList().FindAll(delegate (XCachedResultBase o) { return o.Expiry < DateTime.Now; }).ConvertAll(delegate (XCachedResultBase o) { return o.Guid; });
+            // Expired keys are collected under the lock and then removed inside it.
+            List<string> expiredGuids;
+            lock (Cache)
+            {
+                expiredGuids = Cache.Values.ToList().FindAll(delegate (XCachedResultBase o) { return o.Expiry < DateTime.Now; }).ConvertAll(delegate (XCachedResultBase o) { return o.Guid; });
+            }
             if (expiredGuids.Count > 0)
             {
                 lock (Cache)
