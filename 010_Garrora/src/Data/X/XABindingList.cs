@@ -372,12 +372,12 @@ namespace Garrora.Data.X
         }
 
         /// <summary>
-        /// Removal is advertised to IBindingList consumers even though AllowEdit and AllowNew are
-        /// false.
+        /// Removal is not advertised, like AllowEdit and AllowNew, since the object-typed Remove
+        /// and RemoveAt throw.
         /// </summary>
         bool IBindingList.AllowRemove
         {
-            get { return true; }
+            get { return false; }
         }
 
         bool IBindingList.SupportsChangeNotification
