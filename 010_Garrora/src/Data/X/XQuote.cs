@@ -320,7 +320,7 @@ namespace Garrora.Data.X
             }
         }
 
-        [XPropertyDependency("Company", "InvoiceContactTelephoneNumber")]
+        [XPropertyDependency("Company", "MainContactTelephoneNumber")]
         [GarroraReportOptions(true, true, "Customer Main Contact Tel No")]
         [XGroupable]
         public string CompanyMainContactTelephoneNumber
