@@ -66,7 +66,7 @@ namespace Garrora.Data.X
         public string PartReference { get; private set; }
         #endregion
         #region Total
-        [XPropertyDependency("this", new string[] { "Quantity", "Price", "Markup", "ItemGroupQty" })]
+        [XPropertyDependency("this", new string[] { "Quantity", "UnitOfSale", "Price", "Markup", "ItemGroupQty" })]
         public decimal Total
         {
             get
