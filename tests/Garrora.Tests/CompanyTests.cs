@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Garrora.Data;
 using Garrora.Data.Views;
+using Garrora.Data.X;
 using Xunit;
 
 namespace Garrora.Tests
@@ -50,6 +52,18 @@ namespace Garrora.Tests
 
             read.Delete();
             Assert.DoesNotContain(TCompany.GetList(), o => o.ID == company.ID);
+        }
+
+        [Fact]
+        public void CustomerMiscVATCodeIsReadForReports()
+        {
+            TCompany company = new TCompany();
+            company.Add();
+            company.CompanyName = "Misc VAT " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            company.MiscVATCode = 7;
+            company.Update();
+
+            Assert.Equal(7, XBase.GetItem<XCompany>(new List<string> { "MiscVATCode" }, company.ID).MiscVATCode);
         }
     }
 }
