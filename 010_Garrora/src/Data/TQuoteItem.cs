@@ -1692,6 +1692,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _TravelAtWorkRates, value))
                 {
                     _TravelAtWorkRates = value;
+                    RecalcTax();
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
             }
