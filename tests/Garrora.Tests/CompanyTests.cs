@@ -24,6 +24,7 @@ namespace Garrora.Tests
             company.Customer = true;
             company.Addresses[0].EmailAddress = "office@kettle.example";
             company.Addresses[0].Mobile = "07700 900001";
+            company.MiscVATCode = 7;
             company.Update();
             Assert.True(company.ID > 0);
             Assert.Contains(VCompany.VCompanyCache_Customer_NameOnly, o => o.ID == company.ID);
@@ -31,6 +32,7 @@ namespace Garrora.Tests
             TCompany read = new TCompany(company.ID, TBase.eReadOptions.Active);
             Assert.Equal(name, read.CompanyName);
             Assert.True(read.Customer);
+            Assert.Equal(7, XBase.GetItem<XCompany>(new List<string> { "MiscVATCode" }, company.ID).MiscVATCode);
 
             read.CompanyName = name + " Ltd";
             read.Addresses[0].Mobile = "07700 900002";
@@ -52,18 +54,6 @@ namespace Garrora.Tests
 
             read.Delete();
             Assert.DoesNotContain(TCompany.GetList(), o => o.ID == company.ID);
-        }
-
-        [Fact]
-        public void CustomerMiscVATCodeIsReadForReports()
-        {
-            TCompany company = new TCompany();
-            company.Add();
-            company.CompanyName = "Misc VAT " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            company.MiscVATCode = 7;
-            company.Update();
-
-            Assert.Equal(7, XBase.GetItem<XCompany>(new List<string> { "MiscVATCode" }, company.ID).MiscVATCode);
         }
     }
 }

@@ -25,31 +25,20 @@ namespace Garrora.Tests
             cylinder.Update();
 
             Assert.Contains(TCylinder.GetList(), o => o.SerialNumber == serial && o.CapacityKG == 9.5m);
-            cylinder.Delete();
-            Assert.DoesNotContain(TCylinder.GetList(), o => o.SerialNumber == serial);
-            Assert.DoesNotContain(FGasUtils.GetTransferDestinationCylinders(null, null, null), o => o.SerialNumber == serial);
-        }
-
-        [Fact]
-        public void ACylinderMovedToASiteGetsOneHistoryRow()
-        {
+            // Moved to a site and saved twice there, the cylinder has one history row.
             TCompany company = new TCompany();
             company.Add();
-            company.CompanyName = "Cylinder Site " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            company.CompanyName = "Cylinder Site " + serial;
             company.Customer = true;
             company.Update();
-
-            TCylinder cylinder = new TCylinder();
-            cylinder.Add();
-            cylinder.SerialNumber = "CYL-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            cylinder.CapacityKG = 9.5m;
-            cylinder.CylinderType = TCylinder.eCylinderType.New;
             cylinder.SiteGroupingID = company.Addresses[0].Grouping;
             cylinder.Update();
-            // A later save with the cylinder still on the same site writes no further row.
             cylinder.CapacityKG = 12m;
             cylinder.Update();
             Assert.Single(TCylinderHistory.GetList(cylinder.ID));
+            cylinder.Delete();
+            Assert.DoesNotContain(TCylinder.GetList(), o => o.SerialNumber == serial);
+            Assert.DoesNotContain(FGasUtils.GetTransferDestinationCylinders(null, null, null), o => o.SerialNumber == serial);
         }
 
         [Fact]
