@@ -1846,6 +1846,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _v3InvoiceAddress, value))
                 {
                     _v3InvoiceAddress = value;
+                    v3InvoiceAddressObject_CACHED = false;
                     afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
                 }
             }
@@ -1861,6 +1862,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _v3DeliveryAddress, value))
                 {
                     _v3DeliveryAddress = value;
+                    v3DeliveryAddressObject_CACHED = false;
                     afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
                 }
             }
