@@ -38,12 +38,12 @@ namespace Garrora.Data
 		public String v3InvoiceAddress
 		{
 			get { return this._v3InvoiceAddress; }
-			set { if (this.propertyChangeChecks(_v3InvoiceAddress, value)) { _v3InvoiceAddress = value; afterPropertyChanged(MethodBase.GetCurrentMethod().Name); } }
+			set { if (this.propertyChangeChecks(_v3InvoiceAddress, value)) { _v3InvoiceAddress = value; v3InvoiceAddressObject_CACHED = false; afterPropertyChanged(MethodBase.GetCurrentMethod().Name); } }
 		}
 		public String v3DeliveryAddress
 		{
 			get { return this._v3DeliveryAddress; }
-			set { if (this.propertyChangeChecks(_v3DeliveryAddress, value)) { _v3DeliveryAddress = value; afterPropertyChanged(MethodBase.GetCurrentMethod().Name); } }
+			set { if (this.propertyChangeChecks(_v3DeliveryAddress, value)) { _v3DeliveryAddress = value; v3DeliveryAddressObject_CACHED = false; afterPropertyChanged(MethodBase.GetCurrentMethod().Name); } }
 		}
 
 		public Boolean GroupedView
