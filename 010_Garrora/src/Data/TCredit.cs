@@ -1234,7 +1234,7 @@ namespace Garrora.Data
 					if (((Garrora.Accounting.Providers.Sage200.Sage200SalesRecord)accountsCompany).SaveAsNew(out newAccRef))
 					{
 
-						if (accountsInvoice.AccountRef == "" & autoGenOn)
+						if (String.IsNullOrEmpty(accountsInvoice.AccountRef) & autoGenOn)
 						{
 							try
 							{
@@ -1849,6 +1849,7 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, _v3DeliveryAddress, value, "v3DeliveryAddress"))
 				{
 					_v3DeliveryAddress = value;
+					v3DeliveryAddressObject_CACHED = false;
 					afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
 			}
