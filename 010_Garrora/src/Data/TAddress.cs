@@ -3407,6 +3407,8 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, valueCompare, value.SLAID))
                 {
                     _SLALinker = value;
+                    SLALinker_CACHED = true;
+                    ServiceLevelAgreement_CACHED = false;
                     _SLALinker.SomethingChanged = true;
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 }
