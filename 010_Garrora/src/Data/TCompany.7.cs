@@ -403,6 +403,8 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, originalValue, value.SLAID, nameof(SLALinker)))
                 {
                     _SLALinker = value;
+                    SLALinker_CACHED = true;
+                    ServiceLevelAgreement_CACHED = false;
                     // Marking the linker as changed lets it be saved as a changed link even though
                     // it was assigned whole.
                     _SLALinker.SomethingChanged = true;
