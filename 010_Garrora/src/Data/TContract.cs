@@ -2819,6 +2819,8 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, o, value.SLAID))
                 {
                     _SLALinker = value;
+                    SLALinker_CACHED = true;
+                    ServiceLevelAgreement_CACHED = false;
                     _SLALinker.SomethingChanged = true;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
