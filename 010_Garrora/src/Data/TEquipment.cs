@@ -2424,6 +2424,8 @@ namespace Garrora.Data
                 if (this.propertyChangeChecks(this, da, value.SLAID, "SLALinker"))
                 {
                     _SLALinker = value;
+                    SLALinker_CACHED = true;
+                    ServiceLevelAgreement_CACHED = false;
                     _SLALinker.SomethingChanged = true;
                     this.afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 }
