@@ -543,6 +543,8 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, oldHeadSetID, value.SLAID, nameof(SLALinker)))
                 {
                     _SLALinker = value;
+                    SLALinker_CACHED = true;
+                    ServiceLevelAgreement_CACHED = false;
                     _SLALinker.SomethingChanged = true;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 
