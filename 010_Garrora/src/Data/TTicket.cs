@@ -1340,6 +1340,8 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, originalSLALinker, value.SLAID, "SLALinker"))
 				{
 					_SLALinker = value;
+					SLALinker_CACHED = true;
+					ServiceLevelAgreement_CACHED = false;
 					_SLALinker.SomethingChanged = true;
 					afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
