@@ -358,7 +358,7 @@ namespace Garrora.Data
             string s = "";
 
             // Returns an empty string when no note of that type is linked to the record.
-            int noteId = TNote.GetID(b._databaseTableName == TAddress.DatabaseTableName ? b.Grouping : b.ID, b._databaseTableName, noteType);
+            int noteId = TNote.GetID(ForeignIDOrGrouping(b), b._databaseTableName, noteType);
             if (noteId> 0)
             {
                 TNote note = new TNote(noteId, TBase.eReadOptions.Any_USE_WITH_CARE);
@@ -417,7 +417,7 @@ namespace Garrora.Data
             // fall back to the record-level note rules.
             if (!powerNote.HasNotes)
             {
-                int noteId = TNote.GetID(b._databaseTableName == TAddress.DatabaseTableName ? b.Grouping : b.ID, b._databaseTableName, noteType);
+                int noteId = TNote.GetID(ForeignIDOrGrouping(b), b._databaseTableName, noteType);
                 if (noteId > 0)
                 {
                     // AnyButDraft, unlike the HTML lookups, skips draft versions here.
@@ -551,7 +551,7 @@ namespace Garrora.Data
         {
             if (((notes != null) && (notes != "")) || !string.IsNullOrEmpty(formattedNotes))
             {
-                int noteId = TNote.GetID(b._databaseTableName == TAddress.DatabaseTableName ? b.Grouping : b.ID, b._databaseTableName, noteType);
+                int noteId = TNote.GetID(ForeignIDOrGrouping(b), b._databaseTableName, noteType);
 
                 TNote note;
                 if (noteId > 0)
@@ -570,6 +570,14 @@ namespace Garrora.Data
                 note.Notes_Formatted = formattedNotes;
                 note.Update();
             }
+        }
+
+        /// <summary>
+        /// The key a note stores for its record: an address's grouping, any other record's ID.
+        /// </summary>
+        private static int ForeignIDOrGrouping(TBase b)
+        {
+            return b is TAddress ? b.Grouping : b.ID;
         }
 
         public static int GetID(int foreignIDorGrouping, string foreignTable)
@@ -651,7 +659,7 @@ namespace Garrora.Data
             else
                 sqlText = "select * from {0} where foreignID = {1} and foreigntable = '{2}' {!dad}";
 
-            sqlText = Sql.Format(sqlText, TNote.DatabaseTableName, baseObject is TAddress ? baseObject.Grouping : baseObject.ID, baseObject._databaseTableName);
+            sqlText = Sql.Format(sqlText, TNote.DatabaseTableName, ForeignIDOrGrouping(baseObject), baseObject._databaseTableName);
             return TNote.GetListSQL(sqlText);
         }
 
@@ -663,7 +671,7 @@ namespace Garrora.Data
             else
                 sqlText = "select * from {0} where foreignID = {1} and foreigntable = '{2}' and PropertyName = '{3}' {!dad}";
 
-            sqlText = Sql.Format(sqlText, TNote.DatabaseTableName, baseObject is TAddress ? baseObject.Grouping : baseObject.ID, baseObject._databaseTableName, Property);
+            sqlText = Sql.Format(sqlText, TNote.DatabaseTableName, ForeignIDOrGrouping(baseObject), baseObject._databaseTableName, Property);
             return TNote.GetListSQL(sqlText);
         }
 
