@@ -1921,58 +1921,8 @@ public class TOutlookSynchroniser : TBase
             }
           }
 
-          String RecName;
-          // The mask is turned back into the day names used by the forward mapping. Any mask not
-          // listed falls back to "day".
-          if (rp.DayOfWeekMask == (OlDaysOfWeek.olMonday |
-                        OlDaysOfWeek.olTuesday |
-                        OlDaysOfWeek.olWednesday |
-                        OlDaysOfWeek.olThursday |
-                        OlDaysOfWeek.olFriday))
-          {
-            RecName = "weekday";
-          }
-          else if (rp.DayOfWeekMask == 127)
-          {
-            RecName = "day";
-          }
-          else if (rp.DayOfWeekMask == (OlDaysOfWeek.olSunday |
-                        OlDaysOfWeek.olSaturday))
-          {
-            RecName = "weekend day";
-          }
-          else if (rp.DayOfWeekMask == OlDaysOfWeek.olMonday)
-          {
-            RecName = "monday";
-          }
-          else if (rp.DayOfWeekMask == OlDaysOfWeek.olTuesday)
-          {
-            RecName = "tuesday";
-          }
-          else if (rp.DayOfWeekMask == OlDaysOfWeek.olWednesday)
-          {
-            RecName = "wednesday";
-          }
-          else if (rp.DayOfWeekMask == OlDaysOfWeek.olThursday)
-          {
-            RecName = "thursday";
-          }
-          else if (rp.DayOfWeekMask == OlDaysOfWeek.olFriday)
-          {
-            RecName = "friday";
-          }
-          else if (rp.DayOfWeekMask == OlDaysOfWeek.olSaturday)
-          {
-            RecName = "saturday";
-          }
-          else if (rp.DayOfWeekMask == OlDaysOfWeek.olSunday)
-          {
-            RecName = "sunday";
-          }
-          else
-          {
-            RecName = "day";
-          }
+          // The mask is turned back into the day names used by the forward mapping.
+          String RecName = GetDayNameFromPattern(rp);
           if (garroraDiaryItem.RecurringYearlyDayName != RecName)
           {
             if (garroraDiaryItem.Lock(false) == true)
