@@ -118,20 +118,13 @@ namespace Garrora.Data.X.ResultCaching
 
         private static void DoMaintenance()
         {
-            // Expired keys are collected under the lock and then removed inside it.
-            List<string> expiredGuids;
+            // Expired keys are collected and removed under one lock.
             lock (Cache)
             {
-                expiredGuids = Cache.Values.ToList().FindAll(delegate (XCachedResultBase o) { return o.Expiry < DateTime.Now; }).ConvertAll(delegate (XCachedResultBase o) { return o.Guid; });
-            }
-            if (expiredGuids.Count > 0)
-            {
-                lock (Cache)
+                List<string> expiredGuids = Cache.Values.ToList().FindAll(delegate (XCachedResultBase o) { return o.Expiry < DateTime.Now; }).ConvertAll(delegate (XCachedResultBase o) { return o.Guid; });
+                foreach (string expiredGuid in expiredGuids)
                 {
-                    foreach (string expiredGuid in expiredGuids)
-                    {
-                        Cache.Remove(expiredGuid);
-                    }
+                    Cache.Remove(expiredGuid);
                 }
             }
         }
