@@ -681,7 +681,7 @@ namespace Garrora.Data.X
         {
             // These names must match the property names of the foreign-key lists and singletons
             // above.
-            ReadList<XProduct, XBatch>(path, stuff, "BatchLocationLinks", true);
+            ReadList<XProduct, XBatchLocationLink>(path, stuff, "BatchLocationLinks", true);
             ReadSingleton<XProduct, XProductCategory>(path, stuff, "ProductCategory", true);
             ReadList<XProduct, XClassificationLink>(path, stuff, "ClassificationLinks", true);
 
@@ -798,6 +798,9 @@ namespace Garrora.Data.X
                         break;
                     case "LastCostPODate":
                         this.LastCostPODate = XBase.XAssignValue<DateTime?>(this.LastCostPODate, dr[fieldItem.Ordinal]);
+                        break;
+                    case "AutoUpdateLastCost":
+                        this.AutoUpdateLastCost = XBase.XAssignValue<bool>(this.AutoUpdateLastCost, dr[fieldItem.Ordinal]);
                         break;
                 }
             }
