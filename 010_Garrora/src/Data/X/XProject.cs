@@ -411,10 +411,9 @@ namespace Garrora.Data.X
                                     else
                                         _SellTotalNettProjectCurrency = num;
 
-                                    // This registers the stored invoice amount as it was before
-                                    // conversion, under its own key, separate from the
-                                    // native-currency total.
-                                    RegisterCustomTotalValue("SellTotalNettProjectCurrency", invoiceID, link.TotalNettStored.Value, typeof(XProject), typeof(XInvoice), "");
+                                    // This registers the converted invoice amount, under its own
+                                    // key, separate from the native-currency total.
+                                    RegisterCustomTotalValue("SellTotalNettProjectCurrency", invoiceID, num, typeof(XProject), typeof(XInvoice), "");
                                 }
                             }
 
