@@ -412,14 +412,17 @@ namespace Garrora.Data.X
 
         protected override void LoadDataSpecific(DbDataReader dr, List<FieldItem> nonXBaseFieldItems)
         {
-            // Only the columns listed here are copied; IsSalesProcess has no case, so it keeps its
-            // default value even when that column is present.
+            // Only the columns listed here are copied.
             foreach (var item in nonXBaseFieldItems)
             {
                 switch (item.FieldName)
                 {
                     case ("IsTemplate"):
                         this.IsTemplate = XAssignValue(this.IsTemplate, dr[item.Ordinal]);
+                        break;
+
+                    case ("IsSalesProcess"):
+                        this.IsSalesProcess = XAssignValue(this.IsSalesProcess, dr[item.Ordinal]);
                         break;
 
                     case ("ShortCode"):
