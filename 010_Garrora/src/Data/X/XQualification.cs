@@ -262,7 +262,8 @@ namespace Garrora.Data.X
         }
 
         [GarroraReportOptions(true, true, "Training Provider")]
-        [XPropertyDependency("TrainingCompany", new string[] { "LevelCount", "DisplayName" })]
+        [XPropertyDependency("this", new string[] { "LevelCount" })]
+        [XPropertyDependency("TrainingCompany", new string[] { "DisplayName" })]
         public string TrainingCompanyName
         {
             get
