@@ -365,7 +365,7 @@ namespace Garrora.Data.X
         }
 
         /// <summary>
-        /// IsSalesProcess has no case here, so it keeps its default value.
+        /// Each mapped field not handled by XBase, IsSalesProcess included, is assigned here.
         /// </summary>
         protected override void LoadDataSpecific(DbDataReader dr, List<FieldItem> nonXBaseFieldItems)
         {
@@ -375,6 +375,10 @@ namespace Garrora.Data.X
                 {
                     case ("IsTemplate"):
                         this.IsTemplate = XAssignValue(this.IsTemplate, dr[item.Ordinal]);
+                        break;
+
+                    case ("IsSalesProcess"):
+                        this.IsSalesProcess = XAssignValue(this.IsSalesProcess, dr[item.Ordinal]);
                         break;
 
                     case ("ShortCode"):
