@@ -465,7 +465,7 @@ namespace Garrora.Data.X
 				return null;
 			}
 		}
-		[XPropertyDependency("Quote", new[] { "FullInvoiceNumber" })]
+		[XPropertyDependency("Quote", new[] { "FullQuoteNumber" })]
 		[GarroraReportOptions(true, false, "Prefixed Quote No")]
 		public string FullQuoteNumber
 		{
