@@ -18,7 +18,7 @@ namespace Garrora.Data.X
             {
                 // Search ID path in the "name|(type)|table|column" form that the search layer
                 // parses.
-                return "ID|(int)|Reminder|ID";
+                return "ID|(int)|RefrigerentType|ID";
             }
         }
 
