@@ -30,10 +30,10 @@ namespace Garrora.Data.X
         public string ForeignTable { get; private set; }
 
         /// <summary>
-        /// This is bound to the "ID" column but named ForeignID. LoadDataSpecific switches on
+        /// This is bound to the "ForeignID" column. LoadDataSpecific switches on
         /// "ForeignID", so that case only runs if a field of that name comes from the reader.
         /// </summary>
-        [XField("ID")]
+        [XField("ForeignID")]
         public int ForeignID { get; private set; }
 
         [XField("DueIn")]
@@ -196,6 +196,14 @@ namespace Garrora.Data.X
 
                     case "ReminderDue":
                         ReminderDue = XAssignValue(ReminderDue, dr[fi.Ordinal]);
+                        break;
+
+                    case "DueIn":
+                        DueIn = XAssignValue(DueIn, dr[fi.Ordinal]);
+                        break;
+
+                    case "Subject":
+                        Subject = XAssignValue(Subject, dr[fi.Ordinal]);
                         break;
                 }
             }
