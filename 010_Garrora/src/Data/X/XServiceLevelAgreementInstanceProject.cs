@@ -293,7 +293,7 @@ namespace Garrora.Data.X
         /// Minutes past the effective deadline, rounded and floored at zero; null while active or
         /// with no end. Example: start 09:00, effective 60, end 10:45 gives 45.
         /// </summary>
-        [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "ResponseTime")]
+        [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "EffectiveResponseTime")]
         [XAggregateFuntion(new ReportClasses.PropertyContainer.eAggregateFunctionType[] { ReportClasses.PropertyContainer.eAggregateFunctionType.AVG, ReportClasses.PropertyContainer.eAggregateFunctionType.MAX, ReportClasses.PropertyContainer.eAggregateFunctionType.MIN, ReportClasses.PropertyContainer.eAggregateFunctionType.SUM })]
         public int? TimeOver
         {
@@ -305,8 +305,8 @@ namespace Garrora.Data.X
                     if (endDateTime.HasValue)
                     {
                         endDateTime = this.EndDateTime;
-                        // The deadline uses EffectiveResponseTime though the dependency lists
-                        // ResponseTime.
+                        // The deadline uses EffectiveResponseTime, which the dependency lists
+                        // so its inputs are fetched.
                         DateTime dateTime = this.StartDateTime.AddMinutes(this.EffectiveResponseTime);
                         TimeSpan timeSpan = endDateTime.Value - dateTime;
                         int num = (int)Math.Round(timeSpan.TotalMinutes);
@@ -350,7 +350,7 @@ namespace Garrora.Data.X
         /// the elapsed start-to-end span; with no end, zero.
         /// </summary>
         [GarroraReportOptions(true, true, "Time Remaining", GarroraReportOptions.eDisplayFormat.TimeSpan)]
-        [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "ResponseTime")]
+        [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "EffectiveResponseTime")]
         public TimeSpan TimeRemainingValue
         {
             get
