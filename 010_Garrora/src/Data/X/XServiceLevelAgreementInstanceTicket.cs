@@ -372,9 +372,9 @@ namespace Garrora.Data.X
                 }
                 else if (EndDateTime != null)
                 {
-                    // For a closed instance this returns the elapsed time from start to end, not
-                    // the time that was left.
-                    return ((DateTime)EndDateTime - StartDateTime);
+                    // For a closed instance this returns the time that was left at the end time.
+                    // It is negative if the instance ended after the deadline.
+                    return (StartDateTime.AddMinutes(EffectiveResponseTime) - (DateTime)EndDateTime);
                 }
 
                 return TimeSpan.FromMinutes(0);
