@@ -822,6 +822,9 @@ namespace Garrora.Data.X
                     case "Commissioned":
                         this.Commissioned = XAssignValue<bool>(this.Commissioned, dr[fi.Ordinal]);
                         break;
+                    case "AccountManager":
+                        this.AccountManager = XAssignValue<bool>(this.AccountManager, dr[fi.Ordinal]);
+                        break;
                     case "DOB":
                         this.DOB = XAssignValue<DateTime?>(this.DOB, dr[fi.Ordinal]);
                         break;
