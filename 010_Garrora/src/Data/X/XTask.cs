@@ -172,12 +172,11 @@ namespace Garrora.Data.X
 		public XContact Contact { get; private set; }
 
 		/// <summary>
-		/// Reads the CreatedByContact singleton with XJob and XContact as the type arguments, not
-		/// XTask.
+		/// Reads the CreatedByContact singleton with XTask and XContact as the type arguments.
 		/// </summary>
 		internal override void BuildResultSpecific(string path, XStuff stuff)
         {
-			ReadSingleton<XJob, XContact>(path, stuff, "CreatedByContact", true);
+			ReadSingleton<XTask, XContact>(path, stuff, "CreatedByContact", true);
 
         }
         /// <summary>
