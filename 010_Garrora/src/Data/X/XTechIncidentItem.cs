@@ -391,7 +391,7 @@ using static Garrora.Printing.PrintEngine;
 
         [XGroupable]
         [GarroraReportOptions(true, true, "Fault Code")]
-        [XPropertyDependency("this", "TechFaultCode", "TechFaultCodeClassification")]
+        [XPropertyDependency("this", "TechFaultCodeID", "TechFaultCodeClassification")]
         public string FaultCodeClassificationString
         {
             get
