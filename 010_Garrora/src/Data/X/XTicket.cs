@@ -66,7 +66,7 @@ namespace Garrora.Data.X
         /// Same OK-or-expiring rule as GarroraCover, applied to ELLATRACoverStatus.
         /// </summary>
         [GarroraReportOptions(true, false, "ELLATRA Cover")]
-        [XPropertyDependency("Company", "GarroraCoverStatus")]
+        [XPropertyDependency("Company", "ELLATRACoverStatus")]
         public bool ELLATRACover
         {
             get { return Company == null ? false : (Company.ELLATRACoverStatus == XCompany.eGarroraCoverStatus.OK || Company.ELLATRACoverStatus == XCompany.eGarroraCoverStatus.expires30days); }
@@ -76,7 +76,7 @@ namespace Garrora.Data.X
         /// Same OK-or-expiring rule, applied to VIPStatus.
         /// </summary>
         [GarroraReportOptions(true, false, "VIP")]
-        [XPropertyDependency("Company", "GarroraCoverStatus")]
+        [XPropertyDependency("Company", "VIPStatus")]
         public bool VIP
         {
             get { return Company == null ? false : (Company.VIPStatus == XCompany.eGarroraCoverStatus.OK || Company.VIPStatus == XCompany.eGarroraCoverStatus.expires30days); }
