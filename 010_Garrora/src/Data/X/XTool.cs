@@ -39,14 +39,13 @@ namespace Garrora.Data.X
         }
 
         /// <summary>
-        /// The ID field spec names the Vehicle table, unlike the other records here, whose spec
-        /// names their own table.
+        /// The ID field spec names the tool's own table, like the other records here.
         /// </summary>
         public override string GetSearchIDFieldName
         {
             get
             {
-                return "ID|(int)|Vehicle|ID";
+                return "ID|(int)|Tool|ID";
             }
         }
 
