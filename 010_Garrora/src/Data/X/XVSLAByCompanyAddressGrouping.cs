@@ -62,8 +62,8 @@ namespace Garrora.Data.X
 		
 
     /// <summary>
-    /// CompanyID and AddressGrouping have no case in LoadDataSpecific, so they keep their defaults
-    /// after a load.
+    /// CompanyID and AddressGrouping are set in LoadDataSpecific from the contract and address-link
+    /// columns of the view.
     /// </summary>
     [XField("CompanyID")]
     public int CompanyID {get; private set;}
@@ -154,6 +154,14 @@ namespace Garrora.Data.X
                 
                 case "TriggerValue":
                     TriggerValue = XAssignValue(TriggerValue, dr[item.Ordinal]);
+                    break;
+                
+                case "CompanyID":
+                    CompanyID = XAssignValue(CompanyID, dr[item.Ordinal]);
+                    break;
+                
+                case "AddressGrouping":
+                    AddressGrouping = XAssignValue(AddressGrouping, dr[item.Ordinal]);
                     break;
                 
 
