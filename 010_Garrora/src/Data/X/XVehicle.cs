@@ -383,7 +383,7 @@ namespace Garrora.Data.X
                     case "P11dValue":
                         P11dValue = XAssignValue(P11dValue, dr[item.Ordinal]);
                         break;
-                    case "DocumnentRef":
+                    case "DocumentRef":
                         DocumnentRef = XAssignValue(DocumnentRef, dr[item.Ordinal]);
                         break;
                     case "Colour":
