@@ -1015,7 +1015,7 @@ namespace Garrora.Data
                 this._dateTargetTo = AssignValue(this._dateTargetTo, dr["DateTargetTo"]);
                 this._targetToText = AssignValue(this._targetToText, dr["TargetToText"]);
                 this._editable = AssignValue(this._editable, dr["Editable"]);
-                this._dateTargetTo2 = AssignValue(this._dateTargetTo, dr["DateTargetTo2"]);
+                this._dateTargetTo2 = AssignValue(this._dateTargetTo2, dr["DateTargetTo2"]);
                 this._TargetToNumber = AssignValue(this._TargetToNumber, dr["TargetToNumber"]);
                 this._TargetToNumber2 = AssignValue(this._TargetToNumber2, dr["TargetToNumber2"]);
                 this._SerialisedCondition = AssignValue(this._SerialisedCondition, dr["SerialisedCondition"]);
