@@ -119,6 +119,9 @@ namespace Garrora.Data {
       } catch (Core.Exceptions.RecordNotFoundException) {
         //The ID is not currency in database
         currencyID = createCurrency();
+        if (currencyID > 0) {
+          result = new TCurrency(currencyID, eReadOptions.Active);
+        }
       }
 
       if (result == null) {
@@ -136,6 +139,7 @@ namespace Garrora.Data {
         result.ISOCODEA = "???";
         result.ISOCODEN = "000";
         result.ISONAME = "UNKNOWN";
+        result.Update();
       }
       return result;
     }
@@ -147,7 +151,7 @@ namespace Garrora.Data {
       // The regional check comes first because the culture symbol is not relied on for this
       // region.
       if ((Settings.Region.IsAustralian)) { //special case everything seems to say £ but aussie dollars are actually correct!
-        currency = GetList().Find(o => o.ISOCODEA == "AUS");
+        currency = GetList().Find(o => o.ISOCODEA == "AUD");
       } else if (sysCulture.NumberFormat.CurrencySymbol == "€") {
         currency = GetList().Find(o => o.ISOCODEA == "EUR");
       } else {
