@@ -26,7 +26,7 @@ namespace Garrora.Data_Classes.DBModels
         public static List<MContactSyncSingle> GetList()
         {
             var sql = 
-                Data.Sql.Format(@"Select 0 as ID, ForeignGrouping as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[Address]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is not null or [Queued] = {false}) and {0} group by ForeignGrouping, ForeignTable, ContactID, Archived, SyncFlavour UNION Select ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable <> '[Address]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is not null or [Queued] = {false}) and {0} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
+                Data.Sql.Format(@"Select 0 as ID, ForeignGrouping as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[Address]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is null or [Queued] = {false}) and {0} group by ForeignGrouping, ForeignTable, ContactID, Archived, SyncFlavour UNION Select ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable <> '[Address]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is null or [Queued] = {false}) and {0} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
 
             var MDBGetter = new MDBGetter<MContactSyncSingle>();
             return MDBGetter.GetList(sql);
@@ -37,28 +37,28 @@ namespace Garrora.Data_Classes.DBModels
         /// </summary>
         public static List<MContactSyncSingle> GetListForJobs()
         {
-            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[Job]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is not null or [Queued] = {false}) and {0} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
+            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[Job]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is null or [Queued] = {false}) and {0} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
             var MDBGetter = new MDBGetter<MContactSyncSingle>();
             return MDBGetter.GetList(sql);
         }
 
         public static List<MContactSyncSingle> GetListForProducts() 
         {
-            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[Product]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is not null or [Queued] = {false}) and {0} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
+            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[Product]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is null or [Queued] = {false}) and {0} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
             var MDBGetter = new MDBGetter<MContactSyncSingle>();
             return MDBGetter.GetList(sql);
         }
 
         public static List<MContactSyncSingle> GetListForCerts()
         {
-            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[CertificateData]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is not null or [Queued] = {false}) and {0} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
+            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[CertificateData]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is null or [Queued] = {false}) and {0} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
             var MDBGetter = new MDBGetter<MContactSyncSingle>();
             return MDBGetter.GetList(sql);
         }
 
         public static List<MContactSyncSingle> GetListForAddress()
         {
-            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignGrouping as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[Address]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is not null or [Queued] = {false}) and {0} group by ForeignGrouping, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
+            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignGrouping as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '[Address]' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is null or [Queued] = {false}) and {0} group by ForeignGrouping, ForeignTable, ContactID, Archived, SyncFlavour", GetDatabaseTypeSepcificQuery());
             var MDBGetter = new MDBGetter<MContactSyncSingle>();
             return MDBGetter.GetList(sql);
         }
@@ -68,7 +68,7 @@ namespace Garrora.Data_Classes.DBModels
         /// </summary>
         public static List<MContactSyncSingle> GetListForAuxData()
         {
-            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '{0}' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is not null or [Queued] = {false}) and {1} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", Data.TAuxiliaryData.DatabaseTableName, GetDatabaseTypeSepcificQuery());
+            var sql = Data.Sql.Format(@"Select 0 as ID, ForeignID as ForeignIDOrGrouping, ForeignTable, ContactID, Archived, SyncFlavour From ContactSync where ForeignTable = '{0}' and [Deleted] = {false} and [__Draft] = {false} and ([Queued] is null or [Queued] = {false}) and {1} group by ForeignID, ForeignTable, ContactID, Archived, SyncFlavour", Data.TAuxiliaryData.DatabaseTableName, GetDatabaseTypeSepcificQuery());
             var MDBGetter = new MDBGetter<MContactSyncSingle>();
             return MDBGetter.GetList(sql.ToString());
         }
