@@ -13,7 +13,7 @@ namespace Garrora.Data_Classes.DBModels
         public Core.eMinorFlavour ApplicationFlavour { get; set; }
         public string ProductCode { get; set; }
         public int Features { get; set; }
-        public string CustomerName { get; }
+        public string CustomerName { get; set; }
         public string RunningVersion { get; set; }
         public int Garrora4ID { get; set; }
 
