@@ -28,6 +28,7 @@ namespace Garrora
             set
             {
                 _TravelAtWorkRates = value;
+                TravelAtWorkRates_CACHED = true;
             }
         }
 
@@ -157,7 +158,7 @@ namespace Garrora
 
         public void Save()
         {
-            Settings.Rates.Defaults.TravelAtWorkRates = _TravelAtWorkRates;
+            Settings.Rates.Defaults.TravelAtWorkRates = TravelAtWorkRates;
             if (_RateLinks != null)
             {
                 foreach (TRateLink rl in _RateLinks)
