@@ -51,15 +51,15 @@ namespace Garrora
 
                 MemoryStream m = new MemoryStream();
                 XmlSerializer x = new XmlSerializer(typeof(DefaultUsersList), xRoot);
-                XmlTextWriter y = new XmlTextWriter(m, Encoding.UTF8);
+                XmlTextWriter y = new XmlTextWriter(m, new UTF8Encoding(false));
 
                 x.Serialize(y, this);
                 // The writer's base stream is the same MemoryStream created above, so this
                 // reassignment leaves m unchanged.
                 m = (MemoryStream)y.BaseStream;
 
-                // Decoding with UTF8 assumes the bytes were written with Encoding.UTF8 above; the
-                // bytes can start with a UTF-8 byte-order mark.
+                // Decoding with UTF8 assumes the bytes were written as UTF-8 above; the
+                // bytes carry no byte-order mark.
                 return DefaultUsersList.UTF8ByteArrayToString(m.ToArray());
             }
             catch (Exception e)
