@@ -65,13 +65,16 @@ namespace Garrora.Email
                 {
                     foreach (FileInfo file in files)
                     {
-                        FileStream fs = file.OpenRead();
-                        fs.Seek(0, SeekOrigin.Begin);
+                        byte[] bytes;
+                        using (FileStream fs = file.OpenRead())
+                        {
+                            fs.Seek(0, SeekOrigin.Begin);
 
-                        byte[] bytes = new byte[fs.Length];
-                        fs.Read(bytes, 0, (int)fs.Length);
+                            bytes = new byte[fs.Length];
+                            fs.Read(bytes, 0, (int)fs.Length);
+                        }
 
-                        string fileContents = ASCIIEncoding.ASCII.GetString(bytes);
+                        string fileContents = DecodeSignatureBytes(bytes);
 
                         OutlookSignature signature = new OutlookSignature();
                         signature.Name = file.Name;
@@ -162,6 +165,18 @@ namespace Garrora.Email
             catch (Exception x)
             {
                 TAudit.Write(TConst.AuditType.General, x.ToString());
+            }
+        }
+
+        private static string DecodeSignatureBytes(byte[] bytes)
+        {
+            try
+            {
+                return new UTF8Encoding(false, true).GetString(bytes).TrimStart('\uFEFF');
+            }
+            catch (DecoderFallbackException)
+            {
+                return Encoding.Default.GetString(bytes);
             }
         }
     }
