@@ -238,7 +238,7 @@ namespace Garrora
 				{
 					result.Error = Errors.KeyViolation;
 				}
-				else if((uint)DBE.ErrorCode == 0x80004005)
+				else if((uint)DBE.ErrorCode == 0x80004005 && DBE.Message.Contains("already exists"))
 				{
 					result.Error = Errors.TableAlreadyExists;
 				}
@@ -318,7 +318,7 @@ namespace Garrora
 						result.Error = Errors.ResultLargerThanMax;
 						break;
 					case 207:
-						result.Error = Errors.ResultLargerThanMax;
+						result.Error = Errors.ColumnNotFound;
 						break;
 					case 208:
 						result.Error = Errors.TableNotFound;
