@@ -206,6 +206,8 @@ namespace Garrora.FGas
                 RemoveErroredItems();
             }
 
+            var committedAllocs = new List<TRefrigerentAllocation>();
+
             //foreach transaction in the queue
             foreach (var alloc in TransactionQueue)
             {
@@ -275,16 +277,21 @@ namespace Garrora.FGas
                     }
                     catch (System.Exception)
                     {
-
+                        TransactionQueue.RemoveAll((o) => committedAllocs.Contains(o));
+                        this.sourceObject.ClearTransactionCacheFlag();
+                        return false;
                     }
 
                     //when the transactions have completed succesly then add it to the source of truth
                     this.sourceObject.RefrigerentTransactions.Add(alloc);
+                    committedAllocs.Add(alloc);
                 }
                 else
                 {
-                    // Returning here skips the queue clear and the cache reset, so earlier
-                    // allocations already saved in this loop stay in the queue.
+                    // Returning here removes allocations already saved in this loop from the
+                    // queue and resets the cache, leaving only unsaved ones queued.
+                    TransactionQueue.RemoveAll((o) => committedAllocs.Contains(o));
+                    this.sourceObject.ClearTransactionCacheFlag();
                     return false;
                 }
 
@@ -307,7 +314,7 @@ namespace Garrora.FGas
         {
             // The count shown is of failed entries, and one entry can add more than one error
             // line.
-            string errorString = String.Join("<br />",ErroredItems.SelectMany((e) => e.Errors).Select((e) => e.Error));
+            string errorString = String.Join("<br />",ErroredItems.SelectMany((e) => e.Errors).Select((e) => System.Net.WebUtility.HtmlEncode(e.Error)));
             return String.Format("{0} errors found<br /><br />{1}<br /><br />These logs will be removed from the queue.", this.ErroredItems.Count, errorString);
         }
 
