@@ -115,7 +115,26 @@ namespace Garrora.FGas
                     {
                         allocation.ParentObject = this.System;
                         this._LeakAllocations.Add(allocation);
+                        if (allocation.TransactionGroupingType == TRefrigerentAllocation.eTransactionGroupingType.LeakTest)
+                        {
+                            if (allocation.TransactionType == TRefrigerentAllocation.eTransactionType.Addition)
+                            {
+                                Addition = allocation;
+                            }
+                            else if (allocation.TransactionType == TRefrigerentAllocation.eTransactionType.Removal)
+                            {
+                                Removal = allocation;
+                            }
+                        }
                     }
+                }
+                if (Addition == null)
+                {
+                    Addition = CreateAllocation(TRefrigerentAllocation.eTransactionType.Addition, this.TransactionGUID, jobID);
+                }
+                if (Removal == null)
+                {
+                    Removal = CreateAllocation(TRefrigerentAllocation.eTransactionType.Removal, this.TransactionGUID, jobID);
                 }
             }
             else
@@ -127,7 +146,10 @@ namespace Garrora.FGas
                 {
                     this._LeakAllocations.Add(Removal);
                 }
-                this._LeakAllocations.Add(Addition);
+                if (this._IncludeAddition)
+                {
+                    this._LeakAllocations.Add(Addition);
+                }
                 
             }
             
@@ -233,6 +255,10 @@ namespace Garrora.FGas
             {
                 foreach (var allocation in this.LeakAllocations)
                 {
+                    if (this.System.RefrigerentTransactions.Contains(allocation))
+                    {
+                        continue;
+                    }
                     if (allocation.DestinationID == 0)
                     {
                         this.ValidationErrors.Add(string.Format("Please select a cylinder for the {0}", allocation.TransactionType));
