@@ -11,6 +11,8 @@ namespace Garrora.GDPR
     {
         private List<int> _CompanyIDList;
         private int _AnonymisedCompanyCount;
+        private int _CurrentCompanyID;
+        private int _AnonymisedCompanyID;
 
         public GDPRCompanyAnonymisationProcess(List<int> companyIDs)
         {
@@ -28,6 +30,7 @@ namespace Garrora.GDPR
 
         protected override TBase GetItemObject(Tuple<string, int> ID)
         {
+            _CurrentCompanyID = ID.Item2;
             return new TCompany(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
         }
 
@@ -39,6 +42,7 @@ namespace Garrora.GDPR
             if ((obj as TCompany) != null)
             {
                 GDPRHelper.AnonymiseCompany(obj as Garrora.Data.TCompany, true);
+                _AnonymisedCompanyID = _CurrentCompanyID;
                 _AnonymisedCompanyCount++;
             }
         }
@@ -62,12 +66,11 @@ namespace Garrora.GDPR
                 log = "Anonymised " + _AnonymisedCompanyCount.ToString() + " companies";
             }
 
-            // For one anonymised company, the audit records the first ID in the list. That ID is
-            // only correct if the list held one company or the first one was the success. Nothing
-            // is written when none succeeded.
+            // For one anonymised company, the audit records the ID of the company that was
+            // anonymised. Nothing is written when none succeeded.
             if (_AnonymisedCompanyCount == 1)
             {
-                TAudit.Write(TConst.eAuditLevel.Permanent, TConst.AuditType.GDPRAnon, log, null, TCompany.DatabaseTableName, _CompanyIDList[0], "", "", "");
+                TAudit.Write(TConst.eAuditLevel.Permanent, TConst.AuditType.GDPRAnon, log, null, TCompany.DatabaseTableName, _AnonymisedCompanyID, "", "", "");
             }
             else if (_AnonymisedCompanyCount > 1)
             {
