@@ -13,6 +13,8 @@ namespace Garrora.GDPR
     {
         private List<int> _ContactIDList;
         private int _AnonymisedContactCount;
+        private Dictionary<TBase, int> _ItemIDs = new Dictionary<TBase, int>();
+        private int _AnonymisedContactID;
         public GDPRContactAnonymisationProcess(List<int> contactIDs)
         {
             // Takes a copy, so later changes to the caller's list do not affect the run.
@@ -28,7 +30,9 @@ namespace Garrora.GDPR
 
         protected override TBase GetItemObject(Tuple<string, int> ID)
         {
-            return new TContact(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
+            TContact contact = new TContact(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
+            _ItemIDs[contact] = ID.Item2;
+            return contact;
         }
 
         /// <summary>
@@ -39,6 +43,12 @@ namespace Garrora.GDPR
             if ((obj as TContact) != null)
             {
                 GDPRHelper.AnonymiseContact(obj as  TContact, false, true, true, true);
+                int id;
+                if (_ItemIDs.TryGetValue(obj, out id))
+                {
+                    _AnonymisedContactID = id;
+                    _ItemIDs.Remove(obj);
+                }
                 _AnonymisedContactCount++;
             }
         }
@@ -62,11 +72,10 @@ namespace Garrora.GDPR
                 log = "Anonymised " + _AnonymisedContactCount.ToString() + " contacts";
             }
 
-            // For one anonymised contact, the audit records the first ID in the list. With several
-            // contacts where only one succeeded, that ID may not be the one changed.
+            // For one anonymised contact, the audit records the ID of the contact that was changed.
             if (_AnonymisedContactCount == 1)
             {
-                TAudit.Write(TConst.eAuditLevel.Permanent, TConst.AuditType.GDPRAnon, log, null, TContact.DatabaseTableName, _ContactIDList[0], "", "", "");
+                TAudit.Write(TConst.eAuditLevel.Permanent, TConst.AuditType.GDPRAnon, log, null, TContact.DatabaseTableName, _AnonymisedContactID, "", "", "");
             }
             else if (_AnonymisedContactCount > 1)
             {
