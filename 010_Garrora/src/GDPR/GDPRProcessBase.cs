@@ -52,6 +52,7 @@ namespace Garrora.GDPR
             ClearLog();
 
             var position = 0;
+            var stopped = false;
 
             foreach (var id in GetIDs())
             {
@@ -96,13 +97,14 @@ namespace Garrora.GDPR
                     {
                         aborted(this, new GDPRWorkerAbortedEventArgs(Log));
                     }
+                    stopped = true;
                     break;
                 }
             }
 
-            // Re-reads the flag. If an abort is requested after the last item has been checked,
-            // neither Done nor Aborted fires.
-            if (data.Abort == false)
+            // Done fires unless the loop stopped on an abort, so exactly one of Done or Aborted
+            // fires.
+            if (!stopped)
             {
                 AddLogitem("DONE " + position.ToString() + " items", ProcessLogItem.eLogType.Info);
                 if (done != null)
