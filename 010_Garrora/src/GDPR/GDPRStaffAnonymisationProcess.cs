@@ -12,6 +12,8 @@ namespace Garrora.GDPR
     {
         private List<int> _StaffIDList;
         private int _AnonymisedStaffCount;
+        private int _AnonymisedStaffID;
+        private Dictionary<TBase, int> _ItemIDs = new Dictionary<TBase, int>();
 
         public GDPRStaffAnonymisationProcess(List<int> staffContactIDs)
         {
@@ -27,7 +29,9 @@ namespace Garrora.GDPR
 
         protected override TBase GetItemObject(Tuple<string, int> ID)
         {
-            return new TContact(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
+            TBase item = new TContact(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
+            _ItemIDs[item] = ID.Item2;
+            return item;
         }
 
         protected override void Anonymiseitem(TBase obj)
@@ -38,6 +42,7 @@ namespace Garrora.GDPR
                 // difference in how the two are anonymised.
                 GDPRHelper.AnonymiseContact(obj as TContact, true, true, true, true);
                 _AnonymisedStaffCount++;
+                _ItemIDs.TryGetValue(obj, out _AnonymisedStaffID);
             }
         }
 
@@ -60,11 +65,11 @@ namespace Garrora.GDPR
                 log = "Anonymised " + _AnonymisedStaffCount.ToString() + " staff members";
             }
 
-            // For one staff member the audit records the first ID in the list, and it is correct
-            // only when that entry was the one changed. Nothing is written for zero.
+            // For one staff member the audit records the ID of the contact that was anonymised.
+            // Nothing is written for zero.
             if (_AnonymisedStaffCount == 1)
             {
-                TAudit.Write(TConst.eAuditLevel.Permanent, TConst.AuditType.GDPRAnon, log, null, TContact.DatabaseTableName, _StaffIDList[0], "", "", "");
+                TAudit.Write(TConst.eAuditLevel.Permanent, TConst.AuditType.GDPRAnon, log, null, TContact.DatabaseTableName, _AnonymisedStaffID, "", "", "");
             }
             else if (_AnonymisedStaffCount > 1)
             {
