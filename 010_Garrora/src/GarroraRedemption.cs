@@ -1052,7 +1052,10 @@ namespace Garrora
             List<string> BCC = new List<string>();
 
             List<System.Net.Mail.Attachment> attachments = new List<System.Net.Mail.Attachment>();
-            attachments.Add(attachment);
+            if (attachment != null)
+            {
+                attachments.Add(attachment);
+            }
 
             return SendEmail(subject, contents, addresses, CC, BCC, attachments, ContentHTML, false);
         }
