@@ -325,6 +325,7 @@ namespace Garrora.HTMLParser
             {
               sb.Append(replaceHTMLEntitiy(TAL[i].Value));
             }
+            lasttag = TAL[i].Name;
           }//end for
           TAL = null;
           parser = null;
@@ -402,7 +403,7 @@ namespace Garrora.HTMLParser
       }
       else
       {
-        if (m.Groups.Count == 6)
+        if (m.Success && m.Groups.Count == 6)
         {
           cssString = m.Groups[2].Value;
           cssBodyString = m.Groups[4].Value;
