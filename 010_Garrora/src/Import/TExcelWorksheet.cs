@@ -71,7 +71,7 @@ namespace Garrora.Import
         {
             _ConnectionString = connectionString;
             _Name = worksheetName;
-            CleanWorksheetName();
+            _Name = CleanWorksheetName();
             _v4Fields = new System.Collections.Generic.List<TV4Property>();
         }
 
@@ -117,14 +117,14 @@ namespace Garrora.Import
 
         private string CleanWorksheetName()
         {
-            string cleanName = "";
+            string cleanName = _Name;
 
             // if we include $ and/or single quotes when we are load the data, we get upset
             if (_Name.StartsWith("'"))
             {
                 cleanName = _Name.Replace("'", "");
             }
-            if (_Name.EndsWith("$") == false)
+            if (cleanName.EndsWith("$") == false)
             {
                 cleanName += "$";
             }
