@@ -237,7 +237,7 @@ namespace Garrora
                                     if (reader.GetAttribute(0) == "GBP")
                                     {
                                         //convert currency to GBP equivalent
-                                        exchangeRate = decimal.One / Convert.ToDecimal(reader.GetAttribute(1));
+                                        exchangeRate = decimal.One / Convert.ToDecimal(reader.GetAttribute(1), CultureInfo.InvariantCulture);
                                     }
                                 }
                             }
