@@ -86,8 +86,8 @@ namespace Garrora.MSGraph.DBHelper {
             Anonymised = AssignValue(Anonymised, dr["Anonymised"]);
             AnonymisedDate = AssignValue(AnonymisedDate, dr["AnonymisedDate"]);
             Data1 = AssignValue(Data1, dr["Data1"]);
-            Data2 = AssignValue(Data1, dr["Data2"]);
-            Data3 = AssignValue(Data1, dr["Data3"]);
+            Data2 = AssignValue(Data2, dr["Data2"]);
+            Data3 = AssignValue(Data3, dr["Data3"]);
         }
 
         public void UpdateAuditDetails(TContext.TContextInfo contextInfo, eAuditLevel level, string description) {
