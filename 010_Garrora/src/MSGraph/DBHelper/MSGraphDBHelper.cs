@@ -113,6 +113,10 @@ namespace Garrora.MSGraph.DBHelper {
                                 retry = DatabaseRetry.DisplayRetryMessage(ex, ex2, methodDetails, SQL);
                             }
                         } else {
+                            if((dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)) {
+                                container.connection.Close();
+                                container.connection.Dispose();
+                            }
                             throw ex2;
                         }
                     }
