@@ -113,12 +113,12 @@ namespace Garrora.MSGraph
                 ev.Extensions = new EventExtensionsCollectionPage();
             }
 
-            // Matches on ExtensionName only, unlike the readers, which fall back to the Id when
-            // ExtensionName is null; a fetched extension with no name is not found, and a second
-            // extension gets added.
+            // Matches on ExtensionName, falling back to the Id when ExtensionName is null, as the
+            // readers do.
             foreach (OpenTypeExtension extension in ev.Extensions.ToList())
             {
-                if (extension.ExtensionName == extensionName)
+                string existingName = extension.ExtensionName != null ? extension.ExtensionName : extension.Id.Replace("Microsoft.OutlookServices.OpenTypeExtension.", "");
+                if (existingName == extensionName)
                 {
                     //add to existing collection
                     extension.AdditionalData[key] = value;
