@@ -248,9 +248,9 @@ namespace Garrora.MSGraph
 			}
 			else if ((typeof(T)) == typeof(Data.TStaffFurloughPeriod))
 			{
-				// The ID returned is the period's, but the dates come from the parent furlough and
-				// its contact, so edits to the period row alone are not reflected.
-				string sql = "select P.ID, SF.DateModified, C.DateModified from StaffFurlough as SF inner join StaffFurloughPeriod P on SF.ID = P.FurloughID inner join Contact as C on C.ID = SF.ContactID where P.StartDate >= {0} and P.EndDate <= {1}";
+				// The ID returned is the period's, and the dates come from the period, the parent
+				// furlough and its contact.
+				string sql = "select P.ID, CASE WHEN P.DateModified > SF.DateModified THEN P.DateModified ELSE SF.DateModified END, C.DateModified from StaffFurlough as SF inner join StaffFurloughPeriod P on SF.ID = P.FurloughID inner join Contact as C on C.ID = SF.ContactID where P.StartDate >= {0} and P.EndDate <= {1}";
 
 				foreach (var result in Data.Sql.ExecuteSQLGetTuples<Int32, DateTime, DateTime>(TContext.Current, Data.Sql.Format(sql, TContext.Current.DbConfig.CurrDb.FormatDateAndTime(startDate), TContext.Current.DbConfig.CurrDb.FormatDateAndTime(endDate))))
 				{
