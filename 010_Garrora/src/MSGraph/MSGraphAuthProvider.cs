@@ -180,9 +180,14 @@ namespace Garrora.MSGraph
                             .WithPrompt(forceLoginFinal ? Prompt.ForceLogin : Prompt.SelectAccount)
                             .ExecuteAsync();
 
-                        // Stores the account that actually signed in, so later requests without an
-                        // account option go silent for that account instead of prompting again.
-                        Account = authResult.Account;
+                        // Unless the request carried its own account, stores the account that
+                        // actually signed in (a sign-in request carries a null account), so later
+                        // requests without an account option go silent for that account instead of
+                        // prompting again.
+                        if (!grc.MiddlewareOptions.ContainsKey("Account") || accountFinal == null)
+                        {
+                            Account = authResult.Account;
+                        }
                     }
                     catch (MsalException msalex)
                     {
