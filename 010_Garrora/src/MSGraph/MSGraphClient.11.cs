@@ -93,7 +93,7 @@ namespace Garrora.MSGraph
                             {
                                 needingRecreation.Remove(eventUpload);
                             }
-                            result.DeletedAndReuploadedAsNewEvents.Add(result);
+                            result.DeletedAndReuploadedAsNewEvents.Add(eventUpload);
                             eventUpload.OriginalMatchedEvent = null;
                             continue;
                         }
@@ -192,7 +192,7 @@ namespace Garrora.MSGraph
             // if we are skipping and deleting, then we go ahead, otherwise we add them to the queue
             if (skipAndDeleteAnyQueue == false)
             {
-                if (needingRecreation.Count > 0)
+                if (queueIfBusy == true && needingRecreation.Count > 0)
                 {
                     // Recreations are queued before the busy check. If another run is already
                     // active for this calendar and user, that run drains the queue at its end and
@@ -242,7 +242,7 @@ namespace Garrora.MSGraph
                     var dbUploadRecord = this.GetUploadHistoryFromCache(eventUpload.OriginalGarroraItem, user);
                     if (dbUploadRecord != null)
                     {
-                        var matchedOnCalendar = msgCalendars.Find(c => msgEvents.FindAll(e => e.Id == dbUploadRecord.UploadEventID).Count > 0);
+                        var matchedOnCalendar = msgCalendars.Find(c => c.Id == calendarID && msgEvents.FindAll(e => e.Id == dbUploadRecord.UploadEventID).Count > 0);
                         if (matchedOnCalendar != null)
                         {
                             var matchedEvent = msgEvents.Find(x => x.Id == dbUploadRecord.UploadEventID);
@@ -359,8 +359,8 @@ namespace Garrora.MSGraph
                         queue.Remove(queuedItem);
                     }
                     // Queued items are removed before the nested call so the next batch cannot
-                    // pick them up again. The nested call may queue its own recreations into this
-                    // same queue, so the loop runs until the queue is empty. Both flags are false
+                    // pick them up again. Other runs may add to this same queue meanwhile, so the
+                    // loop runs until the queue is empty. Both flags are false
                     // so that call neither returns early as busy nor discards the queue.
                     var queuedResult = await this.UploadEventsLegacyAsync(queued, calendarID, user, account, false, false);
                     result.Success.AddRange(queuedResult.Success);
