@@ -150,10 +150,9 @@ namespace Garrora.MSGraph
 
             foreach (Event deletion in upload.Deletions)
             {
-                // This existence check compares the raw offsets, while the Find below compares
-                // GMT-normalised values. If the two disagree, Find can return null and reading Id
-                // throws.
-                if (exceptionsFromGraph.Exists(x => x.OriginalStart.Value.Equals(deletion.OriginalStart.Value)))
+                // This existence check compares GMT-normalised values, the same way as the Find
+                // below, so Find returns the entry that the check found.
+                if (exceptionsFromGraph.Exists(x => MSGraphHelper.DateTimeOffsetToGMT((DateTimeOffset)x.OriginalStart).Equals(deletion.OriginalStart.Value.DateTime)))
                 {
                     deletion.Id = exceptionsFromGraph.Find(x => MSGraphHelper.DateTimeOffsetToGMT((DateTimeOffset)x.OriginalStart).Equals(deletion.OriginalStart.Value.DateTime)).Id;
                     unmatched.Remove(unmatched.Find(x => MSGraphHelper.DateTimeOffsetToGMT((DateTimeOffset)x.OriginalStart).Equals(deletion.OriginalStart.Value.DateTime)));
