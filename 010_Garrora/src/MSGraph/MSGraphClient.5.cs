@@ -544,7 +544,8 @@ namespace Garrora.MSGraph
                     List<Microsoft.Graph.Event> allEvents = new List<Microsoft.Graph.Event>();
 
                     // get all events
-                    ICalendarEventsCollectionPage eventList = await Graph.Me.Calendars[calendarID].Events.Request()
+                    // if default calendar, we have to get via another endpoint
+                    ICalendarEventsCollectionPage eventList = await (calendarID == "default" ? Graph.Me.Calendar : Graph.Me.Calendars[calendarID]).Events.Request()
                         .WithAccount(accountFinal, IsAccountShared(accountFinal))
                         .WithAuthType(MSGraphAuthProvider.AuthType.SingleAccountSilentOnly)
                         .WithScopes(CalendarScopes)
