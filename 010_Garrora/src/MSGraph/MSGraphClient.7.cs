@@ -209,9 +209,8 @@ namespace Garrora.MSGraph
                     {
                         messagesIn = await messagesIn.NextPageRequest.WithAccount(accountFinal, IsAccountShared(accountFinal)).WithAuthType(MSGraphAuthProvider.AuthType.SingleAccountSilentOnly).WithScopes(MailScopes).GetAsync();
                         retsult.AddRange(messagesIn.ToList());
-                        // Min and Max read SentDateTime.Value, so a message on a later page
-                        // without a sent date throws here. An empty page also makes Min throw.
-                        Console.WriteLine("Paging more messages - {0} items between {1} and {2}", messagesIn.Count, messagesIn.ToList().Min(x => x.SentDateTime.Value.ToString(_graphDateFormat)), messagesIn.ToList().Max(x => x.SentDateTime.Value.ToString(_graphDateFormat)));
+                        // Min and Max skip messages on a later page without a sent date.
+                        Console.WriteLine("Paging more messages - {0} items between {1} and {2}", messagesIn.Count, messagesIn.ToList().Min(x => x.SentDateTime?.ToString(_graphDateFormat)), messagesIn.ToList().Max(x => x.SentDateTime?.ToString(_graphDateFormat)));
                         progressAction?.Invoke(retsult.Count, accountFinal);
                     }
                 }
@@ -236,7 +235,7 @@ namespace Garrora.MSGraph
                     {
                         messagesIn = await messagesIn.NextPageRequest.WithAccount(accountFinal, IsAccountShared(accountFinal)).WithAuthType(MSGraphAuthProvider.AuthType.SingleAccountSilentOnly).WithScopes(MailScopes).GetAsync();
                         retsult.AddRange(messagesIn.ToList());
-                        Console.WriteLine("Paging more messages - {0} items between {1} and {2}", messagesIn.Count, messagesIn.ToList().Min(x => x.SentDateTime.Value.ToString(_graphDateFormat)), messagesIn.ToList().Max(x => x.SentDateTime.Value.ToString(_graphDateFormat)));
+                        Console.WriteLine("Paging more messages - {0} items between {1} and {2}", messagesIn.Count, messagesIn.ToList().Min(x => x.SentDateTime?.ToString(_graphDateFormat)), messagesIn.ToList().Max(x => x.SentDateTime?.ToString(_graphDateFormat)));
                         progressAction?.Invoke(retsult.Count, accountFinal);
                     }
                 }
@@ -326,7 +325,7 @@ namespace Garrora.MSGraph
             {
                 case MSGraphAttachment.eMSGraphAttachmentType.FilePathAttachment:
                     {
-                        // The streams opened here are never disposed in this method; a
+                        // The streams opened here are disposed after the upload; a
                         // StreamAttachment stream belongs to the caller.
                         attachstream = new FileStream(attachment.FilePath, FileMode.Open, FileAccess.Read);
                         break;
@@ -386,6 +385,13 @@ namespace Garrora.MSGraph
                 Console.WriteLine("Error uploading: " + exc.ToString());
                 // Rethrowing with throw exc resets the stack trace to this line.
                 throw exc;
+            }
+            finally
+            {
+                if (attachment.AttachmentType != MSGraphAttachment.eMSGraphAttachmentType.StreamAttachment)
+                {
+                    attachstream.Dispose();
+                }
             }
         }
         #endregion Email Methods
