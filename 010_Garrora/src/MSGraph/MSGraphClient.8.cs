@@ -77,8 +77,15 @@ namespace Garrora.MSGraph
                 // its descendants. Every level costs at least one extra request.
                 foreach (Site s in subsites)
                 {
-                    drivesWithSites.AddRange((await GetDrivesForSite(account, s)).Select(x => (s, x)));
-                    drivesWithSites.AddRange(await GetDrivesFromSubSites(account, s));
+                    try
+                    {
+                        drivesWithSites.AddRange((await GetDrivesForSite(account, s)).Select(x => (s, x)));
+                        drivesWithSites.AddRange(await GetDrivesFromSubSites(account, s));
+                    }
+                    catch (ServiceException ex) when (ex.StatusCode == HttpStatusCode.NotFound || ex.StatusCode == HttpStatusCode.BadRequest)
+                    {
+                        // A subsite answering 404 or 400 is skipped; its siblings are still read.
+                    }
                 }
             }
             catch (ServiceException ex)
@@ -134,9 +141,10 @@ namespace Garrora.MSGraph
                     catch (Exception ex) { if (allowIncomplete) { errorCount++; lastException = ex; } else { throw; } }
                 }
             }
-            // This throws only when every lookup attempted so far has failed, four in total. Any
-            // partial result, even an empty one, is returned instead.
-            if (errorCount == 4)
+            // This throws only when every lookup attempted so far has failed, four in total for an
+            // enterprise account and one otherwise. Any partial result, even an empty one, is
+            // returned instead.
+            if (errorCount == 4 || (errorCount == 1 && (IsPersonalAccount(account) ?? true)))
             {
                 throw lastException;
             }
@@ -320,6 +328,8 @@ namespace Garrora.MSGraph
             }
 
             DriveItem uploadedItem;
+            try
+            {
             // Streams always go through the upload session whatever their size. Only a file opened
             // from disk at or below MSGRAPH_FILE_SIZE_THRESHOLD_FOR_UPLOAD_SESSION takes the
             // single PUT below.
@@ -397,12 +407,15 @@ namespace Garrora.MSGraph
             // Completion is reported only after check-in succeeded. A failed upload never reports
             // 100 as finished.
             progressAction?.Invoke(100, true);
-
+            }
+            finally
+            {
             // Only a stream this method opened is disposed. A stream passed in by the caller stays
             // open and remains the caller's to close.
             if (filePathOnDisk != null)
             {
                 fileStreamSource.Dispose();
+            }
             }
 
             return uploadedItem;
@@ -452,7 +465,7 @@ namespace Garrora.MSGraph
 
             // A level of "checkout" means the upload is still checked out to this user and stays
             // invisible to others until checked in. Any other level needs no action.
-            if (requestingItem.Publication.Level == "checkout")
+            if (requestingItem.Publication?.Level == "checkout")
             {
                 try
                 {
