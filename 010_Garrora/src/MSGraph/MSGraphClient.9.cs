@@ -257,8 +257,8 @@ namespace Garrora.MSGraph
             catch (ServiceException ex)
             {
                 // A name clash may be reported either as HTTP 409 or as the nameAlreadyExists
-                // error code, so both are checked. Any other ServiceException is swallowed here,
-                // and the method then returns null.
+                // error code, so both are checked. Any other ServiceException is rethrown to the
+                // caller.
                 if (ex.StatusCode == System.Net.HttpStatusCode.Conflict || ex.Error.Code == "nameAlreadyExists")
                 {
                     if (errorIfExisting)
@@ -286,6 +286,7 @@ namespace Garrora.MSGraph
                         }
                     }
                 }
+                throw;
             }
 
             return createdItem;
