@@ -32,7 +32,7 @@ namespace Garrora.MSGraph
             List<QueryOption> options = new List<QueryOption>
             {
                 // Shared folders appear to be hidden, so this was the cause of not getting the folders
-                new QueryOption("includeHiddenFolders", "false")
+                new QueryOption("includeHiddenFolders", "true")
             };
 
             try
