@@ -189,6 +189,7 @@ namespace Garrora.MSGraph
         private void FillOutDeltaOccurence(Event occurence, List<Event> eventsContainingMaster)
         {
             Event master = eventsContainingMaster.Find(x => x.Id == occurence.SeriesMasterId);
+            if (master == null) { return; }
             occurence.Subject = occurence.Subject ?? master.Subject;
             occurence.Body = occurence.Body ?? master.Body;
             occurence.IsAllDay = occurence.IsAllDay ?? master.IsAllDay;
