@@ -49,8 +49,8 @@ namespace Garrora.MSGraph
         {
             string flg = "";
 
-            // TStaffFurlough is tested here, while ToEvent converts TStaffFurloughPeriod; only a
-            // furlough period that is also a TStaffFurlough gets the furlough marker.
+            // TStaffFurloughPeriod is tested here, matching the type that ToEvent converts, so a
+            // furlough period gets the furlough marker.
             if (baseItem is TDiary)
             {
                 flg += MSGraphClient.AccountAndCalendar.FLAG_DIARY;
@@ -63,7 +63,7 @@ namespace Garrora.MSGraph
             {
                 flg += MSGraphClient.AccountAndCalendar.FLAG_ABSENT;
             }
-            else if (baseItem is TStaffFurlough)
+            else if (baseItem is TStaffFurloughPeriod)
             {
                 flg += MSGraphClient.AccountAndCalendar.FLAG_FURLOUGH;
             }
