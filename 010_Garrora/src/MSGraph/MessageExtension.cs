@@ -2,6 +2,7 @@ using Garrora.Controls.Schedule.Core;
 using Garrora.Data;
 using Garrora.MSGraph.DBHelper;
 using Microsoft.Graph;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using static Garrora.MSGraph.DBHelper.MSGraphDBHelper;
@@ -111,14 +112,19 @@ namespace Garrora.MSGraph
                     // find it.
                     msg.Body.Content = "<body></body>";
                 }
-                // If there is no lowercase "<body>" tag, IndexOf gives -1 and "<div>" is inserted
-                // at index 5; a "<body>" tag with attributes is not matched either.
-                var startIndex = msg.Body.Content.IndexOf("<body>");
+                // The body start tag is matched in any case and with attributes; without one,
+                // "<div>" is inserted at the start of the content.
+                var startIndex = msg.Body.Content.IndexOf("<body", StringComparison.OrdinalIgnoreCase);
+                startIndex = startIndex < 0 ? 0 : msg.Body.Content.IndexOf('>', startIndex) + 1;
                 //Wrap the existing body in a new div tag and append the note after it
-                msg.Body.Content = msg.Body.Content.Insert(startIndex + "<body>".Length, "<div>");
+                msg.Body.Content = msg.Body.Content.Insert(startIndex, "<div>");
                 // The end tag is looked up after the first insert, because that insert has shifted
                 // every later index.
-                var endIndex = msg.Body.Content.IndexOf("</body>");
+                var endIndex = msg.Body.Content.IndexOf("</body>", StringComparison.OrdinalIgnoreCase);
+                if (endIndex < 0)
+                {
+                    endIndex = msg.Body.Content.Length;
+                }
                 msg.Body.Content = msg.Body.Content.Insert(endIndex, "</div>" + newBody);
             }
 
