@@ -158,7 +158,8 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>
-        /// Replaces the first FindText in the range with ReplaceWith; false when it is not there.
+        /// Finds FindText in the range; false when it is not there. Replace (a WdReplace) says
+        /// whether none, the first or every match in the range becomes ReplaceWith.
         /// </summary>
         public bool Execute(ref object FindText, ref object MatchCase, ref object MatchWholeWord, ref object MatchWildcards,
             ref object MatchSoundsLike, ref object MatchAllWordForms, ref object Forward, ref object Wrap, ref object Format,
@@ -171,9 +172,23 @@ namespace Microsoft.Office.Interop.Word
             {
                 return false;
             }
-            at += _range.Start;
-            _doc.Text = _doc.Text.Substring(0, at) + (ReplaceWith as string ?? string.Empty) + _doc.Text.Substring(at + find.Length);
+            WdReplace mode = Replace is WdReplace ? (WdReplace)Replace : WdReplace.wdReplaceNone;
+            string with = ReplaceWith as string ?? string.Empty;
+            if (mode == WdReplace.wdReplaceNone)
+            {
+                return true;
+            }
+            string text = mode == WdReplace.wdReplaceAll ? _range.Text.Replace(find, with)
+                : _range.Text.Substring(0, at) + with + _range.Text.Substring(at + find.Length);
+            _doc.Text = _doc.Text.Substring(0, _range.Start) + text + _doc.Text.Substring(_range.Start + _range.Text.Length);
             return true;
         }
+    }
+
+    public enum WdReplace
+    {
+        wdReplaceNone = 0,
+        wdReplaceOne = 1,
+        wdReplaceAll = 2
     }
 }

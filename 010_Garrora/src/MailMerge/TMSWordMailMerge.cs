@@ -109,12 +109,13 @@ namespace Garrora.MailMerge
 
                         object ReplaceString = (object)fieldValue;
                         object NewValue = propertyvalue;
+                        object ReplaceMode = WdReplace.wdReplaceAll;
                         // Positional Find arguments: FindText comes first and ReplaceWith is
                         // tenth.
                         _WordDoc.Content.Find.Execute(ref ReplaceString, ref TMailMergeBase.MissingValue, ref TMailMergeBase.MissingValue,
                          ref TMailMergeBase.MissingValue, ref TMailMergeBase.MissingValue, ref TMailMergeBase.MissingValue,
                             ref TMailMergeBase.MissingValue, ref TMailMergeBase.MissingValue, ref TMailMergeBase.MissingValue,
-                         ref NewValue, ref MissingValue, ref MissingValue, ref MissingValue, ref MissingValue, ref MissingValue);
+                         ref NewValue, ref ReplaceMode, ref MissingValue, ref MissingValue, ref MissingValue, ref MissingValue);
                         
                     }
                     catch
