@@ -122,7 +122,16 @@ namespace Garrora.Messaging
 						byte[] buffer = new byte[256];
 
 						EndPoint ep = (EndPoint)new IPEndPoint(IPv4, _port);
-						soUdp.ReceiveFrom(buffer, ref ep);
+						try
+						{
+							soUdp.ReceiveFrom(buffer, ref ep);
+						}
+						catch (SocketException ex)
+						{
+							if (ex.SocketErrorCode != SocketError.MessageSize)
+								throw;
+							continue;
+						}
 
 						string s = Encoding.ASCII.GetString(buffer);
 
