@@ -160,17 +160,17 @@ namespace Garrora.NRtfTree
 					}
 				case "b":
 					{
-						bold = true;
+						bold = !(hasParam && param == 0);
 						break;
 					}
 				case "i":
 					{
-						italic = true;
+						italic = !(hasParam && param == 0);
 						break;
 					}
 				case "ul":
 					{
-						underline = true;
+						underline = !(hasParam && param == 0);
 						break;
 					}
 			}
@@ -254,15 +254,21 @@ namespace Garrora.NRtfTree
 			else
 			{
 				//see if these are fonts
+				bool fontAdded = false;
 				foreach (System.Drawing.FontFamily ff in System.Drawing.FontFamily.Families)
 				{
-					// A name is kept only if it matches an installed font family, ignoring case
-					// and the ';' separator; unmatched names are skipped, which shifts later
-					// indexes used by "f".
-					if (ff.Name.ToLower() == text.Replace(";", "").ToLower())
+					// A name is matched against installed font families, ignoring case and the
+					// ';' separator; unmatched names are still kept so later indexes used by "f"
+					// stay in table order.
+					if (!fontAdded && ff.Name.ToLower() == text.Replace(";", "").ToLower())
 					{
 						fontNames.Add(text.Replace(";", ""));
+						fontAdded = true;
 					}
+				}
+				if (!fontAdded)
+				{
+					fontNames.Add(text.Replace(";", ""));
 				}
 			}
 
