@@ -64,6 +64,8 @@ namespace NorvaRo
         {
             DbConnection connection = null;
             var fields = Sql.ExecuteSQLGetDR(ref connection, sql);
+            try
+            {
 
             List<FieldupdateInfo> updates = new List<FieldupdateInfo>();
 
@@ -133,7 +135,16 @@ namespace NorvaRo
                             errors.Add(ex);
                         }
                     }
+
+                    if (errors.Count > 0)
+                        throw new AggregateException(errors);
                 }
+            }
+            }
+            finally
+            {
+                fields?.Dispose();
+                connection?.Dispose();
             }
         }
 
@@ -147,9 +158,8 @@ namespace NorvaRo
 
             JsonSerializer serializer = new JsonSerializer();
             
-                // The text is encoded as ASCII, so any non-ASCII character becomes '?' before it
-                // is parsed.
-                using (MemoryStream m = new MemoryStream(Encoding.ASCII.GetBytes(json)))
+                // The text is encoded as UTF-8, so every character is kept before it is parsed.
+                using (MemoryStream m = new MemoryStream(Encoding.UTF8.GetBytes(json)))
                 {
                     using (StreamReader r = new StreamReader(m))
                     {
