@@ -18,9 +18,9 @@ namespace Garrora.Notes
         {
             using (RichEditDocumentServer richEditDocumentServer = new RichEditDocumentServer())
             {
-                // The HTML string is turned into bytes with Encoding.ASCII before loading, so any
-                // character outside ASCII reaches the loader as '?'.
-                using (MemoryStream stream = new MemoryStream(Encoding.ASCII.GetBytes(html)))
+                // The HTML string is turned into UTF-8 bytes, led by the UTF-8 preamble, before
+                // loading.
+                using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes(html)).ToArray()))
                 {
                     richEditDocumentServer.LoadDocument(stream, DevExpress.XtraRichEdit.DocumentFormat.Html);
                 }
@@ -472,7 +472,6 @@ namespace Garrora.Notes
                                     if (isInNumberedList)
                                     {
                                         isInNumberedList = false;
-                                        richEditControl.Document.EndUpdate();
                                     }
                                 }
                             }
@@ -524,7 +523,7 @@ namespace Garrora.Notes
                             // document is still imported.
                             try
                             {
-                                DocumentImage image = richEditControl.Document.Images.Insert(richEditControl.Document.CaretPosition, DocumentImageSource.FromFile(imageBlock.Source));
+                                DocumentImage image = richEditControl.Document.Images.Insert(richEditControl.Document.Range.End, DocumentImageSource.FromFile(imageBlock.Source));
                                 image.Uri = imageBlock.Source;
                                 // The width and height from the block are in inches. Multiplying
                                 // by 300 turns them into document units, which matches the
