@@ -336,7 +336,7 @@ namespace Garrora.Notes
 						}
 
 						//use the markdown for the plain text
-						if( hasMOd )
+						if( hasMOd && !String.IsNullOrEmpty( _Notes[i].Notes_Formatted ) )
 						{
 							notesOne += MarkdownParser.GetPlainText( _Notes[i].Notes_Formatted ) + System.Environment.NewLine;
 						}
@@ -456,7 +456,7 @@ namespace Garrora.Notes
 						}
 
 						//use the markdown for the plain text
-						if( hasMOd )
+						if( hasMOd && !String.IsNullOrEmpty( _Notes[i].Notes_Formatted ) )
 						{
 							notesOne += MarkdownParser.GetPlainText( _Notes[i].Notes_Formatted ) + System.Environment.NewLine;
 						}
