@@ -177,7 +177,8 @@ namespace Garrora.OpenXML
             // matters.
             _SetColumnWidths(columns, columnWidths);
 
-            worksheet.Append(columns);
+            if (columns.HasChildren)
+                worksheet.Append(columns);
             worksheet.Append(sheetData);
             worksheetPart.Worksheet = worksheet;
 
@@ -509,7 +510,7 @@ namespace Garrora.OpenXML
             // row 5 give "C5".
             refCell.CellReference = String.Format("{0}{1}", column, oxsRow.RowIndex );
 
-            refCell.CellValue = new CellValue(value.ToString());
+            refCell.CellValue = new CellValue(value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             if (style != null)
             {
                 // An unknown or empty style name gives a null StyleIndex. A null StyleIndex writes
