@@ -166,6 +166,10 @@ namespace Garrora.OutlookEx
                             while (day % days.Count != 0)
                             {
                                 date = date.AddDays(1);
+                                if (date.DayOfWeek == DayOfWeek.Monday)
+                                {
+                                    date = date.AddDays(7 * (item.RecurringWeeklyEveryNWeeks - 1));
+                                }
                                 if (days.Contains(date.DayOfWeek))
                                 {
                                     day--;
@@ -220,7 +224,7 @@ namespace Garrora.OutlookEx
                         {
                             if (item.RecurringRangeEndType == eRecurringRangeType.EndAfterOccurences)
                             {
-                                newDate = first.Value.AddMonths(item.RecurringMonthlyByDayNoEveryNMonths * (item.RecurringRangeEndAfterNOccurrences - 1));
+                                newDate = first.Value.AddMonths(item.RecurringMonthlyByDayNMonths * (item.RecurringRangeEndAfterNOccurrences - 1));
                                 // The occurrence words map to 1-4. Any other text is treated as
                                 // "first".
                                 if (item.RecurringMonthlyByDayOccurrence != "last")
@@ -233,7 +237,11 @@ namespace Garrora.OutlookEx
                                     else if (item.RecurringMonthlyByDayOccurrence == "fourth")
                                         day = 4;
 
-                                    result = ReccurrenceCalculator.GetDayNOfMonth(day, item.RecurringRangeEndBy, item.RecurringMonthlyByDayDayName);
+                                    result = ReccurrenceCalculator.GetDayNOfMonth(day, newDate, item.RecurringMonthlyByDayDayName);
+                                }
+                                else
+                                {
+                                    result = ReccurrenceCalculator.GetLastNamedDayOfMonth(newDate, item.RecurringMonthlyByDayDayName);
                                 }
                             }
                             else
@@ -296,7 +304,7 @@ namespace Garrora.OutlookEx
             }
             else
             {
-                count += (firstDateOfPattern.Value.Month - last.Value.Month);
+                count -= (firstDateOfPattern.Value.Month - last.Value.Month);
             }
             return count;
         }
@@ -407,7 +415,7 @@ namespace Garrora.OutlookEx
                                 // AddMonths cannot clamp the date first.
                                 DateTime newDate = new DateTime(item.RecurringRangeStart.Year, item.RecurringRangeStart.Month, 1).AddMonths(1);
 
-                                result = new DateTime(newDate.Year, newDate.Month, day);
+                                result = new DateTime(newDate.Year, newDate.Month, ReccurrenceCalculator.SanitiseDay(newDate, item.RecurringMonthlyByDayNoDayNo));
                             }
                             else
                             {
