@@ -309,8 +309,8 @@ namespace Garrora.PostCode
 
                 // Line layout depends on which of number and building name are present. For
                 // example, number 12 with no name gives Line1 "12 High Street". With a name, the
-                // name becomes Line1 and the two localities are joined into Line3. CompanyName is
-                // never placed in a line.
+                // name becomes Line1 and the two localities are joined into Line3. Without a number,
+                // CompanyName leads the street line.
                 if( FormattedAddress.BuildingNumber.HasValue && FormattedAddress.BuildingName == "")
                 {
                     FormattedAddress.AddressLine1 = FormattedAddress.BuildingNumber + " " + FormattedAddress.Throughfare + " " + FormattedAddress.ThroughfareDescriptor;
@@ -326,12 +326,12 @@ namespace Garrora.PostCode
                 else if( !FormattedAddress.BuildingNumber.HasValue && FormattedAddress.BuildingName != "")
                 {
                     FormattedAddress.AddressLine1 = FormattedAddress.BuildingName;
-                    FormattedAddress.AddressLine2 = FormattedAddress.Throughfare + " " + FormattedAddress.ThroughfareDescriptor;
+                    FormattedAddress.AddressLine2 = (FormattedAddress.CompanyName + " " + FormattedAddress.Throughfare + " " + FormattedAddress.ThroughfareDescriptor).TrimStart();
                     FormattedAddress.AddressLine3 = FormattedAddress.DoubleDependantLocality + " " + FormattedAddress.DependantLocality;
                 }
                 else
                 {
-                    FormattedAddress.AddressLine1 = FormattedAddress.Throughfare + " " + FormattedAddress.ThroughfareDescriptor;
+                    FormattedAddress.AddressLine1 = (FormattedAddress.CompanyName + " " + FormattedAddress.Throughfare + " " + FormattedAddress.ThroughfareDescriptor).TrimStart();
                     FormattedAddress.AddressLine2 = FormattedAddress.DoubleDependantLocality;
                     FormattedAddress.AddressLine3 = FormattedAddress.DependantLocality;
                 }
