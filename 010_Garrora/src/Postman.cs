@@ -39,7 +39,7 @@ namespace Garrora
             else
             // Postman present, Should we be postman in future.
             {
-                if (!AmIPostman())
+                if (!AmIPostman() && !neverMakeMyselfPostman)
                 {
                     // INVALID is also the result when the postman licence row cannot be read.
                     if (PostmanApplicationFlavour() == eMajorFlavour.INVALID)
@@ -189,7 +189,7 @@ namespace Garrora
             {
                 userid = 0;
             }
-            return userid.Value;
+            return userid ?? 0;
         }
 
         /// <summary>
