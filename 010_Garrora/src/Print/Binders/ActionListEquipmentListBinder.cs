@@ -167,7 +167,7 @@ namespace Garrora.Print.Binders
                                     // items.
                                     var actionList = EquipmentActionLists[listIndex].ActionLists[equipIndex]; // do this independently to get around zero items (i.e., as many as there are equipment)
                                     // Data is laid out horizontally by action list item rows. Fill the columns for equipment.
-                                    if (itemIndex >= 0 && itemIndex < actionList.ItemLinks.Count)
+                                    if (itemIndex >= 0 && itemIndex < actionList.Items.Count)
                                     {
                                         var currentRow = actionList.Items[itemIndex];
                                         // Question items print their answer; other items print
@@ -303,12 +303,12 @@ namespace Garrora.Print.Binders
                                 // A string's hash code can differ between processes, so the
                                 // placeholder must be produced in the same run that reads it.
                                 var result = Math.Abs(text.GetHashCode()) == hashVal;
-                                var il = EquipmentActionLists[listIndex].ActionLists[0].ItemLinks.Find(o => o.ActionListItemID == item.ID);
+                                var il = EquipmentActionLists[listIndex].ActionLists[0].ItemLinks.Find(o => item != null && o.ActionListItemID == item.ID);
                                 if (result)
                                 {
                                     // Returns true when this question text is the recorded answer
                                     // for the row's item in the first action list.
-                                    return text == il.ActionListItem.Answer;
+                                    return text == il?.ActionListItem.Answer;
                                 }
                             }
                         }
