@@ -180,7 +180,8 @@ namespace Garrora.Print.Binders
                     {
                         if (IsDesign)
                         {
-                            item = EquipmentActionLists[elIndex].ActionListTemplate.ItemLinks[index].ActionListItem;
+                            if (index < EquipmentActionLists[elIndex].ActionListTemplate.ItemLinks.Count)
+                                item = EquipmentActionLists[elIndex].ActionListTemplate.ItemLinks[index].ActionListItem;
                             // Only the item description is shown; the equipment number passed as
                             // {0} is not in the format.
                             return String.Format("{1} Value", equipIndex + 1, item?.Description);
