@@ -124,8 +124,13 @@ namespace Garrora.Print.Binders
                 {
                     propValue = prop.GetValue(propValue, null);
                     // The indexed value must carry DefaultMemberAttribute (List<T> does) and must
-                    // be non-null; otherwise this line throws.
-                    String defAttribue = ((DefaultMemberAttribute)propValue.GetType().GetCustomAttributes(typeof(DefaultMemberAttribute), true)[0]).MemberName;
+                    // be non-null; otherwise the walk ends with null.
+                    if (propValue == null)
+                        return null;
+                    object[] defAttributes = propValue.GetType().GetCustomAttributes(typeof(DefaultMemberAttribute), true);
+                    if (defAttributes.Length == 0)
+                        return null;
+                    String defAttribue = ((DefaultMemberAttribute)defAttributes[0]).MemberName;
                     PropertyInfo indexer = propValue.GetType().GetProperty(defAttribue);
                     PropertyInfo property3 = propValue.GetType().GetProperty("Count");
                     if (property3 != null)
