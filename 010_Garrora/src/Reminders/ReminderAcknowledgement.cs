@@ -48,7 +48,10 @@ namespace Garrora.Reminders
         /// <returns></returns>
         public List<Acknowledgement> GetAcknowledgements()
         {
-            return new List<Acknowledgement>(acknowledgements.Values.ToList());
+            lock (acknowledgements)
+            {
+                return new List<Acknowledgement>(acknowledgements.Values.ToList());
+            }
         }
 
         /// <summary>
