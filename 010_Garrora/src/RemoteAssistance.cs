@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.IO;
+using System.Security.Cryptography;
 
 namespace Garrora
 {
@@ -11,7 +12,6 @@ namespace Garrora
     /// </summary>
     public class RemoteAssistance
     {
-        const String PASSWORD = "REMOTE_ASSISTANCE_PASSWORD";
         const String FROM_ADDRSSS = "null@vendor.example";
         const String MSRA_EXECUTABLE = "msra.exe";
         const String MSRA_EXTENSION = ".msrcincident";
@@ -63,6 +63,8 @@ namespace Garrora
 
         private string _ownerCompany = "";
 
+        private string _password = "";
+
         public RemoteAssistance()
         {
             _ownerCompany = new Garrora.Data.TOwnerCompany().CompanyName;
@@ -70,6 +72,12 @@ namespace Garrora
             // A new GUID file name per instance keeps concurrent requests from overwriting each
             // other's invitation.
             _requestFile = System.IO.Path.GetTempPath() + Guid.NewGuid().ToString() + RemoteAssistance.MSRA_EXTENSION;
+
+            // Each instance gets its own random invitation password.
+            byte[] passwordBytes = new byte[12];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                rng.GetBytes(passwordBytes);
+            _password = BitConverter.ToString(passwordBytes).Replace("-", "");
         }
 
         public bool StartAssistance()
@@ -81,8 +89,8 @@ namespace Garrora
             // argument when it is non-empty.
             string StartCommand = "/saveasfile \"" + _requestFile + "\"";
 
-            if (String.IsNullOrEmpty(RemoteAssistance.PASSWORD) == false)
-                StartCommand = StartCommand + " \"" + RemoteAssistance.PASSWORD + "\"";
+            if (String.IsNullOrEmpty(_password) == false)
+                StartCommand = StartCommand + " \"" + _password + "\"";
 
 			// Removes a stale file first so the wait below only succeeds on a newly written
 			// invitation.
@@ -146,8 +154,8 @@ namespace Garrora
 
 							// The password goes in the mail body so the recipient can open the
 							// invitation.
-							if (String.IsNullOrEmpty(RemoteAssistance.PASSWORD) == false)
-								SMTP.Message += "Password is: " + RemoteAssistance.PASSWORD;
+							if (String.IsNullOrEmpty(_password) == false)
+								SMTP.Message += "Password is: " + _password;
 
 							SMTP.SendAsHTML = true;
 
