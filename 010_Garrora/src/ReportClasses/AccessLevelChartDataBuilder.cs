@@ -166,12 +166,11 @@ namespace Garrora.ReportClasses
 											object val = pdInner.GetValue(pd.GetValue(item));
 											if (val is DateTime)
 											{
-												// Day grouping uses the same year and month label as
-												// month grouping, so points from one month get
-												// identical labels.
+												// Day grouping adds the day to the year and month label,
+												// so points from one month get distinct labels.
 												if (__ArgumentGroupingOptions[i] == PropertyContainer.eGroupingOption.YearAndMonthAndDay)
 												{
-													labels.Add(((DateTime)val).ToString("yyyy MMM"));
+													labels.Add(((DateTime)val).ToString("yyyy MMM dd"));
 												}
 												else if (__ArgumentGroupingOptions[i] == PropertyContainer.eGroupingOption.YearAndMonth)
 												{
