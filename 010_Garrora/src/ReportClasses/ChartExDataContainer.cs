@@ -36,8 +36,8 @@ namespace Garrora.ReportClasses
 		}
 		
 		/// <summary>
-		/// SeriesArgumentType exposes no public setter, so XmlSerializer does not write the
-		/// argument type and it is read back as the default enum value.
+		/// SeriesArgumentType exposes a public setter, so XmlSerializer writes the
+		/// argument type and reads it back.
 		/// </summary>
 		public SeriesArgumentType __ArgumentType { get; set; }
 	}
@@ -53,9 +53,9 @@ namespace Garrora.ReportClasses
 			System.Xml.Serialization.XmlSerializer xmlSer = new System.Xml.Serialization.XmlSerializer(typeof(ChartExDataContainer));
 			System.IO.MemoryStream ms = new System.IO.MemoryStream();
 			xmlSer.Serialize(ms, this);
-			// GetBuffer returns the whole internal buffer, which can include unused trailing bytes
+			// ToArray returns only the bytes written, without unused trailing buffer space
 			// after the XML.
-			return ms.GetBuffer();
+			return ms.ToArray();
 
 		}
 		/// <summary>
@@ -78,7 +78,7 @@ namespace Garrora.ReportClasses
 	public class SeriesArgumentType
 	{
 		private eSeriesArgumentType _argumentType;
-		public eSeriesArgumentType ArgumentType { get { return this._argumentType; } }
+		public eSeriesArgumentType ArgumentType { get { return this._argumentType; } set { this._argumentType = value; } }
 
 		public SeriesArgumentType()
 		{
