@@ -191,8 +191,8 @@ namespace Garrora.ReportClasses
                 // ArgumentException.
                 IComparable referenceObject = (IComparable)obj2;
                 IComparable singleValue = (IComparable)obj3;
-                // Whenever either value is null the two records compare equal, so nulls keep no
-                // fixed place in the sort.
+                // A null value sorts before any non-null value in ascending order, and two nulls
+                // compare equal.
                 if ((obj2 != null) && (obj3 != null))
                 {
                     if (_SortOrder.Equals(SortOrderEnum.Ascending))
@@ -208,7 +208,9 @@ namespace Garrora.ReportClasses
                 }
                 else
                 {
-                    compareResult = 0;
+                    compareResult = (obj3 == null ? 0 : 1) - (obj2 == null ? 0 : 1);
+                    if (!_SortOrder.Equals(SortOrderEnum.Ascending))
+                        compareResult = -compareResult;
                 }
 
             }
