@@ -63,9 +63,9 @@ namespace Garrora.ReportClasses
 			// MemberwiseClone shares every reference field, so the selected list is replaced to
 			// keep the clone's choices apart from this one; the supported list stays shared.
 			PropertyContainer pc = this.MemberwiseClone() as PropertyContainer;
-			// The clone starts with no aggregates selected, even where the constructor had chosen
-			// a default.
-			pc._SelectedAggregateFunctions = new List<eAggregateFunctionType>();
+			// The clone starts with the same aggregates selected as this one.
+			if (_SelectedAggregateFunctions != null)
+				pc._SelectedAggregateFunctions = new List<eAggregateFunctionType>(_SelectedAggregateFunctions);
 			return pc;
 		}
 
