@@ -265,7 +265,7 @@ namespace Garrora.ReportClasses {
 					// Add it
 					ColumnDef colDef = new ColumnDef(ColumnDef.eType.Normal, pc);
 					columns.Add(colDef);
-					if (useSavedColumnOrder) {
+					if (useSavedColumnOrder && pc != null) {
 						UpdateColumn2(colDef, "VisibleIndex", pc.ColumnOrder);
 					}
 					else {
@@ -273,7 +273,7 @@ namespace Garrora.ReportClasses {
 						// contiguous, e.g. 0, 1, 2 across the main pass.
 						UpdateColumn2(colDef, "VisibleIndex", columnOrder++);
 					}
-					if (pc.ColumnWidth > 0)
+					if (pc != null && pc.ColumnWidth > 0)
 						colDef.Width = pc.ColumnWidth;
 					UpdateColumn2(colDef, "Tag", pc);
 					UpdateColumn2(colDef, "Visible", true);
