@@ -96,19 +96,19 @@ namespace Garrora.ReportClasses
         public string sResultObjectType
         {
             get { return this.ResultObjectType.AssemblyQualifiedName; }
-            set { _sResultObjectType = value; }
+            set { _sResultObjectType = value; _ResultObjectType = value == null ? null : Type.GetType(value); }
         }
 
         public string sSearchableFieldClass
         {
             get { return this.SearchableFieldClass.AssemblyQualifiedName; }
-            set { _sSearchableFieldClass = value; }
+            set { _sSearchableFieldClass = value; _SearchableFieldClass = value == null ? null : Type.GetType(value); }
         }
 
         public string sSearchClass
         {
             get { return this.SearchClass.AssemblyQualifiedName; }
-            set { _sSearchClass = value; }
+            set { _sSearchClass = value; _SearchClass = value == null ? null : Type.GetType(value); }
         }
         private string _sResultObjectType;
         private string _sSearchableFieldClass;
