@@ -298,7 +298,7 @@ namespace Garrora.ReportClasses
                 // is then resolved by the recursive call.
                 foreach (char c in property)
                 {
-                    if (c == '.')
+                    if (c == '.' && !remainder)
                     {
                         remainder = true;
                     }
