@@ -21,9 +21,12 @@ namespace Garrora.ReportClasses {
 			return ThreadHelper.GetValue(source, collectionName) as IEnumerable;
 		}
 		public override DevExpress.Data.Filtering.Helpers.EvaluatorContext GetNestedContext(object source, string propertyPath) {
-			// A nested context reuses this same descriptor on the given source object. Nested
+			// A nested context reuses this same descriptor on the object found at the given path. Nested
 			// paths are resolved by the same name lookup, not by type metadata.
-			return new DevExpress.Data.Filtering.Helpers.EvaluatorContext(this, source);
+			object nested = ThreadHelper.GetValue(source, propertyPath);
+			if (nested == null)
+				return null;
+			return new DevExpress.Data.Filtering.Helpers.EvaluatorContext(this, nested);
 		}
 		public override object GetPropertyValue(object source, DevExpress.Data.Filtering.Helpers.EvaluatorProperty propertyPath) {
 			return ThreadHelper.GetValue(source, propertyPath.PropertyPath);
