@@ -194,14 +194,13 @@ namespace Garrora.ReportClasses
                 Reports.Add(new ReportDescriptor(true, "FGas Logs (legacy data)", "FGas", typeof(TFGasField), typeof(TFGas), typeof(TFGasSearch), TConst.ePriv.AccessFGAS, true));
             }
             // This is separate from the row-count check above, so both entries can be present at
-            // once over the same TFGas type and search. This one uses UNDEFINED, so when the
-            // setting is on, every user sees it, including users who lack AccessFGAS and so cannot
-            // see the legacy entry.
+            // once over the same TFGas type and search. This one also needs AccessFGAS, so when
+            // the setting is on, only users who could see the legacy entry see it.
             if (Settings.General.EnableFGasLogging)
             {
-                // Registered under the same TFGas field, object and search types as the legacy
-                // entry, only with a different name and privilege.
-                Reports.Add(new ReportDescriptor(true, "FGas List", "FGas", typeof(TFGasField), typeof(TFGas), typeof(TFGasSearch), TConst.ePriv.UNDEFINED));
+                // Registered under the same TFGas field, object and search types and privilege as
+                // the legacy entry, only with a different name.
+                Reports.Add(new ReportDescriptor(true, "FGas List", "FGas", typeof(TFGasField), typeof(TFGas), typeof(TFGasSearch), TConst.ePriv.AccessFGAS));
             }
 
             // The three qualification reports need CanViewQualifications.
