@@ -168,6 +168,7 @@ namespace Garrora.ReportClasses
             catch (Exception ex)
             {
                 Console.Write(ex.ToString());
+                throw;
             }
         }
 
@@ -406,6 +407,7 @@ namespace Garrora.ReportClasses
             }
             catch (Exception ex)
             {
+                throw;
             }
             finally
             {
@@ -721,6 +723,10 @@ namespace Garrora.ReportClasses
             {
                 if (si.GetType() == typeof(TSearchCriteriaGroup))
                 {
+                    byte[] pending = Encoding.UTF8.GetBytes(sb.ToString());
+                    fs.Write(pending, 0, pending.Length);
+                    FilePos += pending.Length;
+                    sb.Clear();
                     this.WriteReportSearchCriteira(fs, si as TSearchCriteriaGroup);
                 }
                 else
