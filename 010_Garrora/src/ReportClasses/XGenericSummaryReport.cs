@@ -358,10 +358,10 @@ namespace Garrora.ReportClasses
                         }
                         else
                         {
-                            // Any other option keeps month and day but fixes the year to year 1,
-                            // so the same calendar day across years groups together; 29 February
-                            // throws here because year 1 is not a leap year.
-                            val = new DateTime(DateTime.MinValue.Year, d.Month, d.Day);
+                            // Any other option keeps month and day but fixes the year to year 4,
+                            // the first leap year, so the same calendar day across years groups
+                            // together, 29 February included.
+                            val = new DateTime(4, d.Month, d.Day);
                         }
 
                     }
