@@ -285,7 +285,7 @@ namespace Garrora.ReportClasses
             // If this provider is being asked to create a descriptor for a type other than our own type, create it from our other base ... (most likely, this is the base type - XReportSuperObjectAggregatePropertyContainer&lt;T&gt;)
             XReportAggregateTypeDescriptorBase td = null;
             // For any instance that is not a container, including a type-only request with a null
-            // instance, this returns null.
+            // instance, this falls back to the base provider's descriptor.
             if (instance is XReportSuperObjectAggregateContainerBase)
             {
                 td = ((XReportSuperObjectAggregateContainerBase)instance).MakeDescriptor(_baseProvider.GetTypeDescriptor(objectType));
@@ -293,6 +293,8 @@ namespace Garrora.ReportClasses
                 // GetProperties reads them.
                 td.SetAggregatePropertyContainers((XReportSuperObjectAggregateContainerBase)instance);
             }
+            if (td == null)
+                return _baseProvider.GetTypeDescriptor(objectType, instance);
             return td;
         }
     }
