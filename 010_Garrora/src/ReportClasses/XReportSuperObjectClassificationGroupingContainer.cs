@@ -52,13 +52,15 @@ namespace Garrora.ReportClasses
         public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance)
         {
             XReportClassificationTypeDescriptorBase ctdp = null;
-            // Returns null for any instance that is not a grouping container, including when
-            // TypeDescriptor asks with no instance.
+            // Falls back to the base provider for any instance that is not a grouping container,
+            // including when TypeDescriptor asks with no instance.
             if (instance is XReportSuperObjectClassificationGroupingContainerBase)
             {
                 ctdp = ((XReportSuperObjectClassificationGroupingContainerBase)instance).MakeDescriptor(_baseProvider.GetTypeDescriptor(objectType));
                 ctdp.SetClassificatinGroupingContainer((XReportSuperObjectClassificationGroupingContainerBase)instance);
             }
+            if (ctdp == null)
+                return _baseProvider.GetTypeDescriptor(objectType, instance);
             return ctdp;
         }
     }
