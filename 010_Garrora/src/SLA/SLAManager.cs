@@ -762,6 +762,15 @@ namespace Garrora.SLA
             Instance.TriggerTime = Agreement.TriggerTime;
             Instance.Job_EndType = Agreement.Job_EndType;
             Instance.Job_StartProperty = Agreement.Job_StartProperty;
+            Instance.ExcludeWeekends = Agreement.ExcludeWeekends;
+            Instance.WeekendStartDay = Agreement.WeekendStartDay;
+            Instance.WeekendEndDay = Agreement.WeekendEndDay;
+            Instance.WeekendStartTime = Agreement.WeekendStartTime;
+            Instance.WeekendEndTime = Agreement.WeekendEndTime;
+
+            Instance.WorkDays_DaysOfWeek = Agreement.WorkDays_DaysOfWeek;
+            Instance.WorkDays_WorkingDayStartTime = Agreement.WorkDays_WorkingDayStartTime;
+            Instance.WorkDays_WorkingDayEndTime = Agreement.WorkDays_WorkingDayEndTime;
 
             if (ObjectWithSLADefinition != null)
             {
