@@ -337,7 +337,7 @@ namespace Garrora
                         // An already existing login lets the code continue to user creation. Any
                         // other error returns at once.
                         if (dbEx2Create.Error != Core.Db.Errors.DBAlreadyExists)
-                            return returnValue;
+                            return returnValue != Core.Db.Errors.None ? returnValue : dbEx2Create.Error;
                     }
                 }
                 try
