@@ -31,6 +31,7 @@ namespace Garrora.Scheduler
         internal static Queue<List<Task<Task>>> ApiTasks = null;
         internal static TAppointment pendApp = null;
         private static DateTime? firstNewCacheDate = null;
+        private static readonly object _apiTasksLock = new object();
         public static void Initialize()
         {
             // All state here is static, so it is set up once per process. _msgClient is tied to
@@ -315,7 +316,7 @@ namespace Garrora.Scheduler
                     DateTime? firstNew = view.UpdateDateRange(startDate, endDate);
                     // Once set, this keeps the first value until NextApiTask empties the queue, so
                     // later views in the same range do not move the placeholder.
-                    firstNewCacheDate = firstNewCacheDate ?? firstNew; //Just keeping the first new cache in the whole range that is requested, could be used later if the new cache is in the future.
+                    lock (_apiTasksLock) firstNewCacheDate = firstNewCacheDate ?? firstNew; //Just keeping the first new cache in the whole range that is requested, could be used later if the new cache is in the future.
 
                     // TryLocalRefresh returns a task that has not been started, or null when there
                     // is nothing to do. It is only started later, inside NextApiTask.
@@ -326,28 +327,31 @@ namespace Garrora.Scheduler
                     // events not linked to a diary appointment
                     appointments.AddRange(view.Events.FindAll(x => string.IsNullOrEmpty(x.GetGarroraID())).Select(x => x.ToAppointment(defaultFont, defaultResourceID, outlookAppearanceID)));
                 }
-                if(threadedTasks.Count > 0)
-                    ApiTasks.Enqueue(threadedTasks);
-
-                // ApiTasks is static, so it can still hold a batch from an earlier call even when
-                // this call queued none. The placeholder is shown in that case as well.
-                if (ApiTasks.Count > 0)
+                lock (_apiTasksLock)
                 {
-                    // The placeholder covers from the first newly cached date to the first newly
-                    // cached date, or the whole request if no new date was found. For example, a
-                    // week view with nothing new cached spans the full week.
-                    pendApp = new TAppointment(defaultFont, firstNewCacheDate ?? startDate, firstNewCacheDate ?? endDate);
-                    pendApp.Subject = "Loading Office 365 Data...";
-                    pendApp.ApperanceID = outlookAppearanceID;
-                    pendApp.ResourceID = defaultResourceID;
-                    appointments.Add(pendApp);
-                    Console.WriteLine("Pend item " + pendApp.StartDate.ToString() + " to " + pendApp.EndDate.ToString() + " ");
+                    if(threadedTasks.Count > 0)
+                        ApiTasks.Enqueue(threadedTasks);
+
+                    // ApiTasks is static, so it can still hold a batch from an earlier call even when
+                    // this call queued none. The placeholder is shown in that case as well.
+                    if (ApiTasks.Count > 0)
+                    {
+                        // The placeholder covers from the first newly cached date to the first newly
+                        // cached date, or the whole request if no new date was found. For example, a
+                        // week view with nothing new cached spans the full week.
+                        pendApp = new TAppointment(defaultFont, firstNewCacheDate ?? startDate, firstNewCacheDate ?? endDate);
+                        pendApp.Subject = "Loading Office 365 Data...";
+                        pendApp.ApperanceID = outlookAppearanceID;
+                        pendApp.ResourceID = defaultResourceID;
+                        appointments.Add(pendApp);
+                        Console.WriteLine("Pend item " + pendApp.StartDate.ToString() + " to " + pendApp.EndDate.ToString() + " ");
+                    }
+                    // Starts the chain only when this batch is the only one queued and its first task
+                    // has not been started. If a chain is already running, its finally block will
+                    // reach this batch later, so starting here too would run the batch twice.
+                    if (ApiTasks.Count == 1 && ApiTasks.Peek().First().Status == TaskStatus.Created)
+                        NextApiTask(defaultFont, defaultResourceID, outlookAppearanceID, updateSchedulerAction);
                 }
-                // Starts the chain only when this batch is the only one queued and its first task
-                // has not been started. If a chain is already running, its finally block will
-                // reach this batch later, so starting here too would run the batch twice.
-                if (ApiTasks.Count == 1 && ApiTasks.Peek().First().Status == TaskStatus.Created)
-                    NextApiTask(defaultFont, defaultResourceID, outlookAppearanceID, updateSchedulerAction);
             }
             return appointments;
         }
@@ -359,12 +363,17 @@ namespace Garrora.Scheduler
             MSGraphClient client = MSGraphManager.GetClient(TContext.Current.UserInfo.UserID, TContext.Current);
             MSGraphAudit.Write(TConst.eAuditLevel.Information, $"MSGraphSchedulerHelper: NextApiTask. ApiTasks = {ApiTasks.Count}", client, TContext.Current.UserInfo.User);
 
-            while (ApiTasks.Count > 1) ApiTasks.Dequeue();
-
-            if (ApiTasks.Count == 0)
+            List<Task<Task>> batch;
+            lock (_apiTasksLock)
             {
-                firstNewCacheDate = null;
-                return;
+                while (ApiTasks.Count > 1) ApiTasks.Dequeue();
+
+                if (ApiTasks.Count == 0)
+                {
+                    firstNewCacheDate = null;
+                    return;
+                }
+                batch = ApiTasks.Peek();
             }
 
             new Task(() =>
@@ -375,7 +384,7 @@ namespace Garrora.Scheduler
                     // the outer task, Wait waits for it to hand back the inner task, and
                     // Result.Wait waits for that inner async work, so each view's refresh finishes
                     // before the next one starts.
-                    foreach (Task<Task> item in ApiTasks.Peek())
+                    foreach (Task<Task> item in batch)
                     {//do this, because Task(async () awaits api, but needs to be a task and needs to be started here
                         item.Start();
                         item.Wait(); //Instead of Continuewith
@@ -407,8 +416,11 @@ namespace Garrora.Scheduler
                     // Dequeues the batch that just ran, whether it worked or threw, and then calls
                     // NextApiTask again, which either ends the chain and clears firstNewCacheDate
                     // or runs the batch queued meanwhile.
-                    ApiTasks.Dequeue();
-                    NextApiTask(defaultFont, defaultResourceID, outlookAppearanceID, updateSchedulerAction);
+                    lock (_apiTasksLock)
+                    {
+                        ApiTasks.Dequeue();
+                        NextApiTask(defaultFont, defaultResourceID, outlookAppearanceID, updateSchedulerAction);
+                    }
                 }
             }).Start();
         }
