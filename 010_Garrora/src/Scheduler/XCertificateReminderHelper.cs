@@ -42,12 +42,10 @@ namespace Garrora.Scheduler
             if (customerId.HasValue && customerId > 0)
                 searchCriteriaGroup1.Items.Add(new TSearchCriteriaItem("CompanyID|(int)|CertificateReminder|CompanyID", eSearchOperator.EQUALS, customerId.Value));
 
-            // Both items test "on or after", and the end test implies the start test whenever
-            // start is no later than end, so in effect this keeps every reminder due on or after
-            // start.
-            TSearchCriteriaGroup searchCriteriaGroup2_1 = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
+            // Keeps the reminders due from start's date to the end of end's date.
+            TSearchCriteriaGroup searchCriteriaGroup2_1 = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
             searchCriteriaGroup2_1.Items.Add(new TSearchCriteriaItem("ReminderDueDate|(datetime)|CertificateReminder|ReminderDueDate", eSearchOperator.MORE_THAN_EQUAL_TO,  start));
-            searchCriteriaGroup2_1.Items.Add(new TSearchCriteriaItem("ReminderDueDate|(datetime)|CertificateReminder|ReminderDueDate", eSearchOperator.MORE_THAN_EQUAL_TO, end));
+            searchCriteriaGroup2_1.Items.Add(new TSearchCriteriaItem("ReminderDueDate|(datetime)|CertificateReminder|ReminderDueDate", eSearchOperator.LESS_THAN_EQUAL_TO, end));
 
 
             searchCriteriaGroup1.Items.Add(searchCriteriaGroup2_1);
