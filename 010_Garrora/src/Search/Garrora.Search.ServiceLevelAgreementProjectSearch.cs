@@ -62,11 +62,11 @@ namespace Garrora.Search
 
         #region Project
         /// <summary>
-        /// The mixed case "_Project_Project" still satisfies the "_PROJECT_"/"_Project" checks in
-        /// GetJoins only because of how Contains matches here; renaming it can silently drop the
+        /// The alias "_PROJECT_Project" must satisfy both the "_PROJECT_"/"_Project" checks in
+        /// GetJoins and match the join alias built there; renaming it can silently drop the
         /// join.
         /// </summary>
-        public const string ProjectTable = "_Project_Project";
+        public const string ProjectTable = "_PROJECT_Project";
 
         public class Project
         {
@@ -158,9 +158,8 @@ namespace Garrora.Search
             {
                 TSearchCriteriaItem searchCriteriaItem = (TSearchCriteriaItem)item;
 
-                // Contains is case-sensitive, so ProjectTable "_Project_Project" matches
-                // "_Project" but not "_PROJECT_". Project fields only join when some other field
-                // path supplies that text.
+                // Contains is case-sensitive, so ProjectTable "_PROJECT_Project" must carry both
+                // "_PROJECT_" and "_Project" for Project fields to join.
                 if (searchCriteriaItem.Field.Contains("_PROJECT_") && searchCriteriaItem.Field.Contains("_Project"))
                 {
                     if (AddJoinItem(joinTables, "_PROJECT_", "Project", true))
