@@ -1678,7 +1678,7 @@ namespace Garrora.Search
             {
                 List<TSuperBase> superObjList = null;
 
-                if(type == typeof(Garrora.Data.Views.VCompany))
+                if(type == typeof(Garrora.Data.Views.VCompany) && selectedData is Garrora.Data.Views.VCompany.eData[])
                 {
                     superObjList = (List<TSuperBase>)mi.Invoke(null, new object[] { SQL, (Garrora.Data.Views.VCompany.eData[])selectedData });
                 }
@@ -2729,7 +2729,7 @@ namespace Garrora.Search
             #region * QUALIFICATION ITEM * NO LONGER EMPLOYED
             else if (fd.FQFieldName.Contains("***VIRTUAL_QUALIFICATION_NOLONGEREMPLOYED"))
             {
-                s += " (";
+                s += " ((";
                 
                 Garrora.Search.TFieldDescriptor tfdType = GetFieldDescriptor("Type (Engineer/Supplier)|(string)|QualificationItem|ForeignTable|QUALIFICATION_ITEM_TYPE_DROPDOWN");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
@@ -2746,7 +2746,7 @@ namespace Garrora.Search
                 tfdType = GetFieldDescriptor("Type (Engineer/Supplier)|(string)|QualificationItem|ForeignTable|QUALIFICATION_ITEM_TYPE_DROPDOWN");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdType.IsTEXT, tfdType.FQFieldName,
                         TCompany.DatabaseTableName, null, eSearchOperator.EQUALS);
-                s += ") ";
+                s += ")) ";
             }
             #endregion
             #region * QUALIFICATION ITEM * COMPANYID
@@ -2848,12 +2848,14 @@ namespace Garrora.Search
                     }
                     else
                     {
+                        s += " (";
                         s += TSearchQueryBuilder.BuildWhereItem(tfd.IsTEXT, tfd.FQFieldName,
                             null, null, eSearchOperator.IS);
 
                         s += " OR ";
                         s += TSearchQueryBuilder.BuildWhereItem(tfd.IsTEXT, tfd.FQFieldName,
                              "", "", eSearchOperator.EQUALS);
+                        s += ") ";
                     }
 
                 }
@@ -2902,7 +2904,7 @@ namespace Garrora.Search
                 Garrora.Search.TFieldDescriptor tfdIsActive = GetFieldDescriptor("SLA Active|(bool)|ServiceLevelAgreementInstance|IsActive|BOOLEAN_YESNO_DROPDOWN");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdIsActive.IsTEXT, tfdIsActive.FQFieldName,
                         true, null, eSearchOperator.EQUALS);
-                s += " AND ([ServiceLevelAgreementInstance].[StartDateTime] < CONVERT(datetime2, '" + DateTime.UtcNow.ToString("s", CultureInfo.InvariantCulture) + "', 126))";
+                s += " AND ([ServiceLevelAgreementInstance].[StartDateTime] < CONVERT(datetime2, '" + DateTime.Now.ToString("s", CultureInfo.InvariantCulture) + "', 126))";
                 s += " AND ";
                 Garrora.Search.TFieldDescriptor tfdTriggerTime = GetFieldDescriptor("TriggerTime|(int)|ServiceLevelAgreementInstance|TriggerTime");                
                 s += TSearchQueryBuilder.BuildWhereItem(tfdTriggerTime.IsTEXT, tfdTriggerTime.FQFieldName,
@@ -2922,7 +2924,7 @@ namespace Garrora.Search
                 Garrora.Search.TFieldDescriptor tfdIsActive = GetFieldDescriptor("SLA Active|(bool)|ServiceLevelAgreementInstance|IsActive|BOOLEAN_YESNO_DROPDOWN");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdIsActive.IsTEXT, tfdIsActive.FQFieldName,
                         true, null, eSearchOperator.EQUALS);
-                s += " AND ([ServiceLevelAgreementInstance].[StartDateTime] < CONVERT(datetime2, '" + DateTime.UtcNow.ToString("s", CultureInfo.InvariantCulture) + "', 126))";
+                s += " AND ([ServiceLevelAgreementInstance].[StartDateTime] < CONVERT(datetime2, '" + DateTime.Now.ToString("s", CultureInfo.InvariantCulture) + "', 126))";
                 s += " AND ";
                 Garrora.Search.TFieldDescriptor tfdTriggerTime = GetFieldDescriptor("TriggerTime|(int)|ServiceLevelAgreementInstance|TriggerTime");
                 s += TSearchQueryBuilder.BuildWhereItem(tfdTriggerTime.IsTEXT, tfdTriggerTime.FQFieldName,
