@@ -20,11 +20,11 @@ namespace Garrora.Search
       "|" + actionListTable + "|" + TSearchableFieldClass.foreignIDField;
 
     /// <summary>
-    /// ForeignTable is declared as intType here. The linker field classes declare it as stringType.
+    /// ForeignTable is declared as stringType here. The linker field classes declare it as stringType.
     /// </summary>
     [GarroraCanFilter(false, true)]
     public const string ForeignTable = "ForeignTable" +
-      "|(" + TSearchableFieldClass.intType + ")" +
+      "|(" + TSearchableFieldClass.stringType + ")" +
       "|" + actionListTable + "|" + TSearchableFieldClass.foreignTableField;
   }
 }
