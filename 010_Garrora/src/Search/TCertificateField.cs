@@ -41,11 +41,11 @@ namespace Garrora.Search
         [GarroraCanFilterAttribute()]
         public const string DateModified = ("Date Modified|(datetime)|" + TCertificateField.certificateTable + "|DateModified");
         /// <summary>
-        /// This is typed (datetime) although it holds a user ID. The type segment decides how the
+        /// This is typed (int) because it holds a user ID. The type segment decides how the
         /// filter value is parsed.
         /// </summary>
         [GarroraCanFilterAttribute()]
-        public const string ModifiedUserID = ("Modified User ID|(datetime)|" + TCertificateField.certificateTable + "|ModifiedUserID");
+        public const string ModifiedUserID = ("Modified User ID|(int)|" + TCertificateField.certificateTable + "|ModifiedUserID");
         [GarroraCanFilterAttribute()]
         public const string Queued = ("Queued|(bool)|" + TCertificateField.certificateTable + "|Queued");
         [GarroraCanFilterAttribute()]
