@@ -231,13 +231,13 @@ namespace Garrora.Search
 
 		#region Force company to be joined
 		/// <summary>
-		/// This is an inner join, so addresses without a matching company never appear. Unlike the
-		/// preload join, it does not check ForeignTable.
+		/// This is an inner join, so addresses without a matching company never appear. Like the
+		/// preload join, it checks ForeignTable.
 		/// </summary>
 		protected override void GetForcedJoins(List<TSearchQueryBuilder.JoinTable> joinTables, List<string> joinOnClauses)
         {
             if (AddINNERJoinItem(joinTables, "_COMPANY_", "Company", true))
-                AddOnClauses(joinOnClauses, new string[] { "[_COMPANY_Company].[ID]=[Address].[ForeignID]" });
+                AddOnClauses(joinOnClauses, new string[] { "[_COMPANY_Company].[ID]=[Address].[ForeignID]", "[Address].[ForeignTable]='" + Garrora.Data.TCompany.DatabaseTableName + "'" });
         }
         #endregion
 
