@@ -59,11 +59,12 @@ namespace Garrora.Search
         }
 		
 		/// <summary>
-		/// preloadMode is accepted but not passed to _GetList, so every overload here behaves the
-		/// same whatever mode is given.
+		/// preloadMode is set on the instance, so the preload select and join apply when a mode
+		/// other than NONE is given.
 		/// </summary>
 		public List<TCompany> GetList(TSearchCriteriaGroup searchCriteriaGroup, ePreloadMode preloadMode)
 		{
+			PreloadMode = preloadMode;
 			List<TBase> l = _GetList(searchCriteriaGroup);			
 
 			List<TCompany> list = new List<TCompany>();
