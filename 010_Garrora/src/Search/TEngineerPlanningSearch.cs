@@ -88,7 +88,7 @@ namespace Garrora.Search
 		public class StatusClassification
 		{
 			[GarroraCanFilter(canBeSelected: false, isHidden: true)]
-			public const string ID = "ID|(bool)|" + statusClassificationTable + "|ID";
+			public const string ID = "ID|(int)|" + statusClassificationTable + "|ID";
 
 			[GarroraCanFilter(canBeSelected: false, isHidden: true)]
 			public const string RemoteHideForEngineer = "RemoteHideForEngineer|(bool)|" + statusClassificationTable + "|" + 
@@ -168,10 +168,11 @@ namespace Garrora.Search
 				TSearchCriteriaItem criteriaItem = (TSearchCriteriaItem)item;
 				if (IsFieldInClass(typeof(TEngineerPlanningField.TJob), criteriaItem.Field))
 				{
-					// The job joins on ForeignID alone, without checking ForeignTable.
+					// The job joins on ForeignID, checking that ForeignTable is the job table.
 					if (AddJoinItem(joinTables, "_JOB_", "Job", "Job", true, false))
 					{
-						AddOnClauses(joinOnClauses, "[_JOB_JOB].[ID]=[EngineerPlanning].[ForeignID] ");   // custom = [ForeignID]
+						AddOnClauses(joinOnClauses, "[EngineerPlanning].[ForeignTable]='[Job]'",
+							"[_JOB_JOB].[ID]=[EngineerPlanning].[ForeignID] ");   // custom = [ForeignID]
 					}
 				}
 				else if (IsFieldInClass(typeof(TEngineerPlanningField.StatusClassification), criteriaItem.Field))
@@ -180,7 +181,8 @@ namespace Garrora.Search
 					// already present, so the ON clause is added once.
 					if (AddJoinItem(joinTables, "_JOB_", "Job", "Job", true, false))
 					{
-						AddOnClauses(joinOnClauses, "[_JOB_JOB].[ID]=[EngineerPlanning].[ForeignID] ");   // custom = [ForeignID]
+						AddOnClauses(joinOnClauses, "[EngineerPlanning].[ForeignTable]='[Job]'",
+							"[_JOB_JOB].[ID]=[EngineerPlanning].[ForeignID] ");   // custom = [ForeignID]
 					}
 					// This join must come after the job join because its ON clause reads the job's
 					// StatusClassificationID.
