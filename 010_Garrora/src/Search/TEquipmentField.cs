@@ -183,7 +183,7 @@ namespace Garrora.Search
             public const string ForeignID = "ForeignID|(int)|" + TEquipmentField.equipmentLinkTable + "|" + "ForeignID";
 
             [GarroraCanFilter(false, true)]
-            public const string ForeignTable = "ForeignTable|(int)|" + TEquipmentField.equipmentLinkTable + "|" + "ForeignTable";
+            public const string ForeignTable = "ForeignTable|(string)|" + TEquipmentField.equipmentLinkTable + "|" + "ForeignTable";
         }
 
         /// <summary>
