@@ -77,8 +77,8 @@ namespace Garrora.Search
                     if (this.AddJoinItem(joinTables, "_INVOICE_CLASSIFICATION_", "ClassificationLink", true))
                     {
                         // Link rows are limited to ForeignTable 'Invoice' and joined against
-                        // [Invoice].[ID].
-                        this.AddOnClauses(joinOnClauses, string.Format("[{0}ClassificationLink].[{1}]='{2}'", "_INVOICE_CLASSIFICATION_", "ForeignTable", "Invoice"), "[_INVOICE_CLASSIFICATION_ClassificationLink]" + "." + "[ForeignID]=[Invoice].[ID]");
+                        // [_INVOICE_INVOICE].[ID].
+                        this.AddOnClauses(joinOnClauses, string.Format("[{0}ClassificationLink].[{1}]='{2}'", "_INVOICE_CLASSIFICATION_", "ForeignTable", "Invoice"), "[_INVOICE_CLASSIFICATION_ClassificationLink]" + "." + "[ForeignID]=[_INVOICE_INVOICE].[ID]");
                         this.AddJoinItem(joinTables, "_INVOICE_CLASSIFICATION_", "Classification");
                         this.AddOnClauses(joinOnClauses, "[_INVOICE_CLASSIFICATION_Classification]" + ".[ID]=" + "[_INVOICE_CLASSIFICATION_ClassificationLink]" + ".[" + "ClassificationID" + "]");
                     }
