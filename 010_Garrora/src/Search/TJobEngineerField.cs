@@ -37,9 +37,9 @@ namespace Garrora.Search
         public class Job
         {
             /// <summary>
-            /// Job-related fields read joined tables whose prefix names the role. The Company,
-            /// InvoiceCompany and LocationCompany classes all use jobCompanyTable, and every
-            /// company address class uses companyAddressTable.
+            /// Job-related fields read joined tables whose prefix names the role. The Company and
+            /// LocationCompany classes use jobCompanyTable, InvoiceCompany uses
+            /// jobInvoiceCompanyTable, and every company address class uses companyAddressTable.
             /// </summary>
             const string jobTable = "_JOB_Job";
             const string jobCompanyTable = "_COMPANY_Company";
@@ -159,17 +159,17 @@ namespace Garrora.Search
             #region Invoice Company
 
             /// <summary>
-            /// The labels say invoice company, but the descriptors point at the same
-            /// _COMPANY_Company alias as Company.
+            /// The name fields point at the _INVOICECOMPANY_Company alias; the address fields point
+            /// at the same _COMPANYADDRESS_Address alias as Company.
             /// </summary>
             public class InvoiceCompany
             {
                 [GarroraCanFilter]
-                public const string CompanyName = "Invoice Company Name|(string)|" + jobCompanyTable + "|CompanyName";
+                public const string CompanyName = "Invoice Company Name|(string)|" + jobInvoiceCompanyTable + "|CompanyName";
                 [GarroraCanFilter]
-                public const string FirstName = "Invoice First Name|(string)|" + jobCompanyTable + "|FirstName";
+                public const string FirstName = "Invoice First Name|(string)|" + jobInvoiceCompanyTable + "|FirstName";
                 [GarroraCanFilter]
-                public const string Surname = "Invoice Surname|(string)|" + jobCompanyTable + "|Surname";
+                public const string Surname = "Invoice Surname|(string)|" + jobInvoiceCompanyTable + "|Surname";
 
                 #region InvoiceCompanyAddress
                 public class Address

@@ -189,6 +189,19 @@ namespace Garrora.Search
                     }
                 }
 
+                /*TJobEngineerField.Job.InvoiceCompany*/
+                else if (IsFieldInClass(typeof(TJobEngineerField.Job.InvoiceCompany), criteriaItem.Field))
+                {
+                    // The invoice company is joined from its own _INVOICECOMPANY_ job copy through
+                    // the job's InvoiceCompanyID.
+                    if (AddJoinItem(joinTables, "_INVOICECOMPANY_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
+                    {
+                        AddOnClauses(joinOnClauses, "[_INVOICECOMPANY_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
+                        AddJoinItem(joinTables, "_INVOICECOMPANY_", Data.TCompany.DatabaseTableName.Trim('[', ']'));
+                        AddOnClauses(joinOnClauses, "[_INVOICECOMPANY_" + Data.TCompany.DatabaseTableName.Trim('[', ']') + "].[" + Data.TCompany.TableColumns.ID + "]=[_INVOICECOMPANY_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.InvoiceCompanyID + "]");
+                    }
+                }
+
                 /*TJobEngineerField.Job.EquipmentLink*/
                 else if (IsFieldInClass(typeof(TJobEngineerField.Job.EquipmentLink), criteriaItem.Field))
                 {
