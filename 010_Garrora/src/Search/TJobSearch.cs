@@ -158,7 +158,7 @@ namespace Garrora.Search
 						AddOnClauses(joinOnClauses, new string[] { "[_STAFF_ContactLink].[ID]=[_STAFF_EngineerPlanning].[ContactLinkID]" });
 
 						AddJoinItem(joinTables, "_STAFF_", "Contact");
-						AddOnClauses(joinOnClauses, new string[] { "[_STAFF_Contact].[ID]=[_STAFF_ContactLink].[ID]" });
+						AddOnClauses(joinOnClauses, new string[] { "[_STAFF_Contact].[ID]=[_STAFF_ContactLink].[ContactID]" });
 					}
 				}
 				else if(IsFieldInClass(typeof(TJobField.Items), criteria.Field))
