@@ -190,7 +190,7 @@ namespace Garrora.Search
                         AddJoinItem(joinTables, "_STAFF_", "ContactLink");
                         AddOnClauses(joinOnClauses, "[_STAFF_ContactLink].[ID]=[_STAFF_EngineerPlanning].[ContactLinkID]");
                         AddJoinItem(joinTables, "_STAFF_", "Contact");
-                        AddOnClauses(joinOnClauses, "[_STAFF_Contact].[ID]=[_STAFF_ContactLink].[ID]");
+                        AddOnClauses(joinOnClauses, "[_STAFF_Contact].[ID]=[_STAFF_ContactLink].[ContactID]");
                     }
                 }
 
