@@ -21,10 +21,10 @@ namespace Garrora.Search
 		public const string ForeignID = "ForeignID|(int)|" + noteTable + "|ForeignID";
 
 		/// <summary>
-		/// ForeignTable is typed as int here even though it names a table.
+		/// ForeignTable is typed as string here because it names a table.
 		/// </summary>
 		[GarroraCanFilter]
-		public const string ForeignTable = "ForeignTable|(int)|" + noteTable + "|ForeignTable";
+		public const string ForeignTable = "ForeignTable|(string)|" + noteTable + "|ForeignTable";
 	}
 
 	/// <summary>
