@@ -60,7 +60,7 @@ namespace Garrora.Search
             public const string Description = "Item Description|(string)|_SOITEM_SalesOrderItem|Description_PlainText";
             
             [GarroraCanFilter]
-            public const string ItemDate = "Item Date|(string)|_SOITEM_SalesOrderItem|ItemDate";
+            public const string ItemDate = "Item Date|(datetime)|_SOITEM_SalesOrderItem|ItemDate";
             
             [GarroraCanFilter]
             public const string PartRef = "Item Part Ref|(string)|_SOITEM_SalesOrderItem|PartReference";
