@@ -94,7 +94,7 @@ namespace Garrora.Search
                     {
                         // The link rows are narrowed to ForeignTable 'SalesOrder' so
                         // classifications belonging to other record types are not picked up.
-                        this.AddOnClauses(joinOnClauses, string.Format("[{0}ClassificationLink].[{1}]='{2}'", "_SALESORDER_" + fieldDescriptor.DisplayName + "_CLASSIFICATION_", "ForeignTable", "SalesOrder"), "[_SALESORDER_" + fieldDescriptor.DisplayName + "_CLASSIFICATION_ClassificationLink].[ForeignID]=[Invoice].[ID]");
+                        this.AddOnClauses(joinOnClauses, string.Format("[{0}ClassificationLink].[{1}]='{2}'", "_SALESORDER_" + fieldDescriptor.DisplayName + "_CLASSIFICATION_", "ForeignTable", "SalesOrder"), "[_SALESORDER_" + fieldDescriptor.DisplayName + "_CLASSIFICATION_ClassificationLink].[ForeignID]=[SalesOrderItem].[SOID]");
                         // The Classification join is added only inside the block that first
                         // registered its link table. It therefore depends on that link join being
                         // present.
