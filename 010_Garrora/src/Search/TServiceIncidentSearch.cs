@@ -36,11 +36,10 @@ namespace Garrora.Search
         public const string LeadEngineerID = "Lead Engineer|(int)|" + serviceIncidentTable + "|LeadEngineerID|ENGINEER_DROPDOWN";
 
         /// <summary>
-        /// Title is tagged (int) here, while CustReference, a similar text column, is tagged
-        /// (string).
+        /// Title is tagged (string) here, like CustReference, a similar text column.
         /// </summary>
         [GarroraCanFilter]
-        public const string Title = "Title|(int)|" + serviceIncidentTable + "|Title";
+        public const string Title = "Title|(string)|" + serviceIncidentTable + "|Title";
         [GarroraCanFilter]
         public const string CustReference = "Cust Ref|(string)|" + serviceIncidentTable + "|CustReference";
         [GarroraCanFilter]
