@@ -135,12 +135,13 @@ namespace Garrora.Search {
 					if (AddJoinItem(joinTables, "_JOB_", "Job", true)) {
 						AddOnClauses(joinOnClauses, "[ServiceLevelAgreementInstance].[ForeignTable]='[Job]'");
 						AddOnClauses(joinOnClauses, "[_JOB_Job].[ID]=[ServiceLevelAgreementInstance].[ForeignID]");
-						AddJoinItem(joinTables, "_COMPANY_JOB_", "Company");
+					}
+					if (AddJoinItem(joinTables, "_COMPANY_JOB_", "Company", true)) {
 						AddOnClauses(joinOnClauses,
 							"[_COMPANY_JOB_Company].[ID]=[_JOB_Job].[CompanyID]"
 						);
-						return;
 					}
+					return;
 				} else if (IsFieldInClass(typeof(TServiceLevelAgreementField.JobLocationAddress), criteriaItem.Field)) {	// Location Address Level Custom
 					// The location path joins Job again under its own "_LOCATIONADDRESS_" alias,
 					// apart from "_JOB_Job", so both can appear in one query.
