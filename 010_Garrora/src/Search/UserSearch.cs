@@ -25,7 +25,7 @@ namespace Garrora.Search
         /// Search field for UserName, converted to index automatically by BuildSQLScript.exe. 
         /// </summary>
         [GarroraCanFilter]
-        public const string UserName = "Username|(int)|User|UserName";
+        public const string UserName = "Username|(string)|User|UserName";
 
         /// <summary>
         /// Search field for _SKYNET_DatabaseGUID, converted to index automatically by BuildSQLScript.exe. 
