@@ -2826,11 +2826,10 @@ namespace Garrora
                             case eMessageTransport.MSGraph:
                                 // The Graph send is async, so it is wrapped in a task and waited
                                 // on here to keep the queue processed one message at a time.
-                                Task task = new Task(async () =>
+                                Task task = Task.Run(async () =>
                                 {
                                     await SendMSGraphMessage(mq.ID);
                                 });
-                                task.Start();
                                 task.GetAwaiter().GetResult();
                                 break;
 
