@@ -327,7 +327,7 @@ namespace Garrora
                     if (String.IsNullOrEmpty(url))
                         url = TConst.REST.URL.Skynet;
                     else
-                        url = "http://" + url + "/skynetservice.svc";
+                        url = (UseSSL ? "https://" : "http://") + url + "/skynetservice.svc";
 
                     return url;
                 }
