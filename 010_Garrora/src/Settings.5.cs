@@ -223,9 +223,9 @@ namespace Garrora
             {
                 get
                 {
-                    // Returns false for users holding the AccessFGAS privilege without reading the
-                    // stored value. Only users without it get the stored choice.
-                    if (TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.AccessFGAS))
+                    // Returns false for users lacking the AccessFGAS privilege without reading the
+                    // stored value. Only users holding it get the stored choice.
+                    if (!TContext.Current.UserInfo.User.HasPrivilege(TConst.ePriv.AccessFGAS))
                     {
                         return false;
                     }
