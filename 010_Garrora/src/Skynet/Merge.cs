@@ -199,7 +199,11 @@ namespace Garrora.Skynet
                         // When the link holds no equipment object, the queued copy of the stored
                         // equipment is preferred for the merge list. It is read with
                         // Any_USE_WITH_CARE so that archived and deleted rows are found too.
-                        forView = new TEquipment(equip.GetQueuedID(), TBase.eReadOptions.Any_USE_WITH_CARE);
+                        var queuedID = equip.GetQueuedID();
+                        if (queuedID > 0)
+                        {
+                            forView = new TEquipment(queuedID, TBase.eReadOptions.Any_USE_WITH_CARE);
+                        }
                     }
                     else
                     {
@@ -1027,10 +1031,10 @@ namespace Garrora.Skynet
                                 allocation.UseSpecifiedGUIDsEvenOnAdd = true;
                                 allocation.ControlsStock = true;
                                 allocation.Update();
-                                // After an overwrite, the item must point at the office allocation
-                                // rather than the queued copy that Unqueue just deleted.
+                                // When an office allocation exists, the item must point at it
+                                // rather than at the queued copy.
                                 var unqueuedAllocation = Unqueue<TProductAllocation>(allocation.ID, ref res);
-                                if (res == eUnqueueResult.OkayOverWritten)
+                                if (res == eUnqueueResult.OkayOverWritten || res == eUnqueueResult.OkayNothingToDo)
                                 {
                                     // Request alloc that the job item needs is the unqueued version
                                     allocationID = unqueuedAllocation.Item1;
@@ -1522,7 +1526,7 @@ namespace Garrora.Skynet
 
                         // A list with no unqueued copy but with a device ID is itself the target,
                         // so links are rebased onto its own ID.
-                        if (unqueued == 0 && actionList.PreviouslyAllocatedID > 0)
+                        if (unqueued == 0 && actionList.PreviouslyAllocatedID != 0)
                         {
                             unqueued = actionList.ID;
                         }
@@ -1633,13 +1637,16 @@ namespace Garrora.Skynet
                         TEquipmentActionListLink tEquipmentActionListLink = null;
                         if (actionList.ForeignTable == TEquipmentActionListLink.DatabaseTableName)
                         {
-                            // Find can return null here, and ForeignID is then read from it on the
-                            // next line.
+                            // Find can return null here, in which case ForeignID is left as it
+                            // is.
                             tEquipmentActionListLink = EquipmentActionListLinks.Find(l => l.PreviouslyAllocatedID == actionList.ForeignID || l.GetUnqueuedID(false) == actionList.ForeignID);
 
                             actionList.UseLockingForThisObject = false;
-                            actionList.ForeignID = tEquipmentActionListLink.ID;
-                            actionList.Update();
+                            if (tEquipmentActionListLink != null)
+                            {
+                                actionList.ForeignID = tEquipmentActionListLink.ID;
+                                actionList.Update();
+                            }
                         }
                         else if (actionList.ForeignTable == TJob.DatabaseTableName)
                         {
@@ -1849,6 +1856,7 @@ namespace Garrora.Skynet
             }
             catch (Exception ex)
             {
+                OriginalJob?.Unlock();
                 TAudit.RemoteWrite(ex);
                 throw ex;
             }
