@@ -177,6 +177,10 @@ namespace Garrora.Skynet
 
             string skynetURL = new Url().SkynetURL;
 
+            // force https if the setting has been turned on
+            if (Settings.Skynet.UseSSL)
+                skynetURL = skynetURL.Replace("http://", "https://");
+
             System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format("{0}{1}", skynetURL, method));
 
             // 09.05.2012 - default timeout is 50 secs - bumped up to 300 secs for now
