@@ -219,10 +219,8 @@ namespace Garrora.Skynet
                         }
                         else if (whatIsSpare1 == eAdditionalData.ContactID)
                         {
-                            // ContactID mode appends to whatever list engineers last pointed at,
-                            // so recipients carry forward from the previous record rather than
-                            // starting fresh.
-                            engineers.Add(x.iSpare1);
+                            // ContactID mode starts a fresh list holding only this record's contact.
+                            engineers = new List<int> { x.iSpare1 };
                         }
                         else if (whatIsSpare1 == Sync.eAdditionalData.SendToAll)
                         {
@@ -776,7 +774,8 @@ namespace Garrora.Skynet
                         }
 
                         idsAndItsMetadata_Changed = new Dictionary<int, string>();
-                        idsAndItsMetadata_NOT_Changed = new List<int>();
+                        if (idsAndItsMetadata_NOT_Changed == null)
+                            idsAndItsMetadata_NOT_Changed = new List<int>();
 
                         TCertificateData o = new TCertificateData(DataIDs[index], TBase.eReadOptions.Any_USE_WITH_CARE);
                         this.AddMetaDatatoObject(DataToSync, SendToAll, o, syncVersion);
@@ -836,6 +835,13 @@ namespace Garrora.Skynet
                         Process(ref res, ref transferList, useLastSyncDate, ref base64, ref i, ref current, ref IDsTransferred);
                         current = 1;
                     }
+
+                    // Mark the non-changed ones as having been sent.
+                    if (idsAndItsMetadata_NOT_Changed?.Count > 0)
+                    {
+                        Sql.Execute($"update {new T().DatabaseTable} set SentToCloud = GetDate() where ID in {syncData.buildInStringList(idsAndItsMetadata_NOT_Changed)} ");
+                    }
+                    idsAndItsMetadata_NOT_Changed = null;
                 }
                 else
                 {
