@@ -533,8 +533,21 @@ namespace Garrora.Skynet
                     rv = false;
                 else
                 {
-                    UpdateToken();
-                    rv = true;
+                    string x = Guid.NewGuid().ToString();
+
+                    try
+                    {
+                        if (_setToken(_sync, x, _SyncVersion))
+                        {
+                            this.Local = x;
+                            rv = true;
+                        }
+                        else
+                        {
+                            this.Local = _getToken(_sync, _SyncVersion);
+                        }
+                    }
+                    catch { }
                 }
 
                 return rv;
