@@ -456,11 +456,11 @@ namespace Garrora.Skynet
 				{
 
 					string result = sendUser(user);
-					// This is reassigned on every user, so the return value reflects only the last
-					// user sent, while ErrorMessage keeps the latest failure text.
-					sendingErrors = result != "OK";
-					if (sendingErrors)
+					// Once any user fails this stays set, so the return value reflects every user
+					// sent, while ErrorMessage keeps the latest failure text.
+					if (result != "OK")
 					{
+						sendingErrors = true;
 						ErrorMessage = result;
 						// This exact .NET null-reference message coming back from the server
 						// aborts the whole send with an exception.
@@ -790,9 +790,9 @@ namespace Garrora.Skynet
 								//I think anything that's already on sky is not interesting. It's already updated!
 								rows.RemoveAll(o => o.SyncStatus != 0);
 							}
-							// Each chunk overwrites result, so only the last chunk's outcome
-							// reaches the caller. An exception stops the loop and returns false.
-							result = SendContactSyncsToSkynet(rows, useSyncStatus, sw, ref ContactSyncBatchSize);
+							// A failed chunk keeps result false for the rest of the send, so the
+							// caller sees any failure. An exception stops the loop and returns false.
+							result &= SendContactSyncsToSkynet(rows, useSyncStatus, sw, ref ContactSyncBatchSize);
 							i = i + thisBatchIDs.Count();
 						}
 					}
