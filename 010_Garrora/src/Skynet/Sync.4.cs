@@ -399,13 +399,14 @@ namespace Garrora.Skynet
             }
             catch (System.Data.SqlClient.SqlException sx)
             {
-                // Only arithmetic overflow reaches the user. Any other SQL error is swallowed and
-                // the record is skipped.
+                // Arithmetic overflow is reported to the user. Any other SQL error is rethrown as
+                // it is.
                 if (sx.Message.Contains("Arithmetic overflow error"))
                 {
                     //Tell user and wait to fix
                     throw new Core.Exceptions.SkynetException(Core.eSkynetError.ArithmeticOverflow, string.Format("Arithmetic overflow error in {0}", t));
                 }
+                throw;
             }
         }
 
