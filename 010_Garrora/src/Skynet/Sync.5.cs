@@ -147,21 +147,21 @@ namespace Garrora.Skynet
                 return false;
             }
             #endregion
-            #region Local functions - AddressSync
-            // The address upgrade runs only until AddressSyncUpgraded is set, and only when a V4
-            // sync is enabled.
-            if (!Settings.Skynet.Garrora4.AddressSyncUpgraded)
-            {
-                if (Settings.Skynet.Garrora4.SyncV4 || Settings.Skynet.Certificates.SyncV4)
-                {
-                    log2("Upgrading address data for sync", "Preparing addresses for sync");
-                    TContactSync.CreateContactsyncforAddresses((string m) => { log(m); });
-                }
-            }
-            #endregion
-
             try
             {
+                #region Local functions - AddressSync
+                // The address upgrade runs only until AddressSyncUpgraded is set, and only when a V4
+                // sync is enabled.
+                if (!Settings.Skynet.Garrora4.AddressSyncUpgraded)
+                {
+                    if (Settings.Skynet.Garrora4.SyncV4 || Settings.Skynet.Certificates.SyncV4)
+                    {
+                        log2("Upgrading address data for sync", "Preparing addresses for sync");
+                        TContactSync.CreateContactsyncforAddresses((string m) => { log(m); });
+                    }
+                }
+                #endregion
+
                 // Server time is captured before any upload. It is later sent with the contact
                 // sync and stored as the server start time, so changes made during this sync are
                 // not missed next time.
@@ -220,8 +220,9 @@ namespace Garrora.Skynet
                 }
 
                 //upload last contact sync data
-                sendOkay = sendContactSyncToSkynet(serverSyncStart);
-                if (!sendOkay)
+                bool contactSyncOkay = sendContactSyncToSkynet(serverSyncStart);
+                sendOkay &= contactSyncOkay;
+                if (!contactSyncOkay)
                 {
                     return false;
                 }
@@ -239,6 +240,7 @@ namespace Garrora.Skynet
             }
             catch (SkynetException se)
             {
+                sendOkay = false;
                 logSyncException(se);
             }
             finally
@@ -498,7 +500,7 @@ namespace Garrora.Skynet
                 else
                 {
                     //certificates in users folders
-                    sql = "Select C.ID, CS.ContactID From (Select * From {0} Where 1=1 And ForeignTable = '{1}' and [DateModified] > {2}) As CS ";
+                    sql = "Select C.ID, CS.ContactID From (Select * From {0} Where 1=1 {!archived} And ForeignTable = '{1}' and [DateModified] > {2}) As CS ";
                     sql += "Inner Join (Select * From CertificateData Where 1=1 {!draft} And Complete = {false} And (Queued = 0 Or Queued Is null) and IsTemplate = {false}) As C On C.ID = CS.ForeignID";
                     // Uses lastSkynetSyncStarted.Value, so the completed server time setting must
                     // have a value when syncing all certificates.
