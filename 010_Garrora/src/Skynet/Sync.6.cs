@@ -481,7 +481,7 @@ namespace Garrora.Skynet
                         {
                             // The first event found for the contact decides the job or certificate
                             // and the wording below.
-                            if (requiredNotificationEvents.Any(x => x.ContactID == contactID && ((x.Action == eAction.Undefined) || (x.Action == eAction.AddedToJob))))
+                            if (requiredNotificationEvents.Any(x => x.ContactID == contactID && ((x.Action == eAction.Undefined) || (x.Action == eAction.AddedToJob) || (x.Action == eAction.RemovedFromJob))))
                             {
                                 TJob job = new TJob(requiredNotificationEvents.Find(delegate (Sync.NotificationItem x) { return (x.ContactID == contactID); }).ObjectID, TBase.eReadOptions.Any_USE_WITH_CARE);
 
