@@ -335,7 +335,7 @@ namespace Garrora.Skynet
 					return false;
 			}
 
-			return success;
+			return success && success2;
 		}
 
 		/// <summary>
@@ -369,7 +369,7 @@ namespace Garrora.Skynet
 			// Format replaces the {false} placeholders before the query goes to ToSkynet.
 			sql = Garrora.Data.Sql.Format(sql);
 
-			success &= ToSkynet(typeof(Garrora.Data.TAuxiliaryData), sql, useLastSyncDate, true, eAdditionalData.ContactID);
+			success &= ToSkynet(typeof(Garrora.Data.TAuxiliaryData), sql, useLastSyncDate, true, SyncVersion >= 2 ? eAdditionalData.ContactID : eAdditionalData.NotIncluded);
 
 			if (CancelRequested)
 				return false;
