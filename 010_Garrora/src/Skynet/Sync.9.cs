@@ -668,7 +668,7 @@ namespace Garrora.Skynet
                         if (vguid != target.SyncVersionGUID)
                         {
                             // only send it if it's not the instance previously received from the cloud (if the received guid is different there's no point sending it to the cloud as the cloud already has that guid)
-                            if (objectsInSkynet.Cast<string>().Where(bothguids => bothguids.Split('|')[1] == vguid).Count() == 0)
+                            if (objectsInSkynet.Cast<string>().Where(bothguids => bothguids.Split('|')[1] == target.SyncVersionGUID).Count() == 0)
                             {
                                 transferList.Add(target);
                             }
@@ -746,6 +746,8 @@ namespace Garrora.Skynet
                     try
                     {
                         transfer = doTransfer(t, base64, useLastSyncDate);
+                        if (!transfer)
+                            attempt += 1;
                                                 
                         progress(t, current, total, Sync.eSkyNetDirection.ToSkynet);
 
