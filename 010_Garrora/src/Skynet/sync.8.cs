@@ -365,14 +365,15 @@ namespace Garrora.Skynet
                 if (SyncVersion > 1)
                 {
                     // Jobsheet classification links are found through ContactSync rows for the
-                    // job. Neither this query nor its version-1 alternative contains {0}, so they
-                    // are not restricted to jobIDs; string.Format below leaves them unchanged.
+                    // job. Both this query and its version-1 alternative are restricted to jobIDs
+                    // through {0}, which string.Format fills in below.
                     sql = @"select job.ID as iSpare1, ClassificationLink.* from ClassificationLink, ContactSync, Job
                         where ClassificationLink.ForeignTable = 'JobSheet'
                         and ContactSync.ForeignTable = '[Job]'
                         and ContactSync.ForeignID = ClassificationLink.ForeignID
                         and ContactSync.Archived = 0
                         and ContactSync.ForeignID = Job.ID
+                        and Job.ID in {0}
                         and[Job].[deleted] = 0
                         and[Job].[archived] = 0
                         and[Job].[__draft] = 0
@@ -391,6 +392,7 @@ namespace Garrora.Skynet
                         and ContactSync.ForeignID = ClassificationLink.ForeignID
                         and ContactSync.Archived = 0
                         and ContactSync.ForeignID = Job.ID 
+                        and Job.ID in {0}
                         and [Job].[deleted] = 0
                         and [Job].[archived] = 0
                         and [Job].[__draft] = 0
