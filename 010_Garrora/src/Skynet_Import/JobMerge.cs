@@ -39,6 +39,9 @@ namespace Garrora.Skynet_Import
             else
             {
                 result = NewItem<T>();
+                result.SyncGUID = skyNetItem.SyncGUID;
+                result.Deleted = skyNetItem.Deleted;
+                result.Archived = skyNetItem.Archived;
             }
 
             // Record locking is disabled so that several people can open a Job form
@@ -204,18 +207,21 @@ namespace Garrora.Skynet_Import
                 jobItem.TravelTimeDateTime = skyNetItem.TravelTimeDateTime;
                 jobItem.TravelTimeDecimal = skyNetItem.TravelTimeDecimal;
                 jobItem.UnitOfSale = skyNetItem.UnitOfSale;
-                // Each merge of a line that has a remote allocation creates a new local allocation
-                // record and points the line at it.
+                // A line that has a remote allocation gets a local allocation record, created on
+                // first merge and reused afterwards, and the line points at it.
                 if (skyNetItem.ProductAllocation == null)
                 {
                     jobItem.Quantity = skyNetItem.Quantity;
                 }
                 else
                 {
-                    jobItem.ProductAllocation = new TProductAllocation();
-                    // Added first so that it has an ID to store in ProductAllocationID once Update
-                    // has run.
-                    jobItem.ProductAllocation.Add();
+                    if (jobItem.ProductAllocation == null)
+                    {
+                        jobItem.ProductAllocation = new TProductAllocation();
+                        // Added first so that it has an ID to store in ProductAllocationID once Update
+                        // has run.
+                        jobItem.ProductAllocation.Add();
+                    }
                     jobItem.ProductAllocation.ParentObject = jobItem;
                     // Every allocation created here controls stock, whatever the remote setting
                     // is.
