@@ -731,7 +731,7 @@ namespace Garrora.Skynet_Sync
                               " And CurrentVersion = "+TContext.Current.DbConfig.CurrDb.DatabaseTrue+") As A On A.ForeignID = C.ID";
 
                         if (useSentToCloudDate)
-                            sql += " where [c.SentToCloud] is null";
+                            sql += " where C.[SentToCloud] is null";
 
                         sync.GetDataAndAddToDictionary<TCompany>(false, dataSet, addressDataToSync, eSyncSource.ContactSync, sql, 1, true, true);
                         // Classification links for companies are gathered only if some company
@@ -1080,7 +1080,7 @@ namespace Garrora.Skynet_Sync
             // commas into "guid|type" entries.
             skynetData = new StringBuilder(skynetData).Replace("[", "").Replace("]", "").ToString();
 
-            var skynetObjectsAsStrings = skynetData.Split(',');
+            var skynetObjectsAsStrings = skynetData.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             // Duplicate entries are dropped before parsing, so each GUID and type pair is parsed
             // once.
             skynetObjectsAsStrings = skynetObjectsAsStrings.Distinct().ToArray();
@@ -1357,7 +1357,7 @@ namespace Garrora.Skynet_Sync
                     // start on by 10,000.
                     if (res.StartsWith("Makred") && res.EndsWith("deletion"))
                     {
-                        if (int.TryParse(new string(res.Where(char.IsDigit).ToArray()), out int count))
+                        if (int.TryParse(new string(res.Where(char.IsDigit).ToArray()), out int count) && count > 0)
                         {
                             // The offset moves by the count the server reports, not by the batch
                             // size. If the server marks fewer than were sent, the next Skip
@@ -1365,6 +1365,11 @@ namespace Garrora.Skynet_Sync
                             start += count;
                             totalDeleted += count;
                             worker.ReportProgress(0, String.Format("Deleted {0} objects", count));
+                        }
+                        else
+                        {
+                            worker.ReportProgress(0, "Failed to delete, please try again or contact support");
+                            break;
                         }
                     }
                     else
