@@ -82,19 +82,18 @@ namespace Garrora
                         result.Add(specialDayItem);
                     }
 
-                    // New Year substitute days are listed per year rather than worked out from the
-                    // weekday.
-                    if (year == 2017)
+                    // New Year substitute days are worked out from the weekday.
+                    if (d1.DayOfWeek == DayOfWeek.Sunday)
                     {
-                        DateTime busDay = new DateTime(2017, 1, 2);
+                        DateTime busDay = d1.AddDays(1);
                         if (busDay >= startDate.Date && busDay <= endDate.Date)
                         {
                             result.Add(new SpecialDayItem("Bank Holiday (New Year's Day Substitute)", busDay));
                         }
                     }
-                    else if (year == 2022)
+                    else if (d1.DayOfWeek == DayOfWeek.Saturday)
                     {
-                        DateTime busDay = new DateTime(2022, 1, 3);
+                        DateTime busDay = d1.AddDays(2);
                         if (busDay >= startDate.Date && busDay <= endDate.Date)
                         {
                             result.Add(new SpecialDayItem("Bank Holiday (New Year's Day Substitute)", busDay));
@@ -429,14 +428,23 @@ namespace Garrora
                 // When Christmas is a Saturday, Monday 27th and Tuesday 28th are added; in 2021
                 // that gives 27 and 28 December. When only Boxing Day is a Saturday, Christmas is
                 // a Friday and Monday 28th is added.
-                if (d1.DayOfWeek == DayOfWeek.Saturday)
+                if (hSets.Count > 0 && d1.DayOfWeek == DayOfWeek.Saturday)
                 {
-                    result.Add(new SpecialDayItem("Bank Holiday", new DateTime(year, 12, 27)));
-                    result.Add(new SpecialDayItem("Bank Holiday", new DateTime(year, 12, 28)));
+                    if (new DateTime(year, 12, 27) >= startDate.Date && new DateTime(year, 12, 27) <= endDate.Date)
+                    {
+                        result.Add(new SpecialDayItem("Bank Holiday", new DateTime(year, 12, 27)));
+                    }
+                    if (new DateTime(year, 12, 28) >= startDate.Date && new DateTime(year, 12, 28) <= endDate.Date)
+                    {
+                        result.Add(new SpecialDayItem("Bank Holiday", new DateTime(year, 12, 28)));
+                    }
                 }
-                else if (d2.DayOfWeek == DayOfWeek.Saturday)
+                else if (hSets.Count > 0 && d2.DayOfWeek == DayOfWeek.Saturday)
                 {
-                    result.Add(new SpecialDayItem("Bank Holiday", new DateTime(year, 12, 28)));
+                    if (new DateTime(year, 12, 28) >= startDate.Date && new DateTime(year, 12, 28) <= endDate.Date)
+                    {
+                        result.Add(new SpecialDayItem("Bank Holiday", new DateTime(year, 12, 28)));
+                    }
                 }
 
                 //Gets the Easter date for the year passed. This is passed to a date array to work out the holidays that are based on easter day.
