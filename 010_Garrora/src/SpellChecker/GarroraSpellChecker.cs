@@ -158,7 +158,8 @@ namespace Garrora.SpellChecker
       //Does custom dic exist, if not create it.
       bool canuseit = true;
       // The custom dictionary file is created empty on first run so that words the user adds have
-      // somewhere to be saved; if creation fails with an IOException, the custom dictionary is
+      // somewhere to be saved; if creation fails with an IOException or access is denied, the
+      // custom dictionary is
       // added without a path.
       if (!File.Exists(customdic))
       {
@@ -167,6 +168,10 @@ namespace Garrora.SpellChecker
           File.Create(customdic).Dispose();
         }
         catch (IOException)
+        {
+          canuseit = false;
+        }
+        catch (UnauthorizedAccessException)
         {
           canuseit = false;
         }
