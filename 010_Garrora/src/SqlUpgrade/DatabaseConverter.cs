@@ -43,8 +43,8 @@ namespace Garrora.SqlUpgrade
             // call.
             DatabaseTableConverter.GetCurrentTableName = new DatabaseTableConverter.GetCurrentTablenameHandler(GetCurrentTable);
 
-            // A non-Access source gives null, and nothing is converted. A schema failure gives an
-            // empty list, which converts nothing but still runs the cleanup below.
+            // A non-Access source gives null, and nothing is converted. A schema failure throws
+            // out of this method.
             List<string> sourceTables = GetSourceTables(sourceConnection as OleDbConnection);
             if (sourceTables != null)
             {
@@ -113,7 +113,8 @@ namespace Garrora.SqlUpgrade
                 }
                 catch
                 {
-                    // Ignore all errors
+                    // Pass the error on to the caller
+                    throw;
                 }
                 return lst;
             }
