@@ -95,6 +95,7 @@ namespace Garrora.SqlUpgrade
             }
             else
             {
+                pendingDownloadAction = "Uninstall";
                 DownloadSQL2006Express();
             }
         }
@@ -110,6 +111,8 @@ namespace Garrora.SqlUpgrade
         }
 
 
+        private string pendingDownloadAction = "Install";
+
         public void DownloadSQL2006Express()
         {
             OnReportProgress?.Invoke("Downloading SQL Server",eTaskStage.Downloading);
@@ -119,19 +122,26 @@ namespace Garrora.SqlUpgrade
            
             downloader.DownloadProgressChanged += DownloadCLient_DownloadProgressChanged;
             downloader.DownloadFileCompleted += DownloadCLient_DownloadFileCompleted;
-            downloader.DownloadFileAsync(new Uri(SQLExpress2016DownloadLink), localFilename,new DownloadPackage() { LocalFile = localFilename});
+            downloader.DownloadFileAsync(new Uri(SQLExpress2016DownloadLink), localFilename,new DownloadPackage() { LocalFile = localFilename, Action = pendingDownloadAction});
+            pendingDownloadAction = "Install";
 
         }
 
         private void DownloadCLient_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            if (e.Cancelled || e.Error != null)
+            {
+                SetStatusMessage("Error - " + (e.Error != null ? e.Error.Message : "Download cancelled"));
+                return;
+            }
+
             OnReportDownloadProgress?.Invoke(100,100,100);
 
             if(e.UserState is DownloadPackage)
             {
                 DownloadPackage package = e.UserState as DownloadPackage;
 
-                InstallSql2016Express(package.LocalFile,"Install");
+                InstallSql2016Express(package.LocalFile, package.Action ?? "Install");
             }
         }
 
@@ -310,6 +320,12 @@ namespace Garrora.SqlUpgrade
 
         private void Worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                SetStatusMessage("Error - " + e.Error.Message);
+                return;
+            }
+
             OnReportComplete?.Invoke();
         }
 
@@ -327,6 +343,7 @@ namespace Garrora.SqlUpgrade
        internal class DownloadPackage
         {
             internal string LocalFile { get; set; }
+            internal string Action { get; set; }
             
         }
     }
