@@ -53,7 +53,7 @@ namespace Garrora.Stock
                             bq.ProductionLocationLinkID = sa.BatchLocationLinkID;
                             batchqtys.Add(bq);
                         }
-                        bq.Qty -= sa.Quantity;
+                        bq.Qty += sa.Quantity;
                         continue;
                     }
 
@@ -209,7 +209,7 @@ namespace Garrora.Stock
                         // with Remaining 4 ends the loop.
                         if (allocated <= (-1 * Remaining)) break;
                     }
-                    stockallocationokay = (allocated > 0);
+                    stockallocationokay = (allocated < 0);
 
                 }
                 else
