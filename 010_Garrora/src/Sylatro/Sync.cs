@@ -211,6 +211,10 @@ namespace Garrora.Skynet {
                     classificationTypesCaption.Append("[Description] = 'Compulsory Action List type' ");
                 }
 
+                if (!(equipmentChanged || JobSheetChanged || companyChanged || PackageChanged)) {
+                    classificationTypesCaption.Append("1 = 0 ");
+                }
+
                 List<int> actionListTypeClassificationIDs = Sql.ExecuteSQLGetIntList(classificationTypesCaption.ToString());
 
                 // Select classifications from Sub tables
