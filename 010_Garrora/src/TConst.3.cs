@@ -10,6 +10,8 @@ namespace Garrora
 {
     public partial class TConst
     {
+        private static readonly object _objectMetadataBuildLock = new object();
+
         /// <summary>
         /// A dictioany of runtime objects to closs description/metadata objects
         /// </summary>
@@ -20,6 +22,8 @@ namespace Garrora
             get
             {
                 // A null field is the only signal that the map has not been built yet.
+                lock (_objectMetadataBuildLock)
+                {
                 if (_objectMetadata == null)
                 {
                     // The flag is cleared before the field is assigned. A reader that finds the
@@ -509,6 +513,7 @@ namespace Garrora
                         // duplicate alike. This releases any reader waiting below in either case.
                         objectMetadataLoaded = true;
                     }
+                }
                 }
 
                 // This branch is reached only by a reader that found the field already assigned
