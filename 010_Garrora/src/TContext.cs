@@ -16,6 +16,7 @@ namespace Garrora
   {
     private static object _lockObject = new object();
     public static List<TContextInfo> _contextList = new List<TContextInfo>();
+    [ThreadStatic]
     private static TContextInfo _current;
     public static string DEBUG = "not set";
 
@@ -263,12 +264,13 @@ namespace Garrora
           ci = _contextList.Find(o => o.DbConfig.CurrentConnectionSpec == connection);
           if (ci == null)
           {
+            var mainCi = (Utils.isREST() || Utils.isWeb()) ? Current : FindBySessionID(TConst.INSTANCE);
             ci = TContext.FindByContext(new TContextInfo(System.Guid.NewGuid().ToString()));
             ci.DbConfig.CurrentConnectionSpec = connection;
-            ci.ApplicationFlavour = Current.ApplicationFlavour;
-            ci.ApplicationVersion = Current.ApplicationVersion;
-            ci.ActivationInfo = Current.ActivationInfo;
-            ci.Bitness = Current.Bitness;
+            ci.ApplicationFlavour = mainCi.ApplicationFlavour;
+            ci.ApplicationVersion = mainCi.ApplicationVersion;
+            ci.ActivationInfo = mainCi.ActivationInfo;
+            ci.Bitness = mainCi.Bitness;
           }
 
           ci.AccessedTime = DateTime.Now;
