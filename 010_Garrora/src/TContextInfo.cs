@@ -80,12 +80,23 @@ namespace Garrora {
         bool updatedTUserPriv = CheckTUserPrivCache();
         bool updatedTGroupPriv = CheckTGroupPrivCache();
         bool needsRefresh = false;
+        DateTime privsDate = DateTime.MinValue;
 
         //check to see if any privs have been updated
         if (EnableCaching) {
+          lock(TContext.Current.ConnectionSpecificData.XObjectCache_ConnectionSpecific) {
+            if (TContext.Current.ConnectionSpecificData.XObjectCache_ConnectionSpecific.ContainsKey("TUserPriv")) {
+              privsDate = TContext.Current.ConnectionSpecificData.XObjectCache_ConnectionSpecific["TUserPriv"].LastGetDate;
+            }
+            if (TContext.Current.ConnectionSpecificData.XObjectCache_ConnectionSpecific.ContainsKey("TGroupPriv") &&
+              TContext.Current.ConnectionSpecificData.XObjectCache_ConnectionSpecific["TGroupPriv"].LastGetDate > privsDate) {
+              privsDate = TContext.Current.ConnectionSpecificData.XObjectCache_ConnectionSpecific["TGroupPriv"].LastGetDate;
+            }
+          }
           lock(TContext.Current.ConnectionSpecificData.XObjectCache_UserSpecific) {
             // No user means no rebuild, and any old entry stays in place.
-            needsRefresh = TContext.Current.UserInfo.User != null && ((updatedTUserPriv || updatedTGroupPriv) || !TContext.Current.ConnectionSpecificData.XObjectCache_UserSpecific.ContainsKey(cacheKey));
+            needsRefresh = TContext.Current.UserInfo.User != null && ((updatedTUserPriv || updatedTGroupPriv) || !TContext.Current.ConnectionSpecificData.XObjectCache_UserSpecific.ContainsKey(cacheKey) ||
+              privsDate > TContext.Current.ConnectionSpecificData.XObjectCache_UserSpecific[cacheKey].LastGetDate);
             if (needsRefresh) {
               TContext.Current.ConnectionSpecificData.XObjectCache_UserSpecific.Remove(cacheKey);
               Hashtable cacheTable = new Hashtable();
@@ -96,9 +107,9 @@ namespace Garrora {
                   cacheTable.Add(p.Enum.ToString(), p);
                 }
               }
-              // Stamped with local now, since this entry is judged by the flags above and not by a
-              // table date.
-              TContext.Current.ConnectionSpecificData.XObjectCache_UserSpecific.Add(cacheKey, new PermanentCache(DateTime.Now, cacheTable));
+              // Stamped with the newer of the two source cache dates, so a later rebuild of either
+              // source cache marks this entry stale.
+              TContext.Current.ConnectionSpecificData.XObjectCache_UserSpecific.Add(cacheKey, new PermanentCache(privsDate, cacheTable));
             }
           }
         }
