@@ -684,8 +684,9 @@ namespace Garrora
             }
             set
             {
-                // Cleared first, so a failed lookup does not keep the previous spec.
+                // Cleared first, so a failed lookup does not keep the previous spec or database.
                 _currDbSpec = null;
+                _CurrDb = null;
 
                 if (ConfiguredConnections.Count <= 0)
                     LoadConfig();
