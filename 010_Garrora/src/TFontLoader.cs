@@ -11,10 +11,10 @@ namespace Garrora
     public class TFontLoader
     {
 		/// <summary>
-		/// Returns the live list being filled, not a copy, so reading it during loading races with
+		/// Returns a copy of the names loaded so far, taken under the same lock as
 		/// Add.
 		/// </summary>
-		public List<string> LoadedFontNames {get{return Fontnames;}}
+		public List<string> LoadedFontNames {get{lock(Fontnames){return new List<string>(Fontnames);}}}
 		private List<string> Fontnames = new List<string>();
 
 		public TFontLoader()
@@ -31,7 +31,7 @@ namespace Garrora
 
 			for(int n=0;n<IFC.Families.Length;++n)
 			{
-				Fontnames.Add(IFC.Families[n].Name);
+				lock(Fontnames){Fontnames.Add(IFC.Families[n].Name);}
 			}
 		}
 
