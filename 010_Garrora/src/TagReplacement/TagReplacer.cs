@@ -117,15 +117,16 @@ namespace Garrora.TagReplacement
                         }
                     }
 
-                    // This assignment always replaces correctString, so the text built by
-                    // stripping angle-bracket markup above is discarded.
-                    if (EnableFormattedTagFix && m.Value.Contains("\\"))
+                    // Backslashes are then removed from the text built by stripping angle-bracket
+                    // markup above, or from the tag as matched.
+                    string sourceText = (EnableFormattedTagFix && m.Value.Contains("<")) ? correctString : m.Value;
+                    if (EnableFormattedTagFix && sourceText.Contains("\\"))
                     {
-                        correctString = m.Value.Replace("\\", "");
+                        correctString = sourceText.Replace("\\", "");
                     }
                     else
                     {
-                        correctString = m.Value;
+                        correctString = sourceText;
                     }
 
                     var tag = new TagLocation
@@ -214,13 +215,14 @@ namespace Garrora.TagReplacement
                         }
                     }
 
-                    if (EnableFormattedTagFix && m.Value.Contains("\\"))
+                    string sourceText = (EnableFormattedTagFix && m.Value.Contains("<")) ? correctString : m.Value;
+                    if (EnableFormattedTagFix && sourceText.Contains("\\"))
                     {
-                        correctString = m.Value.Replace("\\", "");
+                        correctString = sourceText.Replace("\\", "");
                     }
                     else
                     {
-                        correctString = m.Value;
+                        correctString = sourceText;
                     }
 
                     var tag = new TagLocation
@@ -277,7 +279,7 @@ namespace Garrora.TagReplacement
                             ret = ThreadHelper.GetValue(user, s);
                             // Any email property becomes a mailto link, whether the output is HTML
                             // or not.
-                            if (s.Contains("EmailAddress"))
+                            if (s.Contains("EmailAddress") && ret != null)
                             {
                                 ret = String.Format("<a href=\"mailto:{0}\">{0}</a>", ret.ToString());
                             }
@@ -497,15 +499,15 @@ namespace Garrora.TagReplacement
 
             int itemNumber = -1;
 
-            // LAST becomes Count - 1; an empty list gives -1, and the indexer then throws and null
-            // is returned.
+            // LAST becomes Count - 1; an empty list gives -1, and Name is then read on the list
+            // itself.
             if (split[split.Length - 1] == "LAST")
             {
                 itemNumber = GetListCount(obj) - 1;
                 split[1] = itemNumber.ToString();
             }
 
-            if (int.TryParse(split[split.Length - 1], out itemNumber) || itemNumber > -1)
+            if (int.TryParse(split[split.Length - 1], out itemNumber) && itemNumber > -1)
             {
                 var defaultMemberAttribute = (DefaultMemberAttribute)obj.GetType().GetCustomAttributes(typeof(DefaultMemberAttribute), true)[0];
                 string indexerName = defaultMemberAttribute.MemberName;
@@ -590,9 +592,9 @@ namespace Garrora.TagReplacement
             {
                 string objectPath = st.Tag;
                 object value = ThreadHelper.GetValue(baseObject, objectPath);
-                // Replaces the bare path text, so the same words elsewhere in the message are also
-                // replaced.
-                messageToReturn = messageToReturn.Replace(st.Tag, value != null ? value.ToString() : "");
+                // Replaces the path text with its hash signs, so the same words elsewhere in the
+                // message are kept.
+                messageToReturn = messageToReturn.Replace("#" + st.Tag + "#", value != null ? value.ToString() : "");
             }
             
             return messageToReturn.Replace("#", "");
