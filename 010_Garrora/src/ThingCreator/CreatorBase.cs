@@ -319,6 +319,7 @@ namespace Garrora.ThingCreator
             }
             catch (Exception ex)
             {
+                throw;
             }
             return result;
         }
@@ -414,6 +415,7 @@ namespace Garrora.ThingCreator
             }
             catch (Exception ex)
             {
+                throw;
             }
             return result;
         }
