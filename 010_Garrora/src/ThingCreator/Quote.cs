@@ -161,11 +161,11 @@ namespace Garrora.ThingCreator {
             if (selectedEquipment) {
                 TQuote retVal = job.CreateQuote(selectedEquipmentList, selectedEquipment);
 
-                job.Invoices_CACHED = false;
+                job.Quotes_CACHED = false;
                 return retVal;
             } else {
                 TQuote retVal = job.CreateQuote(job.EquipmentLinks, false);
-                job.Jobs_CACHED = false;
+                job.Quotes_CACHED = false;
                 return retVal;
             }
         }
