@@ -33,7 +33,7 @@ namespace Garrora.ThingCreator
         {
             // The merge flag comes from the quote settings, not the sales-order settings used to
             // pick the default grouping above.
-            bool mergeTracavel = Settings.Quotes.InvoiceCreation.MergeCarriage;
+            bool mergeTracavel = Settings.Quotes.SOCreation.MergeCarriage;
 
             // noItems creates an empty order and passes unknown grouping on, so no item grouping
             // applies.
