@@ -149,12 +149,13 @@ namespace Garrora.Utilities
                 retVal2.Add(cse);
                 try
                 {
-                    // Write failures are swallowed here; the read below then reports the missing
-                    // file through the exception flags.
+                    // Write failures set the exception flags, so the read below is skipped.
                     ConfigFile.WriteConfigToXMLConfigFile(retVal2, null, null, null);
                 }
                 catch (Core.Exceptions.ConfigException e)
                 {
+                    retVal.ExceptionOccuredReadingXML = true;
+                    retVal.ExceptionOccuredReadingFile = true;
                 }
             }
             XmlTextReader xr = null;
@@ -176,21 +177,20 @@ namespace Garrora.Utilities
                     {
                         xr.MoveToElement();
                         // Features are collected from every text node between the Features tag and
-                        // the next closing tag; each Feature child closes on its own end tag.
+                        // its closing tag; each Feature child closes on its own end tag.
                         if (xr.NodeType == XmlNodeType.Element && xr.Name.ToLower() == "features")
                         {
                             inFeatures = true;
                         }
-                        // With the nesting as written, the first closing Feature tag clears
-                        // inFeatures, so only the first feature is collected unless the values sit
-                        // directly as text in the Features element.
+                        // Only the closing Features tag clears inFeatures, so every Feature child
+                        // is collected.
                         if (xr.NodeType == XmlNodeType.Text & inFeatures)
                         {
                             // Feature names are lowercased on read but written back as given, so a
                             // read-then-write round trip lowercases them.
                             retVal.Features.Add(xr.Value.ToLower());
                         }
-                        if (xr.NodeType == XmlNodeType.EndElement)
+                        if (xr.NodeType == XmlNodeType.EndElement && xr.Name.ToLower() == "features")
                         {
                             inFeatures = false;
                         }
@@ -337,6 +337,10 @@ namespace Garrora.Utilities
             // Attribute values are escaped by XmlTextWriter, so names containing quotes or angle
             // brackets round-trip.
             tw.WriteAttributeString("Name", cse.Name);
+            if (!String.IsNullOrEmpty(cse.Pool))
+            {
+                tw.WriteAttributeString("Pool", cse.Pool);
+            }
 
             // Written only when true; the reader's bool.TryParse leaves a missing attribute as
             // false.
@@ -415,6 +419,22 @@ namespace Garrora.Utilities
                 // Only false is written, so a missing v4 element reads back as the
                 // ConnectionSectionElement default.
                 tw.WriteElementString("v4", "No");
+            }
+
+            tw.WriteStartElement("SkyNet");
+            tw.WriteAttributeString("DesktopNotifications", cse.DesktopNotification ? "Yes" : "No");
+            tw.WriteAttributeString("WriteReadTimes", cse.WriteReadTime ? "Yes" : "No");
+            tw.WriteEndElement();
+
+            if (!String.IsNullOrEmpty(cse.ApplicationName))
+            {
+                tw.WriteElementString("ApplicationName", cse.ApplicationName);
+            }
+            tw.WriteElementString("MaxPoolSize", cse.MaxPoolSize.ToString());
+            tw.WriteElementString("TransactionIsolationLevel", cse.TransactionIsolationLevel.ToString());
+            if (!String.IsNullOrEmpty(cse.SOAPTransportKey))
+            {
+                tw.WriteElementString("SOAPTransportKey", cse.SOAPTransportKey);
             }
             tw.WriteEndElement();
         }
