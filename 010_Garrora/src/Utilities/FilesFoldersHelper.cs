@@ -35,6 +35,12 @@ namespace Garrora.Utilities
                     deepestCommonFolderPath = start_path.Substring(0, ++i);
                 }
 
+                // A shorter path that is a whole folder of the longer one is itself the common folder.
+                if (deepestCommonFolderPath == start_path && end_path.StartsWith(start_path + @"\", StringComparison.Ordinal))
+                {
+                    deepestCommonFolderPath += @"\";
+                }
+
                 // remove any incomplete folder name
                 deepestCommonFolderPath = deepestCommonFolderPath.Substring(
                     0, deepestCommonFolderPath.LastIndexOf(@"\") + 1);
