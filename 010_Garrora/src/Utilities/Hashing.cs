@@ -200,7 +200,10 @@ namespace Garrora.Utilities
                 string dateString = matches.Groups[1].Value;
 
                 // Identify the timezone parts and remove that offset.
-                string[] t = dateString.Split('+');
+                int tzIndex = dateString.Length > 1 ? dateString.IndexOfAny(new[] { '+', '-' }, 1) : -1;
+                string[] t = tzIndex > 0
+                    ? new[] { dateString.Substring(0, tzIndex), dateString.Substring(tzIndex) }
+                    : new[] { dateString };
 
                 // Remove the chars, and add extra zeros (this addition because the database storage is not granular to 3 digits).
                 if (t.Length > 0)
@@ -213,7 +216,7 @@ namespace Garrora.Utilities
                     }
                 }
 
-                string reducedDateTimeResolutionDateTzString = string.Join("+", t);
+                string reducedDateTimeResolutionDateTzString = string.Join("", t);
 
                 dateString = string.Format("/Date({0})", dateString);
                 reducedDateTimeResolutionDateTzString = string.Format("/Date({0})", reducedDateTimeResolutionDateTzString);
@@ -242,7 +245,7 @@ namespace Garrora.Utilities
                 {
                     // FileMode.Open fails when the file is missing, and that IOException is turned
                     // into a null result.
-                    using (System.IO.Stream stream = fileInfo.Open(System.IO.FileMode.Open))
+                    using (System.IO.Stream stream = fileInfo.Open(System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                     {
                         stream.Position = 0;
 
