@@ -360,7 +360,7 @@ namespace Garrora.Utilities
 								DEquipmentLink eLink = ski.DummyObjectForData<DEquipmentLink>(ski.JSon);
 								betterMsg.Add(string.Format("  EquipmentLink.ID: {0} (to EquipmentID {1})", eLink.ID, eLink.EquipmentID));
 								// look up the eq in skynet
-								var l = Data.TSkynetData.GetAny(_databaseGUID, "_SKYNET_ClientID", eLink.ID, "ObjectType", "Garrora.Data.TEquipment");
+								var l = Data.TSkynetData.GetAny(_databaseGUID, "_SKYNET_ClientID", eLink.EquipmentID, "ObjectType", "Garrora.Data.TEquipment");
 								if (l != null && l.Count > 0)
 								{
 									DEquipment eq = l[0].DummyObjectForData<Data.Dummy.DEquipment>(l[0].JSon);
