@@ -289,8 +289,8 @@ namespace Garrora.Utilities
                     break;
                 
                 case eDisplayFormat.Percent:
-                    oldPCNValue = $@"%{oldValue.ToString()}";
-                    newPCNValue = $@"%{newValue.ToString()}";
+                    oldPCNValue = oldValue == null ? oldPCNValue : $@"%{oldValue.ToString()}";
+                    newPCNValue = newValue == null ? newPCNValue : $@"%{newValue.ToString()}";
                     break;
                 
                 case eDisplayFormat.DateAndTime:
@@ -594,9 +594,10 @@ namespace Garrora.Utilities
                 DateTime dt;
                 if (propertyType.Equals(typeof(DateTime?)))
                 {
-                    // If target or value1 is a null DateTime?, .Value throws
-                    // InvalidOperationException. A null target of a non-nullable DateTime throws
-                    // on unboxing.
+                    // A null DateTime? target meets no condition. If value1 is a null DateTime?,
+                    // .Value throws InvalidOperationException. A null target of a non-nullable
+                    // DateTime throws on unboxing.
+                    if (target == null) return propertyMeetsCondition;
                     dt = ((DateTime?)target).Value;
                 }
                 else if (propertyType.Equals(typeof(DateTime)))
