@@ -71,15 +71,15 @@ namespace Garrora.Utilities
                     var propertyType = classificationLink != null ? typeof(TClassification) : GetPropertyTypeFromNameAndObject(property, baseObject);
                     if (propertyType == null)
                     {
-                        // This return leaves the whole loop, so any properties after one with no
-                        // resolvable type are never checked.
-                        return;
+                        // This skips only this property; properties after one with no resolvable
+                        // type are still checked.
+                        continue;
                     }
 
                     var propertyChanges = TPropertyChange.GetList(property, baseObjectType, propertyType);
                     TPropertyChange propertyChange = null;
 
-                    if (propertyChanges.Count > 0)
+                    if (propertyChanges.Count > 0 && baseDictionary[property].NewValue != null)
                     {
                         // Picks one rule out of those matching property, object type and property
                         // type, preferring an exact target value and falling back to a rule with
@@ -224,11 +224,10 @@ namespace Garrora.Utilities
             }
             else if (type.Equals(typeof(DateTime)))
             {
-                // The target must be an unboxed DateTime. Equals compares the full value including
-                // the time of day, so this exact match is stricter than the date-only test in
-                // CheckDateTime.
+                // The target must be an unboxed DateTime. Only the date part is compared, matching
+                // the date-only test in CheckDateTime.
                 var targetDateTime = (DateTime)target;
-                correctItem = propertyChanges.Find(o => o.DateTargetTo.Equals(targetDateTime));
+                correctItem = propertyChanges.Find(o => o.DateTargetTo.HasValue && o.DateTargetTo.Value.Date == targetDateTime.Date);
 
                 if (correctItem == null)
                 {
@@ -942,9 +941,8 @@ namespace Garrora.Utilities
 
                         if (mobileContactItem != null)
                         {
-                            // The group member's contact item is passed in, but SendSingleSMS
-                            // ignores it in favour of the recipient's own custom or contact
-                            // details.
+                            // The group member's contact item is passed in, and SendSingleSMS
+                            // uses it unless the recipient has custom details.
                             SendSingleSMS(mobileContactItem, baseObject, propertyAction, actionRecipient);
                         }
                     }
@@ -968,9 +966,9 @@ namespace Garrora.Utilities
             {
                 if (!string.IsNullOrEmpty(actionRecipient.RecipientSiteOrCompany)) // include site or IfCompany.
                 {
-                    // Throws if the object has no main contact, because GetMainCompanyContact
-                    // returns null and ContactItems is then read from it.
-                    contactItem = GetMainCompanyContact(GetObjectWithContacts(baseObject, propertyAction, actionRecipient)).ContactItems.Find(o => o.ContactType == eContactMethod.Mobile);
+                    // If the object has no main contact, GetMainCompanyContact returns null and no
+                    // contact item is found.
+                    contactItem = GetMainCompanyContact(GetObjectWithContacts(baseObject, propertyAction, actionRecipient))?.ContactItems?.Find(o => o.ContactType == eContactMethod.Mobile);
                     if (contactItem != null)
                     {
                         recipient = contactItem.Value;
@@ -998,7 +996,7 @@ namespace Garrora.Utilities
                 }
                 else
                 {
-                    contactItem = actionRecipient.ContactItem;
+                    contactItem = contactItem ?? actionRecipient.ContactItem;
 
                     if (contactItem != null)
                     {
