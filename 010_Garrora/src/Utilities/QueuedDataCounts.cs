@@ -382,14 +382,16 @@ namespace Garrora.Utilities
 
         /// <summary>
         /// Reverses soft-deletes by finding rows whose __KeyGUID begins with 'DQ' and clearing
-        /// Deleted and __KeyGUID. Only ProductAllocation is scanned, so soft-deletes in any other
-        /// table stay in place.
+        /// Deleted and __KeyGUID. Every table that the clean-up stages is scanned.
         /// </summary>
         public static bool UndoDeleteQueuedDateAndReset()
         {
             var queuedData = new List<Tuple<int, string>>();
-            var sql = $@"Select Distinct ID From ProductAllocation Where Deleted = 1 And __KeyGUID like 'DQ%'";
-            queuedData.AddRange(GetQueuedDataForDelete(sql, "ProductAllocation"));
+            foreach (var tableName in new[] { "ProductAllocation", "JobItem", "Note", "Signature", "SignatureInstance", "EquipmentLink", "Equipment", "ClassificationLink", "ActionListItem", "ActionListItemLink", "ActionList" })
+            {
+                var sql = $@"Select Distinct ID From {tableName} Where Deleted = 1 And __KeyGUID like 'DQ%'";
+                queuedData.AddRange(GetQueuedDataForDelete(sql, tableName));
+            }
 
             foreach (var item in queuedData)
             {
@@ -672,7 +674,7 @@ Outer Apply (Select ID, Queued From Equipment With (NoLock) Where Queued = 1 and
                 queuedData.AddRange(GetQueuedDataForDelete(sql, "ClassificationLink"));
                 sql = $@"Select Distinct CL.ID From ClassificationLink As CL With (NoLock)
  LEFT Join (Select ID, PreviouslyAllocatedID, OriginatorDBGUID From equipment With (NoLock)) As E On E.ID = CL.ForeignID 
- LEFT Join (Select ID, EquipmentID, ForeignID, OriginatorDBGUID From EquipmentLink With (NoLock)) As EL On ((EL.EquipmentID = E.ID And EL.EquipmentID > 0) Or (EL.EquipmentID = E.PreviouslyAllocatedID And EL.EquipmentID > 0 And EL.OriginatorDBGUID = E.OriginatorDBGUID))
+ LEFT Join (Select ID, EquipmentID, ForeignID, OriginatorDBGUID From EquipmentLink With (NoLock)) As EL On ((EL.EquipmentID = E.ID And EL.EquipmentID > 0) Or (EL.EquipmentID = E.PreviouslyAllocatedID And EL.EquipmentID < 0 And EL.OriginatorDBGUID = E.OriginatorDBGUID))
  Outer Apply(Select SyncGUID From Job With (NoLock) Where Queued = 0 And ((ID = EL.ForeignID And EL.ForeignID > 0) Or (PreviouslyAllocatedID = EL.ForeignID And EL.ForeignID < 0 And EL.OriginatorDBGUID = OriginatorDBGUID))) As J
  Outer Apply (Select ID, Queued From Job With (NoLock) Where Queued = 1 and SyncGUID = J.SyncGUID) As QJ
  Where CL.Queued = 1 And (QJ.Queued Is Null) And CL.ForeignTable = 'Equipment'";
