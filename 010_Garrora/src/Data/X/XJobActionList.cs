@@ -407,13 +407,13 @@ namespace Garrora.Data.X{
         }
 
         /// <summary>
-        /// IsSalesProcess is not read in this switch. Only the five columns listed are assigned
-        /// from the reader.
+        /// Only the columns listed in this switch are assigned from the reader.
         /// </summary>
         protected override void LoadDataSpecific(DbDataReader dr, List<FieldItem> nonXBaseFieldItems) {
             foreach (FieldItem fi in nonXBaseFieldItems) {
                 switch (fi.FieldName) {
                     case "IsTemplate": IsTemplate = XAssignValue(IsTemplate, dr[fi.Ordinal]); break;
+                    case "IsSalesProcess": IsSalesProcess = XAssignValue(IsSalesProcess, dr[fi.Ordinal]); break;
                     case "ShortCode": ShortCode = XAssignValue(ShortCode, dr[fi.Ordinal]); break;
                     case "Description": Description = XAssignValue(Description, dr[fi.Ordinal]); break;
                     case "ForeignTable": ForeignTable = XAssignValue(ForeignTable, dr[fi.Ordinal]); break;
