@@ -328,8 +328,7 @@ namespace Garrora.Data.X
         }
 
         /// <summary>
-        /// Only the columns that were selected are assigned. IsSalesProcess has no case here, so it
-        /// keeps its default of false.
+        /// Only the columns that were selected are assigned.
         /// </summary>
         protected override void LoadDataSpecific(DbDataReader dr, List<FieldItem> nonXBaseFieldItems)
         {
@@ -339,6 +338,9 @@ namespace Garrora.Data.X
                 {
                     case "IsTemplate":
                         IsTemplate = XAssignValue(IsTemplate, dr[item.Ordinal]);
+                        break;
+                    case "IsSalesProcess":
+                        IsSalesProcess = XAssignValue(IsSalesProcess, dr[item.Ordinal]);
                         break;
                     case "ShortCode":
                         ShortCode = XAssignValue(ShortCode, dr[item.Ordinal]);
