@@ -263,7 +263,8 @@ namespace Garrora.Data.X{
         /// Returns a fraction, not a whole percent. It is the mean ActionListItemCompletePercent of
         /// the non-question links, divided by 100. Example: three non-question links at 100, 50 and
         /// 0 give 150 / 3 / 100 = 0.5. Question links never count. A null or empty list gives 0,
-        /// and a list made only of questions gives 1.
+        /// as does a list whose last link is an unanswered question; otherwise a list made only of
+        /// questions gives 1.
         /// </summary>
         internal static decimal CalcCompletePercent(List<XActionListItemLink> links) {
             decimal value = 0;
@@ -273,7 +274,7 @@ namespace Garrora.Data.X{
                 if (links.Count > 0) {
                     if (links[links.Count - 1].ActionListItemIsQuestion) {
                         if (links[links.Count - 1].ActionListItemAnswer == "<Answer Question>") {
-                            value = 0;
+                            return 0;
                         }
                     }
                 }
