@@ -163,7 +163,7 @@ namespace Garrora.Data.X
                     if (links[links.Count - 1].ActionListItemIsQuestion &&
                         links[links.Count - 1].ActionListItemAnswer == "<Answer Question>")
                     {
-                        rtn = 0;
+                        return 0;
                     }
                 }
 
