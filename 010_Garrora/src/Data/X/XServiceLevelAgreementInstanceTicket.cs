@@ -297,7 +297,7 @@ namespace Garrora.Data.X
             nameof(StartDateTime), 
             nameof(EndDateTime),
             nameof(IsActive),
-            nameof(ResponseTime)
+            nameof(EffectiveResponseTime)
             )]
         public System.Nullable<int> TimeOver
         {
@@ -357,7 +357,7 @@ namespace Garrora.Data.X
             nameof(StartDateTime), 
             nameof(EndDateTime),
             nameof(IsActive),
-            nameof(ResponseTime)
+            nameof(EffectiveResponseTime)
             )]
         [GarroraReportOptions(true, true, "Time Remaining", GarroraReportOptions.eDisplayFormat.TimeSpan)]
         public TimeSpan TimeRemainingValue
