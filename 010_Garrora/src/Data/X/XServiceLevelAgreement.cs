@@ -640,7 +640,7 @@ namespace Garrora.Data.X
             Garrora.ReportClasses.PropertyContainer.eAggregateFunctionType.MAX, 
             Garrora.ReportClasses.PropertyContainer.eAggregateFunctionType.MIN, 
             Garrora.ReportClasses.PropertyContainer.eAggregateFunctionType.SUM)]
-		[XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "ResponseTime")]
+		[XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "EffectiveResponseTime")]
 		public int? TimeOver
 		{
 			get
@@ -693,7 +693,7 @@ namespace Garrora.Data.X
         /// While active this is the time left, and it goes negative once overdue. When closed it
         /// returns the elapsed duration, not the remaining time.
         /// </summary>
-        [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "ResponseTime")]
+        [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "EffectiveResponseTime")]
         [GarroraReportOptions(true, false, "Time Remaining", displayFormat: GarroraReportOptions.eDisplayFormat.TimeSpan)]
         public TimeSpan TimeRemainingValue
 		{
