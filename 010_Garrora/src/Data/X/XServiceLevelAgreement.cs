@@ -691,7 +691,7 @@ namespace Garrora.Data.X
 
         /// <summary>
         /// While active this is the time left, and it goes negative once overdue. When closed it
-        /// returns the elapsed duration, not the remaining time.
+        /// returns the time that was left at the end, negative if it ended after the deadline.
         /// </summary>
         [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "EffectiveResponseTime")]
         [GarroraReportOptions(true, false, "Time Remaining", displayFormat: GarroraReportOptions.eDisplayFormat.TimeSpan)]
@@ -707,7 +707,7 @@ namespace Garrora.Data.X
 				{
 					if (EndDateTime.HasValue)
 					{
-						return (TimeSpan)(EndDateTime.Value - StartDateTime);
+						return (TimeSpan)(StartDateTime.AddMinutes(EffectiveResponseTime) - EndDateTime.Value);
 					}
 				}
 
