@@ -347,7 +347,7 @@ namespace Garrora.Data.X
 
         /// <summary>
         /// Active rows count down to the deadline and go negative once past it. Closed rows give
-        /// the elapsed start-to-end span; with no end, zero.
+        /// the time left at the end, negative if they ended past it; with no end, zero.
         /// </summary>
         [GarroraReportOptions(true, true, "Time Remaining", GarroraReportOptions.eDisplayFormat.TimeSpan)]
         [XPropertyDependency("this", "StartDateTime", "EndDateTime", "IsActive", "EffectiveResponseTime")]
@@ -360,7 +360,7 @@ namespace Garrora.Data.X
                 if (EndDateTime.HasValue)
                 {
                     DateTime startDateTime = this.StartDateTime;
-                    return EndDateTime.Value - startDateTime;
+                    return startDateTime.AddMinutes(this.EffectiveResponseTime) - EndDateTime.Value;
                 }
                 return TimeSpan.FromMinutes(0.0);
             }
