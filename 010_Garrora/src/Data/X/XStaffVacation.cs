@@ -40,7 +40,7 @@ namespace Garrora.Data.X
             set;
         }
 
-        [XForeignKey("ClassificationLink", "ForeignID|ForeignTable", "ID|#LITERAL_STRING#Contact", eXReadOption.Active, eXJoinType.LEFT, "")]
+        [XForeignKey("ClassificationLink", "ForeignID|ForeignTable", "ContactID|#LITERAL_STRING#Contact", eXReadOption.Active, eXJoinType.LEFT, "")]
         public List<XClassificationLink> ClassificationLinks
         {
             get;
