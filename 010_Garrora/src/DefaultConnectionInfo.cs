@@ -42,7 +42,7 @@ namespace Garrora
 
         MemoryStream ms = new MemoryStream();
         XmlSerializer xs = new XmlSerializer(typeof(DefaultConnectionsList), xRoot);
-        XmlTextWriter xwc = new XmlTextWriter(ms, System.Text.Encoding.UTF8);
+        XmlTextWriter xwc = new XmlTextWriter(ms, new System.Text.UTF8Encoding(false));
 
         xs.Serialize(xwc, this);
 
