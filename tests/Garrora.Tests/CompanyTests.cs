@@ -34,6 +34,12 @@ namespace Garrora.Tests
             Assert.True(read.Customer);
             Assert.Equal(7, XBase.GetItem<XCompany>(new List<string> { "MiscVATCode" }, company.ID).MiscVATCode);
 
+            // A currency ID with no row gives the stored default currency, as an unset one does.
+            company.CurrencyID = 0;
+            int defaultCurrencyID = company.Currency.ID;
+            company.CurrencyID = int.MaxValue;
+            Assert.Equal(defaultCurrencyID, company.Currency.ID);
+
             read.CompanyName = name + " Ltd";
             read.Addresses[0].Mobile = "07700 900002";
             read.Update();
