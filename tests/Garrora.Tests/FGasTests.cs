@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using Garrora.Data;
+using Garrora.Data.X;
 using Garrora.FGas;
 using Xunit;
 
@@ -39,6 +41,14 @@ namespace Garrora.Tests
             cylinder.Delete();
             Assert.DoesNotContain(TCylinder.GetList(), o => o.SerialNumber == serial);
             Assert.DoesNotContain(FGasUtils.GetTransferDestinationCylinders(null, null, null), o => o.SerialNumber == serial);
+
+            // A list reloads a refrigerant type row by its search ID.
+            TRefrigerentType gas = new TRefrigerentType();
+            gas.Add();
+            gas.Description = "Gas " + serial;
+            gas.Update();
+            XRefirgerentType x = new XRefirgerentType();
+            Assert.Equal(gas.Description, x.GetFromDB<XRefirgerentType>(new List<string> { "Description" }, x.GetSearchIDFieldName, gas.ID).Description);
         }
 
         [Fact]
