@@ -350,7 +350,11 @@ namespace Garrora.Data
                       tryAgain = DatabaseRetry.DisplayRetryMessage(ex, unwrappedEx, currentMethod, SQL);
                 }
                 else
-                    throw unwrappedEx;
+                {
+                  if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
+                    container.connection.Close();
+                  throw unwrappedEx;
+                }
               }
             }
             while (tryAgain);
