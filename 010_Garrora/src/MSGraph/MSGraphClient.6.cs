@@ -60,7 +60,7 @@ namespace Garrora.MSGraph
                         _audit.Write(TConst.eAuditLevel.Information, "MSGraphClient: deleting recorded item " + record.UploadEventID);
                         Console.WriteLine("MSGraphClient: deleting recorded item " + record.UploadEventID + "...");
 
-                        await Graph.Me.Calendars[calendarID].Events[record.UploadEventID].Request()
+                        await (calendarID == "default" ? Graph.Me.Calendar : Graph.Me.Calendars[calendarID]).Events[record.UploadEventID].Request()
                                 .WithAccount(msAccount, IsAccountShared(msAccount))
                                 .WithAuthType(MSGraphAuthProvider.AuthType.SingleAccountSilentOnly)
                                 .WithScopes(CalendarScopes)
