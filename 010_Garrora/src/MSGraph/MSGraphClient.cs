@@ -323,8 +323,8 @@ namespace Garrora.MSGraph
         public async Task<List<MailFolder>> GetMailFoldersViaDelta(IAccount account)
         {
             List<MailFolder> folders = new List<MailFolder>();
-            // Hidden mail folders are left out of the delta result.
-            List<QueryOption> requestOptions = new List<QueryOption> { new QueryOption("includeHiddenFolders", "false") };
+            // Hidden mail folders, such as shared ones, are included in the delta result.
+            List<QueryOption> requestOptions = new List<QueryOption> { new QueryOption("includeHiddenFolders", "true") };
             try
             {
                 // First get all top level folders
