@@ -71,6 +71,13 @@ namespace Garrora.Tests
             worker.Aborted += (s, e) => done.Set();
             worker.Start(new GDPRCompanyAnonymisationProcess(new List<int> { company.ID }));
             Assert.True(done.WaitOne(60000));
+            // Again, after an ID no longer found, with Abort asked for while the last item runs:
+            // the run still reports its end, and the audit names the company that was anonymised.
+            bool ended = false;
+            WorkerData data = new WorkerData();
+            new GDPRCompanyAnonymisationProcess(new List<int> { int.MaxValue, company.ID }).Run((s, e) => data.Abort = e.Position == 2, (s, e) => ended = true, (s, e) => ended = true, data);
+            Assert.True(ended);
+            Assert.Equal(company.ID, Sql.ExecuteGetFirstValue(Sql.Format("select max([TableID]) from {0} where [Message] = 'GDPRAnon'", TAudit.DatabaseTableName)));
 
             string export = ExportText(company.ID);
             Assert.DoesNotContain("Foundry Street", export);
