@@ -74,5 +74,22 @@ namespace Garrora.Tests
             next.RefrigerantRemoved = 1m;
             Assert.Equal(11m, next.NewCharge);
         }
+
+        [Fact]
+        public void LeakTestWithOnlyARemovalIsValidAndOneReopenedByItsGuidTakesAnAddition()
+        {
+            TRefrigerentSystem system = new TRefrigerentSystem();
+            system.Add();
+            system.Update();
+            LeakTestContainer test = new LeakTestContainer(null, system, new FGasTransactionProcessor(system));
+            test.IncludeRemoval = true;
+            test.Removal.DestinationID = 1;
+            test.Removal.EngineerID = 1;
+            test.Removal.Amount = 2m;
+            Assert.True(test.IsValidForTransactionQueue(), string.Join(", ", test.ValidationErrors));
+            LeakTestContainer reopened = new LeakTestContainer(test.TransactionGUID, system, new FGasTransactionProcessor(system));
+            reopened.IncludeAddition = true;
+            Assert.False(reopened.IsValidForTransactionQueue());
+        }
     }
 }
