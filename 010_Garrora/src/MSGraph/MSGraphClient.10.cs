@@ -827,7 +827,7 @@ namespace Garrora.MSGraph
                     var options=new MSGraphHelper.MSGraphHelperToEventUploadOptions();
                     options.filterType=this.ExportFurloughDataFilterType;
                     options.filterID=this.ExportFurloughDataFilterID;
-                    allowedFlags.Add(MSGraphHelper.GetFlag(new TStaffFurlough(), options));
+                    allowedFlags.Add(MSGraphHelper.GetFlag(new TStaffFurloughPeriod(), options));
                 }
                 if (this.ExportJob)
                 {
