@@ -218,7 +218,8 @@ namespace Garrora.Print.Binders
                         {
                             if (isDesign)
                             {
-                                Actionitem = EquipmentActionLists[listIndex].ActionListTemplate.ItemLinks[index].ActionListItem;
+                                if (index < EquipmentActionLists[listIndex].ActionListTemplate.ItemLinks.Count)
+                                    Actionitem = EquipmentActionLists[listIndex].ActionListTemplate.ItemLinks[index].ActionListItem;
                                 return string.Format("{1} Value", equipIndex + 1, Actionitem?.Description);
                             }
                             else
