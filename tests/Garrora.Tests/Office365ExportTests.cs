@@ -49,6 +49,12 @@ namespace Garrora.Tests
             Assert.NotNull(result);
             Assert.True(result.Exception == null, result.Exception?.ToString());
             Assert.Null(Sql.ExecuteGetFirstValue(Sql.Format("select ID from {0} where [ID] = {1}", TMSGraphCalendarUpload.DatabaseTableName, upload.ID)));
+
+            // A furlough period's event carries the furlough marker, and a calendar exporting
+            // furlough keeps its events rather than listing them for deletion.
+            string furloughFlag = MSGraphHelper.GetFlag(new TStaffFurloughPeriod(), new MSGraphHelper.MSGraphHelperToEventUploadOptions());
+            Assert.StartsWith(MSGraphClient.AccountAndCalendar.FLAG_FURLOUGH, furloughFlag);
+            Assert.DoesNotContain(furloughFlag, new MSGraphClient.AccountAndCalendar { ExportFurlough = true }.GetFlagsNotRequired());
         }
 
         [Fact]
