@@ -26,7 +26,7 @@ namespace Garrora.Search
 		[GarroraCanFilter(false, true)]
 		public const string ForeignID = "ForeignID|(int)|ActionList|ForeignID";
 		[GarroraCanFilter(false, true)]
-		public const string ForeignTable = "ForeignTable|(int)|ActionList|ForeignTable";
+		public const string ForeignTable = "ForeignTable|(string)|ActionList|ForeignTable";
 		[GarroraCanFilter(false, false)]
 		public const string TemplateID = "Action List|(int)|ActionList|TemplateID|QUOTE_ACTION_LISTS_DROPDOWN";
 
