@@ -25,11 +25,11 @@ namespace Garrora.Search
 		[GarroraCanFilter(false, true)]
 		public const string ForeignID = "ForeignID|(int)|ActionList|ForeignID";
 		/// <summary>
-		/// Typed (int) although ForeignTable holds a table name that the search compares against a
+		/// Typed (string) because ForeignTable holds a table name that the search compares against a
 		/// string literal.
 		/// </summary>
 		[GarroraCanFilter(false, true)]
-		public const string ForeignTable = "ForeignTable|(int)|ActionList|ForeignTable";
+		public const string ForeignTable = "ForeignTable|(string)|ActionList|ForeignTable";
 		[GarroraCanFilter(false, false)]
 		public const string TemplateID = "Action List|(int)|ActionList|TemplateID|PROJECT_ACTION_LISTS_DROPDOWN";
 
