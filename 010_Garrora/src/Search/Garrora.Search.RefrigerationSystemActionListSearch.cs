@@ -20,7 +20,7 @@ namespace Garrora.Search
         public const string ForeignID = "ForeignID" + "|" + "(int)" + "|" + actionListTable + "|" + "ForeignID";
 
         [GarroraCanFilter(false, true)]
-        public const string ForeignTable = "ForeignTable" + "|" + "(int)" + "|" + actionListTable + "|" + "ForeignTable";
+        public const string ForeignTable = "ForeignTable" + "|" + "(string)" + "|" + actionListTable + "|" + "ForeignTable";
 
         /// <summary>
         /// The fifth part names the editor used to pick a value, here a dropdown of action lists.
