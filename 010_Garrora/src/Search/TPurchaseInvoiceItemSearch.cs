@@ -80,7 +80,7 @@ namespace Garrora.Search
 					{
 						AddOnClauses(joinOnClauses,
 							"[_PURCHASEINVOICE_CLASSIFICATION_ClassificationLink].[ForeignTable]='PurchaseInvoice'",
-							"[_PURCHASEINVOICE_CLASSIFICATION_ClassificationLink].[ForeignID]=[Job].[ID]"
+							"[_PURCHASEINVOICE_CLASSIFICATION_ClassificationLink].[ForeignID]=[_PURCHASEINVOICE_PURCHASEINVOICE].[ID]"
 							);
 
 						//now join classification
