@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Garrora.Data;
+using Garrora.Data.X;
+using Garrora.Search;
 using Xunit;
 
 namespace Garrora.Tests
@@ -42,6 +45,33 @@ namespace Garrora.Tests
 
             Assert.Contains(start, TDiary.GetListOffDiaryDates(new DateTime(2031, 3, 1), new DateTime(2031, 3, 31)));
             Assert.DoesNotContain(start, TDiary.GetListOffDiaryDates(new DateTime(2031, 4, 1), new DateTime(2031, 4, 30)));
+        }
+
+        [Fact]
+        public void EngineerBookingIsFoundByItsJobsInvoiceCompany()
+        {
+            TCompany customer = new TCompany();
+            customer.Add();
+            customer.CompanyName = "Customer " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            customer.Update();
+            TCompany payer = new TCompany();
+            payer.Add();
+            payer.CompanyName = "Payer " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            payer.Update();
+            TJob job = new TJob();
+            job.Add();
+            job.CompanyID = customer.ID;
+            job.InvoiceCompanyID = payer.ID;
+            job.Update();
+            TEngineerPlanning booking = new TEngineerPlanning();
+            booking.Add();
+            booking.ForeignTable = TJob.DatabaseTableName;
+            booking.ForeignID = job.ID;
+            booking.Update();
+
+            TSearchCriteriaGroup byPayer = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
+            byPayer.Items.Add(new TSearchCriteriaItem(TJobEngineerField.Job.InvoiceCompany.CompanyName, eSearchOperator.EQUALS, payer.CompanyName));
+            Assert.Contains(new XEngineerPlanning().GetList<XEngineerPlanning>(new List<string> { "ForeignID" }, byPayer, "", new TJobEngineerSearch()), o => o.ID == booking.ID);
         }
     }
 }
