@@ -48,6 +48,24 @@ namespace Garrora.Tests
         }
 
         [Fact]
+        public void CertificateReminderIsScheduledUpToTheLastDayOfTheRangeOnly()
+        {
+            TCompany company = new TCompany();
+            company.Add();
+            company.CompanyName = "Reminded " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            company.Update();
+            TCertificateReminder reminder = new TCertificateReminder();
+            reminder.Add();
+            reminder.CompanyID = company.ID;
+            reminder.ReminderDueDate = new DateTime(2031, 5, 20, 10, 0, 0);
+            reminder.Update();
+
+            Garrora.Scheduler.XCertificateReminderHelper helper = new Garrora.Scheduler.XCertificateReminderHelper();
+            Assert.Contains(helper.BuildCertReminderItems(new DateTime(2031, 5, 1), new DateTime(2031, 5, 20), company.ID).CertificateReminders, o => o.ID == reminder.ID);
+            Assert.DoesNotContain(helper.BuildCertReminderItems(new DateTime(2031, 5, 1), new DateTime(2031, 5, 19), company.ID).CertificateReminders, o => o.ID == reminder.ID);
+        }
+
+        [Fact]
         public void EngineerBookingIsFoundByItsJobsInvoiceCompany()
         {
             TCompany customer = new TCompany();
