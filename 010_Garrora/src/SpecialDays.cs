@@ -120,9 +120,9 @@ namespace Garrora
                     result.Add(specialDayItem);
                 }
 
-                // In 2022 the step above already gives Monday 3 January, so Tuesday 4 January is
-                // added as a second substitute.
-                if (year == 2022)
+                // When 1 January is a Saturday the step above gives Monday 3 January, the New
+                // Year substitute, so Tuesday 4 January is added as a second substitute.
+                if (new DateTime(year, 1, 1).DayOfWeek == DayOfWeek.Saturday)
                 {
                     d1 = new DateTime(year, 1, 4);
                     if (hSets.Contains(ePublicHolidaySet.Scotland) && d1 >= startDate.Date && d1 <= endDate.Date)
@@ -395,19 +395,10 @@ namespace Garrora
                         result.Add(specialDayItem);
                     }
 
-                    // Substitutes for a Sunday Christmas are listed per year rather than worked
-                    // out.
-                    if (year == 2016)
+                    // A Sunday Christmas gets Tuesday 27th as its substitute.
+                    if (d1.DayOfWeek == DayOfWeek.Sunday)
                     {
-                        DateTime busDay = new DateTime(2016, 12, 27);
-                        if (busDay >= startDate.Date && busDay <= endDate.Date)
-                        {
-                            result.Add(new SpecialDayItem("Bank Holiday (Christmas Day Substitute)", busDay));
-                        }
-                    }
-                    else if (year == 2022)
-                    {
-                        DateTime busDay = new DateTime(2022, 12, 27);
+                        DateTime busDay = new DateTime(year, 12, 27);
                         if (busDay >= startDate.Date && busDay <= endDate.Date)
                         {
                             result.Add(new SpecialDayItem("Bank Holiday (Christmas Day Substitute)", busDay));
