@@ -64,8 +64,8 @@ namespace Garrora.Utilities
 
 
         /// <summary>
-        /// Replaces each bare tag name with its value and then strips every '#', including any that
-        /// were not part of a tag.
+        /// Replaces each "#Tag#" with its value and then strips every '#', including any that were
+        /// not part of a tag.
         /// </summary>
         public static string FindAndReplaceTags(TBase baseObject, string messageBody)
         {
@@ -104,7 +104,7 @@ namespace Garrora.Utilities
             foreach (SMSTag tag in tags)
             {
                 var val = GetPropertyValue(tag.Tag, baseObject);
-                editText = editText.Replace(tag.Tag, (val != null) ? val.ToString() : "");
+                editText = editText.Replace("#" + tag.Tag + "#", (val != null) ? val.ToString() : "");
             }
 
             return editText.Replace("#", "");
