@@ -239,6 +239,8 @@ namespace Garrora.Utilities
                 }
                 catch (Core.Exceptions.ConfigException e)
                 {
+                    retVal.ExceptionOccuredReadingXML = true;
+                    retVal.ExceptionOccuredReadingFile = true;
                 }
             }
 
