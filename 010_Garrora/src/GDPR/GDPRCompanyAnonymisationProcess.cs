@@ -11,7 +11,6 @@ namespace Garrora.GDPR
     {
         private List<int> _CompanyIDList;
         private int _AnonymisedCompanyCount;
-        private int _CurrentCompanyID;
         private int _AnonymisedCompanyID;
 
         public GDPRCompanyAnonymisationProcess(List<int> companyIDs)
@@ -30,7 +29,6 @@ namespace Garrora.GDPR
 
         protected override TBase GetItemObject(Tuple<string, int> ID)
         {
-            _CurrentCompanyID = ID.Item2;
             return new TCompany(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
         }
 
@@ -42,7 +40,7 @@ namespace Garrora.GDPR
             if ((obj as TCompany) != null)
             {
                 GDPRHelper.AnonymiseCompany(obj as Garrora.Data.TCompany, true);
-                _AnonymisedCompanyID = _CurrentCompanyID;
+                _AnonymisedCompanyID = obj.ID;
                 _AnonymisedCompanyCount++;
             }
         }

@@ -13,7 +13,6 @@ namespace Garrora.GDPR
     {
         private List<int> _ContactIDList;
         private int _AnonymisedContactCount;
-        private Dictionary<TBase, int> _ItemIDs = new Dictionary<TBase, int>();
         private int _AnonymisedContactID;
         public GDPRContactAnonymisationProcess(List<int> contactIDs)
         {
@@ -30,9 +29,7 @@ namespace Garrora.GDPR
 
         protected override TBase GetItemObject(Tuple<string, int> ID)
         {
-            TContact contact = new TContact(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
-            _ItemIDs[contact] = ID.Item2;
-            return contact;
+            return new TContact(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
         }
 
         /// <summary>
@@ -43,12 +40,7 @@ namespace Garrora.GDPR
             if ((obj as TContact) != null)
             {
                 GDPRHelper.AnonymiseContact(obj as  TContact, false, true, true, true);
-                int id;
-                if (_ItemIDs.TryGetValue(obj, out id))
-                {
-                    _AnonymisedContactID = id;
-                    _ItemIDs.Remove(obj);
-                }
+                _AnonymisedContactID = obj.ID;
                 _AnonymisedContactCount++;
             }
         }

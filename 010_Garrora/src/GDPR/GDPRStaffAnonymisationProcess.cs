@@ -13,7 +13,6 @@ namespace Garrora.GDPR
         private List<int> _StaffIDList;
         private int _AnonymisedStaffCount;
         private int _AnonymisedStaffID;
-        private Dictionary<TBase, int> _ItemIDs = new Dictionary<TBase, int>();
 
         public GDPRStaffAnonymisationProcess(List<int> staffContactIDs)
         {
@@ -29,9 +28,7 @@ namespace Garrora.GDPR
 
         protected override TBase GetItemObject(Tuple<string, int> ID)
         {
-            TBase item = new TContact(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
-            _ItemIDs[item] = ID.Item2;
-            return item;
+            return new TContact(ID.Item2, TBase.eReadOptions.Any_USE_WITH_CARE);
         }
 
         protected override void Anonymiseitem(TBase obj)
@@ -42,7 +39,7 @@ namespace Garrora.GDPR
                 // difference in how the two are anonymised.
                 GDPRHelper.AnonymiseContact(obj as TContact, true, true, true, true);
                 _AnonymisedStaffCount++;
-                _ItemIDs.TryGetValue(obj, out _AnonymisedStaffID);
+                _AnonymisedStaffID = obj.ID;
             }
         }
 
