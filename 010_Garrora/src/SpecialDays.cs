@@ -419,22 +419,24 @@ namespace Garrora
                 // When Christmas is a Saturday, Monday 27th and Tuesday 28th are added; in 2021
                 // that gives 27 and 28 December. When only Boxing Day is a Saturday, Christmas is
                 // a Friday and Monday 28th is added.
+                DateTime dec27 = new DateTime(year, 12, 27);
+                DateTime dec28 = new DateTime(year, 12, 28);
                 if (hSets.Count > 0 && d1.DayOfWeek == DayOfWeek.Saturday)
                 {
-                    if (new DateTime(year, 12, 27) >= startDate.Date && new DateTime(year, 12, 27) <= endDate.Date)
+                    if (dec27 >= startDate.Date && dec27 <= endDate.Date)
                     {
-                        result.Add(new SpecialDayItem("Bank Holiday", new DateTime(year, 12, 27)));
+                        result.Add(new SpecialDayItem("Bank Holiday", dec27));
                     }
-                    if (new DateTime(year, 12, 28) >= startDate.Date && new DateTime(year, 12, 28) <= endDate.Date)
+                    if (dec28 >= startDate.Date && dec28 <= endDate.Date)
                     {
-                        result.Add(new SpecialDayItem("Bank Holiday", new DateTime(year, 12, 28)));
+                        result.Add(new SpecialDayItem("Bank Holiday", dec28));
                     }
                 }
                 else if (hSets.Count > 0 && d2.DayOfWeek == DayOfWeek.Saturday)
                 {
-                    if (new DateTime(year, 12, 28) >= startDate.Date && new DateTime(year, 12, 28) <= endDate.Date)
+                    if (dec28 >= startDate.Date && dec28 <= endDate.Date)
                     {
-                        result.Add(new SpecialDayItem("Bank Holiday", new DateTime(year, 12, 28)));
+                        result.Add(new SpecialDayItem("Bank Holiday", dec28));
                     }
                 }
 
