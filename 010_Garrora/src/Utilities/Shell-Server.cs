@@ -188,8 +188,8 @@ namespace Garrora.Utilities
                     tokenRemote += " (DIFFERENT)";
                 }
                 OutputMessage += "Token (Garrora Jobs):" + System.Environment.NewLine;
-                OutputMessage += "\tLocal:\t\t" + token.Local + System.Environment.NewLine;
-                OutputMessage += "\tRemote:\t" + tokenRemote + System.Environment.NewLine;
+                OutputMessage += "\tLocal:\t\t" + EscapeFormatText(token.Local) + System.Environment.NewLine;
+                OutputMessage += "\tRemote:\t" + EscapeFormatText(tokenRemote) + System.Environment.NewLine;
 
                 OutputMessage += "Server name:" + System.Environment.NewLine;
                 OutputMessage += "\tDB says:\t\t{0}" + System.Environment.NewLine;
@@ -234,8 +234,8 @@ namespace Garrora.Utilities
                 // Dates are compared as strings, matching how they are shown, so differences finer
                 // than ToString shows are ignored.
                 if (serverDBCreation.ToString() != Settings.System.SQLServerDBCreation.ToString()) { serverDBCreationString += " (DIFFERENT)"; }
-                // Replaces the whole message with the formatted text. Any earlier output, such as
-                // a token value containing a brace, would go through formatting too.
+                // Replaces the whole message with the formatted text. Any earlier output goes
+                // through formatting too, so the token values above have their braces doubled.
                 OutputMessage = String.Format(OutputMessage, 
                     Settings.System.SQLServerName, 
                     serverServerName, 
@@ -247,6 +247,11 @@ namespace Garrora.Utilities
                     ( Settings.Skynet.SkyNet_ServerCode(Garrora.Skynet.Sync.eSync.GarroraJobs, Settings.Skynet.ActualSyncVersion) == "" ? "A (default)" : Settings.Skynet.SkyNet_ServerCode(Garrora.Skynet.Sync.eSync.GarroraJobs, Settings.Skynet.ActualSyncVersion) + " (specified)"));
 
                 return true;
+            }
+
+            private static string EscapeFormatText(string text)
+            {
+                return text == null ? text : text.Replace("{", "{{").Replace("}", "}}");
             }
             #endregion
         }
