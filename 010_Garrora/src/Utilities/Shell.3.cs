@@ -747,14 +747,20 @@ namespace Garrora.Utilities
 							if (commands[2].ToLower() == "on")
 							{
 								// See GARRORA-5066 - sync V5.0.0b3 has a bug if you turn local sync off and then on again
-								Sync.TurnOnSync5(d =>
+								if (!Sync.TurnOnSync5(d =>
 								{
 									if (MessageBox.Show(d, "Would you like to continue?", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
 									{
 										return true;
 									}
 									return false;
-								});
+								}))
+								{
+									OutputMessage = string.Format("Sync V5 is set to: {0}", Settings.Skynet.Garrora4.SyncV5 ? "ON" : "OFF");
+									blnCommandExecuted = true;
+									return;
+								}
+								OutputMessage = string.Format("Sync V5 is set to: {0}", Settings.Skynet.Garrora4.SyncV5 ? "ON" : "OFF");
 							}
 							else
 							{
@@ -804,13 +810,14 @@ namespace Garrora.Utilities
 									return false;
 								}))
 								{
-									// This message is overwritten a few lines below, and SyncV6 is
-									// set whether or not the user turned down V5.
+									// The user turned down V5, so SyncV6 is left as it was.
 									OutputMessage = string.Format("Sync V6 is set to: {0}", Settings.Skynet.Garrora4.SyncV6 ? "ON" : "OFF");
+									blnCommandExecuted = true;
+									return;
 								}
 							}
 
-							// Stored whatever TurnOnSync5 returned.
+							// Not reached when the user turned down V5.
 							Settings.Skynet.Garrora4.SyncV6 = (commands[2].ToLower() == "on");
 							OutputMessage = string.Format("Sync V6 is set to: {0}", Settings.Skynet.Garrora4.SyncV6 ? "ON" : "OFF");
 
