@@ -212,15 +212,16 @@ namespace Garrora.Utilities
             }            
 
             /// <summary>
-            /// Where a GUID has more than one row, the rows whose Garrora4+Android+iOS flags sum
-            /// to exactly 1 are removed. Rows with a null GUID are then removed whatever they hold.
+            /// Where a GUID has more than one row and at least one of them does not sum to 1, the
+            /// rows whose Garrora4+Android+iOS flags sum to exactly 1 are removed. Rows with a null
+            /// GUID are then removed whatever they hold.
             /// </summary>
             public static void ClearDuplicates()
             {
                 Sql.Execute(@"delete from skynetuse where _SKYNET_DatabaseGUID in (
                                         select  _SKYNET_DatabaseGUID from skynetuse
                                         group by _SKYNET_DatabaseGUID
-                                        having count(id) > 1 )
+                                        having count(id) > 1 and sum(case when Garrora4+Android+iOS = 1 then 0 else 1 end) > 0 )
                                         and Garrora4+Android+iOS = 1");
 
 
