@@ -491,7 +491,7 @@ namespace Garrora.Utilities
                 String all = memoData(null);
                 // This guards against the memo having been cleared or shortened since the last
                 // chunk. Without it, Substring would be given a negative length and throw.
-                if (all.Length >= previousLineLength)
+                if (all != null && all.Length >= previousLineLength)
                 {
                     all = all.Substring(0, all.Length - previousLineLength);
                     memoData(all);
