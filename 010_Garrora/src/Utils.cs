@@ -1105,12 +1105,14 @@ select
 
                 case eLockExceptionType.RecordNotExists:
                     MessageBox.Show("This " + o._objectFriendlyName + " does not exist in the database!  It will not be possible to edit it.", "Record not found", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    e.Cancel = true;
                     break;
 
                 case eLockExceptionType.RecordDeleted:
                     string LastModifiedDate = GetModifiedDate(o._databaseTableName, o.ID);
                     string LastModifiedUser = GetModifiedUser(o._databaseTableName, o.ID);
                     MessageBox.Show("This " + o._objectFriendlyName + " has been deleted by user '" + LastModifiedUser + "' at " + LastModifiedDate + " and cannot be edited.", "Record has been deleted", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    e.Cancel = true;
                     break;
 
                 default:
