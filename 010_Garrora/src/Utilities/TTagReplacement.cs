@@ -166,7 +166,7 @@ namespace Garrora.Utilities
                         val = "[Unsupported Tag '" + tag.Tag + "']";
                     }
                 }
-                editText = editText.Replace(tag.Tag, (val != null) ? val.ToString() : "");
+                editText = editText.Replace("#" + tag.Tag + "#", (val != null) ? val.ToString() : "");
             }
 
             // All remaining '#' characters are removed.
@@ -229,7 +229,7 @@ namespace Garrora.Utilities
                         val = "[Unsupported Tag '" + tag.Tag + "']";
                     }
                 }
-                messageBodyHTML = messageBodyHTML.Replace(tag.Tag, (val != null) ? val.ToString() : "");
+                messageBodyHTML = messageBodyHTML.Replace("#" + tag.Tag + "#", (val != null) ? val.ToString() : "");
             }
 
             return messageBodyHTML;
