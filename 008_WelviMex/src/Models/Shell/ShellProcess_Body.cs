@@ -893,7 +893,11 @@ namespace WelviMex.Models.Shell
             if (command.GetCommandArgs().Contains("on"))
             {
                 // The callback shows each prompt as a Yes/No warning and passes Yes back as true.
-                Sync.TurnOnSync5(d => System.Windows.MessageBox.Show(d, "Would you like to continue?", System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes ? true : false);
+                if (!Sync.TurnOnSync5(d => System.Windows.MessageBox.Show(d, "Would you like to continue?", System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes ? true : false))
+                {
+                    log.Invoke("Sync V5 is current " + (Skynet.Garrora4.SyncV5 ? "On" : "Off") + " " + Environment.NewLine, eShellLogSeverity.Skynet);
+                    return;
+                }
 
                 var sync = new Sync(Sync.eSync.ELLATRACertificates);
                 sync.ResetSyncStatusForAllSyncableObjects();
@@ -920,10 +924,14 @@ namespace WelviMex.Models.Shell
             if (command.GetCommandArgs().Contains("on"))
             {
                 // V6 builds on V5. If V5 is off, it is turned on first and the objects are reset,
-                // and only then is the V6 flag set.
+                // and only then is the V6 flag set. If V5 is turned down, nothing changes.
                 if (!Skynet.Garrora4.SyncV5)
                 {
-                    Sync.TurnOnSync5(d => System.Windows.MessageBox.Show(d, "Would you like to continue?", System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes ? true : false);
+                    if (!Sync.TurnOnSync5(d => System.Windows.MessageBox.Show(d, "Would you like to continue?", System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes ? true : false))
+                    {
+                        log.Invoke("Sync V6 is current " + (Skynet.Garrora4.SyncV6 ? "On" : "Off") + " " + Environment.NewLine, eShellLogSeverity.Skynet);
+                        return;
+                    }
                     var sync = new Sync(Sync.eSync.ELLATRACertificates);
                     sync.ResetSyncStatusForAllSyncableObjects();
                 }
