@@ -66,10 +66,7 @@ namespace WelviMex.Views.Search
             InitializeComponent();
             this.SearchType = searchType;
             this.DataContext = this;
-            bgw = new BackgroundWorker();
-            bgw.DoWork += Bgw_DoWork;
-            bgw.RunWorkerCompleted += Bgw_RunWorkerCompleted;
-            bgw.WorkerSupportsCancellation = true;
+            bgw = CreateWorker();
             // Template mode hides the certificate number box. CertNumber then stays 0 and never
             // adds a criterion.
             this.pnlTemaplte.Visibility = searchType == eSearchType.Template? Visibility.Visible : Visibility.Collapsed;
@@ -123,27 +120,21 @@ namespace WelviMex.Views.Search
             WorkerObject o = new WorkerObject(CertNumber, CompanyName, Postcode, TemplateName, this.PartP, ContractorRef);
             if (bgw.IsBusy)
             {
+                // A search still running is cancelled and left to finish on its own; this
+                // change runs on a fresh worker, so the search starts at once.
                 bgw.CancelAsync();
-                bgw = new BackgroundWorker();
-                bgw.DoWork += Bgw_DoWork;
-                bgw.RunWorkerCompleted += Bgw_RunWorkerCompleted;
-                bgw.WorkerSupportsCancellation = true;
+                bgw = CreateWorker();
             }
+            bgw.RunWorkerAsync(o);
+        }
 
-            DateTime start = DateTime.Now;
-            bool busyAlarm = true;
-            // A search still running was cancelled and left to finish on its own; this change runs
-            // on a fresh worker, so the wait below does not hold and the search starts at once.
-            while (bgw.IsBusy)
-            {
-                if (DateTime.Now > start.AddSeconds(3))
-                {
-                    busyAlarm = false;
-                    break;
-                }
-            }
-            if (busyAlarm)
-                bgw.RunWorkerAsync(o);
+        private BackgroundWorker CreateWorker()
+        {
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += Bgw_DoWork;
+            worker.RunWorkerCompleted += Bgw_RunWorkerCompleted;
+            worker.WorkerSupportsCancellation = true;
+            return worker;
         }
 
         /// <summary>
