@@ -746,7 +746,6 @@ namespace Garrora.Data {
             System.Data.Common.DbConnection connection = null;
             reader = Sql.ExecuteSQLGetDR(ref connection, sqlImport);
 
-            TContext.Current.DbConfig.CurrentConnectionSpec = _v4Connection;
             //hack create a sales process, so updates salesprocessref, prevents clashes
             int salesProcessID = CreateSalesProcess(true, 0);
             List<TClassification> classifications = TClassification.GetList();
