@@ -10,18 +10,12 @@ namespace Garrora.Data
     {
 
         /// <summary>
-        /// Moves the date forward to the last day of its week under the current culture's first day
-        /// of week, then counts whole weeks from the 1st. For example, with Sunday first, Wed 10th
-        /// moves to Sat 13th: 12 days / 7 = 1, so the result is week 2.
+        /// Counts the date's weekday among the same weekdays of its month: days 1 to 7 give 1,
+        /// days 8 to 14 give 2, and so on. For example, Wed 10th is the second Wednesday.
         /// </summary>
         public static int GetWeekOfMonth(DateTime date)
         {
-            var firstOfMonth = new DateTime(date.Year, date.Month, 1);
-            // The result depends on the culture the import runs under.
-            while (date.Date.AddDays(1).DayOfWeek != System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek)
-                date = date.AddDays(1);
-
-            return (int)Math.Truncate((double)date.Subtract(firstOfMonth).TotalDays / 7f) + 1;
+            return (date.Day - 1) / 7 + 1;
         }
 
         /// <summary>
@@ -69,7 +63,7 @@ namespace Garrora.Data
                     int FrequencyPeriod = GetValueI(dr, "FrequencyPeriod");
                     DateTime StartDate = GetValueDT(dr, "StartDate");
 
-                    var weekOfMonth = (StartDate.Day - 1) / 7 + 1;
+                    var weekOfMonth = GetWeekOfMonth(StartDate);
                     var DayInvoiceStarts = StartDate.DayOfWeek;
                     string MonthName = StartDate.ToString("MMMM");
                     // A once-off schedule is stored as a monthly recurrence that ends after one
