@@ -254,22 +254,9 @@ namespace Garrora.NRtfTree
 			else
 			{
 				//see if these are fonts
-				bool fontAdded = false;
-				foreach (System.Drawing.FontFamily ff in System.Drawing.FontFamily.Families)
-				{
-					// A name is matched against installed font families, ignoring case and the
-					// ';' separator; unmatched names are still kept so later indexes used by "f"
-					// stay in table order.
-					if (!fontAdded && ff.Name.ToLower() == text.Replace(";", "").ToLower())
-					{
-						fontNames.Add(text.Replace(";", ""));
-						fontAdded = true;
-					}
-				}
-				if (!fontAdded)
-				{
-					fontNames.Add(text.Replace(";", ""));
-				}
+				// Every name is kept, installed or not, so later indexes used by "f" stay in
+				// table order.
+				fontNames.Add(text.Replace(";", ""));
 			}
 
 			return;
