@@ -113,10 +113,7 @@ namespace Garrora.MSGraph.DBHelper {
                                 retry = DatabaseRetry.DisplayRetryMessage(ex, ex2, methodDetails, SQL);
                             }
                         } else {
-                            if((dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)) {
-                                container.connection.Close();
-                                container.connection.Dispose();
-                            }
+                            GetListEnd(container, dbConfig);
                             throw ex2;
                         }
                     }
