@@ -298,14 +298,7 @@ namespace Garrora.OutlookEx
         static int getMonthNo(DateTime? last, DateTime? firstDateOfPattern)
         {
             int count = (last.Value.Year - firstDateOfPattern.Value.Year) * 12;
-            if (last.Value.Month>= firstDateOfPattern.Value.Month)
-            {
-                count += (last.Value.Month - firstDateOfPattern.Value.Month);
-            }
-            else
-            {
-                count -= (firstDateOfPattern.Value.Month - last.Value.Month);
-            }
+            count += (last.Value.Month - firstDateOfPattern.Value.Month);
             return count;
         }
 
