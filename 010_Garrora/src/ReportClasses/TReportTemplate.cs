@@ -405,10 +405,6 @@ namespace Garrora.ReportClasses
                 FileWriteString(fs, "</COLUMNS>");
                 WriteReportFooter(fs);
             }
-            catch (Exception ex)
-            {
-                throw;
-            }
             finally
             {
                 fs.Flush();     //Save and clean up
