@@ -1552,20 +1552,14 @@ namespace Garrora.Data.X
 
 
         /// <summary>
-        /// Reports Cancelled before Error and Error before Success.
+        /// Reports Cancelled before Error and Error before Success. The builder comes as sender,
+        /// because e.Result cannot be read after a cancel.
         /// </summary>
         private void _X_ASync_BGW_Work_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (sender is X_ASyncBuilder_Base)
             {
-                if (sender is X_ASyncBuilder_Base)
-                {
-                    ((X_ASyncBuilder_Base)sender).FireCompleteAction(true, ((X_ASyncBuilder_Base)sender).Ex);
-                }
-            }
-            else if (e.Result is X_ASyncBuilder_Base)
-            {
-                ((X_ASyncBuilder_Base)e.Result).FireCompleteAction(e.Cancelled, ((X_ASyncBuilder_Base)e.Result).Ex);
+                ((X_ASyncBuilder_Base)sender).FireCompleteAction(e.Cancelled, ((X_ASyncBuilder_Base)sender).Ex);
             }
         }
 

@@ -212,12 +212,12 @@ namespace Garrora.Data.X.Amalgamation.Search {
         }
 
         /// <summary>
-        /// Runs where RunWorkerCompleted is raised. The callback fires from here only on success;
-        /// cancel and exception are reported by the handler added in GetBindingList_ASync.
+        /// Runs where RunWorkerCompleted is raised. The builder comes as sender, because e.Result
+        /// cannot be read after a cancel or an exception, so the callback fires in all three cases.
         /// </summary>
         private void _XA_ASync_BGW_WorkCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) {
-            if (!e.Cancelled && e.Error == null && e.Result is XA_ASyncBuilder_Base) {
-                ((XA_ASyncBuilder_Base)e.Result).FireCompleteAction(e.Cancelled, e.Error == null ? "" : e.Error.Message);
+            if (sender is XA_ASyncBuilder_Base) {
+                ((XA_ASyncBuilder_Base)sender).FireCompleteAction(e.Cancelled, e.Error == null ? "" : e.Error.Message);
             }
         }
 
@@ -229,14 +229,9 @@ namespace Garrora.Data.X.Amalgamation.Search {
             System.ComponentModel.BackgroundWorker bgm = new System.ComponentModel.BackgroundWorker();
             bgm.WorkerSupportsCancellation = true;
             bgm.DoWork += _XA_ASync_BGW_Work;
-            bgm.RunWorkerCompleted += _XA_ASync_BGW_WorkCompleted;
             XABindingList_ASyncBuilder<T> ab = new XABindingList_ASyncBuilder<T>(this, exData);
             ab.ListBuildCompleteAction = ListBuildCompleteAction;
-            bgm.RunWorkerCompleted += (s, e) => {
-                if (e.Cancelled || e.Error != null) {
-                    ab.FireCompleteAction(e.Cancelled, e.Error == null ? "" : e.Error.Message);
-                }
-            };
+            bgm.RunWorkerCompleted += (s, e) => _XA_ASync_BGW_WorkCompleted(ab, e);
             if (fstart != null) fstart(this, bgm);
             bgm.RunWorkerAsync(ab);
             return bgm;
