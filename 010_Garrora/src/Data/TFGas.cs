@@ -737,42 +737,31 @@ namespace Garrora.Data
 				decimal leakageAmount = 0;
 				if (this.Equipment != null)
 				{
-					// When the equipment has no logs yet, this entry is the only one counted, so a
-					// new, unsaved log still shows its effect.
-					if (this.Equipment.FGasLogs.Count == 0)
+					bool thisLogCounted = false;
+					foreach (TFGas fgasLog in this.Equipment.FGasLogs)
 					{
-						refrigerantAdded += _RefrigerantAdded;
-						refrigerantRemoved += _RefrigerantRemoved;
-						leakageAmount += _LeakageAmount;
-					}
-					else
-					{
-						bool thisLogCounted = false;
-						foreach (TFGas fgasLog in this.Equipment.FGasLogs)
+						// Logs are matched by ID. An entry whose ID is not in the list, such as
+						// a new, unsaved log, is added after the loop.
+						if (fgasLog.ID != this.ID)
 						{
-							// Logs are matched by ID. An unsaved entry whose ID is not in the list
-							// is added after the loop.
-							if (fgasLog.ID != this.ID)
-							{
-								refrigerantAdded += fgasLog.RefrigerantAdded;
-								refrigerantRemoved += fgasLog.RefrigerantRemoved;
-								leakageAmount += fgasLog.LeakageAmount;
+							refrigerantAdded += fgasLog.RefrigerantAdded;
+							refrigerantRemoved += fgasLog.RefrigerantRemoved;
+							leakageAmount += fgasLog.LeakageAmount;
 
-							}
-							else
-							{
-								refrigerantAdded += _RefrigerantAdded;
-								refrigerantRemoved += _RefrigerantRemoved;
-								leakageAmount += _LeakageAmount;
-								thisLogCounted = true;
-							}
 						}
-						if (!thisLogCounted)
+						else
 						{
 							refrigerantAdded += _RefrigerantAdded;
 							refrigerantRemoved += _RefrigerantRemoved;
 							leakageAmount += _LeakageAmount;
+							thisLogCounted = true;
 						}
+					}
+					if (!thisLogCounted)
+					{
+						refrigerantAdded += _RefrigerantAdded;
+						refrigerantRemoved += _RefrigerantRemoved;
+						leakageAmount += _LeakageAmount;
 					}
 
 					// With no equipment, the result stays 0 whatever this entry holds.
