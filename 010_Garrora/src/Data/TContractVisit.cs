@@ -797,7 +797,6 @@ namespace Garrora.Data
         private List<TContact> _Engineers = null;  //NOCOPY
 
         private List<TEngineerPlanning> _EngineerPlanningEntries = new List<TEngineerPlanning>();
-        private List<TEngineerPlanning> _EngineerPlanningEntriesIncludingDeleted = new List<TEngineerPlanning>();
         private List<TEngineerPlanning> _EngineerPlanningsEntriesIncludingDeleted;
 
         /// <summary>

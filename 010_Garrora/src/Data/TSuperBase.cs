@@ -16,7 +16,6 @@ namespace Garrora.Data
   public abstract class TSuperBase
   {
     #region accessConnection     
-    private static OleDbConnection _accessConnection;
     /// <summary>
     /// Each thread gets its own Access connection, keyed by the thread object. All access to this
     /// dictionary happens under connectionLocker.
