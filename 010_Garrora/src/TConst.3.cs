@@ -21,7 +21,10 @@ namespace Garrora
             // dictionary instance, so a caller that changes it changes it for all later readers.
             get
             {
-                // A null field is the only signal that the map has not been built yet.
+                // A null field is the only signal that the map has not been built yet. Only the
+                // first thread to take the lock builds it; one that waited on the lock finds it
+                // assigned, and one that finds it assigned but not yet filled waits below.
+                if (_objectMetadata == null)
                 lock (_objectMetadataBuildLock)
                 {
                 if (_objectMetadata == null)
