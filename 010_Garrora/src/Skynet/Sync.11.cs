@@ -533,27 +533,16 @@ namespace Garrora.Skynet
                     rv = false;
                 else
                 {
-                    string x = Guid.NewGuid().ToString();
-
-                    try
-                    {
-                        if (_setToken(_sync, x, _SyncVersion))
-                        {
-                            this.Local = x;
-                            rv = true;
-                        }
-                        else
-                        {
-                            this.Local = _getToken(_sync, _SyncVersion);
-                        }
-                    }
-                    catch { }
+                    rv = UpdateToken();
                 }
 
                 return rv;
             }
 
-            public void UpdateToken()
+            /// <summary>
+            /// Returns true only when the server took the new token and it was stored locally.
+            /// </summary>
+            public bool UpdateToken()
             {
                 string x = Guid.NewGuid().ToString();
 
@@ -565,6 +554,7 @@ namespace Garrora.Skynet
                     if (_setToken(_sync, x, _SyncVersion))
                     {
                         this.Local = x;
+                        return true;
                     }
                     else
                     {
@@ -573,6 +563,7 @@ namespace Garrora.Skynet
                     }
                 }
                 catch { }
+                return false;
             }
 
             private static string _getToken(eSync sync, double syncVersion)
