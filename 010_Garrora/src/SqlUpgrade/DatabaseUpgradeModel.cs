@@ -95,8 +95,7 @@ namespace Garrora.SqlUpgrade
             }
             else
             {
-                pendingDownloadAction = "Uninstall";
-                DownloadSQL2006Express();
+                DownloadSQL2006Express("Uninstall");
             }
         }
 
@@ -111,9 +110,7 @@ namespace Garrora.SqlUpgrade
         }
 
 
-        private string pendingDownloadAction = "Install";
-
-        public void DownloadSQL2006Express()
+        public void DownloadSQL2006Express(string action = "Install")
         {
             OnReportProgress?.Invoke("Downloading SQL Server",eTaskStage.Downloading);
             string localFilename = string.Format("{0}\\SQLEXPR_x64_ENU.exe", Path.GetTempPath());
@@ -122,8 +119,7 @@ namespace Garrora.SqlUpgrade
            
             downloader.DownloadProgressChanged += DownloadCLient_DownloadProgressChanged;
             downloader.DownloadFileCompleted += DownloadCLient_DownloadFileCompleted;
-            downloader.DownloadFileAsync(new Uri(SQLExpress2016DownloadLink), localFilename,new DownloadPackage() { LocalFile = localFilename, Action = pendingDownloadAction});
-            pendingDownloadAction = "Install";
+            downloader.DownloadFileAsync(new Uri(SQLExpress2016DownloadLink), localFilename,new DownloadPackage() { LocalFile = localFilename, Action = action});
 
         }
 
@@ -141,7 +137,7 @@ namespace Garrora.SqlUpgrade
             {
                 DownloadPackage package = e.UserState as DownloadPackage;
 
-                InstallSql2016Express(package.LocalFile, package.Action ?? "Install");
+                InstallSql2016Express(package.LocalFile, package.Action);
             }
         }
 
