@@ -55,16 +55,12 @@ namespace Garrora.Printing.Shared.Entities
 		}
 
 		/// <summary>
-		/// Sets the parent of every direct child and, through Patch, of all nested entities
-		/// below them.
+		/// Sets the parent of every direct child; SetParent carries it down to all nested
+		/// entities below them.
 		/// </summary>
 		public void PatchParent()
 		{
-			foreach(Entity c in Children)
-			{
-				c.SetParent(this);
-				Patch(c);
-			}
+			Patch(this);
 		}
 
 		private void Patch(Entity current)
@@ -72,7 +68,6 @@ namespace Garrora.Printing.Shared.Entities
 			foreach(Entity c in current.Children)
 			{
 				c.SetParent(current);
-				Patch(c);
 			}
 		}
 
