@@ -249,9 +249,10 @@ namespace Garrora.CertificateBuilder.Core.GarroraListRowFormatter
         /// <summary>
         /// Depth first: the first feeder child moves one column right on the parent's row, and
         /// later feeders stack below it in the same column. A cycle of feeders would recurse
-        /// without end.
+        /// without end. Returns the last row taken by the board and the feeders below it, so the
+        /// next feeder stacks below all of them.
         /// </summary>
-        public static void PositionBoard(int x, int y, DistributionBoardClass dbBoard, List<DistributionBoardClass> allBoards)
+        public static int PositionBoard(int x, int y, DistributionBoardClass dbBoard, List<DistributionBoardClass> allBoards)
         {
             // set initial
             dbBoard.X = x;
@@ -259,7 +260,7 @@ namespace Garrora.CertificateBuilder.Core.GarroraListRowFormatter
 
             // iterate through connected circuits
             int cIndex = 0;
-            int nextY = y;
+            int maxY = y;
             foreach (CircuitLinker linker in dbBoard.CLinkers)
             {
                 if (linker.IsFeeder)
@@ -273,26 +274,12 @@ namespace Garrora.CertificateBuilder.Core.GarroraListRowFormatter
                     int ParentOffset = 0;
                     if (dbBoard != null) ParentOffset = dbBoard.Y;
 
-                    y = (cIndex > 0 ? nextY : ParentOffset);
+                    y = (cIndex > 0 ? maxY + 1 : ParentOffset);
                     x = (cIndex > 0 ? x : x + 1);
 
-                    PositionBoard(x, y, feederBoard, allBoards);
-                    nextY = GetSubtreeMaxY(feederBoard, allBoards) + 1;
+                    maxY = Math.Max(maxY, PositionBoard(x, y, feederBoard, allBoards));
 
                     cIndex++;
-                }
-            }
-        }
-
-        private static int GetSubtreeMaxY(DistributionBoardClass board, List<DistributionBoardClass> allBoards)
-        {
-            int maxY = board.Y;
-            foreach (CircuitLinker linker in board.CLinkers)
-            {
-                if (linker.IsFeeder)
-                {
-                    DistributionBoardClass child = allBoards.Find(b => b.FedFromCircuitID == linker.CircuitID);
-                    maxY = Math.Max(maxY, GetSubtreeMaxY(child, allBoards));
                 }
             }
             return maxY;
