@@ -296,8 +296,13 @@ namespace NorvaRo.Controls.SystemWindows.Spellcheck
 
         private void GarroraDefaultButton_Click(object sender, RoutedEventArgs e)
         {
+            CorrectAndMoveNext(this.tbChangeTo.Text);
+        }
+
+        private void CorrectAndMoveNext(string correction)
+        {
             var currentItem = PropertiesToCheck[CurrentspellCheckItemIndex];
-            CurrentError.Correct(this.tbChangeTo.Text);
+            CurrentError.Correct(correction);
 
             // For the hidden TextBox the correction only changes its text, so it is written back
             // to the property here; the on-screen TextBox carries its own edit.
@@ -326,13 +331,7 @@ namespace NorvaRo.Controls.SystemWindows.Spellcheck
         private void LstSuggestions_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             var selected = this.lstSuggestions.SelectedItem?.ToString();
-            CurrentError.Correct(selected);
-            var currentItem = PropertiesToCheck[CurrentspellCheckItemIndex];
-            if (currentItem.SetTextboxText)
-            {
-                currentItem.Property.setValue(NonTextboxSpellingChecker.Text, false);
-            }
-            MoveNextItem();
+            CorrectAndMoveNext(selected);
         }
 
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
