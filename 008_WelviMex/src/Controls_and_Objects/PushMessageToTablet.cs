@@ -282,13 +282,14 @@ namespace WelviMex.Controls_and_Objects
             if (!sendUserWorker.IsBusy)
             {
                 sendUserCallback = callback;
-                sendUserWorker.RunWorkerAsync(callback);
+                sendUserWorker.RunWorkerAsync();
             }
         }
 
         private void SendUserWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            var wrapper = e.Error == null ? e.Result as SimpleBackgroundWorkerCallbackWrapper : sendUserCallback;
+            // The wrapper is kept in a field, as e.Result cannot be read after an error.
+            var wrapper = sendUserCallback;
 
             if(wrapper != null)
             {
@@ -300,9 +301,6 @@ namespace WelviMex.Controls_and_Objects
         private void SendUserWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             new Garrora.Skynet.Sync(Garrora.Skynet.Sync.eSync.ELLATRACertificates).SendUsers(true, true);
-            // Passing the argument through as Result lets the completion handler find the callback
-            // wrapper.
-            e.Result = e.Argument;
         }
 
         public List<Garrora.Data.TContact> GetSyncableContacts()
