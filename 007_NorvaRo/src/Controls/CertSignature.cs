@@ -120,13 +120,8 @@ namespace NorvaRo.Controls
             }
             else
             {
-                string status = "";
-                if (property != null)
-                {
-                    // An empty status is shown when there is no property.
-                    status = (property.GarroraID > 0 || property.GarroraID < -1) ? "Assigned" : "Not Assigned";
-                }
-                lbStatus = new Label() { Content = status, Width = this.Width - this.OptionButtonWidth };
+                lbStatus = new Label() { Width = this.Width - this.OptionButtonWidth };
+                UpdateStatusLabel();
                 lbStatus.MouseLeftButtonUp += Label_MouseLeftButtonUp;
                 label = lbStatus;
             }
@@ -266,6 +261,7 @@ namespace NorvaRo.Controls
         {
             if (this.lbStatus == null)
                 return;
+            // An empty status is shown when there is no property.
             if (this.Property == null)
                 this.lbStatus.Content = "";
             else
@@ -277,8 +273,8 @@ namespace NorvaRo.Controls
             if(this.Property!=null)
             {
                 // An ID counts as a stored signature when it is above 0 or below -1; 0 and -1 both
-                // mean nothing is assigned. The same test appears in the constructor,
-                // LoadSignatureImage and UpdateStatusLabel, so keep them all in step.
+                // mean nothing is assigned. The same test appears in LoadSignatureImage and
+                // UpdateStatusLabel, so keep all three in step.
                 if (this.Property.GarroraID > 0 || this.Property.GarroraID < -1)
                 {
                     try
