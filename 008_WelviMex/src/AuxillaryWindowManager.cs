@@ -65,7 +65,7 @@ namespace WelviMex
                     }
                     // The Closed handler clears the entry, so the next call creates a fresh
                     // window.
-                    returned.Window.Closed += (s, args) => Window_Closing(s, new CancelEventArgs());
+                    returned.Window.Closed += Window_Closed;
                 }
 
                 returned.ShowWindow();
@@ -74,7 +74,7 @@ namespace WelviMex
             }
         }
 
-        private void Window_Closing(object sender, CancelEventArgs e)
+        private void Window_Closed(object sender, EventArgs e)
         {
             if (sender is Window win)
             {
