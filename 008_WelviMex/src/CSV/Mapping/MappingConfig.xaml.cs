@@ -284,13 +284,22 @@ namespace WelviMex.CSV.Mapping
                             items.Add(new CustomComboBoxItem
                             {
                                 DisplayValue = shortCode,
-                                EditValue = CriteriaOperator.Parse("[Templates] = ? Or [Templates] Like ? Or [Templates] Like ? Or [Templates] Like ?", shortCode, shortCode + ", %", "%, " + shortCode, "%, " + shortCode + ", %")
+                                EditValue = TemplatesFilter(shortCode)
                             });
                         }
                         e.ComboBoxEdit.ItemsSource = items;
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Matches a mapping whose comma-separated Templates list holds the short code as a whole
+        /// entry: alone, first, last or in between.
+        /// </summary>
+        private static CriteriaOperator TemplatesFilter(string shortCode)
+        {
+            return CriteriaOperator.Parse("[Templates] = ? Or [Templates] Like ? Or [Templates] Like ? Or [Templates] Like ?", shortCode, shortCode + ", %", "%, " + shortCode, "%, " + shortCode + ", %");
         }
 
         private void tvDownloadedMappings_ShowFilterPopup(object sender, FilterPopupEventArgs e)
@@ -312,7 +321,7 @@ namespace WelviMex.CSV.Mapping
                             items.Add(new CustomComboBoxItem
                             {
                                 DisplayValue = shortCode,
-                                EditValue = CriteriaOperator.Parse("[Templates] = ? Or [Templates] Like ? Or [Templates] Like ? Or [Templates] Like ?", shortCode, shortCode + ", %", "%, " + shortCode, "%, " + shortCode + ", %")
+                                EditValue = TemplatesFilter(shortCode)
                             });
                         }
                         e.ComboBoxEdit.ItemsSource = items;
