@@ -747,20 +747,20 @@ namespace Garrora.Utilities
 							if (commands[2].ToLower() == "on")
 							{
 								// See GARRORA-5066 - sync V5.0.0b3 has a bug if you turn local sync off and then on again
-								if (!Sync.TurnOnSync5(d =>
+								bool turnedOn = Sync.TurnOnSync5(d =>
 								{
 									if (MessageBox.Show(d, "Would you like to continue?", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
 									{
 										return true;
 									}
 									return false;
-								}))
+								});
+								OutputMessage = string.Format("Sync V5 is set to: {0}", Settings.Skynet.Garrora4.SyncV5 ? "ON" : "OFF");
+								if (!turnedOn)
 								{
-									OutputMessage = string.Format("Sync V5 is set to: {0}", Settings.Skynet.Garrora4.SyncV5 ? "ON" : "OFF");
 									blnCommandExecuted = true;
 									return;
 								}
-								OutputMessage = string.Format("Sync V5 is set to: {0}", Settings.Skynet.Garrora4.SyncV5 ? "ON" : "OFF");
 							}
 							else
 							{
