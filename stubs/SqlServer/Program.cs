@@ -1,4 +1,4 @@
-// Stand-in for SQL Server, for this suite's data layer (010_Garrora/src/Data: Sql, TBase,
+// Stand-in for SQL Server, for this suite's data layer (Garrora/src/Data: Sql, TBase,
 // TSuperBase, TSQLBuild, SchemaManagement, the X layer). SQL Server can't be had here, so this small
 // program listens on 127.0.0.1, speaks the TDS protocol that System.Data.SqlClient talks (pre-login
 // without encryption, LOGIN7, SQL batches, RPC calls through sp_executesql, transactions), and hands
