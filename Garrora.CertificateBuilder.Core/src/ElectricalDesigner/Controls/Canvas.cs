@@ -701,12 +701,12 @@ namespace ElectricalDesigner.Controls
                                             // The circuit list on a board is assumed to hold only
                                             // Circuit nodes. Only circuits that feed something are
                                             // counted.
-                                            List<Circuit> btn = new List<Circuit>(board.Children.GetRange(0, ixOutput).ConvertAll(o => (Circuit)o).FindAll(o => o.Children.Count > 0));
+                                            List<Circuit> earlierSupplying = new List<Circuit>(board.Children.GetRange(0, ixOutput).ConvertAll(o => (Circuit)o).FindAll(o => o.Children.Count > 0));
                                             // For an upward route, the lane index counts supplying
                                             // circuits on earlier boards at this level plus
                                             // earlier ones on this board. This gives each riser
                                             // its own vertical lane.
-                                            ixOutput = btn.Count + numCablesAbove;
+                                            ixOutput = earlierSupplying.Count + numCablesAbove;
                                         }
                                         else
                                         {
@@ -721,15 +721,15 @@ namespace ElectricalDesigner.Controls
                                             }
 
                                             // DrawCables BELOW
-                                            int ttca = intermediate.Count;
-                                            List<BaseNode> blc = new List<BaseNode>(board.Children.FindAll(o => o.Children.Count > 0));
-                                            int vgf = blc.IndexOf(circ);
+                                            int supplyingFromHere = intermediate.Count;
+                                            List<BaseNode> boardSupplying = new List<BaseNode>(board.Children.FindAll(o => o.Children.Count > 0));
+                                            int supplyingIndex = boardSupplying.IndexOf(circ);
                                             // For a downward route, the lane index is the
                                             // supplying-circuit total from this board onward, plus
                                             // the number of this board's supplying circuits at or
                                             // after this one. Later circuits therefore get lanes
                                             // further out.
-                                            ixOutput = ttca - (vgf - blc.Count);                                        
+                                            ixOutput = supplyingFromHere - (supplyingIndex - boardSupplying.Count);                                        
                                         }
                                     }
 
@@ -737,12 +737,12 @@ namespace ElectricalDesigner.Controls
                                     // Each lane is 3 pixels further right, so vertical runs from
                                     // circuits at the same level do not overlap. For example, lane
                                     // 4 is 12 pixels out.
-                                    float vff = (ixOutput) * 3;
+                                    float laneOffset = (ixOutput) * 3;
                                     using (Pen p = new Pen(Color.Gold, 1))
                                     {
-                                        g.DrawLine(p, new PointF(xe, ye), new PointF(xe + fusedNode.OutputXOffset + vff, ye));
-                                        g.DrawLine(p, new PointF(xe + fusedNode.OutputXOffset + vff, ye), new PointF(xe + fusedNode.OutputXOffset + vff, ys));
-                                        g.DrawLine(p, new PointF(xe + fusedNode.OutputXOffset + vff, ys), new PointF(xs, ys));
+                                        g.DrawLine(p, new PointF(xe, ye), new PointF(xe + fusedNode.OutputXOffset + laneOffset, ye));
+                                        g.DrawLine(p, new PointF(xe + fusedNode.OutputXOffset + laneOffset, ye), new PointF(xe + fusedNode.OutputXOffset + laneOffset, ys));
+                                        g.DrawLine(p, new PointF(xe + fusedNode.OutputXOffset + laneOffset, ys), new PointF(xs, ys));
                                     }
                                 }
 
