@@ -973,11 +973,11 @@ namespace Garrora.Printing.Renderers
                     end.Y = Line.Size.Height * DPIY;
                 }
 
-                var scssc = ResolveStyle(Line.ClassName);
+                var style = ResolveStyle(Line.ClassName);
 
-                using (var pen = new Pen(scssc.ForeColor, scssc.LineWidth * (DPIX / 100.0f)))
+                using (var pen = new Pen(style.ForeColor, style.LineWidth * (DPIX / 100.0f)))
                 {
-                    Canvas.DrawLine(scssc, start.FromPointF(), end.FromPointF());
+                    Canvas.DrawLine(style, start.FromPointF(), end.FromPointF());
                     return;
                 }
             }
@@ -1013,11 +1013,11 @@ namespace Garrora.Printing.Renderers
                 end3.X = LineItem.Point4.GetX(DPIX) * LineItem.Point4.Scale;
                 end3.Y = LineItem.Point4.GetY(DPIY) * LineItem.Point4.Scale;
 
-                var scssc = ResolveStyle(LineItem.ClassName);
+                var style = ResolveStyle(LineItem.ClassName);
 
-                using (var pen = new Pen(scssc.ForeColor, scssc.LineWidth * (DPIX / 100.0f)))
+                using (var pen = new Pen(style.ForeColor, style.LineWidth * (DPIX / 100.0f)))
                 {
-                    Canvas.DrawBezier(scssc, start.FromPointF(), end.FromPointF(), end2.FromPointF(), end3.FromPointF());
+                    Canvas.DrawBezier(style, start.FromPointF(), end.FromPointF(), end2.FromPointF(), end3.FromPointF());
                     return;
                 }
             }
@@ -1106,13 +1106,13 @@ namespace Garrora.Printing.Renderers
                 var xTransform = Transform(RectangleItem);
                 var cExplicitSize = SizeComponent.ResolveSize(RectangleItem);
 
-                var scssc = ResolveStyle(RectangleItem.ClassName);
+                var style = ResolveStyle(RectangleItem.ClassName);
 
-                using (var pen = new Pen(scssc.ForeColor, scssc.LineWidth * (DPIX / 100.0f)))
+                using (var pen = new Pen(style.ForeColor, style.LineWidth * (DPIX / 100.0f)))
                 {
-                    if(scssc.Border[0].Enabled)
+                    if(style.Border[0].Enabled)
                     {
-                        pen.DashStyle = scssc.Border[0].DashStyle;
+                        pen.DashStyle = style.Border[0].DashStyle;
                     }
 
                     var width = cExplicitSize.Size.GetWidth(DPIX);
@@ -1125,21 +1125,21 @@ namespace Garrora.Printing.Renderers
                     if (RectangleItem.CornerRadius > 0)
                     {
                         var path = RoundedRect(new RectangleD(startX, startY, width * xTransform.Scale, height * xTransform.Scale), RectangleItem.CornerRadius * DPIX);
-                        Canvas.FillPath(scssc, path);
-                        Canvas.DrawPath(scssc, path);
+                        Canvas.FillPath(style, path);
+                        Canvas.DrawPath(style, path);
 
                     }
                     else
                     {
-                        if(!string.IsNullOrEmpty(scssc.BackColourHex))
+                        if(!string.IsNullOrEmpty(style.BackColourHex))
                         {
-                            if(scssc.BackColour.A != 0)
+                            if(style.BackColour.A != 0)
                             {
-                                using (var b = new SolidBrush(!String.IsNullOrEmpty(scssc.BackColourHex) ? scssc.BackColour : System.Drawing.Color.Transparent))
+                                using (var b = new SolidBrush(!String.IsNullOrEmpty(style.BackColourHex) ? style.BackColour : System.Drawing.Color.Transparent))
                                 {
                                     if (b.Color != System.Drawing.Color.Transparent && b.Color != System.Drawing.Color.Empty)
                                     {
-                                        Canvas.FillRectangle(scssc, new System.Drawing.RectangleF(startX, startY, width * xTransform.Scale, height * xTransform.Scale).FromRectF());
+                                        Canvas.FillRectangle(style, new System.Drawing.RectangleF(startX, startY, width * xTransform.Scale, height * xTransform.Scale).FromRectF());
 
                                     }
 
@@ -1147,16 +1147,16 @@ namespace Garrora.Printing.Renderers
                             }
                         }
 
-                        if(!string.IsNullOrEmpty(scssc.ForeColourHex) && scssc.ForeColor != System.Drawing.Color.Transparent  && scssc.ForeColor != System.Drawing.Color.Empty)
+                        if(!string.IsNullOrEmpty(style.ForeColourHex) && style.ForeColor != System.Drawing.Color.Transparent  && style.ForeColor != System.Drawing.Color.Empty)
                         {
-                            if(scssc.ForeColor.A != 0)
+                            if(style.ForeColor.A != 0)
                             {
-                                Canvas.DrawRectangle(scssc, new System.Drawing.RectangleF(startX, startY, width * xTransform.Scale, height * xTransform.Scale).FromRectF());
+                                Canvas.DrawRectangle(style, new System.Drawing.RectangleF(startX, startY, width * xTransform.Scale, height * xTransform.Scale).FromRectF());
                             }
                         }
                         
 
-                        ApplyBorder(xTransform, new SizeF(width * xTransform.Scale, height * xTransform.Scale), scssc);
+                        ApplyBorder(xTransform, new SizeF(width * xTransform.Scale, height * xTransform.Scale), style);
 
                     }
                 }
@@ -1605,19 +1605,19 @@ namespace Garrora.Printing.Renderers
             var sc = ResolveStyle(table.SummaryRowClass);
             var p = sc.GetCombinedPaddingBorderOffsets(DPIX);
 
-            var pr = p.Left;
+            var pl = p.Left;
             var pt = p.Top;
-            var pb = p.Right;
-            var pbo = p.Bottom;
+            var pr = p.Right;
+            var pb = p.Bottom;
 
             var testsize = Canvas.MeasureString("X", sc);
-            var tw = testsize.Height + pt + pbo;
-            var tx = CurrentRowY + (tw / 2.0) - testsize.Height / 2.0;
+            var rowHeight = testsize.Height + pt + pb;
+            var tx = CurrentRowY + (rowHeight / 2.0) - testsize.Height / 2.0;
 
             #region ROW BORDERS
             if (table.HasSummary)
             {
-                var rect = new RectangleF(XStart, (float)CurrentRowY, (float)sizeContainer.Size.GetWidth(DPIX) * transform.Scale, (float)tw * transform.Scale);
+                var rect = new RectangleF(XStart, (float)CurrentRowY, (float)sizeContainer.Size.GetWidth(DPIX) * transform.Scale, (float)rowHeight * transform.Scale);
                 if (sc.BackColour != System.Drawing.Color.Empty)
                 {
                     using (var bb = new SolidBrush(sc.BackColour))
@@ -1626,7 +1626,7 @@ namespace Garrora.Printing.Renderers
                     }
                 }
 
-                ApplyBorder(XStart, (float)CurrentRowY, new SizeF(rect.Width, (float)tw), sc);
+                ApplyBorder(XStart, (float)CurrentRowY, new SizeF(rect.Width, (float)rowHeight), sc);
             }
             #endregion
 
@@ -1640,7 +1640,7 @@ namespace Garrora.Printing.Renderers
 
                     if (cSummItem != null)
                     {
-                        var sr = new RectangleD(col.CalculatedLeft, tx, col.CalculatedWidth, tw);
+                        var sr = new RectangleD(col.CalculatedLeft, tx, col.CalculatedWidth, rowHeight);
 
                         using (var sf = new StringFormat(StringFormat.GenericTypographic)
                         {
@@ -1668,8 +1668,8 @@ namespace Garrora.Printing.Renderers
                 }
             }
 
-            CurrentRowY += tw;
-            RowHeightAccumulator += tw;
+            CurrentRowY += rowHeight;
+            RowHeightAccumulator += rowHeight;
         }
 
         private enum eDrawRowResultState
@@ -1699,13 +1699,13 @@ namespace Garrora.Printing.Renderers
                         var sc = ResolveStyle(table.GroupRowClass);
                         var p = sc.GetCombinedPaddingBorderOffsets(DPIX);
 
-                        var pr = p.Left;
+                        var pl = p.Left;
                         var pt = p.Top;
-                        var pb = p.Right;
-                        var pbo = p.Bottom;
+                        var pr = p.Right;
+                        var pb = p.Bottom;
 
                         var testsize = Canvas.MeasureString("X", sc);
-                        var tw = testsize.Height + pt + pbo;
+                        var rowHeight = testsize.Height + pt + pb;
 
                         var maxV = Math.Ceiling(tabledataHeight);
                         var actualAvail = maxV - RowHeightAccumulator;
@@ -1715,7 +1715,7 @@ namespace Garrora.Printing.Renderers
                         // The group row plus a repeated header must both fit in what is left of
                         // the data area. If they do not, Break is returned before anything is
                         // drawn, so the group starts on the next page together with its header.
-                        if (tw + hdrSize > actualAvail)
+                        if (rowHeight + hdrSize > actualAvail)
                         {
                             return eDrawRowResultState.Break;
                         }
@@ -1730,7 +1730,7 @@ namespace Garrora.Printing.Renderers
 
                         didDrawGroupRow = true;
 
-                        var rect = new RectangleF(XStart, (float)CurrentRowY, (float)sizeContainer.Size.GetWidth(DPIX) * transform.Scale, (float)tw * transform.Scale);
+                        var rect = new RectangleF(XStart, (float)CurrentRowY, (float)sizeContainer.Size.GetWidth(DPIX) * transform.Scale, (float)rowHeight * transform.Scale);
                         if (sc.BackColour != System.Drawing.Color.Empty)
                         {
                             using (var bb = new SolidBrush(sc.BackColour))
@@ -1741,7 +1741,7 @@ namespace Garrora.Printing.Renderers
 
                         using (var brush = new SolidBrush(sc.ForeColor))
                         {
-                            var startY = tw / 2.0 - testsize.Height / 2.0;
+                            var startY = rowHeight / 2.0 - testsize.Height / 2.0;
 
                             
                             using (var sf = new StringFormat(StringFormat.GenericTypographic)
@@ -1754,10 +1754,10 @@ namespace Garrora.Printing.Renderers
                             
                         }
 
-                        ApplyBorder(XStart, (float)CurrentRowY, new SizeF(rect.Width, (float)tw), sc);
+                        ApplyBorder(XStart, (float)CurrentRowY, new SizeF(rect.Width, (float)rowHeight), sc);
 
-                        CurrentRowY += (float)tw;
-                        RowHeightAccumulator += (float)tw;
+                        CurrentRowY += (float)rowHeight;
+                        RowHeightAccumulator += (float)rowHeight;
                     }
                 }
             }
@@ -2559,8 +2559,8 @@ namespace Garrora.Printing.Renderers
                             var be = cachedRowIndex2;
 
 
-                            var seve = Document.TableIndexes[indexKey];
-                            Document.TableIndexes[indexKey] = new Tuple<int, int>(seve.Item1, be);
+                            var rowRange = Document.TableIndexes[indexKey];
+                            Document.TableIndexes[indexKey] = new Tuple<int, int>(rowRange.Item1, be);
 
                             if(flowParent != null)
                             {
@@ -2574,8 +2574,8 @@ namespace Garrora.Printing.Renderers
                         }
                         else if (cachedRowIndex2 < table.TableBinder.TotalRows && RenderMode == eRenderMode.FinalOutput)
                         {
-                            var seve = Document.TableIndexes[indexKey];
-                            Document.TableIndexes[indexKey] = new Tuple<int, int>(seve.Item1, cachedRowIndex2);
+                            var rowRange = Document.TableIndexes[indexKey];
+                            Document.TableIndexes[indexKey] = new Tuple<int, int>(rowRange.Item1, cachedRowIndex2);
                         }
 
 
@@ -3663,11 +3663,11 @@ namespace Garrora.Printing.Renderers
                 end.Y = Line.Size.Height * DPIY;
             }
 
-            var scssc = ResolveStyle(Line.ClassName);
+            var style = ResolveStyle(Line.ClassName);
 
-            using (var pen = new Pen(scssc.ForeColor, scssc.LineWidth * (DPIX / 100.0f)))
+            using (var pen = new Pen(style.ForeColor, style.LineWidth * (DPIX / 100.0f)))
             {
-                Canvas.DrawLine(scssc, start.FromPointF(), end.FromPointF());
+                Canvas.DrawLine(style, start.FromPointF(), end.FromPointF());
 
             }
         }

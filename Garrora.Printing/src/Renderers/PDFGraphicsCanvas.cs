@@ -503,22 +503,22 @@ namespace Garrora.Printing.Renderers
             //To take care of whitespaces we need split lines into splitted lines, helps us taking care of Height of whole text
             Func<string, XFont, XSize> measPdfSharp = (ct, ft) =>
              {
-                 XSize xsize123 = g.MeasureString(ct, ft);
+                 XSize lineSize = g.MeasureString(ct, ft);
 
                  //if the text does not fit to the area (width), PdfSharp simply cuts the content off, whereas GDI splits it into multiple strings.
                  //in order to fix the height issue, we simulate splitting up to get the correct height value
-                 if (xsize123.Width > maxWidth)
+                 if (lineSize.Width > maxWidth)
                  {
                      int splittedLineCount = GetSplittedLineCount(ct, ft, maxWidth);
                      // The height uses the outer font, not ft, though in this method they are
                      // always the same font.
-                     xsize123.Height = splittedLineCount * font.Height; //store the real H value in here
+                     lineSize.Height = splittedLineCount * font.Height; //store the real H value in here
                      // A line that is too wide is reported as exactly maxWidth, clamped so the
                      // result is never negative.
-                     xsize123.Width = Math.Max(maxWidth, 0);
+                     lineSize.Width = Math.Max(maxWidth, 0);
                  }
 
-                 return xsize123;
+                 return lineSize;
              };
 
             // This is a lazy query: Max and Sum each measure every line again. An empty content
