@@ -31,8 +31,7 @@ namespace Garrora.CertificateBuilder.Core.CertificateCore
             CertificateType ListType = parentCertificate.Types.Find(o => o.TypeName == Binding.ListType);
             if (ListType != null)
             {
-                List<CertificateProperty> found = ListType.TypeProperties.FindAll(o => o.DataType == "AUTONUMBER");
-                return found;
+                return ListType.TypeProperties.FindAll(o => o.DataType == "AUTONUMBER");
             }
             return new List<CertificateProperty>();
         }

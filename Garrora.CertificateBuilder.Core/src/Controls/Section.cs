@@ -127,9 +127,7 @@ namespace Garrora.CertificateBuilder.Core.Controls
             {
                 // Right padding is added to the rendered width, so a padding of 1 with grid size
                 // 10 and DPI 1 adds 10.
-                float result = RenderWidth + (Padding[2] * (RenderOptions.Application_GridSize * RenderOptions.DPI));
-
-                return result;
+                return RenderWidth + (Padding[2] * (RenderOptions.Application_GridSize * RenderOptions.DPI));
             }
         }
 
@@ -137,8 +135,7 @@ namespace Garrora.CertificateBuilder.Core.Controls
         {
             get
             {
-                float result = RenderHeight + (Padding[3] * (RenderOptions.Application_GridSize * RenderOptions.DPI));
-                return result;
+                return RenderHeight + (Padding[3] * (RenderOptions.Application_GridSize * RenderOptions.DPI));
             }
         }
 

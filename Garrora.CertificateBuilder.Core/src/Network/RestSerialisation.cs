@@ -52,8 +52,7 @@ namespace Garrora.CertificateBuilder.Core.Network
 
 					_serializer.Serialize(jsonTextWriter, obj);
 
-					var result = stringWriter.ToString();
-					return result;
+					return stringWriter.ToString();
 				}
 			}
 		}

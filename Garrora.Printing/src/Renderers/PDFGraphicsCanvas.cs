@@ -573,8 +573,7 @@ namespace Garrora.Printing.Renderers
                         // the count one higher.
                         if (!canFitText(lfeed.Last(), next))/*intuitive: start new line with this word*/
                         {
-                            List<string> li = Enumerable.ToList(lfeed.Concat(listFor(next)));
-                            return li;
+                            return Enumerable.ToList(lfeed.Concat(listFor(next)));
                         }
                         else/*append to this line the word*/
                         {

@@ -521,9 +521,7 @@ namespace Garrora.Printing.Shared
                 p3.Translate(px, py);
                 p4.Translate(px, py);
 
-                var result1 = MathsHelper.PointInRectangle(p1, p2, p3, p4, new Vector2d() { X = xInch, Y = yInch });
-
-                return result1;
+                return MathsHelper.PointInRectangle(p1, p2, p3, p4, new Vector2d() { X = xInch, Y = yInch });
 
             }
             // An entity that lacks either IHasTransform or IRenderable is never hit.

@@ -69,8 +69,7 @@ namespace Garrora.Printing.Shared.Converters
                 using (MemoryStream ms = new MemoryStream(data))
                 using (Image img = Image.FromStream(ms))
                 {
-                    Bitmap bm = new Bitmap(img);
-                    return bm;
+                    return new Bitmap(img);
                 }
             }
             return null;
