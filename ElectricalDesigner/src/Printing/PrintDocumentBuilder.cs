@@ -233,7 +233,7 @@ namespace ElectricalDesigner.Printing
 			PageEntity pe = doc.AddPage();
 			pe.Landscape = true;
 			TextEntity te = new TextEntity();
-			((Entity)pe).Add(te);
+			pe.Add(te);
 			// Labels each new tile with its grid coordinates so the printed sheets can be
 			// arranged.
 			te.Text = $"{p.X},{p.Y}";

@@ -916,7 +916,7 @@ namespace Garrora.Printing.Renderers
             // The width left over is spread evenly over the gaps between words. For example, 3
             // words of total width 240 in a 300px row give gaps of (300-240)/2 = 30px.
             var spaceLength = rect.Width - totalLineWidth;
-            var str = (object)Canvas is GdiGraphicsCanvas ? " " : " ";
+            var str = Canvas is GdiGraphicsCanvas ? " " : " ";
             var ssize = this.Canvas.MeasureString(str, style);
 
             var maxv = srows.Length - 1;
@@ -1656,7 +1656,7 @@ namespace Garrora.Printing.Renderers
                                 decimal result;
                                 if (decimal.TryParse(cSummItem.SummaryValue, out result))
                                 {
-                                    IFormattable formattableResult = (IFormattable)result;
+                                    IFormattable formattableResult = result;
                                     outString = col.FormatMask.GetFormattedValue(formattableResult);
                                 }
 
@@ -2438,7 +2438,7 @@ namespace Garrora.Printing.Renderers
                     if (RenderOptions.PrintMode == ePrintMode.Print && table.TableBinder != null)
                     {
                         var cachedRowIndex2 = table.CurrentRenderRowIndex;
-                        var rPage = (PageEntity)table.Root;
+                        var rPage = table.Root;
 
                         var indexKey = string.Format("{0}|{1}", rPage.uniquePageIDSetWhilstPrinting, table.PropertyName);
 
@@ -2767,7 +2767,7 @@ namespace Garrora.Printing.Renderers
             {
                 var currentRowIndex = i;
                 /*Actually draw the cell, check if it has already been rendered*/
-                var previousRow = table.RowBreaks.LastOrDefault(o => o.RowIndex == currentRowIndex && o.TablePrintID == table.PrintID && o.PageId == ((PageEntity)table.Root).uniquePageIDSetWhilstPrinting);
+                var previousRow = table.RowBreaks.LastOrDefault(o => o.RowIndex == currentRowIndex && o.TablePrintID == table.PrintID && o.PageId == table.Root.uniquePageIDSetWhilstPrinting);
                 if (previousRow != null)
                 {
                     var breakInfoCol = previousRow.IndexOfIncompleteCompleteColumns.Find(o => o.ColumnIndex == cellIndex);
@@ -2900,7 +2900,7 @@ namespace Garrora.Printing.Renderers
             {
                 var currentRowIndex = i;
                 /*Actually draw the cell, check if it has already been rendered*/
-                var previousRow = table.RowBreaks.LastOrDefault(o => o.RowIndex == currentRowIndex && o.TablePrintID == table.PrintID && o.PageId == ((PageEntity)table.Root).uniquePageIDSetWhilstPrinting);
+                var previousRow = table.RowBreaks.LastOrDefault(o => o.RowIndex == currentRowIndex && o.TablePrintID == table.PrintID && o.PageId == table.Root.uniquePageIDSetWhilstPrinting);
                 if (previousRow != null)
                 {
                     var breakInfoCol = previousRow.IndexOfIncompleteCompleteColumns.Find(o => o.ColumnIndex == cellIndex);
@@ -3057,7 +3057,7 @@ namespace Garrora.Printing.Renderers
                     return eDrawRowResultState.Break;
                 }
 
-                var colBreakInfo = new TableRowBreakInformation() { TablePrintID = table.PrintID, PageId = ((PageEntity)table.Root).uniquePageIDSetWhilstPrinting, RowIndex = i };
+                var colBreakInfo = new TableRowBreakInformation() { TablePrintID = table.PrintID, PageId = table.Root.uniquePageIDSetWhilstPrinting, RowIndex = i };
                 RowHeightAccumulator += maxHeight;
 
                 int colindex = 0;

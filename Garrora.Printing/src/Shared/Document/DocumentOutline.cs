@@ -343,7 +343,7 @@ namespace Garrora.Printing.Shared.Document
             // Exact type match, so subclasses of T are not returned.
             if (current.GetType() == typeof(T))
             {
-                entities.Add((T)((object)current));
+                entities.Add((T)current);
             }
             foreach (Entity current2 in current.Children)
             {

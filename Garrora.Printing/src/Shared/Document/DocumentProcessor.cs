@@ -75,7 +75,7 @@ namespace Garrora.Printing.Shared.Document
             {
                 if (t.TableBinder != null) t.TableBinder.StartIndex = 0;
             }
-            foreach (Entity child in e.Children) ResetTableBinderStartIndexOnEntity((Entity)child);
+            foreach (Entity child in e.Children) ResetTableBinderStartIndexOnEntity(child);
         }
 
 
