@@ -94,7 +94,7 @@ namespace ElectricalDesigner.Printing
                 tCircuit.Size = new SizeComponent()
                 {
                     Width = board.Width,
-                    Height = 0.15f
+                    Height = DistributionBoard.ROW_HEIGHT
                 };
                 // Each row's separator line goes into Children rather than being drawn in Render,
                 // so it depends on the base entity handling its children.
@@ -106,7 +106,7 @@ namespace ElectricalDesigner.Printing
                 Children.Add(lCircuitLine);
                 tCircuits.Add(tCircuit);
                 // Advanced only for visible circuits, keeping rows contiguous.
-                YOffset += 0.15f;
+                YOffset += DistributionBoard.ROW_HEIGHT;
             }
             #endregion Texts       
         }

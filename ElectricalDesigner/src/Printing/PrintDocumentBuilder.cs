@@ -377,7 +377,7 @@ namespace ElectricalDesigner.Printing
 							// Adding 0.075 (half a row) aims at the row's middle. For example, the
 							// third visible circuit starts 0.3 below the header and its cable
 							// leaves at 0.375.
-							float feed_y = board.Y + board.HeaderHeight + (0.15f * board.Children.FindAll(o => o.Visible == true).IndexOf(circuit)) + 0.075f;
+							float feed_y = board.Y + board.HeaderHeight + (Core.DistributionBoard.ROW_HEIGHT * board.Children.FindAll(o => o.Visible == true).IndexOf(circuit)) + 0.075f;
 
 							bool conductivity = !string.IsNullOrWhiteSpace(circuit.RatedCurrent) && circuit.RatedCurrent != "0";
 							// Only the first child of a circuit gets a cable.

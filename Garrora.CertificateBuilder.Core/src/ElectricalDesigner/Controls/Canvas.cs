@@ -628,7 +628,7 @@ namespace ElectricalDesigner.Controls
                             // Vertical centre of the circuit's row. Rows start below the header,
                             // are 0.15 inches tall, and are counted among visible circuits only.
                             // For example, index 2 gives Y + HeaderHeight + 0.375 inches.
-                            float ye = (board.Y + board.HeaderHeight + ((0.15f) * board.Children.FindAll(o=>o.Visible).IndexOf(circ)) + 0.075f) * g.DpiY;
+                            float ye = (board.Y + board.HeaderHeight + (DistributionBoard.ROW_HEIGHT * board.Children.FindAll(o=>o.Visible).IndexOf(circ)) + 0.075f) * g.DpiY;
 
                             // A rating of "0" is treated the same as no rating, so no rating box
                             // is drawn.
@@ -747,7 +747,7 @@ namespace ElectricalDesigner.Controls
                                 }
 
                                 //Calculate rating/wiring
-                                float ye2 = (board.Y + board.HeaderHeight + ((0.15f) * board.Children.FindAll(o=>o.Visible).IndexOf(circ))) * g.DpiY;
+                                float ye2 = (board.Y + board.HeaderHeight + (DistributionBoard.ROW_HEIGHT * board.Children.FindAll(o=>o.Visible).IndexOf(circ))) * g.DpiY;
 
                                 if (drawRating)
                                 {  
@@ -1058,7 +1058,7 @@ namespace ElectricalDesigner.Controls
                         {
                             // Circuit rows are 0.15 inches apart. On a board they start below the
                             // header, and under other parents they start one row down.
-                            node.Y = node.Parent.Y + board.HeaderHeight + levelYIndex * 0.15f;
+                            node.Y = node.Parent.Y + board.HeaderHeight + levelYIndex * DistributionBoard.ROW_HEIGHT;
                         }
                         else
                         {
