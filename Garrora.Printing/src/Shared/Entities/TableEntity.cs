@@ -45,7 +45,7 @@ namespace Garrora.Printing.Shared.Entities
         [XmlIgnore]
         public System.Action<List<TableColumnDefinition>> OnColumnsChanged;
 
-        // #2360: specific help context for each derived entity...
+        // Specific help context for each derived entity...
         [XmlIgnore]
         public override string HelpContext { get { return "https://redirect.example/36"; } }
 
@@ -88,7 +88,7 @@ namespace Garrora.Printing.Shared.Entities
 
         // internal (and kind of global) vars
         //
-        // #2602: use fact that in this object this is the max y ever drawn. This is the MIN y... 
+        // Use fact that in this object this is the max y ever drawn. This is the MIN y... 
         // (because y grows from top of page in printing and not bottom like charts!)
         public float EndY { get; set; }
 
@@ -147,7 +147,7 @@ namespace Garrora.Printing.Shared.Entities
             // flag changes. Selecting leaves both as they are.
             set
             {
-                // #2235: clever logic that allows the child sub containers to be "half-selected" - i.e. one item deeper
+                // Clever logic that allows the child sub containers to be "half-selected" - i.e. one item deeper
                 // in the hierarchy within them... the container is not selected itself, but one of its children holds the selection
                 // (so the container must be drawn differently but respond to mouse events slightly differently!)
                 if (!value)
@@ -180,7 +180,7 @@ namespace Garrora.Printing.Shared.Entities
             }
         }
 
-        // #2038: order by functionality
+        // Order by functionality
         public string OrderByPropertyName { get; set; }
 
         [XmlIgnore]
@@ -194,7 +194,7 @@ namespace Garrora.Printing.Shared.Entities
 
         public bool OrderDescending { get; set; }
 
-        // #2556: give ability to internally split tables - a lot like a single line "Row Template" without detecting
+        // Give ability to internally split tables - a lot like a single line "Row Template" without detecting
         // end of page and splits... This turned out to be more complicated than I realised (esp when mixed with row
         // templates...)
         public enum eRowFlowDirection { Vertical, Horizontal };
@@ -266,7 +266,7 @@ namespace Garrora.Printing.Shared.Entities
 
         public bool ShowHeader { get; set; } = true;
 
-        // #2334: Used to allow you to have a different "template" for each row...
+        // Used to allow you to have a different "template" for each row...
         private string rowTemplateName;
 
         /// <summary>
@@ -366,7 +366,7 @@ namespace Garrora.Printing.Shared.Entities
             }
         }
 
-        // #1197 need to track which column is selected - moved to here because if we are ctrl+selecting multiple
+        // Need to track which column is selected - moved to here because if we are ctrl+selecting multiple
         // we need to know to clear...
 
         public enum eMoveDirection { Left, Right };
@@ -450,7 +450,7 @@ namespace Garrora.Printing.Shared.Entities
                 populateFromDefaults = false;
             }
 
-            // #1342 - for a re-created binding, we need to honor the "Class" that was picked
+            // For a re-created binding, we need to honor the "Class" that was picked
             // so save the first one we found, and then use that to re-populate it for all of the 
             // bound columns....
             string existingClass = "";
@@ -469,7 +469,7 @@ namespace Garrora.Printing.Shared.Entities
             {
                 int maxWanted = 10;
                 int columnUsedCount = 0;
-                // bug fix #524 - have to do a "partial" find of any regular tags in the selection - to avoid division by zero 
+                // Have to do a "partial" find of any regular tags in the selection - to avoid division by zero 
                 int columnWanted = parentLIstTagItems.Count(o => o.IsTableDefault);
                 // Clamped to at least 1 so the width division below never divides by zero. That
                 // division is on ints, so 3 default tags give 33 each (99 of 100), and 12 tags are
@@ -480,7 +480,7 @@ namespace Garrora.Printing.Shared.Entities
                     columnWanted = 1;
                 }
 
-                // #1308: could not understand why we could not have more columns with custom binding (e.g. line items and tax in one invoice)
+                // Could not understand why we could not have more columns with custom binding (e.g. line items and tax in one invoice)
                 // was checking for columns wanted earlier. Theory was the > 1 check was around so we would not accidentally "hit" other tables that had
                 // some regular data just because we were scrolling
 
@@ -552,7 +552,7 @@ namespace Garrora.Printing.Shared.Entities
             // NOTE: VERY IMPORTANT!!! We have to copy the state of the TableBinder across the page splits
             // so that we remain in sync with actual data and don't render duplicate rows or end up with
             // blank pages!
-            // #2258 only do the copy when we are wrapping (e.g. another NON-Page break splitting trigger
+            // Only do the copy when we are wrapping (e.g. another NON-Page break splitting trigger
             // like contents list on first page? etc...)
             TableBinder = ((TableEntity)original).TableBinder;
             if (TableBinder != null)
