@@ -379,7 +379,7 @@ namespace ElectricalDesigner.Printing
 							// leaves at 0.375.
 							float feed_y = board.Y + board.HeaderHeight + (Core.DistributionBoard.ROW_HEIGHT * board.Children.FindAll(o => o.Visible == true).IndexOf(circuit)) + 0.075f;
 
-							bool conductivity = !string.IsNullOrWhiteSpace(circuit.RatedCurrent) && circuit.RatedCurrent != "0";
+							bool hasRating = !string.IsNullOrWhiteSpace(circuit.RatedCurrent) && circuit.RatedCurrent != "0";
 							// Only the first child of a circuit gets a cable.
 							var childNode = circuit.Children[0];
 							if (childNode != null)
