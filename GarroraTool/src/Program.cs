@@ -19,7 +19,7 @@ namespace GarroraTool
         static void Main(string[] args)
         {
 
-            int exitCode = 0;
+            int exitCode = SUCCESS;
 
             try
             {

@@ -998,7 +998,7 @@ namespace Microsoft.Graph
             if (!UploadSessions.TryGetValue(id, out UploadSessionState state))
                 throw ServiceException.NotFound("upload session");
             if (offset != state.Data.Length)
-                throw new ServiceException(new Error { Code = GraphErrorCode.InvalidRange.ToString(), Message = "The uploaded fragment does not start at the expected position" }, (System.Net.HttpStatusCode)416);
+                throw new ServiceException(new Error { Code = GraphErrorCode.InvalidRange.ToString(), Message = "The uploaded fragment does not start at the expected position" }, System.Net.HttpStatusCode.RequestedRangeNotSatisfiable);
             state.Data.Write(slice, 0, slice.Length);
             if (state.Data.Length < total)
                 return null;
