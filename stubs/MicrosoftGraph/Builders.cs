@@ -196,7 +196,7 @@ namespace Microsoft.Graph
 
         public ActionRequestBuilder Send()
         {
-            return new ActionRequestBuilder(AppendSegmentToRequestUrl("send"), Client, (store, request) => store.Send(((BaseRequest)request).Path.Substring(0, ((BaseRequest)request).Path.LastIndexOf('/'))));
+            return new ActionRequestBuilder(AppendSegmentToRequestUrl("send"), Client, (store, request) => store.Send(request.Path.Substring(0, request.Path.LastIndexOf('/'))));
         }
     }
 

@@ -423,7 +423,7 @@ namespace Sage200Core_Common
         public void Update()
         {
             Sage200Company company = Sage200Site.RequireActive();
-            Sage200AccountBase account = (Sage200AccountBase)(object)Customer ?? (Sage200AccountBase)(object)Supplier;
+            Sage200AccountBase account = (Sage200AccountBase)Customer ?? (Sage200AccountBase)Supplier;
             if (account?.Record == null)
                 throw new InvalidOperationException("The instrument has no account");
             if (_nominal.Any(n => n.Nominal == null))

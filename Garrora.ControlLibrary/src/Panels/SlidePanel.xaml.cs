@@ -185,12 +185,12 @@ namespace Garrora.ControlLibrary.Panels
             // Focus moving to a registered element or to any descendant keeps the panel open.
             if ( ( focusedElement ) is DependencyObject )
             {
-                if ( RegisteredNonFocusRemovers.Contains( focusedElement as DependencyObject ) )
+                if ( RegisteredNonFocusRemovers.Contains( focusedElement ) )
                 {
                     lostFocus = false;
                 }
 
-                if ( this.IsAncestorOf( focusedElement as DependencyObject ) )
+                if ( this.IsAncestorOf( focusedElement ) )
                 {
                     lostFocus = false;
                 }
