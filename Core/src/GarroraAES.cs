@@ -40,8 +40,7 @@ namespace Core
             try
             {
                 byte[] base64Data = Convert.FromBase64String(data);
-                string unencryptedData = DecryptStringFromBytes(base64Data, usage);
-                return unencryptedData;
+                return DecryptStringFromBytes(base64Data, usage);
             }
             catch (FormatException)
             {

@@ -346,8 +346,7 @@ namespace SqlServerStandIn
                         byte[] m = Take(len - 1);
                         byte[] m16 = new byte[16];
                         Buffer.BlockCopy(m, 0, m16, 0, Math.Min(16, m.Length));
-                        decimal value = new decimal(BitConverter.ToInt32(m16, 0), BitConverter.ToInt32(m16, 4), BitConverter.ToInt32(m16, 8), !positive, scale);
-                        return value;
+                        return new decimal(BitConverter.ToInt32(m16, 0), BitConverter.ToInt32(m16, 4), BitConverter.ToInt32(m16, 8), !positive, scale);
                     }
                 case 0x28: // DATEN
                     {
