@@ -1,6 +1,6 @@
 // Stand-in for the European Central Bank's daily euro reference-rate feed
 // (http://www.ecb.europa.eu/stats/eurofxref/eurofxref-daily.xml) that ECBExchangeRate and
-// LatestCurrencyRates (010) download from that fixed address: it can't be had here. This small
+// LatestCurrencyRates (Garrora) download from that fixed address: it can't be had here. This small
 // program listens on 127.0.0.1 and serves the feed from a file in its data folder:
 //
 //   mono ECBFeed.exe PORT DATAFOLDER

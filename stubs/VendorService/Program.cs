@@ -1,7 +1,7 @@
-// Stand-in for the vendor's REST service that RestHelper and RestHelperPrint (003,
-// src/Network) call: it can't be had here. This small program listens on 127.0.0.1 and answers
-// the paths RestHelper sends with the bodies RestHelper reads (JSON, as RestSerialisation writes
-// them: enums as numbers), doing the work from its data folder:
+// Stand-in for the vendor's REST service that RestHelper and RestHelperPrint
+// (Garrora.CertificateBuilder.Core, src/Network) call: it can't be had here. This small program
+// listens on 127.0.0.1 and answers the paths RestHelper sends with the bodies RestHelper reads
+// (JSON, as RestSerialisation writes them: enums as numbers), doing the work from its data folder:
 //
 //   mono VendorService.exe PORT DATAFOLDER
 //

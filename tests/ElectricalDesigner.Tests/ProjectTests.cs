@@ -102,7 +102,7 @@ namespace ElectricalDesigner.Tests
 
             board.SetPropertyValue("Designation", "DB9", true);
             Assert.Empty(raised);
-            // As 008's board designer renames a board.
+            // As WelviMex's board designer renames a board.
             board.SetPropertyValue("Designation", "DB7", false);
             Assert.Equal("DB7", Assert.Single(raised).getValue());
             // As a grid bound to the boards' table edits a cell.

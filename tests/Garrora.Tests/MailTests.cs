@@ -57,7 +57,7 @@ namespace Garrora.Tests
             listener.Start();
             try
             {
-                // As 008's e-mail settings page saves them.
+                // As WelviMex's e-mail settings page saves them.
                 Settings.Certification.Common.SMTP.UseCustomSMTPSettings = true;
                 Settings.Certification.Common.SMTP.MailServer = "127.0.0.1";
                 Settings.Certification.Common.SMTP.ServerPort = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -68,7 +68,7 @@ namespace Garrora.Tests
                 Settings.Certification.Common.SMTP.DefaultEmailBody = "Please find your certificate attached.";
                 Task<string> received = Task.Run(() => Receive(listener));
 
-                // As 008's send e-mail window sends it: a recipient entered, then Send.
+                // As WelviMex's send e-mail window sends it: a recipient entered, then Send.
                 EmailModel model = new EmailModel(new List<string>(), new List<TBase>());
                 model.Recipients.Add("client@example.com");
                 Tuple<bool, string> sent = null;
