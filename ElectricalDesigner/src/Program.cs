@@ -19,7 +19,7 @@ namespace ElectricalDesigner
         public const string DEFAULT_BORAD_NAME = "DB{0}";
 
         /// <summary>
-        /// Hosts may pass the mode as a number (AppShell.Invoke): 008's DB Designer menu opens 2,
+        /// Hosts may pass the mode as a number (AppShell.Invoke): WelviMex's DB Designer menu opens 2,
         /// the library.
         /// </summary>
         public enum eOpenMode

@@ -4,7 +4,8 @@ namespace NorvaRo.Properties
 {
     /// <summary>
     /// The list types of the library item windows (serialised CertificateTypes): boards and
-    /// circuits are the certificate library's own (003 src/Resources), observations are in
+    /// circuits are the certificate library's own (Garrora.CertificateBuilder.Core
+    /// src/Resources), observations are in
     /// src/Resources.
     /// </summary>
     public static class Resources
