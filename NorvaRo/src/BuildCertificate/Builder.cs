@@ -725,7 +725,7 @@ namespace NorvaRo.BuildCertificate
                 // forward actions and lookup requests to this builder's handlers.
                 if ((c as DBLookupControl).AllowLookup)
                 {
-                    CertDBDropdownLookup lookup = new CertDBDropdownLookup((DBLookupControl)c as DBLookupControl, ((CertificateCore.GarroraProperty)p) as CertificateCore.GarroraDBProperty, map, c.Binding.PropertyName, Cert);
+                    CertDBDropdownLookup lookup = new CertDBDropdownLookup((DBLookupControl)c, p as CertificateCore.GarroraDBProperty, map, c.Binding.PropertyName, Cert);
                     lookup.OnActionRequested += Lookup_OnActionRequested;
                     // This subscribes whatever handlers are attached to OnRequestLookupWindow at
                     // this moment. Handlers added to the event after the build are not seen by
@@ -735,7 +735,7 @@ namespace NorvaRo.BuildCertificate
                 }
                 else
                 {
-                    CertDBLookup txtLookup = new CertDBLookup((DBLookupControl)c as DBLookupControl, ((CertificateCore.GarroraProperty)p) as CertificateCore.GarroraDBProperty, map, c.Binding.PropertyName, Cert);
+                    CertDBLookup txtLookup = new CertDBLookup((DBLookupControl)c, p as CertificateCore.GarroraDBProperty, map, c.Binding.PropertyName, Cert);
                     txtLookup.OnActionRequested += Lookup_OnActionRequested;
                     txtLookup.OnRequestLookup += OnRequestLookupWindow;
                     return txtLookup;
@@ -789,8 +789,8 @@ namespace NorvaRo.BuildCertificate
             else if (c is SignatureControl)
             {
                 SignatureControl d = (SignatureControl)c;
-                GarroraProperty p = GetProperty(((BaseControl)d).Binding.PropertyName);
-                CertSignature sig = new CertSignature(d, ((CertificateCore.GarroraProperty)p) as CertificateCore.GarroraDBProperty, Cert, LoadSignatureImage);
+                GarroraProperty p = GetProperty(d.Binding.PropertyName);
+                CertSignature sig = new CertSignature(d, p as CertificateCore.GarroraDBProperty, Cert, LoadSignatureImage);
                 sig.OnSignatureSelectionRequest += Sig_OnSignatureSelectionRequest;
                 return sig;
             }

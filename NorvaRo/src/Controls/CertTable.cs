@@ -333,7 +333,7 @@ namespace NorvaRo.Controls
             if (column.ColumnBinding.DataType == "BOOLEAN")
             {
                 var tick = new GarroraTickBox();
-                ((BaseControl)tick).Binding = column.ColumnBinding;
+                tick.Binding = column.ColumnBinding;
                 editor = CertTickBox.BuildTickBox(tick, property, name);
             }
             else

@@ -677,8 +677,8 @@ namespace NorvaRo.Controls
                     {
                         LookupDataSource = column.LookupListValueName
                     };
-                    ((BaseControl)controlClone).Binding = column.ColumnBinding;
-                    ((BaseControl)controlClone).RenderHeight = 22f;
+                    controlClone.Binding = column.ColumnBinding;
+                    controlClone.RenderHeight = 22f;
 
                     CertMultiStateButton t = new CertMultiStateButton(name, p, controlClone, parent.parentCertificate,
                                                                         parent.CertBuilder, Brushes.Gray);
@@ -700,7 +700,7 @@ namespace NorvaRo.Controls
                         rowMap.PropertiesValues.Add(cp);
                         var name = cp.PropertyName;
                         var clone = new GarroraTickBox();
-                        ((BaseControl)clone).Binding = column.ColumnBinding;
+                        clone.Binding = column.ColumnBinding;
 
                         CellTickCross t = new CellTickCross(name, clone, this);
                         // The lock state is applied before binding so a locked tick box cannot be

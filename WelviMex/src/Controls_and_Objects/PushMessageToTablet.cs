@@ -122,7 +122,7 @@ namespace WelviMex.Controls_and_Objects
                     // once on the same instance.
                     CertificateDBProperites.Clear();
                     foreach (var prop in propMap.PropertiesValues) {
-                        propMap.TraverseProperties((Action<Garrora.CertificateBuilder.Core.CertificateCore.GarroraProperty, Garrora.CertificateBuilder.Core.Certificate>)FindAllDBProperties, prop, cert);
+                        propMap.TraverseProperties(FindAllDBProperties, prop, cert);
                     }
 
                     // This check comes after propMap has already been dereferenced above, so it

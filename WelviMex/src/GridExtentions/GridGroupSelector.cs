@@ -54,7 +54,7 @@ new PropertyMetadata(false, new PropertyChangedCallback(OnGroupSelectionChanged)
         {
             if (!(d is GridControl))
                 return;
-            ((GridControl)d as GridControl).SelectionChanged += Tv_SelectionChanged;
+            ((GridControl)d).SelectionChanged += Tv_SelectionChanged;
         }
         /// <summary>
         /// The flag is read again on every change, so a grid whose flag was cleared raises nothing.

@@ -35,7 +35,7 @@ namespace WelviMex.Views.Filter
         /// </summary>
         private void ApplySaveData()
         {
-            SavedFilterData = TAuxiliaryData.Get(TAuxiliaryData.eAuxiliaryDataType.Filter, TContext.Current.UserInfo.UserID, Model.FilterName) as TAuxiliaryData;
+            SavedFilterData = TAuxiliaryData.Get(TAuxiliaryData.eAuxiliaryDataType.Filter, TContext.Current.UserInfo.UserID, Model.FilterName);
             if (SavedFilterData != null)
             {
                 Model = FilterModel.Load(SavedFilterData.Data);
@@ -48,7 +48,7 @@ namespace WelviMex.Views.Filter
         /// </summary>
         private void SaveData()
         {
-            SavedFilterData = TAuxiliaryData.Get(TAuxiliaryData.eAuxiliaryDataType.Filter, TContext.Current.UserInfo.UserID, Model.FilterName) as TAuxiliaryData;
+            SavedFilterData = TAuxiliaryData.Get(TAuxiliaryData.eAuxiliaryDataType.Filter, TContext.Current.UserInfo.UserID, Model.FilterName);
             if (SavedFilterData == null)
             {
                 SavedFilterData = new TAuxiliaryData();

@@ -152,8 +152,8 @@ namespace WelviMex.Views.Notifications
             // close the panel.
             if (c is IPanelFeedbackUpdate)
             {
-                ((IPanelFeedbackUpdate)c as IPanelFeedbackUpdate).OnFeedbackChanged += FeedbackItem_OnFeedbackChanged;
-                ((IPanelFeedbackUpdate)c as IPanelFeedbackUpdate).OnRequestClosePanel += FeedbackItem_OnRequestClosePanel;
+                ((IPanelFeedbackUpdate)c).OnFeedbackChanged += FeedbackItem_OnFeedbackChanged;
+                ((IPanelFeedbackUpdate)c).OnRequestClosePanel += FeedbackItem_OnRequestClosePanel;
             }
 
             pnlContent.Children.Add(c);

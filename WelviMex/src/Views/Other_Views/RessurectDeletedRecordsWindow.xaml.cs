@@ -322,7 +322,7 @@ namespace WelviMex.Views.Other_Views
                 // reloaded or updated afterwards.
                 foreach (TContactLink link in TContactLink.GetListForAddress(item.Grouping, true))
                 {
-                    TBase contactLink = (TBase)link;
+                    TBase contactLink = link;
                     contactLink.UseLockingForThisObject = false;
                     contactLink.Undelete();
                 }

@@ -300,8 +300,7 @@ namespace WelviMex.Views.Reminders
             TCertificateData cert = GC_CertificateList.SelectedItem as TCertificateData;
             if (cert != null)
             {
-                // The ID is cast to int because OpenCertificate takes an int.
-                App.ApplicationContainer.CertificateServices.OpenCertificate((int)cert.ID, null, eCertStatus.Existing, null);
+                App.ApplicationContainer.CertificateServices.OpenCertificate(cert.ID, null, eCertStatus.Existing, null);
             }
         }
 
@@ -316,7 +315,7 @@ namespace WelviMex.Views.Reminders
                 if (newCert != null)
                 {
                     // Open the copied certificate.
-                    App.ApplicationContainer.CertificateServices.OpenCertificate((int)newCert.ID, null, eCertStatus.Existing, null);
+                    App.ApplicationContainer.CertificateServices.OpenCertificate(newCert.ID, null, eCertStatus.Existing, null);
                 }
             }
         }

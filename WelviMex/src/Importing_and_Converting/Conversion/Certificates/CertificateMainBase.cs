@@ -287,7 +287,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
                 //Create and save new cert number row
                 int certNumID = GenerateCertificateNumberRowAndUpdate(old_r, id, isPat);
                 //Add literal field mapping of the new ID to the specific mapping
-                maps.Add(new LiteralFieldMapping((int)certNumID, "CertificateNumberID"));
+                maps.Add(new LiteralFieldMapping(certNumID, "CertificateNumberID"));
                 StringBuilder query = BuildUpdateQuery(maps, ID);
                 using (DbCommand c = connection.CreateCommand())
                 {

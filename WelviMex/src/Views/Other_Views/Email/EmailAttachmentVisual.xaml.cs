@@ -28,7 +28,7 @@ namespace WelviMex.Views.Other_Views.Email {
             Bitmap pic = Garrora.FileTypeAndIcon.RegisteredFileType.GetIconBitmap(fileName, directory, true);
             // The icon lookup may return null; the tile then shows only the file name.
             if(pic != null) {
-                imgIcon.Source = (ImageSource)Convert(pic);
+                imgIcon.Source = Convert(pic);
             }
             lbFilename.Content = fileName;
         }
