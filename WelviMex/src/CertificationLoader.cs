@@ -254,8 +254,7 @@ namespace WelviMex
 
         private static eDebugType SetDebugLevel()
         {
-            eDebugType debugLevel = eDebugType.Error;
-            return debugLevel;
+            return eDebugType.Error;
         }
 
         private static void InvalidDateFormatMessage()

@@ -314,8 +314,7 @@ namespace NorvaRo.Controls
 
         internal GarroraListRow getSelected()
         {
-            var slectedItem = this.SelectedItem as GarroraListRow;
-            return slectedItem;
+            return this.SelectedItem as GarroraListRow;
         }
     }
 }

@@ -81,8 +81,7 @@ namespace WelviMex.DataConversion
 					DbCommand cmd = con.CreateCommand();
 					cmd.CommandText = sql;
 					cmd.CommandType = System.Data.CommandType.Text;
-					DbDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-					return reader;
+					return cmd.ExecuteReader(CommandBehavior.CloseConnection);
 				}
 				catch
 				{

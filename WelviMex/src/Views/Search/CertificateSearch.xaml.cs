@@ -239,8 +239,7 @@ namespace WelviMex.Views.Search
                 // Only the ID column is fetched because just the row count is needed.
                 columnList.Add("ID");
                 var result = cert.GetList<XCertificateData>(columnList, grp, "", null);
-                WorkerResponse response = new WorkerResponse() { ResultCount = result.Count, Search = grp };
-                return response;
+                return new WorkerResponse() { ResultCount = result.Count, Search = grp };
 
             }
             return null;
