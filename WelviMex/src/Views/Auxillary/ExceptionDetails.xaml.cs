@@ -319,14 +319,14 @@ namespace WelviMex.Views.Auxillary
 
         #region Event Handlers
 
-        private void GarroraDefaultButton_Click_1(object sender, RoutedEventArgs e)
+        private void btnCopy_Click(object sender, RoutedEventArgs e)
         {
             // copy to clip board
             Clipboard.SetDataObject(lbMessage.Text + System.Environment.NewLine + System.Environment.NewLine + tbException.Text);
             MessageBox.Show("Exception details copied to clipboard", "Copy to Clipboard", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
-        private void GarroraDefaultButton_Click_2(object sender, RoutedEventArgs e)
+        private void btnExit_Click(object sender, RoutedEventArgs e)
         {
             Result = eResult.Abort;
             this.Close();
@@ -338,7 +338,7 @@ namespace WelviMex.Views.Auxillary
             this.Close();
         }
 
-        private void GarroraDefaultButton_Click(object sender, RoutedEventArgs e)
+        private void btnShowDetails_Click(object sender, RoutedEventArgs e)
         {
             btnShowDetails.Visibility = Visibility.Hidden;
             spCallstack.Visibility = Visibility.Visible;

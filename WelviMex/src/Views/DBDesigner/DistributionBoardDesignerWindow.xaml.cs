@@ -192,7 +192,7 @@ namespace WelviMex.Views.DBDesigner
             }
         }
 
-        private void GarroraButton_Click(object sender, RoutedEventArgs e)
+        private void btnNewBoard_Click(object sender, RoutedEventArgs e)
         {
             // For example, a BoardCounter of 4 gives "DB005--".
             string boardName = string.Format("DB{0:000}--", BoardCounter + 1);
@@ -232,7 +232,7 @@ namespace WelviMex.Views.DBDesigner
             TabDB.SelectedItem = tabBoardDetails;
         }
 
-        private void GarroraButton_Click_1(object sender, RoutedEventArgs e)
+        private void btnSave_Click(object sender, RoutedEventArgs e)
         {
             SaveSelected();
         }

@@ -294,7 +294,7 @@ namespace NorvaRo.Controls.SystemWindows.Spellcheck
             this.tbChangeTo.Text = selected;
         }
 
-        private void GarroraDefaultButton_Click(object sender, RoutedEventArgs e)
+        private void BtnChange_Click(object sender, RoutedEventArgs e)
         {
             CorrectAndMoveNext(this.tbChangeTo.Text);
         }
@@ -314,7 +314,7 @@ namespace NorvaRo.Controls.SystemWindows.Spellcheck
             MoveNextItem();
         }
 
-        private void GarroraDefaultButton_Click_1(object sender, RoutedEventArgs e)
+        private void BtnIgnore_Click(object sender, RoutedEventArgs e)
         {
             if (CurrentError != null)
             {
