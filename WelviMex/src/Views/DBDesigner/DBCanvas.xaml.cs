@@ -43,8 +43,8 @@ namespace WelviMex.Views.DBDesigner
         public DBCanvas()
         {
             InitializeComponent();
-            PreviewMouseMove += Window1_PreviewMouseMove;
-            PreviewMouseLeftButtonUp += Window1_PreviewMouseLeftButtonUp;
+            PreviewMouseMove += DBCanvas_PreviewMouseMove;
+            PreviewMouseLeftButtonUp += DBCanvas_PreviewMouseLeftButtonUp;
             this.PreviewMouseWheel += ZoomAndPanControlMouseWheel;
 
             zoomAndPanControl.ContentScaleChanged += ZoomAndPanControlContentScaleChanged;
@@ -266,7 +266,7 @@ namespace WelviMex.Views.DBDesigner
         {
             EditMode = eEditMode.LinkBoard;
             // Each press replaces the circuit's Connector. The line starts with zero length at the
-            // centre of the connector visual, in canvas coordinates, and Window1_PreviewMouseMove
+            // centre of the connector visual, in canvas coordinates, and DBCanvas_PreviewMouseMove
             // then stretches its end.
             c.Connector = new Connector() { Origin = c };
             var Pt1 = visual.TranslatePoint(new Point(0, 0), dbCanvas);
@@ -355,7 +355,7 @@ namespace WelviMex.Views.DBDesigner
             }
         }
 
-        private void Window1_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void DBCanvas_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             // Got MouseUp
             if (EditMode == eEditMode.LinkBoard)
@@ -414,7 +414,7 @@ namespace WelviMex.Views.DBDesigner
                 }
             }
         }
-        private void Window1_PreviewMouseMove(object sender, MouseEventArgs e)
+        private void DBCanvas_PreviewMouseMove(object sender, MouseEventArgs e)
         {
             if (e.LeftButton == MouseButtonState.Pressed)
             {
@@ -596,8 +596,8 @@ namespace WelviMex.Views.DBDesigner
 
         public void Dispose()
         {
-            PreviewMouseMove -= Window1_PreviewMouseMove;
-            PreviewMouseLeftButtonUp -= Window1_PreviewMouseLeftButtonUp;
+            PreviewMouseMove -= DBCanvas_PreviewMouseMove;
+            PreviewMouseLeftButtonUp -= DBCanvas_PreviewMouseLeftButtonUp;
             PreviewMouseWheel -= ZoomAndPanControlMouseWheel;
             zoomAndPanControl.ContentScaleChanged -= ZoomAndPanControlContentScaleChanged;
 

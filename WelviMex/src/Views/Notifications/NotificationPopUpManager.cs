@@ -365,7 +365,7 @@ namespace WelviMex.Views.Notifications
 
                     if (Animation is object)
                     {
-                        Animation.Completed += Animation_Completed1;
+                        Animation.Completed += Animation_Completed;
                     }
                 }
                 // On Remove this runs ClosePopupAction. On Add it is null, so nothing happens.
@@ -374,7 +374,7 @@ namespace WelviMex.Views.Notifications
                 popup.BeginAnimation(AnimatedPropery, Animation);
             }
 
-            private void Animation_Completed1(object sender, EventArgs e)
+            private void Animation_Completed(object sender, EventArgs e)
             {
                 // The window closes only when the fade-out ends, after it has already been taken
                 // out of OpenedNotifications.

@@ -169,12 +169,12 @@ namespace WelviMex.Views.Settings
         {
         }
 
-        private void SecondaryButton_Click(object sender, RoutedEventArgs e)
+        private void btnAddGroup_Click(object sender, RoutedEventArgs e)
         {
             model.AddGroup();
         }
 
-        private void SecondaryButton_Click_1(object sender, RoutedEventArgs e)
+        private void btnRemoveGroup_Click(object sender, RoutedEventArgs e)
         {
             model.RemoveGroup();
         }
