@@ -1321,17 +1321,17 @@ namespace WelviMex.Views
             this.GC_CertificateList.View.ExportToXlsx(filename);
         }
 
-        private string GrdFoxyTest_OnRequestFoxyContext()
+        private string GC_CertificateList_OnRequestFoxyContext()
         {
             return "CertificateList_MainTabPage";
         }
 
-        private Type GrdFoxyTest_OnRequestFoxyType()
+        private Type GC_CertificateList_OnRequestFoxyType()
         {
             return typeof(IXCertificateData);
         }
 
-        private void GrdFoxyTest_OnRequestData(List<string> visibleColumnsFieldNames)
+        private void GC_CertificateList_OnRequestData(List<string> visibleColumnsFieldNames)
         {
             this.RequestRefresh();
         }
