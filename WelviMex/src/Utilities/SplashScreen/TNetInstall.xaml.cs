@@ -36,15 +36,15 @@ namespace WelviMex.Utilities.SplashScreen
             lbInfo.Visibility = Visibility.Hidden;
             rdoStandalone.MouseEnter += rdoButton_MouseEnter;
             rdoNetworkClient.MouseEnter += rdoButton_MouseEnter;
-            rdoStandalone.MouseLeave += RdoRemote_MouseLeave;
-            rdoNetworkClient.MouseLeave += RdoRemote_MouseLeave;
+            rdoStandalone.MouseLeave += rdoButton_MouseLeave;
+            rdoNetworkClient.MouseLeave += rdoButton_MouseLeave;
         }
 
         /// <summary>
         /// Both buttons share this handler and drop back to the half opacity they start with in the
         /// XAML.
         /// </summary>
-        private void RdoRemote_MouseLeave(object sender, MouseEventArgs e)
+        private void rdoButton_MouseLeave(object sender, MouseEventArgs e)
         {
             (sender as RadioButton).Opacity = .5;
         }

@@ -33,8 +33,8 @@ namespace WelviMex.Utilities.SplashScreen
             lbInfo.Visibility = Visibility.Hidden;
             rdoOffice.MouseEnter += rdoButton_MouseEnter;
             rdoRemote.MouseEnter += rdoButton_MouseEnter;
-            rdoOffice.MouseLeave += RdoRemote_MouseLeave;
-            rdoRemote.MouseLeave += RdoRemote_MouseLeave;
+            rdoOffice.MouseLeave += rdoButton_MouseLeave;
+            rdoRemote.MouseLeave += rdoButton_MouseLeave;
 
             if (_isErrorMode)
             {
@@ -56,7 +56,7 @@ namespace WelviMex.Utilities.SplashScreen
 
         }
 
-        private void RdoRemote_MouseLeave(object sender, MouseEventArgs e)
+        private void rdoButton_MouseLeave(object sender, MouseEventArgs e)
         {
             (sender as RadioButton).Opacity = .5;
         }
