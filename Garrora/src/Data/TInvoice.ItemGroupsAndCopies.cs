@@ -201,7 +201,7 @@ namespace Garrora.Data
 
 		public string CloudStorageFolderPath
 		{
-			get { return String.Format(@"Invoice\Invoice Ref {0} ({1})\", this.InvoiceReference, (object)this.ID); }
+			get { return String.Format(@"Invoice\Invoice Ref {0} ({1})\", this.InvoiceReference, this.ID); }
 		}
 		#endregion
 		public List<TItemGroup> ItemGroups_IncludingDeleted

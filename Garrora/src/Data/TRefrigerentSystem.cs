@@ -1502,49 +1502,49 @@ namespace Garrora.Data
             // SomethingChanged, so the row is written after the containers have been handled.
             if (SomethingChanged || isDraft)
             {
-                DataSet.Add(new TBase.columnInfo("Description", (object)_Description));
+                DataSet.Add(new TBase.columnInfo("Description", _Description));
                 // The GWP column takes the property, which reads it from the refrigerant type, not
                 // from _GWP. The stored value therefore follows the current refrigerant type, and
                 // anything assigned through the GWP setter is not saved.
-                DataSet.Add(new TBase.columnInfo("GWP", (object)GWP));
-                DataSet.Add(new TBase.columnInfo("CarbonDioxideTonnes", (object)_Co2Tonnes));
-                DataSet.Add(new TBase.columnInfo("RefrigerentTypeID", (object)_RefrigerentTypeID));
-                DataSet.Add(new TBase.columnInfo("InstallerID", (object)_InstallerID));
-                DataSet.Add(new TBase.columnInfo("CommissioningCompanyID", (object)_CommissioningCompanyID));
-                DataSet.Add(new TBase.columnInfo("InstallationDate", (object)_InstallationDate));
-                DataSet.Add(new TBase.columnInfo("CommissioningDate", (object)_ComissioningDate));
-                DataSet.Add(new TBase.columnInfo("WarrantyPeriod", (object)_WarrantyPeriod));
-                DataSet.Add(new TBase.columnInfo("Reference", (object)_Reference));
-                DataSet.Add(new TBase.columnInfo("DesignCharge", (object)_DesignCharge));
+                DataSet.Add(new TBase.columnInfo("GWP", GWP));
+                DataSet.Add(new TBase.columnInfo("CarbonDioxideTonnes", _Co2Tonnes));
+                DataSet.Add(new TBase.columnInfo("RefrigerentTypeID", _RefrigerentTypeID));
+                DataSet.Add(new TBase.columnInfo("InstallerID", _InstallerID));
+                DataSet.Add(new TBase.columnInfo("CommissioningCompanyID", _CommissioningCompanyID));
+                DataSet.Add(new TBase.columnInfo("InstallationDate", _InstallationDate));
+                DataSet.Add(new TBase.columnInfo("CommissioningDate", _ComissioningDate));
+                DataSet.Add(new TBase.columnInfo("WarrantyPeriod", _WarrantyPeriod));
+                DataSet.Add(new TBase.columnInfo("Reference", _Reference));
+                DataSet.Add(new TBase.columnInfo("DesignCharge", _DesignCharge));
                 // InitialCharge is written through its getter. When an InitialCharge allocation
                 // exists, that allocation's positive amount is saved instead of the value entered
                 // here.
-                DataSet.Add(new TBase.columnInfo("InitialCharge", (object)InitialCharge));
-                DataSet.Add(new TBase.columnInfo("AutomaticLeakDetection", (object)_AutomaticLeakDetection));
+                DataSet.Add(new TBase.columnInfo("InitialCharge", InitialCharge));
+                DataSet.Add(new TBase.columnInfo("AutomaticLeakDetection", _AutomaticLeakDetection));
                 // The column name is spelled "LeakTesTInterval", and LoadDataSpecific reads it
                 // with the same spelling. Both sides must change together.
-                DataSet.Add(new TBase.columnInfo("LeakTesTInterval", (object)_LeakTestInterval));
-                DataSet.Add(new TBase.columnInfo("PlantLocation", (object)_PlantLocation));
-                DataSet.Add(new TBase.columnInfo("CoolingCapacity", (object)_CoolingCapacity));
-                DataSet.Add(new TBase.columnInfo("HeatingCapacity", (object)_HeatingCapacity));
-                DataSet.Add(new TBase.columnInfo("SystemNotes", (object)_SystemNotes));
-                DataSet.Add(new TBase.columnInfo("CompanyID", (object)_CompanyID));
+                DataSet.Add(new TBase.columnInfo("LeakTesTInterval", _LeakTestInterval));
+                DataSet.Add(new TBase.columnInfo("PlantLocation", _PlantLocation));
+                DataSet.Add(new TBase.columnInfo("CoolingCapacity", _CoolingCapacity));
+                DataSet.Add(new TBase.columnInfo("HeatingCapacity", _HeatingCapacity));
+                DataSet.Add(new TBase.columnInfo("SystemNotes", _SystemNotes));
+                DataSet.Add(new TBase.columnInfo("CompanyID", _CompanyID));
                 // The location grouping is saved into the LocationAddressID column.
-                DataSet.Add(new TBase.columnInfo("LocationAddressID", (object)_LocationGrouping));
-                DataSet.Add(new TBase.columnInfo("EnableWarrantyReminder", (object)_EnableWarrantyReminder));
-                DataSet.Add(new TBase.columnInfo("WarrantyReminderDays", (object)_WarrantyReminderDays));
-                DataSet.Add(new TBase.columnInfo("NextWarrantyUserObjectInterestLinkContainerID", (object)_NextWarrantyUserObjectInterestLinkContainerID));
+                DataSet.Add(new TBase.columnInfo("LocationAddressID", _LocationGrouping));
+                DataSet.Add(new TBase.columnInfo("EnableWarrantyReminder", _EnableWarrantyReminder));
+                DataSet.Add(new TBase.columnInfo("WarrantyReminderDays", _WarrantyReminderDays));
+                DataSet.Add(new TBase.columnInfo("NextWarrantyUserObjectInterestLinkContainerID", _NextWarrantyUserObjectInterestLinkContainerID));
                 // The stored completion figure is always recomputed from the action lists at save
                 // time. For that reason the ActionListsCompleteStored setter ignores whatever
                 // value it is given.
-                DataSet.Add(new TBase.columnInfo("ActionListsCompleteStored", (object)ActionListsCompletePercent));
-                DataSet.Add(new TBase.columnInfo("LeakTestUserObjectInterestLinkContainerID", (object)_NextLeakTestUserObjectInterestLinkContainerID));
-                DataSet.Add(new TBase.columnInfo("EnableLeakTestReminder", (object)_EnableLeakTestReminders));
-                DataSet.Add(new TBase.columnInfo("LeakTestReminderDays", (object)_LeakTestReminderDays));
+                DataSet.Add(new TBase.columnInfo("ActionListsCompleteStored", ActionListsCompletePercent));
+                DataSet.Add(new TBase.columnInfo("LeakTestUserObjectInterestLinkContainerID", _NextLeakTestUserObjectInterestLinkContainerID));
+                DataSet.Add(new TBase.columnInfo("EnableLeakTestReminder", _EnableLeakTestReminders));
+                DataSet.Add(new TBase.columnInfo("LeakTestReminderDays", _LeakTestReminderDays));
                 // NextLeakTest is evaluated here, which reloads transactions if they are not
                 // cached. It can also keep a stale earlier value when there is neither a leak test
                 // nor a commissioning date.
-                DataSet.Add(new TBase.columnInfo("LeakTestReminderDate", (object)NextLeakTest));
+                DataSet.Add(new TBase.columnInfo("LeakTestReminderDate", NextLeakTest));
                 // DoUpdate can hand back a different ID, for example on the first save. Everything
                 // after this point, including the equipment, documents and action lists, is tied
                 // to the returned ID.

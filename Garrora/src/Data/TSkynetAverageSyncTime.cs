@@ -142,7 +142,7 @@ namespace Garrora.Data
 
         public static List<TSkynetAverageSyncTime> GetList()
         {
-            return TSkynetAverageSyncTime.GetList(Sql.Format("select * from {0} ", (object)DatabaseTableName));
+            return TSkynetAverageSyncTime.GetList(Sql.Format("select * from {0} ", DatabaseTableName));
         }
 
         /// <summary>
@@ -197,13 +197,13 @@ namespace Garrora.Data
             int current = VersionNumber;
             if (SomethingChanged || isDraft)
             {
-                arrayList.Add((object)new columnInfo("Device", Device));
-                arrayList.Add((object)new columnInfo("Description", Description));
-                arrayList.Add((object)new columnInfo("Milliseconds", Milliseconds));
-                arrayList.Add((object)new columnInfo("Syncs", Syncs));
-                arrayList.Add((object)new columnInfo("SyncsPerMinute", SyncsPerMinute));
-                arrayList.Add((object)new columnInfo("StartTime", StartTime));
-                arrayList.Add((object)new columnInfo("EndTime", EndTime));
+                arrayList.Add(new columnInfo("Device", Device));
+                arrayList.Add(new columnInfo("Description", Description));
+                arrayList.Add(new columnInfo("Milliseconds", Milliseconds));
+                arrayList.Add(new columnInfo("Syncs", Syncs));
+                arrayList.Add(new columnInfo("SyncsPerMinute", SyncsPerMinute));
+                arrayList.Add(new columnInfo("StartTime", StartTime));
+                arrayList.Add(new columnInfo("EndTime", EndTime));
 
                 ID = DoUpdate(arrayList, ref current, isDraft);
 

@@ -185,11 +185,11 @@ namespace Garrora.Data
             int current = VersionNumber;
             if (SomethingChanged || isDraft)
             {
-                arrayList.Add((object)new TBase.columnInfo("Company", Company));
-                arrayList.Add((object)new TBase.columnInfo("Code", Code));
-                arrayList.Add((object)new TBase.columnInfo("Expired", Expired));
-                arrayList.Add((object)new TBase.columnInfo("TimesIssued", TimesIssued));
-                arrayList.Add((object)new TBase.columnInfo("ExpireDate", ExpireDate));
+                arrayList.Add(new TBase.columnInfo("Company", Company));
+                arrayList.Add(new TBase.columnInfo("Code", Code));
+                arrayList.Add(new TBase.columnInfo("Expired", Expired));
+                arrayList.Add(new TBase.columnInfo("TimesIssued", TimesIssued));
+                arrayList.Add(new TBase.columnInfo("ExpireDate", ExpireDate));
 
                 ID = DoUpdate(arrayList, ref current, isDraft);
 

@@ -47,7 +47,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this, (object)this._ContactID, (object)value, "ContactID"))
+				if (propertyChangeChecks(this, this._ContactID, value, "ContactID"))
 				{
 					this._ContactID = value;
 					// The name passed on is the accessor's method name, such as "set_ContactID",
@@ -69,7 +69,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this,(object)this._Subject, (object)value, "Subject"))
+				if (propertyChangeChecks(this,this._Subject, value, "Subject"))
 				{
 					this._Subject = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -85,7 +85,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this, (object)this._StartDate, (object)value, "StartDate"))
+				if (propertyChangeChecks(this, this._StartDate, value, "StartDate"))
 				{
 					this._StartDate = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -101,7 +101,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this, (object)this._DueDate, (object)value, "DueDate"))
+				if (propertyChangeChecks(this, this._DueDate, value, "DueDate"))
 				{
 					this._DueDate = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -117,7 +117,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this, (object)this._StatusClassificationID, (object)value, "StatusClassificationID"))
+				if (propertyChangeChecks(this, this._StatusClassificationID, value, "StatusClassificationID"))
 				{
 					this._StatusClassificationID = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -134,7 +134,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this, (object)this._PriorityClassificationID, (object)value, "PriorityClassificationID"))
+				if (propertyChangeChecks(this, this._PriorityClassificationID, value, "PriorityClassificationID"))
 				{
 					this._PriorityClassificationID = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -151,7 +151,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this, (object)this._Complete, (object)value, "Complete"))
+				if (propertyChangeChecks(this, this._Complete, value, "Complete"))
 				{
 					this._Complete = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -167,7 +167,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this, (object)this._OwnerID, (object)value, "OwnerID"))
+				if (propertyChangeChecks(this, this._OwnerID, value, "OwnerID"))
 				{
 					this._OwnerID = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -183,7 +183,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this, (object)this._Private, (object)value, "Private"))
+				if (propertyChangeChecks(this, this._Private, value, "Private"))
 				{
 					this._Private = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -199,7 +199,7 @@ namespace Garrora.Data
 		{
 			set
 			{
-				if (propertyChangeChecks((object)this, (object)this._DateCompleted, (object)value, "DateCompleted"))
+				if (propertyChangeChecks(this, this._DateCompleted, value, "DateCompleted"))
 				{
 					this._DateCompleted = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -292,7 +292,7 @@ namespace Garrora.Data
 			}
 			set
 			{
-				if (this.propertyChangeChecks((object)this, (object)this._Description, (object)value, "Description"))
+				if (this.propertyChangeChecks(this, this._Description, value, "Description"))
 				{
 					this._Description = value;
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
@@ -486,16 +486,16 @@ namespace Garrora.Data
 			{
 
 				// Description is not in this column list, so this method never writes it.
-				updateList.Add((object)new TBase.columnInfo("ContactID", (object)this.ContactID));
-				updateList.Add((object)new TBase.columnInfo("Subject", (string)this.Subject));
-				updateList.Add((object)new TBase.columnInfo("StartDate", (object)this.StartDate));
-				updateList.Add((object)new TBase.columnInfo("DueDate", (object)this.DueDate));
-				updateList.Add((object)new TBase.columnInfo("StatusClassificationID", (object)this.StatusClassificationID));
-				updateList.Add((object)new TBase.columnInfo("PriorityClassificationID", (object)this.PriorityClassificationID));
-				updateList.Add((object)new TBase.columnInfo("Complete", (object)this.Complete));
-				updateList.Add((object)new TBase.columnInfo("OwnerID", (object)this.OwnerID));
-				updateList.Add((object)new TBase.columnInfo("Private", (object)this.Private));
-				updateList.Add((object)new TBase.columnInfo("DateCompleted", (object)this.DateCompleted));
+				updateList.Add(new TBase.columnInfo("ContactID", this.ContactID));
+				updateList.Add(new TBase.columnInfo("Subject", this.Subject));
+				updateList.Add(new TBase.columnInfo("StartDate", this.StartDate));
+				updateList.Add(new TBase.columnInfo("DueDate", this.DueDate));
+				updateList.Add(new TBase.columnInfo("StatusClassificationID", this.StatusClassificationID));
+				updateList.Add(new TBase.columnInfo("PriorityClassificationID", this.PriorityClassificationID));
+				updateList.Add(new TBase.columnInfo("Complete", this.Complete));
+				updateList.Add(new TBase.columnInfo("OwnerID", this.OwnerID));
+				updateList.Add(new TBase.columnInfo("Private", this.Private));
+				updateList.Add(new TBase.columnInfo("DateCompleted", this.DateCompleted));
 
 				// DoUpdate returns the row's ID, which may differ from the previous one, and
 				// advances the version number through the ref argument.

@@ -803,9 +803,9 @@ namespace Garrora.Data.X
             {
                 TSearchCriteriaGroup gr = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
                 gr.Items.Add(new TSearchCriteriaItem(Filter,
-                    eSearchOperator.MORE_THAN_EQUAL_TO, (object)fromDate));
+                    eSearchOperator.MORE_THAN_EQUAL_TO, fromDate));
                 gr.Items.Add(new TSearchCriteriaItem(Filter,
-                    eSearchOperator.LESS_THAN_EQUAL_TO, (object)toDate));
+                    eSearchOperator.LESS_THAN_EQUAL_TO, toDate));
                 group.Items.Add(gr);
             }
 
@@ -813,13 +813,13 @@ namespace Garrora.Data.X
             if (complete != null)
             {
                 group.Items.Add(new TSearchCriteriaItem("Complete|(bool)|ServiceIncident|Complete|BOOLEAN_YESNO_DROPDOWN",
-                    eSearchOperator.EQUALS, (object)complete.Value));
+                    eSearchOperator.EQUALS, complete.Value));
             }
 
             if (companyID != null)
             {
                 group.Items.Add(new TSearchCriteriaItem("Customer|(int)|ServiceIncident|CompanyID|CUSTOMER_SELECT_BUTTON",
-                    eSearchOperator.EQUALS, (object)companyID.Value));
+                    eSearchOperator.EQUALS, companyID.Value));
             }
 
             // An empty group is given a MAGIC_ALL item so it still has one criterion, which lets
