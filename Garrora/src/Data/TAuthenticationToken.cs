@@ -166,14 +166,12 @@ namespace Garrora.Data
         {
             // "Where 1=1" lets the {!dad} placeholder add its condition after a Where clause that
             // already exists.
-            List<TAuthenticationToken> ret = GetList<TAuthenticationToken>(Sql.Format("Select * From {0} Where 1=1 {!dad}", DatabaseTableName));
-            return ret;
+            return GetList<TAuthenticationToken>(Sql.Format("Select * From {0} Where 1=1 {!dad}", DatabaseTableName));
         }
 
         public static List<TAuthenticationToken> GetList(int UserID)
         {
-            List<TAuthenticationToken> ret = GetList<TAuthenticationToken>(Sql.Format("Select * From {0} Where UserID = {1} {!dad}", DatabaseTableName, UserID));
-            return ret;
+            return GetList<TAuthenticationToken>(Sql.Format("Select * From {0} Where UserID = {1} {!dad}", DatabaseTableName, UserID));
         }
 
         /// <summary>

@@ -359,8 +359,7 @@ namespace Garrora.Data
         public static List<TAuxiliaryData> GetArchivedAndDeleted(eAuxiliaryDataType dataType)
         {
             string sql = Sql.Format("select {0}.* FROM {0} WHERE DataType = {1} and ([archived]={true} OR [deleted]={true})", new object[] { TAuxiliaryData.DatabaseTableName, (int)dataType });
-            List<TAuxiliaryData> retList = GetList<TAuxiliaryData>(sql);
-            return retList;
+            return GetList<TAuxiliaryData>(sql);
         }
 
         /// <summary>
@@ -375,8 +374,7 @@ namespace Garrora.Data
             }
 
             string sql = Sql.Format("select {0}.* FROM {0} WHERE DataType in ({1}) and ([archived]={true} OR [deleted]={true})", new object[] { TAuxiliaryData.DatabaseTableName, String.Join(",", dataTypes) });
-            List<TAuxiliaryData> retList = GetList<TAuxiliaryData>(sql);
-            return retList;
+            return GetList<TAuxiliaryData>(sql);
         }
     }
 }

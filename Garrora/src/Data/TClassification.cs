@@ -100,8 +100,7 @@ namespace Garrora.Data {
         }
 
         public static int? GetID(string internalIdentifier) {
-            var id = Sql.ExecuteGetFirstValue(Sql.Format("Select ID From {0} Where InternalIdentifier = '{1}'", DatabaseTableName, internalIdentifier));
-            return id;
+            return Sql.ExecuteGetFirstValue(Sql.Format("Select ID From {0} Where InternalIdentifier = '{1}'", DatabaseTableName, internalIdentifier));
         }
 
         public static List<TClassification> GetRootList() {

@@ -673,24 +673,21 @@ namespace Garrora.Data
         {
             get
             {
-                List<TContract> VIPContracts = Contracts.FindAll(o => o.SuspendContract == false && o.ContractTypeClassificationID == 1123 && o.EndDate.HasValue);
-                return VIPContracts;
+                return Contracts.FindAll(o => o.SuspendContract == false && o.ContractTypeClassificationID == 1123 && o.EndDate.HasValue);
             }
         }
         public List<TContract> GarroraCoverContracts
         {
             get
             {
-                List<TContract> GarroraCoverContracts = Contracts.FindAll(o => o.SuspendContract == false && o.ContractTypeClassificationID == 576 && o.EndDate.HasValue);
-                return GarroraCoverContracts;
+                return Contracts.FindAll(o => o.SuspendContract == false && o.ContractTypeClassificationID == 576 && o.EndDate.HasValue);
             }
         }
         public List<TContract> ELLATRACoverContracts
         {
             get
             {
-                List<TContract> ELLATRAContracts = Contracts.FindAll(o => o.SuspendContract == false && o.ContractTypeClassificationID == 577 && o.EndDate.HasValue);
-                return ELLATRAContracts;
+                return Contracts.FindAll(o => o.SuspendContract == false && o.ContractTypeClassificationID == 577 && o.EndDate.HasValue);
             }
         }
 

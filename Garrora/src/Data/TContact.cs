@@ -797,8 +797,7 @@ namespace Garrora.Data
 		#endregion
 		public TContact Clone()
 		{
-			TContact retVal = (TContact)this.MemberwiseClone();
-			return retVal;
+			return (TContact)this.MemberwiseClone();
 		}
 		#region Non-working time holders
 		#region colour

@@ -868,8 +868,7 @@ namespace Garrora.Data
         // copied.
         public static TJob CreateTemplateFromJob(TJob sourceJob, eJobCopyAdditionalData copyAdditionalData = eJobCopyAdditionalData.All)
         {
-            TJob template = sourceJob.CreateCopy(true, eJobCopyMode.WithItems, copyAdditionalData);
-            return template;
+            return sourceJob.CreateCopy(true, eJobCopyMode.WithItems, copyAdditionalData);
         }
 
         // The new job is put into add mode (or template-add mode) before the data is copied in,

@@ -36,8 +36,7 @@ namespace Garrora.Data
                 // Inserts a space before each capital run that follows another character.
                 // "CustomerJobNotes" becomes "Customer Job Notes". An acronym run stays grouped:
                 // "HTMLNote" becomes "HTML Note". Throws if Property is null.
-                var regex = Regex.Replace(Property, @"(\B[A-Z]+?(?=[A-Z][^A-Z])|\B[A-Z]+?(?=[^A-Z]))", " $1");
-                return regex;
+                return Regex.Replace(Property, @"(\B[A-Z]+?(?=[A-Z][^A-Z])|\B[A-Z]+?(?=[^A-Z]))", " $1");
             }
         }
         #endregion

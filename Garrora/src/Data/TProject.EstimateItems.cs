@@ -221,8 +221,7 @@ namespace Garrora.Data
             // Gives the midpoint between the target and the nearest lower order. For a target at 3
             // with 2 below it, the result is 2.5. When no order is lower than the target, the base
             // is 0, so a target at 1 gives 0.5.
-            decimal newOrder = highestItemOrder + ((item.ItemOrder - highestItemOrder) / 2);
-            return newOrder;
+            return highestItemOrder + ((item.ItemOrder - highestItemOrder) / 2);
         }
 
         /// <summary>

@@ -965,8 +965,7 @@ namespace Garrora.Data
         {
             // This is a memberwise copy, so the cached parent, product, tax code and order lists
             // are shared with the source item.
-            TPurchaseCreditItem returnval = (TPurchaseCreditItem)this.MemberwiseClone();
-            return returnval;
+            return (TPurchaseCreditItem)this.MemberwiseClone();
         }
 
 

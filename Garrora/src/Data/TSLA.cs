@@ -218,8 +218,7 @@ namespace Garrora.Data
 
 				// TimeSpan normalises overflow, so "0|25|90" becomes 1 day 2 hours 30 minutes, and
 				// both display properties then show the normalised parts.
-				TimeSpan ts = new TimeSpan(days, hours, min, 0);
-				return ts;
+				return new TimeSpan(days, hours, min, 0);
 			}
 		}
 
@@ -255,8 +254,7 @@ namespace Garrora.Data
 					}
 				}
 
-				TimeSpan ts = new TimeSpan(days, hours, min, 0);
-				return ts;
+				return new TimeSpan(days, hours, min, 0);
 			}
 		}
 

@@ -1288,8 +1288,7 @@ namespace Garrora.Data
 			get
 			{
 				// Produces a label such as "Ticket #42". An unnumbered ticket gives "Ticket #0".
-				string ret = string.Format("{0}", "Ticket #"+TicketNumber.ToString());
-				return ret;
+				return string.Format("{0}", "Ticket #"+TicketNumber.ToString());
 			}
 		}
 

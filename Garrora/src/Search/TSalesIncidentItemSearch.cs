@@ -40,8 +40,7 @@ namespace Garrora.Search
         /// </summary>
         protected override List<string> TablesShowingArchivedData()
         {
-            var tables = new List<string> { "Address", "Contact" };
-            return tables;
+            return new List<string> { "Address", "Contact" };
         }
 
         protected override string GetPrimaryTableName()

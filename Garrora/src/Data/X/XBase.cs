@@ -3508,8 +3508,7 @@ namespace Garrora.Data.X
                     // Level 1 with 12 fields gives 9988, and level 2 with 3 fields gives 19997. A
                     // shallower container always sorts below a deeper one while field counts stay
                     // under 10000.
-                    int columnSequenceSort = Level * 10000 - this.FieldNames.Count;
-                    return columnSequenceSort;
+                    return Level * 10000 - this.FieldNames.Count;
                 }
             }
 

@@ -43,8 +43,7 @@ namespace Garrora.Data.X
                 // Whole minutes between the start and the reminder, with the seconds dropped.
                 // Example: a start of 10:00 and a reminder of 9:44:30 give 15. A reminder after
                 // the start gives a negative number.
-                int iResult = Convert.ToInt32(Math.Truncate((Start - ReminderStart).TotalMinutes));
-                return iResult;
+                return Convert.ToInt32(Math.Truncate((Start - ReminderStart).TotalMinutes));
             }
         }
 

@@ -81,13 +81,11 @@ namespace Garrora.Data.X
                     // would make the constructor throw.
                     Int32 Minutes = Convert.ToInt32((FirstX - Hours) * 60);
 
-                    DateTime retVal = new DateTime(1900, 1, 1, Hours, Minutes, 0);
-                    return retVal;
+                    return new DateTime(1900, 1, 1, Hours, Minutes, 0);
                 }
                 else
                 {
-                    DateTime retVal = new DateTime(1900, 1, 1, 0, 0, 0);
-                    return retVal;
+                    return new DateTime(1900, 1, 1, 0, 0, 0);
                 }
             }
             set
