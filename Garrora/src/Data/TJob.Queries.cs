@@ -344,13 +344,13 @@ namespace Garrora.Data {
             // Each {!dad} is formatted against its own table, and the three results are appended
             // after the main statement. This way Job, JobItem and ProductAllocation rows are each
             // filtered for deleted and archived.
-            var jobTableName = Sql.Format("{!dad}", true, DatabaseTableName);
-            var itemTableName = Sql.Format("{!dad}", true, TJobItem.DatabaseTableName);
-            var productTableName = Sql.Format("{!dad}", true, TProductAllocation.DatabaseTableName);
+            var jobNotDeleted = Sql.Format("{!dad}", true, DatabaseTableName);
+            var itemNotDeleted = Sql.Format("{!dad}", true, TJobItem.DatabaseTableName);
+            var allocationNotDeleted = Sql.Format("{!dad}", true, TProductAllocation.DatabaseTableName);
 
             SQL = "select Job.* FROM (Job INNER JOIN JobItem ON Job.ID = JobItem.JobID) INNER JOIN ProductAllocation";
             SQL += " ON (ProductAllocation.ID = JobItem.ProductAllocationID) WHERE ProductAllocation.ProductID = {0} ";
-            SQL = Sql.Format(SQL, true, DatabaseTableName, productID) + " " + jobTableName + " " + itemTableName + " " + productTableName;
+            SQL = Sql.Format(SQL, true, DatabaseTableName, productID) + " " + jobNotDeleted + " " + itemNotDeleted + " " + allocationNotDeleted;
             return GetListSQL(SQL);
         }
 

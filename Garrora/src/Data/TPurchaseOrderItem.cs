@@ -1438,7 +1438,7 @@ namespace Garrora.Data
         /// <param name="endPODate"></param>
         public static List<TPurchaseOrderItem> GetListWaitingForDelivery(DateTime? startPODate = null, DateTime? endPODate = null)
         {
-            string dateFilter, sql;
+            string orderNotDeleted, sql;
 
             if (startPODate.HasValue)
             {
@@ -1454,21 +1454,21 @@ namespace Garrora.Data
 
                 // Both the order and its line must pass the {!dad} filter, so lines on removed
                 // orders are left out even when the line itself is still live.
-                dateFilter = Sql.Format("{!dad}", true, TPurchaseOrder.DatabaseTableName);
+                orderNotDeleted = Sql.Format("{!dad}", true, TPurchaseOrder.DatabaseTableName);
                 string notDeleted = Sql.Format("{!dad}", true, DatabaseTableName);
 
                 // Lines count as awaiting delivery when received < ordered, or when nothing has
                 // been recorded as received and the quantity is positive. With only an end date,
                 // the end date is ignored and all dates are returned.
-                sql = Sql.Format("select * from {0} INNER JOIN {1} ON {1}.[ID]={0}.[PurchaseOrderID] where (" + podateFilter + ") AND (([QuantityReceived] < [Quantity]) OR ([QuantityReceived] IS NULL AND ([Quantity] > 0))) " + dateFilter + " " + notDeleted,
+                sql = Sql.Format("select * from {0} INNER JOIN {1} ON {1}.[ID]={0}.[PurchaseOrderID] where (" + podateFilter + ") AND (([QuantityReceived] < [Quantity]) OR ([QuantityReceived] IS NULL AND ([Quantity] > 0))) " + orderNotDeleted + " " + notDeleted,
                     true, TConst.ObjectMetadata[typeof(TPurchaseOrder)].DatabaseTable, DatabaseTableName, TConst.ObjectMetadata[typeof(TPurchaseOrder)].DatabaseTable);
             }
             else
             {
-                dateFilter = Sql.Format("{!dad}", true, TPurchaseOrder.DatabaseTableName);
+                orderNotDeleted = Sql.Format("{!dad}", true, TPurchaseOrder.DatabaseTableName);
                 string notDeleted = Sql.Format("{!dad}", true, DatabaseTableName);
 
-                sql = Sql.Format("select * from {0} INNER JOIN {1} ON {1}.[ID]={0}.[PurchaseOrderID] where (([QuantityReceived] < [Quantity]) OR ([QuantityReceived] IS NULL AND ([Quantity] > 0))) " + dateFilter + " " + notDeleted, 
+                sql = Sql.Format("select * from {0} INNER JOIN {1} ON {1}.[ID]={0}.[PurchaseOrderID] where (([QuantityReceived] < [Quantity]) OR ([QuantityReceived] IS NULL AND ([Quantity] > 0))) " + orderNotDeleted + " " + notDeleted, 
                     true, TConst.ObjectMetadata[typeof(TPurchaseOrder)].DatabaseTable, DatabaseTableName, TConst.ObjectMetadata[typeof(TPurchaseOrder)].DatabaseTable);
             }
 
@@ -1483,10 +1483,10 @@ namespace Garrora.Data
         /// <returns></returns>
         public static List<TPurchaseOrderItem> GetListWaitingForDeliveryForProductID(int productID)
         {
-            string dateFilter = Sql.Format("{!dad}", true, TPurchaseOrder.DatabaseTableName);
+            string orderNotDeleted = Sql.Format("{!dad}", true, TPurchaseOrder.DatabaseTableName);
             string notDeleted = Sql.Format("{!dad}", true, DatabaseTableName);
 
-            string sql = Sql.Format("select * from {0} INNER JOIN {1} ON {1}.[ID]={0}.[PurchaseOrderID] where {0}.[ProductID]={2} AND (([QuantityReceived] < [Quantity]) OR ([QuantityReceived] IS NULL AND ([Quantity] > 0))) " + dateFilter + " " + notDeleted,
+            string sql = Sql.Format("select * from {0} INNER JOIN {1} ON {1}.[ID]={0}.[PurchaseOrderID] where {0}.[ProductID]={2} AND (([QuantityReceived] < [Quantity]) OR ([QuantityReceived] IS NULL AND ([Quantity] > 0))) " + orderNotDeleted + " " + notDeleted,
                 true, TConst.ObjectMetadata[typeof(TPurchaseOrder)].DatabaseTable, DatabaseTableName, TConst.ObjectMetadata[typeof(TPurchaseOrder)].DatabaseTable, productID);
 
             return GetList(null, sql);
