@@ -257,13 +257,13 @@ namespace Garrora.Data {
       if (_CompressedData != null) {
         using (var mStream = new MemoryStream(_CompressedData)) {
           using (var zStream = new DeflateStream(mStream, CompressionMode.Decompress)) {
-            int qbl;
-            var lala = new List<byte>();
+            int nextByte;
+            var scriptBytes = new List<byte>();
             try {
-              while ((qbl = zStream.ReadByte()) != -1) {
-                lala.Add((byte)qbl);
+              while ((nextByte = zStream.ReadByte()) != -1) {
+                scriptBytes.Add((byte)nextByte);
               }
-              _TemplateScript = System.Text.Encoding.ASCII.GetString(lala.ToArray());
+              _TemplateScript = System.Text.Encoding.ASCII.GetString(scriptBytes.ToArray());
             } catch (Exception) { } finally {
               zStream.Flush();
               zStream.Close();

@@ -1050,9 +1050,9 @@ namespace Garrora.Data
         {
             List<TSuperBase> returnObjects = new List<TSuperBase>();
 
-            List<TPurchaseCreditItem> foos = GetList(null, SQL);
+            List<TPurchaseCreditItem> itemList = GetList(null, SQL);
 
-            foreach (TPurchaseCreditItem objectLoaded in foos)
+            foreach (TPurchaseCreditItem objectLoaded in itemList)
                 returnObjects.Add(objectLoaded);
 
             return returnObjects;

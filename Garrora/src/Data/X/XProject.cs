@@ -1887,8 +1887,8 @@ namespace Garrora.Data.X
             List<String> temp2 = new List<string>(requiredProperties);
             temp2.AddRange(temp);
 
-            XProject fish = new XProject();
-            return fish.GetList<XProject>(temp2, group.Items.Count == 0 ? null : group, "");
+            XProject project = new XProject();
+            return project.GetList<XProject>(temp2, group.Items.Count == 0 ? null : group, "");
         }
 
         public static List<XProject> BuildList(bool delaySlowCostCalculations, List<String> requiredProperties, Garrora.Search.TSearchCriteriaGroup searchGroup)
