@@ -2845,7 +2845,7 @@ namespace Garrora.Data
                     // looks the linker up again on every read.
                     if (SLALinker != null)
                     {
-                        _ServiceLevelAggreement = (TServiceLevelAgreement)new TServiceLevelAgreement(SLALinker.SLAID, TBase.eReadOptions.Archived);
+                        _ServiceLevelAggreement = new TServiceLevelAgreement(SLALinker.SLAID, TBase.eReadOptions.Archived);
                         ServiceLevelAgreement_CACHED = true;
                     }
                     else

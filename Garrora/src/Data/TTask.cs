@@ -298,7 +298,7 @@ namespace Garrora.Data
 					this.afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
 				else if (this._OnDescriptionSetFailed != null)
-					this._OnDescriptionSetFailed((TTask)this, new EventArgs());
+					this._OnDescriptionSetFailed(this, new EventArgs());
 				// The plain-text cache is cleared even when the change check rejects the value, so
 				// the next read always re-derives it from whatever Description now holds.
 				this.Description_PlainText_CACHED = false;
