@@ -621,8 +621,7 @@ namespace Garrora.Data {
                                 // column. For persons the raw column would not be the displayed
                                 // name.
                                 if (PreloadedField == "_PRELOAD_COMPANYNAME") {
-                                    string xxx = item._PreloadedCompanyName;
-                                    item.PreLoadedDataValues.Add(PreloadedField, xxx);
+                                    item.PreLoadedDataValues.Add(PreloadedField, item._PreloadedCompanyName);
                                 }
                                 else {
                                     item.PreLoadedDataValues.Add(PreloadedField, o.dataReader[PreloadedField].ToString());
