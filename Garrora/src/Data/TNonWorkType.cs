@@ -201,16 +201,16 @@ namespace Garrora.Data
         {
             if (currentItems.Find(o => o.Description==description) == null)
             {
-                TNonWorkType NewDep = new TNonWorkType();
+                TNonWorkType newItem = new TNonWorkType();
                 // Add must come before the properties are set and before Update, so the object is
                 // saved as a new row.
-                NewDep.Add();
+                newItem.Add();
 
-                NewDep.Description = description;
-                NewDep.Colour = colour;
-                NewDep.Update();
+                newItem.Description = description;
+                newItem.Colour = colour;
+                newItem.Update();
 
-                currentItems.Add(NewDep);
+                currentItems.Add(newItem);
             }
         }
 

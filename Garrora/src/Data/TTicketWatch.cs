@@ -100,7 +100,7 @@ namespace Garrora.Data
         /// </summary>
         public static List<TTicketWatch> GetList(string sqlText)
         {
-            TTicketWatch newTR;
+            TTicketWatch newWatch;
 
             List<TTicketWatch> retVal = new List<TTicketWatch>();
 
@@ -120,10 +120,10 @@ namespace Garrora.Data
                 {
                     i++;
 
-                    newTR = new TTicketWatch();
-                    newTR.LoadData(dbCont.dataReader, false);
+                    newWatch = new TTicketWatch();
+                    newWatch.LoadData(dbCont.dataReader, false);
 
-                    retVal.Add(newTR);
+                    retVal.Add(newWatch);
 
                     if (0 <= numToFetch && i >= numToFetch) break;
                 }
