@@ -258,10 +258,10 @@ namespace Garrora.Data
         {
             // The true argument builds the {!dad} filter for one named table. This is needed
             // because both tables in the join have their own filter.
-            string Dodgy = Sql.Format("{!dad}", true, DatabaseTableName);
-            string DodgyCo = Sql.Format("{!dad}", true, TCompany.DatabaseTableName);
-            // The inner join drops rows whose customer is missing or filtered out by DodgyCo.
-            return GetList(Sql.Format("select {0}.* from {0} INNER JOIN [Company] ON ([Company].ID = {0}.[CustomerID]) where [ProductCategoryID]={1} " + Dodgy + " " + DodgyCo, DatabaseTableName, categoryID));
+            string priceNotDeleted = Sql.Format("{!dad}", true, DatabaseTableName);
+            string companyNotDeleted = Sql.Format("{!dad}", true, TCompany.DatabaseTableName);
+            // The inner join drops rows whose customer is missing or filtered out by companyNotDeleted.
+            return GetList(Sql.Format("select {0}.* from {0} INNER JOIN [Company] ON ([Company].ID = {0}.[CustomerID]) where [ProductCategoryID]={1} " + priceNotDeleted + " " + companyNotDeleted, DatabaseTableName, categoryID));
         }
 
         public static System.Collections.Generic.List<TProductPricesCustomerCategory> GetListByCategoryIDCustomerID(int categoryID, int customerID)
@@ -272,11 +272,11 @@ namespace Garrora.Data
         public static System.Collections.Generic.List<TProductPricesCustomerCategory> GetList(int customerID)
         {
             {
-                string Dodgy = Sql.Format("{!dad}", true, DatabaseTableName);
-                string DodgyCat = Sql.Format("{!dad}", true, TProductCategory.DatabaseTableName);
+                string priceNotDeleted = Sql.Format("{!dad}", true, DatabaseTableName);
+                string categoryNotDeleted = Sql.Format("{!dad}", true, TProductCategory.DatabaseTableName);
                 // The inner join to ProductCategory drops markups whose category is missing or
                 // filtered out.
-                return GetList(Sql.Format("select {0}.* from {0} INNER JOIN [ProductCategory] ON ([ProductCategory].ID = {0}.[ProductCategoryID]) where [CustomerID]={1} " + Dodgy + " " + DodgyCat, DatabaseTableName, customerID));
+                return GetList(Sql.Format("select {0}.* from {0} INNER JOIN [ProductCategory] ON ([ProductCategory].ID = {0}.[ProductCategoryID]) where [CustomerID]={1} " + priceNotDeleted + " " + categoryNotDeleted, DatabaseTableName, customerID));
             }
         }
 

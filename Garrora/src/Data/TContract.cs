@@ -2899,9 +2899,9 @@ namespace Garrora.Data
 
         public static bool UserAllowedVIP()
         {
-            List<int> foo = new List<int>() { 1, 2, 533, 535 };
-            List<int> bar = new List<int>() { 164 };
-            return foo.Contains(TContext.Current.UserInfo.User.Group.ID) || bar.Contains(TContext.Current.UserInfo.UserID);
+            List<int> allowedGroupIDs = new List<int>() { 1, 2, 533, 535 };
+            List<int> allowedUserIDs = new List<int>() { 164 };
+            return allowedGroupIDs.Contains(TContext.Current.UserInfo.User.Group.ID) || allowedUserIDs.Contains(TContext.Current.UserInfo.UserID);
         }
     }
 }
