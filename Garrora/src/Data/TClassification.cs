@@ -33,7 +33,7 @@ namespace Garrora.Data {
         public TClassification(int ItemID, eReadOptions opt)
             : base(ItemID, opt) {
             UseLockingForThisObject = false;
-            _keepHistory = false; //#818 - Stop logging classifications work histories
+            _keepHistory = false; //Stop logging classifications work histories
             if (ItemID > 0) { ReadDatabase(); }
         }
 

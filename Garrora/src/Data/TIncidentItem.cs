@@ -91,12 +91,12 @@ namespace Garrora.Data {
         private decimal _ProductsInterestedInValue;
         private bool _ProductsInterestedInValue_NOTSETYET;
         private int _IncidentClosedByUserID;
-        //#4473 Cached db value for output in the system manager through email
+        //Cached db value for output in the system manager through email
         private List<TDocument> _DocumentsNoDataIncludingDeleted;
         [GarroraCacheFlag]
         public bool Documents_No_Data_CACHED;
         private string _SalesProcessStatusLastCompleteStored;
-        //#3652 Using sql to show Sales Process Status rather then call heavy object reads
+        //Using sql to show Sales Process Status rather then call heavy object reads
         private string _SalesProcessStatusStored;
         private int _SalesProcessPercentCompleteStored;
         private DateTime? _SaleProcessStageDurationStored;
@@ -111,7 +111,7 @@ namespace Garrora.Data {
         private List<TDocument> _DocumentsIncludingDeleted;
         private Garrora.Incidents.TIncidentActivity _IncidentActivity;
         [GarroraCacheFlag]
-        //#2809 - cache the flag instead of the attribute.
+        //cache the flag instead of the attribute.
         public bool QuoteItems_CACHED;
         public bool ApplicableSLA_CACHED = false;
         private int _StatusClassificationID;
@@ -332,7 +332,6 @@ namespace Garrora.Data {
 
 
         /// <summary>
-        /// Update Name: #2809
         /// Update Discription: Need an easy, consistent way to monitor the [IncidentItem].[ProductsInterestedInValue] property.
         /// </summary>
         public void UpdateDBProductsInterestedValue() {
@@ -368,7 +367,6 @@ namespace Garrora.Data {
         }
 
         /// <summary>
-        /// Update Name: #2809
         /// Update Discription: Need an easy, consistent way to monitor the [IncidentItem].[ProductsInterestedInValue] property.
         /// </summary>
         public decimal? ProductsInterestedInValueFromDB {
@@ -383,7 +381,6 @@ namespace Garrora.Data {
             }
         }
         /// <summary>
-        /// Update Name: #3019
         /// Update Discription: Need a way to get the most relavent Enquiry Value
         /// </summary>
         public decimal? EffectiveValue {
@@ -405,7 +402,7 @@ namespace Garrora.Data {
         public decimal? GetEffectiveValue() {
 
             decimal? enquiryValue = null;
-            //#3019 We are using [IncidentItem].[ProductsInterestedInValue] to calculate Enquiry Value "Sales Value" rather then 
+            //We are using [IncidentItem].[ProductsInterestedInValue] to calculate Enquiry Value "Sales Value" rather then 
             //       actual quotes. A co-channel isn't alway a quote, or in a client sales system.
             if (valuationMethod == eEnquiryValuationMethod.ProductsInterestedIn.ToString()) {
 
@@ -426,7 +423,6 @@ namespace Garrora.Data {
             return enquiryValue;
         }
         /// <summary>
-        /// Update Name: #3019
         /// Update Discription: Need a more effecient was to calculate Enquiry Value "Sales Value"
         ///                     rather then [IncidentItem].[ProductsInterestedInValue] which is a calculation for every save. 
         /// </summary>
@@ -476,7 +472,6 @@ namespace Garrora.Data {
         }
 
         /// <summary>
-        /// Update Name: #3652
         /// Update Discription: Pull as much processing as possible to sql rather then load all Sales data. 
         /// WARNING: THIS IS THE BASE INTEGER VALUE I.E. "0" OR "100". FOR DISPLAY USE [SalesProcessPercentCompleteStored_ForReports].
         /// </summary>
@@ -1459,7 +1454,6 @@ namespace Garrora.Data {
             }
         }
         /// <summary>
-        /// Update Name: #2703
         /// Update Discription: Incident Commication. i.e. outbound call
         /// </summary>
         public int IncidentCommunicationTypeID {
@@ -2099,7 +2093,7 @@ namespace Garrora.Data {
             }
         }
         #region SalesProcess
-        public int SalesProcessStatusItemOrder {              //#3652 Using sql to show Sales Process Status rather then call heavy object reads
+        public int SalesProcessStatusItemOrder {              //Using sql to show Sales Process Status rather then call heavy object reads
             get {
                 return ((SalesProcessStatus == null) ? 0 : SalesProcessStatus.Order);
             }
@@ -2320,7 +2314,7 @@ namespace Garrora.Data {
             }
         }
 
-        //#2811 used to poke that this Object is acting as a header search item in the lists
+        //used to poke that this Object is acting as a header search item in the lists
         public bool GroupedView {
             get {
                 return false;
@@ -2386,7 +2380,6 @@ namespace Garrora.Data {
         }
 
         /// <summary>
-        /// Update Name: #2805 #3652 Refactored
         /// Update Discription: Need to get the product value for each enquiry linked to a given contact.    
         /// LEAVE THIS PATH. REFACTORED PROCESS SUMMARIES INTENTED FOR FUTURE SQL-BASED SYSTEM. LEFT FOR SOME TIME AND DEPRECATED WHEN NO LONGER USED.
         /// </summary>
@@ -2515,7 +2508,6 @@ namespace Garrora.Data {
         }
 
         /// <summary>
-        /// Update Name: #3011
         /// Update Discription: Need a way to get a list unassigned sales enquiries.
         /// </summary>
         public static List<TIncidentItem> GetListForGarroraUser_Unassigned(eIncidentType IncidentType, Nullable<int> statusClassificcationID) {
@@ -2577,7 +2569,6 @@ namespace Garrora.Data {
             return lst;
         }
         /// <summary>
-        /// Update Name: #2799
         /// Update Discription: Need to get an incident list linked to a company for the search bar, and for database efficency.
         /// </summary>
         public static List<TIncidentItem> GetListForGarroraUser(eIncidentType incidentType,
@@ -2630,7 +2621,6 @@ namespace Garrora.Data {
             return lst;
         }
         /// <summary>
-        /// Update Name: #2102
         /// Update Discription: Need a query to test if there is an enquiry that is open and active,Add product value of these.
         /// </summary>
         public static List<TIncidentItem> GetList(eIncidentType incidentType, int companyID, bool Open) {
@@ -2793,7 +2783,6 @@ namespace Garrora.Data {
         }
         #endregion List Methods
         /// <summary>
-        /// Update Name: #2805
         /// Update Discription: Need to get the product value for each enquiry linked to a given contact.    
         /// </summary>
         public static List<TIncidentItem> GetList(eSalesType salesType, int contactID, DateTime? Start = null, DateTime? End = null) {
@@ -2801,7 +2790,7 @@ namespace Garrora.Data {
             string dbTables = Sql.Format("{!dad}", true, DatabaseTableName);
             string quoteDbTables = Sql.Format("{!dad}", true, TQuote.DatabaseTableName);
             if (salesType == eSalesType.Active) {
-                //#2805 Using the [valuationMethod] setting to pick options, we do not evaulate each enquiry item in productsIntrestedIn or unlinked company quote list to do so. Use [IncidentItem].[ProductsInterestedInValue] to calulate
+                //Using the [valuationMethod] setting to pick options, we do not evaulate each enquiry item in productsIntrestedIn or unlinked company quote list to do so. Use [IncidentItem].[ProductsInterestedInValue] to calulate
                 if (Settings.Incidents.EnquiryValueMethod == eEnquiryValuationMethod.ProductsInterestedIn.ToString()) {
                     sqlMain = @"select IncidentItem.*, [Company].[CompanyName], Contact.FirstName, Contact.Surname  from (((IncidentItem " +
                         " inner join Incident on Incident.ID = [IncidentItem].[IncidentID]) " +
@@ -3107,7 +3096,7 @@ namespace Garrora.Data {
                     }
                     _SalesProcess.Update();
 
-                    //#3652 Using sql to show Sales Process Status rather then call heavy object reads
+                    //Using sql to show Sales Process Status rather then call heavy object reads
                     if (this.SalesProcessStatus != null) {
                         this._SalesProcessStatusStored = this.SalesProcessStatus.Description;
                     }
@@ -3209,7 +3198,7 @@ namespace Garrora.Data {
                     data.Add(new columnInfo("IsTemplate", IsTemplate));
                     data.Add(new columnInfo("TemplateDescription", TemplateDescription));
                     data.Add(new columnInfo("TechFaultCode", TechFaultCodeID));
-                    //#3652 Using sql to show Sales Process Status rather then call heavy object reads
+                    //Using sql to show Sales Process Status rather then call heavy object reads
                     data.Add(new columnInfo("SalesProcessStatusStored", this._SalesProcessStatusStored));
                     data.Add(new columnInfo("SalesProcessCompleteStored", this._SalesProcessPercentCompleteStored));
                     data.Add(new columnInfo("SalesProcessDurationStored", this._SaleProcessStageDurationStored));
@@ -3412,7 +3401,7 @@ namespace Garrora.Data {
                 _TemplateDescription = AssignValue(_TemplateDescription, dr["TemplateDescription"]);
                 _IsTemplate = AssignValue(_IsTemplate, dr["IsTemplate"]);
                 _TechFaultCode = AssignValue(_TechFaultCode, dr["TechFaultCode"]);
-                //#3652 Using sql to show Sales Process Status rather then call heavy object reads
+                //Using sql to show Sales Process Status rather then call heavy object reads
                 _SalesProcessPercentCompleteStored = AssignValue(_SalesProcessPercentCompleteStored, dr["SalesProcessCompleteStored"]);
                 _SalesProcessStatusStored = AssignValue(_SalesProcessStatusStored, dr["SalesProcessStatusStored"]);
                 _SaleProcessStageDurationStored = AssignValue(_SaleProcessStageDurationStored, dr["SalesProcessDurationStored"]);
