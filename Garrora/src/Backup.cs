@@ -449,7 +449,7 @@ namespace Garrora
 					this._onStatus(Backup.eCurrentAction.UpdatingLocalInfo);
 					// A single LocalOnly job record is reused and updated on each local backup. A
 					// new one is created only when none exists.
-					int id = (int)(TClientBackupJob.GetMostRecentID(TClientBackupJob.eBackupType.LocalOnly) ?? 0);
+					int id = TClientBackupJob.GetMostRecentID(TClientBackupJob.eBackupType.LocalOnly) ?? 0;
 					TClientBackupJob bj;
 					if (id == 0)
 					{

@@ -2258,7 +2258,7 @@ namespace Garrora
             string biggestTablesHolder = Utils.BiggestTableInfo(TConst.SQLDatabaseSizeWarning.BiggestTablesDisplay, true);
             string biggestDocsHolder = Utils.BiggestDocumentsInfo(TConst.SQLDatabaseSizeWarning.BiggestDocumentsDisplay, false, true);
             // Divides the size limit by 1024 twice: 10485760 gives 10, which is shown with "GB".
-            int sqlSpace = ((int)Sql.MaxSizeForExpressVersion() / 1024) / 1024;
+            int sqlSpace = (Sql.MaxSizeForExpressVersion() / 1024) / 1024;
 
             // Construct the subject
 

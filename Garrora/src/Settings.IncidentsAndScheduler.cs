@@ -320,7 +320,7 @@ namespace Garrora
                 get
                 {
                     // The default of -1 is returned while no splitter position has been saved.
-                    return TUserSetting.Read("INCIDENTS", "TECT_INCIDENT_SPLITTER_LOCATION", (int)-1, 0);
+                    return TUserSetting.Read("INCIDENTS", "TECT_INCIDENT_SPLITTER_LOCATION", -1, 0);
                 }
                 set
                 {
@@ -647,7 +647,7 @@ namespace Garrora
                 {
                     // The holiday start defaults to day 1 and, in the next setting, the month name
                     // "January". The two are stored as separate values.
-                    return TUserSetting.Read("SCHEDULER", "DEF_HOLIDAY_START_DAY", (int)1, 0);
+                    return TUserSetting.Read("SCHEDULER", "DEF_HOLIDAY_START_DAY", 1, 0);
                 }
                 set
                 {
@@ -854,7 +854,7 @@ namespace Garrora
                 get
                 {
                     // The default of -1 is returned while no department has been chosen.
-                    return TUserSetting.Read("SCHEDULER", "DEFAULT_DEPARTMENT", (int)-1, 0);
+                    return TUserSetting.Read("SCHEDULER", "DEFAULT_DEPARTMENT", -1, 0);
                 }
                 set
                 {
@@ -870,7 +870,7 @@ namespace Garrora
                 get
                 {
                     // The default of -1 is returned while no location has been chosen.
-                    return TUserSetting.Read("SCHEDULER", "WEATHER_LOCATION", (int)-1, 0);
+                    return TUserSetting.Read("SCHEDULER", "WEATHER_LOCATION", -1, 0);
                 }
                 set
                 {
@@ -1098,7 +1098,7 @@ namespace Garrora
                 {
                     // The default is 60. It is returned as a plain int, with no range enforced
                     // here, so a stored zero or negative value comes back unchanged.
-                    return TGlobalSetting.Read("SCHEDULER", "WORK_DAY_INTERVAL", (int)60);
+                    return TGlobalSetting.Read("SCHEDULER", "WORK_DAY_INTERVAL", 60);
                 }
                 set
                 {

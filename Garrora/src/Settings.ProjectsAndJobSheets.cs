@@ -158,7 +158,7 @@ namespace Garrora
                 {
                     // The Read overload returns a value that is cast to int here, so the stored
                     // number must fit in an int.
-                    return (int)TUserSetting.Read("PROJECT", "MaterialSupplierColumnVisibleIndex", (int)100, 0);
+                    return TUserSetting.Read("PROJECT", "MaterialSupplierColumnVisibleIndex", 100, 0);
                 }
                 set
                 {
@@ -184,7 +184,7 @@ namespace Garrora
                 {
                     // This follows the same pattern as the supplier column index, with its own key
                     // and a default of 100.
-                    return (int)TUserSetting.Read("PROJECT", "MaterialJobNoColumnVisibleIndex", (int)100, 0);
+                    return TUserSetting.Read("PROJECT", "MaterialJobNoColumnVisibleIndex", 100, 0);
                 }
                 set
                 {

@@ -1835,7 +1835,7 @@ select
                 foreach (PropertyInfo pi in objectType.GetType().GetProperties())
                 {
 
-                    Object[] CustomAttributes = (System.Object[])pi.GetCustomAttributes(true);
+                    Object[] CustomAttributes = pi.GetCustomAttributes(true);
 
                     for (int k = 0; k < CustomAttributes.Length; k++)
                     {

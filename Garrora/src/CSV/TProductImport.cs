@@ -603,7 +603,7 @@ namespace Garrora.CSV
                         {
                             if(productLocationIDToUse > 0)
                             {
-                                TBatchLocationLink.CreateBatch((int)item.ID, productLocationIDToUse.Value, item.ImportStockLevel, "CSV Import", DateTime.Now, "");
+                                TBatchLocationLink.CreateBatch(item.ID, productLocationIDToUse.Value, item.ImportStockLevel, "CSV Import", DateTime.Now, "");
                             }                            
                         }                        
                     }

@@ -249,7 +249,7 @@ namespace Garrora.Containers
             DateTime ed = mondayDate.Date.AddDays(8).AddHours(23).AddMinutes(59);
 
             // Only items belonging to this engineer are kept. Items with no contact are dropped.
-            foreach (TimeSheetItemContainer item in ((List<TimeSheetItemContainer>)TimeSheetItemContainer.GetList(sd, ed.AddSeconds(59))).FindAll(o => (o.Contact != null && o.Contact.ID == engineerID)))
+            foreach (TimeSheetItemContainer item in TimeSheetItemContainer.GetList(sd, ed.AddSeconds(59)).FindAll(o => (o.Contact != null && o.Contact.ID == engineerID)))
             {
                 if (item.BaseObject is TJobItem)
                 {

@@ -167,8 +167,8 @@ namespace Garrora.Dev
 			Random random = new Random();
 			v.Add();
 			v.Registration= RandomRegistration();
-			v.MOTDue = System.DateTime.Now.AddDays((int)random.Next(360));
-			v.ServiceDue = System.DateTime.Now.AddDays((int)random.Next(360));
+			v.MOTDue = System.DateTime.Now.AddDays(random.Next(360));
+			v.ServiceDue = System.DateTime.Now.AddDays(random.Next(360));
 			v.IsDemo=true;
 			v.Update();
 			return v.ID;

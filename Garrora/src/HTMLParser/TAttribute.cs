@@ -95,7 +95,7 @@ namespace Garrora.HTMLParser
 			TAttributeList copy = new TAttributeList();
 			for(int i = 0; i < this._attList.Count; i++)
 			{
-				copy._attList.Add(((TAttribute) this[i]).Clone());
+				copy._attList.Add(this[i].Clone());
 			}
 			return copy;
 		}

@@ -19,7 +19,7 @@ namespace Garrora.HubSpot
             // GetResponse throws WebException for error status codes, so any failed reply surfaces
             // as an exception here rather than as a null result.
             HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
-            string result = ((string)null);
+            string result = null;
 
             using (StreamReader reader = new StreamReader(response.GetResponseStream()))
             {

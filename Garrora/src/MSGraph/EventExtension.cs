@@ -132,7 +132,7 @@ namespace Garrora.MSGraph
             //If the garrora extension does not exist, add it with the additional data
             if (!validExtensionExisted)
             {
-                ((IEventExtensionsCollectionPage)ev.Extensions).Add(new OpenTypeExtension()
+                ev.Extensions.Add(new OpenTypeExtension()
                 {
                     ExtensionName = extensionName,
                     //https://github.com/microsoftgraph/msgraph-sdk-dotnet-core/issues/230

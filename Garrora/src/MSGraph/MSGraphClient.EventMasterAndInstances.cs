@@ -412,7 +412,7 @@ namespace Garrora.MSGraph
                         // Graph may leave ExtensionName null, in which case the name is taken from
                         // the Id with the OutlookServices prefix removed. Missing extensions are
                         // added; existing ones are updated by name.
-                        if (extensionsFromGraph.Find(x => ((string)x.ExtensionName ?? x.Id.Replace("Microsoft.OutlookServices.OpenTypeExtension.", "")) == ((OpenTypeExtension)extension).ExtensionName) == null)
+                        if (extensionsFromGraph.Find(x => (x.ExtensionName ?? x.Id.Replace("Microsoft.OutlookServices.OpenTypeExtension.", "")) == ((OpenTypeExtension)extension).ExtensionName) == null)
                         {
                             if (calendarID == "default")
                                 await Graph.Me.Calendar.Events[master.Id].Extensions.Request().WithAccount(account, IsAccountShared(account)).WithScopes(CalendarScopes).WithAuthType(MSGraphAuthProvider.AuthType.SingleAccountSilentOnly).AddAsync(extension);

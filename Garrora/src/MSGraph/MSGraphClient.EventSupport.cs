@@ -45,8 +45,8 @@ namespace Garrora.MSGraph
         private TimeSpan GetSpanOfEventUploadInstances(MSGraphEventUpload eventUpload)
         {
             // find range of instances
-            DateTimeOffset? latestInstance = eventUpload.Deletions.Union(eventUpload.Exceptions).Max(x => (DateTimeOffset?)x.OriginalStart);
-            DateTimeOffset? earliestInstance = eventUpload.Deletions.Union(eventUpload.Exceptions).Min(x => (DateTimeOffset?)x.OriginalStart);
+            DateTimeOffset? latestInstance = eventUpload.Deletions.Union(eventUpload.Exceptions).Max(x => x.OriginalStart);
+            DateTimeOffset? earliestInstance = eventUpload.Deletions.Union(eventUpload.Exceptions).Min(x => x.OriginalStart);
             TimeSpan span = new TimeSpan();
             if (latestInstance.HasValue && earliestInstance.HasValue)
             {
@@ -88,7 +88,7 @@ namespace Garrora.MSGraph
             // An instance with no OriginalStart falls back to the requested start, so it always
             // counts as a match; the query window is a single instant, so normally at most one
             // instance comes back.
-            List<Microsoft.Graph.Event> PotentialInstances = instances.FindAll(x=>(DateTimeOffset)MSGraphHelper.DateTimeOffsetToGMT((DateTimeOffset)(x.OriginalStart ?? originalStartDate)) == originalStartDate);
+            List<Microsoft.Graph.Event> PotentialInstances = instances.FindAll(x=>(DateTimeOffset)MSGraphHelper.DateTimeOffsetToGMT(x.OriginalStart ?? originalStartDate) == originalStartDate);
 
             // Several matches cannot be told apart, and returning one of them could edit the wrong
             // occurrence, so the ambiguity is raised instead.

@@ -304,7 +304,7 @@ namespace Garrora.MSGraph
                                 {
                                     _audit.LogOnly("New event ID " + uploaded.Last().Master.Id);
                                     List<Microsoft.Graph.Event> allNonGarroraMatchingUploadTable = allUploads.FindAll(x => x.GetGarroraID() == null && eventUpload.Master.GetGarroraTable() == x.GetGarroraTable());
-                                    _audit.LogOnly($"\"{allNonGarroraMatchingUploadTable.Count} matching non-Garrora events. IDs and last modified dates:\n" + string.Join("\n", allNonGarroraMatchingUploadTable.Select(x => $"{x.Id} : " + (x.LastModifiedDateTime.HasValue ? x.LastModifiedDateTime.Value.UtcDateTime.ToString(_graphDateTimeFormat) : (string)null))) + "\"");
+                                    _audit.LogOnly($"\"{allNonGarroraMatchingUploadTable.Count} matching non-Garrora events. IDs and last modified dates:\n" + string.Join("\n", allNonGarroraMatchingUploadTable.Select(x => $"{x.Id} : " + (x.LastModifiedDateTime.HasValue ? x.LastModifiedDateTime.Value.UtcDateTime.ToString(_graphDateTimeFormat) : null))) + "\"");
                                 }
                             }
                             if (matches.Count == 1)
@@ -313,7 +313,7 @@ namespace Garrora.MSGraph
                                 {
                                     _audit.LogOnly("Existing event ID " + matches.First().Id);
                                     List<Microsoft.Graph.Event> allNonGarroraMatchingUploadTable = allUploads.FindAll(x => x.GetGarroraID() == null && matches.First().GetGarroraTable() == x.GetGarroraTable());
-                                    _audit.LogOnly($"\"{allNonGarroraMatchingUploadTable.Count} matching non-Garrora events. IDs and last modified dates:\n" + string.Join("\n", allNonGarroraMatchingUploadTable.Select(x => $"{x.Id} : " + (x.LastModifiedDateTime.HasValue ? x.LastModifiedDateTime.Value.UtcDateTime.ToString(_graphDateTimeFormat) : (string)null))) + "\"");
+                                    _audit.LogOnly($"\"{allNonGarroraMatchingUploadTable.Count} matching non-Garrora events. IDs and last modified dates:\n" + string.Join("\n", allNonGarroraMatchingUploadTable.Select(x => $"{x.Id} : " + (x.LastModifiedDateTime.HasValue ? x.LastModifiedDateTime.Value.UtcDateTime.ToString(_graphDateTimeFormat) : null))) + "\"");
                                 }
                                 bool masterDataDeferred = false;
                                 Event existingEvent = matches.First();

@@ -136,11 +136,11 @@ namespace Garrora.MSGraph
             SessionID = Guid.NewGuid().ToString();
 
             // Set up clients
-            _clientApp = (IPublicClientApplication)PublicClientApplicationBuilder.Create(_clientID).WithAuthority($"{_instance}{_tenantID}", true).WithDefaultRedirectUri().Build();
+            _clientApp = PublicClientApplicationBuilder.Create(_clientID).WithAuthority($"{_instance}{_tenantID}", true).WithDefaultRedirectUri().Build();
             // A second client app with the same client ID and authority keeps shared mailbox
             // accounts in their own token cache, so they stay apart from accounts signed in per
             // user.
-            _clientAppShared = (IPublicClientApplication)PublicClientApplicationBuilder.Create(_clientID).WithAuthority($"{_instance}{_tenantID}", true).WithDefaultRedirectUri().Build();
+            _clientAppShared = PublicClientApplicationBuilder.Create(_clientID).WithAuthority($"{_instance}{_tenantID}", true).WithDefaultRedirectUri().Build();
             // The auth provider gets both client apps, so a request can be routed to the shared
             // one when its account is flagged as shared.
             _authProvider = new MSGraphAuthProvider(MSGraphAuthProvider.AuthType.Full, _clientApp, null, MSGraphClient.StandardScopes, _clientAppShared);

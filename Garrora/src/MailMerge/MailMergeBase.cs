@@ -21,7 +21,7 @@ namespace Garrora.MailMerge
         /// fills every unused slot.
         /// </summary>
         public static object MissingValue = System.Reflection.Missing.Value;
-        public static object oFALSE = (object)false;
+        public static object oFALSE = false;
 
         private string _MergeDocument = string.Empty;
         private string _DatasourceFilename = string.Empty;

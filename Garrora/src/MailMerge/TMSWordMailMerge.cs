@@ -48,7 +48,7 @@ namespace Garrora.MailMerge
         public void CreateDocument()
         {
           //open document
-          Object MergeDoc = (object)MergeDocument;
+          Object MergeDoc = MergeDocument;
           // The false second argument turns off conversion confirmation when the template opens.
           _WordDoc = _WordApp.Documents.Open(ref MergeDoc, ref TMailMergeBase.oFALSE, 
                                            ref MissingValue, ref MissingValue, ref MissingValue, ref MissingValue,
@@ -107,7 +107,7 @@ namespace Garrora.MailMerge
 
                         rnge.Select();
 
-                        object ReplaceString = (object)fieldValue;
+                        object ReplaceString = fieldValue;
                         object NewValue = propertyvalue;
                         object ReplaceMode = WdReplace.wdReplaceAll;
                         // Positional Find arguments: FindText comes first and ReplaceWith is

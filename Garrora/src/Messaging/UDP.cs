@@ -121,7 +121,7 @@ namespace Garrora.Messaging
 						// fit, and unused bytes decode as '\0'.
 						byte[] buffer = new byte[256];
 
-						EndPoint ep = (EndPoint)new IPEndPoint(IPv4, _port);
+						EndPoint ep = new IPEndPoint(IPv4, _port);
 						try
 						{
 							soUdp.ReceiveFrom(buffer, ref ep);

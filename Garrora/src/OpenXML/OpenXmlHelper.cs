@@ -330,7 +330,7 @@ namespace Garrora.OpenXML
                     // throws on a repeated Name. CellFormatsDict must already exist when this
                     // method is called on its own.
                     CellFormatsDict.Add( cellFormat.Name, (uint)cellFormat.Index );
-                    ((CellFormat)stylePart.Stylesheet.CellFormats.AppendChild( cellFormat.CellFormat )).AppendChild( cellFormat.Alignment );
+                    stylePart.Stylesheet.CellFormats.AppendChild( cellFormat.CellFormat ).AppendChild( cellFormat.Alignment );
                 }
             }
 

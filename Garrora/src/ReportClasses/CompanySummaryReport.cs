@@ -38,7 +38,7 @@ namespace Garrora.ReportClasses
                 // The classification is taken from the first company only, so every company in the
                 // group is assumed to share it; an empty group gives null.
                 if (FirstObject != null)
-                { if (FirstObject != null) return (((TCompany)FirstObject).ClassificationContainer); }
+                { if (FirstObject != null) return (FirstObject.ClassificationContainer); }
                 return (null);
             }
         }

@@ -40,7 +40,7 @@ namespace Garrora.ReportClasses
             get
             {
                 if (FirstObject != null)
-                { if (FirstObject != null) return (((TCredit)FirstObject).ClassificationContainer); }
+                { if (FirstObject != null) return (FirstObject.ClassificationContainer); }
                 return (null);
             }
         }

@@ -39,7 +39,7 @@ namespace Garrora.ReportClasses
             get
             {
                 if (FirstObject != null)
-                { if (FirstObject != null) return (((TInvoice)FirstObject).ClassificationContainer); }
+                { if (FirstObject != null) return (FirstObject.ClassificationContainer); }
                 return (null);
             }
         }

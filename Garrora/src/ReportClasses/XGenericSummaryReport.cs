@@ -42,7 +42,7 @@ namespace Garrora.ReportClasses
                 // Callers get default(T) on an empty group, which is null when T is a reference
                 // type.
                 if (_Results.Count > 0)
-                    return (T)_Results[0];
+                    return _Results[0];
                 else
                     return default(T);
             }

@@ -130,7 +130,7 @@ namespace Garrora.Scheduler
             List<Controls.Schedule.Core.TAppointment> apps = new List<Controls.Schedule.Core.TAppointment>();
             // The end is extended to 23:59:59 so incidents that start on the last day of the range
             // are included.
-            List<Garrora.Data.TIncidentItem> incidents = Garrora.Data.TIncidentItem.GetList((Garrora.Data.TIncidentItem.eIncidentType)Garrora.Data.TIncidentItem.eIncidentType.Tech, null, "", startDate, endDate.Date.AddHours(23).AddMinutes(59).AddSeconds(59));
+            List<Garrora.Data.TIncidentItem> incidents = Garrora.Data.TIncidentItem.GetList(Garrora.Data.TIncidentItem.eIncidentType.Tech, null, "", startDate, endDate.Date.AddHours(23).AddMinutes(59).AddSeconds(59));
             foreach (Garrora.Data.TIncidentItem incident in incidents)
             {
                 // The cast throws if StartDate is null.
@@ -179,7 +179,7 @@ namespace Garrora.Scheduler
             {
                 // The cast throws if VisitDate is null. When there is no company, the subject is
                 // left as it is.
-                Controls.Schedule.Core.TAppointment app = new Controls.Schedule.Core.TAppointment(defaultFont, (DateTime)incident.VisitDate, incident.VisitDate);
+                Controls.Schedule.Core.TAppointment app = new Controls.Schedule.Core.TAppointment(defaultFont, incident.VisitDate, incident.VisitDate);
                 apps.Add(app);
                 app.AllDay = true;
                 if (incident.Company != null)

@@ -440,7 +440,7 @@ namespace Garrora.Skynet
                                 {
                                     // There is no need to check if they exist in the SkyNet cache, given we only get this far
                                     // if we know the GUID pair didn't exist.
-                                    (SkynetEngineerIDs as List<int>).Sort();
+                                    SkynetEngineerIDs.Sort();
                                     foreach (int i in SkynetEngineerIDs)
                                     {
                                         // The check matches on the "{id|" prefix, so an engineer
@@ -520,7 +520,7 @@ namespace Garrora.Skynet
                                 {
                                     // There is no need to check if they exist in the SkyNet cache, given we only get this far
                                     // if we know the GUID pair didn't exist.
-                                    (SkynetEngineerIDs as List<int>).Sort();
+                                    SkynetEngineerIDs.Sort();
                                     foreach (int i in SkynetEngineerIDs)
                                     {
                                         if (!o.lsSpare1.Any(s => s.StartsWith(string.Format("{{{0}|", i))))
@@ -625,7 +625,7 @@ namespace Garrora.Skynet
                 else
                     Settings.Skynet.CurrentProgress = "0";
             if (ProgressMethod != null)
-                ProgressMethod((Type)t, current, total, (int)direction);
+                ProgressMethod(t, current, total, (int)direction);
         }
 
         public void log(string msg, params object[] p)
@@ -818,7 +818,7 @@ namespace Garrora.Skynet
                             }
                             else
                             {
-                                fileTest += 2 * (o as TCertificateData).CertificateJson.Length;
+                                fileTest += 2 * o.CertificateJson.Length;
                                 transferList.Add(o as T);
                             }
                             index++;

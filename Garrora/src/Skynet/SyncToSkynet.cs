@@ -571,14 +571,14 @@ namespace Garrora.Skynet
 				dictToSendToSkynet = CombineDictionary_RemoveDuplicates(dictToSendToSkynet, eSyncSource.Combined);
 				if (dictToSendToSkynet.Count > 0)
 				{
-					log2((string)string.Format("Uploading {0} Data types to Skynet", dictToSendToSkynet.Keys.Count), "Syncing Data");
+					log2(string.Format("Uploading {0} Data types to Skynet", dictToSendToSkynet.Keys.Count), "Syncing Data");
 
 					sendOkay = SendDataToSkynet(dictToSendToSkynet, false);
 					swLog("UPLOAD: Done");
 				}
 				else
 				{
-					log2((string)string.Format("No data to upload"), "Syncing Data");
+					log2(string.Format("No data to upload"), "Syncing Data");
 				}
 				// syncFinished(true) is called even when there was nothing to upload or the upload
 				// failed.

@@ -38,9 +38,9 @@ namespace Garrora.Utilities
 				if(item != null)
 				{
 					// A link is dropped if either its cost rate or its charge rate is archived.
-					if(item.CostRate != null && (bool)item.CostRate.Archived)
+					if(item.CostRate != null && item.CostRate.Archived)
 						removeMe = true;
-					if(item.ChargeOutRate != null && (bool)item.ChargeOutRate.Archived)
+					if(item.ChargeOutRate != null && item.ChargeOutRate.Archived)
 						removeMe = true;
 				}
 

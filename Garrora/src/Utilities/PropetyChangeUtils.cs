@@ -805,10 +805,10 @@ namespace Garrora.Utilities
                 switch (user.UserType)
                 {
                     case TUser.eUserTypes.Company:
-                        result.Add((IHasContactItems)user.Company);
+                        result.Add(user.Company);
                         break;
                     case TUser.eUserTypes.Contact:
-                        result.Add((IHasContactItems)user.Contact);
+                        result.Add(user.Contact);
                         break;
                 }
             }

@@ -278,7 +278,7 @@ REPLICATION CREATE PUBLICATION - Create the publication
                         // The accepted range runs from the smallest to the largest value defined
                         // in eExportLegacyStatus, so adding an enum member widens it. Only the two
                         // ends are checked, so a gap inside the range would still be accepted.
-                        if (newSetting < (int)Enum.GetValues(typeof(Settings.MSGraph.eExportLegacyStatus)).Cast<int>().Min() || newSetting > (int)Enum.GetValues(typeof(Settings.MSGraph.eExportLegacyStatus)).Cast<int>().Max())
+                        if (newSetting < Enum.GetValues(typeof(Settings.MSGraph.eExportLegacyStatus)).Cast<int>().Min() || newSetting > Enum.GetValues(typeof(Settings.MSGraph.eExportLegacyStatus)).Cast<int>().Max())
                         {
                             OutputMessage = "Invalid number.";
                         }

@@ -732,7 +732,7 @@ namespace Garrora.Utilities
                             // new instance and linker are attached to a fresh copy rather than to
                             // references that were just deleted.
                             KillSLA(full);
-                            ((TBase)(full)).Update();
+                            full.Update();
                             full = new TJob(full.ID, TJob.eReadOptions.Active);
                             full.ServiceLevelAgreementInstance = SLAManager.GetInstance().CreateInstance(sla37, full);
                             // KillSLA deletes the linker row but leaves the reference in place, so
@@ -742,7 +742,7 @@ namespace Garrora.Utilities
                             full.SLALinker.SLAID = sla37.ID;
                             full.SetSomethingChanged();
 
-                            ((TBase)(full)).Update();
+                            full.Update();
 
                             // processedJobs holds the reloaded job objects and is only used for
                             // the final count.
@@ -756,13 +756,13 @@ namespace Garrora.Utilities
                         {
                             m.AppendLine(string.Format("Job {0} {1} changed SLA from {2} '{3}' to 35 '{4}'", full.JobNumber, full.CompanyName, full.ServiceLevelAgreementInstance.ServiceLevelAgreementID, full.ServiceLevelAgreementInstance.ServiceLevelAgreement.Title, sla35.Title));
                             KillSLA(full);
-                            ((TBase)(full)).Update();
+                            full.Update();
                             full = new TJob(full.ID, TJob.eReadOptions.Active);
                             full.ServiceLevelAgreementInstance = SLAManager.GetInstance().CreateInstance(sla35, full);
                             if (full.SLALinker == null) full.SLALinker = new TServiceLevelAgreementLinker();
                             full.SLALinker.SLAID = sla35.ID;
                             full.SetSomethingChanged();
-                            ((TBase)(full)).Update();
+                            full.Update();
 
                             processedJobs.Add(full);
                         }
@@ -774,13 +774,13 @@ namespace Garrora.Utilities
                         {
                             m.AppendLine(string.Format("Job {0} {1} changed SLA from {2} '{3}' to 38 '{4}'", full.JobNumber, full.CompanyName, full.ServiceLevelAgreementInstance.ServiceLevelAgreementID, full.ServiceLevelAgreementInstance.ServiceLevelAgreement.Title, sla38.Title));
                             KillSLA(full);
-                            ((TBase)(full)).Update();
+                            full.Update();
                             full = new TJob(full.ID, TJob.eReadOptions.Active);
                             full.ServiceLevelAgreementInstance = SLAManager.GetInstance().CreateInstance(sla38, full);
                             if (full.SLALinker == null) full.SLALinker = new TServiceLevelAgreementLinker();
                             full.SLALinker.SLAID = sla38.ID;
                             full.SetSomethingChanged();
-                            ((TBase)(full)).Update();
+                            full.Update();
 
                             processedJobs.Add(full);
                         }
@@ -792,13 +792,13 @@ namespace Garrora.Utilities
                         {
                             m.AppendLine(string.Format("Job {0} {1} changed SLA from {2} '{3}' to 36 '{4}'", full.JobNumber, full.CompanyName, full.ServiceLevelAgreementInstance.ServiceLevelAgreementID, full.ServiceLevelAgreementInstance.ServiceLevelAgreement.Title, sla36.Title));
                             KillSLA(full);
-                            ((TBase)(full)).Update();
+                            full.Update();
                             full = new TJob(full.ID, TJob.eReadOptions.Active);
                             full.ServiceLevelAgreementInstance = SLAManager.GetInstance().CreateInstance(sla36, full);
                             if (full.SLALinker == null) full.SLALinker = new TServiceLevelAgreementLinker();
                             full.SLALinker.SLAID = sla36.ID;
                             full.SetSomethingChanged();
-                            ((TBase)(full)).Update();
+                            full.Update();
 
                             processedJobs.Add(full);
                         }

@@ -11,7 +11,7 @@ namespace NorvaRo.Helpers
         /// </summary>
         public static int GetNextServerID()
         {
-            int currentServerIDPool = (int)Settings.Certification.Device.CURRENT_SERVER_ID;
+            int currentServerIDPool = Settings.Certification.Device.CURRENT_SERVER_ID;
             int nextId = currentServerIDPool - 1;
 
             Settings.Certification.Device.CURRENT_SERVER_ID = nextId;

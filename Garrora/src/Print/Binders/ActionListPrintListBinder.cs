@@ -327,11 +327,11 @@ namespace Garrora.Print.Binders
                 if (index >= 0 && index < ActionList.Items.Count)
                 {
                     var item = ActionList.Items[index];
-                    return PrintDataBinder.GetPropertyValue(Printing.PrintEngine.GetProperty(propertyname), (object)item);
+                    return PrintDataBinder.GetPropertyValue(Printing.PrintEngine.GetProperty(propertyname), item);
 
                 }
                 else
-                    return PrintDataBinder.GetPropertyValue(Printing.PrintEngine.GetProperty(propertyname), (object)ActionList);
+                    return PrintDataBinder.GetPropertyValue(Printing.PrintEngine.GetProperty(propertyname), ActionList);
             }
             return null;
         }
@@ -435,7 +435,7 @@ namespace Garrora.Print.Binders
             }
             else
             {
-                return PrintDataBinder.GetPropertyValue(Printing.PrintEngine.GetProperty(propertyname), (object)ActionList);
+                return PrintDataBinder.GetPropertyValue(Printing.PrintEngine.GetProperty(propertyname), ActionList);
             }
             return null;
         }

@@ -98,7 +98,7 @@ namespace Garrora.Print.Binders
 						
 								if (dataValue is byte[])
 								{
-                                    return (byte[])dataValue as byte[];
+                                    return (byte[])dataValue;
 								}
 								return dataValue;
 							}

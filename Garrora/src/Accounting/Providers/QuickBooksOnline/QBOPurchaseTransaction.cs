@@ -513,7 +513,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
             {
                 // The service may return the created entity. A null result still counts as success
                 // here.
-                PurchaseByVendor po2 = ds.Add(po) as PurchaseByVendor;
+                PurchaseByVendor po2 = ds.Add(po);
 
 
 

@@ -380,7 +380,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
             // The cast reaches CustomField on the base entity type. When no slot qualifies, the
             // array is left unset.
             if (customFields.Count > 0)
-                ((IntuitEntity)si).CustomField = customFields.ToArray();
+                si.CustomField = customFields.ToArray();
 
             /**
              * Sales Customer:
@@ -520,7 +520,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
 
             try
             {
-                SalesTransaction si2 = ds.Add(si) as SalesTransaction;
+                SalesTransaction si2 = ds.Add(si);
 
                 postStatus = QBOPostFeedback.eQBOPostStatus.Success;
 
