@@ -45,7 +45,7 @@ namespace Garrora.Interfaces
         /// Markup is shown remotely only for the listed flavour and to users with the
         /// show-material-price privilege.
         /// </summary>
-        [Remote.RemoteFieldListDefinition("Markup", "00.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { (Core.eMinorFlavour)11 }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
+        [Remote.RemoteFieldListDefinition("Markup", "00.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { Core.eMinorFlavour.Customer }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
         decimal Markup { get; set; }
 
         [Remote.RemoteFieldListDefinition("Date", "dd/MM/yyyy", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, false, null, null, false)]
@@ -62,23 +62,23 @@ namespace Garrora.Interfaces
         /// <summary>
         /// Code field shows for the listed flavour only, with no privilege required.
         /// </summary>
-        [Remote.RemoteFieldListDefinition("Code", "", Remote.RemoteFieldListSpecialDataType.NONE, 0, true, true, new Core.eMinorFlavour[] { (Core.eMinorFlavour)11 }, null, false)]
+        [Remote.RemoteFieldListDefinition("Code", "", Remote.RemoteFieldListSpecialDataType.NONE, 0, true, true, new Core.eMinorFlavour[] { Core.eMinorFlavour.Customer }, null, false)]
         new string PartRef { get; set; }
 
-        [Remote.RemoteFieldListDefinition("Price", "#0.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { (Core.eMinorFlavour)11 }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
+        [Remote.RemoteFieldListDefinition("Price", "#0.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { Core.eMinorFlavour.Customer }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
         new decimal Price { get; set; }
 
         /// <summary>
         /// Cost is shown under the same privilege as price and markup.
         /// </summary>
-        [Remote.RemoteFieldListDefinition("Cost", "00.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { (Core.eMinorFlavour)11 }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
+        [Remote.RemoteFieldListDefinition("Cost", "00.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { Core.eMinorFlavour.Customer }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
         decimal CostEach { get; set; }
 
         decimal SellEachPrice { get; }
 
         string SellEachPriceFormatted { get; }
 
-        [Remote.RemoteFieldListDefinition("Total", "#0.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { (Core.eMinorFlavour)11 }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
+        [Remote.RemoteFieldListDefinition("Total", "#0.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { Core.eMinorFlavour.Customer }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
         decimal Total { get; }
 
         /// <summary>

@@ -27,13 +27,13 @@ namespace Garrora.Interfaces
         /// Hides IItem's Price without new, so the compiler warns; the attribute adds the remote
         /// "Price Each" field.
         /// </summary>
-        [Remote.RemoteFieldListDefinition("Price Each", "#0.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { (Core.eMinorFlavour)11 }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
+        [Remote.RemoteFieldListDefinition("Price Each", "#0.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { Core.eMinorFlavour.Customer }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
         decimal Price { get; set; }
 
         /// <summary>
         /// Total is visible for two flavours, one more than Price.
         /// </summary>
-        [Remote.RemoteFieldListDefinition("Total", "#0.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { (Core.eMinorFlavour)11, (Core.eMinorFlavour)10 }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
+        [Remote.RemoteFieldListDefinition("Total", "#0.00", Remote.RemoteFieldListSpecialDataType.NONE, -1, false, true, new Core.eMinorFlavour[] { Core.eMinorFlavour.Customer, Core.eMinorFlavour.Engineer }, new TConst.ePriv[] { TConst.ePriv.GarroraRemote2ShowMaterialPrice }, false)]
         decimal Total { get; }
 
         decimal CostTotal { get; }

@@ -118,9 +118,9 @@ namespace Garrora.Utilities
 
                         bool isCertification = false;
                         Garrora.Update update = new Garrora.Update();  
-                        // The 1 is a cast to the flavour enum whose latest version is compared
+                        // Garrora4 is the major flavour whose latest version is compared
                         // against.
-                        String latestGarroraVersion = update.LastestVersion((Core.eMajorFlavour)1).ToString();                      
+                        String latestGarroraVersion = update.LastestVersion(Core.eMajorFlavour.Garrora4).ToString();                      
                         String garroraVersion = FindCustomerGarroraVersion(list[0].SkyNet_DatabaseGUID, out isCertification);
                         String syncVersion = FindCustomerSyncVersion(list[0].SkyNet_DatabaseGUID);
 
