@@ -246,8 +246,7 @@ namespace Garrora {
 			public static int GetUserHomeQueue(int userID)
 			{
 				var userTeam = Settings.Tickets.GetUserTeam(userID);
-				var teamQueue = Settings.Tickets.GetTeamHomeQueue(userTeam);
-				return teamQueue;
+				return Settings.Tickets.GetTeamHomeQueue(userTeam);
 			}
 
 			public static int GetUserTeam(int userID)

@@ -204,8 +204,7 @@ namespace Garrora
         public static string WindowsSerialNumber()
         {
             ManagementObject wmi = new ManagementObject("Win32_OperatingSystem=@");
-            string strWin2Ksn = (string)wmi["SerialNumber"];
-            return strWin2Ksn;
+            return (string)wmi["SerialNumber"];
         }
 
         #region Method - GetColourForType

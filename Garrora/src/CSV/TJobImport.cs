@@ -27,20 +27,17 @@ namespace Garrora.CSV
 
         public string Note_note(TJob job)
         {
-            string s = _jobContainersInMemory.FirstOrDefault(o => o.Job == job).Note_note;
-            return s;
+            return _jobContainersInMemory.FirstOrDefault(o => o.Job == job).Note_note;
         }
 
         public string Wtbd_note(TJob job)
         {
-            var s = _jobContainersInMemory.FirstOrDefault(o => o.Job == job).Note_description;
-            return s;
+            return _jobContainersInMemory.FirstOrDefault(o => o.Job == job).Note_description;
         }
 
         public string NewSiteRef(TJob job)
         {
-            var s = _jobContainersInMemory.FirstOrDefault(o => o.Job == job).NewSiteRef;
-            return s;
+            return _jobContainersInMemory.FirstOrDefault(o => o.Job == job).NewSiteRef;
         }
 
         /// <summary>
@@ -1077,8 +1074,7 @@ namespace Garrora.CSV
                 sID = TAddress.GetIDForReference(value);
             }
 
-            TAddress s = ItemForID<TAddress>(sID);
-            return s;
+            return ItemForID<TAddress>(sID);
         }
 
         private TClassification StatusForValue(string value)

@@ -813,8 +813,7 @@ namespace Garrora.Containers
             int minutes = Convert.ToInt32(Math.Truncate(hours));
             decimal remainingPartRounded = Convert.ToDecimal(Convert.ToInt32((Rounding.Round(((hours - Convert.ToDecimal(minutes)) * 60), 0)))) / 60;
 
-            decimal returnValue = (decimal)minutes + remainingPartRounded;
-            return returnValue;
+            return (decimal)minutes + remainingPartRounded;
         }
 
         public string TotalHours_MON_ForDisplay

@@ -148,8 +148,7 @@ namespace Garrora.MSGraph
             // Graph share IDs are "u!" plus unpadded base64url of the UTF-8 URL: padding '=' is
             // dropped, '/' becomes '_' and '+' becomes '-'. A URL whose base64 is "ab+c/d==" is
             // sent as "u!ab-c_d".
-            var encodedUrl = "u!" + value.TrimEnd('=').Replace('/', '_').Replace('+', '-');
-            return encodedUrl;
+            return "u!" + value.TrimEnd('=').Replace('/', '_').Replace('+', '-');
         }
 
         public async System.Threading.Tasks.Task<System.IO.Stream> DownloadDriveItem(IAccount account, string sharingLinkOrWebURL)

@@ -557,8 +557,7 @@ namespace Garrora.OpenXML
         {
             // Min and Max are one-based inclusive column numbers. For example, 2 and 4 set columns
             // B to D.
-            var column = new DocumentFormat.OpenXml.Spreadsheet.Column {Min = StartColumnIndex, Max = EndColumnIndex, Width = ColumnWidth, CustomWidth = true};
-            return column;
+            return new DocumentFormat.OpenXml.Spreadsheet.Column {Min = StartColumnIndex, Max = EndColumnIndex, Width = ColumnWidth, CustomWidth = true};
         }
     }
 }

@@ -110,8 +110,7 @@ namespace Garrora.Remote
                 return false;
             }
 
-            bool hasEditFlavour = _EditDeleteFlavours.Contains(testFlavour);
-            return hasEditFlavour;
+            return _EditDeleteFlavours.Contains(testFlavour);
         }
         public bool HasFlavourForAlternativeEditDelete(eMinorFlavour testFlavour)
         {
@@ -120,8 +119,7 @@ namespace Garrora.Remote
                 return false;
             }
 
-            bool hasEditFlavour = _AlternativeEditFlavours.Contains(testFlavour);
-            return hasEditFlavour;
+            return _AlternativeEditFlavours.Contains(testFlavour);
         }
     }
 }

@@ -222,8 +222,7 @@ namespace Garrora.SpellChecker
 
       if (CurrentSchema != null)
       {
-        var items = CurrentSchema.GetItems(checkObject);
-        return items;
+        return CurrentSchema.GetItems(checkObject);
       }
 
       return null;

@@ -231,8 +231,7 @@ namespace Garrora.Utilities
                 using (conn)
                 {
                     conn.Open();
-                    int result = DeleteData.ExecuteNonQuery();
-                    return result;
+                    return DeleteData.ExecuteNonQuery();
                 }
             }
             catch (Exception)

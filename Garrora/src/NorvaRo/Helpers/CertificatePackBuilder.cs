@@ -63,8 +63,7 @@ namespace NorvaRo.Helpers
                 string s = File.ReadAllText(filename);
                 string json = TCrypt.DecryptText(s, TCrypt.ePurpose.OFFLINE);
 
-                CertificatePackBuilder result = JsonConvert.DeserializeObject<CertificatePackBuilder>(json);
-                return result;
+                return JsonConvert.DeserializeObject<CertificatePackBuilder>(json);
             }
             catch (Exception ex)
             {

@@ -128,8 +128,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
 
 		public IInvoice CreatePurchaseProductInvoice()
 		{
-            QBOPurchaseInvoice inn = new QBOPurchaseInvoice();
-			return inn;
+            return new QBOPurchaseInvoice();
 		}
 
 		public IPurchaseRecord CreatePurchaseRecord()

@@ -538,8 +538,7 @@ namespace Garrora.Accounting.Providers.QuickBooksOnline
             }
 
             // If the call neither succeeded nor raised an IdsException, the status stays None.
-            QBOPostFeedback feedback = new QBOPostFeedback(postStatus, postMessage, validationErrors);
-            return feedback;
+            return new QBOPostFeedback(postStatus, postMessage, validationErrors);
         }
     }
 }

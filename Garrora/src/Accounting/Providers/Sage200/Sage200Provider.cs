@@ -255,8 +255,7 @@ namespace Garrora.Accounting.Providers.Sage200
         /// </summary>
         public List<AgedBalance> GetAgedBalances()
         {
-            List<AgedBalance> balances = new List<AgedBalance>();
-            return balances;
+            return new List<AgedBalance>();
         }
 
         public List<Currency> GetCurrencies()

@@ -1128,8 +1128,7 @@ namespace Garrora.Accounting.Providers.Xero2
         public List<global::Xero.NetStandard.OAuth2.Model.Accounting.Account> GetAccounts()
         {
             // This call is not wrapped by the query helper, so errors reach the caller directly.
-            var accounts = XeroHelp.ReSync((at,tid) => Api.GetAccountsAsync(at, tid), false)._Accounts;
-            return accounts;
+            return XeroHelp.ReSync((at,tid) => Api.GetAccountsAsync(at, tid), false)._Accounts;
         }
 
         public bool SupplierExists(string accountRef)

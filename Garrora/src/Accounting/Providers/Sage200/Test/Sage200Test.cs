@@ -10,8 +10,7 @@ namespace Garrora.Accounting.Providers.Sage200.Test
         /// </summary>
         public static List<string> GetStockItems()
         {
-            List<string> items = new List<string>();
-            return items;
+            return new List<string>();
 
         }
     }
