@@ -260,14 +260,14 @@ namespace Garrora
                 {
                     // Any Garrora4 sync version of 5 or above wins outright; below 5, the
                     // Certificates version is used only when the application flavour's major
-                    // number is 12.
+                    // flavour is Certification.
                     if (Skynet.Garrora4.syncVersion >= 5)
                     {
                         return Skynet.Garrora4.syncVersion;
                     }
                     else
                     {
-                        if ((int)TContext.Current.ApplicationFlavour.Major == 12)
+                        if (TContext.Current.ApplicationFlavour.Major == Core.eMajorFlavour.Certification)
                         {
                             return Skynet.Certificates.syncVersion;
                         }

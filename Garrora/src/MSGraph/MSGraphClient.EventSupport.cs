@@ -536,9 +536,9 @@ namespace Garrora.MSGraph
                         await DeleteRecordedEvents(calendarID, accountFinal.Username, dbUploadsToDeleteByFlag, false);
                     }
                 }
-                // Status 1 runs both the database-recorded deletion above and this extension-based
-                // one; above 1 only the legacy path runs, at 0 only this one.
-                if ((int)Settings.MSGraph.ExportLegacyStatus <= 1)
+                // BackwardsCompatible runs both the database-recorded deletion above and this extension-based
+                // one; a later status runs only the legacy path, Legacy only this one.
+                if (Settings.MSGraph.ExportLegacyStatus <= Settings.MSGraph.eExportLegacyStatus.BackwardsCompatible)
                 {
                     List<Microsoft.Graph.Event> garroraEventsForUploadComparison = new List<Microsoft.Graph.Event>();
                     List<Microsoft.Graph.Event> allEvents = new List<Microsoft.Graph.Event>();

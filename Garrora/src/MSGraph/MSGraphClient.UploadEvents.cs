@@ -118,7 +118,7 @@ namespace Garrora.MSGraph
                     List<Microsoft.Graph.Event> allUploads = new List<Microsoft.Graph.Event>();
 
                     // Get all existing uploads (legacy master event extension data)
-                    if ((int)Settings.MSGraph.ExportLegacyStatus <= 2)
+                    if (Settings.MSGraph.ExportLegacyStatus <= Settings.MSGraph.eExportLegacyStatus.MigrationOnly)
                     {
                         if (!string.IsNullOrEmpty(MSGraphManager.LogAllAuditTextFile))
                         {
@@ -236,7 +236,7 @@ namespace Garrora.MSGraph
                                     }
                                 }
                             }
-                            if (matches.Count == 0 && (int)Settings.MSGraph.ExportLegacyStatus <= 2)
+                            if (matches.Count == 0 && Settings.MSGraph.ExportLegacyStatus <= Settings.MSGraph.eExportLegacyStatus.MigrationOnly)
                             {
                                 _audit.Write(TConst.eAuditLevel.Information, $"MSGraphClient: Attempting match via legacy method");
                                 Console.WriteLine($"MSGraphClient: Attempting match via legacy method");
