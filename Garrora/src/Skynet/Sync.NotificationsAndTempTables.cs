@@ -123,9 +123,9 @@ namespace Garrora.Skynet
             try
             {
                 // Events are grouped on the pair of ContactID and SyncFlavour, so grouping depends
-                // on how az compares its two values.
-                IEnumerable<System.Linq.IGrouping<az<int, eSyncFlavour>, Sync.NotificationItem>> groupings = requiredNotificationEvents.GroupBy<Sync.NotificationItem, az<int, eSyncFlavour>>((Sync.NotificationItem c) => { return new az<int, eSyncFlavour>(c.ContactID, c.SyncFlavour); });
-                foreach (IGrouping<az<int, Core.eSyncFlavour>, Sync.NotificationItem> group in groupings)
+                // on how ContactFlavourKey compares its two values.
+                IEnumerable<System.Linq.IGrouping<ContactFlavourKey<int, eSyncFlavour>, Sync.NotificationItem>> groupings = requiredNotificationEvents.GroupBy<Sync.NotificationItem, ContactFlavourKey<int, eSyncFlavour>>((Sync.NotificationItem c) => { return new ContactFlavourKey<int, eSyncFlavour>(c.ContactID, c.SyncFlavour); });
+                foreach (IGrouping<ContactFlavourKey<int, Core.eSyncFlavour>, Sync.NotificationItem> group in groupings)
                 {
                     string notificationText = "Notifications: ";
 
@@ -260,7 +260,7 @@ namespace Garrora.Skynet
             {
 
                 // Get unique list of contacts
-                foreach (IGrouping<az<int, eSyncFlavour>, Sync.NotificationItem> group in requiredNotificationEvents.GroupBy<Sync.NotificationItem, az<int, eSyncFlavour>>((Sync.NotificationItem c) => { return new az<int, eSyncFlavour>(c.ContactID, c.SyncFlavour); }))
+                foreach (IGrouping<ContactFlavourKey<int, eSyncFlavour>, Sync.NotificationItem> group in requiredNotificationEvents.GroupBy<Sync.NotificationItem, ContactFlavourKey<int, eSyncFlavour>>((Sync.NotificationItem c) => { return new ContactFlavourKey<int, eSyncFlavour>(c.ContactID, c.SyncFlavour); }))
                 {
                     // Any group with more than one event takes the summary path, whatever mix of
                     // actions it holds.

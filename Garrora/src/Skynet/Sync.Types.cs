@@ -593,12 +593,12 @@ namespace Garrora.Skynet
         /// <summary>
         /// A contact and sync flavour pair, equal when both parts are, to group notifications by.
         /// </summary>
-        class az<TContactID, TSyncFlavour>
+        class ContactFlavourKey<TContactID, TSyncFlavour>
         {
             public TContactID ContactID;
             public TSyncFlavour SyncFlavour;
 
-            public az(TContactID contactID, TSyncFlavour syncFlavour)
+            public ContactFlavourKey(TContactID contactID, TSyncFlavour syncFlavour)
             {
                 this.ContactID = contactID;
                 this.SyncFlavour = syncFlavour;
@@ -606,7 +606,7 @@ namespace Garrora.Skynet
 
             public override bool Equals(object obj)
             {
-                return obj is az<TContactID, TSyncFlavour> other
+                return obj is ContactFlavourKey<TContactID, TSyncFlavour> other
                     && EqualityComparer<TContactID>.Default.Equals(ContactID, other.ContactID)
                     && EqualityComparer<TSyncFlavour>.Default.Equals(SyncFlavour, other.SyncFlavour);
             }
