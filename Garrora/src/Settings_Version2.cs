@@ -334,7 +334,6 @@ namespace Garrora
 					TGlobalSetting.Write("SCHEDULER_COLOR", "STAFF_BIRTHDAY", IntFromColour(value), TGlobalSetting.eGlobalSettingLockAndNotificationMode.DONTLock, true);
 				}
 			}
-			// #189791
 			public static Color ServiceIncidentColour
 			{
 				get
@@ -654,7 +653,6 @@ namespace Garrora
                     TUserSetting.Write("PRINT_SETTING", "OVERRIDE_FILTER_IN_OBJECT_TREE", value);
                 }
             }
-			// #177715
 			public static int DEFAULT_ACTIONLIST_EQUIPMENT_MODULE
 			{
 				get

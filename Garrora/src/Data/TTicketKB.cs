@@ -1005,7 +1005,7 @@ namespace Garrora.Data
             }
             catch (IndexOutOfRangeException ex)
             {
-                // Database out of date  (temporary fix for now (release ticket 28895))
+                // Database out of date  (temporary fix for now)
                 TBase.MissingColumnError(DatabaseTableName, ex.Message);
             }
         }

@@ -211,7 +211,7 @@ namespace Garrora.Data
             }
             catch (IndexOutOfRangeException ex)
             {
-                // Database out of date  (temporary fix for now (release ticket 28895))
+                // Database out of date  (temporary fix for now)
                 MissingColumnError(DatabaseTableName, ex.Message);
             }
 

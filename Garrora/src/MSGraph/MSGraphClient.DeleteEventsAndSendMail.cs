@@ -104,7 +104,7 @@ namespace Garrora.MSGraph
                         // Export or Clear that takes the lock starts with clean audit details.
                         _audit.ResetAll();
                     }
-                    lock (_queuedUploadRequests) //A.7.1112 fix :#5504 - this class is used stand-alone by the MS Graph utility, so don't assume
+                    lock (_queuedUploadRequests) //This class is used stand-alone by the MS Graph utility, so don't assume
                                                  //queued requests are the same thing as processed requests
                         _queuedUploadRequests.Clear();
                 }
@@ -185,7 +185,7 @@ namespace Garrora.MSGraph
                             e.Categories
                         })
                         .Filter(filterString)
-                        //A.7.1112 fix: #5494 - we need to check for the legacy categories as well as the new extensions to make sure we catch all events the Garrora app created
+                        //We need to check for the legacy categories as well as the new extensions to make sure we catch all events the Garrora app created
 	                    //we don't expect that Garrora will have created the category but not the extension, but better to cover all bases
                         .Expand(expandString).GetAsync().ConfigureAwait(false);
                 allEvents.AddRange(calendarEventsCollectionPage.ToList());
@@ -193,7 +193,7 @@ namespace Garrora.MSGraph
                 // page request is re-authenticated with the same account and scopes.
                 while (calendarEventsCollectionPage.NextPageRequest != null)
                 {
-                    //A.7.112 fix : #5494 - sometimes MS Graph returns more than the default (10), up to 450 so we have to support this loop
+                    //Sometimes MS Graph returns more than the default (10), up to 450 so we have to support this loop
                     calendarEventsCollectionPage = await calendarEventsCollectionPage.NextPageRequest
                         .WithAccount(account, IsAccountShared(account)).WithAuthType(MSGraphAuthProvider.AuthType.SingleAccountSilentOnly).WithScopes(CalendarScopes).GetAsync().ConfigureAwait(false);
                     allEvents.AddRange(calendarEventsCollectionPage.ToList());
@@ -239,7 +239,7 @@ namespace Garrora.MSGraph
 
                 // The upload queue is emptied after a clear, because queued uploads could refer to
                 // events that were just removed.
-                lock (_queuedUploadRequests) //A.7.1112 fix :#5504 - this class is used stand-alone by the MS Graph utility, so don't assume
+                lock (_queuedUploadRequests) //This class is used stand-alone by the MS Graph utility, so don't assume
                                              //queued requests are the same thing as processed requests
                     _queuedUploadRequests.Clear();
             }

@@ -232,7 +232,7 @@ namespace Garrora.ReportClasses
                 // even though the web and mobile branch would accept it.
                 if (this.ResultObjectType.IsSubclassOf(typeof(XGenericSummaryReportBase)))
                 {
-                    //#202551 The remote API only supports certain summary reports...
+                    //The remote API only supports certain summary reports...
                     if (this.ResultObjectType == typeof(XGenericSummaryReport<Data.X.XJob>))
                         return true;
                     if (this.ResultObjectType == typeof(XGenericSummaryReport<Data.X.XInvoice>))
@@ -255,7 +255,7 @@ namespace Garrora.ReportClasses
                 }
                 else if (this.ResultObjectType.IsSubclassOf(typeof(Data.X.XBase)))
                 {
-                    //#202551 The remote API only supports certain classes...
+                    //The remote API only supports certain classes...
                     if (this.ResultObjectType == typeof(Data.X.XJob))
                         return true;
                     if (this.ResultObjectType == typeof(Data.X.XInvoice))
@@ -279,7 +279,7 @@ namespace Garrora.ReportClasses
                 }
                 else if (this.ResultObjectType.IsSubclassOf(typeof(Data.X.Amalgamation.XABase)))
                 {
-                    //#202551 The remote API only supports certain classes...
+                    //The remote API only supports certain classes...
                     if (this.ResultObjectType == typeof(Data.X.Amalgamation.XAInvoiceCredit))
                         return true;
                 }

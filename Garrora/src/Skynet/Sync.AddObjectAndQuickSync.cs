@@ -58,7 +58,7 @@ namespace Garrora.Skynet
                     guid = j.SyncGUID;
                     // Both flags are false so that changes arriving from sync are not written to
                     // the audit trail.
-                    j.Add(false, false); //let's not audit skynet sync'd changes! (#1959)
+                    j.Add(false, false); //let's not audit skynet sync'd changes!
                     //NB: need to set currency directly. If this is null then gets set to default with  normal object process
                     j.Currency = TCurrency.DefaultCurrency;
 
@@ -564,7 +564,7 @@ namespace Garrora.Skynet
         }
 
         /// <summary>
-        /// See issue #1673 - The database restore is problematic as both service brokers need to be paused (and put back) - impossible for us for a restore from SQL
+        /// The database restore is problematic as both service brokers need to be paused (and put back) - impossible for us for a restore from SQL
         /// </summary>
         /// <returns></returns>
         private Boolean DatabaseHasBeenRestored()
@@ -835,7 +835,7 @@ namespace Garrora.Skynet
                 throw new Core.Exceptions.SkynetException(Core.eSkynetError.ServerChanged, "You can't currently sync with Garrora Cloud because it appears your database server has changed.\n\r\n\rPlease contact your administrator.");
             }
 
-            //As above (was issue #1673), where we work out if the database has been restored
+            //As above, where we work out if the database has been restored
             if (DatabaseHasBeenRestored())
             {
                 throw new Core.Exceptions.SkynetException(Core.eSkynetError.DatabaseRestored, "You can't currently sync with Garrora Cloud because it appears your database has been restored.\n\r\n\rPlease contact your administrator.");
@@ -888,7 +888,6 @@ namespace Garrora.Skynet
                 if (string.IsNullOrEmpty(product_key) == false)
                 {
                     log("Invalid " + product_desc + " product code");
-                    //#2188
                     if (_Sync == eSync.ELLATRACertificates) throw new Core.Exceptions.SkynetException(Core.eSkynetError.ProductCodeInvalid, "Invalid product code");
                 }
 
@@ -954,7 +953,7 @@ namespace Garrora.Skynet
                 }
             }
 
-            //#1723 - dates in USA format are bad for skynet, so lets block until this is changed
+            //dates in USA format are bad for skynet, so lets block until this is changed
             System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("en-GB");
 
             // The current short date pattern must equal en-GB's "dd/MM/yyyy". For example, en-US

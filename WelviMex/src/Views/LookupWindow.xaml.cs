@@ -631,7 +631,7 @@ namespace WelviMex.Views
         /// <param name="e"></param>
         private void btnFinish_Click(object sender, RoutedEventArgs e)
         {
-            // Bug 15072 - Dont allow lookups to end to eary.
+            // Dont allow lookups to end to eary.
             if (CurrentStepIndex < Process.Steps.Count)
             {
                 // Every step from the current one onward gets an empty value for each mapped

@@ -310,9 +310,6 @@ namespace Garrora.Data.X
 		public System.Drawing.Color ContractTypeClassificationColour { get { if (this.ContractTypeClassification != null) return System.Drawing.Color.FromArgb(this.ContractTypeClassification.Colour); return System.Drawing.Color.Empty; } }
 
 		
-		/// <summary>
-		/// JIRA Task 8258
-		/// </summary>
 		[XField("SuspendContract")]
 		[GarroraReportOptions(true, true, "Suspended")]
 		public bool ContractSuspended { get; private set; }
@@ -402,9 +399,6 @@ namespace Garrora.Data.X
         #endregion
           
 
-        /// <summary>
-        /// JIRA Task 9363
-        /// </summary>
         public static TSearchCriteriaGroup BuildDateRangeSearchCriteriaGroup(bool showAll, DateTime fromDate, DateTime toDate, eViewType viewType)
         {
             // With showAll there is no date range to compare against. "Expires in range" is then
