@@ -125,18 +125,18 @@ namespace ElectricalDesigner.Printing
 			PageEntity pe = doc.AddPage();
 			pe.Landscape = Landscape;
 			// These are 11.69 and 8.27 inches times 96 (11.69 × 96 = 1122.24, 8.27 × 96 = 793.92).
-			float portrait_width = 1122.24f;
-			float portrait_height = 793.92f;
-			// In landscape the two page sizes swap, so topage_width takes the shorter side.
-			float topage_width = Landscape ? portrait_height : portrait_width;
+			float portrait_height = 1122.24f;
+			float portrait_width = 793.92f;
+			// In landscape the two page sizes swap, so topage_height takes the shorter side.
 			float topage_height = Landscape ? portrait_width : portrait_height;
+			float topage_width = Landscape ? portrait_height : portrait_width;
 			if (options.DrawMode == eDisplayMode.FlowLayout)
 			{
-				if (h * nodeEntityScale < topage_width)
+				if (h * nodeEntityScale < topage_height)
 				{
 					// Centres the layout vertically only when the scaled height fits; a taller
 					// layout keeps offset 0. Dividing by 96 turns pixels back into inches.
-					print_offset_y = ((topage_width / 2) - (h * nodeEntityScale / 2)) / 96;
+					print_offset_y = ((topage_height / 2) - (h * nodeEntityScale / 2)) / 96;
 				}
 			}
 			else
@@ -151,8 +151,8 @@ namespace ElectricalDesigner.Printing
 
 				float a = bounds.Height * 96;
 				float b = bounds.Width * 96;
-				print_offset_y += ((topage_width / 2) - ((a - (my * 96)) * nodeEntityScale) / 2) / 96;
-				print_offset_x += ((topage_height / 2) - ((b - (mx * 96)) * nodeEntityScale) / 2) / 96;
+				print_offset_y += ((topage_height / 2) - ((a - (my * 96)) * nodeEntityScale) / 2) / 96;
+				print_offset_x += ((topage_width / 2) - ((b - (mx * 96)) * nodeEntityScale) / 2) / 96;
 			}
 
 			// Registers the first page at grid cell (0,0). GetPage reads this entry directly for
