@@ -74,8 +74,8 @@ namespace Garrora.Data.DatabaseDataManager
 			{
 				// A set matches when its major flavour equals the current one and its minor either
 				// matches or is zero, so a zero minor applies to every minor of that major.
-				if (((eMajorFlavour)a.Major) == TContext.Current.ApplicationFlavour.Major &&
-					(((eMinorFlavour)a.Minor) == TContext.Current.ApplicationFlavour.Minor || a.Minor == 0))
+				if (a.Major == TContext.Current.ApplicationFlavour.Major &&
+					(a.Minor == TContext.Current.ApplicationFlavour.Minor || a.Minor == 0))
 				{
 					// Build fills the version list and must come before Validate and Run, since a
 					// new instance has no versions.
@@ -103,8 +103,8 @@ namespace Garrora.Data.DatabaseDataManager
 		{
 			foreach (ApplicationDataVersion a in Applications)
 			{
-				if (((eMajorFlavour)a.Major) == majorFlavour &&
-					(((eMinorFlavour)a.Minor) == minorFlavour || a.Minor == 0))
+				if (a.Major == majorFlavour &&
+					(a.Minor == minorFlavour || a.Minor == 0))
 				{
 					// Same matching rule as Run, but applied to the given flavours rather than the
 					// current context.

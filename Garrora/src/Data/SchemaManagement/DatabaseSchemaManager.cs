@@ -686,7 +686,7 @@ namespace Garrora.Data.SchemaManagement
 
             foreach (TableSchemaBase tableSchema in tableSchemaItems)
             {
-                var constraint = (tableSchema as TableSchemaBase).Constraint;
+                var constraint = tableSchema.Constraint;
 
 
                 if (constraint != null)
