@@ -215,7 +215,7 @@ namespace Garrora.Data
             int i = 0;
             // The null-coalesce avoids an exception on the cast if the count query returns no
             // value.
-            int totalrecords = (int)(Sql.ExecuteGetFirstValue("select count(*) " + sqlSource) ?? 0);
+            int totalrecords = Sql.ExecuteGetFirstValue("select count(*) " + sqlSource) ?? 0;
 
             if (_callback != null)
                 _callback(i, totalrecords, v3Table);

@@ -1008,7 +1008,7 @@ namespace Garrora.Data
             int counter = 0;
             // A null count is treated as zero so an empty or missing result does not throw on the
             // cast.
-            int outOfCounter = (int)(Sql.ExecuteGetFirstValue("select count(*) " + fromClause) ?? 0);
+            int outOfCounter = Sql.ExecuteGetFirstValue("select count(*) " + fromClause) ?? 0;
 
             if (_callback != null)
             {

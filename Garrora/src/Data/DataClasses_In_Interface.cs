@@ -343,7 +343,7 @@ namespace Garrora.Data
                 {
                     count++;
                     obj = new TReminderNotification();
-                    obj.LoadData((DbDataReader)(con.dataReader));
+                    obj.LoadData(con.dataReader);
                     if (parentObject != null)
                     {
                         obj.ParentObject = parentObject;
@@ -652,7 +652,7 @@ namespace Garrora.Data
                 {
                     count++;
                     obj = new TDiaryException();
-                    obj.LoadData((DbDataReader)(con.dataReader));
+                    obj.LoadData(con.dataReader);
                     list.Add(obj);
                     if (myCount >= 0 && count >= myCount)
                     {

@@ -2130,7 +2130,7 @@ namespace Garrora.Data
             var list = GetListSQL(SQL, true, true);
             foreach (TAddress item in list)
             {
-                superList.Add((TSuperBase)item);
+                superList.Add(item);
             }
             return superList;
         }

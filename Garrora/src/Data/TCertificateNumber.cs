@@ -525,7 +525,7 @@ namespace Garrora.Data
         {
             // count(ID) gives 0 rather than null when no rows match. The null check only covers an
             // empty result.
-            var count = (int?)Sql.ExecuteGetFirstValue(Sql.Format("select count(ID) from {0} where SchemaGuid='{1}' and Used={false} {!dad}",
+            var count = Sql.ExecuteGetFirstValue(Sql.Format("select count(ID) from {0} where SchemaGuid='{1}' and Used={false} {!dad}",
                             TCertificateNumber.DatabaseTableName, SqlLiteral(guid)));
             if (count == null || count == 0)
             {

@@ -21,8 +21,8 @@ namespace Garrora.Data
         }
 
     #region Attributes & Properties
-    public static string DatabaseTableName = (string)TConst.ObjectMetadata[typeof(TClassificationLink)].DatabaseTable;
-    public static string FriendlyName = (string)TConst.ObjectMetadata[typeof(TClassificationLink)].FriendlyName;
+    public static string DatabaseTableName = TConst.ObjectMetadata[typeof(TClassificationLink)].DatabaseTable;
+    public static string FriendlyName = TConst.ObjectMetadata[typeof(TClassificationLink)].FriendlyName;
     protected override string GetObjectFriendlyName { get { return FriendlyName; } }
     protected override string GetDatabaseTableName { get { return DatabaseTableName; } }
 

@@ -2860,7 +2860,7 @@ namespace Garrora.Data
 
         public TBase ObjectLinkItem
         {
-            get { return this as TBase; }
+            get { return this; }
         }
 
         public string LinkTitle

@@ -162,7 +162,7 @@ namespace Garrora.Data
 			{
 				// QBO checks are shared with invoices, so items are passed as TBase along with
 				// carriage and its tax code.
-				TInvoice.CheckForAccountsQBO(info, (Garrora.Accounting.Providers.QuickBooksOnline.QBOAccountsProvider)ap, accountsInvoice, Items.ConvertAll<TBase>(o => { return o as TBase; }), Company, Carriage, CarriageTaxCode, Settings.Accounts.QBO.PostSalesCreditAsSingleItem, checkStuff);
+				TInvoice.CheckForAccountsQBO(info, (Garrora.Accounting.Providers.QuickBooksOnline.QBOAccountsProvider)ap, accountsInvoice, Items.ConvertAll<TBase>(o => { return o; }), Company, Carriage, CarriageTaxCode, Settings.Accounts.QBO.PostSalesCreditAsSingleItem, checkStuff);
 			}
 			else
 				info.ErrorCode = TInvoice.AccountingCheckInfo.eErrorCode.unknownProvider;
@@ -3030,7 +3030,7 @@ namespace Garrora.Data
 					{
 						// The item being inserted is skipped, so its own temporary order does not
 						// count as the item above.
-						if ((TCreditItem)ignoreItem == currentItem)
+						if (ignoreItem == currentItem)
 						{
 							continue;
 						}
@@ -3053,7 +3053,7 @@ namespace Garrora.Data
 			{
 				if (ignoreItem != null)
 				{
-					if ((TCreditItem)currentItem == ignoreItem)
+					if (currentItem == ignoreItem)
 					{
 						continue;
 					}

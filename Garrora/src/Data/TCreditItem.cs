@@ -691,7 +691,7 @@ namespace Garrora.Data
                 if (!JobItems_CACHED)
                 {
                     _JobItems = new List<TJobItem>();
-                    foreach (TBase o in TLinker.GetListOfLinkedObjects(typeof(TJobItem), TLinker.eLinkDirection.ANY, (TBase)this))
+                    foreach (TBase o in TLinker.GetListOfLinkedObjects(typeof(TJobItem), TLinker.eLinkDirection.ANY, this))
                     {
                         if (o is TJobItem)
                         {
@@ -1034,7 +1034,7 @@ namespace Garrora.Data
         {
             get
             {
-                return TLinker.GetListOfLinkedObjects((TBase)this, TLinker.eLinkReason.ANY);
+                return TLinker.GetListOfLinkedObjects(this, TLinker.eLinkReason.ANY);
             }
         }
 

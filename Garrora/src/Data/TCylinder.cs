@@ -1653,7 +1653,7 @@ namespace Garrora.Data
                 }
 
                 // Get all - retreive modified and non modified
-                _DocumentsNoDataIncludingDeleted = TDocument.GetList(this.ID, _databaseTableName, (TBase)this, false);
+                _DocumentsNoDataIncludingDeleted = TDocument.GetList(this.ID, _databaseTableName, this, false);
 
                 Documents_No_Data_CACHED = true;
 

@@ -43,7 +43,7 @@ namespace Garrora.Data
       {
         if (propertyChangeChecks(this, _VersionHash, value, "VersionHash"))
         {
-          _VersionHash = (string) value;
+          _VersionHash = value;
           afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
         }
       }
@@ -56,7 +56,7 @@ namespace Garrora.Data
       {
         if (propertyChangeChecks(this, _ApplicationVersion, value, "ApplicationVersion"))
         {
-          _ApplicationVersion = (string) value;
+          _ApplicationVersion = value;
           afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
         }
       }
@@ -69,7 +69,7 @@ namespace Garrora.Data
       {
         if (propertyChangeChecks(this, _ApplicationMajor, value, "ApplicationMajor"))
         {
-          _ApplicationMajor = (string) value;
+          _ApplicationMajor = value;
           afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
         }
       }
@@ -82,7 +82,7 @@ namespace Garrora.Data
       {
         if (propertyChangeChecks(this, _ApplicationMinor, value, "ApplicationMinor"))
         {
-          _ApplicationMinor = (string) value;
+          _ApplicationMinor = value;
           afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
         }
       }
@@ -95,7 +95,7 @@ namespace Garrora.Data
       {
         if (propertyChangeChecks(this, _Message, value, "Message"))
         {
-          _Message = (string) value;
+          _Message = value;
           afterPropertyChanged(MethodInfo.GetCurrentMethod().Name);
         }
       }

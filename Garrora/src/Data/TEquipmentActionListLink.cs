@@ -193,7 +193,7 @@ namespace Garrora.Data
                 if (!this.ActionList_CACHE)
                 {
                         this._ActionList = new TActionList(this.ActionListID, TBase.eReadOptions.Any_USE_WITH_CARE);
-                        this._ActionList.ParentObject = (TBase)this;
+                        this._ActionList.ParentObject = this;
                         this.ActionList_CACHE = true;
                 }
                 return this._ActionList;

@@ -636,7 +636,7 @@ namespace Garrora.Data
             int maxRows = -1;
             try
             {
-                con = (TSuperBase.DbContainer)TSuperBase.GetListStart(sqlText, null);
+                con = TSuperBase.GetListStart(sqlText, null);
                 // A null reader is treated as no rows and returns an empty list; the finally block
                 // still releases the container.
                 if (((con.dataReader == null)))
@@ -700,7 +700,7 @@ namespace Garrora.Data
                 updateParameters.Add(new columnInfo("Description", Description));
                 // DoUpdate may return a different ID than before, so the stored ID must be
                 // replaced with its result.
-                ID = (int)DoUpdate(updateParameters, ref versionNumber, isDraft);
+                ID = DoUpdate(updateParameters, ref versionNumber, isDraft);
                 // The version number is passed by reference and copied back so that the next
                 // update checks against the version just written.
                 VersionNumber = versionNumber;

@@ -371,7 +371,7 @@ namespace Garrora.Data {
 
             foreach (var gp in groupPrivList)
             {
-                baseList.Add(gp as TBase);
+                baseList.Add(gp);
             }
 
             return baseList;

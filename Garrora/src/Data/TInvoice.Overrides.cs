@@ -32,7 +32,7 @@ namespace Garrora.Data
             // This uses the same query shape as GetList(DateTime), so the count matches the number
             // of rows that the list returns.
             string SQL = TContext.Current.DbConfig.CurrDb.FormatDateAndTime(DueDate);
-            return (int)Sql.ExecuteGetFirstValue(Sql.Format("select count(id) from {0} where ([Paid] = {false}) and [IsTemplate]={false} and [DueByDate] <= {1} {!dad} ", DatabaseTableName, SQL)).Value;
+            return Sql.ExecuteGetFirstValue(Sql.Format("select count(id) from {0} where ([Paid] = {false}) and [IsTemplate]={false} and [DueByDate] <= {1} {!dad} ", DatabaseTableName, SQL)).Value;
         }
 
         /// <summary>

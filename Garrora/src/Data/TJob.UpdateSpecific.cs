@@ -59,7 +59,7 @@ namespace Garrora.Data
                     // allocation snapshot.
                     foreach (TJobItem materialItem in this.Materials_IncludingDeleted.FindAll(o => !o.InMemoryDeleted))
                     {
-                        items.Add((IHasStockAllocation)materialItem);
+                        items.Add(materialItem);
                     }
 
                     // This must run before the dispatch loop below, because Stock items take their

@@ -417,24 +417,24 @@ public class TOutlookSynchroniser : TBase
 
     // Each of these is a named-property ID looked up in its property set and combined with a type
     // tag. This gives the full tag that the indexer needs.
-    int ID_PR_RECURRENCEDATA = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", (System.Int32)33302) | PT_BINARY;
+    int ID_PR_RECURRENCEDATA = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", 33302) | PT_BINARY;
 
-    int ID_PR_RECURRENCE_START = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", (System.Int32)33293) | PT_SYSTIME;
-    int ID_PR_RECURRENCE_END = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", (System.Int32)33294) | PT_SYSTIME;
+    int ID_PR_RECURRENCE_START = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", 33293) | PT_SYSTIME;
+    int ID_PR_RECURRENCE_END = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", 33294) | PT_SYSTIME;
 
     // These fields are set alongside the recurrence start and end so that the item's own start and
     // end match the first occurrence.
-    int ID_Appointment_StartWhole = safeItem.GetIDsFromNames("{00062008-0000-0000-C000-000000000046}", (System.Int32)34070) | PT_SYSTIME;
-    int ID_Appointment_EndWhole = safeItem.GetIDsFromNames("{00062008-0000-0000-C000-000000000046}", (System.Int32)34071) | PT_SYSTIME;
+    int ID_Appointment_StartWhole = safeItem.GetIDsFromNames("{00062008-0000-0000-C000-000000000046}", 34070) | PT_SYSTIME;
+    int ID_Appointment_EndWhole = safeItem.GetIDsFromNames("{00062008-0000-0000-C000-000000000046}", 34071) | PT_SYSTIME;
 
-    int PR_START_DATE = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", (System.Int32)33333) | PT_SYSTIME;
-    int PR_END_DATE = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", (System.Int32)33334) | PT_SYSTIME;
+    int PR_START_DATE = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", 33333) | PT_SYSTIME;
+    int PR_END_DATE = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", 33334) | PT_SYSTIME;
 
-    int PR_ISRECURRING = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", (System.Int32)33315) | PT_BOOLEAN;
+    int PR_ISRECURRING = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", 33315) | PT_BOOLEAN;
 
-    int PR_RECURRING_TYPE = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", (System.Int32)33329) | PT_LONG;
+    int PR_RECURRING_TYPE = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", 33329) | PT_LONG;
 
-    int Appointment_ApptDuration = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", (System.Int32)33299) | PT_LONG;
+    int Appointment_ApptDuration = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", 33299) | PT_LONG;
 
     List<GarroraRedemption.OutlookException> exceptions = new List<GarroraRedemption.OutlookException>();
 
@@ -1384,7 +1384,7 @@ public class TOutlookSynchroniser : TBase
     Redemption.SafeAppointmentItem safeItem = Garrora.RedemptionHelpers.RedemptionLoader.new_SafeAppointmentItem();
     safeItem.Item = outlookAppointment;
 
-    int PR_ISRECURRING = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", (System.Int32)33315) | PT_BOOLEAN;
+    int PR_ISRECURRING = safeItem.GetIDsFromNames("{00062002-0000-0000-C000-000000000046}", 33315) | PT_BOOLEAN;
 
     Boolean wasChanged = false;
 
@@ -2515,17 +2515,17 @@ public class TOutlookSynchroniser : TBase
     foreach (TDiary item_Diary in list_Diary)
     {
       ((IHasOutlookEntries)item_Diary).ReminderSetting = sync_Diary.ReminderSetting;
-      CombinedItems.Add(((IHasOutlookEntries)item_Diary));
+      CombinedItems.Add(item_Diary);
     }
     foreach (TStaffVacation item_StaffVac in list_StaffVacation)
     {
       ((IHasOutlookEntries)item_StaffVac).ReminderSetting = sync_Vacations.ReminderSetting;
-      CombinedItems.Add(((IHasOutlookEntries)item_StaffVac));
+      CombinedItems.Add(item_StaffVac);
     }
     foreach (TJob item_Job in list_EngineerJob)
     {
       ((IHasOutlookEntries)item_Job).ReminderSetting = sync_Job.ReminderSetting;
-      CombinedItems.Add(((IHasOutlookEntries)item_Job));
+      CombinedItems.Add(item_Job);
     }
     foreach (TEngineerPlanning item_JobEP in list_JobEnginerPlanning)
     {
@@ -2842,11 +2842,11 @@ public class TOutlookSynchroniser : TBase
       List<IHasOutlookEntries> CombinedItems = new List<IHasOutlookEntries>();
       foreach (TDiary item_Diary in list_Diary)
       {
-        CombinedItems.Add(((IHasOutlookEntries)item_Diary));
+        CombinedItems.Add(item_Diary);
       }
       foreach (TStaffVacation item_StaffVac in list_StaffVacation)
       {
-        CombinedItems.Add(((IHasOutlookEntries)item_StaffVac));
+        CombinedItems.Add(item_StaffVac);
       }
       _SyncProcess(pass, CombinedItems, osList, user, deh, ref successCount);
 

@@ -403,7 +403,7 @@ namespace Garrora.Data {
                             // discount amount is sent to it; the other providers get the gross
                             // unit price plus DiscountAmount. For example, 20.00 at 10% gives
                             // 18.00.
-                            invItem.UnitPrice = Convert.ToDouble((decimal)(item.PriceEach * (1 - item.Discount / 100)));
+                            invItem.UnitPrice = Convert.ToDouble(item.PriceEach * (1 - item.Discount / 100));
                         }
                         else {
                             invItem.UnitPrice = Convert.ToDouble(item.PriceEach);
@@ -2505,7 +2505,7 @@ namespace Garrora.Data {
         [Garrora.Attributes.PCNProperty(typeof(List<int>), "Products", "ProductIDs", DropDownSpec = "PRODUCT_SELECT_BUTTON", IsTriggerProperty = false)]
         public List<int> ProductIDs {
             // Product IDs above 0 on the non-deleted items.
-            get { return Items.Select(i => i.ProductID).Where(id => (int)id > 0).Cast<int>().ToList(); }
+            get { return Items.Select(i => i.ProductID).Where(id => id > 0).Cast<int>().ToList(); }
         }
 
         [Garrora.Attributes.ObjectTree("Items", "", Garrora.Attributes.ObjectTreeAttribute.ePurpose.Office365Event | Garrora.Attributes.ObjectTreeAttribute.ePurpose.JobDetailsToInvoice | Garrora.Attributes.ObjectTreeAttribute.ePurpose.PropertyChangeNotificationsV2)]
@@ -2867,7 +2867,7 @@ namespace Garrora.Data {
                     // A missing delivery address is stored as 0. The DeliveryAddress setter uses
                     // -1 for null in memory, and the getter treats any value of 0 or less as no
                     // address.
-                    if (this.DeliveryAddress == null) data.Add(new TBase.columnInfo("DeliveryAddressID", (int)0));
+                    if (this.DeliveryAddress == null) data.Add(new TBase.columnInfo("DeliveryAddressID", 0));
                     else data.Add(new TBase.columnInfo("DeliveryAddressID", this.DeliveryAddress.ID));
 
                     data.Add(new TBase.columnInfo("Title", Title));

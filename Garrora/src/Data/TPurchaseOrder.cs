@@ -3831,7 +3831,7 @@ namespace Garrora.Data
             List<TBase> projects = TLinker.GetListOfLinkedObjects(typeof(TProject), TLinker.eLinkDirection.ANY, this, TLinker.eLinkReason.ProjectPO);
             foreach (TBase po in projects)
             {
-                new TLinker((TBase)po, tPurchaseInvoice, TLinker.eLinkReason.ProjectPI);
+                new TLinker(po, tPurchaseInvoice, TLinker.eLinkReason.ProjectPI);
             }
             #endregion
 
@@ -3839,7 +3839,7 @@ namespace Garrora.Data
             List<TBase> jobs = TLinker.GetListOfLinkedObjects(typeof(TJob), TLinker.eLinkDirection.ANY, this, TLinker.eLinkReason.CreatePOFromJob);
             foreach (TBase job in jobs)
             {
-                new TLinker((TBase)job, tPurchaseInvoice, TLinker.eLinkReason.CreatePIFromJob);
+                new TLinker(job, tPurchaseInvoice, TLinker.eLinkReason.CreatePIFromJob);
             }
             #endregion
 

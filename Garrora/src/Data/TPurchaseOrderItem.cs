@@ -1271,7 +1271,7 @@ namespace Garrora.Data
                 // Nett before discount, rounded to 2dp: Quantity is divided by UnitOfPurchase
                 // first, so PriceEach is the price of one whole unit of purchase. Example:
                 // quantity 5, unit 2, price 10.00 gives 5 / 2 * 10.00 = 25.00.
-                return Rounding.Round((decimal)Quantity / (decimal)UnitOfPurchase * this._PriceEach, 2);
+                return Rounding.Round(Quantity / (decimal)UnitOfPurchase * this._PriceEach, 2);
             }
         }
 
@@ -1281,7 +1281,7 @@ namespace Garrora.Data
             {
                 // Same base as TotalNettBeforeDiscount, but left unrounded so the discount is
                 // taken from the exact value and only the result is rounded to 2dp.
-                decimal ToNett = (decimal)Quantity / (decimal)UnitOfPurchase * this._PriceEach;
+                decimal ToNett = Quantity / (decimal)UnitOfPurchase * this._PriceEach;
 
                 //discount
                 decimal discount = ToNett / 100 * this._Discount;

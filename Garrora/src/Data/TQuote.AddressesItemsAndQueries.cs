@@ -539,7 +539,7 @@ namespace Garrora.Data
 
                 // The item is added to the list before its order is worked out; both order helpers
                 // are passed it as the item to ignore so its own order does not count.
-                Items_IncludingDeleted.Add((TQuoteItem)item);
+                Items_IncludingDeleted.Add(item);
                 if (insertAboveItem != null)
                 {
                     item.ItemOrder = GetNextItemOrderAboveItem(insertAboveItem, item, items);
@@ -761,7 +761,7 @@ namespace Garrora.Data
             // start 1000 and highest 40 give 1000; highest 1200 gives 1201.
             if (Settings.Quotes.Numbering.StartingNumber > (Max + 1))
             {
-                return (int)Settings.Quotes.Numbering.StartingNumber;
+                return Settings.Quotes.Numbering.StartingNumber;
             }
             else
             {

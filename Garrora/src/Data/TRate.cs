@@ -651,7 +651,7 @@ namespace Garrora.Data
             {
                 // Like ApplyRates, an unchanged company has its rate links reloaded, while a
                 // company with unsaved edits keeps its links in memory.
-                if ((company as TBase).State == eState.View)
+                if (company.State == eState.View)
                 {
                     company.RateLinks_CACHED = false;
                 }

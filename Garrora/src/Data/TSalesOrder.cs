@@ -2452,7 +2452,7 @@ namespace Garrora.Data
                             // branch.
                             item._InvoiceTotalGross = TBase.AssignValue(item._InvoiceTotalGross, currTotalGross);
                         }
-                        items.Add((TSalesOrder)item);
+                        items.Add(item);
                         items1.Add(currID);
                         if (maxRecords >= 0 && count >= maxRecords)
                         {

@@ -516,7 +516,7 @@ namespace Garrora.Data {
                     RecordCount += 1;
                     workItem = new TStaffFurlough();
 
-                    workItem.LoadData((DbDataReader)(dbCont.dataReader), false);
+                    workItem.LoadData(dbCont.dataReader, false);
 
 
                     // The name columns exist only in the joined query. Reading them without

@@ -180,7 +180,7 @@ namespace Garrora.Data {
                     // A new object is made for each row so that each entry in the list holds its
                     // own data.
                     workItem = new TStaffFurloughPeriod();
-                    workItem.LoadData((DbDataReader)(dbCont.dataReader), false);
+                    workItem.LoadData(dbCont.dataReader, false);
                     returnList.Add(workItem);
                     if (maxNum >= 0) {
                         if (RecordCount >= maxNum) {

@@ -1861,7 +1861,7 @@ namespace Garrora.Data
         }
         public static bool UserExists(string username)
         {
-            return ((int?)Garrora.Data.Sql.ExecuteGetFirstValue(Garrora.Data.Sql.Format("select count(ID) from {0} where [UserName]='{1}' {!dad} ", DatabaseTableName, username?.Replace("'", "''")))).GetValueOrDefault() > 0;
+            return Garrora.Data.Sql.ExecuteGetFirstValue(Garrora.Data.Sql.Format("select count(ID) from {0} where [UserName]='{1}' {!dad} ", DatabaseTableName, username?.Replace("'", "''"))).GetValueOrDefault() > 0;
         }
         public static List<TUser> GetListIncludingDeleted()
         {
@@ -1932,7 +1932,7 @@ namespace Garrora.Data
             List<TSuperBase> templist = new List<TSuperBase>();
             foreach (TUser staff in GetListSQL(SQL))
             {
-                templist.Add((TSuperBase)staff);
+                templist.Add(staff);
             }
 
             return templist;
@@ -2659,7 +2659,7 @@ namespace Garrora.Data
         /// <returns>the matchign user or null</returns>
         public static TUser FindUser(TStaff staff)
         {
-            Int32? found = (Int32?)Sql.ExecuteGetFirstValue(Sql.Format("select id from [user] where linkid={0} and linkType='{1}' {!dad}", staff.ID, "STAFF"));
+            Int32? found = Sql.ExecuteGetFirstValue(Sql.Format("select id from [user] where linkid={0} and linkType='{1}' {!dad}", staff.ID, "STAFF"));
 
             if (found != null)
                 return new TUser(found.Value, eReadOptions.AnyButDraft);
@@ -2675,14 +2675,14 @@ namespace Garrora.Data
         public static TUser FindUser(string UserName)
         {
             UserName = UserName.Replace("'", "''");
-            Int32? found = (Int32?)Sql.ExecuteGetFirstValue(Sql.Format("select id from [user] where username = '{0}' {!deleted} {!draft}", UserName));
+            Int32? found = Sql.ExecuteGetFirstValue(Sql.Format("select id from [user] where username = '{0}' {!deleted} {!draft}", UserName));
 
             if (found != null)
                 return new TUser(found.Value, eReadOptions.AnyButDraft);
 
 
             // or by contact name???
-            found = (Int32?)Sql.ExecuteGetFirstValue(Sql.Format("select [user].id from [user], [Contact] where [user].ForeignTable = '{0}' " +
+            found = Sql.ExecuteGetFirstValue(Sql.Format("select [user].id from [user], [Contact] where [user].ForeignTable = '{0}' " +
                                                                         "and [user].ForeignID = [Contact].ID " +
                                                                         "and [contact].FirstName+' '+[Contact].Surname = '{1}' ", TContact.DatabaseTableName, UserName));
 
@@ -2698,12 +2698,12 @@ namespace Garrora.Data
         {
             UserName = UserName?.Replace("'", "''");
             // with findUser
-            Int32? found = (Int32?)Sql.ExecuteGetFirstValue(Sql.Format("select id from [user] where username = '{0}' {!deleted} {!draft}", UserName));
+            Int32? found = Sql.ExecuteGetFirstValue(Sql.Format("select id from [user] where username = '{0}' {!deleted} {!draft}", UserName));
 
             // or by contact name???
             if (found == null)
             {
-                found = (Int32?)Sql.ExecuteGetFirstValue(Sql.Format("select [user].id from [user], [Contact] where [user].ForeignTable = '{0}' " +
+                found = Sql.ExecuteGetFirstValue(Sql.Format("select [user].id from [user], [Contact] where [user].ForeignTable = '{0}' " +
                                                                             "and [user].ForeignID = [Contact].ID " +
                                                                             "and [contact].FirstName+' '+[Contact].Surname = '{1}' ", TContact.DatabaseTableName, UserName));
             }
@@ -2865,7 +2865,7 @@ namespace Garrora.Data
 
         public void DeleteAlias(Int32 childUserID)
         {
-            Int32? result = (Int32?)Sql.ExecuteGetFirstValue(Garrora.Data.Sql.Format(@"select id from useralias where childuserid = {0} and parentuserid = {1} {!deleted} {!draft}",
+            Int32? result = Sql.ExecuteGetFirstValue(Garrora.Data.Sql.Format(@"select id from useralias where childuserid = {0} and parentuserid = {1} {!deleted} {!draft}",
                                                                                   childUserID, _ID));
             if (result != null)
             {
