@@ -541,7 +541,7 @@ namespace Garrora.Data.X
             {
                 if (requiredProperties.Contains(pInfos[i].Name))
                 {
-                    Attribute[] customAttributes = System.Attribute.GetCustomAttributes((PropertyInfo)pInfos[i]);
+                    Attribute[] customAttributes = System.Attribute.GetCustomAttributes(pInfos[i]);
                     // One matching property on a type marked XPrivateStaffData is enough. The flag
                     // is shared through ref across the whole recursion.
                     if (isPrivateType && !privateDataCacheUsed)
@@ -966,7 +966,7 @@ namespace Garrora.Data.X
 
             if (typeof(T).GetInterfaces().Contains(typeof(IXPreloadContractVisits)))
             {
-                XBase x = (XBase)Activator.CreateInstance<T>();
+                XBase x = Activator.CreateInstance<T>();
                 List<string> properties = new List<string>();
                 properties.Add("ContractVisits_FORPRELOAD_Thing");
                 foreach (T t in x.GetList<T>(properties, searchCriteriaGroup, ""))
@@ -1007,7 +1007,7 @@ namespace Garrora.Data.X
 
             if (typeof(T).GetInterfaces().Contains(typeof(IXPreloadNotes)))
             {
-                XBase x = (XBase)Activator.CreateInstance<T>();
+                XBase x = Activator.CreateInstance<T>();
                 List<string> properties = new List<string>();
                 properties.Add("Notes_FORPRELOAD_Thing");
                 foreach (T t in x.GetList<T>(properties, searchCriteriaGroup, ""))

@@ -364,7 +364,7 @@ namespace Garrora.Data.X
                 {
                     case "Complete":
                         {
-                            this.Complete = (bool)XBase.XAssignValue(this.Complete, dr[fieldItem.Ordinal]);
+                            this.Complete = XBase.XAssignValue(this.Complete, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "InternalCallType":
@@ -376,37 +376,37 @@ namespace Garrora.Data.X
                         break;
                     case "CallDateAndTime":
                         {
-                            this.CallDateAndTime = (DateTime)XBase.XAssignValue(this.CallDateAndTime, dr[fieldItem.Ordinal]);
+                            this.CallDateAndTime = XBase.XAssignValue(this.CallDateAndTime, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "TypeClassificationID":
                         {
-                            this.TypeClassificationID = (int)XBase.XAssignValue(this.TypeClassificationID, dr[fieldItem.Ordinal]);
+                            this.TypeClassificationID = XBase.XAssignValue(this.TypeClassificationID, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "Outgoing":
                         {
-                            this.Outgoing = (bool)XBase.XAssignValue(this.Outgoing, dr[fieldItem.Ordinal]);
+                            this.Outgoing = XBase.XAssignValue(this.Outgoing, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "ContactID":
                         {
-                            this.ContactID = (int)XBase.XAssignValue(this.ContactID, dr[fieldItem.Ordinal]);
+                            this.ContactID = XBase.XAssignValue(this.ContactID, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "CompanyID":
                         {
-                            this.CompanyID = (int)XBase.XAssignValue(this.CompanyID, dr[fieldItem.Ordinal]);
+                            this.CompanyID = XBase.XAssignValue(this.CompanyID, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "PrintTemplateTitle":
                         {
-                            this.PrintTemplateTitle = (string)XBase.XAssignValue(this.PrintTemplateTitle, dr[fieldItem.Ordinal]);
+                            this.PrintTemplateTitle = XBase.XAssignValue(this.PrintTemplateTitle, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "CommunicationTemplateTitle":
                         {
-                            this.CommunicationTemplateTitle = (string)XBase.XAssignValue(this.CommunicationTemplateTitle, dr[fieldItem.Ordinal]);
+                            this.CommunicationTemplateTitle = XBase.XAssignValue(this.CommunicationTemplateTitle, dr[fieldItem.Ordinal]);
                         }
                         break;
                     default:

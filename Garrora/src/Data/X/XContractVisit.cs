@@ -1129,7 +1129,7 @@ namespace Garrora.Data.X
                                         this.RegisterCustomTotalValue(
                                             customValueName,
                                             jobID,
-                                            (decimal)valueToAdd,
+                                            valueToAdd,
                                             typeof(XContractVisit),
                                             typeof(XJob),
                                             "",

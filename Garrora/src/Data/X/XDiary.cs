@@ -78,13 +78,13 @@ namespace Garrora.Data.X
                     // There is no default case; any other field name is simply skipped.
                     case "ReminderStart":
                         {
-                            this.ReminderStart = (DateTime)XBase.XAssignValue(this.ReminderStart, dr[fieldItem.Ordinal]);
+                            this.ReminderStart = XBase.XAssignValue(this.ReminderStart, dr[fieldItem.Ordinal]);
                             break;
                         }
 
                     case "Start":
                         {
-                            this.Start = (DateTime)XBase.XAssignValue(this.Start, dr[fieldItem.Ordinal]);
+                            this.Start = XBase.XAssignValue(this.Start, dr[fieldItem.Ordinal]);
                             break;
                         }
                 }

@@ -226,7 +226,7 @@ namespace Garrora.Data.X
             List<string> requiredProperties
         )
         {
-            return (List<XLinker>)GetList<XLinker>(requiredProperties, null, GetLinkerSQL(foreignTable, foreignID, reason, TableSource.Table2), null);
+            return GetList<XLinker>(requiredProperties, null, GetLinkerSQL(foreignTable, foreignID, reason, TableSource.Table2), null);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace Garrora.Data.X
             List<string> requiredProperties
         )
         {
-            return (List<XLinker>)GetList<XLinker>(requiredProperties, null, GetLinkerSQL(foreignTable, foreignID, reason, TableSource.Table1), null);
+            return GetList<XLinker>(requiredProperties, null, GetLinkerSQL(foreignTable, foreignID, reason, TableSource.Table1), null);
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Garrora.Data.X
             List<string> requiredProperties
         )
         {
-            return (List<XLinker>)GetList<XLinker>(requiredProperties, null, GetLinkerSQL(foreignTable, foreignID, reason, TableSource.Both), null);
+            return GetList<XLinker>(requiredProperties, null, GetLinkerSQL(foreignTable, foreignID, reason, TableSource.Both), null);
         }
 
         private enum TableSource

@@ -680,7 +680,7 @@ namespace Garrora.Data.X
 						StringBuilder jobNumber = new StringBuilder();
 						for (int i = 0; i < EffectiveJobLinkers.Count; i++)
 						{
-							XVJobLinker vjLinker = (XVJobLinker)EffectiveJobLinkers[i];
+							XVJobLinker vjLinker = EffectiveJobLinkers[i];
 							// Duplicates are matched by JobID, not by number. For example, jobs 7,
 							// 7 and 9 give "number of 7" + separator + "number of 9".
 							if (!dict.ContainsKey(vjLinker.JobID))

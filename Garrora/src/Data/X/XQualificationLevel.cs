@@ -274,43 +274,43 @@ namespace Garrora.Data.X
                 {
                     case "QualificationID":
                         {
-                            this.QualificationID = (int)XBase.XAssignValue(this.QualificationID, dr[fieldItem.Ordinal]);
+                            this.QualificationID = XBase.XAssignValue(this.QualificationID, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "Description":
                         {
-                            this.Description = (string)XBase.XAssignValue(this.Description, dr[fieldItem.Ordinal]);
+                            this.Description = XBase.XAssignValue(this.Description, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "Order":
                         {
-                            this.Order = (decimal)XBase.XAssignValue(this.Order, dr[fieldItem.Ordinal]);
+                            this.Order = XBase.XAssignValue(this.Order, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "TrainingReference":
                         {
-                            this.TrainingReference = (string)XBase.XAssignValue(this.TrainingReference, dr[fieldItem.Ordinal]);
+                            this.TrainingReference = XBase.XAssignValue(this.TrainingReference, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "TrainingCompanyID":
                         {
-                            this.TrainingCompanyID = (int)XBase.XAssignValue(this.TrainingCompanyID, dr[fieldItem.Ordinal]);
+                            this.TrainingCompanyID = XBase.XAssignValue(this.TrainingCompanyID, dr[fieldItem.Ordinal]);
                         }
                         break;
 
                     case "TrainingCourseFrequencyLength":
                         {
-                            this.TrainingCourseFrequencyLength = (int)XBase.XAssignValue(this.TrainingCourseFrequencyLength, dr[fieldItem.Ordinal]);
+                            this.TrainingCourseFrequencyLength = XBase.XAssignValue(this.TrainingCourseFrequencyLength, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "TrainingCourseDurationLength":
                         {
-                            this.TrainingCourseDurationLength = (decimal)XBase.XAssignValue(this.TrainingCourseDurationLength, dr[fieldItem.Ordinal]);
+                            this.TrainingCourseDurationLength = XBase.XAssignValue(this.TrainingCourseDurationLength, dr[fieldItem.Ordinal]);
                         }
                         break;
                     case "ValidityLength":
                         {
-                            this.ValidityLength = (int)XBase.XAssignValue(this.ValidityLength, dr[fieldItem.Ordinal]);
+                            this.ValidityLength = XBase.XAssignValue(this.ValidityLength, dr[fieldItem.Ordinal]);
                         }
                         break;
 

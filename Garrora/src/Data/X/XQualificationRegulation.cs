@@ -59,12 +59,12 @@ namespace Garrora.Data.X
                     // There is no default case; any other field name is skipped.
                     case "URL":
                         {
-                            this.URL = (string)XBase.XAssignValue(this.URL, dr[fieldItem.Ordinal]);
+                            this.URL = XBase.XAssignValue(this.URL, dr[fieldItem.Ordinal]);
                             break;
                         }
                     case "Description":
                         {
-                            this.Description = (string)XBase.XAssignValue(this.Description, dr[fieldItem.Ordinal]);
+                            this.Description = XBase.XAssignValue(this.Description, dr[fieldItem.Ordinal]);
                             break;
                         }
                         #endregion Database Fields

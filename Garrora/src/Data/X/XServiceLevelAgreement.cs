@@ -600,11 +600,11 @@ namespace Garrora.Data.X
 				{
 					if (EndDateTime.HasValue)
 					{
-						return (((TimeSpan)(EndDateTime.Value - StartDateTime)).TotalMinutes < EffectiveResponseTime);
+						return ((EndDateTime.Value - StartDateTime).TotalMinutes < EffectiveResponseTime);
 					}
 				}
 
-				return (((TimeSpan)(DateTime.Now - StartDateTime)).TotalMinutes < EffectiveResponseTime);
+				return ((DateTime.Now - StartDateTime).TotalMinutes < EffectiveResponseTime);
 			}
 		}
 
@@ -649,7 +649,7 @@ namespace Garrora.Data.X
 				{
 					if (EndDateTime.HasValue)
 					{
-						int timeOver = (int)Math.Round(((TimeSpan)(EndDateTime.Value - StartDateTime.AddMinutes(EffectiveResponseTime))).TotalMinutes);
+						int timeOver = (int)Math.Round((EndDateTime.Value - StartDateTime.AddMinutes(EffectiveResponseTime)).TotalMinutes);
 
 						if (timeOver < 0)
 						{
@@ -681,7 +681,7 @@ namespace Garrora.Data.X
                 {
                     if (EndDateTime.HasValue == true)
                     {
-                        return (int)Math.Round(((TimeSpan)(EndDateTime.Value - StartDateTime)).TotalMinutes);
+                        return (int)Math.Round((EndDateTime.Value - StartDateTime).TotalMinutes);
                     }
                 }
 
@@ -701,13 +701,13 @@ namespace Garrora.Data.X
 			{
 				if (IsActive == true)
 				{
-					return (TimeSpan)(StartDateTime.AddMinutes(EffectiveResponseTime) - DateTime.Now);
+					return StartDateTime.AddMinutes(EffectiveResponseTime) - DateTime.Now;
 				}
 				else
 				{
 					if (EndDateTime.HasValue)
 					{
-						return (TimeSpan)(StartDateTime.AddMinutes(EffectiveResponseTime) - EndDateTime.Value);
+						return StartDateTime.AddMinutes(EffectiveResponseTime) - EndDateTime.Value;
 					}
 				}
 

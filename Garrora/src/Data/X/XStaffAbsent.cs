@@ -49,7 +49,7 @@ namespace Garrora.Data.X
 
         public override TSearch GetSearchObject()
         {
-            return new TStaffAbsentSearch() as TSearch;
+            return new TStaffAbsentSearch();
         }
 
         public override string GetSearchIDFieldName

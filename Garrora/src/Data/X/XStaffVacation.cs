@@ -49,7 +49,7 @@ namespace Garrora.Data.X
 
         public override TSearch GetSearchObject()
         {
-            return new TStaffVacationSearch() as TSearch;
+            return new TStaffVacationSearch();
         }
 
         public override string GetSearchIDFieldName

@@ -80,7 +80,7 @@ namespace Garrora.Data.X
                     case "UpdateType":
                         // The column is read as text. FollowUp's name is the default passed in,
                         // and a non-string result becomes an empty string.
-                        string updateTypeString = XAssignValue(TTicketUpdate.eUpdateType.FollowUp.ToString(), dr[field.Ordinal]) as string ?? string.Empty;
+                        string updateTypeString = XAssignValue(TTicketUpdate.eUpdateType.FollowUp.ToString(), dr[field.Ordinal]) ?? string.Empty;
                         // Empty or unknown text fails to parse and falls back to FollowUp, so
                         // UpdateType always holds a defined value. TryParse also accepts numeric
                         // strings.

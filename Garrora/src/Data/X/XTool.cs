@@ -30,7 +30,7 @@ namespace Garrora.Data.X
 
         public override TSearch GetSearchObject()
         {
-            return new TToolSearch() as TSearch;
+            return new TToolSearch();
         }
 
         public override IList RunReport(TReportTemplate report, string cacheGuid, Core.eMinorFlavour minorFlavour, int customerID, int userID, int contactID, IEnumerable<int> siteGroupings)

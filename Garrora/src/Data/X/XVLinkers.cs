@@ -768,7 +768,7 @@ namespace Garrora.Data.X
             get
             {
                 if (ServiceIncident != null)
-                    return (int)ServiceIncident.IncidentNumber;
+                    return ServiceIncident.IncidentNumber;
                 else
                     return null;
             }

@@ -21,7 +21,7 @@ namespace Garrora.Data.X
 
         public override TSearch GetSearchObject()
         {
-            return new TVehicleHistorySearch() as TSearch;
+            return new TVehicleHistorySearch();
         }
 
         public override string GetSearchIDFieldName

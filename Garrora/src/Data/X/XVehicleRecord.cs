@@ -30,7 +30,7 @@ namespace Garrora.Data.X
 
         public override TSearch GetSearchObject()
         {
-            return new TVehicleRecordSearch() as TSearch;
+            return new TVehicleRecordSearch();
         }
 
         public override string GetSearchIDFieldName

@@ -91,7 +91,7 @@ namespace Garrora.Data.X.ResultCaching
                 // Object types and Init must be applied before GetList, which searches with that
                 // configuration.
                 source.SetObjectTypes(objectTypes);
-                ((Garrora.Data.X.Amalgamation.Search.XASearchEngineBase)source).Init(requiredProperties, searchGroup);
+                source.Init(requiredProperties, searchGroup);
                 resultEntry = new XACachedResult<U>(source.GetList<U>(), guid, TContext.Current);
                 HitGetters(requiredProperties, resultEntry.Results);
 
