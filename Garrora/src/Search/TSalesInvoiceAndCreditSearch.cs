@@ -71,7 +71,7 @@ namespace Garrora.Search
                 MapSearchCriteria(searchCriteriaGroup, mappedSearchCriteriaGroup, eSearchCriteriaType.SalesInvoice, true);
 
                 TInvoiceSearch invoiceSearch = new TInvoiceSearch();
-                invoicesList = (List<TInvoice>)invoiceSearch.GetList(mappedSearchCriteriaGroup);
+                invoicesList = invoiceSearch.GetList(mappedSearchCriteriaGroup);
 
 
             }
@@ -90,7 +90,7 @@ namespace Garrora.Search
                 MapSearchCriteria(searchCriteriaGroup, mappedSearchCriteriaGroup, eSearchCriteriaType.SalesCredit, true);
 
                 TCreditSearch creditSearch = new TCreditSearch();
-                creditsList = (List<TCredit>)creditSearch.GetList(mappedSearchCriteriaGroup);
+                creditsList = creditSearch.GetList(mappedSearchCriteriaGroup);
 
 
             }
