@@ -54,22 +54,15 @@ namespace Garrora.Skynet
             if (Settings.Skynet.UseSSL)
             {
                 skynetURL = skynetURL.Replace("http://", "https://");
-
-                // 09.06.2016 cert checking needs a callback to handle validating SSL certs (Garrora certs are self signed)
-                if (System.Net.ServicePointManager.ServerCertificateValidationCallback == null)
-                {
-                    System.Net.ServicePointManager.ServerCertificateValidationCallback +=
-                        (
-                            (sender, cert, chain, sslPolicyErrors) =>
-                            {
-                                return true;
-                            }
-                        );
-                }
             }
 
             // 16.12.2013, switch to using the full skynetURL which likely wont have changed at this point
             System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format("{0}{1}", skynetURL, method));
+
+            // 09.06.2016 cert checking needs a callback to handle validating SSL certs (Garrora certs are self signed);
+            // it is set on this request alone, so other hosts the process talks to keep the normal check
+            if (Settings.Skynet.UseSSL)
+                request.ServerCertificateValidationCallback = (sender, cert, chain, sslPolicyErrors) => true;
 
             // 09.05.2012 - default timeout is 50 secs - bumped up to 300 secs for now
             request.Timeout = 5 * 60 * 1000;
