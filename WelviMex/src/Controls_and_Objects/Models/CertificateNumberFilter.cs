@@ -15,12 +15,12 @@ namespace WelviMex.Controls_and_Objects.Models
         {
             get
             {
-                // Either bound above zero turns the filter on. The other bound then keeps its
-                // value, so a zero EndNumber limits matches to numbers no greater than zero.
+                // Either bound above zero turns the filter on. An EndNumber left at zero sets no
+                // upper bound.
                 if (StartNumber > 0 || EndNumber > 0)
                 {
 
-                    return string.Format("Number >= {0} and Number <= {1}", StartNumber, EndNumber);
+                    return EndNumber > 0 ? string.Format("Number >= {0} and Number <= {1}", StartNumber, EndNumber) : string.Format("Number >= {0}", StartNumber);
 
                 }
                 return string.Empty;
@@ -33,9 +33,12 @@ namespace WelviMex.Controls_and_Objects.Models
             if (StartNumber > 0 || EndNumber > 0)
             {
 
-                // Both bounds are inclusive and always added together.
+                // Both bounds are inclusive. An EndNumber left at zero adds no upper bound.
                 Slist.Items.Add(new TSearchCriteriaItem("Number|(int)|CertificateNumber|Number", eSearchOperator.MORE_THAN_EQUAL_TO, StartNumber));
-                Slist.Items.Add(new TSearchCriteriaItem("Number|(int)|CertificateNumber|Number", eSearchOperator.LESS_THAN_EQUAL_TO, EndNumber));
+                if (EndNumber > 0)
+                {
+                    Slist.Items.Add(new TSearchCriteriaItem("Number|(int)|CertificateNumber|Number", eSearchOperator.LESS_THAN_EQUAL_TO, EndNumber));
+                }
 
             }
             return Slist;
