@@ -1216,6 +1216,7 @@ namespace NorvaRo.Controls.ApplicationWindows {
 					return cn2;
 				} else {
 					cn.CertDataID = certData.ID;
+					cn.Used = true;
 					cn.Update();
 					return cn;
 				}
