@@ -845,22 +845,25 @@ namespace WelviMex.Controls_and_Objects
                         }
 
                         newCert.Update();
-                        // currNumber only moves on after the number row has been saved, and the
-                        // assigned numbers match the order range only while each insert succeeds.
+                        // currNumber moves on after the number row has been saved, or found
+                        // already present below, so the numbers follow the order range.
                         currNumber++;
                     }
                     catch (System.Data.ConstraintException)
                     {
                         receipt.Status = DownloadRecieptRequest.eReciptStatus.FailAlreadyPresent;
+                        currNumber++;
                     }
                     catch (Exception ex)
                     {
-                        // Any other failure stops the loop at once. The receipt is returned as it
-                        // stands: FailAlreadyPresent for a key violation, otherwise still Pending.
-                        // Numbers already saved stay in place.
+                        // A key violation is a number already stored here, passed over as above.
+                        // Any other failure stops the loop at once and the receipt is returned as
+                        // it stands. Numbers already saved stay in place.
                         if (ex.Message == "Key violation")
                         {
                             receipt.Status = DownloadRecieptRequest.eReciptStatus.FailAlreadyPresent;
+                            currNumber++;
+                            continue;
                         }
                         return receipt;
                     }
@@ -869,7 +872,11 @@ namespace WelviMex.Controls_and_Objects
 
             }
 
-            receipt.Status = DownloadRecieptRequest.eReciptStatus.Success;
+            // A number found already present leaves the receipt at FailAlreadyPresent.
+            if (receipt.Status == DownloadRecieptRequest.eReciptStatus.Pending)
+            {
+                receipt.Status = DownloadRecieptRequest.eReciptStatus.Success;
+            }
             return receipt;
         }
 
