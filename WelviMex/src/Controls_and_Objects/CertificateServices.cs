@@ -1087,6 +1087,7 @@ namespace WelviMex.Controls_and_Objects
                                         // claimed for this certificate instead of a new one being
                                         // made.
                                         max.CertDataID = cdata.ID;
+                                        max.Used = true;
                                         max.Update();
                                     }
                                 }
