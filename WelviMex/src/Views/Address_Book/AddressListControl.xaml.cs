@@ -257,12 +257,12 @@ namespace WelviMex.Views.Address_Book
                         {
                             address.InMemoryDeleted = true;
                         }
-                    }
 
-                    if (isMainAddressRemoved)
-                    {
-                        // set the first one as the new main address
-                        this._Company.AddressesNotInMemoryDeleted.OrderBy(o => o.Grouping).First().MainAddress = true;
+                        if (isMainAddressRemoved)
+                        {
+                            // set the first one as the new main address
+                            this._Company.AddressesNotInMemoryDeleted.OrderBy(o => o.Grouping).First().MainAddress = true;
+                        }
                     }
                     this.Init(this._Company);
 
