@@ -76,7 +76,7 @@ namespace WelviMex.Views.Reminders
 			fields.Add("BaseColourHex");
 
 			TSearchCriteriaGroup searchGroup = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
-			TSearchCriteriaGroup sub_SerachGroup = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
+			TSearchCriteriaGroup sub_SerachGroup = new TSearchCriteriaGroup(eSearchLogicOperator.OR);
 
 			if (_Templates)
 			{
