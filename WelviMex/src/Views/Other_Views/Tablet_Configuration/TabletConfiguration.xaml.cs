@@ -36,6 +36,7 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
         private System.ComponentModel.BackgroundWorker bgWorker;
         private System.ComponentModel.BackgroundWorker addCertificatesWorker;
         private System.ComponentModel.BackgroundWorker addcertTemplatesWorker;
+        private WorkerPackage bgWorkerPackage;
 
         private Action<bool> LockRequestAction { get; set; }
         public CStaffModel StaffModel { get; private set; }
@@ -173,6 +174,7 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
                     // The caller's lock is taken before the work starts and released in
                     // BgWorker_RunWorkerCompleted, so every started run must reach that handler.
                     LockRequestAction?.Invoke(true);
+                    bgWorkerPackage = package;
                     bgWorker.RunWorkerAsync(package);
                     Garrora.Settings.Skynet.SkynetSyncInProgress = true;
                 }
@@ -196,7 +198,7 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
 
         private void BgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            var package = e.Result as WorkerPackage;
+            var package = e.Error == null ? e.Result as WorkerPackage : bgWorkerPackage;
             package?.ComplateAction?.Invoke(e.Error == null);
             // The engineer is flagged for resync after every run, including one that failed, since
             // some rows may already have been written.
@@ -210,8 +212,8 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
         private void BgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             // The package is echoed into Result so RunWorkerCompleted can find its ComplateAction;
-            // if DoWork throws, reading Result there rethrows the error instead of returning the
-            // package.
+            // if DoWork throws, reading Result there would rethrow the error, so it takes the
+            // package kept in bgWorkerPackage instead.
             e.Result = e.Argument;
             var package = e.Argument as WorkerPackage;
             if (package != null)
