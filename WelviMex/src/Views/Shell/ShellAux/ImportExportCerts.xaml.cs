@@ -148,9 +148,9 @@ namespace WelviMex.Views.Shell.ShellAux
                     {
                         TCertificateData tdata = new TCertificateData(cert.ID, TCertificateData.eReadOptions.Archived);
                         byte[] bytes = CertificateRecovery.GetEncryptedBytes(tdata.CertificateJson);
-                        // The stored JSON is replaced by the encrypted bytes read back as ASCII,
-                        // so any byte above 127 becomes '?' in the stored text.
-                        tdata.CertificateJson = Encoding.ASCII.GetString(bytes);
+                        // The stored JSON is replaced by the encrypted bytes in base 64, so
+                        // every byte is kept and the data can still be decrypted.
+                        tdata.CertificateJson = Convert.ToBase64String(bytes);
                         tdata.Exported = true;
                         tdata.Update();
                     }
