@@ -47,6 +47,24 @@ namespace Accounting.Tests
         }
 
         [Fact]
+        public void PostedCreditReducesTheCustomersBalance()
+        {
+            string name = "Acme " + Guid.NewGuid().ToString("N");
+            QBFCHelper.ClearExistingRequests(_requests);
+            _requests.AppendCustomerAddRq().Name.SetValue(name);
+            string listID = QBFCHelper.GetValue<string>(((ICustomerRet)QBQueryUtils.GetSingleRs(_session.DoRequests(_requests)).Detail).ListID);
+
+            Assert.True(NewInvoice(listID, 100).Post(PostType.InvoiceAndLedger));
+            QBInvoice credit = NewInvoice(listID, 30);
+            credit.InvoiceType = InvoiceType.ServiceCredit;
+            Assert.True(credit.Post(PostType.InvoiceAndLedger));
+
+            new CustomerQueryHelper().BuildQueryRq(_requests);
+            QBCustomerAddress customer = (QBCustomerAddress)CustomerQueryHelper.GetFromRetList(QBQueryUtils.GetSingleRs(_session.DoRequests(_requests)).Detail as ICustomerRetList).Find(c => c.Name == name);
+            Assert.Equal(70, customer.TotalBalance);
+        }
+
+        [Fact]
         public void InvoiceForAnUnknownCustomerIsRefused()
         {
             Assert.ThrowsAny<AccountingProviderException>(() => NewInvoice("NOSUCH", 10).Post(PostType.InvoiceAndLedger));

@@ -180,9 +180,10 @@ namespace Garrora.Accounting.Providers.QuickBooks
                         invoiceLineAddRq.InvoiceLineAdd.ItemRef.ListID.SetValue(invitem.StockCode);
                         invoiceLineAddRq.InvoiceLineAdd.Desc.SetValue(invitem.Description);
                         invoiceLineAddRq.InvoiceLineAdd.Quantity.SetValue(invitem.OrderQuantity);
-                        // Amount is sent as the line net; QuickBooks gets no unit rate from this
+                        // Amount is sent as the line net, negated for a credit so that it
+                        // reduces the customer's balance; QuickBooks gets no unit rate from this
                         // code.
-                        invoiceLineAddRq.InvoiceLineAdd.Amount.SetValue(invitem.NetAmount);
+                        invoiceLineAddRq.InvoiceLineAdd.Amount.SetValue(this.InvoiceType == InvoiceType.ProductCredit || this.InvoiceType == InvoiceType.ServiceCredit ? -invitem.NetAmount : invitem.NetAmount);
                         invoiceLineAddRq.InvoiceLineAdd.Other1.SetValue(invitem.Comment1);
                         invoiceLineAddRq.InvoiceLineAdd.Other2.SetValue(invitem.Comment2);
                         break;
