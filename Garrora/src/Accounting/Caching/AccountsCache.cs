@@ -69,11 +69,11 @@ namespace Garrora.Accounting.Caching
                 Currencies.Clear();
                 CurrenciesLoaded = false;
             }
-            // Takes ContactsByAccountRef before ContactsByName, while LoadContactAddresses takes
-            // them in the opposite order, so both must not run at once.
-            lock (ContactsByAccountRef)
+            // Takes ContactsByName before ContactsByAccountRef, the same order as
+            // LoadContactAddresses, so the two cannot block each other.
+            lock (ContactsByName)
             {
-                lock (ContactsByName)
+                lock (ContactsByAccountRef)
                 {
                     ContactsByAccountRef.Clear();
                     ContactsByName.Clear();
