@@ -65,8 +65,9 @@ namespace WelviMex.Views.Staff.Windows {
 		private void btn_OK_Click(object sender,RoutedEventArgs e) {
 			this.DialogResult = true;
 			// ApplyDates runs before Update so the stored times carry the working-hour times for
-			// the chosen duration.
-			if(this.Holiday.SomethingChanged) {
+			// the chosen duration. A date changed in the pickers counts as a change too, as it
+			// lives only in this window until ApplyDates.
+			if(this.Holiday.SomethingChanged || this.StartDate != this.Holiday.StartTime.Date || this.EndDate != this.Holiday.EndTime.Date) {
 				this.ApplyDates();
 				this.Holiday.Update();
 			}
