@@ -202,9 +202,9 @@ namespace WelviMex.Views.Settings
             this._DisplayName = Garrora.Settings.Certification.Common.SMTP.DisplayName;
             this._DefaultSubject = Garrora.Settings.Certification.Common.SMTP.DefaultSubject;
             this._DefaultEmailBody = Garrora.Settings.Certification.Common.SMTP.DefaultEmailBody;
-            // Not read back from the settings, so SaveSettings stores SMTP unless
+            // Read back from the settings, so SaveSettings keeps the stored method unless
             // PreferedEmailSettings is changed in between.
-            this._PreferedEmailSettings = Garrora.Settings.Certification.Common.Email.ePreferredEmailMethod.SMTP;
+            this._PreferedEmailSettings = Garrora.Settings.Certification.Common.Email.PreferredSendingMethod;
             this._UsingCustomSMTPDetails= Garrora.Settings.Certification.Common.SMTP.UseCustomSMTPSettings;
             this._ReplyToEmailAddress = Garrora.Settings.Certification.Common.SMTP.ReplyToAddress;
 
