@@ -1,7 +1,12 @@
 using System;
 using Garrora.Accounting;
+using Garrora.Accounting.Caching;
 using Garrora.Accounting.Providers.QuickBooks;
 using Garrora.Accounting.Providers.QuickBooks.Helpers;
+using Garrora.Accounting.Providers.QuickBooksOnline;
+using Garrora.Tests;
+using Intuit.Ipp.Core;
+using Intuit.Ipp.Data;
 using QBFC11Lib;
 using Xunit;
 
@@ -68,6 +73,32 @@ namespace Accounting.Tests
         public void InvoiceForAnUnknownCustomerIsRefused()
         {
             Assert.ThrowsAny<AccountingProviderException>(() => NewInvoice("NOSUCH", 10).Post(PostType.InvoiceAndLedger));
+        }
+    }
+
+    /// <summary>
+    /// QuickBooks Online connected through the accounts settings; the stand-in keeps the company
+    /// of the realm in memory.
+    /// </summary>
+    [Collection("Database")]
+    public class QuickBooksOnlineCacheTests
+    {
+        public QuickBooksOnlineCacheTests(NewDatabase db)
+        {
+        }
+
+        [Fact]
+        public void CachedStockRecordIsFoundByItsMixedCaseCodeAndName()
+        {
+            string realm = Guid.NewGuid().ToString("N");
+            QboCompany.Setup(realm, "Sparks Ltd", "GB").Store(new Item { Name = "Cable 2.5mm", Sku = "Cable-2.5", Type = ItemTypeEnum.Service, TypeSpecified = true });
+            Garrora.Settings.Accounts.QBO.Connection.OAuth2_AccessToken = "access";
+            Garrora.Settings.Accounts.QBO.Connection.OAuth2_RealmID = realm;
+
+            AccountsCache cache = new AccountsCache();
+            QBOAccountsProvider ap = new QBOAccountsProvider();
+            Assert.NotNull(cache.GetStockRecordByCode(ap, "Cable-2.5"));
+            Assert.NotNull(cache.GetStockRecordByName(ap, "Cable 2.5mm"));
         }
     }
 }

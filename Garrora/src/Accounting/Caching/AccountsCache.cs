@@ -143,9 +143,10 @@ namespace Garrora.Accounting.Caching
                         }
                         else if (ap is QBOAccountsProvider)
                         {
-                            if (!StockRecords.ContainsKey(sr.ProductCode))
+                            // Upper-cased, as the QuickBooks lookups upper-case their input.
+                            if (!StockRecords.ContainsKey(sr.ProductCode.ToUpper()))
                             {
-                                StockRecords.Add(sr.ProductCode, sr);
+                                StockRecords.Add(sr.ProductCode.ToUpper(), sr);
                             }
                         }
                         else if (ap is Providers.Xero2.Xero2AccountsProvider)
@@ -170,9 +171,9 @@ namespace Garrora.Accounting.Caching
                         }
                         else if (ap is QBOAccountsProvider)
                         {
-                            if (!StockRecordsByName.ContainsKey(sr.Name))
+                            if (!StockRecordsByName.ContainsKey(sr.Name.ToUpper()))
                             {
-                                StockRecordsByName.Add(sr.Name, sr);
+                                StockRecordsByName.Add(sr.Name.ToUpper(), sr);
                             }
                         }
                         else
@@ -671,8 +672,6 @@ namespace Garrora.Accounting.Caching
 
             lock (StockRecords)
             {
-                // Loaded keys are not upper-cased, so a name only matches when it was stored in
-                // upper case.
                 return StockRecordsByName.ContainsKey(name.ToUpper()) ? StockRecordsByName[name.ToUpper()] : null;
             }
         }
@@ -715,8 +714,7 @@ namespace Garrora.Accounting.Caching
 
             lock (StockRecords)
             {
-                // The code is upper-cased before lookup, but keys keep the case the provider
-                // returned.
+                // The code is upper-cased before lookup, as the keys were on load.
                 return StockRecords.ContainsKey(code.ToUpper()) ? StockRecords[code.ToUpper()] : null;
             }
         }
@@ -947,7 +945,8 @@ namespace Garrora.Accounting.Caching
 
         #region private members
         /// <summary>
-        /// Keys are case-sensitive; the QuickBooks lookups upper-case their input instead.
+        /// Keys are case-sensitive; for QuickBooks the stock keys are upper-cased on load and the
+        /// lookups upper-case their input.
         /// </summary>
         private Dictionary<string, StockRecord> StockRecords = new Dictionary<string, StockRecord>();
         private Dictionary<string, StockRecord> StockRecordsByName = new Dictionary<string, StockRecord>();
