@@ -73,12 +73,11 @@ namespace Garrora.Data
                         {
                             AddCache(primaryTableName, key);
                         }
-                    }
 
-                    // The read happens outside the lock, so a ClearCache call on another thread
-                    // between the lock and this line can make the indexer throw
-                    // KeyNotFoundException.
-                    result.AddRange(_Cache[key]);
+                        // The read stays inside the lock, so a ClearCache call on another thread
+                        // cannot remove the entry before it is copied.
+                        result.AddRange(_Cache[key]);
+                    }
                 }
 
                 return new PropertyDescriptorCollection(result.ToArray());
@@ -118,8 +117,8 @@ namespace Garrora.Data
                         {
                             AddCache(primaryTableName, key);
                         }
+                        result.AddRange(_Cache[key]);
                     }
-                    result.AddRange(_Cache[key]);
                 }
 
                 if (secondaryTables != null)
@@ -137,11 +136,10 @@ namespace Garrora.Data
                                 AddCache(pair.Table, key,pair.Prefix);
 
                             }
-                        }
 
-                        // The same race with ClearCache applies here, because this read also
-                        // happens outside the lock.
-                        result.AddRange(_Cache[key]);
+                            // This read also stays inside the lock, clear of ClearCache.
+                            result.AddRange(_Cache[key]);
+                        }
                     }
                 }
 
