@@ -4,6 +4,8 @@ using System.Threading;
 using Garrora.CertificateBuilder.Shared.Network;
 using Garrora.CSV;
 using Garrora.Data;
+using Garrora.Data.ELLATRAObjects;
+using Garrora.Data_Migration___Conversion.Certification;
 using Xunit;
 
 namespace Garrora.Tests
@@ -65,6 +67,19 @@ namespace Garrora.Tests
                 CsvImportCertificateTypeHelper.GetCertificateType("PATTable_Type"), CancellationToken.None);
             Assert.Equal("Kettle", patRows.ImportItems[0].GetPropertyValue("Description"));
             patRows.Cancel();
+        }
+
+        [Fact]
+        public void EcnCertificatesAreReadFromALegacyCertificateTableByItsCertType()
+        {
+            Sql.Execute("create table [CertificateMain] ([ID] int, [CertNo] nvarchar(20), [Title] nvarchar(50), [CertDate] datetime, [LocationOfWorkDone] nvarchar(50), [PostCodeOfWorkDone] nvarchar(10), [CertType] int)");
+            Sql.Execute("insert into [CertificateMain] values (1, '123', 'Shop', null, 'High Street', 'AB1 2CD', 117)");
+            Sql.Execute("insert into [CertificateMain] values (2, '124', 'Office', null, 'Low Street', 'AB1 3CD', 100)");
+
+            TDbConfig config = TContext.Current.DbConfig;
+            SQLConnectionSpec source = new SQLConnectionSpec(false) { UseLoginInformation = true, UserName = config.User, Password = config.Password, FilePathOrServer = config.Server, Database = config.DbName };
+            ECNCertificates ecn = Assert.Single(ELLATRAConversionPropertyBase.GetData<ECNCertificates>(source));
+            Assert.Equal("ECN5/123", ecn.CertificateReference);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Garrora.Data.ELLATRAObjects
 		{
 			get
 			{
-				return "SELECT [ID], [CertNo], [Title], [CertDate], [LocationOfWorkDone], [PostCodeOfWorkDone] From CertificateMain Where CertificateType = 117";
+				return "SELECT [ID], [CertNo], [Title], [CertDate], [LocationOfWorkDone], [PostCodeOfWorkDone] From CertificateMain Where CertType = 117";
 			}
 		}
 
