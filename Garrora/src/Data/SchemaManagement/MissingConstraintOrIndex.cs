@@ -57,7 +57,7 @@ namespace Garrora.Data.SchemaManagement
         {
             var context = TContext.FindByConnectionSpecName(connectionSpec);
         
-            // Only SQLOLEDB counts as SQL Server; any other type is passed to the index builders
+            // Only SQLServer counts as SQL Server; any other type is passed to the index builders
             // as false.
             var isSql = (context.DbConfig.DatabaseType == eDatabaseType.SQLServer);
 
