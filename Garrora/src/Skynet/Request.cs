@@ -51,7 +51,8 @@ namespace Garrora.Skynet
             string skynetURL = new Url().SkynetURL;
 
             // 26.05.2016 force https if the setting has been turned on
-            if (Settings.Skynet.UseSSL)
+            bool useSSL = Settings.Skynet.UseSSL;
+            if (useSSL)
             {
                 skynetURL = skynetURL.Replace("http://", "https://");
             }
@@ -61,7 +62,7 @@ namespace Garrora.Skynet
 
             // 09.06.2016 cert checking needs a callback to handle validating SSL certs (Garrora certs are self signed);
             // it is set on this request alone, so other hosts the process talks to keep the normal check
-            if (Settings.Skynet.UseSSL)
+            if (useSSL)
                 request.ServerCertificateValidationCallback = (sender, cert, chain, sslPolicyErrors) => true;
 
             // 09.05.2012 - default timeout is 50 secs - bumped up to 300 secs for now
