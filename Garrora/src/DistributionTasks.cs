@@ -215,13 +215,17 @@ namespace Garrora
         }
 
         /// <summary>
-        /// Does nothing at all in restore mode: HasRun stays unchanged and no completion callbacks
-        /// fire.
+        /// Runs no subtask in restore mode: HasRun stays unchanged and the completion callback does
+        /// not fire; only the centre is told the task is over, so its running count stays balanced.
         /// </summary>
         public void DoTask()
         {
             if(TDbConfig.RestoreMode)
             {
+                if (this.OnTaskComplete != null)
+                {
+                    this.OnTaskComplete();
+                }
                 return;
             }
 
@@ -554,9 +558,8 @@ namespace Garrora
             {
                 try
                 {
-                    // Incremented before DoTask so WaitForIdle sees the task. DoTask's finally
-                    // performs the matching decrement, except in restore mode, where no completion
-                    // event fires.
+                    // Incremented before DoTask so WaitForIdle sees the task. DoTask's OnTaskComplete
+                    // (from its finally, or its restore-mode return) performs the matching decrement.
                     lock(DistributionCenter.TaskLockObject)
                     {
                         RunningTasks++;
