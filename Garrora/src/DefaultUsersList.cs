@@ -126,10 +126,10 @@ namespace Garrora
                 // matching record is returned.
                 defaultUserRecord = dul.DefaultUsers.Find((o) => { return o.Connection == ConnectionName; });
             }
-            else
+            else if (!UserAppData.Exists(DataFileName, true))
             {
-                // An unreadable or missing list is replaced by an empty one, so every stored
-                // default user is lost.
+                // A missing list is created empty; a stored list that could not be read is left
+                // as it is, so its default users are not lost.
                 if (version == 864)
                     UserIsolatedStorage.WriteObject(FILE_NAME, new DefaultUsersList(), ROOT_NAME);
 

@@ -108,6 +108,27 @@ namespace Garrora.Tests
         }
 
         /// <summary>
+        /// The start's look-up of the default user (TUser.GetDefaultUser) leaves the stored default
+        /// users as they are when it does not read them (this build is below 864).
+        /// </summary>
+        [Fact]
+        public void LookingUpTheDefaultUserKeepsTheStoredOnes()
+        {
+            DefaultUsersList stored = new DefaultUsersList();
+            stored.DefaultUsers.Add(new DefaultUserRecord { Connection = "Office", DefaultUser = "Stored" });
+            UserAppData.WriteObject("DefaultUsers.dat", stored, "DefaultUsersRoot", true);
+            try
+            {
+                DefaultUsersList.GetDefaultUser("Office");
+                Assert.Contains("Stored", UserAppData.Read("DefaultUsers.dat", true));
+            }
+            finally
+            {
+                UserAppData.Clear("DefaultUsers.dat", true);
+            }
+        }
+
+        /// <summary>
         /// A database backup (Backup.BackupDatabase, which the loader's backup screens run) put back
         /// by Backup.RestoreDatabase: what was added after the backup is gone. A backup time that
         /// has passed since the last backup makes one due, under a month-first culture too.
