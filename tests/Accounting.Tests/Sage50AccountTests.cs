@@ -82,5 +82,29 @@ namespace Accounting.Tests
                 Assert.True(invoice.Post(PostType.InvoiceOnly));
             }
         }
+
+        [Fact]
+        public void ForeignInvoiceLinesCarryTheirForeignAmounts()
+        {
+            Assert.True(NewCustomer("ACME001", "Acme").SaveAsNew());
+            Garrora.Settings.Accounts.SageL50.Path = _company;
+            Garrora.Data.TInvoice inv = new Garrora.Data.TInvoice();
+            inv.Add();
+            inv.Currency = Garrora.Data.TCurrency.GetList().Find(c => c.ID != Garrora.Data.TCurrency.DefaultCurrency.ID);
+            Garrora.Data.TInvoiceItem item = new Garrora.Data.TInvoiceItem();
+            inv.AddItem(item);
+            item.Quantity = 2;
+            item.Price = 75;
+            using (SageAccountsProvider ap = new SageAccountsProvider())
+            {
+                foreach (bool single in new[] { false, true })
+                {
+                    Garrora.Settings.Accounts.SageL50.PostInvoiceCreditAsSingleItem = single;
+                    InvoiceItem line = Assert.Single(inv.AsAccountingInvoice(ap).Items);
+                    Assert.Equal(150, line.ForeignNetAmount);
+                }
+            }
+            Garrora.Settings.Accounts.SageL50.PostInvoiceCreditAsSingleItem = false;
+        }
     }
 }

@@ -31,12 +31,6 @@ namespace Garrora.Data
 
 			item.UnitOfSale = "1";
 
-			if (this.CurrencyID != TCurrency.DefaultCurrency.ID)
-			{
-				item.ForeignNetAmount = item.FullNetAmount;
-				item.ForeignTaxAmount = item.TaxAmount;
-			}
-
 			if (provider is Garrora.Accounting.Providers.Sage50.SageAccountsProvider)
 			{
 				if ((Jobs.Count == 1) && Settings.Accounts.SageL50.InvoiceUseJobDesc)
@@ -212,6 +206,12 @@ namespace Garrora.Data
 				item.FullNetAmount = Convert.ToDouble(TotalNettCalculated - this.Carriage);
 				item.NetAmount = Convert.ToDouble(TotalNettCalculated - this.Carriage);
 				item.TaxAmount = Convert.ToDouble(TotalTaxCalculated - CarriageTaxAmount);
+			}
+
+			if (this.CurrencyID != TCurrency.DefaultCurrency.ID)
+			{
+				item.ForeignNetAmount = item.FullNetAmount;
+				item.ForeignTaxAmount = item.TaxAmount;
 			}
 
 			return item;
