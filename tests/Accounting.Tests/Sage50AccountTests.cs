@@ -84,13 +84,16 @@ namespace Accounting.Tests
         }
 
         [Fact]
-        public void ForeignInvoiceLinesCarryTheirForeignAmounts()
+        public void ForeignInvoiceLinesCarryTheirAmountsAndTheChosenReference()
         {
             Assert.True(NewCustomer("ACME001", "Acme").SaveAsNew());
             Garrora.Settings.Accounts.SageL50.Path = _company;
+            Garrora.Settings.Accounts.SageL50.InternalRefOption = Garrora.Settings.Accounts.SageL50.eInternalRefOption.CustomerRef;
             Garrora.Data.TInvoice inv = new Garrora.Data.TInvoice();
             inv.Add();
             inv.Currency = Garrora.Data.TCurrency.GetList().Find(c => c.ID != Garrora.Data.TCurrency.DefaultCurrency.ID);
+            inv.InvoiceReference = "OUR-1";
+            inv.OrderReference = "PO-771";
             Garrora.Data.TInvoiceItem item = new Garrora.Data.TInvoiceItem();
             inv.AddItem(item);
             item.Quantity = 2;
@@ -102,6 +105,7 @@ namespace Accounting.Tests
                     Garrora.Settings.Accounts.SageL50.PostInvoiceCreditAsSingleItem = single;
                     InvoiceItem line = Assert.Single(inv.AsAccountingInvoice(ap).Items);
                     Assert.Equal(150, line.ForeignNetAmount);
+                    Assert.Equal("PO-771", line.ExtOrderRef);
                 }
             }
             Garrora.Settings.Accounts.SageL50.PostInvoiceCreditAsSingleItem = false;

@@ -63,17 +63,17 @@ namespace Garrora.Data
 				else if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.CustomerRef)
 				{
 					// A null reference posts as an empty string rather than failing.
-					if (this.InvoiceReference == null)
-						item.ExtOrderRef = "";
-					else
-						item.ExtOrderRef = this.InvoiceReference.ToString();
-				}
-				else if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.OurRef)
-				{
 					if (this.OrderReference == null)
 						item.ExtOrderRef = "";
 					else
 						item.ExtOrderRef = this.OrderReference.ToString();
+				}
+				else if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.OurRef)
+				{
+					if (this.InvoiceReference == null)
+						item.ExtOrderRef = "";
+					else
+						item.ExtOrderRef = this.InvoiceReference.ToString();
 				}
 			}
 

@@ -528,11 +528,11 @@ namespace Garrora.Data
 							}
 							else if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.CustomerRef)
 							{
-								aci.ExtOrderRef = InvoiceReference ?? "";
+								aci.ExtOrderRef = OrderReference ?? "";
 							}
 							else if (Settings.Accounts.SageL50.InternalRefOption == Settings.Accounts.SageL50.eInternalRefOption.OurRef)
 							{
-								aci.ExtOrderRef = OrderReference ?? "";
+								aci.ExtOrderRef = InvoiceReference ?? "";
 							}
 						}
 
