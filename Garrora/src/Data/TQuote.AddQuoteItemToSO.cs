@@ -388,7 +388,7 @@ namespace Garrora.Data
 
                     if (Settings.Quotes.SOCreation.SetSOItemQtytoHrs && !first3 && !second3)
                     {
-                        oMileageItem.Quantity = quoteItem.MileageTotal; //why do we not set the quantity to the mileage?!
+                        oMileageItem.Quantity = quoteItem.Mileage;
                         oMileageItem.Price = quoteItem.MileageChargeOutRate_Rate;
                         oMileageItem.CostEach = quoteItem.MileageCostRate_Rate;
                     }
