@@ -67,5 +67,13 @@ namespace Accounting.Tests
             Assert.Equal(150m, read.SubTotal);
             Assert.Equal(Invoice.StatusEnum.AUTHORISED, read.Status);
         }
+
+        [Fact]
+        public void CertificateThatIsNotBase64LeavesTheFirstXeroConnectorInError()
+        {
+            Garrora.Accounting.Providers.Xero.XeroAccountsProvider ap = new Garrora.Accounting.Providers.Xero.XeroAccountsProvider("key", "not base64!");
+            Assert.True(ap.ApiError);
+            Assert.IsType<FormatException>(ap.LastApiException);
+        }
     }
 }

@@ -102,7 +102,8 @@ namespace Garrora.Accounting.Providers.Xero
             }
             catch (Exception ex)
             {
-                var tst = ex.Message;
+                LastApiException = ex;
+                LastErrorReason = ErrorReason.Unknown;
             }
         }
         #endregion
