@@ -43,7 +43,7 @@ namespace Garrora.CertificateBuilder.Core
         }
 
         /// <summary>
-        /// Failures are swallowed, so a failed save is silent.
+        /// A failed save throws to the caller.
         /// </summary>
         public static void Save(string filename, ComponentManager compM)
         {
@@ -58,7 +58,7 @@ namespace Garrora.CertificateBuilder.Core
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
     }

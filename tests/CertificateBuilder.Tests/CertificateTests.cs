@@ -85,6 +85,13 @@ namespace CertificateBuilder.Tests
             Assert.Equal(new object[] { 1, 2 }, rows.ConvertAll(r => r.GetPropertyValue("CircuitNo")).ToArray());
         }
 
+        [Fact]
+        public void ComponentIndexSavedToAMissingFolderReportsTheFailure()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "no-such-folder-" + System.Guid.NewGuid().ToString("N"), "components.xml");
+            Assert.ThrowsAny<System.Exception>(() => ComponentManager.Save(file, new ComponentManager()));
+        }
+
         private static GarroraListRow Board(string name, int[] groups, int spareIndex)
         {
             List<GarroraListRow> circuits = new List<GarroraListRow>();
