@@ -30,5 +30,12 @@ namespace Garrora.Tests
             });
             Assert.Empty(issues);
         }
+
+        [Fact]
+        public void UpdatePermissionGroupSaveFailureReachesTheCaller()
+        {
+            // The application database has no UpdatePermissionGroup table, so the save fails.
+            Assert.ThrowsAny<System.Exception>(() => new TUpdatePermissionGroup().Add());
+        }
     }
 }

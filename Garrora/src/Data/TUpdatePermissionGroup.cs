@@ -154,9 +154,8 @@ namespace Garrora.Data
         ArrayList alist = new ArrayList();
         int tempVersionNumber = VersionNumber;
 
-            // Writes happen only when something changed or for a draft. Any exception from the
-            // save is caught and dropped, so a failed save leaves ID and VersionNumber unchanged
-            // with no error to the caller.
+            // Writes happen only when something changed or for a draft. An exception from the
+            // save goes to the caller.
             try
             { 
         if (SomethingChanged || isDraft)
@@ -172,6 +171,7 @@ namespace Garrora.Data
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
 
