@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Garrora.Data;
 using Garrora.Data.SchemaManagement;
+using Garrora.Data_Classes.X;
+using Garrora.ReportClasses;
 using Xunit;
 
 namespace Garrora.Tests
@@ -36,6 +38,18 @@ namespace Garrora.Tests
         {
             // The application database has no UpdatePermissionGroup table, so the save fails.
             Assert.ThrowsAny<System.Exception>(() => new TUpdatePermissionGroup().Add());
+        }
+
+        [Fact]
+        public void SummaryReportWhoseQueryFailsReportsTheError()
+        {
+            // As above, the list query fails on the missing table.
+            var done = new System.Threading.ManualResetEventSlim();
+            LoadData_XGenericSUMMARY_ASync_Info<XUpdatePermissionGroup> outcome = null;
+            var report = new XGenericReport_ASyncWrapper<XUpdatePermissionGroup> { Callback = o => { outcome = o; done.Set(); return 0; } };
+            report.DoStuff(new List<string> { "Name" }, false, false, null, new List<PropertyContainer>(), new List<PropertyContainer>(), XReportSuperObject.eMultipleClassificationGroupingMode.Combine, null);
+            Assert.True(done.Wait(20000));
+            Assert.Equal(LoadData_XGenericSUMMARY_ASync_Info<XUpdatePermissionGroup>.eResult.Error, outcome.Result);
         }
     }
 }

@@ -35,7 +35,6 @@ namespace Garrora.ReportClasses
 		{
 			BackgroundWorker worker = new BackgroundWorker();
 			worker.DoWork += new DoWorkEventHandler(LoadData_XAGenericSUMMARY_DoWork);
-			worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(LoadData_XGenericSUMMARY_WorkCompleted);
 			worker.WorkerSupportsCancellation = true;
 
 			LoadData_XAGenericSUMMARY_ASync_Info<T> workerInfo = new LoadData_XAGenericSUMMARY_ASync_Info<T>(
@@ -48,6 +47,8 @@ namespace Garrora.ReportClasses
 				xSummaryClassificationGroupingMode,
 				reportDescriptor
 				);
+			// The completed handler is given this info, as a failed or cancelled run has no Result.
+			worker.RunWorkerCompleted += (s, e) => LoadData_XGenericSUMMARY_WorkCompleted(workerInfo, e);
 
 			if (this.StartCallBack != null)
 			{
@@ -97,14 +98,11 @@ namespace Garrora.ReportClasses
 		/// Runs where the completed event is raised, which is normally the UI thread when the
 		/// worker was started from it.
 		/// </summary>
-		void LoadData_XGenericSUMMARY_WorkCompleted(object sender, RunWorkerCompletedEventArgs e)
+		void LoadData_XGenericSUMMARY_WorkCompleted(LoadData_XAGenericSUMMARY_ASync_Info<T> workerInfo, RunWorkerCompletedEventArgs e)
 		{
-			// Because cancelled and failed runs are excluded here, the Cancelled and Error
-			// branches below never run and the callback only sees successful results.
-			if (this.Callback != null && !e.Cancelled && e.Error == null && e.Result is LoadData_XAGenericSUMMARY_ASync_Info<T>)
+			// Cancelled and failed runs reach the callback too, with their outcome in Result.
+			if (this.Callback != null && (e.Cancelled || e.Error != null || e.Result is LoadData_XAGenericSUMMARY_ASync_Info<T>))
 			{
-				LoadData_XAGenericSUMMARY_ASync_Info<T> workerInfo = e.Result as LoadData_XAGenericSUMMARY_ASync_Info<T>;
-
 				workerInfo.Result = LoadData_XAGenericSUMMARY_ASync_Info<T>.eResult.Success;
 				if (e.Cancelled)
 				{
@@ -199,7 +197,6 @@ namespace Garrora.ReportClasses
 		{
 			BackgroundWorker worker = new BackgroundWorker();
 			worker.DoWork += new DoWorkEventHandler(LoadData_XGenericSUMMARY_DoWork);
-			worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(LoadData_XGenericSUMMARY_WorkCompleted);
 			worker.WorkerSupportsCancellation = true;
 
 			LoadData_XGenericSUMMARY_ASync_Info<T> workerInfo = new LoadData_XGenericSUMMARY_ASync_Info<T>(
@@ -212,6 +209,8 @@ namespace Garrora.ReportClasses
 				xSummaryClassificationGroupingMode,
 				customListBuilderAction
 				);
+			// The completed handler is given this info, as a failed or cancelled run has no Result.
+			worker.RunWorkerCompleted += (s, e) => LoadData_XGenericSUMMARY_WorkCompleted(workerInfo, e);
 
 			
 
@@ -264,14 +263,11 @@ namespace Garrora.ReportClasses
 		}
 
 
-		void LoadData_XGenericSUMMARY_WorkCompleted(object sender, RunWorkerCompletedEventArgs e)
+		void LoadData_XGenericSUMMARY_WorkCompleted(LoadData_XGenericSUMMARY_ASync_Info<T> workerInfo, RunWorkerCompletedEventArgs e)
 		{
-			// Only successful runs reach the callback; cancellation and errors end silently, so
-			// the Cancelled and Error branches below are never taken.
-			if (this.Callback != null && !e.Cancelled && e.Error == null && e.Result is LoadData_XGenericSUMMARY_ASync_Info<T>)
+			// Cancelled and failed runs reach the callback too, with their outcome in Result.
+			if (this.Callback != null && (e.Cancelled || e.Error != null || e.Result is LoadData_XGenericSUMMARY_ASync_Info<T>))
 			{
-				LoadData_XGenericSUMMARY_ASync_Info<T> workerInfo = e.Result as LoadData_XGenericSUMMARY_ASync_Info<T>;
-					
 				workerInfo.Result = LoadData_XGenericSUMMARY_ASync_Info<T>.eResult.Success;
 				if (e.Cancelled)
 				{
