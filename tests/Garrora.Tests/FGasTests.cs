@@ -76,6 +76,36 @@ namespace Garrora.Tests
         }
 
         [Fact]
+        public void CarbonTonnesFollowTheNewRefrigerantTypeAfterTheOldOneWasRead()
+        {
+            TRefrigerentType low = new TRefrigerentType();
+            low.Add();
+            low.Description = "Low GWP";
+            low.GWP = 1000m;
+            low.Update();
+            TRefrigerentType high = new TRefrigerentType();
+            high.Add();
+            high.Description = "High GWP";
+            high.GWP = 2000m;
+            high.Update();
+            TRefrigerentSystem system = new TRefrigerentSystem();
+            system.Add();
+            system.Update();
+            TRefrigerentAllocation charge = new TRefrigerentAllocation();
+            charge.Add();
+            charge.OriginTable = TRefrigerentSystem.DatabaseTableName;
+            charge.OriginID = system.ID;
+            charge.Amount = 10m;
+            charge.Update();
+
+            system = new TRefrigerentSystem(system.ID, TBase.eReadOptions.Archived);
+            system.RefrigerentTypeID = low.ID;
+            Assert.Equal(1000m, system.GWP);
+            system.RefrigerentTypeID = high.ID;
+            Assert.Equal(20m, system.CarbonDioxideTonnes);
+        }
+
+        [Fact]
         public void LeakTestWithOnlyARemovalIsValidAndOneReopenedByItsGuidTakesAnAddition()
         {
             TRefrigerentSystem system = new TRefrigerentSystem();

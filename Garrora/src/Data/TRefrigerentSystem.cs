@@ -965,12 +965,11 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _RefrigerentTypeID, value, "RefrigerentTypeID"))
                 {
                     _RefrigerentTypeID = value;
-                    // CO2 tonnes are recalculated before RefrigerentType_CACHED is cleared. This
-                    // calculation therefore uses the GWP of the previously cached refrigerant
-                    // type, not the one just selected.
+                    // The cached refrigerant type is cleared first, so CO2 tonnes are worked out
+                    // with the GWP of the type just selected.
+                    RefrigerentType_CACHED = false;
                     CalculateCarbonTonnes();
                     afterPropertyChanged(System.Reflection.MethodBase.GetCurrentMethod().Name);
-                    RefrigerentType_CACHED = false;
                 }
             }
         }
