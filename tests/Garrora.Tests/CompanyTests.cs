@@ -61,5 +61,18 @@ namespace Garrora.Tests
             read.Delete();
             Assert.DoesNotContain(TCompany.GetList(), o => o.ID == company.ID);
         }
+
+        [Fact]
+        public void CompanyLinkOfANewEngineerIsSavedWithIt()
+        {
+            TCompany company = new TCompany();
+            company.Add();
+            company.Update();
+            TContact engineer = new TContact();
+            engineer.Add();
+            engineer.AddCompanyLink(company);
+            engineer.Update();
+            Assert.Contains(new TContact(engineer.ID, TBase.eReadOptions.Active).EngineerLinks, o => o.CompanyID == company.ID);
+        }
     }
 }

@@ -2950,7 +2950,9 @@ namespace Garrora.Data
 
 		public void AddCompanyLink(TCompany company)
 		{
-			// A company already linked is skipped, so duplicates are not added.
+			// The stored links are read first (an unsaved contact starts an empty list), so a
+			// company already linked is skipped and the new link is kept with them.
+			if (EngineerLinks == null) _engineerLinks = new List<TEngineerCompanyLink>();
 			if (IsLinkedToCompany(company)) return;
 
 			var link = new TEngineerCompanyLink();
@@ -4392,7 +4394,7 @@ namespace Garrora.Data
 
 			if (_engineerLinks != null)
 			{
-				SaveList(_engineerLinks, delegate (TEngineerCompanyLink ecl) { });
+				SaveList(_engineerLinks, delegate (TEngineerCompanyLink ecl) { ecl.EngineerID = ID; });
 			}
 
 			if (_StaffRecordsIncludingDeleted != null)
