@@ -74,5 +74,25 @@ namespace Garrora.Tests
             engineer.Update();
             Assert.Contains(new TContact(engineer.ID, TBase.eReadOptions.Active).EngineerLinks, o => o.CompanyID == company.ID);
         }
+
+        [Fact]
+        public void ReloadedIncidentReadsItsNewLeadEngineer()
+        {
+            TContact first = new TContact();
+            first.Add();
+            first.Update();
+            TContact second = new TContact();
+            second.Add();
+            second.Update();
+            TServiceIncident incident = new TServiceIncident();
+            incident.Add();
+            incident.LeadEngineerID = first.ID;
+            incident.Update();
+            Assert.Equal(first.ID, incident.LeadEngineer.ID);
+
+            Sql.ExecuteSQL(Sql.Format("update {0} set LeadEngineerID = {1} where ID = {2}", TServiceIncident.DatabaseTableName, second.ID, incident.ID));
+            incident.Reload();
+            Assert.Equal(second.ID, incident.LeadEngineer.ID);
+        }
     }
 }

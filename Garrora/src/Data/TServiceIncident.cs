@@ -74,8 +74,8 @@ namespace Garrora.Data {
         public bool FaultTypeClassification_CACHED;
         private TClassification _FaultTypeClassification = default(TClassification);
 
-        [GarroraCacheFlag]
         private TContact _LeadEngineer;
+        [GarroraCacheFlag]
         public bool LeadEngineer_CACHED;
 
         [GarroraCacheFlag]
