@@ -911,7 +911,7 @@ namespace Garrora.Data
                 DatabaseTableName, databaseGUID, jobID);
 
             //If mobile then filter but if server stay out - For records that haven't got this filter set (e.g. existing ones that came from an old source) we need to accomodate them therfore we need the or statement, too
-            if (flavour != default(eSyncFlavour))
+            if (flavour != null)
             {
                 queryString = queryString + Sql.Format("and {0}", GetSyncFlavourQueryPart(flavour));
             }
