@@ -129,6 +129,30 @@ namespace Garrora.Tests
         }
 
         /// <summary>
+        /// A contact under the owner company's main address is among the staff.
+        /// </summary>
+        [Fact]
+        public void StaffMembersAreListed()
+        {
+            TBase.SetUserInfo(new TUserInfo());
+            TOwnerCompany owner = new TOwnerCompany();
+            Assert.True(owner.Lock(false));
+            TContact contact = new TContact();
+            contact.Add();
+            contact.ParentObject = owner.MainAddress;
+            contact.Update();
+            TContactLink link = new TContactLink();
+            link.AddressGrouping = owner.MainAddress.Grouping;
+            link.ContactID = contact.ID;
+            link.ParentObject = owner.MainAddress;
+            link.Add();
+            link.Update();
+            owner.Update();
+
+            Assert.Contains(TStaff.GetList(), o => o.ID == contact.ID);
+        }
+
+        /// <summary>
         /// A database backup (Backup.BackupDatabase, which the loader's backup screens run) put back
         /// by Backup.RestoreDatabase: what was added after the backup is gone. A backup time that
         /// has passed since the last backup makes one due, under a month-first culture too.

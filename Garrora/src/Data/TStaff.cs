@@ -71,7 +71,7 @@ namespace Garrora.Data
         {
             // Staff are the contacts held against the owner company, so this depends on
             // TOwnerCompany.GetID returning the current owner.
-            List<TContact> allstaff = GetList(TOwnerCompany.GetID());
+            List<TContact> allstaff = GetList(TOwnerCompany.GetID(), null);
             if (!includeNolongerEmployed)
             {
                 // FindAll returns a new list, so callers can change the result without affecting
@@ -88,7 +88,7 @@ namespace Garrora.Data
         {
             // Every contact is read again by ID, so the cost grows with one database read per
             // staff member.
-            return GetList(TOwnerCompany.GetID()).ConvertAll(o => new TStaff(o.ID, eReadOptions.AnyButDraft));
+            return GetList(TOwnerCompany.GetID(), null).ConvertAll(o => new TStaff(o.ID, eReadOptions.AnyButDraft));
         }
 
         public static List<TStaff> GetStaffBirthDays(DateTime startDate, DateTime endDate)
