@@ -129,16 +129,18 @@ namespace Garrora.Tests
         }
 
         /// <summary>
-        /// A contact under the owner company's main address is among the staff.
+        /// A contact under the owner company's main address is among the staff, and among the
+        /// birthdays of a range only when the birthday falls in it.
         /// </summary>
         [Fact]
-        public void StaffMembersAreListed()
+        public void StaffMembersAreListedWithTheirBirthdays()
         {
             TBase.SetUserInfo(new TUserInfo());
             TOwnerCompany owner = new TOwnerCompany();
             Assert.True(owner.Lock(false));
             TContact contact = new TContact();
             contact.Add();
+            contact.DOB = new DateTime(1980, 3, 10);
             contact.ParentObject = owner.MainAddress;
             contact.Update();
             TContactLink link = new TContactLink();
@@ -150,6 +152,8 @@ namespace Garrora.Tests
             owner.Update();
 
             Assert.Contains(TStaff.GetList(), o => o.ID == contact.ID);
+            Assert.Contains(TStaff.GetStaffBirthDays(new DateTime(2030, 3, 1), new DateTime(2030, 3, 31)), o => o.ID == contact.ID);
+            Assert.DoesNotContain(TStaff.GetStaffBirthDays(new DateTime(2030, 4, 1), new DateTime(2030, 4, 30)), o => o.ID == contact.ID);
         }
 
         /// <summary>

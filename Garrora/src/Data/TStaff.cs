@@ -94,8 +94,15 @@ namespace Garrora.Data
         public static List<TStaff> GetStaffBirthDays(DateTime startDate, DateTime endDate)
         {
             List<TStaff> allTheStaff = TStaff.GetList();
-            // Only staff who are still employed are returned.
-            return allTheStaff.FindAll(s => !s.NoLongerEmployed);
+            // Only staff who are still employed and whose first birthday on or after the start
+            // date falls by the end date are returned (29 February falls on the 28th in other years).
+            return allTheStaff.FindAll(s =>
+            {
+                if (s.NoLongerEmployed || !s.DOB.HasValue) return false;
+                DateTime birthday = s.DOB.Value.AddYears(startDate.Year - s.DOB.Value.Year);
+                if (birthday < startDate.Date) birthday = s.DOB.Value.AddYears(startDate.Year - s.DOB.Value.Year + 1);
+                return birthday <= endDate;
+            });
         }
 
         /// <summary>
