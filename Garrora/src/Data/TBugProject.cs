@@ -198,6 +198,7 @@ namespace Garrora.Data
 				DataArray.Add(new columnInfo("Icon", Icon));
 				DataArray.Add(new columnInfo("ActiveBugs", ActiveBugs));
 				DataArray.Add(new columnInfo("ActiveWishes", ActiveWishes));
+				DataArray.Add(new columnInfo("InProgress", InProgress));
 				
 				ID = DoUpdate(DataArray, ref versionNumber, isDraft);
 				VersionNumber = versionNumber;
@@ -213,6 +214,7 @@ namespace Garrora.Data
 				_Icon = AssignValue(_Icon, dr["Icon"]);
 				_ActiveBugs = AssignValue(_ActiveBugs, dr["ActiveBugs"]);
 				_ActiveWishes = AssignValue(_ActiveWishes, dr["ActiveWishes"]);
+				_InProgress = AssignValue(_InProgress, dr["InProgress"]);
 			}
 			catch (IndexOutOfRangeException exc)
 			{
