@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -209,6 +210,63 @@ namespace Garrora.Printing.Tests
                 }
                 preview.Close();
             }
+        }
+
+        /// <summary>
+        /// Opens the preview of the packages, waits for its build and runs its print job with the
+        /// given range as a print controller does, drawing each page onto a bitmap (no printer is
+        /// installed here); returns the pages printed.
+        /// </summary>
+        static List<PageEntity> PrintFromPreview(List<PrintEngine.PrintPackage> packages, PrintRange range, int from = 0, int to = 0)
+        {
+            var engine = new PrintEngine("") { AllPrintPackages = packages };
+            using (var preview = new TfrmPrintPreview(engine.ProcessDocument, engine.NumberPages, engine))
+            {
+                preview.Show();
+                FieldInfo canClose = typeof(TfrmPrintPreview).GetField("CanFormClose", BindingFlags.Instance | BindingFlags.NonPublic);
+                var until = DateTime.Now.AddSeconds(60);
+                while (!(bool)canClose.GetValue(preview) && DateTime.Now < until)
+                    Application.DoEvents();
+
+                var doc = (PrintDocument)typeof(TfrmPrintPreview).GetField("Doc", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(preview);
+                doc.PrinterSettings.PrintRange = range;
+                doc.PrinterSettings.FromPage = from;
+                doc.PrinterSettings.ToPage = to;
+                Action<string, EventArgs> raise = (name, e) => typeof(TfrmPrintPreview).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(preview, new object[] { doc, e });
+                var printed = new List<PageEntity>();
+                var allPages = typeof(TfrmPrintPreview).GetField("AllPages", BindingFlags.Instance | BindingFlags.NonPublic);
+                var counter = typeof(TfrmPrintPreview).GetField("PageCounter", BindingFlags.Instance | BindingFlags.NonPublic);
+                raise("Doc_BeginPrint", new PrintEventArgs());
+                PrintPageEventArgs args;
+                do
+                {
+                    var settings = new PageSettings();
+                    raise("Doc_QueryPageSettings", new QueryPageSettingsEventArgs(settings));
+                    printed.Add(((List<PageEntity>)allPages.GetValue(preview))[(int)counter.GetValue(preview)]);
+                    using (var bmp = new Bitmap(794, 1123))
+                    using (var g = Graphics.FromImage(bmp))
+                    {
+                        args = new PrintPageEventArgs(g, new Rectangle(0, 0, 794, 1123), new Rectangle(0, 0, 794, 1123), settings);
+                        raise("Doc_PrintPage", args);
+                    }
+                } while (args.HasMorePages);
+                raise("Doc_EndPrint", new PrintEventArgs());
+                preview.Close();
+                return printed;
+            }
+        }
+
+        [Fact]
+        public void PrintingFromThePreviewPrintsTheChosenRange()
+        {
+            var package = BuildPackage();
+            var pages = PrintFromPreview(new List<PrintEngine.PrintPackage> { package }, PrintRange.SomePages, 2, 2);
+            Assert.Same(package.Document.Pages[1], Assert.Single(pages));
+
+            // The selection is the document shown, the first of two here.
+            package = BuildPackage();
+            pages = PrintFromPreview(new List<PrintEngine.PrintPackage> { package, BuildPackage() }, PrintRange.Selection);
+            Assert.Equal(package.Document.Pages, pages);
         }
     }
 }

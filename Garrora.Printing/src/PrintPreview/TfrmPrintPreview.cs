@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
@@ -670,6 +671,18 @@ namespace Garrora.Printing.PrintPreview
                 Pages.AddRange(Package.Document.Pages);
             }
 
+            // A range chosen in the print setup dialog counts pages of the current document, as
+            // the dialog offers it; the selection is the current document.
+            switch (Doc.PrinterSettings.PrintRange)
+            {
+                case PrintRange.CurrentPage:
+                    return new List<PageEntity>() { GetCurrentPage() };
+                case PrintRange.Selection:
+                    return new List<PageEntity>(GetCurrentDocument().Pages);
+                case PrintRange.SomePages:
+                    return GetCurrentDocument().Pages.Skip(Doc.PrinterSettings.FromPage - 1).Take(Doc.PrinterSettings.ToPage - Doc.PrinterSettings.FromPage + 1).ToList();
+            }
+
             return Pages;
         }
 
@@ -700,7 +713,8 @@ namespace Garrora.Printing.PrintPreview
         }
 
         /// <summary>
-        /// Snapshots all pages of all packages in package order at the start of the job.
+        /// Snapshots the pages of the chosen range (all pages of all packages in package order by
+        /// default) at the start of the job; a range with no pages cancels the job.
         /// PageCounter indexes this snapshot in both QueryPageSettings and PrintPage.
         /// </summary>
         private void Doc_BeginPrint(object sender, PrintEventArgs e)
@@ -708,6 +722,7 @@ namespace Garrora.Printing.PrintPreview
             AllPages = new List<PageEntity>(PreparePagesToSentToPrinter());
             PageCounter = 0;
             MaxPages = AllPages.Count;
+            e.Cancel = MaxPages == 0;
         }
 
         /// <summary>
