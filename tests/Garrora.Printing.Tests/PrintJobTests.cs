@@ -268,5 +268,14 @@ namespace Garrora.Printing.Tests
             pages = PrintFromPreview(new List<PrintEngine.PrintPackage> { package, BuildPackage() }, PrintRange.Selection);
             Assert.Equal(package.Document.Pages, pages);
         }
+
+        [Fact]
+        public void PrintingFromThePreviewPrintsEveryPageOfAPackageNotYetShown()
+        {
+            // The preview shows the first package only; the second one's table still overflows
+            // onto a second page when printed.
+            var pages = PrintFromPreview(new List<PrintEngine.PrintPackage> { BuildPackage(), BuildPackage() }, PrintRange.AllPages);
+            Assert.Equal(4, pages.Count);
+        }
     }
 }

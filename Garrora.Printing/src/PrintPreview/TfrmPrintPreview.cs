@@ -668,6 +668,9 @@ namespace Garrora.Printing.PrintPreview
             List<PageEntity> Pages = new List<PageEntity>();
             foreach (PrintEngine.PrintPackage Package in Packages)
             {
+                // A package not shown yet is laid out first, so its continuation and repeating
+                // pages are printed too.
+                ProcessDocument(Package);
                 Pages.AddRange(Package.Document.Pages);
             }
 
