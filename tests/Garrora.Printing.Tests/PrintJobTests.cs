@@ -165,6 +165,30 @@ namespace Garrora.Printing.Tests
         }
 
         [Fact]
+        public void AnUngroupedRepeatingPageIsRepeatedBesideAGroupedOne()
+        {
+            // Page A repeats in group G for each of two rows, page B, in no group, for each of
+            // three.
+            var doc = new DocumentOutline { Title = "Repeats" };
+            var a = doc.AddPage();
+            a.Title = "A";
+            a.PageGroup = "G";
+            a.PageBindingProperty = "Rows";
+            var b = doc.AddPage();
+            b.Title = "B";
+            b.PageBindingProperty = "Others";
+            var rows = new List<Row> { new Row { Code = "R1" }, new Row { Code = "R2" } };
+            var grouped = new RowBinder(rows);
+            grouped.ChildBinders.AddRange(rows.Select(r => (TemplateListBinder)new RowBinder(new List<Row> { r })));
+            var package = new PrintEngine.PrintPackage(doc);
+            package.ListBinders.Add(grouped);
+            package.ListBinders.Add(new RowBinder(new List<Row> { new Row(), new Row(), new Row() }) { ListName = "Others" });
+
+            var pages = new PrintEngine("").ProcessDocument(package).Pages;
+            Assert.Equal(new[] { "A", "A", "B", "B", "B" }, pages.Select(p => p.Title));
+        }
+
+        [Fact]
         public void PageIsDrawnToThumbnail()
         {
             var package = BuildPackage();

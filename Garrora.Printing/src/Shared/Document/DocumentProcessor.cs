@@ -174,8 +174,8 @@ namespace Garrora.Printing.Shared.Document
             if (BindingPages.Count > 0)
             {
                 List<PageEntity> ListPages = new List<PageEntity>();
-                // When any binding page has a group, only the grouped branch runs, so binding
-                // pages with no group are left uncopied.
+                // Grouped binding pages are copied group by group here; binding pages with no
+                // group are copied one by one below.
                 if(Groups.Count > 0)
                 {
                     foreach(string eGroup in Groups)
@@ -238,9 +238,8 @@ namespace Garrora.Printing.Shared.Document
 
                     }
                 }
-                else
                 {
-                    foreach (PageEntity bp in BindingPages)
+                    foreach (PageEntity bp in BindingPages.FindAll((PageEntity o) => { return string.IsNullOrWhiteSpace(o.PageGroup); }))
                     {
                         if (Package.ListBinders != null)
                         {
