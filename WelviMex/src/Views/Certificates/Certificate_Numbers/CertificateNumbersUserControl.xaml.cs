@@ -173,8 +173,8 @@ namespace WelviMex.Views.Certificates.Certificate_Numbers
 
         private void BtnCreateCustom_Click(object sender, RoutedEventArgs e)
         {
-            // Min throws on an empty collection, so this needs at least one number loaded.
-            int lowestNumber = this._Model.CertificateNumbers.Min(n => n.Number);
+            // With no numbers loaded the dialog starts from 0.
+            int lowestNumber = this._Model.CertificateNumbers.Select(n => n.Number).DefaultIfEmpty().Min();
             CreateCustomCertificateNumber createNumber = new CreateCustomCertificateNumber(lowestNumber, this._Model.SchemaGUID);
             bool? dr = createNumber.ShowDialog();
             if(dr == true)
