@@ -138,9 +138,9 @@ namespace NorvaRo.Controls
         /// <param name="property"></param>
         private void Property_OnPropertyChanged(GarroraProperty property)
         {
-            // Round-trips through text to reach a double; a null value or non-numeric text throws
-            // here.
-            this.SetValue(NumericUpDownControl.ValueProperty, Convert.ToDouble(this.Property.getValue().ToString()));
+            // Round-trips through text to reach a double; a null value or non-numeric text gives 0,
+            // as when the control is built.
+            this.SetValue(NumericUpDownControl.ValueProperty, double.TryParse(this.Property.getValue()?.ToString(), out double d) ? d : 0);
         }
         /// <summary>
         /// Event Handler for when the value of this control changes
@@ -220,7 +220,7 @@ namespace NorvaRo.Controls
                     double d = 0;
                     // Unparseable stored values fall back to 0, and that 0 is written to the
                     // property via OnValueChanged.
-                    if (double.TryParse(property.Value.ToString(), out d))
+                    if (double.TryParse(property.Value?.ToString(), out d))
                     {
                         cntrl.Value = d;
                     }
@@ -237,7 +237,7 @@ namespace NorvaRo.Controls
                     int d = 0;
                     // An integer field holding text such as "3.0" fails int parsing and is shown
                     // as 0.
-                    if (int.TryParse(property.Value.ToString(), out d))
+                    if (int.TryParse(property.Value?.ToString(), out d))
                     {
                         cntrl.Value = d;
                     }
@@ -251,8 +251,7 @@ namespace NorvaRo.Controls
             cntrl.SetValue(Canvas.LeftProperty, (double)tbc.RenderLocationX);
             cntrl.SetValue(Canvas.TopProperty, (double)tbc.RenderLocationY);
 
-            // Final sync from the property; after the TryParse step this still throws if the value
-            // is null or non-numeric.
+            // Final sync from the property, which by now holds the parsed value or the 0 fallback.
             cntrl.RefreshBinding();
 
             return cntrl;
@@ -265,7 +264,7 @@ namespace NorvaRo.Controls
         public void RefreshBinding()
         {
             if (this.Property != null)
-                this.SetValue(NumericUpDownControl.ValueProperty, Convert.ToDouble(this.Property.getValue().ToString()));
+                this.SetValue(NumericUpDownControl.ValueProperty, double.TryParse(this.Property.getValue()?.ToString(), out double d) ? d : 0);
         }
 
         #endregion
