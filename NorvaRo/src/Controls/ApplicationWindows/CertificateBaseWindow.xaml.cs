@@ -1035,8 +1035,8 @@ namespace NorvaRo.Controls.ApplicationWindows {
 		}
 
 		public void SaveCertificate() {
-			// Organisation mode always saves, even when nothing is modified.
-			if(CertificateData.State == eState.Edit || ApplicationMode == ApplicationCommon.eApplicationMode.Office) { // forcibly make an update if in organisation mode
+			// Organisation mode always saves, even when nothing is modified, and so does a draft.
+			if(CertificateData.State == eState.Edit || CertificateData.IsDraft || ApplicationMode == ApplicationCommon.eApplicationMode.Office) { // forcibly make an update if in organisation mode
 				EnabledAutoSave = true;
 				string tmp = PropertyMap.SerializeMap(CertificateBuilder.map);
 				bool wasDraft = false;
