@@ -81,5 +81,17 @@ namespace Garrora.Tests
             ECNCertificates ecn = Assert.Single(ELLATRAConversionPropertyBase.GetData<ECNCertificates>(source));
             Assert.Equal("ECN5/123", ecn.CertificateReference);
         }
+
+        [Fact]
+        public void YearlyInvoiceSchedulesOfTheFourthAndLastWeekdayOfAMonthKeepTheirOccurrence()
+        {
+            Sql.Execute("create table [InvSchedule] ([ID] int, [Indefinitely] bit, [FrequencyType] int, [FrequencyPeriod] int, [StartDate] datetime, [EndDate] datetime, [InvTemplateID] int, [CustID] int)");
+            Sql.Execute("insert into [InvSchedule] values (1, 1, 4, 1, '2031-03-25', '2035-03-25', 0, 0)");
+            Sql.Execute("insert into [InvSchedule] values (2, 1, 4, 1, '2031-03-31', '2035-03-31', 0, 0)");
+
+            new Conversion(NewDatabase.ConnectionName, NewDatabase.ConnectionName).ImportInvoiceSchedule();
+            Assert.Equal("fourth", Sql.ExecuteSQLGetFirstValueS("select RecurringYearlyOccurrence from RecurringItem where v3Table = 'InvSchedule' and v3ID = 1"));
+            Assert.Equal("last", Sql.ExecuteSQLGetFirstValueS("select RecurringYearlyOccurrence from RecurringItem where v3Table = 'InvSchedule' and v3ID = 2"));
+        }
     }
 }

@@ -172,7 +172,7 @@ namespace Garrora.Data
                     {
                         b.AddValue("RecurringType", eRecurringType.Yearly);
 
-                        // Week 5 or later sets no occurrence value.
+                        // Week 5 (days 29 to 31) is always the month's last such weekday.
                         if (weekOfMonth == 1)
                         {
                             b.AddValue("RecurringYearlyOccurrence", "first");
@@ -187,9 +187,11 @@ namespace Garrora.Data
                         }
                         else if (weekOfMonth == 4)
                         {
-                            // The stored text is "forth", and this is the value written to the
-                            // record.
-                            b.AddValue("RecurringYearlyOccurrence", "forth");
+                            b.AddValue("RecurringYearlyOccurrence", "fourth");
+                        }
+                        else
+                        {
+                            b.AddValue("RecurringYearlyOccurrence", "last");
                         }
 
                         b.AddValue("RecurringYearlyEveryNYears", FrequencyPeriod);
