@@ -191,9 +191,8 @@ namespace Garrora
         {
             this.UpdateStatusLabel(subTask.Description);
            
-            // Subtasks that are dispatched run ActionToRun directly rather than RunAction, so a
-            // parameterised subtask given a dispatcher passes a null ActionToRun to the
-            // dispatcher.
+            // Dispatched subtasks run RunAction on the dispatcher, so a parameterised subtask gets
+            // its arguments there too.
             if (subTask.DispatcherObject == null)
             {
                 subTask.RunAction();
@@ -203,12 +202,12 @@ namespace Garrora
                 switch (subTask.InvokeMode)
                 {
                     case DistributionCenterSubTask.eInvokeMode.Invoke:
-                        subTask.DispatcherObject.Dispatcher.Invoke(subTask.ActionToRun);
+                        subTask.DispatcherObject.Dispatcher.Invoke(new Action(subTask.RunAction));
                         break;
                     case DistributionCenterSubTask.eInvokeMode.BeginInvoke:
                         // BeginInvoke returns immediately, so the task can report completion
                         // before that subtask has finished.
-                        subTask.DispatcherObject.Dispatcher.BeginInvoke(subTask.ActionToRun);
+                        subTask.DispatcherObject.Dispatcher.BeginInvoke(new Action(subTask.RunAction));
                         break;
                 }
             }
