@@ -209,7 +209,7 @@ namespace Garrora
 
         /// <summary>
         /// Returns 1 divided by the GBP rate in the feed, giving pounds-to-euro; it returns zero if
-        /// no GBP entry is found or the feed cannot be parsed.
+        /// no GBP entry is found or the feed cannot be reached or parsed.
         /// </summary>
         public decimal EuroRate
         {
@@ -248,6 +248,10 @@ namespace Garrora
                 {
                     //use default rates;
                     InsertDefaults();
+                }
+                catch (System.Net.WebException)
+                {
+                    //feed not reached (offline): the rate stays zero
                 }
                 // When an XmlException occurs, InsertDefaults has already run and the result is
                 // still zero.

@@ -63,6 +63,22 @@ namespace Garrora.Tests
         }
 
         [Fact]
+        public void EuroRateIsZeroWhenTheRateFeedCannotBeReached()
+        {
+            // Nothing answers at the proxy, as when the machine is offline.
+            System.Net.IWebProxy proxy = System.Net.WebRequest.DefaultWebProxy;
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:1/");
+            try
+            {
+                Assert.Equal(0m, new LatestCurrencyRates().EuroRate);
+            }
+            finally
+            {
+                System.Net.WebRequest.DefaultWebProxy = proxy;
+            }
+        }
+
+        [Fact]
         public void CompanyLinkOfANewEngineerIsSavedWithIt()
         {
             TCompany company = new TCompany();
