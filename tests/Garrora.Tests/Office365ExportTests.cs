@@ -58,6 +58,20 @@ namespace Garrora.Tests
         }
 
         [Fact]
+        public void AnEventWhoseEndAloneIsChangedNoLongerMatchesItsChecksum()
+        {
+            Microsoft.Graph.Event ev = new Microsoft.Graph.Event
+            {
+                Subject = "Boiler service",
+                Start = new Microsoft.Graph.DateTimeTimeZone { DateTime = "2031-03-04T09:00:00", TimeZone = "GMT Standard Time" },
+                End = new Microsoft.Graph.DateTimeTimeZone { DateTime = "2031-03-04T10:00:00", TimeZone = "GMT Standard Time" }
+            };
+            string checksum = ev.GenerateChecksum();
+            ev.End.DateTime = "2031-03-04T12:00:00";
+            Assert.False(ev.MatchesChecksum(checksum));
+        }
+
+        [Fact]
         public void AJobMovedADayMovesItsEventAndADeletedJobRemovesOnlyItsOwn()
         {
             Settings.MSGraph.ExportLegacyStatus = Settings.MSGraph.eExportLegacyStatus.Legacy;

@@ -297,7 +297,7 @@ namespace Garrora.MSGraph
         /// </summary>
         public static string GenerateChecksum(this Event ev)
         {
-            // Only the start time, subject, ShowAs and categories feed the hash; the end time,
+            // Only the start and end times, subject, ShowAs and categories feed the hash; the
             // body, attendees and location can change without changing the checksum.
             List<byte> garroraChecksumByteArray = new List<byte>();
 
@@ -309,6 +309,11 @@ namespace Garrora.MSGraph
             if (ev.Start != null && ev.Start.DateTime != null)
             {
                 garroraChecksumByteArray.AddRange(Encoding.UTF8.GetBytes(utcDateTime.ToString(MSGraphClient._graphDateTimeFormat)));
+            }
+            if (ev.End != null && ev.End.DateTime != null)
+            {
+                // The end is hashed as the start is, so a changed end time or duration changes it.
+                garroraChecksumByteArray.AddRange(Encoding.UTF8.GetBytes(MSGraphHelper.DateTimeTimeZoneToUTC(ev.End, ev.IsAllDay ?? false).ToString(MSGraphClient._graphDateTimeFormat)));
             }
             if (ev.Subject != null)
             {
