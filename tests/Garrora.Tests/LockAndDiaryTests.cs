@@ -91,5 +91,25 @@ namespace Garrora.Tests
             byPayer.Items.Add(new TSearchCriteriaItem(TJobEngineerField.Job.InvoiceCompany.CompanyName, eSearchOperator.EQUALS, payer.CompanyName));
             Assert.Contains(new XEngineerPlanning().GetList<XEngineerPlanning>(new List<string> { "ForeignID" }, byPayer, "", new TJobEngineerSearch()), o => o.ID == booking.ID);
         }
+
+        [Fact]
+        public void EngineerBookingIsFoundByADateRangeItemThatNamesAPeriod()
+        {
+            TJob job = new TJob();
+            job.Add();
+            job.Update();
+            TEngineerPlanning booking = new TEngineerPlanning();
+            booking.Add();
+            booking.ForeignTable = TJob.DatabaseTableName;
+            booking.ForeignID = job.ID;
+            booking.StartDate = new DateTime(2031, 3, 4, 9, 0, 0);
+            booking.EndDate = booking.StartDate.AddHours(2);
+            booking.Update();
+
+            // Built from its field, the item has no field descriptor, so its own dates are used.
+            TSearchCriteriaGroup inMarch = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
+            inMarch.Items.Add(new TSearchCriteriaItem(TJobEngineerField.StartDate, eSearchOperator.BETWEEN, new DateTime(2031, 3, 1), new DateTime(2031, 3, 31)) { DateRangeType = eAlterDateType.Month });
+            Assert.Contains(new XEngineerPlanning().GetList<XEngineerPlanning>(new List<string> { "ForeignID" }, inMarch, "", new TJobEngineerSearch()), o => o.ID == booking.ID);
+        }
     }
 }

@@ -345,8 +345,8 @@ namespace Garrora.Search
         /// <summary>
         /// For a BETWEEN on a DateTime field with a named period, the start is worked out again
         /// from today's date on each read, and the stored value is ignored. This path needs
-        /// UnprocessedFieldDescriptor to be set, because the item constructors that take a field do
-        /// not set it.
+        /// UnprocessedFieldDescriptor to be set; without it (the item constructors that take a
+        /// field, or an item read back from XML) the stored value is returned.
         /// </summary>
         public object Value
         {
@@ -356,7 +356,7 @@ namespace Garrora.Search
                 {
                     if (_Operator == eSearchOperator.BETWEEN)
                     {
-                        if (_UnprocessedFieldDescriptor.FieldType == typeof(System.DateTime))
+                        if (_UnprocessedFieldDescriptor != null && _UnprocessedFieldDescriptor.FieldType == typeof(System.DateTime))
                         {
                             return CalcDates(DateRangeType).Item1;
                         }
@@ -375,7 +375,7 @@ namespace Garrora.Search
                 {
                     if (_Operator == eSearchOperator.BETWEEN)
                     {
-                        if (_UnprocessedFieldDescriptor.FieldType == typeof(System.DateTime))
+                        if (_UnprocessedFieldDescriptor != null && _UnprocessedFieldDescriptor.FieldType == typeof(System.DateTime))
                         {
                             return CalcDates(DateRangeType).Item2;
                         }
