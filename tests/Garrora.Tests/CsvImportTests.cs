@@ -70,6 +70,30 @@ namespace Garrora.Tests
         }
 
         [Fact]
+        public void ANewMainSiteTakesOverTheStoredMainAddressOnlyWhenTheImportIsSaved()
+        {
+            string name = "Forge " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            TCompany company = new TCompany();
+            company.Add();
+            company.CompanyName = name;
+            company.Update();
+            int mainGrouping = new TCompany(company.ID, TBase.eReadOptions.Active).MainAddress.Grouping;
+            string csv = Csv("Customer,Site Reference,Site Description,Line1,Main Address", name + ",F1,Yard,1 Forge Lane,yes");
+
+            TAddressImport cancelled = new TAddressImport();
+            cancelled.Init(new ImportOptions(false, false, "Site Reference", false, "Company Name"));
+            cancelled.Import(csv, CancellationToken.None);
+            cancelled.Cancel();
+            Assert.Equal(mainGrouping, new TCompany(company.ID, TBase.eReadOptions.Active).MainAddress?.Grouping);
+
+            TAddressImport saved = new TAddressImport();
+            saved.Init(new ImportOptions(false, false, "Site Reference", false, "Company Name"));
+            saved.Import(csv, CancellationToken.None);
+            saved.Save(CancellationToken.None);
+            Assert.Equal("F1", Assert.Single(new TCompany(company.ID, TBase.eReadOptions.Active).Addresses, o => o.MainAddress).Reference);
+        }
+
+        [Fact]
         public void EcnCertificatesAreReadFromALegacyCertificateTableByItsCertType()
         {
             Sql.Execute("create table [CertificateMain] ([ID] int, [CertNo] nvarchar(20), [Title] nvarchar(50), [CertDate] datetime, [LocationOfWorkDone] nvarchar(50), [PostCodeOfWorkDone] nvarchar(10), [CertType] int)");

@@ -11,6 +11,10 @@ namespace Garrora.CSV
         private const string siteDesc = "Site Description";
 
         private TCompany company;
+
+        // Stored main addresses of existing customers that lose the main flag to an imported site;
+        // they are updated only when the import is saved.
+        private List<TAddress> storedMainAddressesCleared = new List<TAddress>();
         #region Properties
         
 
@@ -197,13 +201,13 @@ namespace Garrora.CSV
                                         || (ImportOptions.DuplicateField.Equals(siteRef) && !newExistingAddresses_SameCompany.Any(o => o.Reference.Equals(existingMain.Reference))))
                                         )
                                     {
-                                        // Saved at once, with locking turned off, because the
-                                        // stored address is not one of the import items that
-                                        // SaveSpecific updates. Note that this write happens
-                                        // before the user saves or cancels.
+                                        // Locking is turned off because the stored address
+                                        // is not one of the import items. It is written only
+                                        // when the user saves (SaveSpecific), so a cancelled
+                                        // import leaves it main.
                                         existingMain.UseLockingForThisObject = false;
                                         existingMain.MainAddress = false;
-                                        existingMain.Update();
+                                        storedMainAddressesCleared.Add(existingMain);
                                     }
                                 }
                                 else if (importedSitesForExistingCompanyCount > 1)
@@ -495,7 +499,14 @@ namespace Garrora.CSV
         /// </summary>
         public override void SaveSpecific()
         {
-            // Sites are saved before customers. FireItemSavedHandler is raised after each update.
+            // A stored main address that an imported site replaces is cleared first. Sites are
+            // saved before customers. FireItemSavedHandler is raised after each site and customer
+            // update.
+            foreach (TAddress stored in storedMainAddressesCleared)
+            {
+                stored.Update();
+            }
+
             foreach(TAddress site in ImportItems)
             {
                 site.Update();
