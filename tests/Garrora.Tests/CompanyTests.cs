@@ -110,5 +110,16 @@ namespace Garrora.Tests
             incident.Reload();
             Assert.Equal(second.ID, incident.LeadEngineer.ID);
         }
+
+        [Fact]
+        public void JobSettingSetOnANewUserIsSavedWithIt()
+        {
+            TContact engineer = new TContact();
+            engineer.Add();
+            engineer.HasUser = true;
+            engineer.GarroraJobsRequiresSignature = true;
+            engineer.Update();
+            Assert.True(TUserSetting.Read("CLIKJOBS", "Garrora.Data.TJob::RequiresSignature", false, engineer.User.ID));
+        }
     }
 }

@@ -147,8 +147,8 @@ namespace Garrora.Data
 			get
 			{
 				// The setting is read once per instance, and only when there is a saved user and a
-				// current user context. Until then the in-memory value, false by default, is
-				// returned.
+				// current user context and no value has been set. Until then the in-memory value,
+				// false by default, is returned.
 				if (!JobRequiresSignature_CACHED && User != null && User.ID > 0 && TContext.Current.UserInfo != null)
 				{
 					_GarroraJobsRequiresSignature = TUserSetting.Read("CLIKJOBS", "Garrora.Data.TJob::RequiresSignature", false, User.ID);
@@ -162,6 +162,7 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, _GarroraJobsRequiresSignature, value))
 				{
 					_GarroraJobsRequiresSignature = value;
+					JobRequiresSignature_CACHED = true;
 					afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
 			}
@@ -188,6 +189,7 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, _GarroraJobsRequiresActionList, value))
 				{
 					_GarroraJobsRequiresActionList = value;
+					JobRequiresActionList_CACHED = true;
 					afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
 			}
@@ -214,6 +216,7 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, _GarroraJobsRequiresActualWorkDone, value))
 				{
 					_GarroraJobsRequiresActualWorkDone = value;
+					JobRequiresActualWorkDone_CACHED = true;
 					afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
 			}
@@ -240,6 +243,7 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, _GarroraJobsEngineerCanOnlyUseVanLocation, value))
 				{
 					_GarroraJobsEngineerCanOnlyUseVanLocation = value;
+					EngineerCanOnlyUseVanLocation_CACHED = true;
 					afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
 			}
@@ -266,6 +270,7 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, _GarroraJobsRequiresPhoto, value))
 				{
 					_GarroraJobsRequiresPhoto = value;
+					JobRequiresPhoto_CACHED = true;
 					afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
 			}
@@ -292,6 +297,7 @@ namespace Garrora.Data
 				if (propertyChangeChecks(this, _GarroraJobsRequiresTimeItem, value))
 				{
 					_GarroraJobsRequiresTimeItem = value;
+					JobRequiresTimeItem_CACHED = true;
 					afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
 				}
 			}
