@@ -121,5 +121,20 @@ namespace Garrora.Tests
             engineer.Update();
             Assert.True(TUserSetting.Read("CLIKJOBS", "Garrora.Data.TJob::RequiresSignature", false, engineer.User.ID));
         }
+
+        [Fact]
+        public void ClassificationTextMatchingNoChildClearsTheSelection()
+        {
+            TClassification root = new TClassification(0, "Sector " + Guid.NewGuid().ToString("N").Substring(0, 6), true);
+            root.ClassificationType = eClassificationType.Single;
+            root.Update();
+            TClassification child = new TClassification(root.ID, "Retail", true);
+            TClassificationLink link = new TClassificationLink();
+            link.SetInitialClassificationID(child.ID);
+            Assert.Equal("Retail", link.AsText);
+
+            link.AsText = "";
+            Assert.Equal(root.ID, link.ClassificationID);
+        }
     }
 }

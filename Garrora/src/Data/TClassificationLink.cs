@@ -613,10 +613,10 @@ namespace Garrora.Data
             UserValue = value;
           else
           {
-            // The path is matched only against direct children of the root. If nothing matches,
-            // null is passed to the Classification setter.
+            // The path is matched against the root's children, at any depth. If nothing matches,
+            // the link points at the root itself, which means no selection.
             TClassification selected = ParentClassification.Children.Find(delegate(TClassification o) { return o.FullPath == value; });
-            Classification = selected;
+            Classification = selected ?? ParentClassification;
           }
         }
       }
