@@ -136,5 +136,23 @@ namespace Garrora.Tests
             link.AsText = "";
             Assert.Equal(root.ID, link.ClassificationID);
         }
+
+        [Fact]
+        public void RateLinkIsFoundByItsRate()
+        {
+            TCompany company = new TCompany();
+            company.Add();
+            company.Update();
+            TRate rate = new TRate();
+            rate.Add();
+            rate.Update();
+            TRateLink link = new TRateLink();
+            link.Add();
+            link.ForeignID = company.ID;
+            link.ForeignTable = TCompany.DatabaseTableName;
+            link.ChargeOutRateID = rate.ID;
+            link.Update();
+            Assert.Equal(link.ID, new TRateLink(company.ID, TCompany.DatabaseTableName, rate.ID).ID);
+        }
     }
 }

@@ -642,9 +642,10 @@ namespace Garrora.Data
 
         public int GetID(int foreignID, string foreignTable, int rateID)
         {
-            // Deleted and draft rows are left out. If none match, 0 is returned and the
-            // constructor skips the read.
-            int? id = Sql.ExecuteGetFirstValue(Sql.Format("select ID from {0} where [ForeignID] = {1} AND [ForeignTable] = '{2}' AND [RateID] = {3} {!deleted} {!draft}", DatabaseTableName, foreignID, foreignTable, rateID));
+            // The rate may be the link's charge-out or cost rate, standard or custom. Deleted and
+            // draft rows are left out. If none match, 0 is returned and the constructor skips the
+            // read.
+            int? id = Sql.ExecuteGetFirstValue(Sql.Format("select ID from {0} where [ForeignID] = {1} AND [ForeignTable] = '{2}' AND {3} IN ([ChargeOutRateID], [CostRateID], [CustomChargeOutRateID], [CustomCostRateID]) {!deleted} {!draft}", DatabaseTableName, foreignID, foreignTable, rateID));
             if (id == null)
                 return 0;
 
