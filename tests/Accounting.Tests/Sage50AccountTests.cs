@@ -110,5 +110,30 @@ namespace Accounting.Tests
             }
             Garrora.Settings.Accounts.SageL50.PostInvoiceCreditAsSingleItem = false;
         }
+
+        [Fact]
+        public void ProductInvoiceLineWithNoProductAndNoTaxCodeTakesTheZeroRatedStockCode()
+        {
+            Assert.True(NewCustomer("ACME001", "Acme").SaveAsNew());
+            Garrora.Settings.Accounts.SageL50.Path = _company;
+            Garrora.Settings.Accounts.SageL50.PostAsProductInvoice = true;
+            Garrora.Data.TInvoice inv = new Garrora.Data.TInvoice();
+            inv.Add();
+            Garrora.Data.TInvoiceItem item = new Garrora.Data.TInvoiceItem();
+            inv.AddItem(item);
+            item.Quantity = 1;
+            item.Price = 75;
+            using (SageAccountsProvider ap = new SageAccountsProvider())
+            {
+                try
+                {
+                    Assert.Equal("S2", Assert.Single(inv.AsAccountingInvoice(ap).Items).StockCode);
+                }
+                finally
+                {
+                    Garrora.Settings.Accounts.SageL50.PostAsProductInvoice = false;
+                }
+            }
+        }
     }
 }

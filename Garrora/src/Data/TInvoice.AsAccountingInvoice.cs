@@ -591,7 +591,7 @@ namespace Garrora.Data
 							// A line whose part ref is found in the stock table takes that code.
 							// Otherwise the fallback code depends on the total, whether a product
 							// is linked and whether the tax rate is above zero. A line with no
-							// product and no TaxCode would fail at the tax rate check.
+							// product and no TaxCode counts as zero rated.
 							if (foundInStockTable)
 							{
 								aci.StockCode = invoiceItem.PartRef;
@@ -602,7 +602,7 @@ namespace Garrora.Data
 							}
 							else if (invoiceItem.Product == null)
 							{
-								if (invoiceItem.TaxCode.TaxRate > 0M)
+								if (invoiceItem.TaxCode != null && invoiceItem.TaxCode.TaxRate > 0M)
 								{
 									aci.StockCode = "S1";
 								}
