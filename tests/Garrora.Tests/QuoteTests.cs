@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Garrora.Data;
 using Xunit;
 
@@ -25,6 +26,31 @@ namespace Garrora.Tests
             TSalesOrder so = quote.CreateSO(TQuote.eCreateSOGrouping.seperately, false, false, false, false);
             Settings.Quotes.SOCreation.SetSOItemQtytoHrs = false;
             Assert.Equal(13.5m, so.Items.Find(o => o.PartRef == "MILEAGE").Total);
+        }
+
+        [Fact]
+        public void EstimateSalesOrderAndInvoiceMileageLinesAreTheMilesAtTheMileageRate()
+        {
+            Settings.Projects.InvoiceCreation.SetInvoiceItemQtytoHrs = true;
+            TAddress address = new TAddress();
+            address.Add_WithoutSiteRef(true);
+            address.Line1 = "1 High Street";
+            address.Update();
+            TProject project = new TProject();
+            project.Add();
+            project.Address = address;
+            TJobCostingItem item = new TJobCostingItem();
+            project.AddEstimateItem(item, eItemType.Time);
+            item.Mileage = 30;
+            item.MileageChargeOutRate_Rate = 0.45m;
+            project.Update();
+
+            List<TJobCostingItem> items = new List<TJobCostingItem> { item };
+            TSalesOrder so = project.CreateSalesOrder(items, TProject.eCreateInvoiceGrouping.seperately, false, false);
+            TInvoice inv = project.CreateInvoice(items, TProject.eCreateInvoiceGrouping.seperately, false, false);
+            Settings.Projects.InvoiceCreation.SetInvoiceItemQtytoHrs = false;
+            Assert.Equal(13.5m, so.Items.Find(o => o.PartRef == "MILEAGE").Total);
+            Assert.Equal(13.5m, inv.Items.Find(o => o.PartRef == "MILEAGE").Total);
         }
     }
 }

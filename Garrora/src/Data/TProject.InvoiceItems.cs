@@ -459,7 +459,7 @@ namespace Garrora.Data
 
                         if (Settings.Projects.InvoiceCreation.SetInvoiceItemQtytoHrs && !_chargeTiered && !_costTiered)
                         {
-                            _invItemMileage.Quantity = jcItem.MileageTotal;
+                            _invItemMileage.Quantity = jcItem.Mileage;
                             _invItemMileage.Price = jcItem.MileageChargeOutRate_Rate;
                             _invItemMileage.CostEach = jcItem.MileageCostRate_Rate;
                         }

@@ -581,7 +581,7 @@ namespace Garrora.Data
 
                         if (Settings.Projects.InvoiceCreation.SetInvoiceItemQtytoHrs && !useChargeouts_Mileage && !useCostRates_Mileage)
                         {
-                            orderItem.Quantity = jcItem.MileageTotal;
+                            orderItem.Quantity = jcItem.Mileage;
                             orderItem.Price = jcItem.MileageChargeOutRate_Rate;
                             orderItem.CostEach = jcItem.MileageCostRate_Rate;
                         }
