@@ -52,5 +52,21 @@ namespace Garrora.Tests
             Assert.Equal(13.5m, so.Items.Find(o => o.PartRef == "MILEAGE").Total);
             Assert.Equal(13.5m, inv.Items.Find(o => o.PartRef == "MILEAGE").Total);
         }
+
+        [Fact]
+        public void ResponsibleUserChangedToAMissingStaffRecordIsNoLongerThePreviousOne()
+        {
+            TContact staff = new TContact();
+            staff.Add();
+            staff.Update();
+            TQuote quote = new TQuote();
+            quote.Add();
+            quote.ResponsibleUserID = staff.ID;
+            Assert.Equal(staff.ID, quote.ResponsibleUserObject.ID);
+
+            quote.ResponsibleUserID = staff.ID + 1000;
+            Assert.Null(quote.ResponsibleUserObject);
+            Assert.Equal("", quote.ResponsibleUser);
+        }
     }
 }

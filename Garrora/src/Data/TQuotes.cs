@@ -472,7 +472,7 @@ namespace Garrora.Data
             get
             {
                 // The flag is set only on success, so a missing record is retried on every read.
-                // Until one is found, the previously read staffObject, or null, is returned.
+                // Until one is found, null is returned.
                 if (!ResponsibleUserObject_CACHED)
                 {
                     try
@@ -484,6 +484,7 @@ namespace Garrora.Data
                     catch (Core.Exceptions.RecordNotFoundException)
                     {
                         //cannot throw this in Get Property, need to handle it in the caller
+                        this.staffObject = null;
                     }
                 }
 
