@@ -68,5 +68,18 @@ namespace Garrora.Tests
             Assert.Null(quote.ResponsibleUserObject);
             Assert.Equal("", quote.ResponsibleUser);
         }
+
+        [Fact]
+        public void ChangedStatusAndCategoryAreReadAfterTheOldOnes()
+        {
+            TClassification classification = TClassification.GetList().Find(o => o.ID != Settings.Quotes.Defaults.DefaultStatusID && o.ID != Settings.Quotes.Defaults.DefaultCategoryID && !string.IsNullOrEmpty(o.Description));
+            TQuote quote = new TQuote();
+            quote.Add();
+            Assert.NotEqual(classification.Description, quote.QuoteStatusAsString + quote.QuoteCategoryAsString);
+            quote.QuoteStatusClassificationID = classification.ID;
+            quote.QuoteCategoryClassificationID = classification.ID;
+            Assert.Equal(classification.Description, quote.QuoteStatusAsString);
+            Assert.Equal(classification.Description, quote.QuoteCategoryAsString);
+        }
     }
 }

@@ -176,6 +176,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _QuoteCategoryClassificationID, value, MethodBase.GetCurrentMethod().Name))
                 {
                     _QuoteCategoryClassificationID = value;
+                    QuoteCategoryClassification_CACHED = false;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
             }
@@ -210,7 +211,7 @@ namespace Garrora.Data
             {
                 // Loaded once and cached until the flag is cleared. An ID of 0 or less, or a
                 // record that cannot be found, caches null rather than retrying on every read. The
-                // setter for the ID does not clear this flag.
+                // setter for the ID clears this flag.
                 if (QuoteCategoryClassification_CACHED == false)
                 {
                     _QuoteCategoryClassification = null;
@@ -249,6 +250,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _QuoteStatusClassificationID, value, MethodBase.GetCurrentMethod().Name))
                 {
                     _QuoteStatusClassificationID = value;
+                    QuoteStatusClassification_CACHED = false;
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
             }
@@ -261,8 +263,8 @@ namespace Garrora.Data
         {
             get
             {
-                // Same caching as the category. The ID setter leaves the flag set, so a status
-                // already loaded stays until the cache is reset elsewhere.
+                // Same caching as the category. The ID setter clears the flag, so the new status
+                // is read on next use.
                 if (QuoteStatusClassification_CACHED == false)
                 {
                     _QuoteStatusClassification = null;
