@@ -2270,10 +2270,7 @@ SELECT CASE ServerProperty('EngineEdition')
                             }
                         }
 
-                        if (ci.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
-                        {
-                            dbReader.Close();
-                        }
+                        dbReader.Close();
                         TBase.PossibleDatabaseIssue = false;
 
                     }
