@@ -287,7 +287,7 @@ namespace Garrora.Data
             bool SQLServerExpress = false;
             if (ci.DbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer)
             {
-                SQLServerExpress = (ExecuteSQLGetFirstValueS("select SERVERPROPERTY ('edition')").ToLower().Contains("express"));
+                SQLServerExpress = (ExecuteSQLGetFirstValueS(ci, "select SERVERPROPERTY ('edition')").ToLower().Contains("express"));
             }
             return SQLServerExpress;
         }
@@ -455,7 +455,7 @@ namespace Garrora.Data
                 
                 try
                 {
-                    t = ExecuteSQLGetFirstValueS(@"
+                    t = ExecuteSQLGetFirstValueS(ci, @"
 SELECT CASE ServerProperty('EngineEdition')
          WHEN 1 THEN 'Personal'
          WHEN 2 THEN 'Standard'
