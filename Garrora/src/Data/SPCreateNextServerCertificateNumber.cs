@@ -29,18 +29,21 @@ namespace Garrora.Data
         @nextnumber INT = NULL;
         DECLARE
           @avaliblenumber INT = NULL;
-          EXEC  @avaliblenumber = spallocateservernumber @itemcode, @clikcompanyid, @accountnumber 
+          DECLARE
+          @allocated TABLE ( id INT );
+          INSERT INTO @allocated EXEC spallocateservernumber @itemcode, @clikcompanyid, @accountnumber
+          SELECT @avaliblenumber = id FROM @allocated
           IF ( @avaliblenumber > 0 )
           BEGIN
             SELECT @nextnumber = max ( certificatenumber ) + 1
             FROM   servercertificatenumber
             WHERE  used = 1
                    AND itemcode = @itemcode
-                   AND clikcompanyid = @clikcompanyid
+                   AND garroracompanyid = @clikcompanyid
                    AND accountnumber = @accountnumber
             INSERT INTO servercertificatenumber (
                                     accountnumber,
-                                    clikcompanyid,
+                                    garroracompanyid,
                                     certificatenumber,
                                     soaporderid,
                                     applicationminorflavour,
