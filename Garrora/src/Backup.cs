@@ -80,6 +80,7 @@ namespace Garrora
 					TAudit.Write(TConst.AuditType.Backup, "Transfer started from " + folder);
 					// Runs on a thread-pool thread. AfterTransfer invokes the caller's callback
 					// when it completes.
+					this._transferStarted = true;
 					new Backup.DelStartTransfer(this.StartBackupSameThread).BeginInvoke(folder, force, nextBackupDue, backupLabelDel, new AsyncCallback(this.AfterTransfer), "");
 					// While the transfer runs, the next due date is first pushed a year out, then
 					// replaced with the server's value if the server can still be reached.
@@ -217,11 +218,12 @@ namespace Garrora
 			bool asapBackup = TransferRequired && Settings.Backup.ASAPCheckIncludesBackup;
 			try
 			{
-				// Only one backup or transfer cycle runs at a time. The lock is always released in
-				// the finally block. A threaded transfer started below may also release it when it
-				// finishes.
+				// Only one backup or transfer cycle runs at a time. The lock is released in the
+				// finally block, unless a threaded transfer was started below: that transfer holds
+				// it until it finishes and then releases it.
 				if (Backup.GetBackupLock())
 				{
+					bool transferStarted = false;
 					try
 					{
 						Backup backup = new Backup();
@@ -296,7 +298,8 @@ namespace Garrora
 						{
 							if (Directory.Exists(Core.cUtils.ToPath(Settings.Backup.BackupToServerLocation, Backup.GetBackUpPath)))
 							{
-								backup.StartThreadedTransfer(false, backupLabelDel, null);
+								backup.StartThreadedTransfer(false, backupLabelDel, Backup.ReleaseBackupLock);
+								transferStarted = backup._transferStarted;
 							}
 							else
 							{
@@ -311,7 +314,10 @@ namespace Garrora
 					}
 					finally
 					{
-						Backup.ReleaseBackupLock();
+						if (!transferStarted)
+						{
+							Backup.ReleaseBackupLock();
+						}
 					}
 				}
 			}
@@ -2119,9 +2125,6 @@ namespace Garrora
 						transfer.Dispose();
 					}
 				}
-				// Releases the global lock taken in DoBackupIfRequired, because this transfer can
-				// outlive that call on its own thread.
-				Backup.ReleaseBackupLock();
 			}
 		}
 
@@ -2431,6 +2434,8 @@ namespace Garrora
 		private Backup.AfterBackupDel _afterBackup;
 
 		private Backup.AfterTransferDel _afterTransfer;
+
+		private bool _transferStarted;
 
 		public static string ErrorMessage = "";
 
