@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using System.Net.Sockets;
 using Garrora.Data;
@@ -41,6 +42,46 @@ namespace Garrora.Tests
             Sql.ExecuteSQL(Sql.Format("update ContactSync set [_SKYNET_DatabaseGUID] = 'server' where ID = {0}", sync.ID));
 
             Assert.Contains(TContactSync.GetListJobs(4242, "server"), o => o.ID == sync.ID);
+        }
+
+        [Fact]
+        public void ARecordChangedOnOneSideOnlyIsCopiedToTheOtherAtTheNextSync()
+        {
+            // A second database on the same server, for the other side of the sync.
+            const string other = NewDatabase.ConnectionName + "Other";
+            ConnectionSectionElement main = TDbConfig.ConfiguredConnections.Find(o => o.Name == NewDatabase.ConnectionName);
+            TDbConfig.ConfiguredConnections.Add(new ConnectionSectionElement
+            {
+                Name = other, DatabaseType = main.DatabaseType, Server = main.Server,
+                DbName = "GarroraTest" + Guid.NewGuid().ToString("N").Substring(0, 8), User = main.User, Password = main.Password
+            });
+            try
+            {
+                TContext.Current.DbConfig.CurrentConnectionSpec = other;
+                Db.CreateDb(eDatabaseTypeRequired.StandardApplication, Core.eMajorFlavour.NoFlavour, Core.eMinorFlavour.NoFlavour,
+                    other, "sa", "stand-in", false, false, false, false, null);
+                TContext.Current.DbConfig.CurrentConnectionSpec = NewDatabase.ConnectionName;
+                TEngineerCompanyLink link = new TEngineerCompanyLink();
+                link.Add();
+                link.CompanyID = 1;
+                link.Update();
+                Synchronizer synchronizer = new Synchronizer(NewDatabase.ConnectionName, other, Synchronizer.eSyncOption.NoIdea);
+                synchronizer.BidirectionallySynchronizeObject(typeof(TEngineerCompanyLink));
+
+                // Changed on this side only, then synchronized again.
+                TContext.Current.DbConfig.CurrentConnectionSpec = NewDatabase.ConnectionName;
+                link = new TEngineerCompanyLink(link.ID, TBase.eReadOptions.Active);
+                link.CompanyID = 2;
+                link.Update();
+                synchronizer.BidirectionallySynchronizeObject(typeof(TEngineerCompanyLink));
+
+                TContext.Current.DbConfig.CurrentConnectionSpec = other;
+                Assert.Contains(TEngineerCompanyLink.GetList(), o => o.SyncGUID == link.SyncGUID && o.CompanyID == 2);
+            }
+            finally
+            {
+                TContext.Current.DbConfig.CurrentConnectionSpec = NewDatabase.ConnectionName;
+            }
         }
     }
 }

@@ -364,7 +364,9 @@ namespace Garrora.Data {
                         //have to do something
                         if (objectA.SyncVersionGUID != objectB.SyncVersionGUID) {
                             Console.WriteLine("  VersionGUIDs are DIFFERENT");
-                            string g = "";
+                            // The original is the version both sides recorded when copyObject
+                            // last copied the record; without one, both count as changed.
+                            string g = objectA.SyncPreviousVersionGUID == objectB.SyncPreviousVersionGUID ? objectA.SyncPreviousVersionGUID ?? "" : "";
 
                             //either one of them is different to original - which one ?
                             string a = objectA.SyncVersionGUID;
@@ -432,6 +434,10 @@ namespace Garrora.Data {
 
 
             sourceObject.AvoidDoingAdditionalProcessingInUpdateSpecific = true;
+
+            // Both rows record the version they share now, so the next sync can tell which side
+            // changed since.
+            sourceObject.SyncPreviousVersionGUID = sourceObject.SyncVersionGUID;
 
             // The source row is saved first with SyncStatus 0, so that foreign-ID cleaning on the
             // source side ignores it.
