@@ -665,15 +665,6 @@ namespace Garrora.Printing.PrintPreview
 
         private List<PageEntity> PreparePagesToSentToPrinter()
         {
-            List<PageEntity> Pages = new List<PageEntity>();
-            foreach (PrintEngine.PrintPackage Package in Packages)
-            {
-                // A package not shown yet is laid out first, so its continuation and repeating
-                // pages are printed too.
-                ProcessDocument(Package);
-                Pages.AddRange(Package.Document.Pages);
-            }
-
             // A range chosen in the print setup dialog counts pages of the current document, as
             // the dialog offers it; the selection is the current document.
             switch (Doc.PrinterSettings.PrintRange)
@@ -684,6 +675,15 @@ namespace Garrora.Printing.PrintPreview
                     return new List<PageEntity>(GetCurrentDocument().Pages);
                 case PrintRange.SomePages:
                     return GetCurrentDocument().Pages.Skip(Doc.PrinterSettings.FromPage - 1).Take(Doc.PrinterSettings.ToPage - Doc.PrinterSettings.FromPage + 1).ToList();
+            }
+
+            List<PageEntity> Pages = new List<PageEntity>();
+            foreach (PrintEngine.PrintPackage Package in Packages)
+            {
+                // A package not shown yet is laid out first, so its continuation and repeating
+                // pages are printed too.
+                ProcessDocument(Package);
+                Pages.AddRange(Package.Document.Pages);
             }
 
             return Pages;
