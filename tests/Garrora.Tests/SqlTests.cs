@@ -25,5 +25,28 @@ namespace Garrora.Tests
             Assert.True(Sql.ExecuteWithinTransaction(new List<string> { insert }));
             Assert.Equal(1, Sql.ExecuteGetFirstValue(count));
         }
+
+        [Fact]
+        public void AGivenContextIsReadFromItsOwnDatabaseWhenAnotherIsCurrent()
+        {
+            // The test database's context, used from a thread whose current context is another,
+            // with no database type and reached through SOAP.
+            TContext.TContextInfo ci = TContext.Current;
+            TDbConfig.ConfiguredConnections.Add(new ConnectionSectionElement { Name = "OtherSoap", DatabaseType = Core.eDatabaseType.None, TransportProtocol = Core.eTransportProtocol.SOAP });
+            List<Sql.DataColumnInfo> columns = null;
+            string[] tables = null;
+            Exception error = null;
+            var thread = new System.Threading.Thread(() =>
+            {
+                try { columns = Sql.GetListOfColumnsAndTypes(ci, "[Debug]"); Sql.DatabaseSize(ci); tables = Sql.GetListOfTables(ci, false); }
+                catch (Exception ex) { error = ex; }
+            }) { Name = TConst.ThreadPrefixMarker + "OtherSoap" };
+            thread.Start();
+            thread.Join();
+
+            Assert.Null(error);
+            Assert.Equal("int", columns.Find(c => c.Name == "ID").Type);
+            Assert.Contains("[Debug]", tables);
+        }
     }
 }

@@ -227,7 +227,7 @@ namespace Garrora.Data
 
                     try
                     {
-                        DbDataReader dr = ExecuteSQLGetDR(ref conItems, "exec sp_helpdb");
+                        DbDataReader dr = ExecuteSQLGetDR(ref conItems, ci, "exec sp_helpdb");
                         while (dr.Read())
                         {
                             if (dr["name"].ToString().ToLower() == ci.DbConfig.DbNameSimple.ToLower())
@@ -782,7 +782,7 @@ SELECT CASE ServerProperty('EngineEdition')
         public static string[] GetListOfColumns(TContext.TContextInfo ci, string tableName)
         {
             string[] retVal = new string[0];
-            string Sql = Format("select * from {0} where id = -1 ", tableName);
+            string Sql = Format(ci, "select * from {0} where id = -1 ", tableName);
             DbCommand cmd;
             DbConnection conItems = null;
             DbDataReader dbReader;
@@ -955,7 +955,7 @@ SELECT CASE ServerProperty('EngineEdition')
         public static List<DataColumnInfo> GetListOfColumnsAndTypes(TContext.TContextInfo ci, string tableName)
         {
             List<DataColumnInfo> retVal = new List<DataColumnInfo>();
-            string Sql = Format("select * from {0} where id = -1 ", tableName);
+            string Sql = Format(ci, "select * from {0} where id = -1 ", tableName);
             DbCommand cmd;
             DbConnection conItems = null;
             DbDataReader dbReader;
@@ -1004,7 +1004,7 @@ SELECT CASE ServerProperty('EngineEdition')
                     Int16 columnScale = row.Field<Int16>("NumericScale");
                     bool isNullable = true;
                     string columnType = "";
-                    if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
+                    if (ci.DbConfig.DatabaseType == Core.eDatabaseType.SQLServer)
                     {
                         isNullable = row.Field<bool>("AllowDBNull");
                         columnType = row.Field<string>("DataTypeName");
@@ -1015,7 +1015,7 @@ SELECT CASE ServerProperty('EngineEdition')
                         }
 
                     }
-                    else if (TContext.Current.DbConfig.DatabaseType == Core.eDatabaseType.Access)
+                    else if (ci.DbConfig.DatabaseType == Core.eDatabaseType.Access)
                     {
                         isNullable = true;
                         Type columnDataType = row.Field<Type>("DataType");
@@ -1136,7 +1136,7 @@ SELECT CASE ServerProperty('EngineEdition')
                         sql = sql + "where TABLE_TYPE = 'BASE TABLE' order by TABLE_NAME";
 
                         DbConnection conItems = null;
-                        DbDataReader dr = Sql.ExecuteSQLGetDR(ref conItems, sql);
+                        DbDataReader dr = Sql.ExecuteSQLGetDR(ref conItems, ci, sql);
                         try
                         {
                             while (dr.Read())
