@@ -118,6 +118,29 @@ namespace Garrora.Data
             }
         }
     }
+
+    /// <summary>
+    /// The calling thread's Access connection on the file of the configuration given, not of the
+    /// current context: a pooled connection on another file is dropped and one is opened from this
+    /// configuration in its place.
+    /// </summary>
+    internal static OleDbConnection AccessConnectionFor(TDbConfig dbConfig)
+    {
+        lock (connectionLocker)
+        {
+            OleDbConnection aConnection;
+            if (AccessConnectionThreadPool.TryGetValue(System.Threading.Thread.CurrentThread, out aConnection) && aConnection.DataSource.ToString() != dbConfig.FileLoc)
+                accessConnection = null; //data file must have changed
+            if (!AccessConnectionThreadPool.ContainsKey(System.Threading.Thread.CurrentThread))
+            {
+                PurgeOldConnections();
+                aConnection = new OleDbConnection(dbConfig.ConnectionString);
+                aConnection.Open();
+                AccessConnectionThreadPool.Add(System.Threading.Thread.CurrentThread, aConnection);
+            }
+            return accessConnection;
+        }
+    }
     #endregion
 
     public static TVerifiedTemplate.DebugCallback DBGCallback = null;
@@ -274,12 +297,8 @@ namespace Garrora.Data
             else if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Access)
             {
               // If the stored connection points at a different file from the one configured, it is
-              // dropped.
-              if (accessConnection != null && accessConnection.DataSource.ToString() != dbConfig.FileLoc)
-              {
-                accessConnection = null; //data file must have changed
-              }
-              container.connection = accessConnection;
+              // dropped, and the one opened in its place is on the configured file.
+              container.connection = AccessConnectionFor(dbConfig);
               dbCmd = new OleDbCommand(SQL);
               dbCmd.Connection = (OleDbConnection)container.connection;
               dbCmd.CommandTimeout = timeoutSeconds != null ? (int)timeoutSeconds : dbConfig.CommandTimeout;
@@ -300,7 +319,7 @@ namespace Garrora.Data
                     {
                         DBGCallback?.Invoke(container.connection.ConnectionString);
                         // Only SQL Server connections are opened here; the Access connection is
-                        // already opened by its getter. The loop repeats while the handler asks
+                        // already opened by AccessConnectionFor. The loop repeats while the handler asks
                         // for a retry.
                         if (dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.SQLServer) container.connection.Open();
                 TBase.PossibleDatabaseIssue = false;

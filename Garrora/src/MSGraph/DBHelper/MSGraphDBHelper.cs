@@ -61,7 +61,7 @@ namespace Garrora.MSGraph.DBHelper {
                 } else if((dbConfig.CurrDb.DatabaseType == Core.eDatabaseType.Access)) {
                     // Access uses one shared connection that is never opened or closed here; only
                     // SQL Server connections are opened and closed per call.
-                    container.connection = TSuperBase.accessConnection;
+                    container.connection = TSuperBase.AccessConnectionFor(dbConfig);
                     dbCommand = new System.Data.OleDb.OleDbCommand(SQL);
                     dbCommand.Connection = (System.Data.OleDb.OleDbConnection)container.connection;
                 } else {
