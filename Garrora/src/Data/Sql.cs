@@ -2821,7 +2821,7 @@ SELECT CASE ServerProperty('EngineEdition')
 
             if (ci.DbConfig.TransportProtocol == Core.eTransportProtocol.SOAP)
             {
-                return Garrora.Data.Sql.Soap.ExecuteGetDR(SQL);
+                return Garrora.Data.Sql.Soap.ExecuteGetDR(ci, SQL);
             }
             else
             {
@@ -4778,7 +4778,7 @@ SELECT CASE ServerProperty('EngineEdition')
                 try
                 {
                     t.Url = new TConst.ClientService(ci).Url;
-                    retVal = t.ExecuteSQLGetFirstValueS(TContext.Current.DbConfig.SOAPTransportKey, sql);
+                    retVal = t.ExecuteSQLGetFirstValueS(ci.DbConfig.SOAPTransportKey, sql);
 
                     TBase.PossibleDatabaseIssue = false;
 
@@ -4805,7 +4805,7 @@ SELECT CASE ServerProperty('EngineEdition')
                 {
                     Garrora.Soap.Client.Transport t = new Garrora.Soap.Client.Transport();
                     t.Url = new TConst.ClientService(ci).Url;
-                    retVal = t.ExecuteGetFirstValue(TContext.Current.DbConfig.SOAPTransportKey, sql);
+                    retVal = t.ExecuteGetFirstValue(ci.DbConfig.SOAPTransportKey, sql);
 
                     TBase.PossibleDatabaseIssue = false;
                 }
@@ -4830,7 +4830,7 @@ SELECT CASE ServerProperty('EngineEdition')
                 {
                     Garrora.Soap.Client.Transport t = new Garrora.Soap.Client.Transport();
                     t.Url = new TConst.ClientService(ci).Url;
-                    retVal = DateTime.Parse(t.ExecuteSQLGetFirstValueS(TContext.Current.DbConfig.SOAPTransportKey, sql));
+                    retVal = DateTime.Parse(t.ExecuteSQLGetFirstValueS(ci.DbConfig.SOAPTransportKey, sql));
 
                     TBase.PossibleDatabaseIssue = false;
                 }
@@ -4856,7 +4856,7 @@ SELECT CASE ServerProperty('EngineEdition')
                 {
                     Garrora.Soap.Client.Transport t = new Garrora.Soap.Client.Transport();
                     t.Url = new TConst.ClientService(ci).Url;
-                    retVal = t.Execute(TContext.Current.DbConfig.SOAPTransportKey, sql, exceptionOnError);
+                    retVal = t.Execute(ci.DbConfig.SOAPTransportKey, sql, exceptionOnError);
 
                     TBase.PossibleDatabaseIssue = false;
                 }
@@ -4883,7 +4883,7 @@ SELECT CASE ServerProperty('EngineEdition')
                 {
                     Garrora.Soap.Client.Transport t = new Garrora.Soap.Client.Transport();
                     t.Url = new TConst.ClientService(ci).Url;
-                    retVal = t.RunSql(TContext.Current.DbConfig.SOAPTransportKey, sql);
+                    retVal = t.RunSql(ci.DbConfig.SOAPTransportKey, sql);
 
                     TBase.PossibleDatabaseIssue = false;
                 }
@@ -4913,7 +4913,7 @@ SELECT CASE ServerProperty('EngineEdition')
                     Garrora.Soap.Client.Transport t = new Garrora.Soap.Client.Transport();
                     t.Url = new TConst.ClientService(ci).Url;
 
-                    retVal = ExecuteGetDS(sql).Tables[0].CreateDataReader();
+                    retVal = ExecuteGetDS(ci, sql).Tables[0].CreateDataReader();
 
 
                     TBase.PossibleDatabaseIssue = false;
@@ -4965,7 +4965,7 @@ SELECT CASE ServerProperty('EngineEdition')
 
                     Garrora.Soap.Client.Transport t = new Garrora.Soap.Client.Transport();
                     t.Url = new TConst.ClientService(ci).Url;
-                    id = t.DoUpdateSOAP(TContext.Current.DbConfig.SOAPTransportKey, tableName, id, colsToPass, colsValuesToPass, colsType, ref versionNumber, isDraft);
+                    id = t.DoUpdateSOAP(ci.DbConfig.SOAPTransportKey, tableName, id, colsToPass, colsValuesToPass, colsType, ref versionNumber, isDraft);
 
                     TBase.PossibleDatabaseIssue = false;
                 }
