@@ -154,5 +154,19 @@ namespace Garrora.Tests
             link.Update();
             Assert.Equal(link.ID, new TRateLink(company.ID, TCompany.DatabaseTableName, rate.ID).ID);
         }
+
+        [Fact]
+        public void ClearedConsignmentNoteCompanyStaysCleared()
+        {
+            TCompany company = new TCompany();
+            company.Add();
+            company.Update();
+            TConsignmentNote note = new TConsignmentNote();
+            note.Add();
+            note.RemovedFromCompany = company;
+            note.RemovedFromCompany = null;
+            Assert.Null(note.RemovedFromCompany);
+            Assert.Equal(0, note.RemovedFromCompanyID);
+        }
     }
 }

@@ -288,12 +288,9 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _RemovedFromCompany, value, "RemovedFromCompany"))
                 {
                     _RemovedFromCompany = value;
-                    if (value != null)
-                    {
-                        // A null value leaves the stored ID unchanged. Clearing the object
-                        // therefore does not clear the ID that gets saved.
-                        this._RemovedFromCompanyID = value.ID;
-                    }
+                    // A null value clears the stored ID, so the cleared company is not read
+                    // again and 0 is saved.
+                    this._RemovedFromCompanyID = value != null ? value.ID : 0;
                     // The cache flag is cleared even though the object was just assigned. The next
                     // read will reload the company from the ID, which replaces the object that was
                     // passed in.
@@ -329,10 +326,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _TakenToCompany, value, "TakenToCompany"))
                 {
                     _TakenToCompany = value;
-                    if (value != null)
-                    {
-                        this._TakenToCompanyID = value.ID;
-                    }
+                    this._TakenToCompanyID = value != null ? value.ID : 0;
                     TakenToCompany_CACHED = false; //Set to false as we can no longer assume cached version is correct
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
@@ -365,10 +359,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _WasteProducerCompany, value, "WasteProducerCompany"))
                 {
                     _WasteProducerCompany = value;
-                    if (value != null)
-                    {
-                        this._WasteProducerCompanyID = value.ID;
-                    }
+                    this._WasteProducerCompanyID = value != null ? value.ID : 0;
                     WasteProducerCompany_CACHED = false; //Set to false as we can no longer assume cached version is correct
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
@@ -402,10 +393,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _RemovedFromLocation, value, "RemovedFromLocation"))
                 {
                     _RemovedFromLocation = value;
-                    if (value != null)
-                    {
-                        this._RemovedFromLocationID = value.ID;
-                    }
+                    this._RemovedFromLocationID = value != null ? value.ID : 0;
                     RemovedFromLocation_CACHED = false; //Set to false as we can no longer assume cached version is correct
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
@@ -438,10 +426,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _WasteProducerLocation, value, "WasteProducerLocation"))
                 {
                     _WasteProducerLocation = value;
-                    if (value != null)
-                    {
-                        this._WasteProducerLocationID = value.ID;
-                    }
+                    this._WasteProducerLocationID = value != null ? value.ID : 0;
                     WasteProducerLocation_CACHED = false; //Set to false as we can no longer assume cached version is correct
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
@@ -475,10 +460,7 @@ namespace Garrora.Data
                 if (propertyChangeChecks(this, _TakeToLocation, value, "TakenToLocation"))
                 {
                     _TakeToLocation = value;
-                    if (value != null)
-                    {
-                        this._TakenToLocationID = value.ID;
-                    }
+                    this._TakenToLocationID = value != null ? value.ID : 0;
                     TakenToLocation_CACHED = false; //Set to false as we can no longer assume cached version is correct
                     afterPropertyChanged(MethodBase.GetCurrentMethod().Name);
                 }
