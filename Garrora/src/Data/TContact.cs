@@ -2980,7 +2980,7 @@ namespace Garrora.Data
 			{
 				List<TCompany> retVal = new List<TCompany>();
 
-				foreach (var item in EngineerLinks)
+				foreach (var item in EngineerLinks ?? new List<TEngineerCompanyLink>())
 				{
 					retVal.Add(item.Company);
 				}
