@@ -168,5 +168,17 @@ namespace Garrora.Tests
             Assert.Null(note.RemovedFromCompany);
             Assert.Equal(0, note.RemovedFromCompanyID);
         }
+
+        [Fact]
+        public void NewContactListsNoCompaniesAndKeepsItsGasSafeNumber()
+        {
+            Settings.Certification.Common.GasSafeQualificationIDPointer_Parent = 1;
+            TContact engineer = new TContact();
+            engineer.Add(false);
+            Assert.Empty(engineer.Companies);
+            engineer.GasSafeRegistration = "123456";
+            engineer.Update();
+            Assert.Equal("123456", new TContact(engineer.ID, TBase.eReadOptions.Active).GasSafeRegistration);
+        }
     }
 }

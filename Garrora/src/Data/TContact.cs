@@ -4498,11 +4498,13 @@ namespace Garrora.Data
 
 			if (_GasSafeRegisterNumber != null && _GasSafeRegisterNumber.SomethingChanged)
 			{
+				_GasSafeRegisterNumber.ForeignID = ID;
 				_GasSafeRegisterNumber.Update();
 			}
 
 			if (_OftecRegisterNumber != null && _OftecRegisterNumber.SomethingChanged)
 			{
+				_OftecRegisterNumber.ForeignID = ID;
 				_OftecRegisterNumber.Update();
 			}
 		}
