@@ -691,20 +691,19 @@ namespace Garrora.Data
     {
       string query = "";
       int? existing = null;
+      // Address links are matched on ForeignGrouping and every other table on ForeignID. The
+      // same split applies when the record is created below. The query is built with a user value
+      // too, for the lookup after a key violation.
+      if (foreignTable == eClassificationTableName.Address)
+        query = Sql.Format("select ID from {0} where [ForeignGrouping] = {1} AND [ForeignTable] = '{2}' AND [ClassificationID] = {3} {!deleted} {!draft}", DatabaseTableName, foreignIDorGrouping, foreignTable, classificationID);
+      else
+        query = Sql.Format("select ID from {0} where [ForeignID] = {1} AND [ForeignTable] = '{2}' AND [ClassificationID] = {3} {!deleted} {!draft}", DatabaseTableName, foreignIDorGrouping, foreignTable, classificationID);
+
       // A lookup is only done when no user value is given. With a user value, a new record is
       // always created when create is true, so several free-value links can exist for the same
       // classification.
       if (userValue == null)
-      {
-        // Address links are matched on ForeignGrouping and every other table on ForeignID. The
-        // same split applies when the record is created below.
-        if (foreignTable == eClassificationTableName.Address)
-          query = Sql.Format("select ID from {0} where [ForeignGrouping] = {1} AND [ForeignTable] = '{2}' AND [ClassificationID] = {3} {!deleted} {!draft}", DatabaseTableName, foreignIDorGrouping, foreignTable, classificationID);
-        else
-          query = Sql.Format("select ID from {0} where [ForeignID] = {1} AND [ForeignTable] = '{2}' AND [ClassificationID] = {3} {!deleted} {!draft}", DatabaseTableName, foreignIDorGrouping, foreignTable, classificationID);
-
         existing = Sql.ExecuteGetFirstValue(query);
-      }
       if (!existing.HasValue)
       {
         if (create)
