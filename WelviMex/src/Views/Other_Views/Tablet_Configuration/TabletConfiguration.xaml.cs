@@ -352,9 +352,9 @@ namespace WelviMex.Views.Other_Views.Tablet_Configuration
             if (dlg.ShowDialog() == true)
             {
                 btn_AddCeritfcates.IsEnabled = false;
-                // This reads sync rows for certificates without an engineer ID, unlike the
-                // template and remove paths.
-                WorkerPackage package = new WorkerPackage(typeof(XCertificateData)) { ActionType = WorkerPackage.eActionType.Add, WorkerItems = new List<XBase>(dlg.SelectedCerts), CurrentSyncItems = Garrora.Data.X.XGetters.XContactSyncGetters.GetXContactSyncForCertificates(), ComplateAction = (success) =>
+                // Only this engineer's sync rows are read, as on the template and remove paths, so
+                // a certificate already synced to another engineer is still added for this one.
+                WorkerPackage package = new WorkerPackage(typeof(XCertificateData)) { ActionType = WorkerPackage.eActionType.Add, WorkerItems = new List<XBase>(dlg.SelectedCerts), CurrentSyncItems = Garrora.Data.X.XGetters.XContactSyncGetters.GetXContactSyncForCertificates(Model.Engineer.ID), ComplateAction = (success) =>
                 {
                     if (success)
                     {
