@@ -78,7 +78,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
 
                 using (var cmd = conn.CreateCommand())
                 {
-                    // Reads every template row. A failed query is caught and yields an empty list.
+                    // Reads every template row. A failed query is passed on to the caller.
                     cmd.CommandText = "Select * From ScheduleOfItemsInspectedTemplate";
                     cmd.CommandType = CommandType.Text;
 
@@ -92,6 +92,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     finally
                     {
@@ -144,6 +145,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates.CertificateM
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     finally
                     {
