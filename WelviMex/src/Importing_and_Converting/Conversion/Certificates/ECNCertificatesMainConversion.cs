@@ -86,9 +86,9 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
         }
 
         /// <summary>
-        /// Builds mappings that turn old ClientID and SiteID values into new company IDs. Both
-        /// return 0 when no mapping is found, so a 0 in the destination means the record is
-        /// unmatched, not company 0.
+        /// Builds mappings that turn old ClientID values into new company IDs and SiteID values into
+        /// new site address IDs. Both return 0 when no mapping is found, so a 0 in the destination
+        /// means the record is unmatched.
         /// </summary>
         public List<MapBase> BuildDynamicMappingsJSONSpecific()
         {
@@ -161,7 +161,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
                         {
                             Dictionary<int, IDGroupingItemBase> companyClientLookupDictionary = null;
 
-                            ConversionBase.conversionLookupDictionary.TryGetValue("ClientMain->Company", out companyClientLookupDictionary);
+                            ConversionBase.conversionLookupDictionary.TryGetValue("Addresses->Address", out companyClientLookupDictionary);
 
                             if (companyClientLookupDictionary != null)
                             {
@@ -174,7 +174,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
 
                             if (newCompanyID == 0)
                             {
-                                List<TDataConversionLookup> companyLookupData = TBase.GetList<TDataConversionLookup>($"Select * From {TDataConversionLookup.DatabaseTableName} Where OldTable = 'ClientMain' and v4Table = '{TCompany.DatabaseTableName}' and OldID = {oldClientID}");
+                                List<TDataConversionLookup> companyLookupData = TBase.GetList<TDataConversionLookup>($"Select * From {TDataConversionLookup.DatabaseTableName} Where OldTable = 'Addresses' and v4Table = '{TAddress.DatabaseTableName}' and OldID = {oldClientID}");
 
                                 foreach (TDataConversionLookup data in companyLookupData)
                                 {
