@@ -70,9 +70,11 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
             while (dataReader.Read())
             {
                 count += 1;
-                // This builds a new list on every row and keeps no reference to it, so it has no
-                // effect on the mappings used for this row.
-                GetJsonMap().AddRange(BuildDynamicMappingsJSONSpecific());
+                // The JSON fields and the client and site mappings are read from this row into
+                // DataMap, which the CertificateJson mapping serializes when ProcessRow runs.
+                List<MapBase> jsonMap = GetJsonMap();
+                jsonMap.AddRange(BuildDynamicMappingsJSONSpecific());
+                DataMap = Import_New.CertificatePropertyMapHelper.FieldMapperToPropertyMap(dataReader, jsonMap);
 
                 // Rows are looked up through the shared dictionary key rather than the local
                 // variable. Both point at the same object, because the key was set just above.
