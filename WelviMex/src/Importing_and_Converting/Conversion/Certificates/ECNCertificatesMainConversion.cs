@@ -85,6 +85,7 @@ namespace WelviMex.Importing_and_Converting.Conversion.Certificates
                 if (DataImported != null)
                     DataImported(typeof(global::WelviMex.DataConversion.PATCertificatesMainConversion), count, IDsToGet?.Count ?? 0);
             }
+            dataReader.Close();
         }
 
         /// <summary>
