@@ -51,5 +51,33 @@ namespace Garrora.Tests
             Assert.True(done.Wait(20000));
             Assert.Equal(LoadData_XGenericSUMMARY_ASync_Info<XUpdatePermissionGroup>.eResult.Error, outcome.Result);
         }
+
+        [Fact]
+        public void AnActionListAnswerFieldSavedByA64BitDesignerIsPrinted()
+        {
+            // The template asks "Yes"; its answer column was saved as {{AL_ITEM_INDEX_IDX_n}}, n the
+            // absolute "Yes".GetHashCode() of a 64-bit .NET Framework process.
+            TActionList template = new TActionList();
+            template.Add();
+            template.Update();
+            TActionListItemLink question = new TActionListItemLink();
+            question.Add();
+            question.ActionListID = template.ID;
+            question.ParentItemID = 1;
+            question.QuestionText = "Yes";
+            question.Update();
+            TActionList list = new TActionList();
+            list.Add();
+            list.TemplateID = template.ID;
+            list.Update();
+            TActionListItem item = new TActionListItem();
+            item.Add();
+            item.Answer = "Yes";
+            item.Update();
+            new TActionListItemLink(list.ID, item.ID, 1, true);
+
+            var binder = new Garrora.Print.Binders.Simple_ActionListBinder(new TActionList(list.ID, TBase.eReadOptions.Any_USE_WITH_CARE), false);
+            Assert.Equal(true, binder.GetValue("{{AL_ITEM_INDEX_IDX_1273337393}}", 0));
+        }
     }
 }

@@ -301,9 +301,9 @@ namespace Garrora.Print.Binders
                             }
                             foreach (string text in questionTexts)
                             {
-                                // A string's hash code can differ between processes, so the
-                                // placeholder must be produced in the same run that reads it.
-                                var result = Math.Abs(text.GetHashCode()) == hashVal;
+                                // The placeholder holds the hash the template was saved with
+                                // (see ActionListPrintListBinder.IsQuestionField).
+                                var result = ActionListPrintListBinder.IsQuestionField(text, hashVal);
                                 var il = EquipmentActionLists[listIndex].ActionLists[0].ItemLinks.Find(o => item != null && o.ActionListItemID == item.ID);
                                 if (result)
                                 {

@@ -97,6 +97,38 @@ namespace Garrora.Print.Binders
 
             return items;
         }
+
+        /// <summary>
+        /// Whether a template field number is the absolute string hash of the question text. The
+        /// number was saved with the designer's string.GetHashCode, which on .NET Framework is
+        /// fixed for a string but differs between 32-bit and 64-bit processes and on other
+        /// runtimes, so the number is matched against both .NET Framework forms (worked out here)
+        /// as well as this runtime's own hash.
+        /// </summary>
+        internal static bool IsQuestionField(string questionText, int id)
+        {
+            string s = questionText + "\0\0\0";
+            int h1 = 5381, h2 = h1, w1 = (5381 << 16) + 5381, w2 = w1;
+            unchecked
+            {
+                // 64-bit form: one character at a time into each half, up to the first NUL.
+                for (int i = 0; i < questionText.Length && s[i] != 0; i += 2)
+                {
+                    h1 = ((h1 << 5) + h1) ^ s[i];
+                    if (s[i + 1] == 0)
+                        break;
+                    h2 = ((h2 << 5) + h2) ^ s[i + 1];
+                }
+                // 32-bit form: two characters at a time into each half.
+                for (int i = 0; i < questionText.Length; i += 4)
+                {
+                    w1 = ((w1 << 5) + w1 + (w1 >> 27)) ^ (s[i] | s[i + 1] << 16);
+                    if (i + 2 < questionText.Length)
+                        w2 = ((w2 << 5) + w2 + (w2 >> 27)) ^ (s[i + 2] | s[i + 3] << 16);
+                }
+                return new[] { questionText.GetHashCode(), h1 + h2 * 1566083941, w1 + w2 * 1566083941 }.Any(h => Math.Abs(h) == id);
+            }
+        }
     }
 
     public class GroupedEquipment_Equipnent_ActionListBinder : ActionListPrintListBinder
@@ -305,9 +337,8 @@ namespace Garrora.Print.Binders
                         foreach (string questionCode in questionCodes)
                         {
                             // Field numbers are matched against the absolute string hash of each
-                            // question text. On .NET Framework that hash is fixed for a given
-                            // string, so the field names stay the same between runs.
-                            bool isMatch = Math.Abs(questionCode.GetHashCode()) == id;
+                            // question text that the template was saved with (IsQuestionField).
+                            bool isMatch = IsQuestionField(questionCode, id);
                             TActionListItemLink theLink = ActionList.ItemLinks.Find(o => o.ActionListItemID == item.ID);
                             if (isMatch)
                             {
@@ -422,7 +453,7 @@ namespace Garrora.Print.Binders
 
                         foreach (string questionCode in questionCodes)
                         {
-                            bool isMatch = Math.Abs(questionCode.GetHashCode()) == id;
+                            bool isMatch = IsQuestionField(questionCode, id);
                             TActionListItemLink theLink = ActionList.ItemLinks.Find(o => o.ActionListItemID == item.ID);
                             if (isMatch)
                             {
