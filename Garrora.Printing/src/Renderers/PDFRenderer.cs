@@ -756,7 +756,11 @@ namespace Garrora.Printing.Renderers {
                                     fontFormat.LineAlignment = XLineAlignment.Far;
                                 }
                                 var layoutSize = new XRect(startX, startY, columnWidth * transform.Scale, rowHeight);
-                                tf.DrawString(collevel.Caption, font, fontBrush, layoutSize);
+                                // XTextFormatter draws from the top of the rectangle only, so it is
+                                // moved down by the slack for centre and far line alignment.
+                                if (fontFormat.LineAlignment != XLineAlignment.Near)
+                                    layoutSize.Y += (rowHeight - MeasureStringExactReal(collevel.Caption, font, layoutSize.Width).Height) / (fontFormat.LineAlignment == XLineAlignment.Center ? 2 : 1);
+                                new XTextFormatter(Canvas) { Alignment = GetAlignment(collevel.HAlignment) }.DrawString(collevel.Caption, font, fontBrush, layoutSize);
                                 // increment by width
                                 var tmpStart = startX;
                                 // startX advances by the unscaled column width, while drawing uses
