@@ -86,5 +86,22 @@ namespace Garrora.Tests
                 listener.Stop();
             }
         }
+
+        [Fact]
+        public void AFormattedTextImageOfAFractionalSizeIsReadBackInACommaCulture()
+        {
+            // 240 by 96 pixels is 2.5 by 1 inches; written as "2,5" the image came back as text.
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                string flipper = Garrora.Notes.FormattedTextConversionHelper.GetFlipperFromHTML("<p>Plan <img src=\"plan.png\" width=\"240\" height=\"96\"></p>");
+                Assert.Contains("<img src=\"plan.png\" width=\"240\" height=\"96\"", Garrora.Notes.FormattedTextConversionHelper.GetHTMLFromFlipper(flipper));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }

@@ -197,7 +197,8 @@ namespace Garrora.Notes
             string uri = inlinePicture.Uri;
             if (!string.IsNullOrEmpty(uri))
             {
-                Buffer.Append($"[Img:{width}|{height}|{uri}]");
+                // Written with a decimal point whatever the culture, as MarkdownParser reads it.
+                Buffer.Append(FormattableString.Invariant($"[Img:{width}|{height}|{uri}]"));
             }
         }
 
