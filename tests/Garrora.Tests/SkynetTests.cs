@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
+using System.Reflection;
 using System.Net.Sockets;
 using Garrora.Data;
 using Xunit;
@@ -42,6 +44,29 @@ namespace Garrora.Tests
             Sql.ExecuteSQL(Sql.Format("update ContactSync set [_SKYNET_DatabaseGUID] = 'server' where ID = {0}", sync.ID));
 
             Assert.Contains(TContactSync.GetListJobs(4242, "server"), o => o.ID == sync.ID);
+        }
+
+        [Fact]
+        public void ASendToAllSyncMarksOnlyTheRecordsItSendsAsSentToAll()
+        {
+            // Two records for every engineer (contact 7): the first already sent to 7, so it is
+            // skipped as unchanged; the second not sent yet. No SkyNet server answers.
+            Settings.Skynet.ManaullySetURL("127.0.0.1:1");
+            List<Skynet.Sync.DataToSyncInformation> data = new List<Skynet.Sync.DataToSyncInformation>();
+            for (int i = 0; i < 2; i++)
+            {
+                TEngineerCompanyLink link = new TEngineerCompanyLink();
+                link.Add();
+                link.Update();
+                data.Add(new Skynet.Sync.DataToSyncInformation(link.ID, new List<Skynet.Sync.DictionaryKey> { new Skynet.Sync.DictionaryKey(7, Core.eSyncFlavour.NONE, false) }, Skynet.Sync.eSyncSource.SendToAll));
+            }
+            Sql.ExecuteSQL(Sql.Format("update EngineerCompanyLink set SentToCloudEngineers = '7' where ID = {0}", data[0].ObjectID));
+            Skynet.Sync sync = new Skynet.Sync(Skynet.Sync.eSync.GarroraJobs);
+            typeof(Skynet.Sync).GetField("SendToAllContactIds", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sync, new[] { 7 });
+
+            Record.Exception(() => new Skynet.Sync.ObjectToSkynet<TEngineerCompanyLink>(sync, data, true).ToSkynet(false, 6));
+
+            Assert.False(new TEngineerCompanyLink(data[0].ObjectID, TBase.eReadOptions.Any_USE_WITH_CARE).SentToCloudAll);
         }
 
         [Fact]

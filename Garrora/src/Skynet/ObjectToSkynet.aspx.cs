@@ -58,10 +58,9 @@ namespace Garrora.Skynet
                     // In send-to-all mode every record is stamped with the same engineer list, the
                     // full send-to-all contact set, not each record's own allocation.
                     string raw_sent_cloudEngineers = syncData.intListToString(syncData.SendToAllContactIds);
-                    // Takes IDs from the whole query result, so unchanged records skipped above
-                    // are flagged too. Example: rows 4, 9 and 12 give "4, 9, 12" for the IN
-                    // clause.
-                    string raw_object_ids = string.Join(", ", data_send_list.Select(l => l.ID));
+                    // Takes IDs from the send list only, so unchanged records skipped above are
+                    // not flagged. Example: rows 4, 9 and 12 give "4, 9, 12" for the IN clause.
+                    string raw_object_ids = string.Join(", ", sendList.Select(l => l.ID));
 
                     string sql_update = "update " + new T().DatabaseTable + " set [SentToCloudEngineers] = '" + raw_sent_cloudEngineers + "', [SentToCloudAll] = " + TContext.Current.DbConfig.CurrDb.DatabaseTrue + " where [id] in (" + raw_object_ids + ")";
                     Sql.Execute(sql_update);
