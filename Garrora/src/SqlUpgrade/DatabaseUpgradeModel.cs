@@ -276,8 +276,8 @@ namespace Garrora.SqlUpgrade
          
             p.StartInfo.Verb = "runas";
             p.StartInfo.CreateNoWindow = false;
-            p.StartInfo.UseShellExecute = false;
-            p.StartInfo.RedirectStandardOutput = true;
+            p.StartInfo.UseShellExecute = true;
+            p.StartInfo.RedirectStandardOutput = false;
       
             p.OutputDataReceived += P_OutputDataReceived;
          
