@@ -619,7 +619,8 @@ namespace Garrora
 
         /// <summary>
         /// Idle callbacks queued during the pass run here, most recent first because a stack is
-        /// used.
+        /// used. A subtask that threw ends the pass; its exception is then thrown on here, to the
+        /// thread that started the pass, as DoTask lets it propagate.
         /// </summary>
         private void Worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
@@ -632,6 +633,11 @@ namespace Garrora
                 }
             }
             this.TimedTasksRunning = false;
+
+            if (e.Error != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.Error).Throw();
+            }
         }
 
         private void RunIdleTask(DistributionCenterIdleCallbackTask task)
