@@ -205,6 +205,27 @@ namespace Garrora.Tests
             }
         }
 
+        /// <summary>
+        /// Saving the connections (ConfigFile.WriteConnectionsToXMLConfigFile, as the loader and the
+        /// set-up save them) where config.xml cannot be written, here a config folder named in
+        /// c4Install.ini that is not there, tells the caller.
+        /// </summary>
+        [Fact]
+        public void ConnectionsThatCannotBeSavedAreReportedToTheCaller()
+        {
+            File.WriteAllText(Core.CoreSettings.System.INIFileName, "[Paths]\r\nConfigXML=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + "\r\n");
+            Core.CoreSettings.System.ReadLocalStorage();
+            try
+            {
+                Assert.Throws<Core.Exceptions.ConfigException>(() => Utilities.ConfigFile.WriteConnectionsToXMLConfigFile(new System.Collections.Generic.List<ConnectionSectionElement>()));
+            }
+            finally
+            {
+                File.Delete(Core.CoreSettings.System.INIFileName);
+                Core.CoreSettings.System.ReadLocalStorage();
+            }
+        }
+
         private static string AddConnection()
         {
             string name = "GarroraStart" + Guid.NewGuid().ToString("N").Substring(0, 8);

@@ -457,6 +457,7 @@ namespace Garrora.Utilities
             }
             catch (Core.Exceptions.ConfigException e)
             {
+                throw;
             }
         }
 
