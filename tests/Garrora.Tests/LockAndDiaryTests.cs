@@ -93,6 +93,12 @@ namespace Garrora.Tests
         }
 
         [Fact]
+        public void FreeClassificationsWhoseNamesDifferOnlyByADigitGetTheirOwnFieldNames()
+        {
+            Assert.Equal("SALESAREA2", TSearchCriteriaItem.GetSimpleClassificationFieldName(new TClassification { Description = "Sales Area 2" }));
+        }
+
+        [Fact]
         public void EngineerBookingIsFoundByADateRangeItemThatNamesAPeriod()
         {
             TJob job = new TJob();

@@ -435,8 +435,8 @@ namespace Garrora.Search
         }
 
         /// <summary>
-        /// Keeps only the letters A to Z and the digits 0 and 1 from the upper-cased description,
-        /// and drops every other character. A description of "Sales Area 2" gives "SALESAREA".
+        /// Keeps only the letters A to Z and the digits 0 to 9 from the upper-cased description,
+        /// and drops every other character. A description of "Sales Area 2" gives "SALESAREA2".
         /// </summary>
         public static string GetSimpleClassificationFieldName(Garrora.Data.TClassification classification)
         {
@@ -445,7 +445,7 @@ namespace Garrora.Search
             for (int i = 0; i < classification.Description.Length; i++)
             {
                 outarray = classification.Description.Substring(i, 1).ToUpper().ToCharArray();
-                if ((outarray[0] >= 'A' && outarray[0] <= 'Z') || (outarray[0] >= '0' && outarray[0] <= '1'))
+                if ((outarray[0] >= 'A' && outarray[0] <= 'Z') || (outarray[0] >= '0' && outarray[0] <= '9'))
                     output += outarray[0].ToString();
             }
             return output;
