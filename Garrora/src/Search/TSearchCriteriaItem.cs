@@ -303,16 +303,16 @@ namespace Garrora.Search
             {
                 //Set the Start to tomorrow
                 StartDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0).AddDays(1);
-                // Open-ended ranges are capped at the same month and day in 2100. On 29 Feb there
-                // is no such date in 2100, so the constructor throws.
-                EndDate = new DateTime(2100, DateTime.Now.Month, DateTime.Now.Day, 23, 59, 59);
+                // Open-ended ranges are capped at the end of 2100, a date that exists whatever
+                // today is (2100 has no 29 Feb).
+                EndDate = new DateTime(2100, 12, 31, 23, 59, 59);
             }
             else if (AlterType == eAlterDateType.AfterTodayInclusive)
             {
                 //Set the Start to today
                 StartDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0);
-                // This uses the same 2100 cap as AfterToday and has the same 29 Feb exception.
-                EndDate = new DateTime(2100, DateTime.Now.Month, DateTime.Now.Day, 23, 59, 59);
+                // This uses the same 2100 cap as AfterToday.
+                EndDate = new DateTime(2100, 12, 31, 23, 59, 59);
             }
             else if (AlterType == eAlterDateType.BeforeToday)
             {
