@@ -48,5 +48,24 @@ namespace Garrora.Tests
             Assert.Equal("int", columns.Find(c => c.Name == "ID").Type);
             Assert.Contains("[Debug]", tables);
         }
+
+        [Fact]
+        public void OneDeleteOfADraftAndASavedRowAuditsOnlyTheSavedRowWithItsOwnMessage()
+        {
+            TCompany draft = new TCompany(), saved = new TCompany();
+            foreach (TCompany company in new[] { draft, saved })
+            {
+                company.Add();
+                company.CompanyName = "Audited " + Guid.NewGuid().ToString("N").Substring(0, 6);
+                company.Update();
+            }
+            Sql.Execute(Sql.Format("update [Company] set [__Draft] = {true}, [__KeyGUID] = 'MSG:draft<!--12345' where [ID] = {0}", draft.ID));
+            Sql.Execute(Sql.Format("update [Company] set [__KeyGUID] = 'MSG:saved<!--12345' where [ID] = {0}", saved.ID));
+
+            Sql.Execute(Sql.Format("delete from [Company] where [ID] in ({0}, {1})", draft.ID, saved.ID));
+
+            Assert.Equal(0, Sql.ExecuteGetFirstValue(Sql.Format("select count(*) from [AuditSQL] where [Table] = '[Company]' and [TableID] = {0}", draft.ID)));
+            Assert.Equal(1, Sql.ExecuteGetFirstValue(Sql.Format("select count(*) from [AuditSQL] where [Table] = '[Company]' and [TableID] = {0} and [Description] = 'saved'", saved.ID)));
+        }
     }
 }

@@ -167,21 +167,8 @@ namespace Garrora.Data
 
                             set nocount on;
 
-                            declare @deletedID int
-	                        declare @wasDraft bit
-							declare @deleteMessage varchar(200)
-                            declare @description varchar(100)
-
-                            select @deletedID = id, @wasDraft = __Draft, @deleteMessage = __KeyGUID from DELETED 
-
-                            if (@wasDraft = 0) begin
-
-								if (LEFT(@deleteMessage, 4) = 'MSG:')
-                                    set @description = LEFT (RIGHT(@deleteMessage,LEN(@deleteMessage)-4), CHARINDEX('<!--',RIGHT(@deleteMessage,LEN(@deleteMessage)-4))-1)
-                                else
-                                    set @description = 'No additional infomation (outside of Garrora?)'
-
-
+                            -- One set-based insert, so each deleted row is audited on its own
+                            -- __Draft flag and its own delete message.
                                 INSERT INTO AuditSQL
                                     ([Action], [Table], TableID, [User], Machine, DateAdded, [Description])
                                 
@@ -192,12 +179,15 @@ namespace Garrora.Data
                                     [User] = SUSER_NAME(), 
                                     Machine = HOST_NAME(), 
                                     DateAdded = getdate(), 
-                                    [Description] = @description
+                                    [Description] = case when LEFT(__KeyGUID, 4) = 'MSG:'
+                                        then LEFT (RIGHT(__KeyGUID,LEN(__KeyGUID)-4), CHARINDEX('<!--',RIGHT(__KeyGUID,LEN(__KeyGUID)-4))-1)
+                                        else 'No additional infomation (outside of Garrora?)' end
 
                                 FROM
                                     DELETED
 
-                            end
+                                WHERE
+                                    __Draft = 0
 
                     ";
 					// "UNDEFINED" marks a metadata entry with no real table, so no trigger is
