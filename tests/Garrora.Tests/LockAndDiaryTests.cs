@@ -93,6 +93,40 @@ namespace Garrora.Tests
         }
 
         [Fact]
+        public void EngineerBookingIsFoundByEachCompanyOfItsJobAndItsAddress()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            Func<string, int> companyIn = town =>
+            {
+                TCompany company = new TCompany();
+                company.Add();
+                company.CompanyName = company.Addresses[0].Town = town + " " + tag;
+                company.Update();
+                return company.ID;
+            };
+            TJob job = new TJob();
+            job.Add();
+            job.CompanyID = companyIn("Customerton");
+            job.InvoiceCompanyID = companyIn("Payerton");
+            job.LocationCompanyID = companyIn("Siteton");
+            job.Update();
+            TEngineerPlanning booking = new TEngineerPlanning();
+            booking.Add();
+            booking.ForeignTable = TJob.DatabaseTableName;
+            booking.ForeignID = job.ID;
+            booking.Update();
+
+            foreach (var filter in new[] { Tuple.Create(TJobEngineerField.Job.Company.Address.Town, "Customerton"),
+                Tuple.Create(TJobEngineerField.Job.InvoiceCompany.Address.Town, "Payerton"), Tuple.Create(TJobEngineerField.Job.LocationCompany.Address.Town, "Siteton"),
+                Tuple.Create(TJobEngineerField.Job.LocationCompany.CompanyName, "Siteton") })
+            {
+                TSearchCriteriaGroup group = new TSearchCriteriaGroup(eSearchLogicOperator.AND);
+                group.Items.Add(new TSearchCriteriaItem(filter.Item1, eSearchOperator.EQUALS, filter.Item2 + " " + tag));
+                Assert.Contains(new XEngineerPlanning().GetList<XEngineerPlanning>(new List<string> { "ForeignID" }, group, "", new TJobEngineerSearch()), o => o.ID == booking.ID);
+            }
+        }
+
+        [Fact]
         public void FreeClassificationsWhoseNamesDifferOnlyByADigitGetTheirOwnFieldNames()
         {
             Assert.Equal("SALESAREA2", TSearchCriteriaItem.GetSimpleClassificationFieldName(new TClassification { Description = "Sales Area 2" }));

@@ -37,9 +37,9 @@ namespace Garrora.Search
         public class Job
         {
             /// <summary>
-            /// Job-related fields read joined tables whose prefix names the role. The Company and
-            /// LocationCompany classes use jobCompanyTable, InvoiceCompany uses
-            /// jobInvoiceCompanyTable, and every company address class uses companyAddressTable.
+            /// Job-related fields read joined tables whose prefix names the role. The Company class
+            /// uses jobCompanyTable, InvoiceCompany uses jobInvoiceCompanyTable and LocationCompany
+            /// uses jobLocationCompanyTable, and each company's address class has its own alias.
             /// </summary>
             const string jobTable = "_JOB_Job";
             const string jobCompanyTable = "_COMPANY_Company";
@@ -47,6 +47,8 @@ namespace Garrora.Search
             const string jobLocationCompanyTable = "_LOCATIONCOMPANY_Company";
             const string siteAddressTable = "_SITEADDRESS_Address";
             const string companyAddressTable = "_COMPANYADDRESS_Address";
+            const string invoiceCompanyAddressTable = "_INVOICECOMPANYADDRESS_Address";
+            const string locationCompanyAddressTable = "_LOCATIONCOMPANYADDRESS_Address";
             const string locationAddressTable = "_LOCATIONADDRESS_Address";
 
             /// <summary>
@@ -160,7 +162,7 @@ namespace Garrora.Search
 
             /// <summary>
             /// The name fields point at the _INVOICECOMPANY_Company alias; the address fields point
-            /// at the same _COMPANYADDRESS_Address alias as Company.
+            /// at the invoice company's own _INVOICECOMPANYADDRESS_Address alias.
             /// </summary>
             public class InvoiceCompany
             {
@@ -175,15 +177,15 @@ namespace Garrora.Search
                 public class Address
                 {
                     [GarroraCanFilter]
-                    public const string Line1 = "Invoice Company Address Line 1|(string)|" + companyAddressTable + "|Line1";
+                    public const string Line1 = "Invoice Company Address Line 1|(string)|" + invoiceCompanyAddressTable + "|Line1";
                     [GarroraCanFilter]
-                    public const string Line2 = "Invoice Company Address Line 2|(string)|" + companyAddressTable + "|Line2";
+                    public const string Line2 = "Invoice Company Address Line 2|(string)|" + invoiceCompanyAddressTable + "|Line2";
                     [GarroraCanFilter]
-                    public const string Line3 = "Invoice Company Address Line 3|(string)|" + companyAddressTable + "|Line3";
+                    public const string Line3 = "Invoice Company Address Line 3|(string)|" + invoiceCompanyAddressTable + "|Line3";
                     [GarroraCanFilter]
-                    public const string Town = "Invoice Company Address Town|(string)|" + companyAddressTable + "|Town";
+                    public const string Town = "Invoice Company Address Town|(string)|" + invoiceCompanyAddressTable + "|Town";
                     [GarroraCanFilter]
-                    public const string Postcode = "Invoice Company Address Postcode|(string)|" + companyAddressTable + "|Postcode";
+                    public const string Postcode = "Invoice Company Address Postcode|(string)|" + invoiceCompanyAddressTable + "|Postcode";
                 }
                 #endregion
             }
@@ -193,31 +195,31 @@ namespace Garrora.Search
             #region Location Company
 
             /// <summary>
-            /// The labels say location company, but the descriptors point at _COMPANY_Company and
-            /// _COMPANYADDRESS_Address, the same aliases as Company.
+            /// The descriptors point at the location company's own _LOCATIONCOMPANY_Company and
+            /// _LOCATIONCOMPANYADDRESS_Address aliases.
             /// </summary>
             public class LocationCompany
             {
                 [GarroraCanFilter]
-                public const string CompanyName = "Location Company Name|(string)|" + jobCompanyTable + "|CompanyName";
+                public const string CompanyName = "Location Company Name|(string)|" + jobLocationCompanyTable + "|CompanyName";
                 [GarroraCanFilter]
-                public const string FirstName = "Location First Name|(string)|" + jobCompanyTable + "|FirstName";
+                public const string FirstName = "Location First Name|(string)|" + jobLocationCompanyTable + "|FirstName";
                 [GarroraCanFilter]
-                public const string Surname = "Location Surname|(string)|" + jobCompanyTable + "|Surname";
+                public const string Surname = "Location Surname|(string)|" + jobLocationCompanyTable + "|Surname";
 
                 #region LocationCompanyAddress
                 public class Address
                 {
                     [GarroraCanFilter]
-                    public const string Line1 = "Location Company Address Line 1|(string)|" + companyAddressTable + "|Line1";
+                    public const string Line1 = "Location Company Address Line 1|(string)|" + locationCompanyAddressTable + "|Line1";
                     [GarroraCanFilter]
-                    public const string Line2 = "Location Company Address Line 2|(string)|" + companyAddressTable + "|Line2";
+                    public const string Line2 = "Location Company Address Line 2|(string)|" + locationCompanyAddressTable + "|Line2";
                     [GarroraCanFilter]
-                    public const string Line3 = "Location Company Address Line 3|(string)|" + companyAddressTable + "|Line3";
+                    public const string Line3 = "Location Company Address Line 3|(string)|" + locationCompanyAddressTable + "|Line3";
                     [GarroraCanFilter]
-                    public const string Town = "Location Company Address Town|(string)|" + companyAddressTable + "|Town";
+                    public const string Town = "Location Company Address Town|(string)|" + locationCompanyAddressTable + "|Town";
                     [GarroraCanFilter]
-                    public const string Postcode = "Location Company Address Postcode|(string)|" + companyAddressTable + "|Postcode";
+                    public const string Postcode = "Location Company Address Postcode|(string)|" + locationCompanyAddressTable + "|Postcode";
                 }
                 #endregion
             }

@@ -220,13 +220,50 @@ namespace Garrora.Search
                 /*TJobEngineerField.Job.Company.Address*/
                 else if (IsFieldInClass(typeof(TJobEngineerField.Job.Company.Address), criteriaItem.Field))
                 {
-                    // The Address ID is matched against the job's LocationCompanyID, a company id
-                    // and not an address id, so this branch joins on that column as written.
+                    // The customer's current addresses are the Address rows whose ForeignTable and
+                    // ForeignID point at the job's CompanyID, as the company search joins them.
                     if (AddJoinItem(joinTables, "_COMPANYADDRESS_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
                     {
                         AddOnClauses(joinOnClauses, "[_COMPANYADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
                         AddJoinItem(joinTables, "_COMPANYADDRESS_", Data.TAddress.DatabaseTableName.Trim('[', ']'));
-                        AddOnClauses(joinOnClauses, "[_COMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[" + Data.TAddress.TableColumns.ID + "]=[_COMPANYADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.LocationCompanyID + "]");
+                        AddOnClauses(joinOnClauses, "[_COMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[CurrentVersion]={true} AND [_COMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[ForeignTable]='" + Data.TCompany.DatabaseTableName + "' AND [_COMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[ForeignID]=[_COMPANYADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.CompanyID + "]");
+                    }
+                }
+
+                /*TJobEngineerField.Job.InvoiceCompany.Address*/
+                else if (IsFieldInClass(typeof(TJobEngineerField.Job.InvoiceCompany.Address), criteriaItem.Field))
+                {
+                    // The same join as the customer's addresses, through the job's InvoiceCompanyID.
+                    if (AddJoinItem(joinTables, "_INVOICECOMPANYADDRESS_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
+                    {
+                        AddOnClauses(joinOnClauses, "[_INVOICECOMPANYADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
+                        AddJoinItem(joinTables, "_INVOICECOMPANYADDRESS_", Data.TAddress.DatabaseTableName.Trim('[', ']'));
+                        AddOnClauses(joinOnClauses, "[_INVOICECOMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[CurrentVersion]={true} AND [_INVOICECOMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[ForeignTable]='" + Data.TCompany.DatabaseTableName + "' AND [_INVOICECOMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[ForeignID]=[_INVOICECOMPANYADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.InvoiceCompanyID + "]");
+                    }
+                }
+
+                /*TJobEngineerField.Job.LocationCompany*/
+                else if (IsFieldInClass(typeof(TJobEngineerField.Job.LocationCompany), criteriaItem.Field))
+                {
+                    // The location company is joined from its own _LOCATIONCOMPANY_ job copy through
+                    // the job's LocationCompanyID.
+                    if (AddJoinItem(joinTables, "_LOCATIONCOMPANY_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
+                    {
+                        AddOnClauses(joinOnClauses, "[_LOCATIONCOMPANY_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
+                        AddJoinItem(joinTables, "_LOCATIONCOMPANY_", Data.TCompany.DatabaseTableName.Trim('[', ']'));
+                        AddOnClauses(joinOnClauses, "[_LOCATIONCOMPANY_" + Data.TCompany.DatabaseTableName.Trim('[', ']') + "].[" + Data.TCompany.TableColumns.ID + "]=[_LOCATIONCOMPANY_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.LocationCompanyID + "]");
+                    }
+                }
+
+                /*TJobEngineerField.Job.LocationCompany.Address*/
+                else if (IsFieldInClass(typeof(TJobEngineerField.Job.LocationCompany.Address), criteriaItem.Field))
+                {
+                    // The same join as the customer's addresses, through the job's LocationCompanyID.
+                    if (AddJoinItem(joinTables, "_LOCATIONCOMPANYADDRESS_", Data.TJob.DatabaseTableName.Trim('[', ']'), true))
+                    {
+                        AddOnClauses(joinOnClauses, "[_LOCATIONCOMPANYADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.ID + "]=[" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignID + "] AND [" + Data.TEngineerPlanning.DatabaseTableName.Trim('[', ']') + "].[" + Data.TEngineerPlanning.TableColumns.ForeignTable + "] = '" + Data.TJob.DatabaseTableName + "'");
+                        AddJoinItem(joinTables, "_LOCATIONCOMPANYADDRESS_", Data.TAddress.DatabaseTableName.Trim('[', ']'));
+                        AddOnClauses(joinOnClauses, "[_LOCATIONCOMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[CurrentVersion]={true} AND [_LOCATIONCOMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[ForeignTable]='" + Data.TCompany.DatabaseTableName + "' AND [_LOCATIONCOMPANYADDRESS_" + Data.TAddress.DatabaseTableName.Trim('[', ']') + "].[ForeignID]=[_LOCATIONCOMPANYADDRESS_" + Data.TJob.DatabaseTableName.Trim('[', ']') + "].[" + Data.TJob.TableColumns.LocationCompanyID + "]");
                     }
                 }
 
